@@ -1,0 +1,629 @@
+using ICSharpCode.SharpZipLib.Zip;
+using Microsoft.Xrm.Sdk;
+using Microsoft.Xrm.Sdk.Messages;
+using Microsoft.Xrm.Sdk.Metadata;
+using Microsoft.Xrm.Sdk.Query;
+using ALVORIA.CrmDataProvider.Crm;
+using ALVORIA.CrmDataProvider.Crm2015;
+using ALVORIA.CrmDataProvider.Helper;
+using ALVORIA.CrmDataProvider.PerfectCoding;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+
+namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
+{
+    public class Entities
+    {
+
+        private System.Xml.XmlNode __XmlNode;
+
+        private Dictionary<string, Entity> entities;
+
+        private Dictionary<int, Entity> entitiesByObjectTypeCode;
+
+        private MsCrmCustomizationsXML mCustomizationXML;
+
+        private List<int> existingEntities = new List<int>();
+
+        /// <summary>
+        /// The Entities node may be missing. Loading then yields empty collections, and AddEntity
+        /// and the indexers have no node to write to.
+        /// </summary>
+        internal Entities(MsCrmCustomizationsXML customizationXML)
+        {
+            if (Debugger.DebuggingIsActive)
+            {
+                ManagedConnection.Instance.DebugMsg("Entities constructor");
+            }
+            this.mCustomizationXML = customizationXML;
+            this.__XmlNode = XmlHelper.FindNode("Entities", mCustomizationXML.XmlNode.ChildNodes);
+            if (__XmlNode == null)
+            {
+                if (Debugger.DebuggingIsActive)
+                {
+                    ManagedConnection.Instance.DebugMsg("Entity-Noe nicht gefunden");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Removes the entity from the customization XML and from both lookup dictionaries, then
+        /// removes its entries in the solution XML. The entity remains in existingEntities, so a
+        /// later loadEntities will not reload a node with the same object type code.
+        /// </summary>
+        public void DeleteEntity(Entity target)
+        {
+            this.__XmlNode.RemoveChild(target.XmlNode);
+            this.entities.Remove(target.Name);
+            this.entitiesByObjectTypeCode.Remove(target.ObjectTypeCode);
+            //delete in solution xml
+            XmlDocument solutionXmlDocument = this.CustomizationXML.Solution.XmlDocument;
+            XmlNode __xmlNode18 = XmlHelper.FindNode("RootComponents", solutionXmlDocument.ChildNodes);
+            if (__xmlNode18 != null)
+            {
+                // The RootComponent is matched by its type attribute equal to the entity name plus
+                // "DisplayName". Its parent node is removed, not the element itself.
+                XmlNode rootComponent = XmlHelper.FindNodeByNameAndAttribute(
+                    "RootComponent", target.Name + "DisplayName",
+                    "type", __xmlNode18.ChildNodes, false);
+                if (rootComponent != null)
+                {
+                    __xmlNode18.RemoveChild(rootComponent.ParentNode);
+                }
+            }
+            XmlNode __xmlNode19 = XmlHelper.FindNode("EntityMaps", solutionXmlDocument.ChildNodes);
+            if (__xmlNode19 != null)
+            {
+                // In contrast to the RootComponent lookup, the EntityMap is matched on the bare
+                // entity name.
+                XmlNode rootComponent = XmlHelper.FindNodeByNameAndAttribute(
+                    "EntityMap", target.Name,
+                    "logicalName", __xmlNode19.ChildNodes, false);
+                if (rootComponent != null)
+                {
+                    __xmlNode19.RemoveChild(rootComponent);
+                }
+            }
+
+        }
+
+
+        internal MsCrmCustomizationsXML CustomizationXML
+        {
+            get { return this.mCustomizationXML; }
+        }
+
+        /// <summary>
+        /// The dictionaries are created only when missing and are never cleared. The entries in
+        /// existingEntities also persist across calls. Calling this again after AddEntity therefore
+        /// adds only the newly appended entities, and everything already loaded is skipped.
+        /// </summary>
+        internal void loadEntities()
+        {
+            System.Xml.XmlNode __entityNode = default(System.Xml.XmlNode);
+            if (Debugger.DebuggingIsActive)
+            {
+                ManagedConnection.Instance.DebugMsg("Entities.loadEntities");
+            }
+            if (this.entities == null)
+            {
+                this.entities = new Dictionary<string, Entity>();
+            }
+            if (this.entitiesByObjectTypeCode == null)
+            {
+                this.entitiesByObjectTypeCode = new Dictionary<int, Entity>();
+            }
+            if (this.__XmlNode != null)
+            {
+                if (Debugger.DebuggingIsActive)
+                {
+                    ManagedConnection.Instance.DebugMsg("Entities in Customization.xml gefunden");
+                }
+                foreach (System.Xml.XmlNode __entity in this.__XmlNode.ChildNodes)
+                {
+                    __entityNode = __entity;
+                    if (__entityNode.Name != "Entity")
+                    {
+                        continue;
+                    }
+                    if (Debugger.DebuggingIsActive)
+                    {
+                        ManagedConnection.Instance.DebugMsg("Lade Entity");
+                    }
+                    try
+                    {
+
+                        var __xmlNode = XmlHelper.FindNode("Name", __entityNode.ChildNodes);
+                        var __xmlNodeObjTypeCode = XmlHelper.FindNode("ObjectTypeCode", __entityNode.ChildNodes);
+                        int objTypeCode = -1;
+                        // On a parse failure TryParse sets objTypeCode to 0, not -1. All entities
+                        // without a readable code then share code 0, and only the first of them is
+                        // loaded.
+                        int.TryParse(__xmlNodeObjTypeCode.InnerText, out objTypeCode);
+                        // When several Entity nodes have the same object type code, only the first
+                        // one in document order is loaded. The later ones stay in the XML but are
+                        // never reachable through this class.
+                        if (existingEntities.Contains(objTypeCode))
+                        {
+                            continue;
+                        }
+                        else
+                        {
+                            existingEntities.Add(objTypeCode);
+                        }
+
+                        // Names are stored lowercased. Lookups through the indexers lowercase
+                        // their argument, but Contains(string) does not, so callers of Contains
+                        // must pass the lowercase name.
+                        var entity = new Entity(__entityNode, __xmlNode.InnerText.ToLower(), objTypeCode, this);
+                        this.entities.Add(__xmlNode.InnerText.ToLower(), entity);
+                        this.entitiesByObjectTypeCode.Add(objTypeCode, entity);
+                        if (Debugger.DebuggingIsActive)
+                        {
+                            ManagedConnection.Instance.DebugMsg("Entity: " + __xmlNode.InnerText + " geladen");
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        if (Debugger.DebuggingIsActive)
+                        {
+                            ManagedConnection.Instance.DebugMsg("Ein unerwarteter Fehler ist aufgetreten: " + ex.Message);
+                        }
+                    }
+                }
+            }
+
+            if (Debugger.DebuggingIsActive)
+            {
+                ManagedConnection.Instance.DebugMsg("Entities.loadEntities OK");
+            }
+        }
+
+        internal Dictionary<string, Entity> Values
+        {
+            get
+            {
+                if (this.entities == null)
+                {
+                    this.loadEntities();
+                }
+                return this.entities;
+            }
+        }
+
+        internal Dictionary<int, Entity> ValuesByObjectTypeCode
+        {
+            get
+            {
+                if (this.entitiesByObjectTypeCode == null)
+                {
+                    this.loadEntities();
+                }
+                return this.entitiesByObjectTypeCode;
+            }
+        }
+
+        public bool Contains(string inEntity)
+        {
+            return Values.ContainsKey(inEntity);
+        }
+
+        public bool Contains(int entityTypeCode)
+        {
+            return ValuesByObjectTypeCode.ContainsKey(entityTypeCode);
+        }
+
+        /// <summary>
+        /// Appends an Entity element with Name (LocalizedName and OriginalName attributes, schema
+        /// name as text) and ObjectTypeCode. The entity must exist in the metadata under its
+        /// lowercase name. The dictionaries are not updated here; the entity becomes visible only
+        /// after the next loadEntities.
+        /// </summary>
+        internal System.Xml.XmlNode AddEntity(string entity)
+        {
+            System.Xml.XmlNode __entityNode = default(System.Xml.XmlNode);
+            System.Xml.XmlNode __entityNode1 = this.__XmlNode.OwnerDocument.CreateElement("Entity");
+            System.Xml.XmlNode __entityNode2 = this.__XmlNode.OwnerDocument.CreateElement("Name");
+            EntityMetadata entityMetadata = MetaData.MetaDataManager.Instance.GetMetaData(ManagedConnection.Instance)[entity.ToLower()];
+            {
+                XmlAttribute __xmlAttribute03 = this.__XmlNode.OwnerDocument.CreateAttribute("LocalizedName");
+                __xmlAttribute03.Value = entityMetadata.DisplayName.UserLocalizedLabel.Label;
+                __entityNode2.Attributes.Append(__xmlAttribute03);
+                XmlAttribute __xmlAttribute4 = this.__XmlNode.OwnerDocument.CreateAttribute("OriginalName");
+                __xmlAttribute4.Value = entityMetadata.SchemaName;
+                __entityNode2.Attributes.Append(__xmlAttribute4);
+                __entityNode2.InnerText = entityMetadata.SchemaName;
+                __entityNode1.AppendChild(__entityNode2);
+                XmlNode enttityNode = this.__XmlNode.OwnerDocument.CreateElement("ObjectTypeCode");
+                enttityNode.InnerText = entityMetadata.ObjectTypeCode.Value.ToString();
+                __entityNode1.AppendChild(enttityNode);
+                this.__XmlNode.AppendChild(__entityNode1);
+                __entityNode = __entityNode1;
+            }
+            return __entityNode;
+        }
+
+        /// <summary>
+        /// Appends an EntityInfo skeleton with entity, grids holding the resultset grid, sections,
+        /// bodysection (filters, relatedEntities, subgrids) and hiddenControls.
+        /// </summary>
+        internal void AddEntityAttributes(XmlNode entityXmlNode, string entity)
+        {
+            System.Xml.XmlNode node = null;
+            EntityMetadata entityMetadata = MetaData.MetaDataManager.Instance.GetMetaData(ManagedConnection.Instance)[entity.ToLower()];
+            node = this.__XmlNode.OwnerDocument.CreateElement("EntityInfo");
+            System.Xml.XmlNode node1 = null;
+            node1 = this.__XmlNode.OwnerDocument.CreateElement("entity");
+            node.AppendChild(node1);
+            node1 = this.__XmlNode.OwnerDocument.CreateElement("grids");
+            System.Xml.XmlNode node2;
+            System.Xml.XmlNode node3 = this.__XmlNode.OwnerDocument.CreateElement("grid");
+            XmlAttribute __xmlAttribute7 = this.__XmlNode.OwnerDocument.CreateAttribute("name");
+            __xmlAttribute7.Value = "resultset";
+            node3.Attributes.Append(__xmlAttribute7);
+            node1.AppendChild(node3);
+            node.AppendChild(node1);
+            node1 = this.__XmlNode.OwnerDocument.CreateElement("sections");
+            node.AppendChild(node1);
+            node1 = this.__XmlNode.OwnerDocument.CreateElement("bodysection");
+            node.AppendChild(node1);
+            node2 = this.__XmlNode.OwnerDocument.CreateElement("filters");
+            node1.AppendChild(node2);
+            node2 = this.__XmlNode.OwnerDocument.CreateElement("relatedEntities");
+            node1.AppendChild(node2);
+            node2 = this.__XmlNode.OwnerDocument.CreateElement("subgrids");
+            node1.AppendChild(node2);
+            node1 = this.__XmlNode.OwnerDocument.CreateElement("hiddenControls");
+            node.AppendChild(node1);
+            entityXmlNode.AppendChild(node);
+        }
+
+        internal void AppendEntityMap(string entity)
+        {
+            XmlAttribute __xmlAttribute;
+            EntityMetadata entityMetadata = MetaData.MetaDataManager.Instance.GetMetaData(ManagedConnection.Instance)[entity.ToLower()];
+            MsCrmSolutionXML solution = this.CustomizationXML.Solution;
+            System.Xml.XmlNode rootComponentNode;
+            XmlNode entityMapsNode;
+            __xmlAttribute = null;
+            // The RootComponent entries are written only when the solution contains an
+            // IconVectorNames node. Each one is added only if no RootComponent with that type
+            // exists yet.
+            System.Xml.XmlNode iconNode = XmlHelper.FindNode("IconVectorNames", solution.XmlDocument.ChildNodes);
+
+            if (iconNode != null)
+            {
+                #region Icon
+                rootComponentNode = XmlHelper.FindNodeByNameAndAttribute("RootComponent", entityMetadata.SchemaName, "type", iconNode.ChildNodes, true);
+                if (rootComponentNode == null)
+                {
+                    rootComponentNode = solution.XmlDocument.CreateElement("RootComponent");
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("behavior");
+                    __xmlAttribute.Value = "2";
+                    rootComponentNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("type");
+                    __xmlAttribute.Value = entityMetadata.SchemaName;
+                    rootComponentNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("key");
+                    __xmlAttribute.Value = "DisplayName";
+                    rootComponentNode.Attributes.Append(__xmlAttribute);
+                    iconNode.AppendChild(rootComponentNode);
+                }
+                #endregion
+                #region Entity
+                rootComponentNode = XmlHelper.FindNodeByNameAndAttribute("RootComponent", "DisplayName", "type", iconNode.ChildNodes, true);
+                if (rootComponentNode == null)
+                {
+                    rootComponentNode = solution.XmlDocument.CreateElement("RootComponent");
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("behavior");
+                    __xmlAttribute.Value = "2";
+                    rootComponentNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("type");
+                    __xmlAttribute.Value = "DisplayName";
+                    rootComponentNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("key");
+                    __xmlAttribute.Value = "DisplayName";
+                    rootComponentNode.Attributes.Append(__xmlAttribute);
+                    iconNode.AppendChild(rootComponentNode);
+                }
+                #endregion
+            }
+
+            entityMapsNode = XmlHelper.FindNode("EntityMaps", solution.XmlDocument.ChildNodes);
+            if (entityMapsNode != null)
+            {
+                var getAttributeNodes = XmlHelper.FindNodes("EntityMap", entityMapsNode.ChildNodes, true);
+                getAttributeNodes.AddRange(XmlHelper.FindNodes("AttributeMap", entityMapsNode.ChildNodes, true));
+                Dictionary<string, string> possibleExistingAttributes = new Dictionary<string, string>();
+                // New map ids continue after the largest id found among the existing EntityMap and
+                // AttributeMap nodes. For example, with ids 3 and 7 present, the EntityMap gets 8
+                // and the AttributeMap gets 9. With no maps, the first id is 0.
+                int maxAttributeCounter = -1;
+                //Existierende Attribute auslesen
+                try
+                {
+                    foreach (XmlNode node in getAttributeNodes)
+                    {
+                        string name = string.Empty;
+                        try
+                        { name = node.Attributes["logicalName"].Value; }
+                        catch { /*Nothing to do*/ }
+                        if (!string.IsNullOrEmpty(name))
+                        {
+                            // When a logicalName repeats, the id of its first occurrence is kept
+                            // and reused below, so the same logical name always gets the same id.
+                            if (!possibleExistingAttributes.ContainsKey(name))
+                            {
+                                possibleExistingAttributes.Add(name, node.Attributes["id"].Value);
+                            }
+                        }
+                        string attributeCounter = node.Attributes["id"].Value;
+                        if (maxAttributeCounter < int.Parse(attributeCounter))
+                        {
+                            maxAttributeCounter = int.Parse(attributeCounter);
+                        }
+                    }
+                }
+                catch { /*Nothing to do*/ }
+
+                // The presence of an EntityMap whose logicalName is the schema name plus
+                // "DisplayName" decides whether the whole group is added. This keeps repeated
+                // calls from adding the group twice.
+                if (XmlHelper.FindNodeByNameAndAttribute("EntityMap", entityMetadata.SchemaName + "DisplayName", "logicalName", entityMapsNode.ChildNodes, true) == null)
+                {
+                    var mapGroupNode = solution.XmlDocument.CreateElement("EntityMapGroup");
+                    var EntityMapNode = solution.XmlDocument.CreateElement("EntityMap");
+
+                    #region EntityMap
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("id");
+                    var itemValue = "DisplayName";
+                    if (possibleExistingAttributes.ContainsKey(itemValue))
+                    {
+                        __xmlAttribute.Value = possibleExistingAttributes[itemValue];
+                    }
+                    else
+                    {
+                        maxAttributeCounter++;
+                        __xmlAttribute.Value = maxAttributeCounter.ToString();
+                        possibleExistingAttributes.Add(itemValue, __xmlAttribute.Value);
+                    }
+                    EntityMapNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("type");
+                    __xmlAttribute.Value = "2";
+                    EntityMapNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("logicalName");
+                    __xmlAttribute.Value = itemValue;
+                    EntityMapNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("originalName");
+                    __xmlAttribute.Value = "MISSING SOLUTION INFORMATION";
+                    EntityMapNode.Attributes.Append(__xmlAttribute);
+                    mapGroupNode.AppendChild(EntityMapNode);
+                    #endregion
+
+                    #region AttributeMap
+                    EntityMapNode = solution.XmlDocument.CreateElement("AttributeMap");
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("id");
+                    itemValue = entityMetadata.SchemaName + "DisplayName";
+                    if (possibleExistingAttributes.ContainsKey(itemValue))
+                    {
+                        __xmlAttribute.Value = possibleExistingAttributes[itemValue];
+                    }
+                    else
+                    {
+                        maxAttributeCounter++;
+                        __xmlAttribute.Value = maxAttributeCounter.ToString();
+                        possibleExistingAttributes.Add(itemValue, __xmlAttribute.Value);
+                    }
+                    EntityMapNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("type");
+                    __xmlAttribute.Value = "2";
+                    EntityMapNode.Attributes.Append(__xmlAttribute);
+                    __xmlAttribute = solution.XmlDocument.CreateAttribute("logicalName");
+                    __xmlAttribute.Value = itemValue;
+                    EntityMapNode.Attributes.Append(__xmlAttribute);
+                    mapGroupNode.AppendChild(EntityMapNode);
+                    #endregion
+
+                    entityMapsNode.AppendChild(mapGroupNode);
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// Ensures the entity has a FormXml/forms[type=systemform] container, then finds or creates
+        /// the systemform entry for one form and returns that systemform node, not the inner form
+        /// node. Repeated calls with the same form id reuse the entry, so they never duplicate it.
+        /// </summary>
+        internal XmlNode AppendFormXml(System.Xml.XmlNode entityNode, string entityName, System.Guid? formGuid, bool isDefault, bool setTabStops)
+        {
+            System.Xml.XmlNode __xmlNode39, formNode;
+
+            formNode = null;
+            System.Xml.XmlNode formXmlNode = XmlHelper.FindNode("FormXml", entityNode.ChildNodes);
+            __xmlNode39 = null;
+            if (formXmlNode == null)
+            {
+                formXmlNode = this.__XmlNode.OwnerDocument.CreateElement("FormXml");
+                entityNode.AppendChild(formXmlNode);
+            }
+            else
+            {
+                __xmlNode39 = XmlHelper.FindNodeFlat("forms", formXmlNode.ChildNodes);
+            }
+
+            if (__xmlNode39 == null)
+            {
+                __xmlNode39 = this.__XmlNode.OwnerDocument.CreateElement("forms");
+                XmlAttribute __xmlAttribute64 = this.__XmlNode.OwnerDocument.CreateAttribute("type");
+                __xmlAttribute64.Value = "systemform";
+                __xmlNode39.Attributes.Append(__xmlAttribute64);
+                formXmlNode.AppendChild(__xmlNode39);
+            }
+
+            string formId = null;
+            // An empty Guid counts as no form, so the form id is taken from the server. If no
+            // active form of type 2 exists for the entity, the export stops with an exception.
+            if (!formGuid.HasValue || formGuid.Value == Guid.Empty)
+            {
+                var fetchEntity = new Microsoft.Xrm.Sdk.Query.QueryExpression("systemform");
+
+                fetchEntity.Criteria.AddCondition("objecttypecode", ConditionOperator.Equal, entityName.ToLower());
+                fetchEntity.Criteria.AddCondition("type", ConditionOperator.Equal, 2);
+
+                //mit besten Eigenschaften laden
+                //aktiv
+                fetchEntity.Criteria.AddCondition("formactivationstate", ConditionOperator.Equal, 1);
+
+                //sortiert nach breite, formtype bzw. Systemform gewinnt
+                fetchEntity.AddOrder("formpresentation", OrderType.Descending);
+                fetchEntity.AddOrder("type", OrderType.Descending);
+                fetchEntity.AddOrder("datetimetapassover", OrderType.Descending);
+
+                var ret = this.CustomizationXML.Solution.CrmCommunicator.RetrieveMultiple(fetchEntity);
+
+                if (ret.Entities.Count > 0)
+                {
+                    // "B" formatting gives the braced form, e.g.
+                    // {1b2c3d4e-0000-0000-0000-000000000001}. This must match the text of the
+                    // formid elements, because the search below compares values as text.
+                    formId = ((global::CrmDataProvider.CRMWebService.SystemForm)(object)ret[0]).FormId.Value.ToString("B");
+                }
+                else
+                {
+                    throw new Exception($"For entity {entityName} no form was found, export aborted.");
+                }
+            }
+            else
+            {
+                formId = formGuid.Value.ToString("B");
+            }
+            XmlNode systemFormNode = null;
+            // A systemform entry matches when any of its children holds the form id as its value.
+            // In that case the whole systemform node is kept, not the matching child.
+            foreach (XmlNode __xmlNode25 in __xmlNode39.ChildNodes)
+            {
+                systemFormNode = XmlHelper.FindNodeByValue(formId, __xmlNode25.ChildNodes);
+                if (systemFormNode != null) { systemFormNode = __xmlNode25; break; }
+            }
+            // A new entry is built as formid, form with showImage=false, IsCustomizable and
+            // CanBeDeleted, in that order.
+            if (systemFormNode == null)
+            {
+                System.Xml.XmlNode systemFormNode2 = this.__XmlNode.OwnerDocument.CreateElement("systemform");
+                __xmlNode39.AppendChild(systemFormNode2);
+                systemFormNode = systemFormNode2;
+                System.Xml.XmlNode __xmlNode5 = this.__XmlNode.OwnerDocument.CreateElement("formid");
+                __xmlNode5.InnerText = formId;
+                systemFormNode2.AppendChild(__xmlNode5);
+                
+                formNode = this.__XmlNode.OwnerDocument.CreateElement("form");
+                XmlAttribute __xmlAttribute11 = this.__XmlNode.OwnerDocument.CreateAttribute("showImage");
+                __xmlAttribute11.Value = "false";
+                formNode.Attributes.Append(__xmlAttribute11);
+                systemFormNode2.AppendChild(formNode);
+                System.Xml.XmlNode __xmlNode13 = this.__XmlNode.OwnerDocument.CreateElement("IsCustomizable");
+                systemFormNode2.AppendChild(__xmlNode13);
+                System.Xml.XmlNode __xmlNode14 = this.__XmlNode.OwnerDocument.CreateElement("CanBeDeleted");
+                systemFormNode2.AppendChild(__xmlNode14);
+            }
+            else
+            {
+                formNode = XmlHelper.FindNode("form", systemFormNode.ChildNodes);
+            }
+            if (isDefault)
+            {
+                // IsDefault and tabStops are each added at most once per form, so repeated calls
+                // are idempotent for these flags.
+                if (XmlHelper.FindNodeFlat("IsDefault", formNode.ChildNodes) == null)
+                {
+                    System.Xml.XmlNode __xmlNode16 = this.__XmlNode.OwnerDocument.CreateElement("IsDefault");
+                    formNode.AppendChild(__xmlNode16);
+                }
+            }
+            if (setTabStops && XmlHelper.FindNodeFlat("tabStops", formNode.ChildNodes) == null)
+            {
+                System.Xml.XmlNode __xmlNode17 = this.__XmlNode.OwnerDocument.CreateElement("tabStops");
+                XmlAttribute __xmlAttribute78 = this.__XmlNode.OwnerDocument.CreateAttribute("type");
+                __xmlAttribute78.Value = "default";
+                __xmlNode17.Attributes.Append(__xmlAttribute78);
+                formNode.AppendChild(__xmlNode17);
+            }
+
+            return systemFormNode;
+        }
+
+        public List<Entity> Items
+        {
+            get
+            {
+                if (this.entitiesByObjectTypeCode == null)
+                {
+                    this.loadEntities();
+                }
+
+                // Returns a copy, so changing the list does not change the loaded entities.
+                // Entities are taken from the object type code dictionary.
+                return new List<Entity>(entitiesByObjectTypeCode.Values);
+            }
+        }
+        /// <summary>
+        /// Replaces an existing EntityInfo with a fresh empty skeleton. An entity without
+        /// EntityInfo is left unchanged.
+        /// </summary>
+        internal void DeleteFormXml(Entity target)
+        {
+            XmlNode formXmlNode = XmlHelper.FindNode("EntityInfo", target.XmlNode.ChildNodes);
+            if (formXmlNode != null)
+            {
+                target.XmlNode.RemoveChild(formXmlNode);
+                AddEntityAttributes(target.XmlNode, target.Name);
+            }
+        }
+        public Entity this[string entity]
+        {
+            get
+            {
+                // An unknown entity is appended to both XML documents and loaded in place, so this
+                // getter also writes to the XML.
+                if (!this.Values.ContainsKey(entity.ToLower()))
+                {
+                    AddEntity(entity);
+                    AppendEntityMap(entity);
+                    loadEntities();
+                }
+                return this.Values[entity.ToLower()];
+            }
+            set
+            {
+                // The setter replaces only the dictionary entry; the XML and the type code
+                // dictionary are not updated.
+                this.Values[entity.ToLower()] = value;
+            }
+        }
+
+        public Entity this[int entityTypeCode]
+        {
+            get
+            {
+                if (!this.ValuesByObjectTypeCode.ContainsKey(entityTypeCode))
+                {
+                    // The name comes from the metadata by type code. The new entity is then loaded
+                    // under that code, provided its ObjectTypeCode node parses to the same value.
+                    string entityName = MetaData.MetaDataManager.Instance.GetMetaData(ManagedConnection.Instance).GetEntityNameByTypeCode(entityTypeCode);
+                    AddEntity(entityName);
+                    AppendEntityMap(entityName);
+                    loadEntities();
+                }
+                return this.ValuesByObjectTypeCode[entityTypeCode];
+            }
+            set
+            {
+                this.ValuesByObjectTypeCode[entityTypeCode] = value;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,259 @@
+namespace ALVORIA.CrmDataProvider.NetworkIO
+{
+	using Microsoft.Win32;
+	using System;
+	using System.Collections;
+	using System.Runtime.CompilerServices;
+	using System.Text;
+
+	/// <summary>
+	/// Allowed networks are grouped by prefix length: filters[i] holds /(i+1) networks. usedLevels
+	/// lists the indexes that have entries, in ascending order.
+	/// </summary>
+	public class IPList
+	{
+		private ArrayList filters = new ArrayList();
+		private SortedList maskLevels = new SortedList();
+		private ArrayList usedLevels = new ArrayList();
+
+		public IPList()
+		{
+			uint key = 0;
+			// This builds masks with 1 to 32 leading ones, for example /1 = 0x80000000 and /24 =
+			// 0xFFFFFF00. maskLevels maps each mask to its prefix length.
+			for (int i = 1; i < 0x21; i++)
+			{
+				key = (key >> 1) | 0x80000000;
+				this.maskLevels.Add(key, i);
+				this.filters.Add(new SubnetFilter(key));
+			}
+		}
+
+		private int CountMaskBits(string mask)
+		{
+			string str = string.Empty;
+			string[] strArray = mask.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+			foreach (string str2 in strArray)
+			{
+				str = str + Convert.ToString(int.Parse(str2), 2);
+			}
+			char[] chArray = str.ToCharArray();
+			int num = 0;
+			foreach (char ch in chArray)
+			{
+				if (ch != '1')
+				{
+					break;
+				}
+				num++;
+			}
+			return num;
+		}
+
+		public bool ReadCRM_IFD_IPList()
+		{
+			string name = ResourceLookup.ars(-1282923766);
+			RegistryKey key = Registry.LocalMachine.OpenSubKey(ResourceLookup.ars(-1282774369), false);
+			if (key != null)
+			{
+				try
+				{
+					// A missing value makes ToString throw, as does a malformed entry. Both end in
+					// the catch, so the method returns false.
+					string value = key.GetValue(name, null).ToString();
+					if (!string.IsNullOrEmpty(value))
+					{
+						string[] strArray = value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+						for (int i = 0; i < strArray.Length; i++)
+						{
+							string str3 = strArray[i];
+							// Each entry is an address, a one-character separator and a dotted
+							// mask.
+							string ipNumber = str3.Substring(0, str3.IndexOf(ResourceLookup.ars(-1282629733)));
+							string mask = str3.Substring(str3.IndexOf(ResourceLookup.ars(-1282629733)) + 1);
+							Add(ipNumber, CountMaskBits(mask));
+						}
+					}
+					return true;
+				}
+				catch
+				{
+				}
+			}
+			return false;
+		}
+
+		private uint ParseIp(string value)
+		{
+			uint num = 0;
+			string[] strArray = value.Split(new char[] { '.' });
+			if (strArray.Length == 4)
+			{
+				num = ((uint) Convert.ToInt32(strArray[0])) << 0x18;
+				num += ((uint) Convert.ToInt32(strArray[1])) << 0x10;
+				num += ((uint) Convert.ToInt32(strArray[2])) << 8;
+				num += (uint) Convert.ToInt32(strArray[3]);
+			}
+			return num;
+		}
+
+		public void Add(string ipNumber)
+		{
+			this.Add(this.ParseIp(ipNumber));
+		}
+
+		/// <summary>
+		/// A single address is stored as a /32 network at index 31.
+		/// </summary>
+		public void Add(uint ip)
+		{
+			((SubnetFilter) this.filters[0x1f]).AddMasked(ip);
+			if (!this.usedLevels.Contains(0x1f))
+			{
+				this.usedLevels.Add(0x1f);
+				this.usedLevels.Sort();
+			}
+		}
+
+		public void Add(string ipNumber, string mask)
+		{
+			this.Add(this.ParseIp(ipNumber), this.ParseIp(mask));
+		}
+
+		public void Add(uint ip, uint umask)
+		{
+			// A mask that is not a run of leading ones is not a key here, so the entry is ignored.
+			object obj2 = this.maskLevels[umask];
+			if (obj2 != null)
+			{
+				// Host bits are cleared, so the stored value is the network address.
+				ip &= umask;
+				((SubnetFilter) this.filters[((int) obj2) - 1]).AddMasked(ip);
+				if (!this.usedLevels.Contains(((int) obj2) - 1))
+				{
+					this.usedLevels.Add(((int) obj2) - 1);
+					this.usedLevels.Sort();
+				}
+			}
+		}
+
+		public void Add(string ipNumber, int maskLevel)
+		{
+			// A maskLevel outside 1 to 32 gives index -1, and GetKey then throws.
+			this.Add(this.ParseIp(ipNumber), (uint) this.maskLevels.GetKey(this.maskLevels.IndexOfValue(maskLevel)));
+		}
+
+		public void AddRange(string fromIP, string toIP)
+		{
+			this.AddRange(this.ParseIp(fromIP), this.ParseIp(toIP));
+		}
+
+		/// <summary>
+		/// Covers an inclusive range, given in either order, by recursively splitting it into
+		/// aligned subnets.
+		/// </summary>
+		public void AddRange(uint fromIP, uint toIP)
+		{
+			if (fromIP > toIP)
+			{
+				uint num = fromIP;
+				fromIP = toIP;
+				toIP = num;
+			}
+			if (fromIP == toIP)
+			{
+				this.Add(fromIP);
+			}
+			else
+			{
+				uint num4 = toIP - fromIP;
+				int num5 = 1;
+				uint num3 = 0x80000000;
+				// A span under 256 starts at /24 with a block of 256. The loop halves the block
+				// until it fits the span; for example, span 255 gives 128, a /25.
+				if (num4 < 0x100)
+				{
+					num5 = 0x18;
+					num3 = 0x100;
+				}
+				while (num3 > num4)
+				{
+					num3 = num3 >> 1;
+					num5++;
+				}
+				uint key = (uint) this.maskLevels.GetKey(this.maskLevels.IndexOfValue(num5));
+				uint num6 = fromIP & key;
+				// The start is rounded up to the next block boundary. Any addresses before that
+				// boundary are covered recursively.
+				if (num6 < fromIP)
+				{
+					num6 += num3;
+				}
+				if (num6 > fromIP)
+				{
+					this.AddRange(fromIP, num6 - ((uint) 1));
+					fromIP = num6;
+				}
+				if (fromIP == toIP)
+				{
+					this.Add(fromIP);
+				}
+				else
+				{
+					// The block is added only if it ends inside the range; the remainder recurses.
+					if ((num6 + (num3 - ((uint) 1))) <= toIP)
+					{
+						this.Add(num6, key);
+						fromIP = num6 + num3;
+					}
+					if (fromIP == toIP)
+					{
+						this.Add(toIP);
+					}
+					else if (fromIP < toIP)
+					{
+						this.AddRange(fromIP, toIP);
+					}
+				}
+			}
+		}
+
+		public bool CheckNumber(string ipNumber)
+		{
+			return this.CheckNumber(this.ParseIp(ipNumber));
+		}
+
+		public bool CheckNumber(uint ip)
+		{
+			bool flag = false;
+			// Levels are tried in ascending order until one matches. With no levels in use, the
+			// result is false.
+			for (int i = 0; !flag && (i < this.usedLevels.Count); i++)
+			{
+				flag = ((SubnetFilter) this.filters[(int) this.usedLevels[i]]).ContainsMasked(ip);
+			}
+			return flag;
+		}
+
+		public void Clear()
+		{
+			foreach (int index in this.usedLevels)
+			{
+				((SubnetFilter) this.filters[index]).Clear();
+			}
+			this.usedLevels.Clear();
+		}
+
+		public override string ToString()
+		{
+			StringBuilder builder = new StringBuilder();
+			foreach (int index in this.usedLevels)
+			{
+				// The number written is the prefix length, which is index plus one.
+				builder.Append(ResourceLookup.ars(-1282923542)).Append((int) (index + 1)).Append(ResourceLookup.ars(-1282670101));
+				builder.Append(((SubnetFilter) this.filters[index]).ToString());
+			}
+			return builder.ToString();
+		}
+	}
+}

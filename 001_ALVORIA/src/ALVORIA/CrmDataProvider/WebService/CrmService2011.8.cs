@@ -1,0 +1,1109 @@
+using System;
+using System.Diagnostics;
+using System.Web.Services.Protocols;
+using System.ServiceModel;
+using Microsoft.Xrm.Sdk;
+using ALVORIA.CrmDataProvider.PerfectCoding;
+using ALVORIA.CrmDataProvider.Interfaces;
+using ALVORIA.CrmDataProvider.Helper;
+using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
+
+namespace ALVORIA.CrmDataProvider.WebService
+{
+    public partial class CrmService2011 : ICrmCommunication
+    {
+        /// <summary>
+        /// Execute OrganizationRequest method
+        /// </summary>
+        /// <param name="request">OrganizationRequest object</param>
+        /// <returns>OrganizationResponse object</returns>
+        public OrganizationResponse Execute(OrganizationRequest request)
+        {
+            Exception lastException = null;
+            OrganizationResponse retService = null;
+
+            IDebugger debugger = null;
+            if (Debugger.DebuggingIsActive)
+            {
+                debugger = Debugger.UserDebugger.StartMemberDebugging("CrmService2011.Execute");
+            }
+            try
+            {
+                // The retry ladder for one request has up to five calls: the first call, a retry
+                // after a 200 ms pause, a retry under the channel lock (which re-initializes on
+                // failure), a retry after the lock, and a final retry after SwapManager analysis.
+                if (this.kdq.ImpersonateCaller)
+                {
+                    // A WhoAmIRequest is sent with the CallerId as it stands and is never
+                    // impersonated, so it reports the identity of the connection itself.
+                    if (request is Microsoft.Crm.Sdk.Messages.WhoAmIRequest) { /* No need to impersonate */; } else { this._organizationService.CallerId = this.CrmUser.UserId; }
+                }
+
+                // With no organization service the method returns null and does not throw, so
+                // callers must handle a null response.
+                if (this._organizationService == null)
+                {
+                    return retService;
+                }
+
+                retService = this._organizationService.Execute(request);
+
+                if (this.kdq.ImpersonateCaller)
+                {
+                    // This step runs only when Execute succeeds. If the call throws, CallerId is
+                    // reset only when one of the retries below succeeds.
+                    this._organizationService.CallerId = kdv;
+                }
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                lastException = ex;
+
+                if (Debugger.DebuggingIsActive)
+                {
+                    if (null != debugger)
+                        debugger.Information(@"Ex Type: " + lastException.GetType().ToString() + @" | Message: " + lastException.Message);
+                }
+                // An exception whose message starts with "404" is treated as final and thrown at
+                // once, without any retry.
+                if (lastException.Message.StartsWith(@"404"))
+                {
+                    throw lastException;
+                }
+
+                // A failed WhoAmIRequest is never retried. It is thrown right after the debug log
+                // entry.
+                if (request is Microsoft.Crm.Sdk.Messages.WhoAmIRequest)
+                {
+                    throw lastException;
+                }
+
+                Trace.WriteLine(@"CrmService2011: Execute: " + lastException.Message);
+
+                if (lastException is SoapException)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Soap Ex. Detail: " + (lastException as SoapException).Detail.OuterXml);
+                    }
+                }
+
+                if (lastException.InnerException != null)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Inner Ex: " + lastException.InnerException.Message);
+                    }
+                }
+
+                // Retrying depends on the process-wide ManagedConnection setting. When it is off,
+                // the first failure is thrown to the caller.
+                if (!ManagedConnection.Instance.RetryOnConnectionError)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 RetryOnConnectionError is False. Throwing Exception");
+                    }
+                    throw lastException;
+                }
+
+                // DO Retry
+
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+
+                    debugger.Information(@"CrmService2011: Execute: Retry.");
+                }
+                try
+                {
+                    // The 200 ms pause blocks the calling thread before the second attempt, so
+                    // each failed request adds at least this delay.
+                    int loadB = 200;
+                    {/* Just to have some gap between the first and next call */}
+                    System.Threading.Thread.Sleep(loadB);
+
+                    // Each attempt sets CallerId again, because an earlier failed attempt may have
+                    // left it on the impersonated user.
+                    if (this.kdq.ImpersonateCaller) { this._organizationService.CallerId = this.CrmUser.UserId; }
+                    retService = this._organizationService.Execute(request);
+
+                    if (this.kdq.ImpersonateCaller) { this._organizationService.CallerId = kdv; }
+                }
+                catch (Exception ex2)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011: Execute: Retry Failed: Ex: " + ex2.Message);
+                        debugger.Information(@"CrmService2011: Retrying AGAIN: Ex: " + ex2.Message);
+                    }
+                    try
+                    {
+                        // The lock on channelConstructorLock makes this attempt and any ReInIt run
+                        // one at a time with other code that builds the channel under the same
+                        // lock. The connection is only rebuilt when the attempt inside the lock
+                        // also fails.
+                        lock (channelConstructorLock)
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = this.CrmUser.UserId;
+                                }
+
+                                retService = this._organizationService.Execute(request);
+
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                            }
+                            catch
+                            {
+                                // Any exception from the locked attempt is swallowed here and
+                                // answered by re-initializing the connection. The attempt right
+                                // after the lock then runs on the connection that ReInIt left
+                                // behind.
+                                this.ReInIt(this.kdq);
+                            }
+                        }
+                        // This attempt runs outside the lock, so it may overlap with another
+                        // thread that is rebuilding the channel. If it throws, control goes to the
+                        // ex3 handler.
+                        if (kdq.ImpersonateCaller)
+                        {
+                            _organizationService.CallerId = CrmUser.UserId;
+                        }
+
+                        retService = _organizationService.Execute(request);
+
+                        if (kdq.ImpersonateCaller)
+                        {
+                            _organizationService.CallerId = kdv;
+                        }
+                    }
+                    catch (Exception ex3)
+                    {
+                        // After four failed attempts the failure is handed to SwapManager for
+                        // analysis, then one last attempt is made. If that last attempt fails, ex3
+                        // (the failure from the attempt after re-initialization) is thrown, not
+                        // the newest exception.
+                        SwapManager.AnalyzeSwapRequest(ex3);
+                        try
+                        {
+                            if (kdq.ImpersonateCaller)
+                            {
+                                _organizationService.CallerId = CrmUser.UserId;
+                            }
+                            retService = _organizationService.Execute(request);
+
+                            if (kdq.ImpersonateCaller)
+                            {
+                                _organizationService.CallerId = kdv;
+                            }
+                        }
+                        catch
+                        {
+                            throw ex3;
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                // Both checks are needed here. The debugger exists only if debugging was active
+                // when the method started, and the flag may have changed since then.
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+                    debugger.StopMemberDebugging();
+                }
+            }
+
+            // On success this holds the response from whichever attempt succeeded last.
+            return retService;
+        }
+
+        /// <summary>
+        /// Deletes entity record
+        /// </summary>
+        /// <param name="entityName">EntityName</param>
+        /// <param name="id">Id</param>
+        public void Delete(string entityName, Guid id)
+        {
+            Exception lastException = null;
+
+            IDebugger debugger = null;
+            if (Debugger.DebuggingIsActive)
+            {
+                debugger = Debugger.UserDebugger.StartMemberDebugging("CrmService2011.Delete");
+            }
+            try
+            {
+                if (this.kdq.ImpersonateCaller)
+                {
+                    this._organizationService.CallerId = CrmUser.UserId;
+                }
+                // The debugger is stored in a thread-static slot so that CrmService2011Handler can
+                // log on the same thread during the call. It is set to null when debugging is off,
+                // which clears any value left by an earlier call on this thread.
+                CrmService2011Handler.ThreadStaticDebugger = debugger;
+                // Delete follows the same retry ladder as Execute, but a failed delete is retried
+                // even when its message starts with "404".
+                this._organizationService.Delete(entityName, id);
+
+                if (this.kdq.ImpersonateCaller)
+                {
+                    this._organizationService.CallerId = kdv;
+                }
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                lastException = ex;
+
+                if (Debugger.DebuggingIsActive)
+                {
+                    if (null != debugger)
+                        debugger.Information(@"Exception: " + lastException.Message);
+                }
+
+                Trace.WriteLine(@"CrmService2011: Delete: " + lastException.Message);
+
+                if (lastException is SoapException)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Soap Ex. Detail: " + (lastException as SoapException).Detail.OuterXml);
+                    }
+                }
+
+                if (lastException.InnerException != null)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Inner Ex: " + lastException.InnerException.Message);
+                    }
+                }
+
+                // Retrying depends on the process-wide ManagedConnection setting. When it is off,
+                // the first failure is thrown to the caller.
+                if (!ManagedConnection.Instance.RetryOnConnectionError)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 RetryOnConnectionError is False. Throwing Exception");
+                    }
+                    throw lastException;
+                }
+
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+
+                    debugger.Information(@"CrmService2011: Delete: Retry Delete");
+                }
+                try
+                {
+                    int loadB = 200;
+                    {/* Just to have some gap between the first and next call */}
+                    System.Threading.Thread.Sleep(loadB);
+
+                    if (this.kdq.ImpersonateCaller)
+                    {
+                        this._organizationService.CallerId = CrmUser.UserId;
+                    }
+                    else
+                    {
+                        {/* No need to impersonate */}
+                    }
+
+                    this._organizationService.Delete(entityName, id);
+
+                    if (this.kdq.ImpersonateCaller)
+                    {
+                        this._organizationService.CallerId = kdv;
+                    }
+                }
+                catch (Exception ex2)
+                {
+                    lastException = ex2;
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"Retry Delete Failed: Ex: " + lastException.Message);
+                        debugger.Information(@"Retrying AGAIN: Ex: " + lastException.Message);
+                    }
+                    try
+                    {
+                        // The lock on channelConstructorLock makes this attempt and any ReInIt run
+                        // one at a time with other code that builds the channel under the same
+                        // lock.
+                        lock (channelConstructorLock)
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = CrmUser.UserId;
+                                }
+                                else
+                                {
+                                    {/* No need to impersonate */}
+                                }
+
+                                this._organizationService.Delete(entityName, id);
+
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                            }
+                            catch
+                            {
+                                // Any exception from the locked attempt is swallowed here and
+                                // answered by re-initializing the connection before the attempt
+                                // outside the lock.
+                                this.ReInIt(this.kdq);
+                            }
+                        }
+                        if (this.kdq.ImpersonateCaller)
+                        {
+                            this._organizationService.CallerId = CrmUser.UserId;
+                        }
+                        else
+                        {
+                            {/* No need to impersonate */}
+                        }
+
+                        this._organizationService.Delete(entityName, id);
+
+                        if (this.kdq.ImpersonateCaller)
+                        {
+                            this._organizationService.CallerId = kdv;
+                        }
+                    }
+                    catch (Exception ex3)
+                    {
+                        // After four failed attempts the failure is analyzed by SwapManager, then
+                        // one last delete is tried. If that fails, ex3 is thrown.
+                        SwapManager.AnalyzeSwapRequest(ex3);
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = CrmUser.UserId;
+                                }
+                                else
+                                {
+                                    {/* No need to impersonate */}
+                                }
+
+                                this._organizationService.Delete(entityName, id);
+
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                            }
+                            catch
+                            {
+                                throw ex3;
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+                    debugger.StopMemberDebugging();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Creates a CRM entity record
+        /// </summary>
+        /// <param name="entity">Entity to create</param>
+        /// <returns>New created entity Guid</returns>
+        public Guid Create(Entity entity)
+        {
+            Exception lastException = null;
+
+            IDebugger debugger = null;
+            if (Debugger.DebuggingIsActive)
+            {
+                debugger = Debugger.UserDebugger.StartMemberDebugging("CrmService2011.Create");
+            }
+            // The result stays Guid.Empty until some attempt succeeds. Every failure path ends in
+            // an exception, so Guid.Empty is never returned.
+            Guid recordId = Guid.Empty;
+            try
+            {
+                if (this.kdq.ImpersonateCaller)
+                {
+                    this._organizationService.CallerId = CrmUser.UserId;
+                }
+                // The debugger is stored in a thread-static slot so that CrmService2011Handler can
+                // log on the same thread during the call.
+                CrmService2011Handler.ThreadStaticDebugger = debugger;
+                Guid newId = this._organizationService.Create(entity);
+
+                recordId = newId;
+
+                if (this.kdq.ImpersonateCaller)
+                {
+                    this._organizationService.CallerId = kdv;
+                }
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                lastException = ex;
+
+                if (Debugger.DebuggingIsActive)
+                {
+                    if (null != debugger)
+                        debugger.Information(@"Exception: " + lastException.Message);
+                }
+                Trace.WriteLine(@"CrmService2011: Create: " + lastException.Message);
+
+                if (lastException is SoapException)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Soap Ex. Detail: " + (lastException as SoapException).Detail.OuterXml);
+                    }
+                }
+
+                if (lastException.InnerException != null)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Inner Ex: " + lastException.InnerException.Message);
+                    }
+                }
+
+                if (!ManagedConnection.Instance.RetryOnConnectionError)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 RetryOnConnectionError is False. Throwing Exception");
+                    }
+                    throw lastException;
+                }
+
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+
+                    debugger.Information(@"CrmService2011: Create: Retry Create");
+                }
+                try
+                {
+                    int loadB = 200;
+                    {/* Just to have some gap between the first and next call */}
+                    System.Threading.Thread.Sleep(loadB);
+
+                    if (this.kdq.ImpersonateCaller)
+                    {
+                        this._organizationService.CallerId = CrmUser.UserId;
+                    }
+                    else
+                    {
+                        {/* No need to impersonate */}
+                    }
+
+                    // Each successful attempt overwrites recordId, so the id returned comes from
+                    // the attempt that succeeded.
+                    recordId = this._organizationService.Create(entity);
+
+                    if (this.kdq.ImpersonateCaller)
+                    {
+                        this._organizationService.CallerId = kdv;
+                    }
+                }
+                catch (Exception ex2)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011: Retry Create Failed: Ex: " + ex2.Message);
+                        debugger.Information(@"CrmService2011: Retrying AGAIN: Ex: " + ex2.Message);
+                    }
+                    try
+                    {
+                        // The lock on channelConstructorLock makes this attempt and any ReInIt run
+                        // one at a time with other code that builds the channel under the same
+                        // lock.
+                        lock (channelConstructorLock)
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = CrmUser.UserId;
+                                }
+                                else
+                                {
+                                    {/* No need to impersonate */}
+                                }
+
+                                recordId = this._organizationService.Create(entity);
+
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                            }
+                            catch
+                            {
+                                // Any exception from the locked attempt is swallowed here and
+                                // answered by re-initializing the connection.
+                                this.ReInIt(this.kdq);
+                            }
+                        }
+                        if (this.kdq.ImpersonateCaller)
+                        {
+                            this._organizationService.CallerId = CrmUser.UserId;
+                        }
+                        else
+                        {
+                            {/* No need to impersonate */}
+                        }
+
+                        recordId = this._organizationService.Create(entity);
+
+                        if (this.kdq.ImpersonateCaller)
+                        {
+                            this._organizationService.CallerId = kdv;
+                        }
+                    }
+                    catch (Exception ex3)
+                    {
+                        // After four failed attempts the failure is analyzed by SwapManager, then
+                        // one last create is tried. If that fails, ex3 is thrown.
+                        SwapManager.AnalyzeSwapRequest(ex3);
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = CrmUser.UserId;
+                                }
+                                else
+                                {
+                                    {/* No need to impersonate */}
+                                }
+
+                                recordId = this._organizationService.Create(entity);
+
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                            }
+                            catch
+                            {
+                                throw ex3;
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+                    debugger.StopMemberDebugging();
+                }
+            }
+
+            return recordId;
+        }
+        
+        /// <summary>
+        /// Updates a CRM entity record
+        /// </summary>
+        /// <param name="entity">Entity to update which includes all attributes to change with their new values</param>
+        /// <param name="inSystemUserToImpersonate">The system user to impersonate so the system attributes of the entity would be updated accordingly</param>
+        public void UpdateAs(Entity entity, Guid inSystemUserToImpersonate)
+        {
+            Exception lastException = null;
+
+            IDebugger debugger = null;
+            if (Debugger.DebuggingIsActive)
+            {
+                debugger = Debugger.UserDebugger.StartMemberDebugging("CrmService2011.UpdateAs");
+            }
+            // The CallerId in effect on entry is saved here, so that it can be restored whenever
+            // inSystemUserToImpersonate was applied.
+            Guid org_CallerId = this._organizationService.CallerId;
+            try
+            {
+                /* First impersonate as the calling user, then ensure impersonation as an entity modifier */
+                if (this.kdq.ImpersonateCaller)
+                {
+                    this._organizationService.CallerId = CrmUser.UserId;
+                }
+
+                // A non-empty inSystemUserToImpersonate overrides the caller impersonation set
+                // just above, because it is assigned second. Guid.Empty means the caller
+                // impersonation is kept.
+                if (inSystemUserToImpersonate != Guid.Empty)
+                {
+                    /* Second: impersonate as an entity modifier (if any) to continue any change so the audit info would be updated accordingly */
+                    this._organizationService.CallerId = inSystemUserToImpersonate;
+                }
+
+                CrmService2011Handler.ThreadStaticDebugger = debugger;
+                this._organizationService.Update(entity);
+
+                if (this.kdq.ImpersonateCaller)
+                {
+                    this._organizationService.CallerId = kdv;
+                }
+                // This step comes after the reset above, so the saved CallerId wins over the reset
+                // value when an explicit user was given.
+                if (inSystemUserToImpersonate != Guid.Empty)
+                {
+                    this._organizationService.CallerId = org_CallerId;
+                }
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
+            catch (FaultException<Microsoft.Xrm.Sdk.OrganizationServiceFault> faultEx)
+            {
+                #region Enrich with more info
+
+                if (Debugger.DebuggingIsActive)
+                {
+                    if (null != debugger)
+                        debugger.Information(@" RetryOnConnectionError is True and OrganizationServiceFault : " + faultEx.Message);
+                }
+                #endregion
+                throw;
+            }
+            catch (Exception ex)
+            {
+                lastException = ex;
+                #region Enrich with more info
+
+                if (Debugger.DebuggingIsActive)
+                {
+                    if (null != debugger)
+                        debugger.Information(@" Update Failure: Exception: " + lastException.Message);
+                }
+                #endregion
+                Trace.WriteLine(@"CrmService2011: Update: " + lastException.Message);
+
+                if (lastException is SoapException)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Soap Ex. Detail: " + (lastException as SoapException).Detail.OuterXml);
+                    }
+                }
+
+                if (lastException.InnerException != null)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Inner Ex: " + lastException.InnerException.Message);
+                    }
+                }
+                // Retrying depends on the process-wide ManagedConnection setting. When it is off,
+                // the first failure is thrown to the caller.
+                if (!ManagedConnection.Instance.RetryOnConnectionError)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 RetryOnConnectionError is False. Throwing Exception");
+                    }
+                    throw lastException;
+                }
+#region Enrich with more info
+
+                if (Debugger.DebuggingIsActive)
+                {
+                    if (null != debugger)
+                        debugger.Information(@"" + "" + " RetryOnConnectionError is True and Update Fails: Still Try Again");
+                }
+#endregion
+
+                // DO Retry
+                try
+                {
+                    int loadB = 200;
+                    // Just to have some gap between the first and next call
+                    System.Threading.Thread.Sleep(loadB);
+
+                    if (this.kdq.ImpersonateCaller)
+                    {
+                        this._organizationService.CallerId = CrmUser.UserId;
+                    }
+                    else { /* No need to impersonate */ }
+
+                    this._organizationService.Update(entity);
+
+                    if (this.kdq.ImpersonateCaller)
+                    {
+                        this._organizationService.CallerId = kdv;
+                    }
+                }
+                catch (Exception ex2)
+                {
+                    lastException = ex2;
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"Retry Update Failed. Ex: " + lastException.Message);
+                        debugger.Information(@"Retrying AGAIN: Ex: " + lastException.Message);
+                    }
+                    try
+                    {
+                        // The lock on channelConstructorLock makes this attempt and any ReInIt run
+                        // one at a time with other code that builds the channel under the same
+                        // lock.
+                        lock (channelConstructorLock)
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = CrmUser.UserId;
+                                }
+                                else
+                                {
+                                    { /* No need to impersonate */ }
+                                }
+
+                                if (inSystemUserToImpersonate != Guid.Empty)
+                                {
+                                    this._organizationService.CallerId = inSystemUserToImpersonate;
+                                }
+
+                                this._organizationService.Update(entity);
+
+                                /* First revert the impersonation back to the original impersonator */
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                                /* Second: revert the impersonation back to the original 'Entity Modifier' */
+                                if (inSystemUserToImpersonate != Guid.Empty)
+                                {
+                                    this._organizationService.CallerId = org_CallerId;
+                                }
+                            }
+                            catch
+                            {
+                                // Any exception from the locked attempt is swallowed here and
+                                // answered by re-initializing the connection.
+                                this.ReInIt(this.kdq);
+                            }
+                        }
+                        if (this.kdq.ImpersonateCaller)
+                        {
+                            this._organizationService.CallerId = CrmUser.UserId;
+                        }
+                        else
+                        {
+                            {/* No need to impersonate */}
+                        }
+
+                        if (inSystemUserToImpersonate != Guid.Empty)
+                        {
+                            this._organizationService.CallerId = inSystemUserToImpersonate;
+                        }
+
+                        this._organizationService.Update(entity);
+
+                        /* First revert the impersonation back to the original impersonator */
+                        if (this.kdq.ImpersonateCaller)
+                        {
+                            this._organizationService.CallerId = kdv;
+                        }
+                        /* Second: revert the impersonation back to the original 'Entity Modifier' */
+                        if (inSystemUserToImpersonate != Guid.Empty)
+                        {
+                            this._organizationService.CallerId = org_CallerId;
+                        }
+                    }
+                    catch (Exception ex3)
+                    {
+                        // After four failed attempts the failure is analyzed by SwapManager, then
+                        // one last update is tried. If that fails, ex3 is thrown.
+                        SwapManager.AnalyzeSwapRequest(ex3);
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = CrmUser.UserId;
+                                }
+                                else
+                                {
+                                    { /* No need to impersonate */ }
+                                }
+
+                                if (inSystemUserToImpersonate != Guid.Empty)
+                                {
+                                    this._organizationService.CallerId = inSystemUserToImpersonate;
+                                }
+
+                                this._organizationService.Update(entity);
+
+                                /* First revert the impersonation back to the original impersonator */
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                                /* Second: revert the impersonation back to the original 'Entity Modifier' */
+                                if (inSystemUserToImpersonate != Guid.Empty)
+                                {
+                                    this._organizationService.CallerId = org_CallerId;
+                                }
+                            }
+                            catch
+                            {
+                                throw ex3;
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                // The saved CallerId is restored on every exit, including when an exception is
+                // thrown, whenever an explicit user was impersonated.
+                if (inSystemUserToImpersonate != Guid.Empty)
+                {
+                    this._organizationService.CallerId = org_CallerId;
+                }
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+                    debugger.StopMemberDebugging();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Updates a CRM entity record
+        /// </summary>
+        /// <param name="entity">Entity to update which includes all attributes to change with their new values</param>
+        public void Update(Entity entity)
+        {
+            Exception lastException = null;
+
+            IDebugger debugger = null;
+            if (Debugger.DebuggingIsActive)
+            {
+                debugger = Debugger.UserDebugger.StartMemberDebugging("CrmService2011.Update");
+            }
+            try
+            {
+                if (this.kdq.ImpersonateCaller)
+                {
+                    this._organizationService.CallerId = CrmUser.UserId;
+                }
+                // The debugger is stored in a thread-static slot so that CrmService2011Handler can
+                // log on the same thread during the call.
+                CrmService2011Handler.ThreadStaticDebugger = debugger;
+                this._organizationService.Update(entity);
+
+                if (this.kdq.ImpersonateCaller)
+                {
+                    this._organizationService.CallerId = kdv;
+                }
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
+            catch (FaultException<Microsoft.Xrm.Sdk.OrganizationServiceFault> faultEx)
+            {
+                #region Enrich with more info
+
+                if (Debugger.DebuggingIsActive)
+                {
+                    if (null != debugger)
+                        debugger.Information(@" RetryOnConnectionError is True and OrganizationServiceFault : " + faultEx.Message);
+                }
+                #endregion
+                throw;
+            }
+            catch (Exception ex)
+            {
+                lastException = ex;
+                #region Enrich with more info
+
+                if (Debugger.DebuggingIsActive)
+                {
+                    if (null != debugger)
+                        debugger.Information(@" RetryOnConnectionError is True and OrganizationServiceFault : " + lastException.Message);
+                }
+                #endregion
+                Trace.WriteLine(@"CrmService2011: Update: " + lastException.Message);
+
+                if (lastException is SoapException)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Soap Ex. Detail: " + (lastException as SoapException).Detail.OuterXml);
+                    }
+                }
+
+                if (lastException.InnerException != null)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 Inner Ex: " + lastException.InnerException.Message);
+                    }
+                }
+
+                // Retrying depends on the process-wide ManagedConnection setting. When it is off,
+                // the first failure is thrown to the caller.
+                if (!ManagedConnection.Instance.RetryOnConnectionError)
+                {
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011 RetryOnConnectionError is False. Throwing Exception");
+                    }
+                    throw lastException;
+                }
+
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+
+                    debugger.Information(@"CrmService2011: Update: Retry Update");
+                }
+                try
+                {
+                    int loadB = 200;
+                    {/* Just to have some gap between the first and next call */}
+                    System.Threading.Thread.Sleep(loadB);
+
+                    if (this.kdq.ImpersonateCaller)
+                    {
+                        this._organizationService.CallerId = CrmUser.UserId;
+                    }
+                    else
+                    {
+                        {/* No need to impersonate */}
+                    }
+
+                    this._organizationService.Update(entity);
+
+                    if (this.kdq.ImpersonateCaller)
+                    {
+                        this._organizationService.CallerId = kdv;
+                    }
+                }
+                catch (Exception ex2)
+                {
+                     lastException = ex2;
+                    if (Debugger.DebuggingIsActive && null != debugger)
+                    {
+                        debugger.Information(@"CrmService2011: Retry Update Failed: Ex: " + lastException.Message);
+                        debugger.Information(@"CrmService2011: Retrying AGAIN: Ex: " + lastException.Message);
+                    }
+                    try
+                    {
+                        // The lock on channelConstructorLock makes this attempt and any ReInIt run
+                        // one at a time with other code that builds the channel under the same
+                        // lock.
+                        lock (channelConstructorLock)
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = CrmUser.UserId;
+                                }
+                                else
+                                {
+                                    {/* No need to impersonate */}
+                                }
+
+                                this._organizationService.Update(entity);
+
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                            }
+                            catch
+                            {
+                                // Any exception from the locked attempt is swallowed here and
+                                // answered by re-initializing the connection.
+                                this.ReInIt(this.kdq);
+                            }
+                        }
+                        if (this.kdq.ImpersonateCaller)
+                        {
+                            this._organizationService.CallerId = CrmUser.UserId;
+                        }
+                        else
+                        {
+                            {/* No need to impersonate */}
+                        }
+
+                        this._organizationService.Update(entity);
+
+                        if (this.kdq.ImpersonateCaller)
+                        {
+                            this._organizationService.CallerId = kdv;
+                        }
+                    }
+                    catch (Exception ex3)
+                    {
+                        // After four failed attempts the failure is analyzed by SwapManager, then
+                        // one last update is tried. If that fails, ex3 is thrown.
+                        SwapManager.AnalyzeSwapRequest(ex3);
+                        {
+                            try
+                            {
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = CrmUser.UserId;
+                                }
+                                else
+                                {
+                                    {/* No need to impersonate */}
+                                }
+
+                                this._organizationService.Update(entity);
+
+                                if (this.kdq.ImpersonateCaller)
+                                {
+                                    this._organizationService.CallerId = kdv;
+                                }
+                            }
+                            catch
+                            {
+                                throw ex3;
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                if (Debugger.DebuggingIsActive && null != debugger)
+                {
+                    debugger.StopMemberDebugging();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.Runtime.Serialization;
+
+namespace ALVORIA.MSGraphAPI
+{
+    /// <summary>
+    /// Holds unit counts in the enabled, suspended and warning states.
+    /// </summary>
+    public class PrepaidUnits
+    {
+        [DataMember]
+        public int enabled { get; set; }
+
+        [DataMember]
+        public int suspended { get; set; }
+
+        [DataMember]
+        public int warning { get; set; }
+    }
+
+    /// <summary>
+    /// A generic response wrapper with id, status, headers and a typed body.
+    /// </summary>
+    [DataContract()]
+    public class Response<T>
+    {
+        [DataMember]
+        public string id { get; set; }
+
+        [DataMember]
+        public int status { get; set; }
+
+        [DataMember]
+        public Headers headers { get; set; }
+
+        [DataMember]
+        public Body<T> body { get; set; }
+    }
+}

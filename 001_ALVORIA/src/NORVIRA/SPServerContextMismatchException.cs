@@ -1,0 +1,20 @@
+using System;
+
+namespace NORVIRA
+{
+    /// <summary>
+    /// Tags the exception with the context-mismatch error code whichever constructor is used.
+    /// </summary>
+    public class SPServerContextMismatchException : SPException
+    {
+        public SPServerContextMismatchException(string message) : base(message)
+        {
+            ErrorCode = FdERPAPI.ErrorCode.SPServerContextMismatch;
+        }
+
+        public SPServerContextMismatchException(string message, Exception innerException) : base(message, innerException)
+        {
+            ErrorCode = FdERPAPI.ErrorCode.SPServerContextMismatch;
+        }
+    }
+}
