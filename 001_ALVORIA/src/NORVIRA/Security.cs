@@ -19,9 +19,9 @@ namespace NORVIRA
         {
             // Acquire debugging object
             var debugger = 
-                ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive ? 
-                    (debuggerGuid == Guid.Empty ? ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("AssignUserToListItem", null) :
-                        ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(debuggerGuid).StartMemberDebugging("AssignUserToListItem", null)) :
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive ? 
+                    (debuggerGuid == Guid.Empty ? ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("AssignUserToListItem", null) :
+                        ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(debuggerGuid).StartMemberDebugging("AssignUserToListItem", null)) :
                             null;
             // The finally block always stops tracing, even when a SharePoint call throws.
             try
@@ -72,9 +72,9 @@ namespace NORVIRA
         {
             // Acquire debugging object
             var debugger = 
-                ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive ? 
-                    (debuggerGuid == Guid.Empty ? ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("GetFolder", null) :
-                        ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(debuggerGuid).StartMemberDebugging("GetFolder", null)) :
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive ? 
+                    (debuggerGuid == Guid.Empty ? ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("GetFolder", null) :
+                        ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(debuggerGuid).StartMemberDebugging("GetFolder", null)) :
                             null;
             try
             {

@@ -12,7 +12,7 @@ namespace NORVIRA
         /// Sends one REST call and returns the response text. The request always asks for JSON and
         /// sends a request digest fetched for inSPServer with the same credentials.
         /// </summary>
-        [ALVORIA.CrmDataProvider.BrimeZa.MethodName("ExecuteRESTUrlShell")]
+        [ALVORIA.CrmDataProvider.PerfectCoding.MethodName("ExecuteRESTUrlShell")]
         private string ExecuteRESTUrlShell(string inSPServer, string inRESTUrl, ICredentials inCredentials, SupportedRESTCommands inUsedMethode, MemoryStream inData)
         {
             HttpWebRequest request;
@@ -23,22 +23,22 @@ namespace NORVIRA
             // Tracing pattern used throughout the file: if mjz is Guid.Empty the user debugger is
             // used, otherwise the plugin debugger keyed by mjz. Every Start is paired with the
             // Stop in the finally block.
-            ALVORIA.CrmDataProvider.BrimeZa.IDebugger debugger = null;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive)
+            ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (this.mjz==Guid.Empty)
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("ExecuteRESTUrlShell",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("ExecuteRESTUrlShell",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("ExecuteRESTUrlShell",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("ExecuteRESTUrlShell",null);
                 }
                
             }
             try
             {
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.ExecuteRESTUrlShell - Url:" + inRESTUrl);
                 }
@@ -52,7 +52,7 @@ namespace NORVIRA
                     request.Method = SupportedRESTCommands.POST.ToString();
                     request.Headers.Add("X-HTTP-Method", "MERGE");
                     request.Headers.Add("If-Match", "*");
-                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger != null)
+                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger != null)
                     {
                         debugger.Information("SharePointConnection.ExecuteRESTUrlShell Methode Merge");
                     }
@@ -67,7 +67,7 @@ namespace NORVIRA
                 {
                     request.UseDefaultCredentials = false;
                     request.Credentials = inCredentials;
-                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger != null)
+                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger != null)
                     {
                         debugger.Information("SharePointConnection.ExecuteRESTUrlShell: Use inCredentials");
                     }
@@ -75,12 +75,12 @@ namespace NORVIRA
                 else
                 {
                     request.UseDefaultCredentials = true;
-                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger != null)
+                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger != null)
                     {
                         debugger.Information("SharePointConnection.ExecuteRESTUrlShell: Use DefaultCredentials");
                     }
                 }
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.ExecuteRESTUrlShell: checking digest");
                 }
@@ -92,7 +92,7 @@ namespace NORVIRA
                     return null;
                 }
                 request.Headers.Add("X-RequestDigest", requestDigest);
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.ExecuteRESTUrlShell: Digest=" + requestDigest);
                 }
@@ -108,7 +108,7 @@ namespace NORVIRA
                 {
                     request.ContentLength = 0;
                 }
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.ExecuteRESTUrlShell: Datalength=" + request.ContentLength + ":before writing datastream");
                 }
@@ -119,7 +119,7 @@ namespace NORVIRA
                     inData.WriteTo(stream);
                     stream.Close();
                 }
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.ExecuteRESTUrlShell: before writing response");
                 }
@@ -138,7 +138,7 @@ namespace NORVIRA
                         }
                         catch (Exception ex)
                         {
-                            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                             {
                                 debugger.Error("SharePointConnection.ExecuteRESTUrlShell: Error reading response stream", ex);
                             }
@@ -163,7 +163,7 @@ namespace NORVIRA
                     try
                     {
                         HttpWebResponse httpWebResponse2 = (HttpWebResponse)response2;
-                        if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                         {
                             debugger.Information("SharePointConnection.ExecuteRESTUrlShell: HTTP-Error: " + httpWebResponse2.StatusCode);
                         }
@@ -174,7 +174,7 @@ namespace NORVIRA
                             try
                             {
                                 result = streamReader.ReadToEnd();
-                                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                                 {
                                     debugger.Information(result);
                                 }
@@ -201,7 +201,7 @@ namespace NORVIRA
             }
             catch (Exception e)
             {
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Error("SharePointConnection.ExecuteRESTUrlShell", e);
                 }
@@ -209,7 +209,7 @@ namespace NORVIRA
             }
             finally
             {
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.StopMemberDebugging();
                 }
@@ -225,16 +225,16 @@ namespace NORVIRA
         /// </summary>
         public bool FolderExistsRESTShell(string inSPServer, string inLibraryName, string inFolderName, ICredentials inCredentials)
         {
-            ALVORIA.CrmDataProvider.BrimeZa.IDebugger debugger = null;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive)
+            ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (this.mjz==Guid.Empty)
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("FolderExistsREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("FolderExistsREST",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("FolderExistsREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("FolderExistsREST",null);
                 }
                
             }
@@ -243,14 +243,14 @@ namespace NORVIRA
                 string text = "/DRAVARIOSharePoint/_api/web/Lists/GetByTitle('{1}')/RootFolder/?$select=ServerRelativeUrl";
                 text = string.Format(text, inSPServer, inLibraryName, inFolderName);
 
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.FolderExistsREST: SPUrl=" + text);
                 }
 
 
                 string text2 = this.ExecuteRESTUrlShell(inSPServer, text, inCredentials, SupportedRESTCommands.GET, null);
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.FolderExistsREST: Result=" + text2);
                 }
@@ -270,7 +270,7 @@ namespace NORVIRA
             }
             finally
             {
-                if(ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if(ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.StopMemberDebugging();
                 }
@@ -283,16 +283,16 @@ namespace NORVIRA
         /// </summary>
         public bool FileExistsRESTShell(string inSPServer, string inLibraryName, string inFullFolderName, string inFileName, ICredentials inCredentials)
         {
-            ALVORIA.CrmDataProvider.BrimeZa.IDebugger debugger = null;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive)
+            ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (this.mjz==Guid.Empty)
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("FolderExistsREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("FolderExistsREST",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("FolderExistsREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("FolderExistsREST",null);
                 }
                
             }
@@ -312,12 +312,12 @@ namespace NORVIRA
                 // Example: inFileName "Offer.docx" gives a filter ending in "Name eq
                 // 'Offer.docx'". The name is inserted as written, without escaping.
                 spPath = string.Format(spPath, inFileName);
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.FolderExistsREST: SPUrl=" + spPath);
                 }
                 result= this.ExecuteRESTUrlShell(inSPServer, spPath, inCredentials, SupportedRESTCommands.GET, null);
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.FolderExistsREST: Result=" + result);
                 }
@@ -330,7 +330,7 @@ namespace NORVIRA
             }
             finally
             {
-                if(ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if(ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.StopMemberDebugging();
                 }
@@ -343,16 +343,16 @@ namespace NORVIRA
         /// </summary>
         private string GetFolderUrlShell(string inSPServer, string serverRelativeUrl, string inFolderName, ICredentials inCredentials, out string metadata)
         {
-            ALVORIA.CrmDataProvider.BrimeZa.IDebugger debugger = null;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive)
+            ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (this.mjz==Guid.Empty)
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("SetupDirectoryStructure",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("SetupDirectoryStructure",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("SetupDirectoryStructure",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("SetupDirectoryStructure",null);
                 }
                
             }
@@ -361,7 +361,7 @@ namespace NORVIRA
             metadata = null;
             try
             {
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("GetFolderUrl: called");
                 }
@@ -377,12 +377,12 @@ namespace NORVIRA
                     '/',
                 }));
 
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("GetFolderUrl: SPUrl=" + text2);
                 }
                 string result = this.ExecuteRESTUrlShell(inSPServer, text2, inCredentials, SupportedRESTCommands.GET, null);
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("GetFolderUrl: Result=" + result);
                 }
@@ -398,7 +398,7 @@ namespace NORVIRA
             }
             finally
             {
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.StopMemberDebugging();
                 }
@@ -411,23 +411,23 @@ namespace NORVIRA
         /// </summary>
         private string GetFolderUrlShell(string inSPServer, string serverRelativeUrl, ICredentials inCredentials)
         {
-            ALVORIA.CrmDataProvider.BrimeZa.IDebugger debugger = null;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive)
+            ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (this.mjz == Guid.Empty)
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("GetFolderUrl",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("GetFolderUrl",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("GetFolderUrl",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("GetFolderUrl",null);
                 }
                
             }
             
             try
             {
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("GetFolderUrl: called");
                 }
@@ -442,12 +442,12 @@ namespace NORVIRA
                 {
                     '/',
                 }));
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("GetFolderUrl: SPUrl=" + text2);
                 }
                 string result = this.ExecuteRESTUrlShell(inSPServer, text2, inCredentials, SupportedRESTCommands.GET, null);
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("GetFolderUrl: Result=" + result);
                 }
@@ -459,7 +459,7 @@ namespace NORVIRA
             }
             finally
             {
-                if(ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if(ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.StopMemberDebugging();
                 }
@@ -472,16 +472,16 @@ namespace NORVIRA
         /// </summary>
         public bool CreateFolderRESTShell(string inSPServer, string inLibraryName, string inFullFolderName, ICredentials inCredentials)
         {
-            ALVORIA.CrmDataProvider.BrimeZa.IDebugger debugger = null;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive)
+            ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (this.mjz==Guid.Empty)
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("CreateFolderREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("CreateFolderREST",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CreateFolderREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CreateFolderREST",null);
                 }
                
             }
@@ -499,13 +499,13 @@ namespace NORVIRA
                 // library arguments have no effect.
                 text = string.Format(text, inSPServer, inLibraryName);
 
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.FolderExistsREST: SPUrl=" + text);
                 }
 
                 string text2 = this.ExecuteRESTUrlShell(inSPServer, text, inCredentials, SupportedRESTCommands.POST, inData);
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.FolderExistsREST: Result=" + text2);
                 }
@@ -523,7 +523,7 @@ namespace NORVIRA
             }
             finally
             {
-                if(ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if(ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.StopMemberDebugging();
                 }
@@ -535,20 +535,20 @@ namespace NORVIRA
         /// null path, when the folder URI cannot be resolved, or when the check-in response is not
         /// empty.
         /// </summary>
-        [ALVORIA.CrmDataProvider.BrimeZa.MethodName("CheckinFileToSharepointREST")]
+        [ALVORIA.CrmDataProvider.PerfectCoding.MethodName("CheckinFileToSharepointREST")]
         public bool CheckinFileToSharepointRESTShell(string inSPServer, string inRelativeFolderAndFileName, string inContentName, ICredentials inCredentials, bool MinorCheckin = false)
         {
-            ALVORIA.CrmDataProvider.BrimeZa.IDebugger debugger = null;
+            ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
             string shortExceptionStack = string.Empty;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive)
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (this.mjz==Guid.Empty)
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("CheckinDocuments",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("CheckinDocuments",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CheckinDocuments",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CheckinDocuments",null);
                 }
                
             }
@@ -570,19 +570,19 @@ namespace NORVIRA
 
                 if (inRelativeFolderAndFileName.ToLower().StartsWith(@"http://"))
                 {
-                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                     {
                         debugger.Information("SharePointConnection.CheckinFileToSharepointREST: strips domain name");
                     }
                     Uri tmpUri = new Uri(inRelativeFolderAndFileName);
                     inRelativeFolderAndFileName = tmpUri.AbsolutePath;
-                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                     {
                         debugger.Information("SharePointConnection.CheckinFileToSharepointREST: strips domain name=" + inRelativeFolderAndFileName);
                     }
                 }
 
-                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.CheckinFileToSharepointREST: inSPServer=" + inSPServer);
                     debugger.Information("SharePointConnection.CheckinFileToSharepointREST: inRelativeFolderAndFileName=" + inRelativeFolderAndFileName);
@@ -602,7 +602,7 @@ namespace NORVIRA
                         // here on.
                         inSharepointRelativeFoldername = ALVORIAUrlKeyValueDecode(inSharepointRelativeFoldername);
 
-                        if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                         {
                             debugger.Information("SharePointConnection.CreateFolderREST: UrlDecode=" + inSharepointRelativeFoldername);
                         }
@@ -612,7 +612,7 @@ namespace NORVIRA
                     // Backspace characters in the folder name are turned into "/" before the path
                     // is encoded.
                     var spRelativeFolder = ALVORIAUrlPathEncode(inSharepointRelativeFoldername.Replace(Microsoft.VisualBasic.Constants.vbBack, "/"), true, true);
-                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                     {
                         debugger.Information("SharePointConnection.CreateFolderREST: UrlEncode=" + spRelativeFolder);
                     }
@@ -650,13 +650,13 @@ namespace NORVIRA
                         }
 
                         
-                        if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                         {
                             debugger.Information("SharePointConnection.CheckInToSharepointREST: " + registerUrl);
                         }
 
                         #region do file checkin
-                        if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                         {
                             debugger.Information("SharePointConnection.CheckInToSharepointREST: put file");
                         }
@@ -672,7 +672,7 @@ namespace NORVIRA
                                 try
                                 {
 
-                                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                                     {
                                         debugger.Information("SharePointConnection.CheckinFileREST: done");
                                         debugger.Information(result);
@@ -684,7 +684,7 @@ namespace NORVIRA
                                     mku = true;
 
 
-                                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                                     {
                                         debugger.Information("SharePointConnection.CheckinFileREST: Return true");
                                     }
@@ -701,7 +701,7 @@ namespace NORVIRA
                                     {
                                         HttpWebResponse r = (HttpWebResponse)resp;
 
-                                        if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                                         {
                                             debugger.Information("SharePointConnection.ExecuteRESTUrlShell: HTTP-Error: " + r.StatusCode);
                                         }
@@ -712,7 +712,7 @@ namespace NORVIRA
                                             {
 
                                                 string results = reader.ReadToEnd();
-                                                if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                                                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                                                 {
                                                     debugger.Information(results);
                                                 }
@@ -728,7 +728,7 @@ namespace NORVIRA
                                 }
                                 catch (Exception ex)
                                 {
-                                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                                     {
                                         debugger.Error("SharePointConnection.ExecuteRESTUrlShell: Error reading response stream", ex);
                                     }
@@ -752,7 +752,7 @@ namespace NORVIRA
                         }
                         catch (Exception ex)
                         {
-                            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                             {
                                 debugger.Error("SharePointConnection.CheckinFileREST: Error", ex);
                             }
@@ -763,7 +763,7 @@ namespace NORVIRA
                 catch (Exception ex)
                 {
 
-                    if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                    if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                     {
                         debugger.Error("SharePointConnection.CheckinFileREST: Error", ex);
                     }
@@ -781,7 +781,7 @@ namespace NORVIRA
             }
             finally
             {
-                if(ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && debugger!=null)
+                if(ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.StopMemberDebugging();
                 }

@@ -6,8 +6,8 @@ using System.IO;
 using System.Reflection;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.BrimeZa;
-using Debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger;
-using UDebugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger;
+using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
+using UDebugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger;
 using Microsoft.Xrm.Sdk;
 using Crm;
 

@@ -4,8 +4,8 @@ using System.Diagnostics;
 using System.Reflection;
 using Microsoft.SharePoint.Client;
 using ALVORIA.CrmDataProvider.BrimeZa;
-using Debugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger;
-using UDebugger = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger;
+using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
+using UDebugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger;
 
 namespace NORVIRA
 {

@@ -165,13 +165,13 @@ namespace PrintNode
       // A non-empty plugin id always gets a debugger; otherwise one is used only while debugging
       // is active.
       if (inPluginGuid != Guid.Empty)
-        Debugger = outDebugger ?? ALVORIA.CrmDataProvider.BrimeZa.Debugger.PluginDebugger(inPluginGuid).StartMemberDebugging("Integration");
-      else if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive)
-        Debugger = outDebugger ?? ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("Integration");
+        Debugger = outDebugger ?? ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(inPluginGuid).StartMemberDebugging("Integration");
+      else if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
+        Debugger = outDebugger ?? ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("Integration");
 
       try
       {
-        if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && Debugger != null)
+        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && Debugger != null)
           Debugger.Information($"Calling {RequestMessage?.Method} {RequestMessage?.RequestUri}");
 
         try
@@ -197,7 +197,7 @@ namespace PrintNode
           {
             {
               string result = response.Content.ReadAsStringAsync().Result;
-              if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && Debugger != null)
+              if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && Debugger != null)
                 Debugger.Information($"Response, data recieved: {result?.Length}");
               {
                 return new Tuple<bool, string>(true, result);
@@ -207,14 +207,14 @@ namespace PrintNode
           else if (!DontLogContent)
           {
             string error = response.Content.ReadAsStringAsync().Result;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && Debugger != null)
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && Debugger != null)
               Debugger.Information($"Response, error recieved: {error}");
             return new Tuple<bool, string>(false, error);
           }
         }
         catch (Exception ex)
         {
-          if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && Debugger != null)
+          if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && Debugger != null)
             Debugger.Information($"Response, error recieved: {ex.Message}");
         }
         // Reached when sending throws or when an error status comes back with DontLogContent set.
@@ -223,14 +223,14 @@ namespace PrintNode
       }
       catch (Exception ex)
       {
-        if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && Debugger != null)
+        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && Debugger != null)
           Debugger.Error($"Exception thrown", ex);
         throw;
       }
       finally
       {
         // Debugging stops even when the request throws.
-        if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive && Debugger != null)
+        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && Debugger != null)
           Debugger.StopMemberDebugging();
       }
     }

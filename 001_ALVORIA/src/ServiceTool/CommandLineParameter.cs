@@ -313,6 +313,10 @@ namespace ServiceTool
     /// <typeparam name="T"></typeparam>
     public class CommandLineParameter<T> : CommandLineParameter
     {
+        public CommandLineParameter(string inName) : base(inName)
+        {
+        }
+
         /// <summary>
         /// When using the typed version of a command line parameter it will
         /// use automatically use the type passed.

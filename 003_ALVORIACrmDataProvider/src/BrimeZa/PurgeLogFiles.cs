@@ -22,7 +22,7 @@ namespace ALVORIA.CrmDataProvider.BrimeZa {
 					// The general patterns are only enabled when all users are purged; otherwise
 					// the set starts empty and holds only what is added later. The result is
 					// cached, so changing PurgeAllUsers afterwards has no effect.
-					if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.PurgeAllUsers) {
+					if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PurgeAllUsers) {
 						PurgeLogFiles._currentlyEnabledExtensions =
 					   new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>>()
 							 .Union(PurgeLogFiles._includedFileExtensions)
@@ -107,7 +107,7 @@ namespace ALVORIA.CrmDataProvider.BrimeZa {
 					// Only when not purging for all users is the search narrowed to files sharing
 					// this log's name prefix, for example "trace_user_20240101" gives the pattern
 					// "trace_user*.log".
-					if (!ALVORIA.CrmDataProvider.BrimeZa.Debugger.PurgeAllUsers) {
+					if (!ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PurgeAllUsers) {
 						string tmpFileInfo = System.IO.Path.GetFileNameWithoutExtension(inFileName);
 						int tmpCounterJustDigits = tmpFileInfo.Length - 1;
 						//Do not delete other users logs, even if they start with the same letters.
@@ -130,15 +130,15 @@ namespace ALVORIA.CrmDataProvider.BrimeZa {
 						// A prefix of six characters or fewer is treated as too generic, so no
 						// per-user zip or log files are collected in that case.
 						if (tmpFileInfo.Length > 6) {
-							tmpFiles.AddRange(Directory.GetFiles(inFolderName, $"{tmpFileInfo}*.zip", ALVORIA.CrmDataProvider.BrimeZa.Debugger.DeleteOldZipFilesSearchOption));
-							tmpFiles.AddRange(Directory.GetFiles(inFolderName, $"{tmpFileInfo}*.log", ALVORIA.CrmDataProvider.BrimeZa.Debugger.DeleteOldZipFilesSearchOption));
+							tmpFiles.AddRange(Directory.GetFiles(inFolderName, $"{tmpFileInfo}*.zip", ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DeleteOldZipFilesSearchOption));
+							tmpFiles.AddRange(Directory.GetFiles(inFolderName, $"{tmpFileInfo}*.log", ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DeleteOldZipFilesSearchOption));
 						}
 					}
 					foreach (var kvp in CurrentlyEnabledExtensions) {
 						foreach (var ext in kvp.Value) {
 							// The key is a folder relative to the log folder, so ".." searches the
 							// parent; a missing folder throws and ends the whole purge silently.
-							tmpFiles.AddRange(Directory.GetFiles(System.IO.Path.Combine(inFolderName, kvp.Key), ext, ALVORIA.CrmDataProvider.BrimeZa.Debugger.DeleteOldZipFilesSearchOption));
+							tmpFiles.AddRange(Directory.GetFiles(System.IO.Path.Combine(inFolderName, kvp.Key), ext, ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DeleteOldZipFilesSearchOption));
 						}
 					}
 
@@ -150,7 +150,7 @@ namespace ALVORIA.CrmDataProvider.BrimeZa {
 						utcNow = utcNow.ToUniversalTime();
 						// Math.Abs keeps a negative setting from pointing into the future; with
 						// zero days every matched file older than now is deleted.
-						if (fileInfoWriteTime < utcNow.AddDays(Math.Abs(ALVORIA.CrmDataProvider.BrimeZa.Debugger.MaximumZipFileAgeInDays) * -1)) {
+						if (fileInfoWriteTime < utcNow.AddDays(Math.Abs(ALVORIA.CrmDataProvider.PerfectCoding.Debugger.MaximumZipFileAgeInDays) * -1)) {
 							try {
 								// A file already deleted through a duplicate match, or locked by
 								// another process, is skipped without stopping the loop.
@@ -171,11 +171,16 @@ namespace ALVORIA.CrmDataProvider.BrimeZa {
 
 		public enum eProduct { TelephoneIntegration, DocumentsCorePack, ActivityTools, GroupCalendar, PowerSearch, AutoMerge, ReadOnlySnapIn, FetchGenerator, Alerts, DashBoard, Plugin, SmartBar, Accounting, AttachmentExtractor,SPSecurity,DataCompression, Utilities = 98, LicensePortal = 99, Undefined = 100 }
 	}
+}
+
+namespace ALVORIA.CrmDataProvider.PerfectCoding {
+	using System;
+	using System.Text;
 
 	public interface IDebugger {
-		event ALVORIA.CrmDataProvider.BrimeZa.Debugger.WriteLogLine OnWriteLogLine;
-		event ALVORIA.CrmDataProvider.BrimeZa.Debugger.WriteLogLineExtension OnWriteLogLineExtension;
-		event ALVORIA.CrmDataProvider.BrimeZa.Debugger.WriteLogLineSource OnWriteLogLineSource;
+		event ALVORIA.CrmDataProvider.PerfectCoding.Debugger.WriteLogLine OnWriteLogLine;
+		event ALVORIA.CrmDataProvider.PerfectCoding.Debugger.WriteLogLineExtension OnWriteLogLineExtension;
+		event ALVORIA.CrmDataProvider.PerfectCoding.Debugger.WriteLogLineSource OnWriteLogLineSource;
 		void Information(string msg);
 		void Error(Exception ex);
 		void Error(string errorMessage);

@@ -8,6 +8,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using ALVORIA.CrmDataProvider.BrimeZa;
 
 namespace ALVORIA.CrmDataProvider.PerfectCoding
 {

@@ -328,7 +328,7 @@ namespace ALVORIA.CrmDataProvider
 					IDebugger inDebug = null;
 					if (Debugger.DebuggingIsActive)
 					{
-						inDebug = BrimeZa.Debugger.UserDebugger.StartMemberDebugging("MsGraphCache");
+						inDebug = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("MsGraphCache");
 					}
 					this._msGraphCache = new MsGraphCache(
 						new Func<QueryBase, EntityCollection>(this.CrmCommunicator_ActuallyRetrieveMultiple),
@@ -1067,7 +1067,7 @@ namespace ALVORIA.CrmDataProvider
 
 			if (Debugger.DebuggingIsActive)
 			{
-				debug = BrimeZa.Debugger.UserDebugger.StartMemberDebugging("ShowOrganizationSelector");
+				debug = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("ShowOrganizationSelector");
 			}
 
 			try
@@ -1494,7 +1494,7 @@ namespace ALVORIA.CrmDataProvider
 			IDebugger debug = null;
 			if (Debugger.DebuggingIsActive)
 			{
-				debug = BrimeZa.Debugger.UserDebugger.StartMemberDebugging("CheckLicense");
+				debug = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("CheckLicense");
 			}
 			try
 			{
@@ -1610,7 +1610,7 @@ namespace ALVORIA.CrmDataProvider
 			IDebugger debug = null;
 			if (Debugger.DebuggingIsActive)
 			{
-				debug = BrimeZa.Debugger.UserDebugger.StartMemberDebugging("CheckLicenseAsPlugin");
+				debug = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("CheckLicenseAsPlugin");
 			}
 			try
 			{
@@ -1669,7 +1669,7 @@ namespace ALVORIA.CrmDataProvider
 				IDebugger debug = null;
 				if (Debugger.DebuggingIsActive)
 				{
-					debug = BrimeZa.Debugger.UserDebugger.StartMemberDebugging("CheckLicenseADBased");
+					debug = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("CheckLicenseADBased");
 				}
 
 				LicenseRequiredInformation licInfo = LicenseHelperDotNet.CreateLicenseRequiredInformation(inProduct, buildAssembly, this);
@@ -1692,7 +1692,7 @@ namespace ALVORIA.CrmDataProvider
 			IDebugger debug = null;
 			if (Debugger.DebuggingIsActive)
 			{
-				debug = BrimeZa.Debugger.UserDebugger.StartMemberDebugging("CheckLicenseLM");
+				debug = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("CheckLicenseLM");
 			}
 			try
 			{
@@ -2556,7 +2556,7 @@ namespace ALVORIA.CrmDataProvider
 
 				if (Debugger.DebuggingIsActive)
 				{
-					debug = BrimeZa.Debugger.UserDebugger.StartMemberDebugging("GetManagedConnectionForConfig");
+					debug = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("GetManagedConnectionForConfig");
 				}
 
 				try

@@ -173,7 +173,7 @@ namespace ALVORIA.MSGraphAPI
         Action _updateGraphRequestHandler;
         Func<string,string, bool> _settingsWriter;
         public Action<string> GraphMessageSink { get; set; }
-        Func<ALVORIA.CrmDataProvider.BrimeZa.IDebugger> _debug;
+        Func<ALVORIA.CrmDataProvider.PerfectCoding.IDebugger> _debug;
 
         public Guid TenantId { get; set; }
         public bool ExistsInCrm { get; set; }
@@ -215,7 +215,7 @@ namespace ALVORIA.MSGraphAPI
             Func<string, string, bool> inSettingsWriter,
             Guid inTenantId,
             Action<string> inGraphMessageSink,
-            Func<ALVORIA.CrmDataProvider.BrimeZa.IDebugger> debug = null)
+            Func<ALVORIA.CrmDataProvider.PerfectCoding.IDebugger> debug = null)
         {
             _dataReader = inCrmDataReader;
             _debug = debug;

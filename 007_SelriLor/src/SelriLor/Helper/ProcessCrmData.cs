@@ -211,7 +211,7 @@ namespace SelriLor.Helper
                 TI.PhoneNumberPlugin pluginToUse = new PhoneNumberPlugin();
 
                 int counter = 0;
-                ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive = parent.Configuration.Debug;
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = parent.Configuration.Debug;
 
                 //logic is  there is changed data we process
 
@@ -616,8 +616,8 @@ namespace SelriLor.Helper
         {
 
             DefaultWorker<PluginDataTI> wkr ;
-            ALVORIA.CrmDataProvider.BrimeZa.IDebugger dbg = null;
-            if (ALVORIA.CrmDataProvider.BrimeZa.Debugger.DebuggingIsActive) { dbg = ALVORIA.CrmDataProvider.BrimeZa.Debugger.UserDebugger.StartMemberDebugging("SaveData", null); }
+            ALVORIA.CrmDataProvider.PerfectCoding.IDebugger dbg = null;
+            if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive) { dbg = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("SaveData", null); }
 
             RegistryKey rkApp = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot);
             RegistryKey progSubKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)); 

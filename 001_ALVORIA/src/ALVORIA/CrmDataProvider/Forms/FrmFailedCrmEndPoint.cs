@@ -121,7 +121,7 @@ namespace ALVORIA.CrmDataProvider.Forms
             }
             catch (Exception ex)
             {
-                if (BrimeZa.Debugger.DebuggingIsActive)
+                if (PerfectCoding.Debugger.DebuggingIsActive)
                 {
                     ManagedConnection.Instance.DebugMsg(Strings.AnErrorTrying + ex.Message);
                 }

@@ -1,7 +1,7 @@
 using Microsoft.Xrm.Sdk;
 using ALVORIA.CrmDataProvider.UserControls;
 using System;
-using static ALVORIA.CrmDataProvider.BrimeZa.Debugger;
+using static ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 
 namespace ALVORIA.CrmDataProvider.Helper
 {
@@ -70,10 +70,10 @@ namespace ALVORIA.CrmDataProvider.Helper
             inInitParams.UAGADFSUrl = tbUAGADFS;
             return inInitParams;
         }
-        [BrimeZa.MethodName("PopulateInitParameters")]
+        [PerfectCoding.MethodName("PopulateInitParameters")]
         public InitParameters PopulateInitParameters(InitParameters inInitParams)
         {
-            BrimeZa.IDebugger debugger = null;
+            PerfectCoding.IDebugger debugger = null;
             if (DebuggingIsActive)
             {
                 debugger = UserDebugger.StartMemberDebugging((string)null);
@@ -155,10 +155,10 @@ namespace ALVORIA.CrmDataProvider.Helper
 
             return null;
         }
-        [BrimeZa.MethodName("InitializeAdditionalInitData")]
+        [PerfectCoding.MethodName("InitializeAdditionalInitData")]
         public InitParameters InitializeAdditionalInitData(InitParameters inInitParams)
         {
-            BrimeZa.IDebugger debugger = null;
+            PerfectCoding.IDebugger debugger = null;
             if (DebuggingIsActive)
             {
                 debugger = UserDebugger.StartMemberDebugging((string)null);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Web.Script.Serialization;
-using static ALVORIA.CrmDataProvider.BrimeZa.Debugger;
+using static ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 
 namespace ALVORIA.CrmDataProvider.Helper
 {
@@ -27,7 +27,7 @@ namespace ALVORIA.CrmDataProvider.Helper
         /// </summary>
         public static JsonSearchDialogResults FromJson(string inJson)
         {
-            BrimeZa.IDebugger debugger = null;
+            PerfectCoding.IDebugger debugger = null;
             if (DebuggingIsActive)
             {
                 debugger = UserDebugger.StartMemberDebugging((string)null);

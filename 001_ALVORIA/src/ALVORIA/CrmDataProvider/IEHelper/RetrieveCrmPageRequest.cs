@@ -13,7 +13,7 @@ namespace ALVORIA.CrmDataProvider.IEHelper
     {
         #region Private Members
 
-        BrimeZa.IDebugger debugger;
+        PerfectCoding.IDebugger debugger;
         private InternetExplorer _ieHandle = null;
         private bool _closeAfterRetrieve = false;
         private string _uri;
@@ -140,7 +140,7 @@ namespace ALVORIA.CrmDataProvider.IEHelper
         void _ieHandle_DocumentComplete(object pDisp, ref object URL)
         {
             lastLocationURLSetByDocumentComplte = URL.ToString();
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
                 if (debugger != null)
                 {
                     debugger.Information("DocCompleted for: " + URL.ToString());

@@ -167,7 +167,7 @@ namespace ALVORIA.CrmDataProvider.Licensing
         /// <summary>
         /// Not a data member, so it is never written or read and is null after deserialization.
         /// </summary>
-        public CrmDataProvider.BrimeZa.IDebugDataExtensionBase IDebugDataExtensionBasePassthrough { get; set; } = null;
+        public CrmDataProvider.PerfectCoding.IDebugDataExtensionBase IDebugDataExtensionBasePassthrough { get; set; } = null;
 
         /// <summary>
         /// One serializer is shared by all calls, so the contract is built only once. ReadObject

@@ -133,7 +133,7 @@ namespace ALVORIA.CrmDataProvider.PluginBase
                         _debugIsEnabled = debugConfigFlag.Equals("True", StringComparison.OrdinalIgnoreCase);
 
                         //pass the debug cofig value to the Debugging buildin class
-                        BrimeZa.Debugger.DebuggingIsActive = _debugIsEnabled.Value;
+                        PerfectCoding.Debugger.DebuggingIsActive = _debugIsEnabled.Value;
                     }
                     catch (Exception ex)
                     {

@@ -47,7 +47,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         private MetaDataCollection mMetaData;
         private System.WeakReference<MetaData.ConnectionAbstractor> mConn;
         private System.Guid mGuid = Guid.Empty;
-        private BrimeZa.IDebugger activityDebugger;
+        private PerfectCoding.IDebugger activityDebugger;
 
         /// <summary />
         public System.Collections.Generic.List<int> preloadedMetadata = new System.Collections.Generic.List<int>();
@@ -182,17 +182,17 @@ namespace ALVORIA.CrmDataProvider.WebService
             PluginID = inGuid;
 
             #region ActivityLog START
-            BrimeZa.IDebugger dbg = null;
+            PerfectCoding.IDebugger dbg = null;
 
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
             }
@@ -207,7 +207,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (inService == null && inPluginService == null)
                 {
                     //Parameter can not be null
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
                         dbg.Information("Parameter can not be null");
                     }
@@ -223,7 +223,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                 if (inPluginService == null)
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
                         dbg.Information("use default connection. id: " + inService.InstanceID);
                     }
@@ -231,7 +231,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 else
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
                         dbg.Information("Create connection with IOrganizationService");
                     }
@@ -253,12 +253,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // stays empty, so nothing is preloaded.
                 if (!string.IsNullOrEmpty(inPreLoadMetaData))
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("preloadMetadata: " + inPreLoadMetaData);
 
                     try
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("ARRAY: ");
                         if (inPreLoadMetaData.ToLower() == "all")
                         {
@@ -268,7 +268,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                     catch (Exception exx)
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Error("ARRAY ex: ", exx);
                     }
 
@@ -280,7 +280,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging("end");
                 }
@@ -299,17 +299,17 @@ namespace ALVORIA.CrmDataProvider.WebService
         {
             get
             {
-                BrimeZa.IDebugger dbg = null;
+                PerfectCoding.IDebugger dbg = null;
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive)
+                if (PerfectCoding.Debugger.DebuggingIsActive)
                 {
                     if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                     {
-                        dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                        dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                     }
                     else
                     {
-                        dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                        dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                     }
 
 
@@ -322,7 +322,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // value stored earlier through the setter.
                     if (OnMetaDataCollectionRequest != null)
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("Try to load Metadata from Cache");
 
 
@@ -339,19 +339,19 @@ namespace ALVORIA.CrmDataProvider.WebService
                         MetaDataManager.Instance.LoadOnDemandRequired = true;
                         if (_connection.OrganizationService != null)
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("reload with pluginService ");
                             mMetaData = MetaDataManager.Instance.GetMetaData(_connection.OrganizationService, Titan.Settings.eProduct.AutoMerge, false, false, PluginID);
                         }
                         else
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("reload with Auto-Akquise ");
                             mMetaData = MetaDataManager.Instance.GetMetaData(_connection.ManagedConnection, false, false, PluginID);
                         }
                         #region debug
 
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("mmd: " + mMetaData.InstanceID + " conn: " + _connection.InstanceID);
 
                         MetaDataCollectionRU12 mRU12 = null;
@@ -382,7 +382,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         }
                         catch (Exception ex)
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Error("errr: ", ex);
                         }
 
@@ -391,7 +391,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         // instances can reuse it.
                         if (OnMetaDataCollectionCreate != null)
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("Save Metadata to Cache");
                             OnMetaDataCollectionCreate(mMetaData, mConn, mGuid);
                         }
@@ -401,7 +401,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 
 
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("mmd: " + mMetaData?.InstanceID + " conn: " + _connection?.InstanceID);
 
 
@@ -409,7 +409,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // always throws, so every caller can rely on a non-null result.
                     if (mMetaData == null)
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Error("mMetaData IS NULL");
                         throw new Exception("Metadata could not be loaded.  Please check the configuration and local Auto Akquise settings");
                     }
@@ -419,7 +419,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 finally
                 {
                     #region ActivityLog START
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
                         dbg.StopMemberDebugging();
                     }
@@ -538,17 +538,17 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         private Microsoft.Xrm.Sdk.Metadata.EntityMetadata entityMetadataWrapper(string entityLogicalName)
         {
-            BrimeZa.IDebugger dbg = null;
+            PerfectCoding.IDebugger dbg = null;
             #region ActivityLog START
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
 
@@ -566,14 +566,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             catch (Exception ex)
             {
                 criticalEx.AppendLine("Ex: " + ex.Message + ex.StackTrace);
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Error("Ex", ex);
                 throw;
             }
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging();
                 }
@@ -583,17 +583,17 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         private Microsoft.Xrm.Sdk.Metadata.EntityMetadata entityMetadataWrapper(int otc)
         {
-            BrimeZa.IDebugger dbg = null;
+            PerfectCoding.IDebugger dbg = null;
             #region ActivityLog START
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
 
@@ -608,14 +608,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             catch (Exception ex)
             {
                 criticalEx.AppendLine("Ex: " + ex.Message + ex.StackTrace);
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Error("Exx", ex);
                 throw;
             }
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging();
                 }
@@ -631,16 +631,16 @@ namespace ALVORIA.CrmDataProvider.WebService
         private void loadMetadatas(Microsoft.Xrm.Sdk.Metadata.EntityFilters inFilters)
         {
             #region ActivityLog START
-            BrimeZa.IDebugger dbg = null;
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            PerfectCoding.IDebugger dbg = null;
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
 
@@ -652,17 +652,17 @@ namespace ALVORIA.CrmDataProvider.WebService
             {
                 RetrieveAllEntitiesRequest lMetaDataRequest = new RetrieveAllEntitiesRequest();
                 lMetaDataRequest.EntityFilters = inFilters;
-                if (BrimeZa.Debugger.DebuggingIsActive)
+                if (PerfectCoding.Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("### retrieveAllEntities");
                 RetrieveAllEntitiesResponse lMetaDataResponse = (RetrieveAllEntitiesResponse)_connection.Execute(lMetaDataRequest);
-                if (BrimeZa.Debugger.DebuggingIsActive)
+                if (PerfectCoding.Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("###done ");
                 emds = new SortedDictionary<string, Microsoft.Xrm.Sdk.Metadata.EntityMetadata>();
                 otcmds = new Dictionary<int, Microsoft.Xrm.Sdk.Metadata.EntityMetadata>();
                 wusotcmds = new Dictionary<int, Microsoft.Xrm.Sdk.Metadata.EntityMetadata>();
                 wusemds =
                     new SortedDictionary<string, Microsoft.Xrm.Sdk.Metadata.EntityMetadata>();
-                if (BrimeZa.Debugger.DebuggingIsActive)
+                if (PerfectCoding.Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("writing caches");
 
                 foreach (Microsoft.Xrm.Sdk.Metadata.EntityMetadata lEntity in lMetaDataResponse.EntityMetadata)
@@ -704,14 +704,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             catch (Exception ex)
             {
                 criticalEx.AppendLine("Ex: " + ex.Message + ex.StackTrace);
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Error("Exx", ex);
                 throw;
             }
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging();
                 }
@@ -743,16 +743,16 @@ namespace ALVORIA.CrmDataProvider.WebService
         public string ResolveRelativeUrl(Guid inSharepointRelativeSiteId)
         {
             #region ActivityLog START
-            BrimeZa.IDebugger dbg = null;
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            PerfectCoding.IDebugger dbg = null;
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
 
@@ -766,29 +766,29 @@ namespace ALVORIA.CrmDataProvider.WebService
                 Microsoft.Xrm.Sdk.Entity res = null;
 
 
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("SharepointRelativeSite Id: " + inSharepointRelativeSiteId);
                 // Returns all columns because absoluteurl, relativeurl and the parent reference
                 // are read depending on which ones are present.
                 res = _connection.Retrieve("sharepointrelativesite",
                         inSharepointRelativeSiteId,
                         new ColumnSet(true));
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("OK");
                 if (res != null)
                 {
                     if (res.Contains("absoluteurl"))
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("absoluteurl: " + res["absoluteurl"]);
                         return res["absoluteurl"].ToString();
                     }
                     else if (res.Contains("relativeurl"))
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("parentsharepointrelativesiteid: " + ((EntityReference)res["parentsharepointrelativesiteid"]).Id);
                         string resolvedParentUrl = ResolveRelativeUrl(((EntityReference)res["parentsharepointrelativesiteid"]).Id).TrimEnd('/') + '/' + res["relativeurl"].ToString();
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("resolvedParentUrl: " + resolvedParentUrl);
 
                         return resolvedParentUrl;
@@ -796,7 +796,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                     else
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("parentsharepointrelativesiteid: ");
                         throw new ArgumentException("Could not resolve relative URL because the given sharepointRelativeSite " + inSharepointRelativeSiteId + "contains neither 'absoluteurl' nor 'parentsharepointrelativesiteid'");
 
@@ -807,7 +807,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 else
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("parentsharepointrelativesiteid NOT OK ");
                     throw new ArgumentException("Could not resolve relative URL because the given sharepointRelativeSite " + inSharepointRelativeSiteId + "does not exist on the given organization");
 
@@ -818,14 +818,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             catch (Exception ex)
             {
                 criticalEx.AppendLine("Ex: " + ex.Message + ex.StackTrace);
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Error("Exx", ex);
                 throw;
             }
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging();
                 }
@@ -838,16 +838,16 @@ namespace ALVORIA.CrmDataProvider.WebService
         public string RetrieveAutoCreateInformation(Guid currentRecordId, int currentEntityOtc, bool ignoreGrid = false)
         {
             #region ActivityLog START
-            BrimeZa.IDebugger dbg = null;
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            PerfectCoding.IDebugger dbg = null;
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
 
@@ -856,11 +856,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 
             try
             {
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("currentRecordId: " + currentRecordId + " currentEntityTypeNO: " + currentEntityOtc);
                 XmlDocument doc = CreateXmlDocument();
                 XmlElement xmlElement = doc.CreateElement("Element");
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("RetrieveCurrentRecord start");
 
                 // criticalEx collects step markers for this instance. Each marker shows how far a
@@ -878,7 +878,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 {
                     entityMetadatas = des.Entities;
 
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("entityMetadatas");
 
                     XmlElement xmlElementEntityMetadataCountt = doc.CreateElement("EntityMetadataCount");
@@ -886,7 +886,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     if (entityMetadatas != null)
                         entityMetadataCount = entityMetadatas.Count;
 
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("entityMetadatas: " + entityMetadataCount + " found");
 
                     xmlElementEntityMetadataCountt.InnerText = entityMetadataCount.ToString(CultureInfo.InvariantCulture);
@@ -898,7 +898,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     if (entityMetadatas != null || entityMetadatas.Count == 0)
                     {
                         criticalEx.AppendLine("ed2");
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("entityMetadatas nicht null und nicht leer");
 
 
@@ -913,7 +913,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         DocumentManagement documentManagement = new DocumentManagement(_connection.ManagedConnection, this, _connection.OrganizationService);
 
                         criticalEx.AppendLine("edd");
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("RetrieveDefaultSites start ");
 
                         criticalEx.AppendLine("ed5");
@@ -921,12 +921,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                         criticalEx.AppendLine("ed4");
 
                         EntityMetadata entitySourceMetadataBO = null;
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("defaultSites");
                         if (defaultSites.Entities.Count >= 1)
                         {
                             criticalEx.AppendLine("ed6");
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("defaultSites nicht ");
 
                             bool hasSourceEntity = false;
@@ -935,7 +935,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             if (defaultSites[0].Attributes.ContainsKey("mspcsc_sourceentitytypecode") && defaultSites[0]["mspcsc_sourceentitytypecode"] != null)
                             {
                                 criticalEx.AppendLine("ed7");
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                     dbg.Information("mspcsc_sourceentitytypecode found");
 
                                 int nTypeCode = 0;
@@ -944,7 +944,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 if (int.TryParse(defaultSites[0]["mspcsc_sourceentitytypecode"].ToString(), out nTypeCode))
                                 {
                                     criticalEx.AppendLine("ed8");
-                                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                         dbg.Information("nTypeCode: " + nTypeCode);
                                     if (_connection.OrganizationService != null)
                                     {
@@ -958,7 +958,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 else
                                 {
                                     criticalEx.AppendLine("ed9");
-                                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                         dbg.Information("mspcsc_sourceentitytypecode: " + defaultSites[0]["mspcsc_sourceentitytypecode"].ToString());
 
                                     if (defaultSites[0]["mspcsc_sourceentitytypecode"].ToString().ToLower() != "none")
@@ -971,13 +971,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         {
                                             nTypeCode = 2;
                                         }
-                                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                             dbg.Information("source entity given by name");
 
                                         criticalEx.AppendLine("ee10");
                                         if (_connection.OrganizationService != null)
                                         {
-                                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                                 dbg.Information("otc: " + nTypeCode);
                                             entitySourceMetadataBO = entityMetadataWrapper(nTypeCode);
                                         }
@@ -989,13 +989,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         if (entitySourceMetadataBO != null)
                                         {
                                             criticalEx.AppendLine("ee11");
-                                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                                 dbg.Information("entitySourceMetadataBO: " + entitySourceMetadataBO.LogicalName);
                                         }
                                         else
                                         {
                                             criticalEx.AppendLine("ee12");
-                                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                                 dbg.Information("entityMetadataCollection.Entities.Contains: " + defaultSites[0]["mspcsc_sourceentitytypecode"].ToString().ToLower() + " not found");
                                             throw new ArgumentNullException("entityMetadataCollection.Entities.Contains: " + defaultSites[0]["mspcsc_sourceentitytypecode"].ToString().ToLower() + " not found");
                                         }
@@ -1012,7 +1012,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         else
                         {
                             criticalEx.AppendLine("ee14");
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("defaultSites . . ..");
                         }
 
@@ -1031,13 +1031,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 destinationEntityTypeCode = entitySourceMetadataBO.ObjectTypeCode.Value;
                             }
 
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("destinationEntityTypeCode als otc" + destinationEntityTypeCode);
 
                             criticalEx.AppendLine("ee18");
                             destinationEntity = RetrieveDestinationRecord(currentRecordId,
                                 currentEntityOtc, destinationEntityTypeCode, ref entityMetadata);
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             {
                                 if (destinationEntity != null)
                                     dbg.Information("destinationEntity: name: " + destinationEntity.Name + " id: " + destinationEntity.ID + " type: " + destinationEntity.Type);
@@ -1045,7 +1045,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             criticalEx.AppendLine("ee19");
                         }
-                        if (entityMetadata != null && BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (entityMetadata != null && PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("ee20" + Microsoft.Xrm.Sdk.Extensions.Dump(entityMetadata));
 
                         // When no destination structure was found, the first default site record
@@ -1053,16 +1053,16 @@ namespace ALVORIA.CrmDataProvider.WebService
                         // present in the XML whenever at least one default site exists.
                         if (entityMetadata == null && defaultSites.Entities.Count >= 1)
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("ee22");
 
                             criticalEx.AppendLine("1");
                             entityMetadata = defaultSites[0];
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("ee23" + Microsoft.Xrm.Sdk.Extensions.Dump(entityMetadata));
                         }
 
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("ee24");
 
                         criticalEx.AppendLine("ee25");
@@ -1074,7 +1074,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         if ((entitySites.Entities.Count > 0) | (ignoreGrid))
                         {
                             criticalEx.AppendLine("ee27");
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("EnableGrid");
 
                             XmlElement xmlElementEnableGrid = doc.CreateElement("EnableGrid");
@@ -1085,7 +1085,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         criticalEx.AppendLine("ee28");
                         if (entityMetadata != null)
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("entityMetadata != null");
 
                             XmlElement xmlElementEntityMetadata = doc.CreateElement("EntityMetadata");
@@ -1156,7 +1156,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                             criticalEx.AppendLine("rt10_1");
                             xmlElementEntityMetadata_entityTypeCode.InnerText = currentEntityTypeCode.ToString(CultureInfo.InvariantCulture);
-                            if (entityMetadata != null && BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (entityMetadata != null && PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("entityMetadata: " + Microsoft.Xrm.Sdk.Extensions.Dump(entityMetadata));
                             // The direct cast requires mspcsc_title to be present; a missing
                             // attribute makes the indexer throw instead of writing an empty title.
@@ -1180,7 +1180,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             {
                                 criticalEx.AppendLine("rt10_4");
                                 string resolvedUrl = ResolveRelativeUrl(entityMetadata.Id);
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 {
                                     dbg.Information("EntityMetadata_Url");
                                     dbg.Information("ignoreGrid resolvedUrl: " + resolvedUrl);
@@ -1191,7 +1191,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             else if (!inCreateStructure | ignoreGrid)
                             {
                                 criticalEx.AppendLine("rt10_5");
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                     dbg.Information("not(mspcsc_aslist).ignoreGrid");
 
                                 // Without a document structure there is no SharePoint location to
@@ -1201,13 +1201,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 if (!entityMetadata.Contains("mspcsc_documentstructure") || entityMetadata["mspcsc_documentstructure"] == null)
                                 {
                                     criticalEx.AppendLine("st1");
-                                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                         dbg.Information("mspcsc_siteid is null");
                                     return null;
                                 }
 
                                 criticalEx.AppendLine("rt10_6");
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                     dbg.Information("mspcsc_siteid is not null");
 
                                 // Index 0 is the site collection URL and index 1 is the absolute
@@ -1224,7 +1224,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             {
                                 criticalEx.AppendLine("rt10_4");
                                 string resolvedUrl = ResolveRelativeUrl(entityMetadata.Id);
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 {
                                     dbg.Information("EntityMetadata_Url");
                                     dbg.Information("ignoreGrid resolvedUrl: " + resolvedUrl);
@@ -1246,7 +1246,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             if (destinationEntity != null)
                             {
                                 criticalEx.AppendLine("ff1");
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                     dbg.Information("ff");
                                 XmlElement xmlElementOpportunity = doc.CreateElement("DestinationEntity");
 
@@ -1300,7 +1300,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             else
                             {
                                 criticalEx.AppendLine("dd23");
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                     dbg.Information("gg");
                             }
                             criticalEx.AppendLine("rt12");
@@ -1315,7 +1315,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 else
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("pretmdEx:");
 
                     throw new Exception("Fehler: die service Config wurde nicht gefunden. Gucken Sie doch genau in den Einstellungen nach; ifDMS ist im Einstellungen oder ggf. Entitaet des Metadatasatzes...");
@@ -1326,14 +1326,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             catch (Exception ex)
             {
                 criticalEx.AppendLine("Ex: " + ex.Message + ex.StackTrace);
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Error("Exx", ex);
                 throw;
             }
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging();
                 }
@@ -1348,16 +1348,16 @@ namespace ALVORIA.CrmDataProvider.WebService
         EntityCollection RetrieveCurrentRecord(Guid inCurrentRecordId, int inCurrentObjectTypeCode)
         {
             #region ActivityLog START
-            BrimeZa.IDebugger dbg = null;
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            PerfectCoding.IDebugger dbg = null;
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
 
@@ -1383,7 +1383,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             entityMetadataQueryExpression.Criteria.AddCondition("statecode", ConditionOperator.Equal, 0);
             #endregion conditions
 
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (dbg != null)
                 {
@@ -1401,7 +1401,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // query result is returned as is.
                 try
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("entityMetadataCollection.Entities.Count: " + entityMetadataCollection.Entities.Count + " before filter");
 
                     // Keeps only records of the queried entity, so any other logical name in the
@@ -1412,10 +1412,10 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 
 
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("entityMetadataCollection.Entities.Count afterfilter: " + filteredCollection.Entities.Count);
 
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
                         if (filteredCollection.Entities.Count != entityMetadataCollection.Entities.Count)
                             dbg.Information("ereeorro");
@@ -1426,7 +1426,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     entityMetadataCollection = filteredCollection;
 
 
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
                         try
                         {
@@ -1456,13 +1456,13 @@ namespace ALVORIA.CrmDataProvider.WebService
             catch (Exception ex)
             {
                 criticalEx.AppendLine("ex " + ex.Message + ex.StackTrace);
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Error("EX", ex);
             }
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging();
                 }
@@ -1474,16 +1474,16 @@ namespace ALVORIA.CrmDataProvider.WebService
         LookupValue RetrieveDestinationRecord(Guid currentRecordId, int currentEntityTypeCode, int destinationEntityTypeCode, ref Entity inEntity)
         {
             #region ActivityLog START
-            BrimeZa.IDebugger dbg = null;
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            PerfectCoding.IDebugger dbg = null;
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
 
@@ -1494,14 +1494,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             try
             {
                 criticalEx.AppendLine("rt$");
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("RetrieveDestinationRecord start");
 
                 // When source and destination types are the same there is no lookup to follow, so
                 // no destination is returned and inEntity is left untouched.
                 if (currentEntityTypeCode == destinationEntityTypeCode)
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("currentEntityTypeCode:" + currentEntityTypeCode + " == destinationEntityTypeCode");
                     return null;
                 }
@@ -1522,25 +1522,25 @@ namespace ALVORIA.CrmDataProvider.WebService
                     currentEntityMetadataBo = MetaData[currentEntityTypeCode];
                     destinationEntityMetadataBo = MetaData[destinationEntityTypeCode];
                 }
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("RetrieveDestinationRecord ab");
 
                 #region debug info
                 try
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("metadata type");
                     if (MetaData is MetaDataCollectionRU12)
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("RetrieveDestinationRecord");
                     }
-                    else if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    else if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("mMetaData");
                 }
                 catch (Exception ex)
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Error("dd", ex);
                 }
                 #endregion
@@ -1553,18 +1553,18 @@ namespace ALVORIA.CrmDataProvider.WebService
                     criticalEx.AppendLine("rp/1/mm");
                     currentEntityMetadataBo.OneToManyRelationshipsOnDemand(MetaData);
                     destinationEntityMetadataBo.OneToManyRelationshipsOnDemand(MetaData);
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("entityMetadataWrapper: " + currentEntityTypeCode);
                     currentEntityMetadataBo = MetaData[currentEntityTypeCode];
                 }
 
 
 
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("currentEntityMetadataBO take done");
                 if (currentEntityMetadataBo == null)
                 {
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("currentEntityMetadataBO NULLLLLLLLLLLLLLLLLLLLLL " + currentEntityTypeCode + " debugInfo: " + (MetaData is MetaDataCollectionRU12 ? (MetaData as MetaDataCollectionRU12).DebugInfo : "keine"));
                     return null;
                 }
@@ -1585,7 +1585,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (destinationEntityMetadataBo == null)
                 {
                     criticalEx.AppendLine("rp/1/m2nn");
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("destinationEntityMetadataBO NULLLLLLLLLLLLLLLLLLLLLL " + destinationEntityTypeCode + " not found");
                     return null;
                 }
@@ -1603,7 +1603,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 List<OneToManyRelationshipMetadata> filteredRelationships2 = new List<OneToManyRelationshipMetadata>();
 
 
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("rel");
 
                 foreach (var relationship in relationships)
@@ -1622,7 +1622,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
 
                     bool bble = relationship.IsCustomRelationship.Value;
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
                         dbg.Information("toEntityMetadatanew: " + toEntityMetadatanew.LogicalName);
                         dbg.Information("bbl: " + bble);
@@ -1648,7 +1648,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                 }
                 criticalEx.AppendLine("for loop ende");
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("filter!");
                 // With several system lookups to the destination, only the known invoice
                 // relationships to opportunity or contract are preferred. If none of them matches,
@@ -1656,11 +1656,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (filteredRelationships.Count > 1)
                 {
                     criticalEx.AppendLine("rle1");
-                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("multiple lookup");
                     foreach (var frelationship in filteredRelationships)
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("frelationship foreach:");
                         EntityMetadata toEntityMetadatanew = null;
 
@@ -1676,7 +1676,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                         schemaName = frelationship.SchemaName;
 
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                         {
                             dbg.Information("toEntityMetadatanew:" + toEntityMetadatanew.LogicalName);
                             dbg.Information("ScehmaName: " + schemaName);
@@ -1688,7 +1688,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                              (schemaName.Equals("opportunity_invoice") || schemaName.Equals("mspcsc_Opportunity_Invoice"))
                             )
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("ee!! frelationship.SchemaName: " + frelationship.SchemaName);
                             filteredRelationships.Clear();
                             filteredRelationships.Add(frelationship);
@@ -1698,7 +1698,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             (schemaName.Equals("Contract_Invoice") ||
                              schemaName.Equals("mspcsc_Contract_Invoice")))
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information("ee!! frelationship.SchemaName: " + frelationship.SchemaName);
                             filteredRelationships.Clear();
                             filteredRelationships.Add(frelationship);
@@ -1706,7 +1706,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         }
                         else
                         {
-                            if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                            if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 dbg.Information(" Relationship does not match");
 
                         }
@@ -1716,7 +1716,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                 }
 
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("refaatr set");
 
                 string referenceAttribute = string.Empty;
@@ -1735,14 +1735,14 @@ namespace ALVORIA.CrmDataProvider.WebService
                        referenceAttribute = filteredRelationships2[0].ReferencingAttribute;
                     }
                 }
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("refaatr " + referenceAttribute);
 
                 try
                 {
                     if (!String.IsNullOrEmpty(referenceAttribute))
                     {
-                        if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                        if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("found referenceAttribute ");
 
                         // Only the lookup column is requested, to read which destination record
@@ -1760,7 +1760,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             if (destinationEntityMetadataBo.ObjectTypeCode == destinationEntityTypeCode)
                             {
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                     dbg.Information("found relationship. checkpoint 1 ");
 
                                 EntityCollection entityCollection = RetrieveCurrentRecord(destinationRecordReference.Id, destinationEntityMetadataBo.ObjectTypeCode.Value);
@@ -1772,20 +1772,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 // the default site.
                                 if (entityCollection.Entities.Count == 1 && entityCollection[0].Contains("mspcsc_documentstructure") && entityCollection[0]["mspcsc_documentstructure"] != null)
                                 {
-                                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                         dbg.Information("entities count is 1");
                                     inEntity = entityCollection.Entities[0];
 
                                     done = false;
 
-                                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                         dbg.Information("destinationRecord od" + inEntity);
 
                                 }
 
 
 
-                                if (done && BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (done && PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 {
                                     dbg.Information("not done. take next.");
                                     if (entityCollection.Entities.Count > 0) dbg.Information("EntityCollection[0].entityId: " + entityCollection[0].Id.ToString());
@@ -1793,10 +1793,10 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 
 
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                     dbg.Information("checkpoint 2 ");
 
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                 {
                                     dbg.Information("from destinationEntityMetadataBo.LogicalName: " + destinationEntityMetadataBo.LogicalName);
                                     dbg.Information("destinationreference.logicalname: " + destinationRecordReference.LogicalName);
@@ -1806,17 +1806,17 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 // Get relationship destination
                                 if (destinationEntityMetadataBo.LogicalName.ToLower() == destinationRecordReference.LogicalName.ToLower())
                                 {
-                                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                         dbg.Information("currentRelatedEntitiesAreSame test");
 
                                     destinationRecord = new LookupValue(destinationRecordReference.Id, destinationEntityMetadataBo.ObjectTypeCode.Value, destinationRecordReference.Name, destinationRecordReference.LogicalName);
                                 }
                                 else
                                 {
-                                    if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                    if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                         dbg.Information("Das Ziel-Feld liegt nicht in der Entitaet des Quell-Datensatzes sodass wir nicht weiter Vordergruende ziehen muessen.");
                                 }
-                                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                     dbg.Information("end of destinationRecordReference.LogicalName");
 
                                 // Return
@@ -1836,14 +1836,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             catch (Exception ex)
             {
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Error("Exx", ex);
                 throw;
             }
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging();
                 }
@@ -1855,16 +1855,16 @@ namespace ALVORIA.CrmDataProvider.WebService
         public string[] RetrieveAbsoluteAndSiteCollectionUrl(string logicalName, Guid entityId)
         {
             #region ActivityLog START
-            BrimeZa.IDebugger dbg = null;
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            PerfectCoding.IDebugger dbg = null;
+            if (PerfectCoding.Debugger.DebuggingIsActive)
             {
                 if (!PluginID.HasValue || PluginID.Value == Guid.Empty)
                 {
-                    dbg = BrimeZa.Debugger.UserDebugger.StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = BrimeZa.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
+                    dbg = PerfectCoding.Debugger.PluginDebugger(PluginID.Value).StartMemberDebugging();
                 }
 
 
@@ -1873,21 +1873,21 @@ namespace ALVORIA.CrmDataProvider.WebService
 
             try
             {
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("RetrieveAbsoluteAndSiteCollectionUrl ");
 
                 var retrieveAbsoluteAndSiteCollectionUrlRequest = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
                 var entityReference = new EntityReference(logicalName, entityId);
 
                 retrieveAbsoluteAndSiteCollectionUrlRequest.Target = entityReference;
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("RetrieveAbsoluteAndSiteCollectionUrl " + logicalName + " end of " + entityId);
 
                 // If the response is not of the expected type, the cast gives null and the later
                 // dereference throws, which the catch logs and rethrows.
                 var response = _connection.Execute(retrieveAbsoluteAndSiteCollectionUrlRequest) as RetrieveAbsoluteAndSiteCollectionUrlResponse;
 
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.Information("cassssssssssssssssthrow");
                     dbg.Information("the url: " + response.SiteCollectionUrl.ToString());
@@ -1897,14 +1897,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             catch (Exception ex)
             {
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     dbg.Error("Exx", ex);
                 throw;
             }
             finally
             {
                 #region ActivityLog START
-                if (BrimeZa.Debugger.DebuggingIsActive && dbg != null)
+                if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                 {
                     dbg.StopMemberDebugging();
                 }

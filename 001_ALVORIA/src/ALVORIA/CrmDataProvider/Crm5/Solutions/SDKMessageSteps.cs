@@ -50,7 +50,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 			else
 				this.pluginAssemblySolutionReference = pluginAssemblySolutionReference;
 
-			if (BrimeZa.Debugger.DebuggingIsActive)
+			if (PerfectCoding.Debugger.DebuggingIsActive)
 				ManagedConnection.Instance.DebugMsg("Creating new instance of CrmDataProvider.Plugins.PluginRegistration.SdkMessageSteps for '" + pluginAssemblyNameReference);
 
 			_MsCrmCustomizationsXML = msCrmCustomizationsXML;

@@ -24,7 +24,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
         internal Entity(XmlNode xmlNode, string name, int objectTypeCode, Entities parent)
         {
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
                 (ManagedConnection.Instance).DebugMsg($"CustomizationXMLClasses::Entity::Ctor");
 
             this._node = xmlNode;
@@ -34,7 +34,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             this._parent = parent;
 
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
                 (ManagedConnection.Instance).DebugMsg($"CustomizationXMLClasses::Entity::Ctor::AfterAssignments");
             // The ribbon must be set before the form and grid views are built, because both take
             // it from RibbonDiffXml_.
@@ -48,7 +48,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             this._grid = new VirtualGrid(this.RibbonDiffXml_);
 
 
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
                 (ManagedConnection.Instance).DebugMsg($"CustomizationXMLClasses::Entity::Ctor::already loaded");
             // Needs Parent and its ManagedCon to be non-null; the step views are built over the
             // connection-wide step collections.

@@ -24,7 +24,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
         internal EntityForm(XmlNode xmlNode, Entity parent)
         {
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
                 (ManagedConnection.Instance).DebugMsg($"CustomizationXMLClasses::EntityForm::Ctor");
 
             this._node = xmlNode;

@@ -14,7 +14,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         Events _parent;
         internal Event(XmlNode xmlNode, Events parent)
         {
-            if (BrimeZa.Debugger.DebuggingIsActive)
+            if (PerfectCoding.Debugger.DebuggingIsActive)
                 (ManagedConnection.Instance).DebugMsg($"CustomizationXMLClasses::Event::Ctor");
 
             this._node = xmlNode;

@@ -19,7 +19,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
         internal Events(XmlNode node, object inOwner)
         {
-            if (BrimeZa.Debugger.DebuggingIsActive == true)
+            if (PerfectCoding.Debugger.DebuggingIsActive == true)
             {
                 ManagedConnection.Instance.DebugMsg(this.ToString());
             }

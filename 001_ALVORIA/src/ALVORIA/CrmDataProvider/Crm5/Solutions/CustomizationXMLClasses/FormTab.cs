@@ -17,7 +17,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
         internal FormTab(XmlNode node, FormTabs inOwner)
         {
-            if (BrimeZa.Debugger.DebuggingIsActive == true)
+            if (PerfectCoding.Debugger.DebuggingIsActive == true)
             {
                 ManagedConnection.Instance.DebugMsg(this.ToString());
             }
