@@ -15,7 +15,7 @@ namespace SharepointRESTAPI
     /// WebClient that adds the headers, method overrides, digest, cookies and credentials the REST
     /// interface needs, and records server error bodies instead of throwing.
     /// </summary>
-    public abstract class SPWebClientBase : WebClient
+    public abstract class SPWebClientBase : System.Net.WebClient
     {
         /// <summary>
         /// All maps to an empty string, which leaves Accept unset in GetWebRequest.
@@ -326,22 +326,21 @@ namespace SharepointRESTAPI
                 RedirectedTo = null;
                 try
                 {
-                    // Filter may return null, which the conditional call handles; hDbg itself is
-                    // not null-checked here.
-                    hDbg.Filter(SPDebug.eMsg.INF)?.Notify("SendWebRequest Async to " + request.RequestUri.ToString());
+                    // hDbg and Filter may both return null, which the conditional calls handle.
+                    hDbg?.Filter(SPDebug.eMsg.INF)?.Notify("SendWebRequest Async to " + request.RequestUri.ToString());
                     WebResponse ret = base.GetWebResponse(request);
                     HttpWebResponse webResponse = ret as HttpWebResponse;
 
                     if (webResponse != null)
                     {
-                        hDbg.Filter(SPDebug.eMsg.INF)?.Notify("Response status: " + webResponse.StatusCode);
+                        hDbg?.Filter(SPDebug.eMsg.INF)?.Notify("Response status: " + webResponse.StatusCode);
                         // Only 301 is flagged, and only when AllowRedirect was false; this
                         // response skips OnRetrieveWebRequest.
                         if (webResponse.StatusCode == HttpStatusCode.MovedPermanently)
                         {
                             Redirected = true;
                             RedirectedTo = webResponse.Headers[Constants.RESPONSE_HEADER_LOCATION];
-                            hDbg.Filter(SPDebug.eMsg.INF)?.Notify("Moved permanently received and redirected to :" + webResponse.Headers[Constants.RESPONSE_HEADER_LOCATION]);
+                            hDbg?.Filter(SPDebug.eMsg.INF)?.Notify("Moved permanently received and redirected to :" + webResponse.Headers[Constants.RESPONSE_HEADER_LOCATION]);
                             return ret;
                         }
                     }
@@ -366,13 +365,13 @@ namespace SharepointRESTAPI
                                     // The server body is appended so ErrorMessage alone carries
                                     // both the transport message and the server reply.
                                     ErrorMessage += Environment.NewLine + ErrorResult;
-                                    hDbg.Filter(SPDebug.eMsg.ERR)?.Error(ErrorResult,we);
+                                    hDbg?.Filter(SPDebug.eMsg.ERR)?.Error(ErrorResult,we);
                                 }
                             }
                         }
                         else
                         {
-                            hDbg.Filter(SPDebug.eMsg.ERR)?.Error("Response result is not supported. Still going to throw." ,we);
+                            hDbg?.Filter(SPDebug.eMsg.ERR)?.Error("Response result is not supported. Still going to throw." ,we);
                         }
                     }
                 }
