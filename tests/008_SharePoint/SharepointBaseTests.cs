@@ -1,0 +1,163 @@
+namespace Suite.Tests.SharePoint
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Net;
+    using System.Text;
+    using SharepointRESTAPI;
+    using SpServer = global::SharePointServer.SharePointServer;
+    using Xunit;
+
+    /// <summary>
+    /// 008 against the SharePoint stand-in on a free loopback port, backed by a temporary folder
+    /// holding one library, "Shared Documents".
+    /// </summary>
+    public sealed class SharepointBaseTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "sp-" + Guid.NewGuid().ToString("N"));
+        private readonly SpServer server;
+        private readonly string library;
+
+        public SharepointBaseTests()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Shared Documents"));
+            server = new SpServer(folder, "/sites/dev", 0, new NetworkCredential("alice", "secret"));
+            server.Start();
+            library = server.SiteUrl + "/Shared Documents";
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        private SharepointBase Connect(string inPassword = "secret")
+        {
+            return SharepointBase.Connect(new Uri(library), "CORP\\alice", inPassword, false, null, null);
+        }
+
+        private string Get(string inApi)
+        {
+            using (var client = new System.Net.WebClient { Credentials = new NetworkCredential("alice", "secret") })
+            {
+                client.Headers["Accept"] = "application/json;odata=minimalmetadata";
+                return client.DownloadString(server.SiteUrl + "/_api/" + inApi);
+            }
+        }
+
+        [Fact]
+        public void Documents_CreateUploadListDownloadTagCheckInDelete()
+        {
+            SharepointBase sp = Connect();
+            Assert.Equal(server.SiteUrl.ToString(), sp.ContextUri);
+            Assert.IsType<SharepointOnPremise>(sp);
+
+            Assert.Equal(library + "/Case 1", sp.VerifyPathExists(library + "/Case 1"));
+            byte[] first = Encoding.UTF8.GetBytes("first document");
+            byte[] second = Enumerable.Range(0, 70000).Select(i => (byte)(i * 7)).ToArray();
+            string one = sp.UploadFile(library + "/Case 1/one.txt", new MemoryStream(first), inAttributes: new Dictionary<string, object> { { "Title", "Contract" } }, inEnableForceCheckin: true);
+            string two = sp.UploadFile(library + "/Case 1/Scans/two.bin", new MemoryStream(second));
+
+            Assert.Equal(library + "/Case 1/one.txt", one);
+            Assert.Equal(new[] { "/sites/dev/Shared Documents/Case 1/Scans" }, sp.EnumerateSubFolder(library + "/Case 1").Select(f => f.ServerRelativeUrl));
+            MemoryStream downloaded = new MemoryStream();
+            Assert.True(sp.DownloadFile(two, downloaded));
+            Assert.Equal(second, downloaded.ToArray());
+
+            string item = Get("web/GetFileByServerRelativeUrl('/sites/dev/Shared%20Documents/Case%201/one.txt')");
+            Assert.Contains("\"CheckOutType\":2", item);
+            Assert.Contains("\"UIVersionLabel\":\"1.0\"", item);
+            Assert.Contains("\"Title\":\"Contract\"", Get("web/GetFileByServerRelativeUrl('/sites/dev/Shared%20Documents/Case%201/one.txt')/ListItemAllFields"));
+
+            Assert.True(sp.DeleteFile(one));
+            Assert.False(File.Exists(Path.Combine(folder, "Shared Documents", "Case 1", "one.txt")));
+            Assert.True(File.Exists(Path.Combine(folder, "Shared Documents", "Case 1", "Scans", "two.bin")));
+        }
+
+        [Fact]
+        public void Connect_WithAWrongPassword_FailsWithTheServersAnswer()
+        {
+            var error = Assert.Throws<InvalidOperationException>(() => Connect("wrong"));
+            Assert.EndsWith("failed: Access denied.", error.Message);
+        }
+
+        [Fact]
+        public void Names_ReservedFolderIsRefused_InvalidCharactersReplaced_LongNamesCut()
+        {
+            SharepointBase sp = Connect();
+
+            var refused = Assert.Throws<ArgumentException>(() => sp.UploadFile(library + "/_vti_bin/a.txt", new MemoryStream(new byte[1])));
+            Assert.Equal("Folder \"_vti_bin\" Name is reserved.", refused.Message);
+            Assert.False(Directory.Exists(Path.Combine(folder, "Shared Documents", "_vti_bin")));
+
+            Assert.Equal(library + "/a_b_c.txt", sp.UploadFile(library + "/a*b:c.txt", new MemoryStream(new byte[1])));
+
+            sp.MaxFileNameLength = 12;
+            Assert.Equal(library + "/abcdefghijkl.txt", sp.UploadFile(library + "/abcdefghijklmnopqrstuvwxyz.txt", new MemoryStream(new byte[1])));
+
+            sp.MaxFileNameLength = 128;
+            string deep = library + "/" + new string('d', 225) + "/" + new string('f', 50) + ".txt";
+            Assert.StartsWith("Path \"/sites/dev/Shared Documents/ddd", Assert.Throws<ArgumentException>(() => sp.UploadFile(deep, new MemoryStream(new byte[1]))).Message);
+        }
+
+        [Fact]
+        public void Upload_OfAnExistingFile_AsksTheHandler_ThenStampsOrFails()
+        {
+            SharepointBase sp = Connect();
+            string url = library + "/report.txt";
+            Assert.Equal(url, sp.UploadFile(url, new MemoryStream(new byte[] { 1 })));
+
+            List<string> asked = new List<string>();
+            sp.OnUploadFileExistsReturnExisting += name => { asked.Add(name); return asked.Count == 1; };
+            Assert.Equal(url, sp.UploadFile(url, new MemoryStream(new byte[] { 2 })));
+            Assert.Null(sp.UploadFile(url, new MemoryStream(new byte[] { 2 })));
+            Assert.Contains("already exists", sp.LastError);
+            string stamped = sp.UploadFile(url, new MemoryStream(new byte[] { 3 }), inIterateDublicatesByTimeStamp: true);
+
+            Assert.Equal(new[] { "report.txt", "report.txt", "report.txt" }, asked);
+            Assert.Matches(@"/report_\d{17}\.txt$", stamped);
+            Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(Path.Combine(folder, "Shared Documents", "report.txt")));
+        }
+
+        [Fact]
+        public void Attributes_AnUnknownColumnIsReportedInLastError()
+        {
+            SharepointBase sp = Connect();
+            string url = sp.UploadFile(library + "/memo.txt", new MemoryStream(new byte[] { 1 }));
+
+            Assert.False(sp.AddAttributes(url, "<attributes><attribute><key>Title</key><value>Memo</value></attribute><attribute><key>Owner</key><value>Bob</value></attribute></attributes>"));
+            Assert.Contains("Field <Owner> (Bob) failed", sp.LastError);
+            Assert.Contains("\"Title\":\"Memo\"", Get("web/GetFileByServerRelativeUrl('/sites/dev/Shared%20Documents/memo.txt')/ListItemAllFields"));
+        }
+
+        [Fact]
+        public void Download_OfACheckedOutFile_ThrowsWhenAskedTo_AndMissingFilesFail()
+        {
+            SharepointBase sp = Connect();
+            string url = sp.UploadFile(library + "/draft.txt", new MemoryStream(new byte[] { 5 }));
+
+            Assert.Throws<IOException>(() => sp.DownloadFile(url, new MemoryStream(), true));
+            Assert.False(sp.DownloadFile(library + "/none.txt", new MemoryStream()));
+            Assert.Contains("File Not Found", sp.LastError);
+            Assert.False(sp.DeleteFile(library + "/none.txt"));
+        }
+
+        private enum Template { DocumentLibrary = 101 }
+
+        [Fact]
+        public void Lists_AreFilteredOnTheServer_AndCreated()
+        {
+            SharepointBase sp = Connect();
+            Assert.True(sp.CreateList("/sites/dev/Invoices", "bills", Template.DocumentLibrary));
+
+            Assert.Equal(new[] { "Invoices", "Shared Documents" }, sp.Lists().Select(l => l.Title));
+            var filter = new SharepointRESTAPI.Sharepoint.EndPoints.Requests.ListFilterItem(SharepointRESTAPI.Sharepoint.EndPoints.Requests.ListsEndpoint.eColumn.Title, "Shared Documents");
+            var found = sp.Lists(new[] { filter }).Single();
+            Assert.Equal("Shared Documents", found.SchemaName);
+            Assert.Equal(server.SiteUrl.GetLeftPart(UriPartial.Authority) + "/sites/dev/Shared Documents", found.FriendlyListUri);
+        }
+    }
+}
