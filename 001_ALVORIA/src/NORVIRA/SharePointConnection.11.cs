@@ -4,7 +4,7 @@ using System.DirectoryServices;
 using System.IO;
 using System.Web;
 using System.Xml.Linq;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 
 namespace NORVIRA
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using Microsoft.SharePoint.Client;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 
 namespace NORVIRA
 {

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using ALVORIA.CrmDataProvider;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 using UDebugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger;
 using Microsoft.Xrm.Sdk;

@@ -4,7 +4,7 @@ using Microsoft.SharePoint.Client;
 using System.Net;
 
 using ALVORIA.CrmDataProvider.Helper; 
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using System.Collections.Generic;
 using System.Linq; 
 using System.Threading;

@@ -1,5 +1,5 @@
 using PrintNode.JSON;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.Printing;
 using ALVORIA.CrmDataProvider.Printing.PDFPrint;
 using System;

@@ -1,6 +1,6 @@
 using PrintNode.JSON;
 using ALVORIA.CrmDataProvider.Generic;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;
 using System.Collections.Generic;
 using System.IO;

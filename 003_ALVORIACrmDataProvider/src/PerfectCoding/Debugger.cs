@@ -850,6 +850,19 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
             }
         }
 
+        /// <summary>
+        /// Starts debugging the calling member, named by its MethodName attribute or its own name.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public IDebugger StartMemberDebugging()
+        {
+            return StartMemberDebugging(new StackFrame(1).GetMethod());
+        }
+        public IDebugger StartMemberDebugging(MethodBase inMember)
+        {
+            object[] attributes = inMember == null ? new object[0] : inMember.GetCustomAttributes(typeof(MethodName), false);
+            return StartMemberDebugging(attributes.Length > 0 ? ((MethodName)attributes[0]).Name : inMember?.Name);
+        }
         public IDebugger StartMemberDebugging(string inMemberName)
         {
             return StartMemberDebugging(inMemberName, null);

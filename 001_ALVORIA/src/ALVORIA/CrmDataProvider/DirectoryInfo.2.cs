@@ -6,7 +6,7 @@ using System.Xml;
 using System.Net;
 using Microsoft.SharePoint.Client;
 using ALVORIA.CrmDataProvider;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using CrmDataProvider.SharepointDWS;
 using CrmDataProvider.SharepointLists;
 using CrmDataProvider.SharepointDocMan;

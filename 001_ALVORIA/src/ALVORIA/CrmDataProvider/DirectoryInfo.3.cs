@@ -3,7 +3,7 @@ using System.Net;
 using System.IO;
 using System.Web.Services.Protocols;
 using System.Xml;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 
 namespace ALVORIA.CrmDataProvider
 {

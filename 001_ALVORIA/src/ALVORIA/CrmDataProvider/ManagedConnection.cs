@@ -20,7 +20,7 @@ using ALVORIA.CrmDataProvider.Plugins;
 using System.Collections.Generic;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.WebService;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.Licensing;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.MetaData;

@@ -1,6 +1,6 @@
 namespace TemplateImportExport.TemplateImportManager
 {
-    using ALVORIA.CrmDataProvider.BrimeZa;
+    using ALVORIA.CrmDataProvider.PerfectCoding;
     using System.Windows.Forms;
 
     public partial class MemoryBox : Form

@@ -13,6 +13,7 @@ using ALVORIA.CrmDataProvider.PerfectCoding;
 
 namespace ALVORIA.CrmDataProvider.AccessSecurity 
 {
+    using DirectoryInfo = System.IO.DirectoryInfo;
     public static class NTDirectorySecurity {
         public static bool InitiateDirectory (string inDirectoryName, string inADPrincipalOrCrmGUID) 
         {

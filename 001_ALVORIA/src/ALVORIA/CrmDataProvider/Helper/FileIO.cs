@@ -6,6 +6,7 @@ using System.Web;
 
 namespace ALVORIA.CrmDataProvider.Helper
 {
+    using DirectoryInfo = System.IO.DirectoryInfo;
     /// <summary>
     /// All public operations take the same static lock, and the recursive calls re-enter it on the
     /// same thread, which Monitor allows.

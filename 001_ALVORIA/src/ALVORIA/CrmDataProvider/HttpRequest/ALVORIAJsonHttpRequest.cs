@@ -1,4 +1,4 @@
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;
 using System.IO;
 using System.Linq;

@@ -1,5 +1,5 @@
-using ALVORIA.CrmDataProvider.BrimeZa;
-using NORVIRA.SharePointConnection;
+using ALVORIA.CrmDataProvider.PerfectCoding;
+using static NORVIRA.SharePointConnection;
 using System;
 using System.IO;
 using System.Net;

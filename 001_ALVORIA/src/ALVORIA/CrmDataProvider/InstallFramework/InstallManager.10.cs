@@ -14,7 +14,7 @@ using Microsoft.Xrm.Tooling.Connector;
 using Microsoft.Xrm.Sdk.Discovery;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.DPController;
-using ALVORIA.CrmDataProvider.Helper.Definitions;
+using static ALVORIA.CrmDataProvider.Helper.Definitions;
 using System.Diagnostics;
 using Microsoft.Web.Administration;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;

@@ -6,7 +6,7 @@ using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
 using ALVORIA.CrmDataProvider.InstallFramework.Utility;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.Security;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.VirtualDirectoryHelper;

@@ -6,7 +6,7 @@ using Microsoft.Xrm.Sdk.Workflow;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.CrmDataProvider.Helper.CrmDataProviderRunningHelper;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
+using static ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 using ALVORIA.CrmDataProvider.PluginBase;
 using System;
 using System.Activities;

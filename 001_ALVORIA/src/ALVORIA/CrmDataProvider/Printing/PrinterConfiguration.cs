@@ -3,7 +3,7 @@ namespace ALVORIA.CrmDataProvider.Printing
     using global::CrmDataProvider.GoogleCloudPrinting.GoogleCloud;
     using Helper;
     using PDFPrint;
-    using BrimeZa;
+    using PerfectCoding;
     using ALVORIA.MSGraphAPI;
     using ALVORIA.MSGraphAPI.UniversalPrint;
     using System;

@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.Licensing;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 
 namespace ALVORIA.CrmDataProvider.UserControls

@@ -1,4 +1,3 @@
-using dx = DxMessager;
 
 namespace ALVORIA.CrmDataProvider.UserControls
 {

@@ -18,7 +18,7 @@ using MissingConsentException = SharepointRESTAPI.Exceptions.MissingConsentExcep
 using Strings = ALVORIA.CrmDataProvider.Resources.Strings;
 using System.Reflection;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.ADAL.Server2Server.AdalTokenInfo;
+using static ALVORIA.CrmDataProvider.ADAL.Server2Server.AdalTokenInfo;
 using ALVORIA.CrmDataProvider.Logging;
 using NORVIRA = ALVORIA.CrmDataProvider.PerfectCoding.SharePoint;
 using ALVORIA.CrmDataProvider.WebService;

@@ -7,7 +7,7 @@ using Microsoft.Xrm.Sdk.Query;
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices.AccountManagement;
-using System.Extensions;
+using static System.Extensions;
 using System.IO;
 using System.Linq;
 using System.Net;

@@ -13,7 +13,7 @@ using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Metadata;
 using Microsoft.Xrm.Sdk.Client;
 using Microsoft.Xrm.Tooling.Connector;
-using ALVORIA.CrmDataProvider.Helper.Definitions;
+using static ALVORIA.CrmDataProvider.Helper.Definitions;
 
 using ALVORIA.CrmDataProvider.PerfectCoding;
 

@@ -1,7 +1,7 @@
 #pragma warning disable IDE0055
 
 using Microsoft.CSharp.RuntimeBinder;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;
 using System.ComponentModel;
 using System.Resources;

@@ -3,7 +3,6 @@ using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Query;
 using System;
 using System.Xml;
-using dx = StringResourceManager;
 
 namespace ALVORIA.CrmDataProvider.WebService
 {

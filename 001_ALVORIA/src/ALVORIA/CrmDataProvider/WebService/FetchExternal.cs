@@ -7,7 +7,6 @@ using System.Text;
 using System.Xml.Linq;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using static ALVORIA.CrmDataProvider.WebService.FetchExternalRequest;
-using dx = StringResourceManager;
 
 namespace ALVORIA.CrmDataProvider.WebService
 {

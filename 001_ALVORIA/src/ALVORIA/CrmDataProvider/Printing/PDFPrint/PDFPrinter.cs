@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Drawing.Printing;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using PdfPrintingNet.PdfPrint;
 
 namespace ALVORIA.CrmDataProvider.Printing.PDFPrint
