@@ -7,7 +7,6 @@ using System.Reflection;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
-using UDebugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger;
 using Microsoft.Xrm.Sdk;
 using Crm;
 
@@ -136,7 +135,7 @@ namespace NORVIRA
             {
                 if (debuggerGuid == Guid.Empty)
                 {
-                    Instance = UDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name);
+                    Instance = Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name);
                 }
                 else
                 {

@@ -34,7 +34,7 @@ namespace NORVIRA
         /// <param name="inMaxRetries">If it is necessary to create folders, this is the number of attempts to create each folder.  Note that this definition will be applied to each level of folders that was created</param>
         /// <param name="inRenameIfExists">If the folder doesnt exists, it will be created, if exists, it will be renamed into the same folder.  This is useful when the folder exists, but for a reason we don't want to get a list of files of this folder, but create a new one</param>
         /// <returns>Boolean</returns>
-        [ALVORIA.CrmDataProvider.PerfectCoding.MethodName(Text: "VerifySharepointFolderexists")]
+        [ALVORIA.CrmDataProvider.PerfectCoding.MethodName("VerifySharepointFolderexists")]
         public bool VerifySharepointFolderExists(string server, string path, ClientContext context, bool createIfNotExists, out string actualPath, int inMaxRetries = 5, bool inRenameIfExists = false)
         {
             string lPath = default(string);

@@ -5,7 +5,6 @@ using System.Reflection;
 using Microsoft.SharePoint.Client;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
-using UDebugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger;
 
 namespace NORVIRA
 {
@@ -28,7 +27,7 @@ namespace NORVIRA
             {
                 if (debuggerGuid == Guid.Empty)
                 {
-                    Instance = UDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().ReflectedType.Name, null);
+                    Instance = Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().ReflectedType.Name, null);
                 }
                 else
                 {
@@ -80,7 +79,7 @@ namespace NORVIRA
             {
                 if (debuggerGuid == Guid.Empty)
                 {
-                    Instance = UDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().ReflectedType.Name, null);
+                    Instance = Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().ReflectedType.Name, null);
                 }
                 else
                 {

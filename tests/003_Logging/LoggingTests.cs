@@ -1,0 +1,64 @@
+namespace Suite.Tests.Logging
+{
+    using System;
+    using System.IO;
+    using System.Linq;
+    using ALVORIA.CrmDataProvider.BrimeZa;
+    using ALVORIA.CrmDataProvider.PerfectCoding;
+    using Xunit;
+
+    public class LoggingTests
+    {
+        private static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "suite-logging-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        [Fact]
+        [MethodName("WrittenMember")]
+        public void MemberDebugger_WritesItsLinesUnderTheMemberNameToTheLogFile()
+        {
+            string folder = NewFolder();
+            Debugger.DebuggingIsActive = true;
+            Debugger.DebugFolderLocation = folder;
+            try
+            {
+                IDebugger debug = Debugger.UserDebugger.StartMemberDebugging();
+                debug.Information("line from the member debugger");
+                debug.StopMemberDebugging();
+            }
+            finally
+            {
+                Debugger.DebuggingIsActive = false;
+            }
+
+            string log = Directory.GetFiles(Path.Combine(folder, "log"), "debug_*.log").Select(File.ReadAllText).Single();
+            string line = log.Split('\n').Single(l => l.Contains("line from the member debugger"));
+            Assert.Contains("WrittenMember", line);
+        }
+
+        [Fact]
+        public void PurgeDebugFolder_DeletesOnlyLogsPastTheirAge()
+        {
+            string folder = NewFolder();
+            string oldLog = Path.Combine(folder, "debug_user_1.log");
+            string oldZip = Path.Combine(folder, "debug_user_0.zip");
+            string newLog = Path.Combine(folder, "debug_user_2.log");
+            string oldOther = Path.Combine(folder, "notes.txt");
+            foreach (string file in new[] { oldLog, oldZip, newLog, oldOther })
+                File.WriteAllText(file, "x");
+            DateTime old = DateTime.UtcNow.AddDays(-(Debugger.MaximumZipFileAgeInDays + 1));
+            foreach (string file in new[] { oldLog, oldZip, oldOther })
+                File.SetLastWriteTimeUtc(file, old);
+
+            PurgeLogFiles.PurgeDebugFolder(newLog);
+
+            Assert.False(File.Exists(oldLog));
+            Assert.False(File.Exists(oldZip));
+            Assert.True(File.Exists(newLog));
+            Assert.True(File.Exists(oldOther));
+        }
+    }
+}
