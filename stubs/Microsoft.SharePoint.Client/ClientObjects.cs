@@ -1,0 +1,153 @@
+// Stand-in for the SharePoint client object model (Microsoft.SharePoint.Client, not served on NuGet):
+// the types and members 001 names, with no client object server behind them. ExecuteQuery refuses,
+// so callers that have a REST connection (SharepointSwitch) take the REST path.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using System.Net;
+
+namespace Microsoft.SharePoint.Client
+{
+    public enum ClientAuthenticationMode
+    {
+        Default,
+        FormsAuthentication,
+        Anonymous
+    }
+
+    public enum ListTemplateType
+    {
+        DocumentLibrary = 101
+    }
+
+    public enum CheckinType
+    {
+        MinorCheckIn = 0,
+        MajorCheckIn = 1,
+        OverwriteCheckIn = 2
+    }
+
+    public class WebRequestExecutor
+    {
+        internal WebRequestExecutor(string inUrl)
+        {
+            WebRequest = (HttpWebRequest)System.Net.WebRequest.Create(inUrl);
+        }
+
+        public HttpWebRequest WebRequest { get; }
+        public WebHeaderCollection RequestHeaders => WebRequest.Headers;
+    }
+
+    public class WebRequestEventArgs : EventArgs
+    {
+        public WebRequestEventArgs(WebRequestExecutor inExecutor)
+        {
+            WebRequestExecutor = inExecutor;
+        }
+
+        public WebRequestExecutor WebRequestExecutor { get; }
+    }
+
+    public class ClientObject
+    {
+        protected ClientObject(ClientRuntimeContext inContext)
+        {
+            Context = inContext;
+        }
+
+        public ClientRuntimeContext Context { get; }
+    }
+
+    public class ClientRuntimeContext : IDisposable
+    {
+        public ClientRuntimeContext(string inWebFullUrl)
+        {
+            Url = inWebFullUrl;
+        }
+
+        public string Url { get; }
+        public ClientAuthenticationMode AuthenticationMode { get; set; }
+        public bool FormDigestHandlingEnabled { get; set; } = true;
+        public ICredentials Credentials { get; set; }
+        public event EventHandler<WebRequestEventArgs> ExecutingWebRequest;
+
+        public void Load<T>(T inClientObject, params Expression<Func<T, object>>[] inRetrievals) where T : ClientObject
+        {
+        }
+
+        /// <summary>
+        /// Raises ExecutingWebRequest for the request it would send, then refuses: this stand-in
+        /// has no client object server.
+        /// </summary>
+        public void ExecuteQuery()
+        {
+            ExecutingWebRequest?.Invoke(this, new WebRequestEventArgs(new WebRequestExecutor(Url.TrimEnd('/') + "/_vti_bin/client.svc/ProcessQuery")));
+            throw new NotSupportedException("The client object model is not available; use the REST connection.");
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class ClientContext : ClientRuntimeContext
+    {
+        public ClientContext(string inWebFullUrl) : base(inWebFullUrl)
+        {
+            Web = new Web(this);
+        }
+
+        public ClientContext(Uri inWebFullUrl) : this(inWebFullUrl.ToString())
+        {
+        }
+
+        public Web Web { get; }
+    }
+
+    public class Web : ClientObject
+    {
+        internal Web(ClientRuntimeContext inContext) : base(inContext)
+        {
+            Lists = new ListCollection(inContext);
+        }
+
+        public ListCollection Lists { get; }
+    }
+
+    public class List : ClientObject
+    {
+        internal List(ClientRuntimeContext inContext) : base(inContext)
+        {
+        }
+
+        public string Title { get; internal set; }
+        public string DefaultViewUrl { get; internal set; }
+    }
+
+    public class ListCollection : ClientObject, IEnumerable<List>
+    {
+        private readonly List<List> lists = new List<List>();
+
+        internal ListCollection(ClientRuntimeContext inContext) : base(inContext)
+        {
+        }
+
+        public IEnumerator<List> GetEnumerator() => lists.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => lists.GetEnumerator();
+    }
+}
+
+namespace Microsoft.SharePoint.Client.Utilities
+{
+    public static class HttpUtility
+    {
+        /// <summary>
+        /// Decodes %XX escapes of a URL key or value; '+' stays as it is.
+        /// </summary>
+        public static string UrlKeyValueDecode(string inKeyOrValueToDecode)
+        {
+            return inKeyOrValueToDecode == null ? null : Uri.UnescapeDataString(inKeyOrValueToDecode);
+        }
+    }
+}
