@@ -69,6 +69,11 @@ namespace SharePointServer
         /// </summary>
         public long Quota { get; set; } = 100L * 1024 * 1024;
 
+        /// <summary>
+        /// When set, a request carrying "Authorization: Bearer" and this token is signed in too.
+        /// </summary>
+        public string BearerToken { get; set; }
+
         public void Start()
         {
             Directory.CreateDirectory(root);
@@ -174,8 +179,10 @@ namespace SharePointServer
                 inRequest.InputStream.CopyTo(buffer);
                 body = buffer.ToArray();
             }
-            if (credential != null && (inUser == null || inUser.Password != credential.Password
-                || (inUser.Name != credential.UserName && !inUser.Name.EndsWith("\\" + credential.UserName, StringComparison.OrdinalIgnoreCase))))
+            bool basic = credential != null && inUser != null && inUser.Password == credential.Password
+                && (inUser.Name == credential.UserName || inUser.Name.EndsWith("\\" + credential.UserName, StringComparison.OrdinalIgnoreCase));
+            bool bearer = BearerToken != null && inRequest.Headers["Authorization"] == "Bearer " + BearerToken;
+            if ((credential != null || BearerToken != null) && !basic && !bearer)
             {
                 throw new ServerError(401, "-2147024891, System.UnauthorizedAccessException", "Access denied.");
             }

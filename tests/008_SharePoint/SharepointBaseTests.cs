@@ -145,6 +145,41 @@ namespace Suite.Tests.SharePoint
             Assert.False(sp.DeleteFile(library + "/none.txt"));
         }
 
+        private sealed class Trace : SharepointRESTAPI.Debugging.IDebugHandler
+        {
+            public readonly List<string> Lines = new List<string>();
+            public bool OnDebuggingEnabled() => true;
+            public Guid OnStartDebugging(string inMethodName) => Guid.NewGuid();
+            public void OnInformation(Guid id, string inMethodName, string inMessage) { lock (Lines) { Lines.Add(inMethodName + ": " + inMessage); } }
+            public void OnError(Guid id, string inMethodName, string inMessage, Exception ex) { }
+            public void OnStopDebugging(Guid id, string inMethodName, string inMessage) { }
+        }
+
+        [Fact]
+        public void Connect_WithAStoredServerToServerConnection_SendsItsTokenButDoesNotTraceIt()
+        {
+            server.BearerToken = "tok-4711";
+            var stored = new Dictionary<string, string> { { "Result", "{\"AccessToken\":\"tok-4711\"}" }, { "Resource", "https://elsewhere.example/" } };
+            MemoryStream serialized = new MemoryStream();
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(serialized, stored);
+            Trace trace = new Trace();
+            SharepointRESTAPI.Debugging.SPDebug.Register(trace, true);
+            try
+            {
+                SharepointBase sp = SharepointBase.Connect(Convert.ToBase64String(serialized.ToArray()) + ";;" + library);
+
+                Assert.IsType<SharepointOnline>(sp);
+                Assert.Equal(server.SiteUrl.ToString(), sp.ContextUri);
+                Assert.NotNull(sp.UploadFile(library + "/s2s.txt", new MemoryStream(new byte[] { 9 })));
+            }
+            finally
+            {
+                SharepointRESTAPI.Debugging.SPDebug.Register(null, true);
+            }
+            Assert.Contains(trace.Lines, l => l.StartsWith("GetWebRequest: \nSendWebRequest method: POST"));
+            Assert.DoesNotContain(trace.Lines, l => l.Contains("tok-4711"));
+        }
+
         private enum Template { DocumentLibrary = 101 }
 
         [Fact]
