@@ -240,7 +240,7 @@ namespace SharepointRESTAPI
 
         private bool FolderExists(string inServerRelative)
         {
-            string reply = Execute(Api(folderApi, inServerRelative));
+            string reply = Probe(Api(folderApi, inServerRelative));
             return reply != null && ((JSONFolder)reply).Exists;
         }
 
@@ -270,7 +270,7 @@ namespace SharepointRESTAPI
                     return null;
                 }
 
-                string reply = Execute(Api(fileApi, folder + '/' + fileName));
+                string reply = Probe(Api(fileApi, folder + '/' + fileName));
                 if (reply != null && ((JSONFile)reply).Exists && !inOverwrite)
                 {
                     if (OnUploadFileExistsReturnExisting?.Invoke(fileName) == true)
@@ -482,6 +482,17 @@ namespace SharepointRESTAPI
         private string Api(string inTemplate, string inServerRelative)
         {
             return Tools.ConcatinateUri(AdressWebbase, string.Format(Constants.ENDPOINT_APIDIRECTCALL, string.Format(inTemplate, Quote(inServerRelative))));
+        }
+
+        /// <summary>
+        /// A GET whose failure (such as "not found") is an answer, not an error: LastError stays.
+        /// </summary>
+        private string Probe(string inUrl)
+        {
+            string lastError = LastError;
+            string reply = Execute(inUrl);
+            LastError = lastError;
+            return reply;
         }
 
         private static byte[] Json(object inBody) => Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(inBody));

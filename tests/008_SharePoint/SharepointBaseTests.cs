@@ -145,6 +145,27 @@ namespace Suite.Tests.SharePoint
             Assert.False(sp.DeleteFile(library + "/none.txt"));
         }
 
+        [Fact]
+        public void Upload_ForAUser_GivesThatUserContributeOnTheFileAlone()
+        {
+            SharepointBase sp = Connect();
+            sp.UploadFile(library + "/bob.txt", new MemoryStream(new byte[] { 1 }), inAssignToUser: "CORP\\bob");
+
+            Assert.Null(sp.LastError);
+            Assert.Contains("\"HasUniqueRoleAssignments\":true", Get("web/GetFileByServerRelativeUrl('/sites/dev/Shared%20Documents/bob.txt')/ListItemAllFields"));
+        }
+
+        [Fact]
+        public void Quota_IsReachedAtTheGivenShareOfTheSiteStorage()
+        {
+            SharepointBase sp = Connect();
+            sp.UploadFile(library + "/big.bin", new MemoryStream(new byte[960]));
+            server.Quota = 1000;
+
+            Assert.Equal(new Tuple<bool, string, long>(true, "960 Bytes", 960), sp.EvaluateQuotaLimit(0.95));
+            Assert.False(sp.EvaluateQuotaLimit(0.97).Item1);
+        }
+
         private sealed class Trace : SharepointRESTAPI.Debugging.IDebugHandler
         {
             public readonly List<string> Lines = new List<string>();
