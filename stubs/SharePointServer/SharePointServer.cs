@@ -116,32 +116,42 @@ namespace SharePointServer
             try
             {
                 object result;
-                lock (stateLock)
+                try
                 {
-                    result = Route(inContext.Request, BasicUser(inContext.Request));
+                    lock (stateLock)
+                    {
+                        result = Route(inContext.Request, BasicUser(inContext.Request));
+                    }
+                }
+                catch (ServerError error)
+                {
+                    response.StatusCode = error.Status;
+                    if (error.Status == 401)
+                    {
+                        response.AddHeader("WWW-Authenticate", "Basic realm=\"SharePoint\"");
+                    }
+                    result = Error(error.Code, error.Message);
+                }
+                catch (Exception ex) when (ex is FormatException || ex is JsonException || ex is IOException || ex is InvalidCastException || ex is NullReferenceException)
+                {
+                    response.StatusCode = 400;
+                    result = Error("-1, " + ex.GetType().FullName, ex.Message);
                 }
                 byte[] body = result as byte[] ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result));
                 response.ContentType = result is byte[] ? "application/octet-stream" : "application/json;odata=minimalmetadata;charset=utf-8";
                 response.OutputStream.Write(body, 0, body.Length);
-            }
-            catch (ServerError error)
-            {
-                response.StatusCode = error.Status;
-                if (error.Status == 401)
-                {
-                    response.AddHeader("WWW-Authenticate", "Basic realm=\"SharePoint\"");
-                }
-                byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new JObject
-                {
-                    ["odata.error"] = new JObject { ["code"] = error.Code, ["message"] = new JObject { ["lang"] = "en-US", ["value"] = error.Message } }
-                }));
-                response.ContentType = "application/json;odata=minimalmetadata;charset=utf-8";
-                response.OutputStream.Write(body, 0, body.Length);
-            }
-            finally
-            {
                 response.Close();
             }
+            catch (Exception ex) when (ex is ObjectDisposedException || ex is HttpListenerException)
+            {
+                // The listener answered this request itself (such as 411 Length Required) or the
+                // client went away.
+            }
+        }
+
+        private static JObject Error(string inCode, string inMessage)
+        {
+            return new JObject { ["odata.error"] = new JObject { ["code"] = inCode, ["message"] = new JObject { ["lang"] = "en-US", ["value"] = inMessage } } };
         }
 
         private sealed class ServerError : Exception
