@@ -1,5 +1,3 @@
-using ALVORIA.myAttributes;
-using ALVORIA.RASResults;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;

@@ -2,7 +2,6 @@ using ALVORIA.CrmDataProvider.Exceptions;
 using System;
 using System.Runtime.Serialization;
 using System.Web;
-using ALVORIA.Common;
 using ALVORIA.CrmDataProvider;
 
 namespace NORVIRA

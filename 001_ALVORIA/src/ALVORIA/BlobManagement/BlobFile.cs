@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 
-using ALVORIA.Utilities;
-using ALVORIA.BlobManagement.Responses;
 using System.Xml.Linq;
 
 namespace ALVORIA.BlobManagement
