@@ -13,7 +13,6 @@ using Microsoft.Xrm.Sdk;
 using System.Net.NetworkInformation;
 using System.ComponentModel;
 using ALVORIA.CrmDataProvider.MetaData;
-using Debugging;
 
 namespace System
 {

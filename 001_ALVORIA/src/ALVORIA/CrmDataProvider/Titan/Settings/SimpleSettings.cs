@@ -31,6 +31,24 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
         private static System.Collections.Generic.Dictionary<string,System.Collections.Generic.Dictionary<ALVORIA.CrmDataProvider.Titan.Settings.eProduct,SimpleSettings>> cache = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ALVORIA.CrmDataProvider.Titan.Settings.eProduct, SimpleSettings>>();
 
 
+        /// <summary>
+        /// Keys of global settings the data provider reads itself.
+        /// </summary>
+        public enum eSimpleSettingKeys { EnableExclusiveUserCounting, EnableExperimentalPreEmptiveFetch, EnableFetchSpliting }
+
+        /// <summary>
+        /// The value a key has while CRM holds none: fetch splitting is on, the other switches off.
+        /// </summary>
+        public static string GetDefaultValueString(eSimpleSettingKeys inKey)
+        {
+            return inKey == eSimpleSettingKeys.EnableFetchSpliting ? bool.TrueString : bool.FalseString;
+        }
+
+        public static String RetrieveSingleSettingsKeyGlobal(eSimpleSettingKeys inKey, ManagedConnection inCrmConnection, string inDefault)
+        {
+            return RetrieveSingleSettingsKeyGlobal(inKey.ToString(), inCrmConnection, inDefault);
+        }
+
         #region Settings
 
         /// <summary>
