@@ -40,6 +40,35 @@ namespace Suite.Tests.Logging
         }
 
         [Fact]
+        public void MemberDebugger_PastTenMegabytes_ZipsTheFullLogAndGoesOnInANewFile()
+        {
+            string folder = NewFolder();
+            Debugger.DebuggingIsActive = true;
+            Debugger.DebugFolderLocation = folder;
+            try
+            {
+                IDebugger debug = Debugger.UserDebugger.StartMemberDebugging("Rotation");
+                string block = new string('x', 100 * 1024);
+                for (int i = 0; i < 105; i++)
+                    debug.Information(block);
+                debug.Information("after the rotation");
+                debug.StopMemberDebugging();
+            }
+            finally
+            {
+                Debugger.DebuggingIsActive = false;
+            }
+
+            string logFolder = Path.Combine(folder, "log");
+            string zip = Directory.GetFiles(logFolder, "debug_*.zip").Single();
+            string log = Directory.GetFiles(logFolder, "debug_*.log").Single();
+            Assert.Contains("after the rotation", File.ReadAllText(log));
+            Assert.True(new FileInfo(log).Length < 1024 * 1024);
+            using (var archive = System.IO.Compression.ZipFile.OpenRead(zip))
+                Assert.True(archive.Entries.Single().Length > 10 * 1024 * 1024);
+        }
+
+        [Fact]
         public void PurgeDebugFolder_DeletesOnlyLogsPastTheirAge()
         {
             string folder = NewFolder();
