@@ -1,4 +1,3 @@
-using ALVORIA.BlobManagement.Responses;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -251,7 +251,7 @@ namespace ALVORIA.CrmDataProvider.DPController
         public static string ApplicationInstallationPathByProduct(eProduct inProduct, eProductType inType)
         {
             return ApplicationInstallationPathVolatile(inProduct, inType)
-                ?? Path.GetDirectoryName(typeof(DPRegistryController).Assembly.Location) + @"\";
+                ?? Path.GetDirectoryName(typeof(DPRegistryController).Assembly.Location);
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ namespace ALVORIA.LicenseManager.Forms
 {
     using CrmDataProvider.Titan.Settings;
     using System.Collections.Generic;
-    using CrmDataProvider.Constants;
+    using static CrmDataProvider.Constants;
     using System.Windows.Forms;
     using System;
 
