@@ -20,6 +20,22 @@ namespace System
 	{
 		private static Char[] UnixPathDelimiter = { '/' };
 
+		/// <summary>
+		/// "Type.Member" of a member, as the debuggers name it.
+		/// </summary>
+		public static String GetFullName(this System.Reflection.MethodBase inMember)
+		{
+			return inMember.DeclaringType?.Name + "." + inMember.Name;
+		}
+
+		/// <summary>
+		/// "Namespace.Type.Member" of a member.
+		/// </summary>
+		public static String GetFullyQualifiedName(this System.Reflection.MethodBase inMember)
+		{
+			return inMember.DeclaringType?.FullName + "." + inMember.Name;
+		}
+
 		public static String UtfToAscii(this String inText)
 		{
 			Int32 i, c;

@@ -3,7 +3,6 @@ using ALVORIA.CrmDataProvider.PerfectCoding;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using UTILS = ALVORIA.CrmDataProvider.PerfectCoding.Utils;
 
 namespace System
 {

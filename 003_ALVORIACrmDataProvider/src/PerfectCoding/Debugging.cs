@@ -766,6 +766,24 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
         static public bool DebuggingIsActive { get { return debugMode; } set { debugMode = value; } }
 
         /// <summary>
+        /// Lines that set a block, or an error block, apart in a log.
+        /// </summary>
+        public const string DebugSeperator = "------------------------------------------------------------";
+        public const string DebugErrorSeperator = "************************************************************";
+
+        public enum DEBUGLEVEL { INFORMATION }
+
+        /// <summary>
+        /// The log text for entering the calling member: the level, the member and its parameter types.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static public string _DebugMsgParams(DEBUGLEVEL inLevel)
+        {
+            MethodBase member = new StackFrame(1).GetMethod();
+            return inLevel + ": " + member.DeclaringType?.Name + "." + member.Name + "(" + string.Join(", ", Array.ConvertAll(member.GetParameters(), p => p.ParameterType.Name)) + ")";
+        }
+
+        /// <summary>
         /// If FetchDebuggingIsActive is true all debugging during plugin fetch operation will be turned on.
         /// </summary>
         static public bool FetchDebuggingIsActive { get; set; }
