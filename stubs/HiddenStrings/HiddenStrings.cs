@@ -1,5 +1,5 @@
 // Stand-ins for the decoders of the hidden strings (dx.ars, ResourceLookup.ars/GetString, vy.yoz,
-// cLexicon.l.br). The real decoders are not part of the suite; these decode nothing and return a
+// cLexicon.l.br, ResourceStrings.fa). The real decoders are not part of the suite; these decode nothing and return a
 // placeholder made from the id alone.
 using System.Globalization;
 
@@ -37,6 +37,12 @@ public static class ResourceLookup
 public static class vy
 {
     public static string yoz(int inId) { return HiddenStrings.Placeholder.For(inId); }
+}
+
+/// <summary>Stand-in for the hidden string decoder ResourceStrings of the controller.</summary>
+public static class ResourceStrings
+{
+    public static string fa(int inId) { return HiddenStrings.Placeholder.For(inId); }
 }
 
 namespace ALVORIA.cLexicon
