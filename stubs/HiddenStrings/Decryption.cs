@@ -1,4 +1,4 @@
-// Stand-in for the licence key decryption (PerfectCoding.Crypt.Decryption). The real decryption
+// Stand-in for the licence key decryption (PerfectCoding.Crypt.Decryption), not served on NuGet. The real decryption
 // is not part of the suite; this one decrypts no key, so every licence key is refused.
 using System;
 using System.Security.Cryptography;

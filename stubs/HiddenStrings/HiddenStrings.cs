@@ -1,6 +1,6 @@
 // Stand-ins for the decoders of the hidden strings (dx.ars, ResourceLookup.ars/GetString, vy.yoz,
-// cLexicon.l.br, ResourceStrings.fa). The real decoders are not part of the suite; these decode nothing and return a
-// placeholder made from the id alone.
+// cLexicon.l.br, ResourceStrings.fa), not served on NuGet. The real decoders are not part of the suite;
+// these decode nothing and return a placeholder made from the id alone.
 using System.Globalization;
 
 namespace HiddenStrings
