@@ -860,8 +860,8 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
         }
         public IDebugger StartMemberDebugging(MethodBase inMember)
         {
-            object[] attributes = inMember == null ? new object[0] : inMember.GetCustomAttributes(typeof(MethodName), false);
-            return StartMemberDebugging(attributes.Length > 0 ? ((MethodName)attributes[0]).Name : inMember?.Name);
+            object[] attributes = inMember.GetCustomAttributes(typeof(MethodName), false);
+            return StartMemberDebugging(attributes.Length > 0 ? ((MethodName)attributes[0]).Name : inMember.Name);
         }
         public IDebugger StartMemberDebugging(string inMemberName)
         {
