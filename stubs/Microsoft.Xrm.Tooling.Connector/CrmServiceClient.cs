@@ -58,8 +58,13 @@ namespace Microsoft.Xrm.Tooling.Connector
             if (value == null) return null;
             Uri uri;
             if (Uri.TryCreate(value, UriKind.Absolute, out uri))
-                return uri.IsFile ? uri.LocalPath : null;
-            return value;
+            {
+                if (!uri.IsFile) return null;
+                value = uri.LocalPath;
+            }
+            // A Url may carry a service path after the file name (.../crm.json/XRMServices/2011/...).
+            int end = value.IndexOf(".json", StringComparison.OrdinalIgnoreCase);
+            return end > 0 ? value.Substring(0, end + ".json".Length) : value;
         }
 
         public bool IsReady { get { return _store != null; } }
@@ -182,7 +187,7 @@ namespace Microsoft.Xrm.Tooling.Connector
     }
 
     /// <summary>The web client the tooling client hands out: every call goes to the in-memory store
-    /// instead of a WCF channel.</summary>
+    /// instead of a WCF channel, acting for CallerId when it is set.</summary>
     internal sealed class StoreWebProxyClient : OrganizationWebProxyClient
     {
         private readonly InMemoryOrganizationService _store;
@@ -192,27 +197,30 @@ namespace Microsoft.Xrm.Tooling.Connector
             _store = store;
         }
 
-        protected override Guid CreateCore(Entity entity) { return _store.Create(entity); }
+        /// <summary>The store acting for the CallerId user when one is set.</summary>
+        private InMemoryOrganizationService Store { get { return _store.As(CallerId); } }
 
-        protected override Entity RetrieveCore(string entityName, Guid id, ColumnSet columnSet) { return _store.Retrieve(entityName, id, columnSet); }
+        protected override Guid CreateCore(Entity entity) { return Store.Create(entity); }
 
-        protected override void UpdateCore(Entity entity) { _store.Update(entity); }
+        protected override Entity RetrieveCore(string entityName, Guid id, ColumnSet columnSet) { return Store.Retrieve(entityName, id, columnSet); }
 
-        protected override void DeleteCore(string entityName, Guid id) { _store.Delete(entityName, id); }
+        protected override void UpdateCore(Entity entity) { Store.Update(entity); }
 
-        protected override OrganizationResponse ExecuteCore(OrganizationRequest request) { return _store.Execute(request); }
+        protected override void DeleteCore(string entityName, Guid id) { Store.Delete(entityName, id); }
+
+        protected override OrganizationResponse ExecuteCore(OrganizationRequest request) { return Store.Execute(request); }
 
         protected override void AssociateCore(string entityName, Guid entityId, Relationship relationship, EntityReferenceCollection relatedEntities)
         {
-            _store.Associate(entityName, entityId, relationship, relatedEntities);
+            Store.Associate(entityName, entityId, relationship, relatedEntities);
         }
 
         protected override void DisassociateCore(string entityName, Guid entityId, Relationship relationship, EntityReferenceCollection relatedEntities)
         {
-            _store.Disassociate(entityName, entityId, relationship, relatedEntities);
+            Store.Disassociate(entityName, entityId, relationship, relatedEntities);
         }
 
-        protected override EntityCollection RetrieveMultipleCore(QueryBase query) { return _store.RetrieveMultiple(query); }
+        protected override EntityCollection RetrieveMultipleCore(QueryBase query) { return Store.RetrieveMultiple(query); }
     }
 
     /// <summary>Trace settings of the tooling client: the level and listeners its connection messages go to.</summary>

@@ -19,69 +19,97 @@ namespace Microsoft.Xrm.Tooling.Connector
             lock (Sync)
             {
                 Data.Refresh();
-                var p = request.Parameters;
-                switch (request.RequestName)
-                {
-                    case "WhoAmI":
-                        var user = Find("systemuser", UserId);
-                        return Response(new WhoAmIResponse(), "UserId", UserId,
-                            "BusinessUnitId", user.GetAttributeValue<EntityReference>("businessunitid")?.Id ?? RootBusinessUnit.Id,
-                            "OrganizationId", Organization.Id);
-                    case "RetrieveVersion":
-                        return Response(new RetrieveVersionResponse(), "Version", Data.Version);
-                    case "Create":
-                        return Response(new CreateResponse(), "id", Create((Entity)p["Target"]));
-                    case "Retrieve":
-                        var target = (EntityReference)p["Target"];
-                        return Response(new RetrieveResponse(), "Entity", Retrieve(target.LogicalName, target.Id, (ColumnSet)p["ColumnSet"]));
-                    case "Update":
-                        Update((Entity)p["Target"]);
-                        return new UpdateResponse();
-                    case "Delete":
-                        var deleted = (EntityReference)p["Target"];
-                        Delete(deleted.LogicalName, deleted.Id);
-                        return new DeleteResponse();
-                    case "RetrieveMultiple":
-                        return Response(new RetrieveMultipleResponse(), "EntityCollection", RetrieveMultiple((QueryBase)p["Query"]));
-                    case "ExecuteFetch":
-                        var fetched = new QueryEngine(this).RunFetch((string)p["FetchXml"]);
-                        return Response(new ExecuteFetchResponse(), "FetchXmlResult", FetchXml.ResultSet(fetched, ObjectTypeCode));
-                    case "FetchXmlToQueryExpression":
-                        return Response(new FetchXmlToQueryExpressionResponse(), "Query", FetchXml.Parse((string)p["FetchXml"]).Query);
-                    case "QueryExpressionToFetchXml":
-                        var query = p["Query"] as QueryExpression ?? (p["Query"] is QueryByAttribute byAttribute ? QueryEngine.FromQueryByAttribute(byAttribute) : null);
-                        if (query == null) throw Fault(unchecked((int)0x80040203), "QueryExpressionToFetchXml needs a QueryExpression or QueryByAttribute.");
-                        return Response(new QueryExpressionToFetchXmlResponse(), "FetchXml", FetchXml.FromQuery(query));
-                    case "ExecuteWorkflow":
-                        return Response(new ExecuteWorkflowResponse(), "Id", StartWorkflow((Guid)p["WorkflowId"], (Guid)p["EntityId"]));
-                    case "BulkDelete":
-                        return Response(new BulkDeleteResponse(), "JobId", BulkDelete((QueryExpression[])p["QuerySet"], (string)p["JobName"]));
-                    case "ExecuteMultiple":
-                        return ExecuteMultiple((OrganizationRequestCollection)p["Requests"], (ExecuteMultipleSettings)p["Settings"]);
-                    case "ExecuteTransaction":
-                        return ExecuteTransaction((OrganizationRequestCollection)p["Requests"], p.Contains("ReturnResponses") && (bool?)p["ReturnResponses"] == true);
-                    case "RetrieveEntity":
-                        return Response(new RetrieveEntityResponse(), "EntityMetadata", EntityMetadataFor((string)p["LogicalName"], (EntityFilters)p["EntityFilters"]));
-                    case "RetrieveAllEntities":
-                        return Response(new RetrieveAllEntitiesResponse(), "EntityMetadata",
-                            Data.EntityNames.Select(n => EntityMetadataFor(n, (EntityFilters)p["EntityFilters"])).ToArray());
-                    case "RetrieveAttribute":
-                        return Response(new RetrieveAttributeResponse(), "AttributeMetadata", AttributeMetadataFor((string)p["EntityLogicalName"], (string)p["LogicalName"]));
-                    case "RetrieveMetadataChanges":
-                        return RetrieveMetadataChanges((Microsoft.Xrm.Sdk.Metadata.Query.EntityQueryExpression)p["Query"]);
-                    case "RetrieveTimestamp":
-                        return Response(new RetrieveTimestampResponse(), "Timestamp", MetadataTimestamp());
-                    case "RetrieveUserPrivileges":
-                        return Response(new RetrieveUserPrivilegesResponse(), "RolePrivileges", UserPrivileges((Guid)p["UserId"]));
-                    case "AddPrivilegesRole":
-                        AddPrivileges((Guid)p["RoleId"], (RolePrivilege[])p["Privileges"]);
-                        return new AddPrivilegesRoleResponse();
-                    case "RemovePrivilegeRole":
-                        RemovePrivilege((Guid)p["RoleId"], (Guid)p["PrivilegeId"]);
-                        return new RemovePrivilegeRoleResponse();
-                }
-                throw Fault(unchecked((int)0x80040202), "The request " + request.RequestName + " is not supported by the in-memory organization service.");
+                var response = Dispatch(request);
+                response.ResponseName = request.RequestName;
+                return response;
             }
+        }
+
+        private OrganizationResponse Dispatch(OrganizationRequest request)
+        {
+            var p = request.Parameters;
+            switch (request.RequestName)
+            {
+                case "WhoAmI":
+                    var user = Find("systemuser", UserId);
+                    return Response(new WhoAmIResponse(), "UserId", UserId,
+                        "BusinessUnitId", user.GetAttributeValue<EntityReference>("businessunitid")?.Id ?? RootBusinessUnit.Id,
+                        "OrganizationId", Organization.Id);
+                case "RetrieveVersion":
+                    return Response(new RetrieveVersionResponse(), "Version", Data.Version);
+                case "Create":
+                    return Response(new CreateResponse(), "id", Create((Entity)p["Target"]));
+                case "Retrieve":
+                    var target = (EntityReference)p["Target"];
+                    return Response(new RetrieveResponse(), "Entity", Retrieve(target.LogicalName, target.Id, (ColumnSet)p["ColumnSet"]));
+                case "Update":
+                    Update((Entity)p["Target"]);
+                    return new UpdateResponse();
+                case "Delete":
+                    var deleted = (EntityReference)p["Target"];
+                    Delete(deleted.LogicalName, deleted.Id);
+                    return new DeleteResponse();
+                case "RetrieveMultiple":
+                    return Response(new RetrieveMultipleResponse(), "EntityCollection", RetrieveMultiple((QueryBase)p["Query"]));
+                case "ExecuteFetch":
+                    var fetched = new QueryEngine(this).RunFetch((string)p["FetchXml"]);
+                    return Response(new ExecuteFetchResponse(), "FetchXmlResult", FetchXml.ResultSet(fetched, ObjectTypeCode));
+                case "FetchXmlToQueryExpression":
+                    return Response(new FetchXmlToQueryExpressionResponse(), "Query", FetchXml.Parse((string)p["FetchXml"]).Query);
+                case "QueryExpressionToFetchXml":
+                    var query = p["Query"] as QueryExpression ?? (p["Query"] is QueryByAttribute byAttribute ? QueryEngine.FromQueryByAttribute(byAttribute) : null);
+                    if (query == null) throw Fault(unchecked((int)0x80040203), "QueryExpressionToFetchXml needs a QueryExpression or QueryByAttribute.");
+                    return Response(new QueryExpressionToFetchXmlResponse(), "FetchXml", FetchXml.FromQuery(query));
+                case "ExecuteWorkflow":
+                    return Response(new ExecuteWorkflowResponse(), "Id", StartWorkflow((Guid)p["WorkflowId"], (Guid)p["EntityId"]));
+                case "BulkDelete":
+                    return Response(new BulkDeleteResponse(), "JobId", BulkDelete((QueryExpression[])p["QuerySet"], (string)p["JobName"]));
+                case "ExecuteMultiple":
+                    return ExecuteMultiple((OrganizationRequestCollection)p["Requests"], (ExecuteMultipleSettings)p["Settings"]);
+                case "ExecuteTransaction":
+                    return ExecuteTransaction((OrganizationRequestCollection)p["Requests"], p.Contains("ReturnResponses") && (bool?)p["ReturnResponses"] == true);
+                case "RetrieveEntity":
+                    return Response(new RetrieveEntityResponse(), "EntityMetadata", EntityMetadataFor((string)p["LogicalName"], (EntityFilters)p["EntityFilters"]));
+                case "RetrieveAllEntities":
+                    return Response(new RetrieveAllEntitiesResponse(), "EntityMetadata",
+                        Data.EntityNames.Select(n => EntityMetadataFor(n, (EntityFilters)p["EntityFilters"])).ToArray());
+                case "RetrieveAttribute":
+                    return Response(new RetrieveAttributeResponse(), "AttributeMetadata", AttributeMetadataFor((string)p["EntityLogicalName"], (string)p["LogicalName"]));
+                case "RetrieveMetadataChanges":
+                    return RetrieveMetadataChanges((Microsoft.Xrm.Sdk.Metadata.Query.EntityQueryExpression)p["Query"]);
+                case "RetrieveTimestamp":
+                    return Response(new RetrieveTimestampResponse(), "Timestamp", MetadataTimestamp());
+                case "RetrieveUserPrivileges":
+                    return Response(new RetrieveUserPrivilegesResponse(), "RolePrivileges", UserPrivileges((Guid)p["UserId"]));
+                case "AddPrivilegesRole":
+                    AddPrivileges((Guid)p["RoleId"], (RolePrivilege[])p["Privileges"]);
+                    return new AddPrivilegesRoleResponse();
+                case "RemovePrivilegeRole":
+                    RemovePrivilege((Guid)p["RoleId"], (Guid)p["PrivilegeId"]);
+                    return new RemovePrivilegeRoleResponse();
+                case "ExecuteAsync":
+                    return Response(new ExecuteAsyncResponse(), "AsyncJobId", ExecuteAsync((OrganizationRequest)p["Request"]));
+                case "ImportSolution":
+                    ImportSolution((byte[])p["CustomizationFile"], p.Contains("ImportJobId") ? (Guid)p["ImportJobId"] : Guid.Empty);
+                    return new ImportSolutionResponse();
+                case "ExportSolution":
+                    return Response(new ExportSolutionResponse(), "ExportSolutionFile", ExportSolution((string)p["SolutionName"], p.Contains("Managed") && (bool)p["Managed"]));
+                case "AddSolutionComponent":
+                    return Response(new AddSolutionComponentResponse(), "id", AddSolutionComponent((Guid)p["ComponentId"], (int)p["ComponentType"], (string)p["SolutionUniqueName"]));
+                case "PublishAllXml":
+                    return new PublishAllXmlResponse();
+                case "RetrieveAvailableLanguages":
+                    return Response(new RetrieveAvailableLanguagesResponse(), "LocaleIds", AvailableLanguages());
+                case "RetrieveLicenseInfo":
+                    return LicenseInfo(p.Contains("AccessMode") ? (int)p["AccessMode"] : 0);
+                case "RetrieveUserSettingsSystemUser":
+                    return Response(new RetrieveUserSettingsSystemUserResponse(), "Entity", UserSettings((Guid)p["EntityId"], (ColumnSet)p["ColumnSet"]));
+                case "RetrievePrincipalAccess":
+                    return Response(new RetrievePrincipalAccessResponse(), "AccessRights", PrincipalAccess((EntityReference)p["Target"], (EntityReference)p["Principal"]));
+                case "RetrieveRelationship":
+                    return Response(new RetrieveRelationshipResponse(), "RelationshipMetadata", Relationship((string)p["Name"]));
+            }
+            throw Fault(unchecked((int)0x80040202), "The request " + request.RequestName + " is not supported by the in-memory organization service.");
         }
 
         private static T Response<T>(T response, params object[] results) where T : OrganizationResponse
@@ -196,7 +224,7 @@ namespace Microsoft.Xrm.Tooling.Connector
             var roles = Data.Rows("systemuserroles").Values.Where(r => r.GetAttributeValue<Guid>("systemuserid") == userId).Select(r => r.GetAttributeValue<Guid>("roleid")).ToList();
             return Data.Rows("roleprivileges").Values.Where(r => roles.Contains(r.GetAttributeValue<Guid>("roleid")))
                 .GroupBy(r => r.GetAttributeValue<Guid>("privilegeid"))
-                .Select(g => new RolePrivilege(g.Max(r => r.GetAttributeValue<int>("privilegedepthmask")), g.Key))
+                .Select(g => new RolePrivilege(Depth(g.Max(r => r.GetAttributeValue<int>("privilegedepthmask"))), g.Key))
                 .ToArray();
         }
 
@@ -226,6 +254,13 @@ namespace Microsoft.Xrm.Tooling.Connector
         private static int DepthMask(PrivilegeDepth depth)
         {
             return 1 << (int)depth;
+        }
+
+        private static int Depth(int mask)
+        {
+            int depth = 0;
+            while (mask >> (depth + 1) > 0) depth++;
+            return depth;
         }
 
         #endregion

@@ -14,24 +14,24 @@ using Microsoft.Xrm.Sdk.Query;
 namespace Microsoft.Xrm.Tooling.Connector
 {
     /// <summary>
-    /// In-memory organization service over one data file. Every change is written back to the file.
-    /// Instances are shared per file path inside a process, and the file is read again when another
-    /// process (or a test) has rewritten it.
+    /// In-memory organization service over one data file, acting for one user. Every change is written
+    /// back to the file. The data of a file is shared by every service on it inside a process, and the
+    /// file is read again when another process (or a test) has rewritten it.
     /// </summary>
     public sealed partial class InMemoryOrganizationService : IOrganizationService
     {
-        private static readonly Dictionary<string, InMemoryOrganizationService> Open =
-            new Dictionary<string, InMemoryOrganizationService>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, DataFile> Open = new Dictionary<string, DataFile>(StringComparer.OrdinalIgnoreCase);
 
-        internal readonly object Sync = new object();
         internal readonly DataFile Data;
 
-        /// <summary>The connected user (systemuser record) whose id WhoAmI answers.</summary>
+        /// <summary>The user (systemuser record) the service acts for: whom WhoAmI answers.</summary>
         public Guid UserId { get; private set; }
 
-        private InMemoryOrganizationService(string path)
+        internal object Sync { get { return Data; } }
+
+        private InMemoryOrganizationService(DataFile data)
         {
-            Data = new DataFile(path);
+            Data = data;
         }
 
         /// <summary>Opens the store kept in <paramref name="path"/> for the user <paramref name="userName"/>
@@ -39,18 +39,31 @@ namespace Microsoft.Xrm.Tooling.Connector
         public static InMemoryOrganizationService Connect(string path, string userName)
         {
             path = System.IO.Path.GetFullPath(path);
-            InMemoryOrganizationService store;
+            DataFile data;
             lock (Open)
             {
-                if (!Open.TryGetValue(path, out store))
-                    Open[path] = store = new InMemoryOrganizationService(path);
+                if (!Open.TryGetValue(path, out data))
+                    Open[path] = data = new DataFile(path);
             }
+            var store = new InMemoryOrganizationService(data);
             lock (store.Sync)
             {
                 store.Data.Refresh();
                 store.UserId = store.EnsureUser(string.IsNullOrEmpty(userName) ? Environment.UserName : userName);
                 return store;
             }
+        }
+
+        /// <summary>The same store acting for another user (impersonation through CallerId).</summary>
+        internal InMemoryOrganizationService As(Guid userId)
+        {
+            if (userId == Guid.Empty || userId == UserId) return this;
+            lock (Sync)
+            {
+                Data.Refresh();
+                Find("systemuser", userId);
+            }
+            return new InMemoryOrganizationService(Data) { UserId = userId };
         }
 
         #region Organization, business unit and user rows
@@ -63,6 +76,7 @@ namespace Microsoft.Xrm.Tooling.Connector
                 if (org != null) return org;
                 org = new Entity("organization", Guid.NewGuid());
                 org["name"] = System.IO.Path.GetFileNameWithoutExtension(Data.Path);
+                org["languagecode"] = 1033;
                 return Insert(org);
             }
         }

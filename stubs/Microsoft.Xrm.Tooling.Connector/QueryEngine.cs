@@ -293,7 +293,12 @@ namespace Microsoft.Xrm.Tooling.Connector
             var rows = Select(query);
             var entities = rows.Select(r => ToEntity(query, r)).ToList();
             if (query.Distinct)
+            {
+                string idName = _store.Data.PrimaryIdName(query.EntityName);
+                if (query.ColumnSet != null && !query.ColumnSet.AllColumns && !query.ColumnSet.Columns.Contains(idName))
+                    foreach (var entity in entities) entity.Attributes.Remove(idName);
                 entities = entities.GroupBy(Signature).Select(g => g.First()).ToList();
+            }
             return Page(query.EntityName, entities, query.TopCount, query.PageInfo);
         }
 
