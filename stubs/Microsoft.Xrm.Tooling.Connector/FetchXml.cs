@@ -169,6 +169,12 @@ namespace Microsoft.Xrm.Tooling.Connector
             if (entities.Count == 1 && groups.Count == 0)
                 foreach (var column in Columns.Where(c => c.Aggregate == "count" || c.Aggregate == "countcolumn"))
                     if (!entities[0].Contains(column.Alias)) entities[0][column.Alias] = new AliasedValue(Query.EntityName, column.Attribute, 0);
+            foreach (var order in Query.Orders.Reverse().Where(o => Columns.Any(c => c.Alias == o.AttributeName)))
+            {
+                Func<Entity, object> key = e => e.Contains(order.AttributeName) ? e[order.AttributeName] : null;
+                var comparer = Comparer<object>.Create(QueryEngine.CompareForOrder);
+                entities = (order.OrderType == OrderType.Descending ? entities.OrderByDescending(key, comparer) : entities.OrderBy(key, comparer)).ToList();
+            }
             return engine.Page(Query.EntityName, entities, Query.TopCount, Query.PageInfo);
         }
 

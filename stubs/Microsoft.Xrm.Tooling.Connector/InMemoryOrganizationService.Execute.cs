@@ -38,78 +38,92 @@ namespace Microsoft.Xrm.Tooling.Connector
                 case "RetrieveVersion":
                     return Response(new RetrieveVersionResponse(), "Version", Data.Version);
                 case "Create":
-                    return Response(new CreateResponse(), "id", Create((Entity)p["Target"]));
+                    return Response(new CreateResponse(), "id", Create(Arg<Entity>(p, "Target")));
                 case "Retrieve":
-                    var target = (EntityReference)p["Target"];
-                    return Response(new RetrieveResponse(), "Entity", Retrieve(target.LogicalName, target.Id, (ColumnSet)p["ColumnSet"]));
+                    var target = Arg<EntityReference>(p, "Target");
+                    return Response(new RetrieveResponse(), "Entity", Retrieve(target.LogicalName, target.Id, Arg(p, "ColumnSet", new ColumnSet())));
                 case "Update":
-                    Update((Entity)p["Target"]);
+                    Update(Arg<Entity>(p, "Target"));
                     return new UpdateResponse();
                 case "Delete":
-                    var deleted = (EntityReference)p["Target"];
+                    var deleted = Arg<EntityReference>(p, "Target");
                     Delete(deleted.LogicalName, deleted.Id);
                     return new DeleteResponse();
                 case "RetrieveMultiple":
-                    return Response(new RetrieveMultipleResponse(), "EntityCollection", RetrieveMultiple((QueryBase)p["Query"]));
+                    return Response(new RetrieveMultipleResponse(), "EntityCollection", RetrieveMultiple(Arg<QueryBase>(p, "Query")));
                 case "ExecuteFetch":
-                    var fetched = new QueryEngine(this).RunFetch((string)p["FetchXml"]);
+                    var fetched = new QueryEngine(this).RunFetch(Arg<string>(p, "FetchXml"));
                     return Response(new ExecuteFetchResponse(), "FetchXmlResult", FetchXml.ResultSet(fetched, ObjectTypeCode));
                 case "FetchXmlToQueryExpression":
-                    return Response(new FetchXmlToQueryExpressionResponse(), "Query", FetchXml.Parse((string)p["FetchXml"]).Query);
+                    return Response(new FetchXmlToQueryExpressionResponse(), "Query", FetchXml.Parse(Arg<string>(p, "FetchXml")).Query);
                 case "QueryExpressionToFetchXml":
-                    var query = p["Query"] as QueryExpression ?? (p["Query"] is QueryByAttribute byAttribute ? QueryEngine.FromQueryByAttribute(byAttribute) : null);
+                    var given = Arg<QueryBase>(p, "Query");
+                var query = given as QueryExpression ?? (given is QueryByAttribute byAttribute ? QueryEngine.FromQueryByAttribute(byAttribute) : null);
                     if (query == null) throw Fault(unchecked((int)0x80040203), "QueryExpressionToFetchXml needs a QueryExpression or QueryByAttribute.");
                     return Response(new QueryExpressionToFetchXmlResponse(), "FetchXml", FetchXml.FromQuery(query));
                 case "ExecuteWorkflow":
-                    return Response(new ExecuteWorkflowResponse(), "Id", StartWorkflow((Guid)p["WorkflowId"], (Guid)p["EntityId"]));
+                    return Response(new ExecuteWorkflowResponse(), "Id", StartWorkflow(Arg<Guid>(p, "WorkflowId"), Arg<Guid>(p, "EntityId")));
                 case "BulkDelete":
-                    return Response(new BulkDeleteResponse(), "JobId", BulkDelete((QueryExpression[])p["QuerySet"], (string)p["JobName"]));
+                    return Response(new BulkDeleteResponse(), "JobId", BulkDelete(Arg<QueryExpression[]>(p, "QuerySet"), Arg<string>(p, "JobName")));
                 case "ExecuteMultiple":
-                    return ExecuteMultiple((OrganizationRequestCollection)p["Requests"], (ExecuteMultipleSettings)p["Settings"]);
+                    return ExecuteMultiple(Arg<OrganizationRequestCollection>(p, "Requests"), Arg<ExecuteMultipleSettings>(p, "Settings", null));
                 case "ExecuteTransaction":
-                    return ExecuteTransaction((OrganizationRequestCollection)p["Requests"], p.Contains("ReturnResponses") && (bool?)p["ReturnResponses"] == true);
+                    return ExecuteTransaction(Arg<OrganizationRequestCollection>(p, "Requests"), Arg(p, "ReturnResponses", false));
                 case "RetrieveEntity":
-                    return Response(new RetrieveEntityResponse(), "EntityMetadata", EntityMetadataFor((string)p["LogicalName"], (EntityFilters)p["EntityFilters"]));
+                    return Response(new RetrieveEntityResponse(), "EntityMetadata", EntityMetadataFor(Arg(p, "LogicalName", (string)null) ?? EntityNamed(Arg<Guid>(p, "MetadataId")), Arg(p, "EntityFilters", EntityFilters.Entity)));
                 case "RetrieveAllEntities":
                     return Response(new RetrieveAllEntitiesResponse(), "EntityMetadata",
-                        Data.EntityNames.Select(n => EntityMetadataFor(n, (EntityFilters)p["EntityFilters"])).ToArray());
+                        Data.EntityNames.Select(n => EntityMetadataFor(n, Arg(p, "EntityFilters", EntityFilters.Entity))).ToArray());
                 case "RetrieveAttribute":
-                    return Response(new RetrieveAttributeResponse(), "AttributeMetadata", AttributeMetadataFor((string)p["EntityLogicalName"], (string)p["LogicalName"]));
+                    return Response(new RetrieveAttributeResponse(), "AttributeMetadata", AttributeMetadataFor(Arg<string>(p, "EntityLogicalName"), Arg<string>(p, "LogicalName")));
                 case "RetrieveMetadataChanges":
-                    return RetrieveMetadataChanges((Microsoft.Xrm.Sdk.Metadata.Query.EntityQueryExpression)p["Query"]);
+                    return RetrieveMetadataChanges(Arg<Microsoft.Xrm.Sdk.Metadata.Query.EntityQueryExpression>(p, "Query", null));
                 case "RetrieveTimestamp":
                     return Response(new RetrieveTimestampResponse(), "Timestamp", MetadataTimestamp());
                 case "RetrieveUserPrivileges":
-                    return Response(new RetrieveUserPrivilegesResponse(), "RolePrivileges", UserPrivileges((Guid)p["UserId"]));
+                    return Response(new RetrieveUserPrivilegesResponse(), "RolePrivileges", UserPrivileges(Arg<Guid>(p, "UserId")));
                 case "AddPrivilegesRole":
-                    AddPrivileges((Guid)p["RoleId"], (RolePrivilege[])p["Privileges"]);
+                    AddPrivileges(Arg<Guid>(p, "RoleId"), Arg<RolePrivilege[]>(p, "Privileges"));
                     return new AddPrivilegesRoleResponse();
                 case "RemovePrivilegeRole":
-                    RemovePrivilege((Guid)p["RoleId"], (Guid)p["PrivilegeId"]);
+                    RemovePrivilege(Arg<Guid>(p, "RoleId"), Arg<Guid>(p, "PrivilegeId"));
                     return new RemovePrivilegeRoleResponse();
                 case "ExecuteAsync":
-                    return Response(new ExecuteAsyncResponse(), "AsyncJobId", ExecuteAsync((OrganizationRequest)p["Request"]));
+                    return Response(new ExecuteAsyncResponse(), "AsyncJobId", ExecuteAsync(Arg<OrganizationRequest>(p, "Request")));
                 case "ImportSolution":
-                    ImportSolution((byte[])p["CustomizationFile"], p.Contains("ImportJobId") ? (Guid)p["ImportJobId"] : Guid.Empty);
+                    ImportSolution(Arg<byte[]>(p, "CustomizationFile"), Arg(p, "ImportJobId", Guid.Empty));
                     return new ImportSolutionResponse();
                 case "ExportSolution":
-                    return Response(new ExportSolutionResponse(), "ExportSolutionFile", ExportSolution((string)p["SolutionName"], p.Contains("Managed") && (bool)p["Managed"]));
+                    return Response(new ExportSolutionResponse(), "ExportSolutionFile", ExportSolution(Arg<string>(p, "SolutionName"), Arg(p, "Managed", false)));
                 case "AddSolutionComponent":
-                    return Response(new AddSolutionComponentResponse(), "id", AddSolutionComponent((Guid)p["ComponentId"], (int)p["ComponentType"], (string)p["SolutionUniqueName"]));
+                    return Response(new AddSolutionComponentResponse(), "id", AddSolutionComponent(Arg<Guid>(p, "ComponentId"), Arg<int>(p, "ComponentType"), Arg<string>(p, "SolutionUniqueName")));
                 case "PublishAllXml":
                     return new PublishAllXmlResponse();
                 case "RetrieveAvailableLanguages":
                     return Response(new RetrieveAvailableLanguagesResponse(), "LocaleIds", AvailableLanguages());
                 case "RetrieveLicenseInfo":
-                    return LicenseInfo(p.Contains("AccessMode") ? (int)p["AccessMode"] : 0);
+                    return LicenseInfo(Arg(p, "AccessMode", 0));
                 case "RetrieveUserSettingsSystemUser":
-                    return Response(new RetrieveUserSettingsSystemUserResponse(), "Entity", UserSettings((Guid)p["EntityId"], (ColumnSet)p["ColumnSet"]));
+                    return Response(new RetrieveUserSettingsSystemUserResponse(), "Entity", UserSettings(Arg<Guid>(p, "EntityId"), Arg(p, "ColumnSet", new ColumnSet())));
                 case "RetrievePrincipalAccess":
-                    return Response(new RetrievePrincipalAccessResponse(), "AccessRights", PrincipalAccess((EntityReference)p["Target"], (EntityReference)p["Principal"]));
+                    return Response(new RetrievePrincipalAccessResponse(), "AccessRights", PrincipalAccess(Arg<EntityReference>(p, "Target"), Arg<EntityReference>(p, "Principal")));
                 case "RetrieveRelationship":
-                    return Response(new RetrieveRelationshipResponse(), "RelationshipMetadata", Relationship((string)p["Name"]));
+                    return Response(new RetrieveRelationshipResponse(), "RelationshipMetadata", Relationship(Arg<string>(p, "Name")));
             }
             throw Fault(unchecked((int)0x80040202), "The request " + request.RequestName + " is not supported by the in-memory organization service.");
+        }
+
+        /// <summary>A parameter the request must carry; a missing one is refused as the server does.</summary>
+        private static T Arg<T>(ParameterCollection parameters, string name)
+        {
+            if (!parameters.Contains(name) || parameters[name] == null)
+                throw Fault(unchecked((int)0x80040203), "Required field '" + name + "' is missing.");
+            return (T)parameters[name];
+        }
+
+        private static T Arg<T>(ParameterCollection parameters, string name, T fallback)
+        {
+            return parameters.Contains(name) && parameters[name] != null ? (T)parameters[name] : fallback;
         }
 
         private static T Response<T>(T response, params object[] results) where T : OrganizationResponse

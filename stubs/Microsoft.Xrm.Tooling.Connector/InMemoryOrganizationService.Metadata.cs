@@ -53,6 +53,13 @@ namespace Microsoft.Xrm.Tooling.Connector
                 throw Fault(unchecked((int)0x80040217), "Could not find entity with the name " + logicalName + ".");
         }
 
+        private string EntityNamed(Guid metadataId)
+        {
+            var name = Data.EntityNames.FirstOrDefault(n => new Guid(Hash("entity:" + n)) == metadataId);
+            if (name == null) throw Fault(unchecked((int)0x80040217), "Could not find entity with the id " + metadataId + ".");
+            return name;
+        }
+
         internal EntityMetadata EntityMetadataFor(string logicalName, EntityFilters filters)
         {
             EnsureEntity(logicalName);
