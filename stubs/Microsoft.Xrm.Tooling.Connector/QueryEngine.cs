@@ -149,6 +149,8 @@ namespace Microsoft.Xrm.Tooling.Connector
             }
             object value = entity == null ? null : Get(entity, condition.AttributeName);
             var values = Flatten(condition.Values).ToList();
+            if (values.Count == 0 && !NoValue.Contains(condition.Operator))
+                throw InMemoryOrganizationService.Fault(unchecked((int)0x80040203), "The condition on " + condition.AttributeName + " (" + condition.Operator + ") needs a value.");
             switch (condition.Operator)
             {
                 case ConditionOperator.Null: return value == null;
@@ -179,6 +181,12 @@ namespace Microsoft.Xrm.Tooling.Connector
             }
             throw InMemoryOrganizationService.Fault(unchecked((int)0x8004111C), "The condition operator " + condition.Operator + " is not supported by the in-memory organization service.");
         }
+
+        private static readonly ConditionOperator[] NoValue =
+        {
+            ConditionOperator.Null, ConditionOperator.NotNull, ConditionOperator.EqualUserId, ConditionOperator.NotEqualUserId,
+            ConditionOperator.EqualBusinessId, ConditionOperator.NotEqualBusinessId,
+        };
 
         private Guid BusinessUnitId
         {
