@@ -288,7 +288,7 @@ namespace Microsoft.Xrm.Tooling.Connector
             foreach (var attribute in row.Attributes)
             {
                 if (columns == null || columns.AllColumns || columns.Columns.Contains(attribute.Key) || attribute.Key == idName)
-                    result[attribute.Key] = CloneValue(attribute.Value);
+                    result[attribute.Key] = Output(attribute.Value);
             }
             foreach (var formatted in FormattedValues(row))
             {
@@ -309,9 +309,28 @@ namespace Microsoft.Xrm.Tooling.Connector
                 }
                 else if (attribute.Value is bool flag)
                     yield return new KeyValuePair<string, string>(attribute.Key, flag ? "Yes" : "No");
-                else if (attribute.Value is EntityReference reference && reference.Name != null)
-                    yield return new KeyValuePair<string, string>(attribute.Key, reference.Name);
+                else if (attribute.Value is EntityReference reference && (reference.Name ?? NameOf(reference)) != null)
+                    yield return new KeyValuePair<string, string>(attribute.Key, reference.Name ?? NameOf(reference));
             }
+        }
+
+        /// <summary>A copy of a stored value as the server returns it: a lookup carries the current
+        /// primary name of the record it points to.</summary>
+        internal object Output(object value)
+        {
+            var copy = CloneValue(value);
+            if (copy is EntityReference reference)
+                reference.Name = NameOf(reference) ?? reference.Name;
+            return copy;
+        }
+
+        private string NameOf(EntityReference reference)
+        {
+            Entity target;
+            if (!Data.Rows(reference.LogicalName).TryGetValue(reference.Id, out target)) return null;
+            string name = (string)Data.Hint(reference.LogicalName)?["primaryname"]
+                ?? new[] { "name", "fullname", "subject", "title" }.FirstOrDefault(target.Contains);
+            return name == null ? null : target.GetAttributeValue<object>(name) as string;
         }
 
         internal static Entity Clone(Entity entity)

@@ -352,7 +352,7 @@ namespace Microsoft.Xrm.Tooling.Connector
                     {
                         if (!link.Columns.AllColumns && !link.Columns.Columns.Contains(attribute.Key)) continue;
                         string key = alias + "." + attribute.Key;
-                        entity[key] = new AliasedValue(link.LinkToEntityName, attribute.Key, InMemoryOrganizationService.CloneValue(attribute.Value));
+                        entity[key] = new AliasedValue(link.LinkToEntityName, attribute.Key, _store.Output(attribute.Value));
                         if (formatted.ContainsKey(attribute.Key)) entity.FormattedValues[key] = formatted[attribute.Key];
                     }
                 }
