@@ -32,11 +32,9 @@ namespace Microsoft.Xrm.Tooling.Connector
             { "like", ConditionOperator.Like }, { "not-like", ConditionOperator.NotLike },
             { "in", ConditionOperator.In }, { "not-in", ConditionOperator.NotIn },
             { "null", ConditionOperator.Null }, { "not-null", ConditionOperator.NotNull },
-            { "between", ConditionOperator.Between }, { "not-between", ConditionOperator.NotBetween },
             { "begins-with", ConditionOperator.BeginsWith }, { "not-begin-with", ConditionOperator.DoesNotBeginWith },
             { "ends-with", ConditionOperator.EndsWith }, { "not-end-with", ConditionOperator.DoesNotEndWith },
             { "eq-userid", ConditionOperator.EqualUserId }, { "ne-userid", ConditionOperator.NotEqualUserId },
-            { "eq-businessid", ConditionOperator.EqualBusinessId }, { "ne-businessid", ConditionOperator.NotEqualBusinessId },
             { "on", ConditionOperator.On }, { "on-or-before", ConditionOperator.OnOrBefore }, { "on-or-after", ConditionOperator.OnOrAfter },
         };
 

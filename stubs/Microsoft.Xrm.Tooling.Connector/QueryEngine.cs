@@ -163,8 +163,6 @@ namespace Microsoft.Xrm.Tooling.Connector
                 case ConditionOperator.GreaterEqual: return Compare(value, values[0]) >= 0;
                 case ConditionOperator.LessThan: return Compare(value, values[0]) < 0;
                 case ConditionOperator.LessEqual: return Compare(value, values[0]) <= 0;
-                case ConditionOperator.Between: return Compare(value, values[0]) >= 0 && Compare(value, values[1]) <= 0;
-                case ConditionOperator.NotBetween: return value != null && !(Compare(value, values[0]) >= 0 && Compare(value, values[1]) <= 0);
                 case ConditionOperator.Like: return value != null && Like(value, (string)values[0]);
                 case ConditionOperator.NotLike: return value != null && !Like(value, (string)values[0]);
                 case ConditionOperator.BeginsWith: return value != null && Like(value, values[0] + "%");
@@ -173,8 +171,6 @@ namespace Microsoft.Xrm.Tooling.Connector
                 case ConditionOperator.DoesNotEndWith: return value != null && !Like(value, "%" + values[0]);
                 case ConditionOperator.EqualUserId: return Compare(value, _store.UserId) == 0;
                 case ConditionOperator.NotEqualUserId: return value != null && Compare(value, _store.UserId) != 0;
-                case ConditionOperator.EqualBusinessId: return Compare(value, BusinessUnitId) == 0;
-                case ConditionOperator.NotEqualBusinessId: return value != null && Compare(value, BusinessUnitId) != 0;
                 case ConditionOperator.On: return value is DateTime onDay && onDay.Date == ToDate(values[0]).Date;
                 case ConditionOperator.OnOrBefore: return value is DateTime before && before.Date <= ToDate(values[0]).Date;
                 case ConditionOperator.OnOrAfter: return value is DateTime after && after.Date >= ToDate(values[0]).Date;
@@ -185,13 +181,7 @@ namespace Microsoft.Xrm.Tooling.Connector
         private static readonly ConditionOperator[] NoValue =
         {
             ConditionOperator.Null, ConditionOperator.NotNull, ConditionOperator.EqualUserId, ConditionOperator.NotEqualUserId,
-            ConditionOperator.EqualBusinessId, ConditionOperator.NotEqualBusinessId,
         };
-
-        private Guid BusinessUnitId
-        {
-            get { return _store.Find("systemuser", _store.UserId).GetAttributeValue<EntityReference>("businessunitid")?.Id ?? Guid.Empty; }
-        }
 
         private static DateTime ToDate(object value)
         {
