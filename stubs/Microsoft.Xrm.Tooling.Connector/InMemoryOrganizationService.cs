@@ -6,9 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;
-using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Query;
 
 namespace Microsoft.Xrm.Tooling.Connector
@@ -96,6 +94,7 @@ namespace Microsoft.Xrm.Tooling.Connector
 
         private Guid EnsureUser(string userName)
         {
+            int rows = Data.Tables.Values.Sum(t => t.Count);
             var user = Data.Rows("systemuser").Values.FirstOrDefault(u => string.Equals(u.GetAttributeValue<string>("domainname"), userName, StringComparison.OrdinalIgnoreCase));
             if (user == null)
             {
@@ -106,7 +105,8 @@ namespace Microsoft.Xrm.Tooling.Connector
                 user["isdisabled"] = false;
                 Insert(user);
             }
-            Data.Save();
+            if (rows != Data.Tables.Values.Sum(t => t.Count) || !System.IO.File.Exists(Data.Path))
+                Data.Save();
             return user.Id;
         }
 
