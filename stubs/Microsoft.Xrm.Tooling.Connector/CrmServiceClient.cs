@@ -8,7 +8,9 @@ using System;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.ServiceModel.Description;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
@@ -158,13 +160,13 @@ namespace Microsoft.Xrm.Tooling.Connector
 
         public Guid Create(Entity entity) { return Store.Create(entity); }
 
-        public Entity Retrieve(string entityName, Guid id, ColumnSet columnSet) { return Store.Retrieve(entityName, id, columnSet); }
+        public Entity Retrieve(string entityName, Guid id, ColumnSet columnSet) { return ProxyTypes.Typed(Store.Retrieve(entityName, id, columnSet)); }
 
         public void Update(Entity entity) { Store.Update(entity); }
 
         public void Delete(string entityName, Guid id) { Store.Delete(entityName, id); }
 
-        public OrganizationResponse Execute(OrganizationRequest request) { return Store.Execute(request); }
+        public OrganizationResponse Execute(OrganizationRequest request) { return ProxyTypes.Typed(Store.Execute(request)); }
 
         public void Associate(string entityName, Guid entityId, Relationship relationship, EntityReferenceCollection relatedEntities)
         {
@@ -176,7 +178,7 @@ namespace Microsoft.Xrm.Tooling.Connector
             Store.Disassociate(entityName, entityId, relationship, relatedEntities);
         }
 
-        public EntityCollection RetrieveMultiple(QueryBase query) { return Store.RetrieveMultiple(query); }
+        public EntityCollection RetrieveMultiple(QueryBase query) { return ProxyTypes.Typed(Store.RetrieveMultiple(query)); }
 
         #endregion
 
@@ -202,13 +204,13 @@ namespace Microsoft.Xrm.Tooling.Connector
 
         protected override Guid CreateCore(Entity entity) { return Store.Create(entity); }
 
-        protected override Entity RetrieveCore(string entityName, Guid id, ColumnSet columnSet) { return Store.Retrieve(entityName, id, columnSet); }
+        protected override Entity RetrieveCore(string entityName, Guid id, ColumnSet columnSet) { return ProxyTypes.Typed(Store.Retrieve(entityName, id, columnSet)); }
 
         protected override void UpdateCore(Entity entity) { Store.Update(entity); }
 
         protected override void DeleteCore(string entityName, Guid id) { Store.Delete(entityName, id); }
 
-        protected override OrganizationResponse ExecuteCore(OrganizationRequest request) { return Store.Execute(request); }
+        protected override OrganizationResponse ExecuteCore(OrganizationRequest request) { return ProxyTypes.Typed(Store.Execute(request)); }
 
         protected override void AssociateCore(string entityName, Guid entityId, Relationship relationship, EntityReferenceCollection relatedEntities)
         {
@@ -220,7 +222,52 @@ namespace Microsoft.Xrm.Tooling.Connector
             Store.Disassociate(entityName, entityId, relationship, relatedEntities);
         }
 
-        protected override EntityCollection RetrieveMultipleCore(QueryBase query) { return Store.RetrieveMultiple(query); }
+        protected override EntityCollection RetrieveMultipleCore(QueryBase query) { return ProxyTypes.Typed(Store.RetrieveMultiple(query)); }
+    }
+
+    /// <summary>Records come back as early-bound classes when a loaded assembly marked
+    /// [assembly: ProxyTypesAssembly] holds a class for their logical name, else as Entity.</summary>
+    internal static class ProxyTypes
+    {
+        private static readonly MethodInfo ToEntity = typeof(Entity).GetMethod("ToEntity");
+
+        public static Entity Typed(Entity entity)
+        {
+            if (entity == null || entity.GetType() != typeof(Entity)) return entity;
+            var type = TypeFor(entity.LogicalName);
+            return type == null ? entity : (Entity)ToEntity.MakeGenericMethod(type).Invoke(entity, null);
+        }
+
+        public static EntityCollection Typed(EntityCollection collection)
+        {
+            for (int i = 0; collection != null && i < collection.Entities.Count; i++)
+                collection.Entities[i] = Typed(collection.Entities[i]);
+            return collection;
+        }
+
+        public static OrganizationResponse Typed(OrganizationResponse response)
+        {
+            foreach (var key in response.Results.Keys.ToList())
+            {
+                if (response.Results[key] is Entity entity) response.Results[key] = Typed(entity);
+                else if (response.Results[key] is EntityCollection collection) Typed(collection);
+            }
+            return response;
+        }
+
+        private static Type TypeFor(string logicalName)
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.IsDefined(typeof(ProxyTypesAssemblyAttribute), false)))
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
+                var found = types.FirstOrDefault(t => typeof(Entity).IsAssignableFrom(t) && !t.IsAbstract
+                    && t.GetCustomAttribute<EntityLogicalNameAttribute>()?.LogicalName == logicalName);
+                if (found != null) return found;
+            }
+            return null;
+        }
     }
 
     /// <summary>Trace settings of the tooling client: the level and listeners its connection messages go to.</summary>
