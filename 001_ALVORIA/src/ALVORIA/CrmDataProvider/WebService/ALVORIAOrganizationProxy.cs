@@ -500,6 +500,18 @@ namespace ALVORIA.CrmDataProvider.WebService
             }, 5);
         }
 
+        public OrganizationResponse Execute(OrganizationRequest request)
+        {
+            if (isWebClient)
+            {
+                return this.GetWebServiceClient().Execute(request);
+            }
+            return CrmService2011Handler.HandleTransientError(() =>
+            {
+                return this.isSoapServiceClient.Execute(request);
+            }, 5);
+        }
+
         public void Update(Entity entity)
         {
             if (isWebClient)

@@ -12,7 +12,6 @@ using System.ServiceModel;
 using System.Net;
 using System.IdentityModel.Tokens;
 using Microsoft.IdentityModel.Protocols.WSTrust;
-using Microsoft.SharePoint.Client;
 using System.Net.Http;
 using System.Net.Security;
 using System.Security;
@@ -21,7 +20,6 @@ using ALVORIA.CrmDataProvider.Exceptions;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.Interfaces;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.CrmDataProvider.Infrastructure.RelevantCodes.ExtentionMethods;
 
 namespace ALVORIA.CrmDataProvider.WebService
 {

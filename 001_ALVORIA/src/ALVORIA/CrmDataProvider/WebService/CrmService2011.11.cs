@@ -7,18 +7,10 @@ using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Metadata;
 using Microsoft.Xrm.Sdk.Query;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
-using ALVORIA.CrmDataProvider.Enums;
 using ALVORIA.CrmDataProvider.Exceptions;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.CrmDataProvider.LocaleHelper;
-using ALVORIA.CrmDataProvider.OAuth;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.Properties;
-using ALVORIA.CrmDataProvider.Services;
-using ALVORIA.CrmDataProvider.WebService.UnsupportedExchange2010.Exchange3;
-using ALVORIA.CrmDataProvider.WebService.UnsupportedExchange2010.lStorage;
-using ALVORIA.CrmDataProvider.WebService.UnsupportedExchange2010.MessageCommon;
 using SharepointRESTAPI;
 using System;
 using System.Collections;
@@ -200,12 +192,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                             // endpoint-specific flow.
                             if (code == "FederatedSecurityTokenServiceSecurityFault" && AdvancedExceptionHandling)
                             {
-                                // A registered kcw callback takes precedence over the built-in
+                                // A registered OnInstanceAuthenticationFailure callback takes precedence over the built-in
                                 // credentials form. If the callback returns null, the fault is
                                 // rethrown and the form is not tried.
-                                if (kcw != null)
+                                if (OnInstanceAuthenticationFailure != null)
                                 {
-                                    CredentialsContainer loginDetails = kcw.Invoke(creds, initParams);
+                                    CredentialsContainer loginDetails = OnInstanceAuthenticationFailure.Invoke(creds, initParams);
                                     if (loginDetails != null)
                                     {
                                         initParams.UserName = loginDetails.UserName;
@@ -322,9 +314,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 _debugger.Information("Fault subcode: " + code);
                             if (code == "FederatedSecurityTokenServiceSecurityFault" && AdvancedExceptionHandling)
                             {
-                                if (kcw != null)
+                                if (OnInstanceAuthenticationFailure != null)
                                 {
-                                    CredentialsContainer loginDetails = kcw.Invoke(creds, initParams);
+                                    CredentialsContainer loginDetails = OnInstanceAuthenticationFailure.Invoke(creds, initParams);
                                     if (loginDetails != null)
                                     {
                                         initParams.UserName = loginDetails.UserName;
@@ -407,26 +399,26 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // CreateManagement failed with ShowErrorDialog set, the endpoint type
                     // defaulted to ActiveDirectory above and this is the branch that runs.
                     DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(serviceManagement2, initParams.LoginCredentials);
-                    keg = 0;
+                    _requestCounter = 0;
                     return discoverProxy;
                 }
                 catch
                 {
-                    // keg allows exactly one retry of the Active Directory path: the first failure
+                    // _requestCounter allows exactly one retry of the Active Directory path: the first failure
                     // sets it to 1 and calls this method again, and a second failure resets it to
                     // 0 and throws. Both the success path and the final failure reset it, so the
                     // next call starts from zero.
-                    if (keg < 1)
+                    if (_requestCounter < 1)
                     {
-                        keg++;
+                        _requestCounter++;
                         if (Debugger.DebuggingIsActive && _debugger != null)
-                            _debugger.Information("AD authfailure - apply user default credentials - count: " + keg);
+                            _debugger.Information("AD authfailure - apply user default credentials - count: " + _requestCounter);
                         // The retry passes the caller's out parameter rather than the local
                         // serviceManagement2. This overwrites what was assigned earlier in this
                         // call.
                         return GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement);
                     }
-                    keg = 0;
+                    _requestCounter = 0;
                     throw new Exception("Active Directory authentication failed");
                 }
             }
@@ -463,7 +455,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// </summary>
         private OrganizationResponse ExecuteRequest(OrganizationRequest request)
         {
-            IPTMOrganizationProxy orgProxy = GetProxyIfNull();
+            IPTMOrganizationProxy orgProxy = CreateProxyInstance();
             OrganizationRequest localRequest = request;
             OrganizationResponse response = orgProxy.Execute(localRequest);
             return response;

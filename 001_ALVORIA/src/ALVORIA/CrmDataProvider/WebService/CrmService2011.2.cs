@@ -7,7 +7,6 @@ using Microsoft.Xrm.Sdk.Query;
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices.AccountManagement;
-using System.Extensions;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -24,7 +23,7 @@ using Microsoft.Xrm.Tooling.Connector;
 
 namespace ALVORIA.CrmDataProvider.WebService
 {
-    using ADAL = ALVORIA.IdentityModel.Clients.ActiveDirectory;
+    using ADAL = Microsoft.IdentityModel.Clients.ActiveDirectory;
 
     public partial class CrmService2011 : ICrmCommunication
     {
@@ -47,14 +46,14 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // The session cache is keyed per organisation name, so two organisations in one
                 // session each keep their own user; outside ASP.NET (no HttpContext or no Session)
                 // this lookup is skipped and CRM is always queried.
-                if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null && System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + kdq.OrganisationName] != null)
+                if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null && System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + _initParams.OrganisationName] != null)
                 {
-                    ALVORIAWhoAmIResponse responseFromCache = (ALVORIAWhoAmIResponse)System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + kdq.OrganisationName];
+                    ALVORIAWhoAmIResponse responseFromCache = (ALVORIAWhoAmIResponse)System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + _initParams.OrganisationName];
 
                     // A cached entry is reused only when it belongs to the current caller; an
                     // entry for another user falls through to a fresh Retrieve and is overwritten
                     // below.
-                    if (responseFromCache.UserId == keh().CallerId)
+                    if (responseFromCache.UserId == CreateProxyInstance().CallerId)
                     {
                         Guid cachedUserID = responseFromCache.UserId;
 
@@ -64,7 +63,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         if (responseFromCache.UserId == System.Guid.Empty) // Session has expired - user should not be defined at this point or never be Guid.emty
                         {
                             if (Debugger.DebuggingIsActive && debug != null) debug.Information("EmptyGuid in cached object - requesting new instance from CRM");
-                            System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + kdq.OrganisationName] = null;
+                            System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + _initParams.OrganisationName] = null;
                         }
                         else return responseFromCache;
                     }
@@ -73,23 +72,23 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // Reads the caller's systemuser record with all columns; the cast below expects
                 // "businessunitid" as an EntityReference and "organizationid" as a Guid, and an
                 // absent attribute throws KeyNotFoundException.
-                Entity entity = Retrieve("systemuser", this.keh().CallerId, new ColumnSet(true));
+                Entity entity = Retrieve("systemuser", this.CreateProxyInstance().CallerId, new ColumnSet(true));
 
-                // The result is also kept in kdn, so InnerCrmUser can reuse it when no session is
+                // The result is also kept in _whoAmIResponse, so InnerCrmUser can reuse it when no session is
                 // available.
-                kdn = new ALVORIAWhoAmIResponse(((EntityReference)entity.Attributes["businessunitid"]).Id,
-                    (Guid)entity.Attributes["organizationid"], this.keh().CallerId);
+                _whoAmIResponse = new ALVORIAWhoAmIResponse(((EntityReference)entity.Attributes["businessunitid"]).Id,
+                    (Guid)entity.Attributes["organizationid"], this.CreateProxyInstance().CallerId);
 
                 // store in session if set
                 if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null)
                 {
-                    if (Debugger.DebuggingIsActive && debug != null) debug.Information("Stored cached ALVORIAWhoAmIResponse_" + kdn.UserId.ToString());
+                    if (Debugger.DebuggingIsActive && debug != null) debug.Information("Stored cached ALVORIAWhoAmIResponse_" + _whoAmIResponse.UserId.ToString());
                     // The session entry is replaced even when one exists, so the cache always
                     // holds the latest response for this organisation.
-                    System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + kdq.OrganisationName] = kdn;
+                    System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + _initParams.OrganisationName] = _whoAmIResponse;
                 }
 
-                response = kdn;
+                response = _whoAmIResponse;
             }
             finally
             {
@@ -111,14 +110,14 @@ namespace ALVORIA.CrmDataProvider.WebService
             {
                 // Order matters: the IFD check runs first, so an IFD connection never reaches the
                 // Azure or default branch even if IsAzureConnected is also set.
-                if (kdq.IsIFDConnected) return okn();
+                if (_initParams.IsIFDConnected) return WhoAmIResponse();
 
                 // Azure connections use the Retrieve-based lookup (CrmUserOnPrem), which checks
                 // the cached user against CallerId.
-                if (kdq.IsAzureConnected) return CrmUserOnPrem();
+                if (_initParams.IsAzureConnected) return CrmUserOnPrem();
 
-                // All other deployments use InnerCrmUser, which takes a response from kek() via
-                // kdn.
+                // All other deployments use InnerCrmUser, which takes a response from GetUserIdThreadSafe() via
+                // _whoAmIResponse.
                 return InnerCrmUser();
             }
         }
@@ -138,49 +137,49 @@ namespace ALVORIA.CrmDataProvider.WebService
             try
             {
                 // check session first
-                if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null && System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + kdq.OrganisationName] != null)
+                if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null && System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + _initParams.OrganisationName] != null)
                 {
-                    ALVORIAWhoAmIResponse responseFromCache = (ALVORIAWhoAmIResponse)System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + kdq.OrganisationName];
+                    ALVORIAWhoAmIResponse responseFromCache = (ALVORIAWhoAmIResponse)System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + _initParams.OrganisationName];
 
                     if (Debugger.DebuggingIsActive && debug != null) debug.Information("Response stored in Session: " + responseFromCache.UserId.ToString());
 
                     if (responseFromCache.UserId == System.Guid.Empty) // Session has expired - user should not be defined at this point or never be Guid.emty
                     {
                         if (Debugger.DebuggingIsActive && debug != null) debug.Information("EmptyGuid in cached object - requesting new instance from CRM");
-                        System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + kdq.OrganisationName] = null;
+                        System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + _initParams.OrganisationName] = null;
                     }
                     else return responseFromCache;
                 }
 
                 if (Debugger.DebuggingIsActive && debug != null) debug.Information("No valid response stored in Session");
 
-                // Without a session, a response already held in kdn is returned as is; with a
-                // session, kek() is called again so the session gets a fresh entry.
-                if (kdn != null)
+                // Without a session, a response already held in _whoAmIResponse is returned as is; with a
+                // session, GetUserIdThreadSafe() is called again so the session gets a fresh entry.
+                if (_whoAmIResponse != null)
                 {
-                    if (Debugger.DebuggingIsActive && debug != null) debug.Information("Cached response for user " + kdn.UserId);
+                    if (Debugger.DebuggingIsActive && debug != null) debug.Information("Cached response for user " + _whoAmIResponse.UserId);
 
                     if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null)
                     {
                         if (Debugger.DebuggingIsActive && debug != null) debug.Information("Session available - requesting new response");
                     }
-                    else return kdn;
+                    else return _whoAmIResponse;
                 }
 
-                // kek() is expected to set kdn; the store below and the return value both read kdn
+                // GetUserIdThreadSafe() is expected to set _whoAmIResponse; the store below and the return value both read _whoAmIResponse
                 // afterwards.
-                kek();
+                GetUserIdThreadSafe();
 
                 // store in session if set
                 if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null)
                 {
-                    // If kek() leaves kdn null, this reads kdn.UserId and throws when debugging is
+                    // If GetUserIdThreadSafe() leaves _whoAmIResponse null, this reads _whoAmIResponse.UserId and throws when debugging is
                     // on.
-                    if (Debugger.DebuggingIsActive && debug != null) debug.Information("Stored ALVORIAWhoAmIResponse_" + kdn.UserId.ToString());
-                    System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + kdq.OrganisationName] = kdn;
+                    if (Debugger.DebuggingIsActive && debug != null) debug.Information("Stored ALVORIAWhoAmIResponse_" + _whoAmIResponse.UserId.ToString());
+                    System.Web.HttpContext.Current.Session["ALVORIAWhoAmIResponse_" + _initParams.OrganisationName] = _whoAmIResponse;
                 }
 
-                response = kdn;
+                response = _whoAmIResponse;
             }
             finally
             {
@@ -195,7 +194,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         public string GetError()
         {
-            return this.kdp;
+            return this._errorMessage;
         }
 
         public bool IsError()
@@ -210,9 +209,9 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         public ALVORIAWhoAmIResponse GetCurrentCrmUser(bool forceRead)
         {
-            // forceRead calls okt() before the property read so the user is resolved again instead
+            // forceRead calls GetUserIdThreadSafe() before the property read so the user is resolved again instead
             // of coming from the per-instance value.
-            if (forceRead) this.okt();
+            if (forceRead) this.GetUserIdThreadSafe();
 
             return this.CrmUser;
         }
@@ -255,9 +254,9 @@ namespace ALVORIA.CrmDataProvider.WebService
         [MethodName("CreateDiscoveryService")]
         internal DiscoveryServiceProxy CreateDiscoveryServiceProxy(string serverUri, InitParameters initParams, out IServiceManagement<IDiscoveryService> myDiscoveryServiceManagement)
         {
-            // Holding kcz serialises discovery setup, since the proxy and certificate settings
+            // Holding CreationBlocker serialises discovery setup, since the proxy and certificate settings
             // changed below are process-wide ServicePointManager and WebRequest state.
-            lock (kcz)
+            lock (CreationBlocker)
             {
                 myDiscoveryServiceManagement = null;
 
@@ -297,9 +296,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         }
                         else
                         {
-                            // Without UseWebProxy, the stored proxy kda is put back, so a custom
+                            // Without UseWebProxy, the stored proxy Proxy is put back, so a custom
                             // proxy from an earlier call does not stay in effect.
-                            WebRequest.DefaultWebProxy = kda;
+                            WebRequest.DefaultWebProxy = Proxy;
                         }
                     }
 
@@ -358,7 +357,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         [MethodName("ConnectToDiscovery")]
         protected DiscoveryServiceProxy ConnectToDiscovery(string discoveryServiceUrl)
         {
-            InitParameters InitParams = kdq;
+            InitParameters InitParams = _initParams;
             IDebugger debug = null;
 
             if (Debugger.DebuggingIsActive) debug = Debugger.UserDebugger.StartMemberDebugging("ConnectToDiscovery");
@@ -470,10 +469,10 @@ namespace ALVORIA.CrmDataProvider.WebService
         public List<OrganizationDetail> CrmOrganisations(InitParameters inInitParams)
         {
             // The incoming parameters are adopted only when none are set yet; later calls keep the
-            // first kdq, and the URI below is built from kdq, not inInitParams.
-            if (this.kdq == null)
+            // first _initParams, and the URI below is built from _initParams, not inInitParams.
+            if (this._initParams == null)
             {
-                this.kdq = inInitParams;
+                this._initParams = inInitParams;
             }
 
             IDebugger debug = null;
@@ -494,16 +493,16 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }).ToList();
             }
 
-            // A non-null result from oko() is returned before any tooling or discovery connection
+            // A non-null result from Server2ServerConnection() is returned before any tooling or discovery connection
             // is attempted.
-            if (oko() != null)
+            if (Server2ServerConnection() != null)
             {
-                return oko().Organizations;
+                return Server2ServerConnection().Organizations;
             }
 
             CrmServiceClient olClient;
 
-            olClient = okv(inInitParams);
+            olClient = SetHybridToolingProxy(inInitParams);
 
             if (olClient != null)
             {
@@ -585,15 +584,15 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (Debugger.DebuggingIsActive && debug != null) debug.Information("Build discovery URI");
 
                 string serverUri = string.Empty;
-                if (kdq.IsMSO365)
+                if (_initParams.IsMSO365)
                 {
                     serverUri = "https://";
                     serverUri += string.Format("{0}/XRMServices/2011/Discovery.svc",
-                        kdq.CrmDiscoveryName.Substring(kdq.CrmDiscoveryName.IndexOf(@"//") + 1));
+                        _initParams.CrmDiscoveryName.Substring(_initParams.CrmDiscoveryName.IndexOf(@"//") + 1));
                 }
                 else
                 {
-                    if (kdq.HttpsDiscovery == true)
+                    if (_initParams.HttpsDiscovery == true)
                     {
                         serverUri = "https://";
                     }
@@ -604,13 +603,13 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     // When the name matches the Like pattern, the scheme prefix chosen above is
                     // dropped and the name is used as given.
-                    if (kdq.CrmDiscoveryName.Like("*"))
+                    if (_initParams.CrmDiscoveryName.Like("*"))
                     {
-                        serverUri = string.Format("{0}/XRMServices/2011/Discovery.svc", kdq.CrmDiscoveryName);
+                        serverUri = string.Format("{0}/XRMServices/2011/Discovery.svc", _initParams.CrmDiscoveryName);
                     }
                     else
                     {
-                        serverUri += String.Format("{0}/XRMServices/2011/Discovery.svc", kdq.CrmDiscoveryName);
+                        serverUri += String.Format("{0}/XRMServices/2011/Discovery.svc", _initParams.CrmDiscoveryName);
                     }
                 }
 
@@ -618,7 +617,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                 try
                 {
-                    kdk = ConnectToDiscovery(serverUri);
+                    _discoveryProxy = ConnectToDiscovery(serverUri);
                 }
                 catch (System.Data.SqlClient.SqlException)
                 {
@@ -627,7 +626,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     if (Debugger.DebuggingIsActive && debug != null) debug.Information("Pausing for 2 minutes, then retry");
 
                     System.Threading.Thread.Sleep(120000);
-                    kdk = ConnectToDiscovery(serverUri);
+                    _discoveryProxy = ConnectToDiscovery(serverUri);
 
                     if (Debugger.DebuggingIsActive && debug != null) debug.Information("Retry successful");
                 }
@@ -636,7 +635,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                 // If ConnectToDiscovery returned null, the discovery call here throws and is
                 // handled by the catch below.
-                orgdetails = new System.Collections.Generic.List<OrganizationDetail>(keh((IDiscoveryService)kdk));
+                orgdetails = new System.Collections.Generic.List<OrganizationDetail>(DiscoverOrganizations((IDiscoveryService)_discoveryProxy));
 
                 if (Debugger.DebuggingIsActive && debug != null)
                 {
@@ -684,7 +683,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     CredentialsContainer inPassword = null;
 
                     // Credential recovery only runs for a message-security failure with
-                    // AdvancedExceptionHandling on; kcw is asked first, kcx only when kcw is
+                    // AdvancedExceptionHandling on; OnInstanceAuthenticationFailure is asked first, OnAuthenticationFailure only when OnInstanceAuthenticationFailure is
                     // unset.
                     if (errorCode == "MessageSecurityVerificationFailed" && AdvancedExceptionHandling == true)
                     {
@@ -692,11 +691,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                         // CredentialChange action for Crm service and technical user classes to support various
                         // deployments
 
-                        if (kcw != null)
-                            inPassword = kcw(null, inInitParams);
-                        else if (kcx != null)
+                        if (OnInstanceAuthenticationFailure != null)
+                            inPassword = OnInstanceAuthenticationFailure(null, inInitParams);
+                        else if (OnAuthenticationFailure != null)
                         {
-                            inPassword = kcx(null, inInitParams);
+                            inPassword = OnAuthenticationFailure(null, inInitParams);
                         }
 
                         if (inPassword != null)

@@ -123,7 +123,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         /// <summary>
         /// Signs in to the discovery and organization endpoints with the IFD credentials stored in
-        /// the registry, builds the organization proxy in kdd, then sets CallerId to
+        /// the registry, builds the organization proxy in _proxyStandard, then sets CallerId to
         /// CrmUser.UserId. Any failure is swallowed unless Debugger.ThrowOnException is set, which
         /// can leave the instance without a connection.
         /// </summary>
@@ -137,15 +137,15 @@ namespace ALVORIA.CrmDataProvider.WebService
                     debugger.Information("public void   ConnectCrmServerToServer\t");
                 // The IFD flag is set before any step that can fail, so it stays true even when
                 // the connection is never made.
-                kdq.IsIFDConnected = true;
-                Uri discoveryUri = new Uri(kdq.CrmDiscoveryName.TrimEnd(new[] { '/' }) +
+                _initParams.IsIFDConnected = true;
+                Uri discoveryUri = new Uri(_initParams.CrmDiscoveryName.TrimEnd(new[] { '/' }) +
                     "/web?SDKClientVersion=7.0.1.0071");
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.Information("public void   \t \t  Get the discovery webservice for a specific Org");
                 var DiscoWeSe = string.Empty;
                 try
                 {
-                    // A URL stored in the session overrides kdq.DiscoveryWebServiceUrl. Errors
+                    // A URL stored in the session overrides _initParams.DiscoveryWebServiceUrl. Errors
                     // reading the session, such as HttpContext.Current being null outside a
                     // request, are ignored and the configured URL is kept.
                     if (HttpContext.Current.Session[CrmConst.CrmWebServicesUrl] != null)
@@ -164,17 +164,17 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // without it gets trailing slashes trimmed and then the suffix added.
                     if (DiscoWeSe.ToLower().EndsWith("/web?SDKClientVersion=7.0.1.0071".ToLower()))
                     {
-                        kdq.DiscoveryWebServiceUrl = DiscoWeSe;
+                        _initParams.DiscoveryWebServiceUrl = DiscoWeSe;
                     }
                     else
                     {
-                        kdq.DiscoveryWebServiceUrl =DiscoWeSe.TrimEnd(new[] {'/'})+"/web?SDKClientVersion=7.0.1.0071";
+                        _initParams.DiscoveryWebServiceUrl =DiscoWeSe.TrimEnd(new[] {'/'})+"/web?SDKClientVersion=7.0.1.0071";
                     }
                 }
 
                 // Despite its name, this URI is later used to create the organization service
                 // management, not the discovery service management.
-                Uri uri = new Uri(kdq.DiscoveryWebServiceUrl);
+                Uri uri = new Uri(_initParams.DiscoveryWebServiceUrl);
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.Information("public void\t \t \t \t \t \t \t \t        Constructed Uri " +
                         uri.ToString());
@@ -211,8 +211,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // Descrypt
                 iFDPassWord = DPController.Encrypter.Encrypt(iFDPassWord);
                 credentials.UserName.Password = iFDPassWord;
-                kdq.IFDPassWord = iFDPassWord;
-                kdq.IFDUserName = iFDUserName;
+                _initParams.IFDPassWord = iFDPassWord;
+                _initParams.IFDUserName = iFDUserName;
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.Information("public void public   \t ConnectCRMServerToServer\t server_uri=" +
                         discoveryUri.ToString());
@@ -224,7 +224,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     if (Debugger.DebuggingIsActive && debugger != null)
                         debugger.Information("public void  ConnectCRMSERVERTOSERVER\t \t \t Discovery service management object");
                     IServiceManagement<IDiscoveryService> discoServiceManagement = null;
-                    this.kdk = GetDiscoveryProxy(discoveryUri.ToString(), kdq, out discoServiceManagement, false);
+                    this._discoveryProxy = GetDiscoveryProxy(discoveryUri.ToString(), _initParams, out discoServiceManagement, false);
                     this.discoServiceManagement = discoServiceManagement;
 
                     if (Debugger.DebuggingIsActive && debugger != null)
@@ -234,11 +234,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // With a federated server name set, the token applies to the discovery STS
                     // identifier, and the home realm points at that server's integrated-Windows
                     // trust endpoint.
-                    if (!String.IsNullOrWhiteSpace(kdq.UAGADFSUrl))
+                    if (!String.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
                     {
                         AuthCredentials = new AuthenticationCredentials();
                         AuthCredentials.AppliesTo = new Uri(discoServiceManagement.PolicyConfiguration.SecureTokenServiceIdentifier);
-                        AuthCredentials.HomeRealm = new Uri("https://" + kdq.UAGADFSUrl + "/adfs/services/trust/13/integratedwindowsauth");
+                        AuthCredentials.HomeRealm = new Uri("https://" + _initParams.UAGADFSUrl + "/adfs/services/trust/13/integratedwindowsauth");
                     }
 
                     AuthCredentials.ClientCredentials = credentials;
@@ -258,7 +258,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             debugger.Error("public void  ConnectCRMServerToServer \t Execute Rest Exception", e1);
                     }
 
-                    if (!String.IsNullOrWhiteSpace(kdq.UAGADFSUrl))
+                    if (!String.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
                     {
                         // Federated sign-in has two steps: the token from the federated server is
                         // exchanged for a discovery token. The result is stored only in
@@ -287,24 +287,24 @@ namespace ALVORIA.CrmDataProvider.WebService
                     ServiceConfigurationFactory.CreateManagement<IOrganizationService>(uri);
                 try
                 {
-                    kdi = orgServiceManagement;
-                    // Active Directory endpoints skip this whole block. kdd then stays as it was
+                    _orgServiceManagement = orgServiceManagement;
+                    // Active Directory endpoints skip this whole block. _proxyStandard then stays as it was
                     // and, if null, is built from the discovery token further down.
-                    if (kdq.EndpointType != AuthenticationProviderType.ActiveDirectory)
+                    if (_initParams.EndpointType != AuthenticationProviderType.ActiveDirectory)
                     {
                         if (Debugger.DebuggingIsActive && debugger != null)
                             debugger.Information("public void  \t \t \t \t Non-ADFS Auth for EnpointType " +
-                            kdq.EndpointType.ToString());
+                            _initParams.EndpointType.ToString());
                         AuthCredentials = new AuthenticationCredentials();
-                        if (!String.IsNullOrWhiteSpace(kdq.UAGADFSUrl))
+                        if (!String.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
                         {
                             if (Debugger.DebuggingIsActive && debugger != null)
-                                debugger.Information("public void  \t \t \t \t AuthCredentials.UAGADFSUrl=" + kdq.UAGADFSUrl);
+                                debugger.Information("public void  \t \t \t \t AuthCredentials.UAGADFSUrl=" + _initParams.UAGADFSUrl);
                             AuthCredentials = new AuthenticationCredentials();
                             // Same federated pattern as for discovery, but the token applies to
                             // the organization endpoint's STS identifier.
-                            AuthCredentials.AppliesTo = new Uri(kdi.PolicyConfiguration.SecureTokenServiceIdentifier);
-                            AuthCredentials.HomeRealm = new Uri("https://" + kdq.UAGADFSUrl + "/adfs/services/trust/13/integratedwindowsauth");
+                            AuthCredentials.AppliesTo = new Uri(_orgServiceManagement.PolicyConfiguration.SecureTokenServiceIdentifier);
+                            AuthCredentials.HomeRealm = new Uri("https://" + _initParams.UAGADFSUrl + "/adfs/services/trust/13/integratedwindowsauth");
                             if (Debugger.DebuggingIsActive && debugger != null)
                             {
                                 debugger.Information("public void  \t \t AuthCredentials.AppliesTo=" + AuthCredentials.AppliesTo);
@@ -315,49 +315,49 @@ namespace ALVORIA.CrmDataProvider.WebService
                             debugger.Information("public void \t \t \t \t \t \t \t \t AUTHENTICATECLIENT");
                         // A user principal name takes priority over username and password.
                         // Otherwise the IFD credentials are used, falling back to
-                        // kdq.LoginCredentials when no IFD user name is stored.
-                        if (!String.IsNullOrWhiteSpace(kdq.UserPrincipalName))
+                        // _initParams.LoginCredentials when no IFD user name is stored.
+                        if (!String.IsNullOrWhiteSpace(_initParams.UserPrincipalName))
                         {
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information("public void \t \t \t \t \t \t \tm_AppConfig.UserPrincipalName=" +
-                                kdq.UserPrincipalName);
-                            AuthCredentials.UserPrincipalName = kdq.UserPrincipalName;
+                                _initParams.UserPrincipalName);
+                            AuthCredentials.UserPrincipalName = _initParams.UserPrincipalName;
                         }
                         else
                         {
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information("public void \t \t \t \t AuthCredentials.ClientCredentials");
-                            if (!String.IsNullOrEmpty(kdq.IFDUserName))
+                            if (!String.IsNullOrEmpty(_initParams.IFDUserName))
                             {
-                                AuthCredentials.ClientCredentials.UserName.UserName = kdq.IFDUserName;
-                                AuthCredentials.ClientCredentials.UserName.Password = kdq.IFDPassWord;
+                                AuthCredentials.ClientCredentials.UserName.UserName = _initParams.IFDUserName;
+                                AuthCredentials.ClientCredentials.UserName.Password = _initParams.IFDPassWord;
                             }
                             else
-                                AuthCredentials.ClientCredentials = kdq.LoginCredentials;
+                                AuthCredentials.ClientCredentials = _initParams.LoginCredentials;
                             // LiveId endpoints also need the device credentials, supplied as
                             // supporting credentials.
-                            if (kdq.EndpointType == AuthenticationProviderType.LiveId)
+                            if (_initParams.EndpointType == AuthenticationProviderType.LiveId)
                             {
                                 if (Debugger.DebuggingIsActive && debugger != null)
                                     debugger.Information("public void \t \t \t \t \t \t \t \t Federation.ClientCredentials");
                                 AuthCredentials.SupportingCredentials = new AuthenticationCredentials();
                                 AuthCredentials.SupportingCredentials.ClientCredentials =
-                                    kdq.DeviceCredentials;
+                                    _initParams.DeviceCredentials;
                             }
                         }
 
                         if (Debugger.DebuggingIsActive && debugger != null)
                             debugger.Information("public void \t \t \t \t \t \t \t \t|SEND REQUEST to SharePoint|");
-                        AuthenticationCredentials responseCredentials = kdi.Authenticate(AuthCredentials);
+                        AuthenticationCredentials responseCredentials = _orgServiceManagement.Authenticate(AuthCredentials);
 
-                        if (!string.IsNullOrWhiteSpace(kdq.UAGADFSUrl))
+                        if (!string.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
                         {
                             if(Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information("public void \t \t \t \t \t \t \t \t|AUTHCRED|");
                             // Exchanges the federated token for an organization token. The result
                             // replaces responseCredentials, so the check below keeps the exchanged
                             // token.
-                            var resServ = kdi.Authenticate(new AuthenticationCredentials()
+                            var resServ = _orgServiceManagement.Authenticate(new AuthenticationCredentials()
                             {
                                 SecurityTokenResponse = responseCredentials.SecurityTokenResponse
                             });
@@ -365,19 +365,19 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 debugger.Information("public void \t \t \t \t \t \t \t \t|AUTHCRED|");
                             SecurityTokenResponse securityTokenResponse = null;
                             securityTokenResponse = resServ.SecurityTokenResponse;
-                            kdj = securityTokenResponse;
+                            _securityTokenResponse = securityTokenResponse;
                             responseCredentials = resServ;
                         }
 
                         if (responseCredentials != null && responseCredentials.SecurityTokenResponse != null)
                         {
-                            kdj = responseCredentials.SecurityTokenResponse;
+                            _securityTokenResponse = responseCredentials.SecurityTokenResponse;
                         }
 
                         if (Debugger.DebuggingIsActive && debugger != null)
                             debugger.Information("public void \t \t \t \t \t \t \t \t*-----------------------*");
-                        kdd = GetOrganizationProxy(kdq, kdi,
-                            kdj);
+                        _proxyStandard = GetOrganizationProxy(_initParams, _orgServiceManagement,
+                            _securityTokenResponse);
                     }
                 }
                 catch (Exception getexc)
@@ -387,23 +387,23 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 // Fallback: the organization proxy is built from the discovery response token. It
                 // can be null if the discovery sign-in returned no token.
-                if (kdd == null)
+                if (_proxyStandard == null)
                 {
                     if(Debugger.DebuggingIsActive && debugger != null)
                         debugger.Information("public void \t\t Create OrganizationProxy Using configuration.ClientCredentials");
-                    kdd = new OrganizationServiceProxy(orgServiceManagement, responseToken);
+                    _proxyStandard = new OrganizationServiceProxy(orgServiceManagement, responseToken);
                 }
 
                 if (EnableProxyTypes)
                 {
-                    kdd.EnableProxyTypes();
+                    _proxyStandard.EnableProxyTypes();
                 }
 
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.Information("public void \t\t Creating the ClaimsPrincipal for WhoIAm and Principal");
 
                 // User name values come from the thread's claims principal when one is present.
-                // Only the first identity is read, and kdt stays null when no GivenName claim
+                // Only the first identity is read, and _azureUsername stays null when no GivenName claim
                 // exists.
                 if (Thread.CurrentPrincipal is IClaimsPrincipal)
                 {
@@ -414,8 +414,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                         debugger.Information("public void \t\t identity.Name=" + identity.Name);
                     if (Debugger.DebuggingIsActive && debugger != null)
                         debugger.Information("public void \t\t identity.IsAuthenticated=" + identity.IsAuthenticated.ToString());
-                    kdt = identity.Claims.Where(c => c.ClaimType == System.IdentityModel.Claims.ClaimTypes.GivenName).Select(c => c.Value).FirstOrDefault();
-                    kdu = identity.Name;
+                    _azureUsername = identity.Claims.Where(c => c.ClaimType == System.IdentityModel.Claims.ClaimTypes.GivenName).Select(c => c.Value).FirstOrDefault();
+                    _ifdEigenvalue = identity.Name;
                 }
                 else
                 {
@@ -423,7 +423,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         debugger.Information("public void \t\t | Retrieve the Token claims |***not claims***");
                 }
                 if (Debugger.DebuggingIsActive && debugger != null)
-                    debugger.Information("public void \t\t userName=" + kdt);
+                    debugger.Information("public void \t\t userName=" + _azureUsername);
 
                 try
                 {
@@ -432,7 +432,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     CrmService2011Handler.ThreadStaticDebugger = debugger;
                     // WhoAmI failures are only logged. The call acts as a connectivity check, and
                     // its response is discarded.
-                    this.OrganizationProxy().Execute(new WhoAmIRequest());
+                    this.CreateProxyInstance().Execute(new WhoAmIRequest());
                 }
                 catch (Exception Whoam)
                 {
@@ -446,10 +446,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                               new Microsoft.Xrm.Sdk.Query.ColumnSet(true))["systemuserid"]).Id;
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.Information("public void \t\t Retrieve the Current Caller user-id=" + CrmUser.UserId);
-                // The previous CallerId is saved in kdv before the proxy starts acting as
+                // The previous CallerId is saved in _currentUserId before the proxy starts acting as
                 // CrmUser.UserId.
-                kdv = this.OrganizationProxy().CallerId;
-                this.OrganizationProxy().CallerId = CrmUser.UserId;
+                _currentUserId = this.CreateProxyInstance().CallerId;
+                this.CreateProxyInstance().CallerId = CrmUser.UserId;
 
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.Information("public void \t  ConnectCRMSERVERTOSERVER End");

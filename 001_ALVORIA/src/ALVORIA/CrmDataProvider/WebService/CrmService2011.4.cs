@@ -89,15 +89,15 @@ namespace ALVORIA.CrmDataProvider.WebService
       {
         if (Debugger.DebuggingIsActive)
           if (debugger != null) debugger.Information("Connect CRM");
-        _initialParameters.IsAzureConnected = true;
-        Uri serviceUri = new Uri(_initialParameters.DiscoveryWebServiceUrl);
+        _initParams.IsAzureConnected = true;
+        Uri serviceUri = new Uri(_initParams.DiscoveryWebServiceUrl);
         AuthenticationCredentials authCredentials = new AuthenticationCredentials();
-        _initialParameters.EndpointType = AuthenticationProviderType.LiveId;
-        authCredentials.ClientCredentials = _initialParameters.LoginCredentials;
+        _initParams.EndpointType = AuthenticationProviderType.LiveId;
+        authCredentials.ClientCredentials = _initParams.LoginCredentials;
         ClientCredentials credentials = new ClientCredentials();
 
-        credentials.UserName.UserName = _initialParameters.UserName;
-        string pass = _initialParameters.UserPassword;
+        credentials.UserName.UserName = _initParams.UserName;
+        string pass = _initParams.UserPassword;
         // The stored password is Base64-encoded and must be decoded before it is used as a
         // credential.
         pass = Helper.Base64EncodeDecode.Base64Decode(pass);
@@ -130,31 +130,31 @@ namespace ALVORIA.CrmDataProvider.WebService
           tokenResponse = ServiceConfigurationFactory.CreateManagement<IOrganizationService>(serviceUri)
           .Authenticate(authCredentials).SecurityTokenResponse;
         }
-        _serviceProxy = new OrganizationServiceProxy(config, tokenResponse);
+        _proxyStandard = new OrganizationServiceProxy(config, tokenResponse);
 
         if (CrmService2011.EnableProxyTypes)
         {
-          _serviceProxy.EnableProxyTypes();
+          _proxyStandard.EnableProxyTypes();
         }
 
         // This is subscribed to the channel of the new proxy only. A proxy created later needs its
         // own subscription.
-        this._serviceProxy.ServiceChannel.ChannelFaulted += new EventHandler<ChannelFaultedEventArgs>(OnChannelFaulted);
+        this._proxyStandard.ServiceChannel.ChannelFaulted += new EventHandler<ChannelFaultedEventArgs>(OnChannelFaulted);
 
         // Errors while tuning bindings are swallowed. The connection then carries on with whatever
         // timeouts and quotas were already applied.
         try
         {
-          _serviceProxy.Timeout = TimeSpan.FromMinutes(_initialParameters.TimeOutAsMinutes);
+          _proxyStandard.Timeout = TimeSpan.FromMinutes(_initParams.TimeOutAsMinutes);
           // Each endpoint gets the proxy timeout twice: first on its original binding, then on the
           // wrapper that replaces it. The wrapper is built from the original binding, so the order
           // of these steps matters.
-          foreach (ServiceEndpoint serviceEndpoint in this._serviceProxy.ServiceConfiguration.ServiceEndpoints.Values)
+          foreach (ServiceEndpoint serviceEndpoint in this._proxyStandard.ServiceConfiguration.ServiceEndpoints.Values)
           {
-            serviceEndpoint.Binding.CloseTimeout = this._serviceProxy.Timeout;
-            serviceEndpoint.Binding.OpenTimeout = this._serviceProxy.Timeout;
-            serviceEndpoint.Binding.ReceiveTimeout = this._serviceProxy.Timeout;
-            serviceEndpoint.Binding.SendTimeout = this._serviceProxy.Timeout;
+            serviceEndpoint.Binding.CloseTimeout = this._proxyStandard.Timeout;
+            serviceEndpoint.Binding.OpenTimeout = this._proxyStandard.Timeout;
+            serviceEndpoint.Binding.ReceiveTimeout = this._proxyStandard.Timeout;
+            serviceEndpoint.Binding.SendTimeout = this._proxyStandard.Timeout;
             var binding = new HasReadableQuotasCustomBinding(serviceEndpoint.Binding);
             serviceEndpoint.Binding = binding;
             // Both overloads are called with the same limit of 104857600 bytes (100 × 1024 × 1024
@@ -165,10 +165,10 @@ namespace ALVORIA.CrmDataProvider.WebService
             binding.GetReadQuotasFrom().MaxArrayLength = int.MaxValue;
             binding.GetReadQuotasFrom().MaxBytesPerRead = int.MaxValue;
             binding.GetReadQuotasFrom().MaxNameTableCharCount = int.MaxValue;
-            binding.CloseTimeout = this._serviceProxy.Timeout;
-            binding.OpenTimeout = this._serviceProxy.Timeout;
-            binding.ReceiveTimeout = this._serviceProxy.Timeout;
-            binding.SendTimeout = this._serviceProxy.Timeout;
+            binding.CloseTimeout = this._proxyStandard.Timeout;
+            binding.OpenTimeout = this._proxyStandard.Timeout;
+            binding.ReceiveTimeout = this._proxyStandard.Timeout;
+            binding.SendTimeout = this._proxyStandard.Timeout;
           }
         }
         catch { }
@@ -181,7 +181,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         systemUserQuery.ColumnSet.AddColumn("businessunitid");
         systemUserQuery.ColumnSet.AddColumn("organizationid");
 
-        systemUserQuery.Criteria.AddCondition("internalemailaddress", ConditionOperator.Equal, _initialParameters.CrmOnlineUserMail);
+        systemUserQuery.Criteria.AddCondition("internalemailaddress", ConditionOperator.Equal, _initParams.CrmOnlineUserMail);
         systemUserQuery.Criteria.AddCondition("isdisabled", ConditionOperator.Equal, false);
 
         systemUserRequest.Query = systemUserQuery;
@@ -192,28 +192,28 @@ namespace ALVORIA.CrmDataProvider.WebService
         // throw here.
         if (systemUserResponse.EntityCollection.Entities.Count != 1)
         {
-          throw new Exception("Benutzer für " + _initialParameters.CrmOnlineUserMail + " konnte nicht ermittelt werden. Wurde der Benutzer nur 1 mal in CRM gefunden?");
+          throw new Exception("Benutzer für " + _initParams.CrmOnlineUserMail + " konnte nicht ermittelt werden. Wurde der Benutzer nur 1 mal in CRM gefunden?");
         }
         // The original CallerId is stored before impersonation replaces it, so the caller can be
         // restored later.
-        orgInitialCallerId = OrganizationProxy().CallerId;
+        _currentUserId = CreateProxyInstance().CallerId;
         // From here on, requests through the organization proxy run as the user that was found.
-        OrganizationProxy().CallerId = (Guid)systemUserResponse.EntityCollection.Entities[0]["systemuserid"];
+        CreateProxyInstance().CallerId = (Guid)systemUserResponse.EntityCollection.Entities[0]["systemuserid"];
 
-        _cacheALVORIAWhoAmIResponse = new ALVORIAWhoAmIResponse(((EntityReference)systemUserResponse.EntityCollection.Entities[0].Attributes["businessunitid"]).Id, (Guid)systemUserResponse.EntityCollection.Entities[0].Attributes["organizationid"], OrganizationProxy().CallerId);
+        _whoAmIResponse = new ALVORIAWhoAmIResponse(((EntityReference)systemUserResponse.EntityCollection.Entities[0].Attributes["businessunitid"]).Id, (Guid)systemUserResponse.EntityCollection.Entities[0].Attributes["organizationid"], CreateProxyInstance().CallerId);
         // The cache is kept per session and keyed by organisation name, so each organisation in a
         // session has its own entry.
-        System.Web.HttpContext.Current.Session["_cacheALVORIAWhoAmIResponse_" + _initialParameters.OrganisationName] = _cacheALVORIAWhoAmIResponse;
-        var orgInitialCallerIdGUID = (Guid)System.Web.HttpContext.Current.Application["_orgInitialCallerId"];
-        System.Diagnostics.Trace.WriteLine("CrmService2011 - ConnectCrmAzureToOnline" + _initialParameters.CrmOnlineUserMail
+        System.Web.HttpContext.Current.Session["_cacheALVORIAWhoAmIResponse_" + _initParams.OrganisationName] = _whoAmIResponse;
+        var orgInitialCallerIdGUID = (Guid)System.Web.HttpContext.Current.Application["_currentUserId"];
+        System.Diagnostics.Trace.WriteLine("CrmService2011 - ConnectCrmAzureToOnline" + _initParams.CrmOnlineUserMail
           + System.Environment.NewLine + "OrgInitialCallerId" + orgInitialCallerIdGUID.ToString("D"));
         if (Debugger.DebuggingIsActive)
           if (debugger != null) debugger.Information("Connection established");
       }
       catch (Exception ex)
       {
-        var orgInitialCallerIdGUID = (Guid)System.Web.HttpContext.Current.Application["_orgInitialCallerId"];
-        System.Diagnostics.Trace.WriteLine("CrmService2011 - ConnectCrmAzureToOnline" + _initialParameters.CrmOnlineUserMail + ": ERROR !!!!!!!!!!!!!!!"
+        var orgInitialCallerIdGUID = (Guid)System.Web.HttpContext.Current.Application["_currentUserId"];
+        System.Diagnostics.Trace.WriteLine("CrmService2011 - ConnectCrmAzureToOnline" + _initParams.CrmOnlineUserMail + ": ERROR !!!!!!!!!!!!!!!"
           + System.Environment.NewLine + "OrgInitialCallerId" + orgInitialCallerIdGUID.ToString("D")
           + System.Environment.NewLine + ex.Message
           + System.Environment.NewLine + ex.StackTrace);
@@ -229,7 +229,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             debugger.LastException = ex;
           }
-        // When ThrowOnException is false, the failure is only logged. _serviceProxy may then be
+        // When ThrowOnException is false, the failure is only logged. _proxyStandard may then be
         // left unset or half-configured.
         if (Debugger.ThrowOnException)
           throw ex;
@@ -252,7 +252,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         // Deleting the stored device file makes the next connect register the device again and get
         // a new token.
         DeviceIdManager.ClearDeviceFile(empty);
-        var orgInitialCallerIdGUID = (Guid)System.Web.HttpContext.Current.Application["_orgInitialCallerId"];
+        var orgInitialCallerIdGUID = (Guid)System.Web.HttpContext.Current.Application["_currentUserId"];
         System.Diagnostics.Trace.WriteLine("CrmService2011 - OnChannelFaulted - Faulted - FORCE REAUTH" + System.Environment.NewLine +
           "OrgInitialCallerId" + orgInitialCallerIdGUID.ToString("D"));
       }
@@ -308,22 +308,22 @@ namespace ALVORIA.CrmDataProvider.WebService
 
       // A null result means server-to-server is switched off, and ConnectCrm relies on that to
       // choose another path.
-      if (!_initialParameters.Server2ServerEnabled)
+      if (!_initParams.Server2ServerEnabled)
         return null;
 
 
       // The wrapper is created once and cached. Later calls return the same instance until the
       // field is cleared.
-      if (server2serverAdalWrapper == null)
+      if (_adal == null)
       {
         // Sources are tried in order: the connection string from configuration, then the ADAL user
         // name in the web session, then the accessible CRM server.
-        if (!String.IsNullOrEmpty(_initialParameters.Server2ServerConnection))
+        if (!String.IsNullOrEmpty(_initParams.Server2ServerConnection))
         {
           if (Debugger.DebuggingIsActive)
-            if (debugger != null) debugger.Information("Connection: Loaded Connection String From Config File | Custom Credentials Generation is set:" + (_initialParameters.CustomCredentialsHandler != null));
-          server2serverAdalWrapper = AdalCore.LoadConnection(_initialParameters.Server2ServerConnection, _initialParameters.CustomCredentialsHandler);
-          CheckDiablocImpersonates(server2serverAdalWrapper);
+            if (debugger != null) debugger.Information("Connection: Loaded Connection String From Config File | Custom Credentials Generation is set:" + (_initParams.CustomCredentialsHandler != null));
+          _adal = AdalCore.LoadConnection(_initParams.Server2ServerConnection, _initParams.CustomCredentialsHandler);
+          CheckDiablocImpersonates(_adal);
         }
         else if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null
           && !String.IsNullOrEmpty((System.Web.HttpContext.Current.Session["AdalCrmUserName"] ?? string.Empty).ToString()))
@@ -335,44 +335,44 @@ namespace ALVORIA.CrmDataProvider.WebService
           var adalUsernameCache = (System.Web.HttpContext.Current.Session["AdalCrmUserName"] ?? string.Empty).ToString();
           var adalCrmUrlCache = (System.Web.HttpContext.Current.Session["AdalCrmPassword"] ?? string.Empty).ToString();
 
-          server2serverAdalWrapper = new AdalDesktopWebApp(adalUsernameCache, new Uri(adalCrmUrlCache), _initialParameters.CustomCredentialsHandler);
-          _initialParameters.IsAzureConnected = true;
-          _organizationWebProxyClient = server2serverAdalWrapper.OrganizationWebProxyClient;
+          _adal = new AdalDesktopWebApp(adalUsernameCache, new Uri(adalCrmUrlCache), _initParams.CustomCredentialsHandler);
+          _initParams.IsAzureConnected = true;
+          _orgServiceProxy = _adal.OrganizationWebProxyClient;
           // The caller becomes the user id returned by ValidateConnection for the session user.
-          OrganizationProxy().CallerId = server2serverAdalWrapper.ValidateConnection(adalUsernameCache);
+          CreateProxyInstance().CallerId = _adal.ValidateConnection(adalUsernameCache);
         }
         else
         {
-          server2serverAdalWrapper = new AdalDesktop(new Uri(_initialParameters.AccessibleCrmServerName), _initialParameters.CustomCredentialsHandler);
+          _adal = new AdalDesktop(new Uri(_initParams.AccessibleCrmServerName), _initParams.CustomCredentialsHandler);
         }
 
         // These two fields are set again for every branch, so all three sources end with the same
         // proxy fields.
-        _organizationWebProxyClient = server2serverAdalWrapper.OrganizationWebProxyClient;
-        _organizationWebProxyClientInvoker = server2serverAdalWrapper.OrganizationWebProxyClientInvoker;
-        if (server2serverAdalWrapper is AdalDesktopWebApp)
+        _orgServiceProxy = _adal.OrganizationWebProxyClient;
+        _proxyInvoker = _adal.OrganizationWebProxyClientInvoker;
+        if (_adal is AdalDesktopWebApp)
         {
-          var serverGetCrmImpersonateFunction = (AdalDesktopWebApp)server2serverAdalWrapper;
+          var serverGetCrmImpersonateFunction = (AdalDesktopWebApp)_adal;
 
           // This runs only when the web app wrapper did not come from the session user, for
           // example when it came from the configuration string.
           if (System.Web.HttpContext.Current == null || System.Web.HttpContext.Current.Session == null || String.IsNullOrEmpty((System.Web.HttpContext.Current.Session["AdalCrmUserName"] ?? string.Empty).ToString()))
           {
             //maybe custom credentials was triggered, has higher priority then .config variables
-            if (_initialParameters.CustomCredentialsHandler?.Invoke()?.CustomClientId != null)
+            if (_initParams.CustomCredentialsHandler?.Invoke()?.CustomClientId != null)
             {
-              if (debugger != null) debugger.Information("CustomCredentialsHandler triggered | SaaS Mode with CustomClientId " + _initialParameters.CustomCredentialsHandler?.Invoke()?.CustomClientId);
+              if (debugger != null) debugger.Information("CustomCredentialsHandler triggered | SaaS Mode with CustomClientId " + _initParams.CustomCredentialsHandler?.Invoke()?.CustomClientId);
             }
             else
             {
               if (debugger != null) debugger.Information("VerifySecurityToken triggered | normal mode with stored credentials");
-              serverGetCrmImpersonateFunction.VerifySecurityToken(serverGetCrmImpersonateFunction.CrmUserName, _initialParameters.UserPassword, null);
+              serverGetCrmImpersonateFunction.VerifySecurityToken(serverGetCrmImpersonateFunction.CrmUserName, _initParams.UserPassword, null);
             }
           }
         }
       }
 
-      return server2serverAdalWrapper;
+      return _adal;
     }
 
     private void CheckDiablocImpersonates(AdalCore ADALServerConnection)
@@ -410,8 +410,8 @@ namespace ALVORIA.CrmDataProvider.WebService
         if (newImpersonateDIALOC.HasValue)
         {
           // The same user id overrides both the IFD and the web app impersonation.
-          _initialParameters.OverrideIFDImpersonate = newImpersonateDIALOC.Value;
-          _initialParameters.OverrideAdalWebAppImpersonate = newImpersonateDIALOC.Value;
+          _initParams.OverrideIFDImpersonate = newImpersonateDIALOC.Value;
+          _initParams.OverrideAdalWebAppImpersonate = newImpersonateDIALOC.Value;
 
           ADALServerConnection.ImpersonateAsUser = impersonateUser;
         }
@@ -443,16 +443,16 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         // The port value is placed directly after "localhost" with nothing in between, and the URL
         // always uses http.
-        Uri uriRemote = new Uri(string.Format(CultureInfo.CurrentCulture, @"http://localhost{0}/XRMSERVICES/2011/ORGANIZATION.SVC", _initialParameters.CrmOfflinePort));
+        Uri uriRemote = new Uri(string.Format(CultureInfo.CurrentCulture, @"http://localhost{0}/XRMSERVICES/2011/ORGANIZATION.SVC", _initParams.CrmOfflinePort));
 
         serviceManagement = ServiceConfigurationFactory.CreateManagement<IOrganizationService>(uriRemote);
         // The offline client connects with the default credentials of the current process or
         // thread identity.
         clientCredentials.Windows.ClientCredential = (NetworkCredential)CredentialCache.DefaultCredentials;
-        _serviceProxy = new OrganizationServiceProxy(serviceManagement, clientCredentials);
+        _proxyStandard = new OrganizationServiceProxy(serviceManagement, clientCredentials);
 
         // Proxy types are always enabled for offline connections, whatever EnableProxyTypes says.
-        _serviceProxy.ServiceConfiguration.CurrentServiceEndpoint.Behaviors.Add(new ProxyTypesBehavior());
+        _proxyStandard.ServiceConfiguration.CurrentServiceEndpoint.Behaviors.Add(new ProxyTypesBehavior());
         if (Debugger.DebuggingIsActive)
           if (debugger != null) debugger.Information("Connection established");
       }
@@ -505,7 +505,7 @@ namespace ALVORIA.CrmDataProvider.WebService
           if (debugger != null) debugger.Information("Calling ResetLogonCredentials to ensure they are unset");
         // Credentials are reset before any connection path runs, so values from an earlier connect
         // are not reused.
-        _initialParameters.ResetLoginCredentials();
+        _initParams.ResetLoginCredentials();
 
         // Connection paths are tried in order: offline client, server-to-server, Azure, then
         // discovery. The first one that applies returns.
@@ -523,20 +523,20 @@ namespace ALVORIA.CrmDataProvider.WebService
 
           // The organization URI is verified only when the discovery name does not contain
           // "discovery", in any casing. A null name counts as empty.
-          if (!(_initialParameters?.CrmDiscoveryName ?? string.Empty).ToLower().Contains("discovery"))
-            Server2ServerConnection().VerifyOrganizationUri(_initialParameters?.CrmDiscoveryName);
+          if (!(_initParams?.CrmDiscoveryName ?? string.Empty).ToLower().Contains("discovery"))
+            Server2ServerConnection().VerifyOrganizationUri(_initParams?.CrmDiscoveryName);
 
           return;
         }
 
-        if (AzureConnection() != null)
+        if (PropApiCommunicator2011() != null)
         {
           if (Debugger.DebuggingIsActive)
             if (debugger != null) debugger.Information("AzureConnection was established");
           return;
         }
 
-        List<OrganizationDetail> organizations = CrmOrganisations(_initialParameters);
+        List<OrganizationDetail> organizations = CrmOrganisations(_initParams);
 
         OrganizationDetail orgToConnect = null;
 
@@ -554,12 +554,12 @@ namespace ALVORIA.CrmDataProvider.WebService
         // and the last one in the list is used.
         foreach (OrganizationDetail organization in organizations)
         {
-          if (organization.UniqueName == _initialParameters.OrganisationName)
+          if (organization.UniqueName == _initParams.OrganisationName)
           {
             orgToConnect = organization;
             break;
           }
-          if (organization.FriendlyName == _initialParameters.OrganisationName)
+          if (organization.FriendlyName == _initParams.OrganisationName)
             unfriendlyOrgToConnect = organization;
         }
 
@@ -577,7 +577,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         {
           if (Debugger.DebuggingIsActive)
             if (debugger != null) debugger.Information("CrmService2011:ConnectToCRM: Connecting to organization matching " + orgToConnect.UniqueName);
-          ConnectFromCrmOrganisationDetail(orgToConnect, force);
+          ConnectCRMServiceEndPoint(orgToConnect, force);
         }
         else
         {

@@ -43,56 +43,56 @@ namespace ALVORIA.CrmDataProvider.WebService
             AuthenticationCredentials authCredentials = null;
             try
             {
-                kdi = ServiceConfigurationFactory.CreateManagement<IOrganizationService>(new Uri(strUrl));
-                if (kdq.EndpointType != AuthenticationProviderType.ActiveDirectory)
+                _orgServiceManagement = ServiceConfigurationFactory.CreateManagement<IOrganizationService>(new Uri(strUrl));
+                if (_initParams.EndpointType != AuthenticationProviderType.ActiveDirectory)
                 {
                     authCredentials = new AuthenticationCredentials();
 
-                    if (!string.IsNullOrWhiteSpace(kdq.UAGADFSUrl))
+                    if (!string.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
                     {
                         authCredentials = new AuthenticationCredentials();
-                        authCredentials.AppliesTo = new Uri(kdi.PolicyConfiguration.SecureTokenServiceIdentifier);
-                        authCredentials.HomeRealm = new Uri("https://" + this.kdq.UAGADFSUrl + "/adfs/services/trust");
+                        authCredentials.AppliesTo = new Uri(_orgServiceManagement.PolicyConfiguration.SecureTokenServiceIdentifier);
+                        authCredentials.HomeRealm = new Uri("https://" + this._initParams.UAGADFSUrl + "/adfs/services/trust");
                     }
 
-                    if (!string.IsNullOrWhiteSpace(kdq.UserPrincipalName))
+                    if (!string.IsNullOrWhiteSpace(_initParams.UserPrincipalName))
                     {
-                        authCredentials.UserPrincipalName = kdq.UserPrincipalName;
+                        authCredentials.UserPrincipalName = _initParams.UserPrincipalName;
                     } 
                     else
                     {
-                        authCredentials.ClientCredentials = kdq.LoginCredentials;
-                        if (kdq.EndpointType == AuthenticationProviderType.LiveId)
+                        authCredentials.ClientCredentials = _initParams.LoginCredentials;
+                        if (_initParams.EndpointType == AuthenticationProviderType.LiveId)
                         {
                             authCredentials.SupportingCredentials = new AuthenticationCredentials();
-                            authCredentials.SupportingCredentials.ClientCredentials = kdq.DeviceCredentials;
+                            authCredentials.SupportingCredentials.ClientCredentials = _initParams.DeviceCredentials;
                         }
                     }
-                    AuthenticationCredentials tokenCreds = kdi.Authenticate(authCredentials);
+                    AuthenticationCredentials tokenCreds = _orgServiceManagement.Authenticate(authCredentials);
 
-                    if (!string.IsNullOrWhiteSpace(kdq.UAGADFSUrl))
+                    if (!string.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
                     {
-                        AuthenticationCredentials newTokenCreds = kdi.Authenticate(new AuthenticationCredentials { SecurityTokenResponse = tokenCreds.SecurityTokenResponse });
+                        AuthenticationCredentials newTokenCreds = _orgServiceManagement.Authenticate(new AuthenticationCredentials { SecurityTokenResponse = tokenCreds.SecurityTokenResponse });
 
                         SecurityTokenResponse x = null;
                         x = newTokenCreds.SecurityTokenResponse;
-                        kdj = x;
+                        _securityTokenResponse = x;
 
                         tokenCreds = newTokenCreds;
                     }
 
                     if ((tokenCreds != null) && (tokenCreds.SecurityTokenResponse != null))
-                        kdj = tokenCreds.SecurityTokenResponse;
+                        _securityTokenResponse = tokenCreds.SecurityTokenResponse;
                 }
             }
             catch (Exception)
             {
 
             }
-            kdd = GetOrganizationProxy(kdq, kdi, kdj);
+            _proxyStandard = GetOrganizationProxy(_initParams, _orgServiceManagement, _securityTokenResponse);
             if (EnableProxyTypes)
             {
-                kdd.EnableProxyTypes();
+                _proxyStandard.EnableProxyTypes();
             }
 
 
@@ -179,10 +179,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // joined with the path of the discovered URL.
                     if (!endPointSatus)
                     {
-                        if (this.kdq.NLB)
+                        if (this._initParams.NLB)
                         {
                             if (Debugger.DebuggingIsActive && (CrmLog != null)) CrmLog.Information("createCRMServiceEndPoint: Calling CRM Monitoring Service Reading From Registry ..");
-                            string readEndPointNLB = this.kdq.NLBEndPointUrl;
+                            string readEndPointNLB = this._initParams.NLBEndPointUrl;
 
                             if (!string.IsNullOrEmpty(readEndPointNLB))
                             {
@@ -195,7 +195,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 // This throws if serverName is not an absolute URI. The outer
                                 // empty catch hides that, and the URL is left as it was.
                                 Uri SameServerEndPointURI = new Uri(serverName);
-                                serverName = kdq.AccessibleCrmServerNameIgnoreVolatile + SameServerEndPointURI.AbsolutePath;
+                                serverName = _initParams.AccessibleCrmServerNameIgnoreVolatile + SameServerEndPointURI.AbsolutePath;
                             }
 
                         }
@@ -217,55 +217,55 @@ namespace ALVORIA.CrmDataProvider.WebService
                 AuthenticationCredentials authCredentials = null;
                 try
                 {
-                    kdi = ServiceConfigurationFactory.CreateManagement<IOrganizationService>(new Uri(serverName));
+                    _orgServiceManagement = ServiceConfigurationFactory.CreateManagement<IOrganizationService>(new Uri(serverName));
 
                     // Active Directory endpoints get no token step; the proxy is built without a
-                    // security token and kdj keeps its earlier value.
-                    if (kdq.EndpointType != AuthenticationProviderType.ActiveDirectory)
+                    // security token and _securityTokenResponse keeps its earlier value.
+                    if (_initParams.EndpointType != AuthenticationProviderType.ActiveDirectory)
                     {
                         authCredentials = new AuthenticationCredentials();
                         // When UAGADFSUrl is set, the token is requested from that ADFS trust
                         // endpoint for the service's STS identifier, then exchanged below for the
                         // service's own token.
-                        if (!string.IsNullOrWhiteSpace(kdq.UAGADFSUrl))
+                        if (!string.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
                         {
                             authCredentials = new AuthenticationCredentials();
-                            authCredentials.AppliesTo = new Uri(kdi.PolicyConfiguration.SecureTokenServiceIdentifier);
-                            authCredentials.HomeRealm = new Uri("https://" + this.kdq.UAGADFSUrl + "/adfs/services/trust");
+                            authCredentials.AppliesTo = new Uri(_orgServiceManagement.PolicyConfiguration.SecureTokenServiceIdentifier);
+                            authCredentials.HomeRealm = new Uri("https://" + this._initParams.UAGADFSUrl + "/adfs/services/trust");
                         }
                         // A user principal name takes precedence over explicit login credentials;
                         // device credentials are added only for LiveId.
-                        if (!string.IsNullOrWhiteSpace(kdq.UserPrincipalName))
+                        if (!string.IsNullOrWhiteSpace(_initParams.UserPrincipalName))
                         {
-                            authCredentials.UserPrincipalName = kdq.UserPrincipalName;
+                            authCredentials.UserPrincipalName = _initParams.UserPrincipalName;
                         }
                         else
                         {
-                            authCredentials.ClientCredentials = kdq.LoginCredentials;
-                            if (kdq.EndpointType == AuthenticationProviderType.LiveId)
+                            authCredentials.ClientCredentials = _initParams.LoginCredentials;
+                            if (_initParams.EndpointType == AuthenticationProviderType.LiveId)
                             {
                                 authCredentials.SupportingCredentials = new AuthenticationCredentials();
-                                authCredentials.SupportingCredentials.ClientCredentials = kdq.DeviceCredentials;
+                                authCredentials.SupportingCredentials.ClientCredentials = _initParams.DeviceCredentials;
                             }
                         }
 
-                        AuthenticationCredentials tokenCreds = kdi.Authenticate(authCredentials);
+                        AuthenticationCredentials tokenCreds = _orgServiceManagement.Authenticate(authCredentials);
 
-                        if (!string.IsNullOrWhiteSpace(kdq.UAGADFSUrl))
+                        if (!string.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
                         {
                             // This is the second hop: the ADFS token is presented to the service
                             // to get the token that is actually used.
-                            AuthenticationCredentials newTokenCreds = kdi.Authenticate(new AuthenticationCredentials { SecurityTokenResponse = tokenCreds.SecurityTokenResponse });
+                            AuthenticationCredentials newTokenCreds = _orgServiceManagement.Authenticate(new AuthenticationCredentials { SecurityTokenResponse = tokenCreds.SecurityTokenResponse });
 
                             SecurityTokenResponse x = null;
                             x = newTokenCreds.SecurityTokenResponse;
-                            kdj = x;
+                            _securityTokenResponse = x;
 
                             tokenCreds = newTokenCreds;
                         }
 
                         if ((tokenCreds != null) && (tokenCreds.SecurityTokenResponse != null))
-                            kdj = tokenCreds.SecurityTokenResponse;
+                            _securityTokenResponse = tokenCreds.SecurityTokenResponse;
                     }
                 }
                 catch (Exception e)
@@ -274,24 +274,24 @@ namespace ALVORIA.CrmDataProvider.WebService
                     throw e;
                 }
 
-                kdd = GetOrganizationProxy(kdq, kdi, kdj);
+                _proxyStandard = GetOrganizationProxy(_initParams, _orgServiceManagement, _securityTokenResponse);
                 if (EnableProxyTypes)
                 {
-                    kdd.EnableProxyTypes();
+                    _proxyStandard.EnableProxyTypes();
                 }
 
                 // TimeOutAsMinutes is whole minutes; for example, 5 gives 00:05:00, which is used
                 // for every binding timeout below.
-                kdd.Timeout = new System.TimeSpan(0, kdq.TimeOutAsMinutes, 0);
+                _proxyStandard.Timeout = new System.TimeSpan(0, _initParams.TimeOutAsMinutes, 0);
 
-                foreach (var serviceEndpoint in kdd.ServiceConfiguration.ServiceEndpoints.Values)
+                foreach (var serviceEndpoint in _proxyStandard.ServiceConfiguration.ServiceEndpoints.Values)
                 {
                     // These timeouts are set on the original binding before it is copied, and set
                     // again on the copy after the size changes.
-                    serviceEndpoint.Binding.CloseTimeout = kdd.Timeout;
-                    serviceEndpoint.Binding.OpenTimeout = kdd.Timeout;
-                    serviceEndpoint.Binding.ReceiveTimeout = kdd.Timeout;
-                    serviceEndpoint.Binding.SendTimeout = kdd.Timeout;
+                    serviceEndpoint.Binding.CloseTimeout = _proxyStandard.Timeout;
+                    serviceEndpoint.Binding.OpenTimeout = _proxyStandard.Timeout;
+                    serviceEndpoint.Binding.ReceiveTimeout = _proxyStandard.Timeout;
+                    serviceEndpoint.Binding.SendTimeout = _proxyStandard.Timeout;
 
                     // Each endpoint is rebuilt as a CustomBinding so its buffer and reader quotas
                     // can be raised; 100 * 1024 * 1024 is 104857600 bytes (100 MB), the same as
@@ -307,23 +307,23 @@ namespace ALVORIA.CrmDataProvider.WebService
                     newBinding.GetReaderQuotas().MaxArrayLength = int.MaxValue;
                     newBinding.GetReaderQuotas().MaxBytesPerRead = int.MaxValue;
 
-                    newBinding.CloseTimeout = kdd.Timeout;
-                    newBinding.OpenTimeout = kdd.Timeout;
-                    newBinding.ReceiveTimeout = kdd.Timeout;
-                    newBinding.SendTimeout = kdd.Timeout;
+                    newBinding.CloseTimeout = _proxyStandard.Timeout;
+                    newBinding.OpenTimeout = _proxyStandard.Timeout;
+                    newBinding.ReceiveTimeout = _proxyStandard.Timeout;
+                    newBinding.SendTimeout = _proxyStandard.Timeout;
 
 
                 }
 
                 // The context wraps the proxy whose bindings were just changed, so it must be
                 // created after the loop.
-                kdh = new OrganizationServiceContext(kdd);
+                _serviceContext = new OrganizationServiceContext(_proxyStandard);
 
                 // The caller id comes from a WhoAmI call on the new connection, so the connection
                 // must be complete first.
-                if (kdq.ImpersonateCaller)
+                if (_initParams.ImpersonateCaller)
                 {
-                    kdv = WhoAmI().CallerId;
+                    _currentUserId = WhoAmI().CallerId;
                 }
 
                 if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("createCRMServiceEndPoint: Connect Success..");
@@ -344,37 +344,37 @@ namespace ALVORIA.CrmDataProvider.WebService
             if (Debugger.DebuggingIsActive) CrmLog = Debugger.UserDebugger.StartMemberDebugging("CrmService2011.closeWebServiceConnection");
             try
             {
-                if (kdd != null)
+                if (_proxyStandard != null)
                 {
                     try
                     {
                         // Abort is used rather than Close, so teardown does not wait on a faulted
                         // channel; each abort has its own catch so one failure does not skip the
                         // others.
-                        kdd.ServiceChannel.Abort();
+                        _proxyStandard.ServiceChannel.Abort();
                     }
                     catch (System.Exception ie)
                     {
-                        if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Error("Close Connection \"_serviceProxy.ServiceChannel.Abort():\"", ie);
+                        if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Error("Close Connection \"_proxyStandard.ServiceChannel.Abort():\"", ie);
                     }
                 }
-                if (kde != null)
+                if (_orgServiceProxy != null)
                 {
                     try
                     {
-                        if (((AdalCore)kde).Proxy.State != System.ServiceModel.CommunicationState.Closed)
-                            ((AdalCore)kde).Proxy.Abort();
+                        if (((AdalCore)_orgServiceProxy).Proxy.State != System.ServiceModel.CommunicationState.Closed)
+                            ((AdalCore)_orgServiceProxy).Proxy.Abort();
                     }
                     catch (System.Exception ie)
                     {
                         if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Error("Close Connection \"((AdalCore)_service).Proxy.Abort():\"", ie);
                     }
                 }
-                if (kdk != null)
+                if (_discoveryProxy != null)
                 {
                     try
                     {
-                        kdk.ServiceChannel.Abort();
+                        _discoveryProxy.ServiceChannel.Abort();
                     }
                     catch (System.Exception e)
                     {
@@ -383,21 +383,21 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("CloseWebServiceConnection: Successfull");
 
-                kdg?.Reset();
+                _adal?.Reset();
 
-                kdc = null;
+                _organizationProxy = null;
                 // Every cached connection object and user-specific cache is cleared, so
                 // UserSettings and the time zone are read again after reconnecting.
-                kdd = null; kde = null; kdh = null; kdi = null; kdj = null; kdk = null; discoServiceManagement = null;
-                kdr = null;
-                kds = null;
-                kdg = null;
+                _proxyStandard = null; _orgServiceProxy = null; _serviceContext = null; _orgServiceManagement = null; _securityTokenResponse = null; _discoveryProxy = null; discoServiceManagement = null;
+                linkedOrganization = null;
+                _userSettings = null;
+                _adal = null;
             }
             catch (System.Web.Services.Protocols.SoapException certex)
             {
                 Debugger.UserDebugger.LastException = certex;
-                kdo = true;
-                kdp = certex.Message;
+                _errorOccured = true;
+                _errorMessage = certex.Message;
                 f_Error(certex, string.Empty, string.Empty, string.Empty);
 
             }
@@ -419,7 +419,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             lock (channelConstructorLock)
             {
 
-                ConnectCRMServiceWithParameters(kdq);
+                ConnectCRMServiceWithParameters(_initParams);
 
             }
 
@@ -448,13 +448,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (organizationServiceParameter == null)
                     throw new System.ArgumentNullException("organizationServiceParameter cannot be null");
                 // ConnectionSuccess stays false unless every step below completes; a SOAP failure
-                // is recorded in kdo/kdp and is not rethrown.
+                // is recorded in _errorOccured/_errorMessage and is not rethrown.
                 organizationServiceParameter.ConnectionSuccess = false;
-                kdc = null;
-                this.kdq = organizationServiceParameter;
-                if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("ServerPort=" + kdq.ServerPort);
+                _organizationProxy = null;
+                this._initParams = organizationServiceParameter;
+                if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("ServerPort=" + _initParams.ServerPort);
 
-                kdl = InitParameters.IsCrmOffline;
+                _isCrmOffline = InitParameters.IsCrmOffline;
 
                 if ((Debugger.DebuggingIsActive) && (CrmLog != null))
                 {
@@ -462,8 +462,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                     CrmLog.Information("Is CRM Offline");
                 }
 
-                if (kdq.HttpsCertificatePath != null && kdq.HttpsCertificatePath != string.Empty)
-                    CertificateManager.AddCertificate(kdq.HttpsCertificatePath);
+                if (_initParams.HttpsCertificatePath != null && _initParams.HttpsCertificatePath != string.Empty)
+                    CertificateManager.AddCertificate(_initParams.HttpsCertificatePath);
 
                 if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("CreateCommToMSCRM: Start Creating CRM Connection");
 
@@ -473,7 +473,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if ((HttpContext.Current != null) && (!organizationServiceParameter.ForceClientConnection))
                 {
                     if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("CreateCommToMSCRM: Try to Connect from local host");
-                    if (this.kdq.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmHosted)
+                    if (this._initParams.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmHosted)
                     {
                         if ((Debugger.DebuggingIsActive) && (CrmLog != null))
                         {
@@ -481,14 +481,14 @@ namespace ALVORIA.CrmDataProvider.WebService
                         }
                         this.ConnectCrmServerToServer();
                     }
-                    else if (this.kdq.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmLive)
+                    else if (this._initParams.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmLive)
                     {
                         // For a live connection, the literal user name "impersonate" switches to
                         // server-to-server endpoint mode.
-                        if (kdq.UserName == "impersonate")
+                        if (_initParams.UserName == "impersonate")
                         {
-                            this.kdq.Server2ServerEnabled = true;
-                            ConnectCRMServiceEndPoint(organizationServiceParameter.EnableEndPointFailover);
+                            this._initParams.Server2ServerEnabled = true;
+                            ConnectCrm(organizationServiceParameter.EnableEndPointFailover);
                         }
                         else
                         {
@@ -499,13 +499,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                     else
                     {
                         if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("CreateCommToMSCRM: Admin has Choose IIS Server To Server Connection");
-                        ConnectCRMServiceEndPoint(organizationServiceParameter.EnableEndPointFailover);
+                        ConnectCrm(organizationServiceParameter.EnableEndPointFailover);
                     }
                 }
                 else
                 {
                     if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("CreateCommToMSCRM: isCrmOffline= False,Ignoring IIS Server To Server Connection");
-                    ConnectCRMServiceEndPoint(organizationServiceParameter.EnableEndPointFailover);
+                    ConnectCrm(organizationServiceParameter.EnableEndPointFailover);
                 }
 
                 if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("CreateCommToMSCRM: Create Connection is Success..");
@@ -514,8 +514,8 @@ namespace ALVORIA.CrmDataProvider.WebService
             catch (System.Web.Services.Protocols.SoapException certex)
             {
                 Debugger.UserDebugger.LastException = certex;
-                kdo = true;
-                kdp = certex.Message;
+                _errorOccured = true;
+                _errorMessage = certex.Message;
                 f_Error(certex, string.Empty, string.Empty, string.Empty);
             }
             finally
@@ -560,10 +560,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (Debugger.DebuggingIsActive) CrmLog = Debugger.UserDebugger.StartMemberDebugging("CrmService2011.UserSettings");
                 try
                 {
-                    // The settings are read once and cached in kds. A failed or empty read leaves
-                    // kds null, so the next access tries again; errors are only logged, and null
+                    // The settings are read once and cached in _userSettings. A failed or empty read leaves
+                    // _userSettings null, so the next access tries again; errors are only logged, and null
                     // is returned.
-                    if (kds == null)
+                    if (_userSettings == null)
                     {
                         if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("CrmService2011.UserTimeZone: Read UserSettings");
                         RetrieveUserSettingsSystemUserRequest retrieveUserSettingsSystemUserRequest = new RetrieveUserSettingsSystemUserRequest
@@ -580,7 +580,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         }
                         else
                         {
-                            kds = (UserSettings)retrieveUserSettingsSystemUserResponse.Entity;
+                            _userSettings = (UserSettings)retrieveUserSettingsSystemUserResponse.Entity;
                         }
 
 
@@ -594,11 +594,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                 {
                     if (Debugger.DebuggingIsActive && (CrmLog != null)) CrmLog.StopMemberDebugging();
                 }
-                return kds;
+                return _userSettings;
             }
             set
             {
-                kds = value;
+                _userSettings = value;
             }
 
         }
@@ -607,27 +607,27 @@ namespace ALVORIA.CrmDataProvider.WebService
         {
             get
             {
-                if (kdz == null)
+                if (_userTimeZone == null)
                 {
                     // Code 110 is used when the user settings or their time zone code are missing.
                     int timeZoneCode = 110;
 
                     if (UserSettings != null)
                         if (UserSettings.TimeZoneCode != null)
-                            timeZoneCode = kds.TimeZoneCode.Value;
+                            timeZoneCode = _userSettings.TimeZoneCode.Value;
 
                     QueryExpression qeTimeZoneDefinition = new QueryExpression();
                     qeTimeZoneDefinition.EntityName = "timezonedefinition";
                     qeTimeZoneDefinition.ColumnSet = new ColumnSet("standardname");
                     qeTimeZoneDefinition.Criteria.AddCondition("timezonecode", ConditionOperator.Equal, timeZoneCode);
                     // First() throws if no timezonedefinition matches, and FindSystemTimeZoneById
-                    // throws if StandardName is not a Windows zone id. The result is cached in kdz
+                    // throws if StandardName is not a Windows zone id. The result is cached in _userTimeZone
                     // only on success.
-                    kdz =
+                    _userTimeZone =
                         TimeZoneInfo.FindSystemTimeZoneById(this.RetrieveMultiple(qeTimeZoneDefinition).Entities.First().
                                 ToEntity<TimeZoneDefinition>().StandardName);
                 }
-                return kdz;
+                return _userTimeZone;
             }
         }
 
@@ -680,7 +680,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             else
             {
-                var output7 = this.kdr.BaseCurrencyId.Id;
+                var output7 = this.linkedOrganization.BaseCurrencyId.Id;
                 this.SetTransactionCurrency(output7);
             }
         }
@@ -694,7 +694,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// <returns></returns>
         public InitParameters GetInitializationParameters()
         {
-            return kdq;
+            return _initParams;
         }
 
 

@@ -18,8 +18,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 	using Microsoft.Xrm.Sdk.Metadata;
 	using Microsoft.Xrm.Sdk.Metadata.Query;
 	using Microsoft.Xrm.Sdk.Query;
-	using Microsoft.Xrm.Sdk.Services;
-	using Microsoft.Xrm.Sdk.WebServiceClient;
+		using Microsoft.Xrm.Sdk.WebServiceClient;
 	using System.Security.Cryptography.X509Certificates;
 
 	using ICSharpCode.SharpZipLib.Zip;
@@ -46,7 +45,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 			DataSet ds1;
 			int retVal;
 			// The selected attribute comes from the managed connection's parameters but the
-			// not-null condition uses kdq's field name, so the two must name the same field.
+			// not-null condition uses _initParams's field name, so the two must name the same field.
 			// Neither value is escaped before being put into the XML.
 			fetchXml = @"
 						<fetch mapping='logical'  version='1.0'>
@@ -54,7 +53,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 						<attribute name='" + ManagedConnection.Instance.InitParameters.PerUserFieldName + @"'   />  
 						<filter type='and'>
 						<condition attribute='systemuserid' operator='eq-userid' />
-						<condition attribute='" + kdq.PerUserFieldName + @"' operator='not-null' />
+						<condition attribute='" + _initParams.PerUserFieldName + @"' operator='not-null' />
 						</filter>
 						</entity>
 						</fetch>";
@@ -166,13 +165,13 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 		public void SetError()
 		{
-			kdo = true;
+			_errorOccured = true;
 		}
 
 		/// <summary>
-		/// Resolves the calling user with WhoAmI and stores it in kdn. Recovery is tried in stages:
+		/// Resolves the calling user with WhoAmI and stores it in _whoAmIResponse. Recovery is tried in stages:
 		/// a plain call, a retry after 200 ms, a retry under channelConstructorLock that rebuilds
-		/// the channel with Channel(kdq), and last a swap analysis followed by one more call.
+		/// the channel with ConnectCRMServiceWithParameters(_initParams), and last a swap analysis followed by one more call.
 		/// </summary>
 		[MethodName("GetUserIdThreadSafe")]
 		internal void GetUserIdThreadSafe()
@@ -193,7 +192,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 					// debugger.
 					CrmService2011Handler.ThreadStaticDebugger = dbg;
 					response =
-						(WhoAmIResponse) Channel().Execute(request);
+						(WhoAmIResponse) CreateProxyInstance().Execute(request);
 
 				}
 				catch (Exception x1ex)
@@ -223,7 +222,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 						Thread.Sleep(200);
 						CrmService2011Handler.ThreadStaticDebugger = dbg;
 						response =
-							(WhoAmIResponse)Channel().Execute(request);
+							(WhoAmIResponse)CreateProxyInstance().Execute(request);
 
 					}
 					catch (Exception x2ex)
@@ -241,18 +240,18 @@ namespace ALVORIA.CrmDataProvider.WebService
 								{
 									CrmService2011Handler.ThreadStaticDebugger = dbg;
 									response =
-									(WhoAmIResponse)Channel().Execute(request);
+									(WhoAmIResponse)CreateProxyInstance().Execute(request);
 								}
 								catch
 								{
-									Channel(kdq);
+									ConnectCRMServiceWithParameters(_initParams);
 								}
 							}
 
 							// Runs again outside the lock even if the call inside the lock already
 							// worked, so a working channel is called twice.
 							response =
-							(WhoAmIResponse)Channel().Execute(request);
+							(WhoAmIResponse)CreateProxyInstance().Execute(request);
 						}
 						catch (Exception x3ex)
 						{
@@ -261,7 +260,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 							{
 								CrmService2011Handler.ThreadStaticDebugger = dbg;
 								response =
-								(WhoAmIResponse)Channel().Execute(request);
+								(WhoAmIResponse)CreateProxyInstance().Execute(request);
 							}
 							catch
 							{
@@ -277,32 +276,32 @@ namespace ALVORIA.CrmDataProvider.WebService
 				// with the Security Profile of the caller itself. Means, the code may live in one AD environment but
 				// wants to use the SecurityProfileSettings of another environment to impersonate
 				// against the first one. So we have to honor an overridden userid, too.
-				if (kdq.OverrideIFDImpersonate != Guid.Empty || kdq.OverrideAdalWebAppImpersonate != Guid.Empty)
+				if (_initParams.OverrideIFDImpersonate != Guid.Empty || _initParams.OverrideAdalWebAppImpersonate != Guid.Empty)
 				{
 					// Impersonation mode override always has the first priority. If acitvated, use this user, no matter what.
-					var impId = kdq.OverrideIFDImpersonate;
+					var impId = _initParams.OverrideIFDImpersonate;
 					// When both overrides are set, the IFD override wins.
 					if (impId == Guid.Empty)
-						impId = kdq.OverrideAdalWebAppImpersonate;
+						impId = _initParams.OverrideAdalWebAppImpersonate;
 					if (Debugger.DebuggingIsActive && dbg != null)
 						dbg.Information("OverrideSecurityProfile to:" + impId);
 					// Now clone the result.
-					kdn = new ALVORIAWhoAmIResponse(response);
-					kdn.OverrideUserId(impId);
+					_whoAmIResponse = new ALVORIAWhoAmIResponse(response);
+					_whoAmIResponse.OverrideUserId(impId);
 					// Once again write the capsuled Version
 					if (HttpContext.Current != null && HttpContext.Current.Session != null)
 					{
 						if (Debugger.DebuggingIsActive && dbg != null)
-							dbg.Information("Writing to session: " + kdn.UserId);
+							dbg.Information("Writing to session: " + _whoAmIResponse.UserId);
 						// Only the overridden result is stored in the session, under a key for
 						// each organisation, so later requests in the same session see the
 						// replaced user id.
-						HttpContext.Current.Session["CrmUser_" + kdq.OrganisationName] =
-							kdn;
+						HttpContext.Current.Session["CrmUser_" + _initParams.OrganisationName] =
+							_whoAmIResponse;
 					}
 				}
 				else
-					kdn = new ALVORIAWhoAmIResponse(response);
+					_whoAmIResponse = new ALVORIAWhoAmIResponse(response);
 				if (Debugger.DebuggingIsActive && dbg != null)
 					dbg.Information("exited.");
 			}
@@ -339,7 +338,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 			public DiscoveryServiceProxy GetDiscoveryServiceProxy()
 			{
-				return kdk;
+				return _discoveryProxy;
 			}
 			/// <summary>
 			/// Sets the transaction currency before the fetch runs; the setting may stay in effect
@@ -432,7 +431,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 									}
 									catch
 									{
-										Channel(kdq);
+										ConnectCRMServiceWithParameters(_initParams);
 									}
 								}
 								result = this.Fetch(as_fetchxml);
@@ -494,8 +493,8 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 			public bool TraceFetchRuntime
 			{
-				get { return kea;}
-				set { kea = value;}
+				get { return _traceFetchRuntime;}
+				set { _traceFetchRuntime = value;}
 			}
 			
 #endregion
@@ -540,7 +539,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 			Tuple<string, string> fetchRes;
 			string fetchResBody = null;
 			Guid? impUser = null;
-			if (kdq.ImpersonateCaller)
+			if (_initParams.ImpersonateCaller)
 				impUser = CrmUser.UserId;
 			if (inImpersonateAsUser.HasValue)
 				impUser = inImpersonateAsUser.Value;
@@ -553,7 +552,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 				try
 				{
 					fetchRes = FetchMethods.Fetch(inFetchXmlStatement,
-						this.Channel(),
+						this.CreateProxyInstance(),
 						inResolveEntityImages || ManagedConnection.EnableGlobalFetchImageAwareness, impUser,
 						TraceFetchRuntime,
 						ManagedConnection.Instance.EnableFetchSplitting, ManagedConnection.Instance.UseFetchOptimizer,
@@ -585,7 +584,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 								try
 								{
 									fetchRes = FetchMethods.Fetch(inFetchXmlStatement,
-										this.Channel(),
+										this.CreateProxyInstance(),
 										inResolveEntityImages || ManagedConnection.EnableGlobalFetchImageAwareness, impUser,
 										TraceFetchRuntime,
 										ManagedConnection.Instance.EnableFetchSplitting, ManagedConnection.Instance.UseFetchOptimizer,
@@ -594,11 +593,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 								}
 								catch
 								{
-									Channel(kdq);
+									ConnectCRMServiceWithParameters(_initParams);
 								}
 							}
 							fetchRes = FetchMethods.Fetch(inFetchXmlStatement,
-								this.Channel(),
+								this.CreateProxyInstance(),
 								inResolveEntityImages || ManagedConnection.EnableGlobalFetchImageAwareness, impUser,
 								TraceFetchRuntime,
 								ManagedConnection.Instance.EnableFetchSplitting, ManagedConnection.Instance.UseFetchOptimizer,
@@ -611,19 +610,19 @@ namespace ALVORIA.CrmDataProvider.WebService
 							try
 							{
 								// While this retry runs, the channel's CallerId is set to the
-								// current user and then set back to kdv. If the fetch throws, the
+								// current user and then set back to _currentUserId. If the fetch throws, the
 								// reset is skipped and the channel keeps the user id.
-								if (kdq.ImpersonateCaller)
-									Channel().CallerId = CrmUser.UserId;
+								if (_initParams.ImpersonateCaller)
+									CreateProxyInstance().CallerId = CrmUser.UserId;
 								fetchRes = FetchMethods.Fetch(inFetchXmlStatement,
-									this.Channel(),
+									this.CreateProxyInstance(),
 									inResolveEntityImages || ManagedConnection.EnableGlobalFetchImageAwareness, impUser,
 									TraceFetchRuntime,
 									ManagedConnection.Instance.EnableFetchSplitting, ManagedConnection.Instance.UseFetchOptimizer,
 									retryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, dbg: dbg,
 									ExternalFileHandler: ExternalFileHandler);
-								if (kdq.ImpersonateCaller)
-									Channel().CallerId = kdv;
+								if (_initParams.ImpersonateCaller)
+									CreateProxyInstance().CallerId = _currentUserId;
 							}
 							catch
 							{

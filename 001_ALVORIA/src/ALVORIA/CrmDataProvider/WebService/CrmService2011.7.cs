@@ -105,8 +105,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // The reduced FetchXML is converted to a QueryExpression through the service
                 // first. RetrieveMultiple below then runs it as a typed query.
                 OrganizationRequest req = new FetchXmlToQueryExpressionRequest { FetchXml = srcDoc.OuterXml };
-                QueryExpression q = ((FetchXmlToQueryExpressionResponse)this.CrmService.Execute(req)).Query;
-                EntityCollection r = CrmService.RetrieveMultiple(q);
+                QueryExpression q = ((FetchXmlToQueryExpressionResponse)this.CreateProxyInstance().Execute(req)).Query;
+                EntityCollection r = CreateProxyInstance().RetrieveMultiple(q);
                 // Images are merged only when the re-query returned exactly as many records as the
                 // result has rows, and at least one. Rows are paired by index, so any difference
                 // in count or order would attach images to the wrong rows.
@@ -342,12 +342,12 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                 try
                 {
-                    // With impersonation on, CallerId is set before every attempt and reset to kdv
+                    // With impersonation on, CallerId is set before every attempt and reset to _currentUserId
                     // after each success. A failed attempt leaves CallerId at CrmUser.UserId until
                     // the next reset.
-                    if (kdq.ImpersonateCaller)
+                    if (_initParams.ImpersonateCaller)
                     {
-                        this.CrmService.CallerId = CrmUser.UserId;
+                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
                     var dbg = trace;
 
@@ -355,11 +355,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // the service call, so the handler logs to the same trace on this thread.
                     CrmService2011Handler.ThreadStaticDebugger = dbg;
 
-                    this.CrmService.Associate(entityName, entityId, relationship, relatedEntities);
+                    this.CreateProxyInstance().Associate(entityName, entityId, relationship, relatedEntities);
 
-                    if (kdq.ImpersonateCaller)
+                    if (_initParams.ImpersonateCaller)
                     {
-                        this.CrmService.CallerId = kdv;
+                        this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
                 catch (ThreadAbortException)
@@ -369,9 +369,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                 catch (Exception ex)
                 {
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
-                        trace.Information("this.CrmService.Associate() threw exception:" + ex.Message);
+                        trace.Information("this.CreateProxyInstance().Associate() threw exception:" + ex.Message);
 
-                    string s = "this.CrmService.Associate() threw exception:" + ex.Message;
+                    string s = "this.CreateProxyInstance().Associate() threw exception:" + ex.Message;
 
                     System.Diagnostics.Trace.WriteLine(s);
 
@@ -391,7 +391,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         throw ex;
                     }
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
-                        trace.Information("RetryOnConnectionError==true => retrying this.CrmService.Associate()...");
+                        trace.Information("RetryOnConnectionError==true => retrying this.CreateProxyInstance().Associate()...");
 
                     try
                     {
@@ -399,20 +399,20 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                         System.Threading.Thread.Sleep(retryDelay);
 
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            this.CrmService.CallerId = CrmUser.UserId;
+                            this.CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
 
-                        this.CrmService.Associate(entityName, entityId, relationship, relatedEntities);
-                        if (kdq.ImpersonateCaller)
+                        this.CreateProxyInstance().Associate(entityName, entityId, relationship, relatedEntities);
+                        if (_initParams.ImpersonateCaller)
                         {
-                            this.CrmService.CallerId = kdv;
+                            this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception ex2)
                     {
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CrmService.Associate() with tries=1 threw exception:" + ex2.Message);
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Associate() with tries=1 threw exception:" + ex2.Message);
                         if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + ex2.Message);
                         //Issue 35: object lock
                         try
@@ -424,32 +424,32 @@ namespace ALVORIA.CrmDataProvider.WebService
                             {
                                 try
                                 {
-                                    if (kdq.ImpersonateCaller)
+                                    if (_initParams.ImpersonateCaller)
                                     {
-                                        this.CrmService.CallerId = CrmUser.UserId;
+                                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                     }
-                                    this.CrmService.Associate(entityName, entityId, relationship, relatedEntities);
-                                    if (kdq.ImpersonateCaller)
+                                    this.CreateProxyInstance().Associate(entityName, entityId, relationship, relatedEntities);
+                                    if (_initParams.ImpersonateCaller)
                                     {
-                                        this.CrmService.CallerId = kdv;
+                                        this.CreateProxyInstance().CallerId = _currentUserId;
                                     }
                                 }
                                 catch
                                 {
-                                    this.crmCommunicationInitialize(kdq);
+                                    this.crmCommunicationInitialize(_initParams);
                                 }
                             }
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                this.CrmService.CallerId = CrmUser.UserId;
+                                this.CreateProxyInstance().CallerId = CrmUser.UserId;
                             }
                             // This attempt runs outside the lock, whether the locked attempt
                             // succeeded or failed. So after a successful locked attempt, Associate
                             // is sent a second time.
-                            this.CrmService.Associate(entityName, entityId, relationship, relatedEntities);
-                            if (kdq.ImpersonateCaller)
+                            this.CreateProxyInstance().Associate(entityName, entityId, relationship, relatedEntities);
+                            if (_initParams.ImpersonateCaller)
                             {
-                                this.CrmService.CallerId = kdv;
+                                this.CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
                         catch (Exception ex3)
@@ -460,14 +460,14 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                             try
                             {
-                                if (kdq.ImpersonateCaller)
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    this.CrmService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
-                                this.CrmService.Associate(entityName, entityId, relationship, relatedEntities);
-                                if (kdq.ImpersonateCaller)
+                                this.CreateProxyInstance().Associate(entityName, entityId, relationship, relatedEntities);
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    this.CrmService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
@@ -478,7 +478,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                 }
 
-                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CrmService.Associate()");
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Associate()");
 
                 return;
             }
@@ -530,20 +530,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("Calling crmservice.Associate");
                 try
                 {
-                    if (kdq.ImpersonateCaller)
+                    if (_initParams.ImpersonateCaller)
                     {
-                        this.CrmService.CallerId = CrmUser.UserId;
+                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
                     
                     var dbg = trace;
 
                     CrmService2011Handler.ThreadStaticDebugger = dbg;
 
-                    this.CrmService.Disassociate(entityName, entityId, relationship, relatedEntities);
+                    this.CreateProxyInstance().Disassociate(entityName, entityId, relationship, relatedEntities);
 
-                    if (kdq.ImpersonateCaller)
+                    if (_initParams.ImpersonateCaller)
                     {
-                        this.CrmService.CallerId = kdv;
+                        this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
                 catch (ThreadAbortException)
@@ -553,8 +553,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                 catch (Exception ex)
                 {
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
-                        trace.Information("this.CrmService.Execute() threw exception:" + ex.Message);
-                    string s = "this.CrmService.Execute() threw exception:" + ex.Message;
+                        trace.Information("this.CreateProxyInstance().Execute() threw exception:" + ex.Message);
+                    string s = "this.CreateProxyInstance().Execute() threw exception:" + ex.Message;
 
                     System.Diagnostics.Trace.WriteLine(s);
                     if (ex is SoapException && ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
@@ -570,7 +570,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         throw ex;
                     }
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
-                        trace.Information("RetryOnConnectionError==true => retrying this.CrmService.Disassociate()...");
+                        trace.Information("RetryOnConnectionError==true => retrying this.CreateProxyInstance().Disassociate()...");
 
                     try
                     {
@@ -578,20 +578,20 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                         Thread.Sleep(retryDelay);
 
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            this.CrmService.CallerId = CrmUser.UserId;
+                            this.CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
-                        this.CrmService.Disassociate(entityName, entityId, relationship, relatedEntities);
+                        this.CreateProxyInstance().Disassociate(entityName, entityId, relationship, relatedEntities);
                         
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            this.CrmService.CallerId = kdv;
+                            this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception ex2)
                     {
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CrmService.Execute() with tries=1 threw exception:" + ex2.Message);
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + ex2.Message);
                         if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + ex2.Message);
                         //Issue 35: object lock
                         try
@@ -600,31 +600,31 @@ namespace ALVORIA.CrmDataProvider.WebService
                             {
                                 try
                                 {
-                                    if (kdq.ImpersonateCaller)
+                                    if (_initParams.ImpersonateCaller)
                                     {
-                                        this.CrmService.CallerId = CrmUser.UserId;
+                                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                     }
-                                    this.CrmService.Disassociate(entityName, entityId, relationship, relatedEntities);
-                                    if (kdq.ImpersonateCaller)
+                                    this.CreateProxyInstance().Disassociate(entityName, entityId, relationship, relatedEntities);
+                                    if (_initParams.ImpersonateCaller)
                                     {
-                                        this.CrmService.CallerId = kdv;
+                                        this.CreateProxyInstance().CallerId = _currentUserId;
                                     }
                                 }
                                 catch
                                 {
-                                    this.crmCommunicationInitialize(kdq);
+                                    this.crmCommunicationInitialize(_initParams);
                                 }
                             }
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                this.CrmService.CallerId = CrmUser.UserId;
+                                this.CreateProxyInstance().CallerId = CrmUser.UserId;
                             }
                             // Runs again outside the lock even if the locked attempt succeeded, so
                             // Disassociate can be sent twice.
-                            this.CrmService.Disassociate(entityName, entityId, relationship, relatedEntities);
-                            if (kdq.ImpersonateCaller)
+                            this.CreateProxyInstance().Disassociate(entityName, entityId, relationship, relatedEntities);
+                            if (_initParams.ImpersonateCaller)
                             {
-                                this.CrmService.CallerId = kdv;
+                                this.CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
                         catch (Exception ex3)
@@ -633,14 +633,14 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                             try
                             {
-                                if (kdq.ImpersonateCaller)
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    this.CrmService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
-                                this.CrmService.Disassociate(entityName, entityId, relationship, relatedEntities);
-                                if (kdq.ImpersonateCaller)
+                                this.CreateProxyInstance().Disassociate(entityName, entityId, relationship, relatedEntities);
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    this.CrmService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
@@ -651,7 +651,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                 }
 
-                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CrmService.Associate()");
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Associate()");
 
                 return;
             }
@@ -693,12 +693,12 @@ namespace ALVORIA.CrmDataProvider.WebService
             {
                 // CallerId is set before the null check below, so a null CrmService fails here
                 // before the null return is reached.
-                if (kdq.ImpersonateCaller)
+                if (_initParams.ImpersonateCaller)
                 {
-                    this.CrmService.CallerId = CrmUser.UserId;
+                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                 }
 
-                if (CrmService == null)
+                if (CreateProxyInstance() == null)
                 {
                     return null;
                 }
@@ -711,11 +711,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // One failing request then does not stop the rest, and each request's outcome is
                 // returned. Settings the caller supplied are left as they are.
                 if (request.Settings == null) request.Settings = new ExecuteMultipleSettings { ContinueOnError = true, ReturnResponses = true };
-                response = this.CrmService.Execute(request);
+                response = this.CreateProxyInstance().Execute(request);
 
-                if (kdq.ImpersonateCaller)
+                if (_initParams.ImpersonateCaller)
                 {
-                    this.CrmService.CallerId = kdv;
+                    this.CreateProxyInstance().CallerId = _currentUserId;
                 }
                 
                 return response;
@@ -728,7 +728,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             {
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
                 {
-                    trace.Information("this.CrmService.Execute() threw exception: type:" + ex.GetType().ToString() + ": " + ex.Message);
+                    trace.Information("this.CreateProxyInstance().Execute() threw exception: type:" + ex.GetType().ToString() + ": " + ex.Message);
                     trace.Error(ex);
                 }
                 // Errors whose message starts with "PlatformErrorUnreported:" are rethrown without
@@ -737,7 +737,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 {
                     throw ex;
                 }
-                string s = "this.CrmService.Execute() threw exception:" + ex.Message;
+                string s = "this.CreateProxyInstance().Execute() threw exception:" + ex.Message;
 
                 System.Diagnostics.Trace.WriteLine(s);
                 if (ex is SoapException && ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
@@ -752,7 +752,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     throw ex;
                 }
 
-                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("RetryOnConnectionError==true => retrying this.CrmService.Execute()...");
+                if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("RetryOnConnectionError==true => retrying this.CreateProxyInstance().Execute()...");
 
                 try
                 {
@@ -760,15 +760,15 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     Thread.Sleep(retryDelay);
 
-                    if (kdq.ImpersonateCaller)
+                    if (_initParams.ImpersonateCaller)
                     {
-                        this.CrmService.CallerId = CrmUser.UserId;
+                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
 
-                    response = this.CrmService.Execute(request);
-                    if (kdq.ImpersonateCaller)
+                    response = this.CreateProxyInstance().Execute(request);
+                    if (_initParams.ImpersonateCaller)
                     {
-                        this.CrmService.CallerId = kdv;
+                        this.CreateProxyInstance().CallerId = _currentUserId;
                     }
 
                     return response;
@@ -777,7 +777,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 {
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
                     {
-                        trace.Information("this.CrmService.Execute() with tries=1 threw exception:" + ex2.Message);
+                        trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + ex2.Message);
                         trace.Information("ex2.Message:" + ex2.Message);
                     }
                     //Issue 35: object lock
@@ -790,31 +790,31 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (kdq.ImpersonateCaller)
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    this.CrmService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
-                                response = this.CrmService.Execute(request);
-                                if (kdq.ImpersonateCaller)
+                                response = this.CreateProxyInstance().Execute(request);
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    this.CrmService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
                             {
-                                this.crmCommunicationInitialize(kdq);
+                                this.crmCommunicationInitialize(_initParams);
                             }
                         }
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            this.CrmService.CallerId = CrmUser.UserId;
+                            this.CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
 
-                        response = this.CrmService.Execute(request);
+                        response = this.CreateProxyInstance().Execute(request);
 
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            this.CrmService.CallerId = kdv;
+                            this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception ex3)
@@ -823,14 +823,14 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                         try
                         {
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                this.CrmService.CallerId = CrmUser.UserId;
+                                this.CreateProxyInstance().CallerId = CrmUser.UserId;
                             }
-                            response = this.CrmService.Execute(request);
-                            if (kdq.ImpersonateCaller)
+                            response = this.CreateProxyInstance().Execute(request);
+                            if (_initParams.ImpersonateCaller)
                             {
-                                this.CrmService.CallerId = kdv;
+                                this.CreateProxyInstance().CallerId = _currentUserId;
                             }
 
                             // Only this final attempt's failure reaches the caller, as ex3.

@@ -32,27 +32,27 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // The retry ladder for one request has up to five calls: the first call, a retry
                 // after a 200 ms pause, a retry under the channel lock (which re-initializes on
                 // failure), a retry after the lock, and a final retry after SwapManager analysis.
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
                     // A WhoAmIRequest is sent with the CallerId as it stands and is never
                     // impersonated, so it reports the identity of the connection itself.
-                    if (request is Microsoft.Crm.Sdk.Messages.WhoAmIRequest) { /* No need to impersonate */; } else { this._organizationService.CallerId = this.CrmUser.UserId; }
+                    if (request is Microsoft.Crm.Sdk.Messages.WhoAmIRequest) { /* No need to impersonate */; } else { this.CreateProxyInstance().CallerId = this.CrmUser.UserId; }
                 }
 
                 // With no organization service the method returns null and does not throw, so
                 // callers must handle a null response.
-                if (this._organizationService == null)
+                if (this.CreateProxyInstance() == null)
                 {
                     return retService;
                 }
 
-                retService = this._organizationService.Execute(request);
+                retService = this.CreateProxyInstance().Execute(request);
 
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
                     // This step runs only when Execute succeeds. If the call throws, CallerId is
                     // reset only when one of the retries below succeeds.
-                    this._organizationService.CallerId = kdv;
+                    this.CreateProxyInstance().CallerId = _currentUserId;
                 }
             }
             catch (System.Threading.ThreadAbortException)
@@ -128,10 +128,10 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     // Each attempt sets CallerId again, because an earlier failed attempt may have
                     // left it on the impersonated user.
-                    if (this.kdq.ImpersonateCaller) { this._organizationService.CallerId = this.CrmUser.UserId; }
-                    retService = this._organizationService.Execute(request);
+                    if (this._initParams.ImpersonateCaller) { this.CreateProxyInstance().CallerId = this.CrmUser.UserId; }
+                    retService = this.CreateProxyInstance().Execute(request);
 
-                    if (this.kdq.ImpersonateCaller) { this._organizationService.CallerId = kdv; }
+                    if (this._initParams.ImpersonateCaller) { this.CreateProxyInstance().CallerId = _currentUserId; }
                 }
                 catch (Exception ex2)
                 {
@@ -150,16 +150,16 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = this.CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = this.CrmUser.UserId;
                                 }
 
-                                retService = this._organizationService.Execute(request);
+                                retService = this.CreateProxyInstance().Execute(request);
 
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
@@ -168,22 +168,22 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 // answered by re-initializing the connection. The attempt right
                                 // after the lock then runs on the connection that ReInIt left
                                 // behind.
-                                this.ReInIt(this.kdq);
+                                this.ConnectCRMServiceWithParameters(this._initParams);
                             }
                         }
                         // This attempt runs outside the lock, so it may overlap with another
                         // thread that is rebuilding the channel. If it throws, control goes to the
                         // ex3 handler.
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            _organizationService.CallerId = CrmUser.UserId;
+                            CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
 
-                        retService = _organizationService.Execute(request);
+                        retService = CreateProxyInstance().Execute(request);
 
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            _organizationService.CallerId = kdv;
+                            CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception ex3)
@@ -195,15 +195,15 @@ namespace ALVORIA.CrmDataProvider.WebService
                         SwapManager.AnalyzeSwapRequest(ex3);
                         try
                         {
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                _organizationService.CallerId = CrmUser.UserId;
+                                CreateProxyInstance().CallerId = CrmUser.UserId;
                             }
-                            retService = _organizationService.Execute(request);
+                            retService = CreateProxyInstance().Execute(request);
 
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                _organizationService.CallerId = kdv;
+                                CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
                         catch
@@ -243,9 +243,9 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             try
             {
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
-                    this._organizationService.CallerId = CrmUser.UserId;
+                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                 }
                 // The debugger is stored in a thread-static slot so that CrmService2011Handler can
                 // log on the same thread during the call. It is set to null when debugging is off,
@@ -253,11 +253,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                 CrmService2011Handler.ThreadStaticDebugger = debugger;
                 // Delete follows the same retry ladder as Execute, but a failed delete is retried
                 // even when its message starts with "404".
-                this._organizationService.Delete(entityName, id);
+                this.CreateProxyInstance().Delete(entityName, id);
 
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
-                    this._organizationService.CallerId = kdv;
+                    this.CreateProxyInstance().CallerId = _currentUserId;
                 }
             }
             catch (System.Threading.ThreadAbortException)
@@ -314,20 +314,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                     {/* Just to have some gap between the first and next call */}
                     System.Threading.Thread.Sleep(loadB);
 
-                    if (this.kdq.ImpersonateCaller)
+                    if (this._initParams.ImpersonateCaller)
                     {
-                        this._organizationService.CallerId = CrmUser.UserId;
+                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
                     else
                     {
                         {/* No need to impersonate */}
                     }
 
-                    this._organizationService.Delete(entityName, id);
+                    this.CreateProxyInstance().Delete(entityName, id);
 
-                    if (this.kdq.ImpersonateCaller)
+                    if (this._initParams.ImpersonateCaller)
                     {
-                        this._organizationService.CallerId = kdv;
+                        this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
                 catch (Exception ex2)
@@ -347,20 +347,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
                                 else
                                 {
                                     {/* No need to impersonate */}
                                 }
 
-                                this._organizationService.Delete(entityName, id);
+                                this.CreateProxyInstance().Delete(entityName, id);
 
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
@@ -368,23 +368,23 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 // Any exception from the locked attempt is swallowed here and
                                 // answered by re-initializing the connection before the attempt
                                 // outside the lock.
-                                this.ReInIt(this.kdq);
+                                this.ConnectCRMServiceWithParameters(this._initParams);
                             }
                         }
-                        if (this.kdq.ImpersonateCaller)
+                        if (this._initParams.ImpersonateCaller)
                         {
-                            this._organizationService.CallerId = CrmUser.UserId;
+                            this.CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
                         else
                         {
                             {/* No need to impersonate */}
                         }
 
-                        this._organizationService.Delete(entityName, id);
+                        this.CreateProxyInstance().Delete(entityName, id);
 
-                        if (this.kdq.ImpersonateCaller)
+                        if (this._initParams.ImpersonateCaller)
                         {
-                            this._organizationService.CallerId = kdv;
+                            this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception ex3)
@@ -395,20 +395,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
                                 else
                                 {
                                     {/* No need to impersonate */}
                                 }
 
-                                this._organizationService.Delete(entityName, id);
+                                this.CreateProxyInstance().Delete(entityName, id);
 
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
@@ -447,20 +447,20 @@ namespace ALVORIA.CrmDataProvider.WebService
             Guid recordId = Guid.Empty;
             try
             {
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
-                    this._organizationService.CallerId = CrmUser.UserId;
+                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                 }
                 // The debugger is stored in a thread-static slot so that CrmService2011Handler can
                 // log on the same thread during the call.
                 CrmService2011Handler.ThreadStaticDebugger = debugger;
-                Guid newId = this._organizationService.Create(entity);
+                Guid newId = this.CreateProxyInstance().Create(entity);
 
                 recordId = newId;
 
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
-                    this._organizationService.CallerId = kdv;
+                    this.CreateProxyInstance().CallerId = _currentUserId;
                 }
             }
             catch (System.Threading.ThreadAbortException)
@@ -514,9 +514,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                     {/* Just to have some gap between the first and next call */}
                     System.Threading.Thread.Sleep(loadB);
 
-                    if (this.kdq.ImpersonateCaller)
+                    if (this._initParams.ImpersonateCaller)
                     {
-                        this._organizationService.CallerId = CrmUser.UserId;
+                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
                     else
                     {
@@ -525,11 +525,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     // Each successful attempt overwrites recordId, so the id returned comes from
                     // the attempt that succeeded.
-                    recordId = this._organizationService.Create(entity);
+                    recordId = this.CreateProxyInstance().Create(entity);
 
-                    if (this.kdq.ImpersonateCaller)
+                    if (this._initParams.ImpersonateCaller)
                     {
-                        this._organizationService.CallerId = kdv;
+                        this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
                 catch (Exception ex2)
@@ -548,43 +548,43 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
                                 else
                                 {
                                     {/* No need to impersonate */}
                                 }
 
-                                recordId = this._organizationService.Create(entity);
+                                recordId = this.CreateProxyInstance().Create(entity);
 
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
                             {
                                 // Any exception from the locked attempt is swallowed here and
                                 // answered by re-initializing the connection.
-                                this.ReInIt(this.kdq);
+                                this.ConnectCRMServiceWithParameters(this._initParams);
                             }
                         }
-                        if (this.kdq.ImpersonateCaller)
+                        if (this._initParams.ImpersonateCaller)
                         {
-                            this._organizationService.CallerId = CrmUser.UserId;
+                            this.CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
                         else
                         {
                             {/* No need to impersonate */}
                         }
 
-                        recordId = this._organizationService.Create(entity);
+                        recordId = this.CreateProxyInstance().Create(entity);
 
-                        if (this.kdq.ImpersonateCaller)
+                        if (this._initParams.ImpersonateCaller)
                         {
-                            this._organizationService.CallerId = kdv;
+                            this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception ex3)
@@ -595,20 +595,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
                                 else
                                 {
                                     {/* No need to impersonate */}
                                 }
 
-                                recordId = this._organizationService.Create(entity);
+                                recordId = this.CreateProxyInstance().Create(entity);
 
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
@@ -646,13 +646,13 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             // The CallerId in effect on entry is saved here, so that it can be restored whenever
             // inSystemUserToImpersonate was applied.
-            Guid org_CallerId = this._organizationService.CallerId;
+            Guid org_CallerId = this.CreateProxyInstance().CallerId;
             try
             {
                 /* First impersonate as the calling user, then ensure impersonation as an entity modifier */
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
-                    this._organizationService.CallerId = CrmUser.UserId;
+                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                 }
 
                 // A non-empty inSystemUserToImpersonate overrides the caller impersonation set
@@ -661,21 +661,21 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (inSystemUserToImpersonate != Guid.Empty)
                 {
                     /* Second: impersonate as an entity modifier (if any) to continue any change so the audit info would be updated accordingly */
-                    this._organizationService.CallerId = inSystemUserToImpersonate;
+                    this.CreateProxyInstance().CallerId = inSystemUserToImpersonate;
                 }
 
                 CrmService2011Handler.ThreadStaticDebugger = debugger;
-                this._organizationService.Update(entity);
+                this.CreateProxyInstance().Update(entity);
 
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
-                    this._organizationService.CallerId = kdv;
+                    this.CreateProxyInstance().CallerId = _currentUserId;
                 }
                 // This step comes after the reset above, so the saved CallerId wins over the reset
                 // value when an explicit user was given.
                 if (inSystemUserToImpersonate != Guid.Empty)
                 {
-                    this._organizationService.CallerId = org_CallerId;
+                    this.CreateProxyInstance().CallerId = org_CallerId;
                 }
             }
             catch (System.Threading.ThreadAbortException)
@@ -748,17 +748,17 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // Just to have some gap between the first and next call
                     System.Threading.Thread.Sleep(loadB);
 
-                    if (this.kdq.ImpersonateCaller)
+                    if (this._initParams.ImpersonateCaller)
                     {
-                        this._organizationService.CallerId = CrmUser.UserId;
+                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
                     else { /* No need to impersonate */ }
 
-                    this._organizationService.Update(entity);
+                    this.CreateProxyInstance().Update(entity);
 
-                    if (this.kdq.ImpersonateCaller)
+                    if (this._initParams.ImpersonateCaller)
                     {
-                        this._organizationService.CallerId = kdv;
+                        this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
                 catch (Exception ex2)
@@ -778,9 +778,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
                                 else
                                 {
@@ -789,32 +789,32 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                                 if (inSystemUserToImpersonate != Guid.Empty)
                                 {
-                                    this._organizationService.CallerId = inSystemUserToImpersonate;
+                                    this.CreateProxyInstance().CallerId = inSystemUserToImpersonate;
                                 }
 
-                                this._organizationService.Update(entity);
+                                this.CreateProxyInstance().Update(entity);
 
                                 /* First revert the impersonation back to the original impersonator */
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                                 /* Second: revert the impersonation back to the original 'Entity Modifier' */
                                 if (inSystemUserToImpersonate != Guid.Empty)
                                 {
-                                    this._organizationService.CallerId = org_CallerId;
+                                    this.CreateProxyInstance().CallerId = org_CallerId;
                                 }
                             }
                             catch
                             {
                                 // Any exception from the locked attempt is swallowed here and
                                 // answered by re-initializing the connection.
-                                this.ReInIt(this.kdq);
+                                this.ConnectCRMServiceWithParameters(this._initParams);
                             }
                         }
-                        if (this.kdq.ImpersonateCaller)
+                        if (this._initParams.ImpersonateCaller)
                         {
-                            this._organizationService.CallerId = CrmUser.UserId;
+                            this.CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
                         else
                         {
@@ -823,20 +823,20 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                         if (inSystemUserToImpersonate != Guid.Empty)
                         {
-                            this._organizationService.CallerId = inSystemUserToImpersonate;
+                            this.CreateProxyInstance().CallerId = inSystemUserToImpersonate;
                         }
 
-                        this._organizationService.Update(entity);
+                        this.CreateProxyInstance().Update(entity);
 
                         /* First revert the impersonation back to the original impersonator */
-                        if (this.kdq.ImpersonateCaller)
+                        if (this._initParams.ImpersonateCaller)
                         {
-                            this._organizationService.CallerId = kdv;
+                            this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                         /* Second: revert the impersonation back to the original 'Entity Modifier' */
                         if (inSystemUserToImpersonate != Guid.Empty)
                         {
-                            this._organizationService.CallerId = org_CallerId;
+                            this.CreateProxyInstance().CallerId = org_CallerId;
                         }
                     }
                     catch (Exception ex3)
@@ -847,9 +847,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
                                 else
                                 {
@@ -858,20 +858,20 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                                 if (inSystemUserToImpersonate != Guid.Empty)
                                 {
-                                    this._organizationService.CallerId = inSystemUserToImpersonate;
+                                    this.CreateProxyInstance().CallerId = inSystemUserToImpersonate;
                                 }
 
-                                this._organizationService.Update(entity);
+                                this.CreateProxyInstance().Update(entity);
 
                                 /* First revert the impersonation back to the original impersonator */
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                                 /* Second: revert the impersonation back to the original 'Entity Modifier' */
                                 if (inSystemUserToImpersonate != Guid.Empty)
                                 {
-                                    this._organizationService.CallerId = org_CallerId;
+                                    this.CreateProxyInstance().CallerId = org_CallerId;
                                 }
                             }
                             catch
@@ -888,7 +888,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // thrown, whenever an explicit user was impersonated.
                 if (inSystemUserToImpersonate != Guid.Empty)
                 {
-                    this._organizationService.CallerId = org_CallerId;
+                    this.CreateProxyInstance().CallerId = org_CallerId;
                 }
                 if (Debugger.DebuggingIsActive && null != debugger)
                 {
@@ -912,18 +912,18 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             try
             {
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
-                    this._organizationService.CallerId = CrmUser.UserId;
+                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                 }
                 // The debugger is stored in a thread-static slot so that CrmService2011Handler can
                 // log on the same thread during the call.
                 CrmService2011Handler.ThreadStaticDebugger = debugger;
-                this._organizationService.Update(entity);
+                this.CreateProxyInstance().Update(entity);
 
-                if (this.kdq.ImpersonateCaller)
+                if (this._initParams.ImpersonateCaller)
                 {
-                    this._organizationService.CallerId = kdv;
+                    this.CreateProxyInstance().CallerId = _currentUserId;
                 }
             }
             catch (System.Threading.ThreadAbortException)
@@ -993,20 +993,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                     {/* Just to have some gap between the first and next call */}
                     System.Threading.Thread.Sleep(loadB);
 
-                    if (this.kdq.ImpersonateCaller)
+                    if (this._initParams.ImpersonateCaller)
                     {
-                        this._organizationService.CallerId = CrmUser.UserId;
+                        this.CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
                     else
                     {
                         {/* No need to impersonate */}
                     }
 
-                    this._organizationService.Update(entity);
+                    this.CreateProxyInstance().Update(entity);
 
-                    if (this.kdq.ImpersonateCaller)
+                    if (this._initParams.ImpersonateCaller)
                     {
-                        this._organizationService.CallerId = kdv;
+                        this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
                 catch (Exception ex2)
@@ -1026,43 +1026,43 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
                                 else
                                 {
                                     {/* No need to impersonate */}
                                 }
 
-                                this._organizationService.Update(entity);
+                                this.CreateProxyInstance().Update(entity);
 
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
                             {
                                 // Any exception from the locked attempt is swallowed here and
                                 // answered by re-initializing the connection.
-                                this.ReInIt(this.kdq);
+                                this.ConnectCRMServiceWithParameters(this._initParams);
                             }
                         }
-                        if (this.kdq.ImpersonateCaller)
+                        if (this._initParams.ImpersonateCaller)
                         {
-                            this._organizationService.CallerId = CrmUser.UserId;
+                            this.CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
                         else
                         {
                             {/* No need to impersonate */}
                         }
 
-                        this._organizationService.Update(entity);
+                        this.CreateProxyInstance().Update(entity);
 
-                        if (this.kdq.ImpersonateCaller)
+                        if (this._initParams.ImpersonateCaller)
                         {
-                            this._organizationService.CallerId = kdv;
+                            this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception ex3)
@@ -1073,20 +1073,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = CrmUser.UserId;
+                                    this.CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
                                 else
                                 {
                                     {/* No need to impersonate */}
                                 }
 
-                                this._organizationService.Update(entity);
+                                this.CreateProxyInstance().Update(entity);
 
-                                if (this.kdq.ImpersonateCaller)
+                                if (this._initParams.ImpersonateCaller)
                                 {
-                                    this._organizationService.CallerId = kdv;
+                                    this.CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch

@@ -3,8 +3,6 @@ using System;
 using System.Web.Services.Protocols;
 using System.Diagnostics;
 using System.Collections.Generic;
-using ALVORIA.CrmDataProvider.Helper.VersionSpecificObjects;
-using ALVORIAWhoAmIResponse = ALVORIA.CrmDataProvider.Helper.VersionSpecificObjects.WhoAmIResponse;
 using ALVORIA.CrmDataProvider.Interfaces;
 using System.Threading;
 using Microsoft.Xrm.Sdk;
@@ -13,7 +11,7 @@ using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Metadata;
 using Microsoft.Xrm.Sdk.Client;
 using Microsoft.Xrm.Tooling.Connector;
-using ALVORIA.CrmDataProvider.Helper.Definitions;
+using static ALVORIA.CrmDataProvider.Helper.Definitions;
 
 using ALVORIA.CrmDataProvider.PerfectCoding;
 
@@ -47,9 +45,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                 #region "ImpersonateCaller"
 
                 // When impersonating, CallerId must hold the calling user only for the duration of
-                // the request and is set back to kdv afterwards. If the request throws, the
+                // the request and is set back to _currentUserId afterwards. If the request throws, the
                 // restore is skipped, so every retry sets CallerId again before it calls.
-                if (kdq.ImpersonateCaller)
+                if (_initParams.ImpersonateCaller)
                 {
                     if (Debugger.DebuggingIsActive)
                         debugger.Information("About to impersonate");
@@ -57,21 +55,21 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // running inside the service call log to this member's debugger on the same
                     // thread.
                     CrmService2011Handler.ThreadStaticDebugger = debugger;
-                    RetrieveCrmService().CallerId = CrmUser.UserId;
+                    CreateProxyInstance().CallerId = CrmUser.UserId;
                     if (Debugger.DebuggingIsActive)
-                        debugger.Information("Impersonating " + RetrieveCrmService().CallerId);
+                        debugger.Information("Impersonating " + CreateProxyInstance().CallerId);
                 }
 
                 #endregion //End "ImpersonateCaller"
 
-                entRet = RetrieveCrmService().RetrieveMultiple(inBase);
-                if (kdq.ImpersonateCaller)
+                entRet = CreateProxyInstance().RetrieveMultiple(inBase);
+                if (_initParams.ImpersonateCaller)
                 {
                     if (Debugger.DebuggingIsActive)
                         debugger.Information("About to return back to original user");
-                    RetrieveCrmService().CallerId = kdv;
+                    CreateProxyInstance().CallerId = _currentUserId;
                     if (Debugger.DebuggingIsActive)
-                        debugger.Information("Returned to " + RetrieveCrmService().CallerId);
+                        debugger.Information("Returned to " + CreateProxyInstance().CallerId);
                 }
             }
             catch (Exception ex)
@@ -114,15 +112,15 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // the first retry.
                     Thread.Sleep(200);
                     //Try turning of caller ID and reverting back to original user
-                    if (kdq.ImpersonateCaller)
+                    if (_initParams.ImpersonateCaller)
                     {
-                        RetrieveCrmService().CallerId = CrmUser.UserId;
+                        CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
                     //und los
-                    entRet = RetrieveCrmService().RetrieveMultiple(inBase);
-                    if (kdq.ImpersonateCaller)
+                    entRet = CreateProxyInstance().RetrieveMultiple(inBase);
+                    if (_initParams.ImpersonateCaller)
                     {
-                        RetrieveCrmService().CallerId = kdv;
+                        CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
                 catch (Exception newException)
@@ -142,14 +140,14 @@ namespace ALVORIA.CrmDataProvider.WebService
                             try
                             {
 
-                                if (kdq.ImpersonateCaller)
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    RetrieveCrmService().CallerId = CrmUser.UserId;
+                                    CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
-                                entRet = RetrieveCrmService().RetrieveMultiple(inBase);
-                                if (kdq.ImpersonateCaller)
+                                entRet = CreateProxyInstance().RetrieveMultiple(inBase);
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    RetrieveCrmService().CallerId = kdv;
+                                    CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
@@ -157,23 +155,23 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 // The error is swallowed here on purpose. The rebuilt proxy is
                                 // used by the attempt that follows the lock, and if that attempt
                                 // fails its exception is the one handled below.
-                                SetServiceProxy(kdq);
+                                SetServiceProxy(_initParams);
                             }
                         }
 
                         // This attempt runs even when the attempt inside the lock succeeded, so in
                         // that case the query is executed twice and the second result replaces the
                         // first.
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            RetrieveCrmService().CallerId = CrmUser.UserId;
+                            CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
 
-                        entRet = RetrieveCrmService().RetrieveMultiple(inBase);
+                        entRet = CreateProxyInstance().RetrieveMultiple(inBase);
 
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            RetrieveCrmService().CallerId = kdv;
+                            CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception secNewException)
@@ -184,16 +182,16 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                         try
                         {
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                RetrieveCrmService().CallerId = CrmUser.UserId;
+                                CreateProxyInstance().CallerId = CrmUser.UserId;
                             }
 
-                            entRet = RetrieveCrmService().RetrieveMultiple(inBase);
+                            entRet = CreateProxyInstance().RetrieveMultiple(inBase);
 
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                RetrieveCrmService().CallerId = kdv;
+                                CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
                         catch
@@ -232,19 +230,19 @@ namespace ALVORIA.CrmDataProvider.WebService
             // Invoke the service.
             try
             {
-                if (kdq.ImpersonateCaller)
+                if (_initParams.ImpersonateCaller)
                 {
-                    RetrieveCrmService().CallerId = CrmUser.UserId;
+                    CreateProxyInstance().CallerId = CrmUser.UserId;
                 }
                 // The debugger is handed to the handler before the call so that handler-side
                 // logging for this request goes to this member's debugger.
                 IDebugger ithreadDebugger = debugger; 
                 CrmService2011Handler.ThreadStaticDebugger = ithreadDebugger;
-                entRet = RetrieveCrmService().Retrieve(entityName, entityID, columns);
+                entRet = CreateProxyInstance().Retrieve(entityName, entityID, columns);
 
-                if (kdq.ImpersonateCaller)
+                if (_initParams.ImpersonateCaller)
                 {
-                    RetrieveCrmService().CallerId = kdv;
+                    CreateProxyInstance().CallerId = _currentUserId;
                 }
             }
             catch (ThreadAbortException)
@@ -286,15 +284,15 @@ namespace ALVORIA.CrmDataProvider.WebService
                 {
                     Thread.Sleep(200);
                     //Try turning of caller ID and reverting back to original user
-                    if (kdq.ImpersonateCaller)
+                    if (_initParams.ImpersonateCaller)
                     {
-                        RetrieveCrmService().CallerId = CrmUser.UserId;
+                        CreateProxyInstance().CallerId = CrmUser.UserId;
                     }
                     //und los
-                    entRet = RetrieveCrmService().Retrieve(entityName, entityID, columns);
-                    if (kdq.ImpersonateCaller)
+                    entRet = CreateProxyInstance().Retrieve(entityName, entityID, columns);
+                    if (_initParams.ImpersonateCaller)
                     {
-                        RetrieveCrmService().CallerId = kdv;
+                        CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
                 catch (Exception newException)
@@ -312,30 +310,30 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             try
                             {
-                                if (kdq.ImpersonateCaller)
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    RetrieveCrmService().CallerId = CrmUser.UserId;
+                                    CreateProxyInstance().CallerId = CrmUser.UserId;
                                 }
-                                entRet = RetrieveCrmService().Retrieve(entityName, entityID, columns);
-                                if (kdq.ImpersonateCaller)
+                                entRet = CreateProxyInstance().Retrieve(entityName, entityID, columns);
+                                if (_initParams.ImpersonateCaller)
                                 {
-                                    RetrieveCrmService().CallerId = kdv;
+                                    CreateProxyInstance().CallerId = _currentUserId;
                                 }
                             }
                             catch
                             {
-                                SetServiceProxy(kdq);
+                                SetServiceProxy(_initParams);
                             }
                         }
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            RetrieveCrmService().CallerId = CrmUser.UserId;
+                            CreateProxyInstance().CallerId = CrmUser.UserId;
                         }
-                        entRet = RetrieveCrmService().Retrieve(entityName, entityID, columns);
+                        entRet = CreateProxyInstance().Retrieve(entityName, entityID, columns);
 
-                        if (kdq.ImpersonateCaller)
+                        if (_initParams.ImpersonateCaller)
                         {
-                            RetrieveCrmService().CallerId = kdv;
+                            CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
                     catch (Exception secNewException)
@@ -346,16 +344,16 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                         try
                         {
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                RetrieveCrmService().CallerId = CrmUser.UserId;
+                                CreateProxyInstance().CallerId = CrmUser.UserId;
                             }
 
-                            entRet = RetrieveCrmService().Retrieve(entityName, entityID, columns);
+                            entRet = CreateProxyInstance().Retrieve(entityName, entityID, columns);
 
-                            if (kdq.ImpersonateCaller)
+                            if (_initParams.ImpersonateCaller)
                             {
-                                RetrieveCrmService().CallerId = kdv;
+                                CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
                         catch
@@ -386,7 +384,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         {
             // When no service is available the method returns null instead of throwing, so callers
             // must check for null.
-            if (RetrieveCrmService() != null)
+            if (CreateProxyInstance() != null)
             {
                 RetrieveAllEntitiesRequest request = new RetrieveAllEntitiesRequest();
                 request.EntityFilters = flags;
@@ -406,21 +404,21 @@ namespace ALVORIA.CrmDataProvider.WebService
         {
             // When no service is available the method returns an empty string, so callers cannot
             // tell that apart from an empty timestamp.
-            if (RetrieveCrmService() != null)
+            if (CreateProxyInstance() != null)
             {
                 RetrieveTimestampRequest request = new RetrieveTimestampRequest();
                 // The timestamp is read as the impersonated user and CallerId is restored
                 // afterwards. If Execute throws, CallerId is not restored.
-                if (kdq.ImpersonateCaller)
+                if (_initParams.ImpersonateCaller)
                 {
-                    RetrieveCrmService().CallerId = CrmUser.UserId;
+                    CreateProxyInstance().CallerId = CrmUser.UserId;
                 }
 
                 RetrieveTimestampResponse response = (RetrieveTimestampResponse)Execute(request);
 
-                if (kdq.ImpersonateCaller)
+                if (_initParams.ImpersonateCaller)
                 {
-                    RetrieveCrmService().CallerId = kdv;
+                    CreateProxyInstance().CallerId = _currentUserId;
                 }
                 return response.Timestamp;
             }
@@ -435,7 +433,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// <param name="flags"></param>
         public EntityMetadata RetrieveEntityMetadata(string inEntity, EntityFilters flags)
         {
-            if (RetrieveCrmService() != null)
+            if (CreateProxyInstance() != null)
             {
                 RetrieveEntityRequest request = new RetrieveEntityRequest();
                 // Logical names are lower case, so mixed-case input still resolves to the right
@@ -511,24 +509,24 @@ namespace ALVORIA.CrmDataProvider.WebService
         #region "Current Access Level"
 
         /// <summary>
-        /// Creates the tooling client once and caches it in kef. On every call kdd and kde are
+        /// Creates the tooling client once and caches it in _crmServiceClient. On every call _proxyStandard and _orgServiceProxy are
         /// copied again from that client, so they always follow the cached instance.
         /// </summary>
         internal CrmServiceClient PropApiCommunicator2011()
         {
             // If tooling is not necessary -> return existing (or null) value
-            if (kdq.ToolingConnectionEnabled == false) return null;
+            if (_initParams.ToolingConnectionEnabled == false) return null;
 
-            if (kef == null)
-                kef = SetHybridToolingProxy(kdq);
-            kdd = kef.OrganizationServiceProxy;
-            kde = kef.OrganizationWebProxyClient;
-            return kef;
+            if (_crmServiceClient == null)
+                _crmServiceClient = SetHybridToolingProxy(_initParams);
+            _proxyStandard = _crmServiceClient.OrganizationServiceProxy;
+            _orgServiceProxy = _crmServiceClient.OrganizationWebProxyClient;
+            return _crmServiceClient;
         }
 
         /// <summary>
         /// Builds a tooling client either from a custom connection string or from the stored
-        /// credentials formatted into kee or ked. It throws ArgumentException when the client does
+        /// credentials formatted into _secondDefaultText or _firstDefaultText. It throws ArgumentException when the client does
         /// not become ready.
         /// </summary>
         internal CrmServiceClient SetHybridToolingProxy(InitParameters inInitParameters)
@@ -540,7 +538,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             try
             {
                 // Not sure if this is an error -> Ignore if no Tooling info
-                if (kdq.ToolingConnectionEnabled == false)
+                if (_initParams.ToolingConnectionEnabled == false)
                     return null;
 
                 CrmServiceClient wSc = null;
@@ -553,21 +551,21 @@ namespace ALVORIA.CrmDataProvider.WebService
                 string toolingConnectionString = null;
 
                 //Create Tooling Connection
-                if (string.IsNullOrWhiteSpace(kdq.ToolingConnectionString))
+                if (string.IsNullOrWhiteSpace(_initParams.ToolingConnectionString))
                 {
                     if (Debugger.DebuggingIsActive)
                         debugger.Information("About to create Tooling connection using defaults with MFA");
 
                     string connectionString = null;
-                    switch (kdq.CrmConnectionType)
+                    switch (_initParams.CrmConnectionType)
                     {
                         default:
                             break;
                         case eCrmConnectionType.crmStandard:
-                            connectionString = kee;
+                            connectionString = _secondDefaultText;
                             break;
                         case eCrmConnectionType.crmHosted:
-                            connectionString = ked;
+                            connectionString = _firstDefaultText;
                             break;
                         case eCrmConnectionType.crmLive:
                             connectionString = "AuthType=Office365";
@@ -575,29 +573,29 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                     if (Debugger.DebuggingIsActive)
                         debugger.Information("Conn " + connectionString);
-                    // With no domain, kee is filled with four arguments: base URI, user name,
-                    // decrypted password and connection type. With a domain, ked takes five
+                    // With no domain, _secondDefaultText is filled with four arguments: base URI, user name,
+                    // decrypted password and connection type. With a domain, _firstDefaultText takes five
                     // arguments and places the domain before the password.
                     if (String.IsNullOrEmpty(inInitParameters.UserDomain))
                     {
-                        toolingConnectionString = String.Format(kee, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, Encryption.Decrypt(inInitParameters.UserPassword), connectionString);
+                        toolingConnectionString = String.Format(_secondDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, Encryption.Decrypt(inInitParameters.UserPassword), connectionString);
                         // The logged copy masks the password with asterisks, so the decrypted
                         // value does not reach the debug output.
                         if (Debugger.DebuggingIsActive)
-                            debugger.Information("Conn" + String.Format(kee, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, "********", connectionString));
+                            debugger.Information("Conn" + String.Format(_secondDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, "********", connectionString));
                     }
                     else
                     {
-                        toolingConnectionString = String.Format(ked, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, inInitParameters.UserDomain, Encryption.Decrypt(inInitParameters.UserPassword), connectionString);
+                        toolingConnectionString = String.Format(_firstDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, inInitParameters.UserDomain, Encryption.Decrypt(inInitParameters.UserPassword), connectionString);
                         if (Debugger.DebuggingIsActive)
-                            debugger.Information("Conn" + String.Format(ked, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, inInitParameters.UserDomain, "********", connectionString));
+                            debugger.Information("Conn" + String.Format(_firstDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, inInitParameters.UserDomain, "********", connectionString));
                     }
                 }
                 else
                 {
                     if (Debugger.DebuggingIsActive)
                         debugger.Information("About to create Tooling connection using custom string");
-                    toolingConnectionString = kdq.ToolingConnectionString;
+                    toolingConnectionString = _initParams.ToolingConnectionString;
                     if (Debugger.DebuggingIsActive)
                         debugger.Information("About to create Tooling connection using string " + toolingConnectionString);
                 }

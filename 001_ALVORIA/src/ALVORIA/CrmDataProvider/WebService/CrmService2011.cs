@@ -156,6 +156,9 @@ namespace ALVORIA.CrmDataProvider.WebService
         public SecurityTokenResponse OrganizationTokenResponse;
 
         private int _requestCounter;
+        private bool _isCrmOffline;
+        private string _errorMessage;
+        private bool _traceFetchRuntime;
 
         /// <summary>
         /// The delegate passed in must be an AuthenticationFailure, or the cast throws. It is
@@ -189,7 +192,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // lock, so concurrent constructors never build channels at the same time.
                 lock (channelConstructorLock)
                 {
-                    CreateProxyInstance(inInitParams);
+                    ConnectCRMServiceWithParameters(inInitParams);
                 }
             }
             finally {
@@ -294,8 +297,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                             cDebug.Information("Enable server to server communication. (Northwind)");
 
                         // Override previously defined instance
-                        _orgServiceProxy = GetAdalCore().OrganizationWebProxyClient;
-                        _proxyInvoker = GetAdalCore().OrganizationWebProxyClientInvoker;
+                        _orgServiceProxy = Server2ServerConnection().OrganizationWebProxyClient;
+                        _proxyInvoker = Server2ServerConnection().OrganizationWebProxyClientInvoker;
 
                         if (PerfectCoding.Debugger.DebuggingIsActive && cDebug != null)
                             cDebug.Information("_proxyInvoker has been intialised");
@@ -310,7 +313,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             cDebug.StopMemberDebugging();
                     }
 
-                    return GetAdalCore();
+                    return Server2ServerConnection();
                 }catch
                 {
                 }

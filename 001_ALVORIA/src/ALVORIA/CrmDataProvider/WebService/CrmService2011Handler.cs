@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 
 namespace ALVORIA.CrmDataProvider.WebService {
     /// <summary>
@@ -161,5 +162,26 @@ namespace ALVORIA.CrmDataProvider.WebService {
 
 
         public static int TransientRetryDelayBase { get; set; } = 2;
+
+        /// <summary>
+        /// Runs the call; a transient fault (IsTransientError) is retried after the delay that
+        /// DisplayTransientError suggests, up to inMaxTries calls in all. Other faults pass through.
+        /// </summary>
+        public static T HandleTransientError<T>(Func<T> inCall, int inMaxTries) {
+            for (int tries = 1; ; tries++) {
+                try {
+                    return inCall();
+                } catch (FaultException<OrganizationServiceFault> ex) when (tries < inMaxTries && IsTransientError(ex)) {
+                    int delay;
+                    string message = DisplayTransientError(ex, out delay);
+                    if (ThreadStaticDebugger != null) ThreadStaticDebugger.Information(message);
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Math.Max(delay, TransientRetryDelayBase)));
+                }
+            }
+        }
+
+        public static void HandleTransientError(Action inCall, int inMaxTries) {
+            HandleTransientError(() => { inCall(); return true; }, inMaxTries);
+        }
     }
 }
