@@ -22,6 +22,45 @@ namespace CrmDataProvider.CRMWebService
 		public ActivityParty() : base(EntityLogicalName)
 		{
 		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("activitypartyid")]
+		public System.Nullable<System.Guid> ActivityPartyId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("activitypartyid"); }
+			set
+			{
+				this.SetAttributeValue("activitypartyid", value);
+				base.Id = value ?? System.Guid.Empty;
+			}
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("activitypartyid")]
+		public override System.Guid Id
+		{
+			get { return base.Id; }
+			set { this.ActivityPartyId = value; }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("addressused")]
+		public string AddressUsed
+		{
+			get { return this.GetAttributeValue<string>("addressused"); }
+			set { this.SetAttributeValue("addressused", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("participationtypemask")]
+		public Microsoft.Xrm.Sdk.OptionSetValue ParticipationTypeMask
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("participationtypemask"); }
+			set { this.SetAttributeValue("participationtypemask", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("partyid")]
+		public Microsoft.Xrm.Sdk.EntityReference PartyId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("partyid"); }
+			set { this.SetAttributeValue("partyid", value); }
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]
@@ -32,6 +71,34 @@ namespace CrmDataProvider.CRMWebService
 
 		public ActivityMimeAttachment() : base(EntityLogicalName)
 		{
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("body")]
+		public string Body
+		{
+			get { return this.GetAttributeValue<string>("body"); }
+			set { this.SetAttributeValue("body", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("filename")]
+		public string FileName
+		{
+			get { return this.GetAttributeValue<string>("filename"); }
+			set { this.SetAttributeValue("filename", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("objectid")]
+		public Microsoft.Xrm.Sdk.EntityReference ObjectId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("objectid"); }
+			set { this.SetAttributeValue("objectid", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("objecttypecode")]
+		public string ObjectTypeCode
+		{
+			get { return this.GetAttributeValue<string>("objecttypecode"); }
+			set { this.SetAttributeValue("objecttypecode", value); }
 		}
 	}
 
@@ -54,6 +121,19 @@ namespace CrmDataProvider.CRMWebService
 
 		public Email() : base(EntityLogicalName)
 		{
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("createdon")]
+		public System.Nullable<System.DateTime> CreatedOn
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.DateTime>>("createdon"); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("subject")]
+		public string Subject
+		{
+			get { return this.GetAttributeValue<string>("subject"); }
+			set { this.SetAttributeValue("subject", value); }
 		}
 	}
 

@@ -11,6 +11,65 @@ namespace CrmDataProvider.CRMWebService
 		public Solution() : base(EntityLogicalName)
 		{
 		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("solutionid")]
+		public System.Nullable<System.Guid> SolutionId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("solutionid"); }
+			set
+			{
+				this.SetAttributeValue("solutionid", value);
+				base.Id = value ?? System.Guid.Empty;
+			}
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("solutionid")]
+		public override System.Guid Id
+		{
+			get { return base.Id; }
+			set { this.SolutionId = value; }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("description")]
+		public string Description
+		{
+			get { return this.GetAttributeValue<string>("description"); }
+			set { this.SetAttributeValue("description", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("friendlyname")]
+		public string FriendlyName
+		{
+			get { return this.GetAttributeValue<string>("friendlyname"); }
+			set { this.SetAttributeValue("friendlyname", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("ismanaged")]
+		public System.Nullable<bool> IsManaged
+		{
+			get { return this.GetAttributeValue<System.Nullable<bool>>("ismanaged"); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("publisherid")]
+		public Microsoft.Xrm.Sdk.EntityReference PublisherId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("publisherid"); }
+			set { this.SetAttributeValue("publisherid", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("uniquename")]
+		public string UniqueName
+		{
+			get { return this.GetAttributeValue<string>("uniquename"); }
+			set { this.SetAttributeValue("uniquename", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("version")]
+		public string Version
+		{
+			get { return this.GetAttributeValue<string>("version"); }
+			set { this.SetAttributeValue("version", value); }
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]
@@ -21,6 +80,59 @@ namespace CrmDataProvider.CRMWebService
 
 		public Publisher() : base(EntityLogicalName)
 		{
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("publisherid")]
+		public System.Nullable<System.Guid> PublisherId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("publisherid"); }
+			set
+			{
+				this.SetAttributeValue("publisherid", value);
+				base.Id = value ?? System.Guid.Empty;
+			}
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("publisherid")]
+		public override System.Guid Id
+		{
+			get { return base.Id; }
+			set { this.PublisherId = value; }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("customizationprefix")]
+		public string CustomizationPrefix
+		{
+			get { return this.GetAttributeValue<string>("customizationprefix"); }
+			set { this.SetAttributeValue("customizationprefix", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("emailaddress")]
+		public string EMailAddress
+		{
+			get { return this.GetAttributeValue<string>("emailaddress"); }
+			set { this.SetAttributeValue("emailaddress", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("friendlyname")]
+		public string FriendlyName
+		{
+			get { return this.GetAttributeValue<string>("friendlyname"); }
+			set { this.SetAttributeValue("friendlyname", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("supportingwebsiteurl")]
+		public string SupportingWebsiteUrl
+		{
+			get { return this.GetAttributeValue<string>("supportingwebsiteurl"); }
+			set { this.SetAttributeValue("supportingwebsiteurl", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("uniquename")]
+		public string UniqueName
+		{
+			get { return this.GetAttributeValue<string>("uniquename"); }
+			set { this.SetAttributeValue("uniquename", value); }
 		}
 	}
 
@@ -44,6 +156,13 @@ namespace CrmDataProvider.CRMWebService
 		public SiteMap() : base(EntityLogicalName)
 		{
 		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("sitemapxml")]
+		public string SiteMapXml
+		{
+			get { return this.GetAttributeValue<string>("sitemapxml"); }
+			set { this.SetAttributeValue("sitemapxml", value); }
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]
@@ -55,6 +174,85 @@ namespace CrmDataProvider.CRMWebService
 		public PluginAssembly() : base(EntityLogicalName)
 		{
 		}
+
+		public static class Fields
+		{
+			public const string Content = "content";
+			public const string Culture = "culture";
+			public const string IsolationMode = "isolationmode";
+			public const string Name = "name";
+			public const string PluginAssemblyId = "pluginassemblyid";
+			public const string PublicKeyToken = "publickeytoken";
+			public const string SourceType = "sourcetype";
+			public const string Version = "version";
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("pluginassemblyid")]
+		public System.Nullable<System.Guid> PluginAssemblyId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("pluginassemblyid"); }
+			set
+			{
+				this.SetAttributeValue("pluginassemblyid", value);
+				base.Id = value ?? System.Guid.Empty;
+			}
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("pluginassemblyid")]
+		public override System.Guid Id
+		{
+			get { return base.Id; }
+			set { this.PluginAssemblyId = value; }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("content")]
+		public string Content
+		{
+			get { return this.GetAttributeValue<string>("content"); }
+			set { this.SetAttributeValue("content", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("culture")]
+		public string Culture
+		{
+			get { return this.GetAttributeValue<string>("culture"); }
+			set { this.SetAttributeValue("culture", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("isolationmode")]
+		public Microsoft.Xrm.Sdk.OptionSetValue IsolationMode
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("isolationmode"); }
+			set { this.SetAttributeValue("isolationmode", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("name")]
+		public string Name
+		{
+			get { return this.GetAttributeValue<string>("name"); }
+			set { this.SetAttributeValue("name", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("publickeytoken")]
+		public string PublicKeyToken
+		{
+			get { return this.GetAttributeValue<string>("publickeytoken"); }
+			set { this.SetAttributeValue("publickeytoken", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("sourcetype")]
+		public Microsoft.Xrm.Sdk.OptionSetValue SourceType
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("sourcetype"); }
+			set { this.SetAttributeValue("sourcetype", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("version")]
+		public string Version
+		{
+			get { return this.GetAttributeValue<string>("version"); }
+			set { this.SetAttributeValue("version", value); }
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]
@@ -65,6 +263,33 @@ namespace CrmDataProvider.CRMWebService
 
 		public PluginType() : base(EntityLogicalName)
 		{
+		}
+
+		public static class Fields
+		{
+			public const string PluginAssemblyId = "pluginassemblyid";
+			public const string PluginTypeId = "plugintypeid";
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("friendlyname")]
+		public string FriendlyName
+		{
+			get { return this.GetAttributeValue<string>("friendlyname"); }
+			set { this.SetAttributeValue("friendlyname", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("pluginassemblyid")]
+		public Microsoft.Xrm.Sdk.EntityReference PluginAssemblyId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("pluginassemblyid"); }
+			set { this.SetAttributeValue("pluginassemblyid", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("typename")]
+		public string TypeName
+		{
+			get { return this.GetAttributeValue<string>("typename"); }
+			set { this.SetAttributeValue("typename", value); }
 		}
 	}
 
@@ -87,6 +312,240 @@ namespace CrmDataProvider.CRMWebService
 
 		public SdkMessageProcessingStep() : base(EntityLogicalName)
 		{
+		}
+
+		public static class Fields
+		{
+			public const string Rank = "rank";
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("asyncautodelete")]
+		public System.Nullable<bool> AsyncAutoDelete
+		{
+			get { return this.GetAttributeValue<System.Nullable<bool>>("asyncautodelete"); }
+			set { this.SetAttributeValue("asyncautodelete", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("description")]
+		public string Description
+		{
+			get { return this.GetAttributeValue<string>("description"); }
+			set { this.SetAttributeValue("description", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("eventhandler")]
+		public Microsoft.Xrm.Sdk.EntityReference EventHandler
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("eventhandler"); }
+			set { this.SetAttributeValue("eventhandler", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("filteringattributes")]
+		public string FilteringAttributes
+		{
+			get { return this.GetAttributeValue<string>("filteringattributes"); }
+			set { this.SetAttributeValue("filteringattributes", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("impersonatinguserid")]
+		public Microsoft.Xrm.Sdk.EntityReference ImpersonatingUserId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("impersonatinguserid"); }
+			set { this.SetAttributeValue("impersonatinguserid", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("invocationsource")]
+		public Microsoft.Xrm.Sdk.OptionSetValue InvocationSource
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("invocationsource"); }
+			set { this.SetAttributeValue("invocationsource", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("mode")]
+		public Microsoft.Xrm.Sdk.OptionSetValue Mode
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("mode"); }
+			set { this.SetAttributeValue("mode", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("name")]
+		public string Name
+		{
+			get { return this.GetAttributeValue<string>("name"); }
+			set { this.SetAttributeValue("name", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("rank")]
+		public System.Nullable<int> Rank
+		{
+			get { return this.GetAttributeValue<System.Nullable<int>>("rank"); }
+			set { this.SetAttributeValue("rank", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("sdkmessagefilterid")]
+		public Microsoft.Xrm.Sdk.EntityReference SdkMessageFilterId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("sdkmessagefilterid"); }
+			set { this.SetAttributeValue("sdkmessagefilterid", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("sdkmessageid")]
+		public Microsoft.Xrm.Sdk.EntityReference SdkMessageId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("sdkmessageid"); }
+			set { this.SetAttributeValue("sdkmessageid", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("stage")]
+		public Microsoft.Xrm.Sdk.OptionSetValue Stage
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("stage"); }
+			set { this.SetAttributeValue("stage", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("supporteddeployment")]
+		public Microsoft.Xrm.Sdk.OptionSetValue SupportedDeployment
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("supporteddeployment"); }
+			set { this.SetAttributeValue("supporteddeployment", value); }
+		}
+
+		// The name of the step's message, as the server names the sdkmessageid lookup.
+		public string SdkMessageName
+		{
+			get { return this.SdkMessageId == null ? null : this.SdkMessageId.Name; }
+		}
+	}
+
+	[System.Runtime.Serialization.DataContractAttribute()]
+	[Microsoft.Xrm.Sdk.Client.EntityLogicalNameAttribute("webresource")]
+	public class WebResource : Microsoft.Xrm.Sdk.Entity
+	{
+		public const string EntityLogicalName = "webresource";
+
+		public WebResource() : base(EntityLogicalName)
+		{
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("content")]
+		public string Content
+		{
+			get { return this.GetAttributeValue<string>("content"); }
+			set { this.SetAttributeValue("content", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("displayname")]
+		public string DisplayName
+		{
+			get { return this.GetAttributeValue<string>("displayname"); }
+			set { this.SetAttributeValue("displayname", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("name")]
+		public string Name
+		{
+			get { return this.GetAttributeValue<string>("name"); }
+			set { this.SetAttributeValue("name", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("solutionid")]
+		public System.Nullable<System.Guid> SolutionId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("solutionid"); }
+			set { this.SetAttributeValue("solutionid", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("webresourceidunique")]
+		public System.Nullable<System.Guid> WebResourceIdUnique
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("webresourceidunique"); }
+			set { this.SetAttributeValue("webresourceidunique", value); }
+		}
+	}
+
+	[System.Runtime.Serialization.DataContractAttribute()]
+	[Microsoft.Xrm.Sdk.Client.EntityLogicalNameAttribute("sdkmessageprocessingstepimage")]
+	public class SdkMessageProcessingStepImage : Microsoft.Xrm.Sdk.Entity
+	{
+		public const string EntityLogicalName = "sdkmessageprocessingstepimage";
+
+		public SdkMessageProcessingStepImage() : base(EntityLogicalName)
+		{
+		}
+
+		public static class Fields
+		{
+			public const string SdkMessageProcessingStepId = "sdkmessageprocessingstepid";
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("attributes")]
+		public string Attributes1
+		{
+			get { return this.GetAttributeValue<string>("attributes"); }
+			set { this.SetAttributeValue("attributes", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("entityalias")]
+		public string EntityAlias
+		{
+			get { return this.GetAttributeValue<string>("entityalias"); }
+			set { this.SetAttributeValue("entityalias", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("imagetype")]
+		public Microsoft.Xrm.Sdk.OptionSetValue ImageType
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("imagetype"); }
+			set { this.SetAttributeValue("imagetype", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("messagepropertyname")]
+		public string MessagePropertyName
+		{
+			get { return this.GetAttributeValue<string>("messagepropertyname"); }
+			set { this.SetAttributeValue("messagepropertyname", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("sdkmessageprocessingstepid")]
+		public Microsoft.Xrm.Sdk.EntityReference SdkMessageProcessingStepId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("sdkmessageprocessingstepid"); }
+			set { this.SetAttributeValue("sdkmessageprocessingstepid", value); }
+		}
+	}
+
+	[System.Runtime.Serialization.DataContractAttribute()]
+	[Microsoft.Xrm.Sdk.Client.EntityLogicalNameAttribute("sdkmessagefilter")]
+	public class SdkMessageFilter : Microsoft.Xrm.Sdk.Entity
+	{
+		public const string EntityLogicalName = "sdkmessagefilter";
+
+		public SdkMessageFilter() : base(EntityLogicalName)
+		{
+		}
+
+		public static class Fields
+		{
+			public const string IsCustomProcessingStepAllowed = "iscustomprocessingstepallowed";
+			public const string PrimaryObjectTypeCode = "primaryobjecttypecode";
+			public const string SdkMessageId = "sdkmessageid";
+		}
+	}
+
+	[System.Runtime.Serialization.DataContractAttribute()]
+	[Microsoft.Xrm.Sdk.Client.EntityLogicalNameAttribute("sdkmessage")]
+	public class SdkMessage : Microsoft.Xrm.Sdk.Entity
+	{
+		public const string EntityLogicalName = "sdkmessage";
+
+		public SdkMessage() : base(EntityLogicalName)
+		{
+		}
+
+		public static class Fields
+		{
+			public const string IsPrivate = "isprivate";
+			public const string Name = "name";
 		}
 	}
 
@@ -165,6 +624,24 @@ namespace CrmDataProvider.CRMWebService
 		public SystemForm() : base(EntityLogicalName)
 		{
 		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("formid")]
+		public System.Nullable<System.Guid> FormId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("formid"); }
+			set
+			{
+				this.SetAttributeValue("formid", value);
+				base.Id = value ?? System.Guid.Empty;
+			}
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("formid")]
+		public override System.Guid Id
+		{
+			get { return base.Id; }
+			set { this.FormId = value; }
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]
@@ -219,6 +696,13 @@ namespace CrmDataProvider.CRMWebService
 
 		public ImportJob() : base(EntityLogicalName)
 		{
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("data")]
+		public string Data
+		{
+			get { return this.GetAttributeValue<string>("data"); }
+			set { this.SetAttributeValue("data", value); }
 		}
 	}
 
@@ -329,6 +813,28 @@ namespace CrmDataProvider.CRMWebService
 
 		public BulkDeleteOperation() : base(EntityLogicalName)
 		{
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("failurecount")]
+		public System.Nullable<int> FailureCount
+		{
+			get { return this.GetAttributeValue<System.Nullable<int>>("failurecount"); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("successcount")]
+		public System.Nullable<int> SuccessCount
+		{
+			get { return this.GetAttributeValue<System.Nullable<int>>("successcount"); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("statecode")]
+		public System.Nullable<BulkDeleteOperationState> StateCode
+		{
+			get
+			{
+				Microsoft.Xrm.Sdk.OptionSetValue optionSet = this.GetAttributeValue<Microsoft.Xrm.Sdk.OptionSetValue>("statecode");
+				return optionSet == null ? default(System.Nullable<BulkDeleteOperationState>) : (BulkDeleteOperationState)optionSet.Value;
+			}
 		}
 	}
 

@@ -11,6 +11,31 @@ namespace CrmDataProvider.CRMWebService
 		public BusinessUnit() : base(EntityLogicalName)
 		{
 		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("businessunitid")]
+		public System.Nullable<System.Guid> BusinessUnitId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("businessunitid"); }
+			set
+			{
+				this.SetAttributeValue("businessunitid", value);
+				base.Id = value ?? System.Guid.Empty;
+			}
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("businessunitid")]
+		public override System.Guid Id
+		{
+			get { return base.Id; }
+			set { this.BusinessUnitId = value; }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("organizationid")]
+		public Microsoft.Xrm.Sdk.EntityReference OrganizationId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("organizationid"); }
+			set { this.SetAttributeValue("organizationid", value); }
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]
@@ -44,6 +69,38 @@ namespace CrmDataProvider.CRMWebService
 		public Role() : base(EntityLogicalName)
 		{
 		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("roleid")]
+		public System.Nullable<System.Guid> RoleId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("roleid"); }
+			set
+			{
+				this.SetAttributeValue("roleid", value);
+				base.Id = value ?? System.Guid.Empty;
+			}
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("roleid")]
+		public override System.Guid Id
+		{
+			get { return base.Id; }
+			set { this.RoleId = value; }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("name")]
+		public string Name
+		{
+			get { return this.GetAttributeValue<string>("name"); }
+			set { this.SetAttributeValue("name", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("businessunitid")]
+		public Microsoft.Xrm.Sdk.EntityReference BusinessUnitId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("businessunitid"); }
+			set { this.SetAttributeValue("businessunitid", value); }
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]
@@ -54,6 +111,20 @@ namespace CrmDataProvider.CRMWebService
 
 		public UserSettings() : base(EntityLogicalName)
 		{
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("timezonecode")]
+		public System.Nullable<int> TimeZoneCode
+		{
+			get { return this.GetAttributeValue<System.Nullable<int>>("timezonecode"); }
+			set { this.SetAttributeValue("timezonecode", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("transactioncurrencyid")]
+		public Microsoft.Xrm.Sdk.EntityReference TransactionCurrencyId
+		{
+			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("transactioncurrencyid"); }
+			set { this.SetAttributeValue("transactioncurrencyid", value); }
 		}
 	}
 
