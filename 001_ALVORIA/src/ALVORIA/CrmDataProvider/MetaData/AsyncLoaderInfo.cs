@@ -114,6 +114,24 @@ namespace ALVORIA.CrmDataProvider.MetaData
             return result; 
         }
 
+        /// <summary>Sets the progress of the current step.</summary>
+        public void SetStepPercentage(int inPercentage)
+        {
+            ItemPercentage = inPercentage;
+        }
+
+        /// <summary>Sets the progress of the whole load.</summary>
+        public void SetOverallPercentage(int inPercentage)
+        {
+            OverallPercentage = inPercentage;
+        }
+
+        /// <summary>Names what is being worked on now.</summary>
+        public void AddInformation(string inInformation)
+        {
+            ItemName = inInformation ?? "";
+        }
+
         public override string ToString()
         {
             return ItemPercentage + " * " + OverallPercentage + " *********** " + ItemName + " * " + LoadingFrom + " * " + LoadingType + " * " + Status; 

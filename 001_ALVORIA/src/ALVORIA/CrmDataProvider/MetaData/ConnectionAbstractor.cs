@@ -11,6 +11,7 @@ using ALVORIA.CrmDataProvider.Titan.Connection;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using Microsoft.Crm.Sdk.Messages;
 using ALVORIA.CrmDataProvider.Interfaces;
+using Entity = Microsoft.Xrm.Sdk.Entity;
 
 
 namespace ALVORIA.CrmDataProvider.MetaData
@@ -107,6 +108,25 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 return this.crmConnectionObject.CrmCommunicator.ExecuteMultipleRequest(request);
             else
                 throw new NotSupportedException("Titan does not currently support ExecuteMultipleRequest");
+        }
+
+        /// <summary>
+        /// Lets go of an organization service that was handed out for a single request.
+        /// </summary>
+        internal void ReleaseConnection(IOrganizationService inService)
+        {
+            if (inService != this.crmConnectionService)
+                (inService as IDisposable)?.Dispose();
+        }
+
+        /// <summary>
+        /// The largest attachment, in bytes, that the organization accepts.
+        /// </summary>
+        internal int GetMaxAttachmentSize()
+        {
+            WhoAmIResponse whoAmI = (WhoAmIResponse)this.Execute(new WhoAmIRequest());
+            Entity organization = this.Retrieve("organization", whoAmI.OrganizationId, new ColumnSet("maxuploadfilesize"));
+            return (int)organization["maxuploadfilesize"];
         }
 
         internal ALVORIAWhoAmIResponse WhoAmI()

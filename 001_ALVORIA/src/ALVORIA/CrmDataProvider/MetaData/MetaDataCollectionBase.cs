@@ -15,6 +15,7 @@ using Microsoft.Xrm.Sdk.Query;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.PerfectCoding;
+using ALVORIA.CrmDataProvider.Extensions;
 
 namespace ALVORIA.CrmDataProvider.MetaData
 {
@@ -1292,7 +1293,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			// Looks up the node whose objectTypeCode attribute matches, in the entity definitions
 			// read from disk. The result is the node's element name, or null when there is no
 			// match.
-			System.Xml.XmlNode _entityNode = Helper.XmlHelper.FindNodeByAttribute("objectTypeCode", inEntityObjectTypeCode.ToString(), MetaDataManager.Instance.GetEntityDefinitionsFromDisk().ChildNodes, true);
+			System.Xml.XmlNode _entityNode = Helper.XmlHelper.FindNodeByAttribute("objectTypeCode", inEntityObjectTypeCode.ToString(), MetaDataManager.Instance.UrlList.ChildNodes, true);
 			if (_entityNode == null)
 			{
 				return null;

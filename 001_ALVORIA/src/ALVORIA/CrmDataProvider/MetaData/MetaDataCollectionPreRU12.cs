@@ -121,7 +121,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
             MetaDataCollectionBase.MetaDataReadRequired(this.LocalCacheFolder, this.crmConnection, false, out inTimeStamp);
 
-            MetaDataCollectionBase.SaveMetaDataArrayToCache(this.LocalCacheFolder, inTimeStamp, this.Entities, this.crmConnection);
+            MetaDataCollectionBase.SetEnitityChache(this.LocalCacheFolder, inTimeStamp, this.Entities, this.crmConnection);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
                     // A null result means the disk file is missing or unreadable. RefreshMetaData
                     // deletes MetaData.bin on purpose to reach the download path below.
-                    metaDataArray = MetaDataCollectionBase.LoadMetaDataFromDisk(this.LocalCacheFolder, false);
+                    metaDataArray = MetaDataCollectionBase.GetEnitityCache(this.LocalCacheFolder, false);
                     if (metaDataArray == null)
                     {
                         // If the local cache is broken, maybe the settings cache is good
@@ -200,7 +200,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                         {
                             if (Debugger.DebuggingIsActive)
                                 ManagedConnection.Instance.DebugMsg("Trying to load metadata cache from settings files.");
-                            metaDataArray = MetaDataCollectionBase.LoadMetaDataFromCache(this.LocalCacheFolder, this.crmConnection, false);
+                            metaDataArray = MetaDataCollectionBase.GetEntityCacheInSetting(this.LocalCacheFolder, this.crmConnection, false);
                             if (metaDataArray == null)
                             {
                                 // For some reason both caches are broken... download the metadata again.
@@ -251,14 +251,14 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 if (metaData.ObjectTypeCode.HasValue)
                 {
                     // NEW map active entity metadata also accessible by typecode
-                    if (!GetEntitiesByTypeCode().ContainsKey((int)metaData.ObjectTypeCode.Value))
-                        GetEntitiesByTypeCode().Add((int)metaData.ObjectTypeCode.Value, metaData);
+                    if (!ByEntityTypeCode.ContainsKey((int)metaData.ObjectTypeCode.Value))
+                        ByEntityTypeCode.Add((int)metaData.ObjectTypeCode.Value, metaData);
                 }
 
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("Loading MetaData of Entity with DisplayName " + metaData.DisplayName);
-                if (!this.GetEntitiesByName().ContainsKey(metaData.LogicalName))
-                    this.GetEntitiesByName().Add(metaData.LogicalName, metaData);
+                if (!this.ByEntityNames.ContainsKey(metaData.LogicalName))
+                    this.ByEntityNames.Add(metaData.LogicalName, metaData);
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("Loaded MetaData of Entity with LogicalName " + metaData.LogicalName);
 
@@ -428,7 +428,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             if (Debugger.DebuggingIsActive)
                 ManagedConnection.Instance.DebugMsg("Executing Request...");
 
-            RetrieveAllEntitiesResponse retrieveAllEntitiesResponse = (RetrieveAllEntitiesResponse)this.crmConnection.InnerExecute(retrieveAllEntitiesRequest);
+            RetrieveAllEntitiesResponse retrieveAllEntitiesResponse = (RetrieveAllEntitiesResponse)this.crmConnection.Execute(retrieveAllEntitiesRequest);
             if (Debugger.DebuggingIsActive)
                 ManagedConnection.Instance.DebugMsg("finished.");
             // New dictionaries are created, so a full load replaces everything, including entities
@@ -448,11 +448,11 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 // NEW map active entity metadata also accessible by typecode
                 if (em.ObjectTypeCode != null)
                 {
-                    if (!this.GetEntitiesByTypeCode().ContainsKey((int)em.ObjectTypeCode))
-                        this.GetEntitiesByTypeCode().Add((int)em.ObjectTypeCode, em);
+                    if (!this.ByEntityTypeCode.ContainsKey((int)em.ObjectTypeCode))
+                        this.ByEntityTypeCode.Add((int)em.ObjectTypeCode, em);
                 }
-                if (!this.GetEntitiesByName().ContainsKey(em.LogicalName))
-                    this.GetEntitiesByName().Add(em.LogicalName, em);
+                if (!this.ByEntityNames.ContainsKey(em.LogicalName))
+                    this.ByEntityNames.Add(em.LogicalName, em);
                 
                 // split to avoid multi-key
                 if (em.IsCustomizable.Value)
@@ -514,7 +514,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
             try
             {
-                ret = (RetrieveEntityResponse)this.crmConnection.InnerExecute(retrieveEntityRequest);
+                ret = (RetrieveEntityResponse)this.crmConnection.Execute(retrieveEntityRequest);
             }
             catch (Exception ex)
             {
@@ -527,7 +527,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 System.Threading.Thread.Sleep(500);
                 try
                 {
-                    ret = (RetrieveEntityResponse)this.crmConnection.InnerExecute(retrieveEntityRequest);
+                    ret = (RetrieveEntityResponse)this.crmConnection.Execute(retrieveEntityRequest);
                 }
                 catch (Exception ex2)
                 {
@@ -553,7 +553,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                         // This third attempt is unguarded, so its exception reaches the caller. If
                         // ManagedConnection is null, ret stays null and ret.EntityMetadata below
                         // throws.
-                        ret = (RetrieveEntityResponse)this.crmConnection.InnerExecute(retrieveEntityRequest);
+                        ret = (RetrieveEntityResponse)this.crmConnection.Execute(retrieveEntityRequest);
                     }
                 }
             }
@@ -568,16 +568,16 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 if (em.ObjectTypeCode != null)
                 {
                     // NEW map active entity metadata also accessible by typecode
-                    if (!this.GetEntitiesByTypeCode().ContainsKey((int)em.ObjectTypeCode))
-                        this.GetEntitiesByTypeCode().Add((int)em.ObjectTypeCode, em);
+                    if (!this.ByEntityTypeCode.ContainsKey((int)em.ObjectTypeCode))
+                        this.ByEntityTypeCode.Add((int)em.ObjectTypeCode, em);
                     else
-                        this.GetEntitiesByTypeCode()[(int)em.ObjectTypeCode] = em;
+                        this.ByEntityTypeCode[(int)em.ObjectTypeCode] = em;
                 }
 
-                if (!this.GetEntitiesByName().ContainsKey(em.LogicalName))
-                    this.GetEntitiesByName().Add(em.LogicalName, em);
+                if (!this.ByEntityNames.ContainsKey(em.LogicalName))
+                    this.ByEntityNames.Add(em.LogicalName, em);
                 else
-                    this.GetEntitiesByName()[em.LogicalName] = em;
+                    this.ByEntityNames[em.LogicalName] = em;
 
                 // split to avoid multi-key
 
@@ -630,7 +630,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
         {
             get
             {
-                if (!this.GetEntitiesByTypeCode().ContainsKey(inEntityTypeCode) && this.loadStatus != eLoadStatus.eFullLoaded)
+                if (!this.ByEntityTypeCode.ContainsKey(inEntityTypeCode) && this.loadStatus != eLoadStatus.eFullLoaded)
                 {
                     LoadMetaDataFromCrm(EntityFilters.Entity);
                 }
@@ -644,7 +644,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             {
                 // Only collections that are not fully loaded fetch a missing name from CRM. A
                 // fully loaded collection treats a missing name as absent.
-                if (!this.GetEntitiesByName().ContainsKey(inEntitySchemaName) && this.loadStatus != eLoadStatus.eFullLoaded)
+                if (!this.ByEntityNames.ContainsKey(inEntitySchemaName) && this.loadStatus != eLoadStatus.eFullLoaded)
                 {
                     LoadMetaDataFromCrm(inEntitySchemaName, EntityFilters.Entity);
                 }

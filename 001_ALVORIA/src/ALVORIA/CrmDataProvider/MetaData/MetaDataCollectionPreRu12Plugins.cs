@@ -96,14 +96,14 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
                 // A missing timestamp file counts as outdated, so the first run with a new cache
                 // folder always reloads from the server.
-                if (File.Exists(Path.Combine(inLocalCacheFolder, TimeStampFile)))
+                if (File.Exists(Path.Combine(inLocalCacheFolder, metadataTimeStampFileNameFull)))
                 {
                     if (Debugger.DebuggingIsActive)
                         ManagedConnection.Instance.DebugMsg("TimeStampFile exists");
 
                     StreamReader TimeStampReader;
 
-                    TimeStampReader = File.OpenText(Path.Combine(inLocalCacheFolder, TimeStampFile));
+                    TimeStampReader = File.OpenText(Path.Combine(inLocalCacheFolder, metadataTimeStampFileNameFull));
 
                     if (Debugger.DebuggingIsActive)
                         ManagedConnection.Instance.DebugMsg("TimeStampReader opened");
@@ -246,9 +246,9 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 {
                     // Duplicate type codes or logical names keep the first entry; later duplicates
                     // are ignored rather than overwriting.
-                    if (!MyEntitiesByEntityTypeCode.ContainsKey(aEntityMetaData.ObjectTypeCode.Value))
+                    if (!ByEntityTypeCode.ContainsKey(aEntityMetaData.ObjectTypeCode.Value))
                     {
-                        this.MyEntitiesByEntityTypeCode.Add(aEntityMetaData.ObjectTypeCode.Value, aEntityMetaData);
+                        this.ByEntityTypeCode.Add(aEntityMetaData.ObjectTypeCode.Value, aEntityMetaData);
                     }
                 }
 
@@ -258,9 +258,9 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("aEntityMetaData.DisplayName = " + aEntityMetaData.DisplayName);
 
-                if (!this.MyEntitiesByEntityNames.ContainsKey(aEntityMetaData.LogicalName))
+                if (!this.ByEntityNames.ContainsKey(aEntityMetaData.LogicalName))
                 {
-                    this.MyEntitiesByEntityNames.Add(aEntityMetaData.LogicalName, aEntityMetaData);
+                    this.ByEntityNames.Add(aEntityMetaData.LogicalName, aEntityMetaData);
                 }
 
                 if (Debugger.DebuggingIsActive)
@@ -325,9 +325,9 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
                 if (this.desiredLoadStatus == ALVORIA.CrmDataProvider.MetaData.MetaDataCollectionPreRu12Plugins.eLoadStatus.eFullLoaded)
                 {
-                    if (File.Exists(Path.Combine(this.LocalCacheFolder, TimeStampFile)))
+                    if (File.Exists(Path.Combine(this.LocalCacheFolder, metadataTimeStampFileNameFull)))
                     {
-                        File.Delete(Path.Combine(this.LocalCacheFolder, TimeStampFile));
+                        File.Delete(Path.Combine(this.LocalCacheFolder, metadataTimeStampFileNameFull));
                     }
 
                     this.LoadFromServer();
@@ -433,7 +433,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             if (Debugger.DebuggingIsActive)
                 ManagedConnection.Instance.DebugMsg("call request");
 
-            RetrieveAllEntitiesResponse response = (RetrieveAllEntitiesResponse)this.crmConnection.ExecuteOrganizationRequest(request);
+            RetrieveAllEntitiesResponse response = (RetrieveAllEntitiesResponse)this.crmConnection.Execute(request);
 
             if (Debugger.DebuggingIsActive)
                 ManagedConnection.Instance.DebugMsg("request called");
@@ -452,12 +452,12 @@ namespace ALVORIA.CrmDataProvider.MetaData
             {
                 if (_EntityData.ObjectTypeCode.HasValue)
                 {
-                    if (!this.MyEntitiesByEntityTypeCode.ContainsKey(_EntityData.ObjectTypeCode.Value))
-                        this.MyEntitiesByEntityTypeCode.Add(_EntityData.ObjectTypeCode.Value, _EntityData);
+                    if (!this.ByEntityTypeCode.ContainsKey(_EntityData.ObjectTypeCode.Value))
+                        this.ByEntityTypeCode.Add(_EntityData.ObjectTypeCode.Value, _EntityData);
                 }
 
-                if (!this.MyEntitiesByEntityNames.ContainsKey(_EntityData.LogicalName))
-                    this.MyEntitiesByEntityNames.Add(_EntityData.LogicalName, _EntityData);
+                if (!this.ByEntityNames.ContainsKey(_EntityData.LogicalName))
+                    this.ByEntityNames.Add(_EntityData.LogicalName, _EntityData);
 
                 if (_EntityData.IsCustomizable.Value)
                 {
@@ -517,7 +517,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
                 try
                 {
-                    RetrieveEntityResponse inResponse = (RetrieveEntityResponse)crmConnection.ExecuteOrganizationRequest(inRequest);
+                    RetrieveEntityResponse inResponse = (RetrieveEntityResponse)crmConnection.Execute(inRequest);
                     outResponse = inResponse;
                 }
                 catch (Exception ex)
@@ -537,7 +537,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
                     try
                     {
-                        RetrieveEntityResponse inResponse = (RetrieveEntityResponse)crmConnection.ExecuteOrganizationRequest(inRequest);
+                        RetrieveEntityResponse inResponse = (RetrieveEntityResponse)crmConnection.Execute(inRequest);
                         outResponse = inResponse;
                     }
                     catch (Exception ex2)
@@ -566,7 +566,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                             }
 
                             // and retry again
-                            RetrieveEntityResponse inResponse = (RetrieveEntityResponse)crmConnection.ExecuteOrganizationRequest(inRequest);
+                            RetrieveEntityResponse inResponse = (RetrieveEntityResponse)crmConnection.Execute(inRequest);
                             outResponse = inResponse;
                         }
                     }
@@ -583,23 +583,23 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     {
                         // Unlike the bulk loaders, this path overwrites existing entries so a
                         // detail reload replaces older, thinner metadata.
-                        if (!this.MyEntitiesByEntityTypeCode.ContainsKey(aEntityData.ObjectTypeCode.Value))
+                        if (!this.ByEntityTypeCode.ContainsKey(aEntityData.ObjectTypeCode.Value))
                         {
-                            this.MyEntitiesByEntityTypeCode.Add(aEntityData.ObjectTypeCode.Value, aEntityData);
+                            this.ByEntityTypeCode.Add(aEntityData.ObjectTypeCode.Value, aEntityData);
                         }
                         else
                         {
-                            this.MyEntitiesByEntityTypeCode[aEntityData.ObjectTypeCode.Value] = aEntityData;
+                            this.ByEntityTypeCode[aEntityData.ObjectTypeCode.Value] = aEntityData;
                         }
                     }
 
-                    if (!this.MyEntitiesByEntityNames.ContainsKey(aEntityData.LogicalName))
+                    if (!this.ByEntityNames.ContainsKey(aEntityData.LogicalName))
                     {
-                        this.MyEntitiesByEntityNames.Add(aEntityData.LogicalName, aEntityData);
+                        this.ByEntityNames.Add(aEntityData.LogicalName, aEntityData);
                     }
                     else
                     {
-                        this.MyEntitiesByEntityNames[aEntityData.LogicalName] = aEntityData;
+                        this.ByEntityNames[aEntityData.LogicalName] = aEntityData;
                     }
 
                     if (aEntityData.IsCustomizable.Value)
@@ -657,7 +657,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             {
                 // A missing type code triggers a reload of the whole entity catalogue, because a
                 // single-entity request needs a logical name rather than a code.
-                if ((!MyEntitiesByEntityTypeCode.ContainsKey(inEntityTypeCode)) &&
+                if ((!ByEntityTypeCode.ContainsKey(inEntityTypeCode)) &&
                     loadStatus != eLoadStatus.eFullLoaded)
                     this.LoadMetaDataAndCatalogFromCrm(EntityFilters.Entity);
 
@@ -671,7 +671,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             {
                 // A missing name fetches just that entity; once loadStatus is fully loaded, misses
                 // are returned from the base without a server call.
-                if ((!MyEntitiesByEntityNames.ContainsKey(inEntitySchemaName)) &&
+                if ((!ByEntityNames.ContainsKey(inEntitySchemaName)) &&
                     loadStatus != eLoadStatus.eFullLoaded)
                     this.LoadEntityDetailsFromCrm(inEntitySchemaName, EntityFilters.Entity);
 

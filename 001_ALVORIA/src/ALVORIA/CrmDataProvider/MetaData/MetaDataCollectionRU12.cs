@@ -248,7 +248,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			};
 			try
 			{
-				reqQ = crmConnection.ExecuteCrmOrganizationRequest(bulkReq) as ExecuteMultipleResponse;
+				reqQ = crmConnection.Execute(bulkReq) as ExecuteMultipleResponse;
 			}
 			catch
 			{
@@ -292,7 +292,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 				try
 				{
-					respEntity = (RetrieveEntityResponse)this.crmConnection.ExecuteCrmOrganizationRequest(reqEntity);
+					respEntity = (RetrieveEntityResponse)this.crmConnection.Execute(reqEntity);
 				}
 				catch (Exception exC)
 				{
@@ -307,7 +307,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 					Thread.Sleep(500);
 					try
 					{
-						respEntity = (RetrieveEntityResponse)this.crmConnection.ExecuteCrmOrganizationRequest(reqEntity);
+						respEntity = (RetrieveEntityResponse)this.crmConnection.Execute(reqEntity);
 					}
 					catch (Exception exC2)
 					{
@@ -331,7 +331,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 							catch
 							{
 							}
-							respEntity = (RetrieveEntityResponse)this.crmConnection.ExecuteCrmOrganizationRequest(reqEntity);
+							respEntity = (RetrieveEntityResponse)this.crmConnection.Execute(reqEntity);
 						}
 						else
 						{
@@ -421,7 +421,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			if (Debugger.DebuggingIsActive && vbinDebugger != null)
 				vbinDebugger.Information("Executing Request");
 
-			RetrieveAllEntitiesResponse result = (RetrieveAllEntitiesResponse)this.crmConnection.ExecuteCrmOrganizationRequest(reqAllEntities);
+			RetrieveAllEntitiesResponse result = (RetrieveAllEntitiesResponse)this.crmConnection.Execute(reqAllEntities);
 			if (Debugger.DebuggingIsActive && vbinDebugger != null)
 				vbinDebugger.Information("Done");
 
@@ -532,7 +532,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 					RetrieveMetadataChangesRequest request = null;
 					request = this.CreateAttributeRequest(mfE, true, (string)null);
 
-					RetrieveMetadataChangesResponse response = (RetrieveMetadataChangesResponse)this.crmConnection.ExecuteCrmOrganizationRequest(request);
+					RetrieveMetadataChangesResponse response = (RetrieveMetadataChangesResponse)this.crmConnection.Execute(request);
 					outTimeStamp = response.ServerVersionStamp;
 
 					if (Debugger.DebuggingIsActive && vbinDebugger != null)
@@ -677,7 +677,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 				try
 				{
-					respAttribute = (RetrieveMetadataChangesResponse)this.crmConnection.ExecuteCrmOrganizationRequest(reqAttribute);
+					respAttribute = (RetrieveMetadataChangesResponse)this.crmConnection.Execute(reqAttribute);
 				}
 				catch (Exception ex1)
 				{
@@ -695,7 +695,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 					try
 					{
-						respAttribute = (RetrieveMetadataChangesResponse)this.crmConnection.ExecuteCrmOrganizationRequest(reqAttribute);
+						respAttribute = (RetrieveMetadataChangesResponse)this.crmConnection.Execute(reqAttribute);
 					}
 					catch (Exception ex2)
 					{
@@ -714,7 +714,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 							catch
 							{
 							}
-							respAttribute = (RetrieveMetadataChangesResponse)this.crmConnection.ExecuteCrmOrganizationRequest(reqAttribute);
+							respAttribute = (RetrieveMetadataChangesResponse)this.crmConnection.Execute(reqAttribute);
 						}
 						else
 						{
@@ -815,14 +815,14 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				reqAttribute = this.CreateAttributeRequest(false);
 				try
 				{
-					respAttribute = this.crmConnection.ExecuteCrmOrganizationRequest(reqAttribute) as RetrieveMetadataChangesResponse;
+					respAttribute = this.crmConnection.Execute(reqAttribute) as RetrieveMetadataChangesResponse;
 				}
 				catch (Exception exC)
 				{
 					if (!string.IsNullOrEmpty(reqAttribute.ClientVersionStamp))
 					{
 						reqAttribute.ClientVersionStamp = null;
-						respAttribute = this.crmConnection.ExecuteCrmOrganizationRequest(reqAttribute) as RetrieveMetadataChangesResponse;
+						respAttribute = this.crmConnection.Execute(reqAttribute) as RetrieveMetadataChangesResponse;
 					}
 					else
 					{
@@ -1527,7 +1527,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 				try
 				{
-					result = (RetrieveMetadataChangesResponse)this.crmConnection.ExecuteCrmOrganizationRequest(inRequest);
+					result = (RetrieveMetadataChangesResponse)this.crmConnection.Execute(inRequest);
 				}
 				catch (Exception)
 				{
@@ -1535,7 +1535,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 					{
 						// retry without the client version stamp
 						inRequest.ClientVersionStamp = null;
-						result = (RetrieveMetadataChangesResponse)this.crmConnection.ExecuteCrmOrganizationRequest(inRequest);
+						result = (RetrieveMetadataChangesResponse)this.crmConnection.Execute(inRequest);
 					}
 					else
 					{
@@ -2017,7 +2017,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 								if (Debugger.DebuggingIsActive && vbinDebugger != null)
 									vbinDebugger.Information("cachedEntityMetadataTimeStamp != currentEntityMetadataTimeStamp");
 
-								TimeStamp crmEntityMetadataTimeStamp = new TimeStamp(MetaDataCollectionBase.ReadCrmMetaDataTimeStamp(crmConnection, true));
+								TimeStamp crmEntityMetadataTimeStamp = new TimeStamp(ReadCrmMetaDataTimeStamp(true));
 
 								if (crmEntityMetadataTimeStamp == currentEntityMetadataTimeStamp)
 								{
@@ -2034,7 +2034,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 										OnPostLoadStateChange(infoObject, inEntitiesOnly);
 									}
 
-									currentMetaData = MetaDataCollectionBase.ReadMetaDataFromCrmStorable(incUnavailableEntityTimeStamp, crmConnection, true);
+									currentMetaData = MetaDataCollectionBase.GetEntityCacheInSetting(incUnavailableEntityTimeStamp, crmConnection, true);
 
 									if (Debugger.DebuggingIsActive && vbinDebugger != null)
 										vbinDebugger.Information("Cache rows read");
@@ -2222,7 +2222,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 							TimeStamp crmSmallTimeStamp = null;
 							if (!bForceReload)
 							{
-								crmSmallTimeStamp = new TimeStamp(MetaDataCollectionBase.ReadCrmMetaDataTimeStamp(crmConnection, true));
+								crmSmallTimeStamp = new TimeStamp(ReadCrmMetaDataTimeStamp(true));
 							}
 
 							// The Crm cache rows are used when their stamp matches the current
@@ -2249,7 +2249,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 									OnPostLoadStateChange(infoObject, inEntitiesOnly);
 								}
 
-								currentMetaData = MetaDataCollectionBase.ReadMetaDataFromCrmStorable(incUnavailableEntityTimeStamp, crmConnection, true);
+								currentMetaData = MetaDataCollectionBase.GetEntityCacheInSetting(incUnavailableEntityTimeStamp, crmConnection, true);
 								this.CrmCacheAttributeFileAdd(currentMetaData, crmSmallTimeStamp);
 
 								if (onPostLoadCrmMetaDataContacted)
@@ -2331,7 +2331,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 								if (Debugger.DebuggingIsActive && vbinDebugger != null)
 									vbinDebugger.Information("cachedEntityMetadataTimeStamp != currentEntityMetadataTimeStamp");
 
-								TimeStamp crmFullTimeStamp = new TimeStamp(MetaDataCollectionBase.ReadCrmMetaDataTimeStamp(crmConnection, false));
+								TimeStamp crmFullTimeStamp = new TimeStamp(ReadCrmMetaDataTimeStamp(false));
 								// A changed set of unavailable entities invalidates the Crm cache
 								// rows, so the stamp is nulled to fail the comparison below.
 								if (incUpdateMetaData && fileStoreUnavailableEntitesTimeStamp != null && loadedUnavailableEntitiesTimeStamp != fileStoreUnavailableEntitesTimeStamp)
@@ -2354,7 +2354,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 										OnPostLoadStateChange(infoObject, inEntitiesOnly);
 									}
 
-									currentMetaData = MetaDataCollectionBase.ReadMetaDataFromCrmStorable(incUnavailableEntityTimeStamp, crmConnection, false);
+									currentMetaData = MetaDataCollectionBase.GetEntityCacheInSetting(incUnavailableEntityTimeStamp, crmConnection, false);
 
 									if (Debugger.DebuggingIsActive && vbinDebugger != null)
 										vbinDebugger.Information("Cache rows read");
@@ -2506,7 +2506,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 							if (Debugger.DebuggingIsActive && vbinDebugger != null)
 								vbinDebugger.Information("cachedEntityMetadataTimeStamp is null, so no disk cache is available ...");
 
-							TimeStamp crmTimeStampNoCache = new TimeStamp(MetaDataCollectionBase.ReadCrmMetaDataTimeStamp(crmConnection, false));
+							TimeStamp crmTimeStampNoCache = new TimeStamp(ReadCrmMetaDataTimeStamp(false));
 
 							if (bForceReload)
 							{
@@ -2525,7 +2525,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 									if (Debugger.DebuggingIsActive && vbinDebugger != null)
 										vbinDebugger.Information("Read the Crm cache rows");
 
-									currentMetaData = MetaDataCollectionBase.ReadMetaDataFromCrmStorable(incUnavailableEntityTimeStamp, crmConnection, false);
+									currentMetaData = MetaDataCollectionBase.GetEntityCacheInSetting(incUnavailableEntityTimeStamp, crmConnection, false);
 									this.CrmCacheAttributeFileAdd(currentMetaData, crmTimeStampNoCache);
 
 									if (Debugger.DebuggingIsActive && vbinDebugger != null)
@@ -2688,7 +2688,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 						// apply deltas.
 						this.myClientTimeStamp = null;
 						var vinReq = CreateAttributeRequest(true);
-						var vbinResp = this.crmConnection.ExecuteCrmOrganizationRequest(vinReq) as RetrieveMetadataChangesResponse;
+						var vbinResp = this.crmConnection.Execute(vinReq) as RetrieveMetadataChangesResponse;
 
 						if (Debugger.DebuggingIsActive && vbinDebugger != null)
 							vbinDebugger.Information("Load Done");
@@ -3097,7 +3097,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			try
 			{
 				string resultstring = null;
-				metadata = MetaDataCollectionBase.ReadMetaDataFromDisk(errortimestamp, true);
+				metadata = MetaDataCollectionBase.GetEnitityCache(errortimestamp, true);
 				MetaDataCollectionBase.GetDiskCacheMetaDataTimeStamp(errortimestamp, true, out resultstring);
 
 				WriteDiskCacheTSSmall(resultstring);
@@ -3159,7 +3159,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			try
 			{
 				string resultstring = null;
-				CrmMetadata = MetaDataCollectionBase.ReadMetaDataFromDisk(errortimestamp, false);
+				CrmMetadata = MetaDataCollectionBase.GetEnitityCache(errortimestamp, false);
 				MetaDataCollectionBase.GetDiskCacheMetaDataTimeStamp(errortimestamp, false, out resultstring);
 				WriteDiskCacheTSFull(resultstring);
 
@@ -3276,7 +3276,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 						RetrieveAsIfPublished = false
 					};
 
-					rer = (RetrieveEntityResponse)this.crmConnection.ExecuteCrmOrganizationRequest(re);
+					rer = (RetrieveEntityResponse)this.crmConnection.Execute(re);
 
 					if (!dictSorted.ContainsKey(em.LogicalName))
 					{
@@ -3302,7 +3302,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				OnPostLoadStateChange(objInfo, true);
 			}
 
-			MetaDataCollectionBase.DiskFileEntityRetrieveWithRequired(vbinFolder, CurrentCacheTimeStamp, sortedEntities, this.crmConnection, false);
+			MetaDataCollectionBase.SetEnitityChache(vbinFolder, CurrentCacheTimeStamp, sortedEntities, this.crmConnection, false);
 
 			if (OnPostLoadStateChange != null)
 			{
@@ -3337,7 +3337,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			RetrieveMetadataChangesRequest vbinReq = CreateAttributeRequest(false);
 			RetrieveMetadataChangesResponse vbinResp;
 
-			vbinResp = this.crmConnection.ExecuteCrmOrganizationRequest(vbinReq) as RetrieveMetadataChangesResponse;
+			vbinResp = this.crmConnection.Execute(vbinReq) as RetrieveMetadataChangesResponse;
 
 			dictSorted = new SortedListOfStringEntityMetadata();
 
@@ -3373,7 +3373,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 			if (vbinWork != null)
 			{
-				MetaDataCollectionBase.DiskFileEntityRetrieveWithRequired(vbinFolder, CurrentCacheTimeStamp, vbinWork, this.crmConnection, true);
+				MetaDataCollectionBase.SetEnitityChache(vbinFolder, CurrentCacheTimeStamp, vbinWork, this.crmConnection, true);
 			}
 
 			if (OnPostLoadStateChange != null)
@@ -3555,7 +3555,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				LogicalName = inEntityName.ToLower(),
 				RetrieveAsIfPublished = false
 			};
-			result = ((RetrieveEntityResponse)this.crmConnection.ExecuteCrmOrganizationRequest(reqEntity)).EntityMetadata;
+			result = ((RetrieveEntityResponse)this.crmConnection.Execute(reqEntity)).EntityMetadata;
 
 			if (result != null)
 			{
@@ -3732,6 +3732,11 @@ namespace ALVORIA.CrmDataProvider.MetaData
 		private sealed partial class MetadataIdMatch
 		{
 			public Guid MetadataId;
+
+			public bool IsMatch(MetadataBase inMetadata)
+			{
+				return inMetadata.MetadataId == this.MetadataId;
+			}
 		}
 	}
 }

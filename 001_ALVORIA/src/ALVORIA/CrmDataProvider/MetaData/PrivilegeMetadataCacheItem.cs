@@ -116,7 +116,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				// Retrieve organization response.
 				try
 				{
-					lResponse = (_connection.ica(lRequest) as RetrieveMetadataChangesResponse);
+					lResponse = (_connection.Execute(lRequest) as RetrieveMetadataChangesResponse);
 				}
 				catch (Exception)
 				{
@@ -125,7 +125,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 					if (!String.IsNullOrEmpty(lRequest.ClientVersionStamp))
 					{
 						lRequest.ClientVersionStamp = null;
-						lResponse = (_connection.ica(lRequest) as RetrieveMetadataChangesResponse);
+						lResponse = (_connection.Execute(lRequest) as RetrieveMetadataChangesResponse);
 					}
 					else
 					{

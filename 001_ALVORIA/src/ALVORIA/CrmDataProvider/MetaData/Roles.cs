@@ -778,7 +778,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             List<RolePrivilege> privList        = new List<RolePrivilege>();
 
             // go threw the privileges
-            foreach (KeyValuePair<Guid, bool> kvp in PrivilegeManagement.GetBelmeTixPrivileges(inCrmConnection)) 
+            foreach (KeyValuePair<Guid, bool> kvp in PrivilegeManagement.GetVELTEVIKConfigPrivileges(inCrmConnection)) 
             {
                 //Create the role privileges
                 addonsAddAccess = null;
