@@ -65,15 +65,15 @@ namespace TemplateImportExport
             switch (connectionType)
             {
                 case ConnectionType.crmStandard:
-                    ip.CrmConnectionType = eCrmConnectionType.OnPremise;
+                    ip.CrmConnectionType = eCrmConnectionType.crmStandard;
                     ip.IsMSO365 = false;
                     break;
                 case ConnectionType.crmHosted:
-                    ip.CrmConnectionType = eCrmConnectionType.OnDemand;
+                    ip.CrmConnectionType = eCrmConnectionType.crmHosted;
                     ip.IsMSO365 = false;
                     break;
                 case ConnectionType.Online:
-                    ip.CrmConnectionType = eCrmConnectionType.Online;
+                    ip.CrmConnectionType = eCrmConnectionType.crmLive;
                     ip.IsMSO365 = true;
                     break;
             }

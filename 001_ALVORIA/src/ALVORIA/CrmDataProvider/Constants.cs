@@ -26,5 +26,6 @@ namespace ALVORIA.CrmDataProvider
         public const string StringPositive = "true";
         public const string StatusInfoEntityMessages = "StatusInfoEntityMessages_";
         public const string ApplicationID = "ApplicationID";
+        public const string CrmWebServicesUrl = "CrmWebServicesUrl";
     }
 }

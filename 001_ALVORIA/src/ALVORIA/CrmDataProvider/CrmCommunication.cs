@@ -19,7 +19,7 @@ namespace ALVORIA.CrmDataProvider
             {
                 // md is null when debugging is off, so every log call is null-conditional or
                 // guarded.
-                IDebugger md = Debugger.DebuggingIsActive ? Debugger.UserDebugger.StartMemberDebugging(null) : null;
+                IDebugger md = Debugger.DebuggingIsActive ? Debugger.UserDebugger.StartMemberDebugging() : null;
                 try
                 {
                     md?.Information("******************* START INITING ************");
@@ -129,7 +129,7 @@ namespace ALVORIA.CrmDataProvider
         {
             lock (lockObject)
             {
-                IDebugger md = Debugger.DebuggingIsActive ? Debugger.UserDebugger.StartMemberDebugging(null) : null;
+                IDebugger md = Debugger.DebuggingIsActive ? Debugger.UserDebugger.StartMemberDebugging() : null;
                 try
                 {
                     md?.Information("******************* START INITING ************");

@@ -35,6 +35,7 @@ using System.Web;
 using System.Reflection;
 using ALVORIA.MSGraphAPI;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 
 #endregion
 
@@ -2741,7 +2742,7 @@ namespace ALVORIA.CrmDataProvider
 							// the user has both the config roles and the isolated plugin roles.
 							// FoundRoles keeps the result of the second call.
 							needInit &= PrivilegeManagement.UserHasIsolatedPluginRoles(returnValue.CrmCommunicator.GetCurrentCrmUser().UserId, out FoundRoles, returnValue);
-							if (returnValue.InitParameters.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmAD
+							if (returnValue.InitParameters.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmStandard
 								|| returnValue.InitParameters.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmHosted)
 							{
 								hasRequiredRole = PrivilegeManagement.IsUserAbleToInstallPlugin(returnValue);
@@ -3187,6 +3188,24 @@ namespace ALVORIA.CrmDataProvider
 			}
 		}
 		private CultureInfo localizedCultureInfo = null;
+
+		/// <summary>
+		/// Takes the UI language the provider read for the user, so the localized culture needs
+		/// no further lookup; zero, a negative value or an unknown LCID leaves it to be looked up.
+		/// </summary>
+		internal void ApplyLcid(int inLcid)
+		{
+			try
+			{
+				if (inLcid > 0)
+				{
+					this.localizedCultureInfo = CultureInfo.GetCultureInfo(inLcid);
+				}
+			}
+			catch (CultureNotFoundException)
+			{
+			}
+		}
 
 		public CultureInfo CRMLocalizedUserCultureInfo2
 		{

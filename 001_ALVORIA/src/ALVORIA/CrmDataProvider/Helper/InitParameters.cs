@@ -11,7 +11,6 @@ using System.Security.Principal;
 using System.ServiceModel.Description;
 using ALVORIA.CrmDataProvider.DPController;
 using Microsoft.Xrm.Sdk.Client;
-using ALVORIA.CrmDataProvider.Info;
 using ALVORIA.CrmDataProvider.NetworkIO;
 using ALVORIA.CrmDataProvider.WebService;
 
@@ -37,7 +36,7 @@ namespace ALVORIA.CrmDataProvider.Helper
             {
                 this.ReadFromRegistry(registryRoot, refreshTokens);
             }
-            catch (PTM.IdentityModel.Clients.ActiveDirectory.AdalServiceException ee)
+            catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalServiceException ee)
             {
                 ConnectionSuccess = false;
                 Debugger.UserDebugger.LastException = ee;
@@ -70,7 +69,7 @@ namespace ALVORIA.CrmDataProvider.Helper
 
         public eConnectionType GetExplicitConnectionType()
         {
-            if (CrmConnectionType == Definitions.eCrmConnectionType.crmOnpremise)
+            if (CrmConnectionType == Definitions.eCrmConnectionType.crmStandard)
             {
                 if (WebServiceIntegratedSecurity == false)
                     return eConnectionType.OnPremiseCredentials;
@@ -828,7 +827,7 @@ namespace ALVORIA.CrmDataProvider.Helper
             Action<DPRegistryController.eRegKeys, string> simplewrite = null;
             string message = string.Empty;
             Exception otherExceptionCaptured = null;
-            PTM.IdentityModel.Clients.ActiveDirectory.AdalServiceException pex = null;
+            Microsoft.IdentityModel.Clients.ActiveDirectory.AdalServiceException pex = null;
 
             try
             {
@@ -872,7 +871,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                         }
                     }
                 }
-                catch (PTM.IdentityModel.Clients.ActiveDirectory.AdalServiceException ie)
+                catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalServiceException ie)
                 {
                     message += $"CRM Web API Token Acquisition Failed: {ie.Message.Trim(' ')}.";
                     pex = ie;
@@ -914,7 +913,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                         }
                     }
                 }
-                catch (PTM.IdentityModel.Clients.ActiveDirectory.AdalServiceException ie)
+                catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalServiceException ie)
                 {
                     message += $"CRM Web API Token Acquisition Failed: {ie.Message.Trim(' ')}.";
                     pex = ie;
@@ -966,7 +965,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                     throw new Exception(message, otherExceptionCaptured);
 
             }
-            catch (PTM.IdentityModel.Clients.ActiveDirectory.AdalServiceException xcp)
+            catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalServiceException xcp)
             {
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("Override Net Dataset (Outer): Exception Hit - " + xcp.Message);
@@ -999,7 +998,7 @@ namespace ALVORIA.CrmDataProvider.Helper
 
                 if (string.IsNullOrWhiteSpace(result))
                 {
-                    if (CrmConnectionType == ALVORIA.CrmDataProvider.Definitions.eCrmConnectionType.crmLive)
+                    if (CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmLive)
                     {
                         string newUrl = this.CrmDiscoveryName.Substring(crmDiscoveryName.IndexOf('.') + 1);
                         result = ApplyScheme($"https://disco.{newUrl}/api/discovery", httpsDiscovery);
@@ -1395,7 +1394,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                     {
                         if (debug != null)
                             debug.Information("Forcing Web Request to explicity use the defined proxy settings");
-                        System.Net.PTMWebProxy webproxy = new System.Net.PTMWebProxy(this);
+                        System.Net.ALVORIAWebProxy webproxy = new System.Net.ALVORIAWebProxy(this);
                         System.Net.WebRequest.DefaultWebProxy = webproxy;
                     }
                 }
@@ -2075,7 +2074,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                     nameString = "/" + this.organisationName;
                 }
 
-                if (CrmConnectionType == ALVORIA.CrmDataProvider.Definitions.eCrmConnectionType.crmLive && IsCrmOffline == false)
+                if (CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmLive && IsCrmOffline == false)
                 {
                     if (!string.IsNullOrEmpty(this.DiscoveryWebServiceUrl) && this.DiscoveryWebServiceUrl.Length > 9 && this.DiscoveryWebServiceUrl.IndexOf("/", 9) > 0)
                         return (this.DiscoveryWebServiceUrl.Substring(0, this.DiscoveryWebServiceUrl.IndexOf("/", 9)));
@@ -2765,7 +2764,7 @@ namespace ALVORIA.CrmDataProvider.Helper
             {
                 if (this.SDKLevel == Definitions.eSDKLevel.pre509)
                 {
-                    if (this.CrmConnectionType == Definitions.eCrmConnectionType.crmOnpremise)
+                    if (this.CrmConnectionType == Definitions.eCrmConnectionType.crmStandard)
                         return AuthenticationProviderType.ActiveDirectory;
 
                     if (this.CrmConnectionType == Definitions.eCrmConnectionType.crmHosted)

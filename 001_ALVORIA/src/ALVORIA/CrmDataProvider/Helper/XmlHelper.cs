@@ -1,5 +1,4 @@
 using Microsoft.Xrm.Sdk.Metadata;
-using ALVORIA.CrmDataProvider.Log;
 using System;
 using System.Collections.Generic;
 using System.IO;

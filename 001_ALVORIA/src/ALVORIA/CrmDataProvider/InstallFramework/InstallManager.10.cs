@@ -255,7 +255,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 // On this path connMgr is dereferenced. If the product is a server type that does
                 // not require a CRM connection, a null connMgr would throw here.
                 if (infos.InstallProductType == eProductType.server 
-                    && connMgr.InitParameters.CrmConnectionType == eCrmConnectionType.local
+                    && connMgr.InitParameters.CrmConnectionType == eCrmConnectionType.crmStandard
                     && string.IsNullOrEmpty(infos.PresetInstallationOrganizationName))
                 {
                     if (infos.RequiresCRM || infos.UseWebSiteIfCRMPresent)

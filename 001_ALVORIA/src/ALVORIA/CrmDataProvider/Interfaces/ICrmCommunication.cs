@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ALVORIA.CrmDataProvider.WebService;
-using ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.IEHelper;
 using ALVORIA.CrmDataProvider.MetaData;

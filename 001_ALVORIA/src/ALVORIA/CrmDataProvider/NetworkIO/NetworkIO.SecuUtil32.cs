@@ -15,6 +15,20 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
     } ;
 
     /// <summary>
+    /// Passed as the dwLogonType integer of LogonUser.
+    /// </summary>
+    public enum LogonType
+    {
+        LOGON32_LOGON_INTERACTIVE = 2,
+        LOGON32_LOGON_NETWORK = 3,
+        LOGON32_LOGON_BATCH = 4,
+        LOGON32_LOGON_SERVICE = 5,
+        LOGON32_LOGON_UNLOCK = 7,
+        LOGON32_LOGON_NETWORK_CLEARTEXT = 8,
+        LOGON32_LOGON_NEW_CREDENTIALS = 9
+    }
+
+    /// <summary>
     /// P/Invoke wrappers. Token handles from LogonUser and DuplicateToken must be released with
     /// CloseHandle. The advapi32 imports set SetLastError, so after a failure the error code is
     /// read with Marshal.GetLastWin32Error. ImpersonateLoggedOnUser and RevertToSelf return nonzero

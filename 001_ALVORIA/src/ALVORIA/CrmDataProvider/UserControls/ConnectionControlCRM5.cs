@@ -16,7 +16,7 @@ using ALVORIA.CrmDataProvider.Exceptions;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.WebService;
-using ALVORIA.IdentityModel.Clients.ActiveDirectory;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
 
 namespace ALVORIA.CrmDataProvider.UserControls;
 

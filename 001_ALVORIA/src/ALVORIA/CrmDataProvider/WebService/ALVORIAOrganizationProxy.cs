@@ -438,7 +438,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// <summary>
         /// The lambda returns the created id so the retried call can pass it back.
         /// </summary>
-        public Guid Create(Entity entity)
+        public Guid Create(Microsoft.Xrm.Sdk.Entity entity)
         {
             if (isWebClient)
             {
@@ -476,7 +476,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             }, 5);
         }
 
-        public Entity Retrieve(string entityName, Guid id, ColumnSet columnSet)
+        public Microsoft.Xrm.Sdk.Entity Retrieve(string entityName, Guid id, ColumnSet columnSet)
         {
             if (isWebClient)
             {
@@ -512,7 +512,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             }, 5);
         }
 
-        public void Update(Entity entity)
+        public void Update(Microsoft.Xrm.Sdk.Entity entity)
         {
             if (isWebClient)
             {

@@ -50,7 +50,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 // The stored password is unwrapped here and again in each fallback, so every
                 // attempt builds its own credential object from the same input.
-                NetworkCredential orgCred = new NetworkCredential(inIP.UserName, inIP.WebServiceUserPassword.UnMakeFromString(), inIP.UserDomain);
+                NetworkCredential orgCred = new NetworkCredential(inIP.UserName, inIP.WebServiceUserPassword.bkb(), inIP.UserDomain);
                 if (Debugger.DebuggingIsActive && debugger != null)
                 {
                     debugger.Information("DiscoveryProxy url: " + inIP.CrmToolingDiscoUri + "; Token address url: " + inIP.UAGADFSUrl);
@@ -69,7 +69,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // triggers the next fallback.
                     ClientCredentials clientCredentials = new ClientCredentials();
                     clientCredentials.UserName.UserName = inIP.UserName;
-                    clientCredentials.UserName.Password = inIP.WebServiceUserPassword.UnMakeFromString();
+                    clientCredentials.UserName.Password = inIP.WebServiceUserPassword.bkb();
                     orgsColl = CrmServiceClient.DiscoverOrganizations(new Uri(inIP.CrmToolingDiscoUri), string.IsNullOrWhiteSpace(inIP.UAGADFSUrl) ? null : new Uri(inIP.UAGADFSUrl), clientCredentials, null);
                 }
 
@@ -102,7 +102,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                     ClientCredentials cc = new ClientCredentials();
                     cc.UserName.UserName = inIP.UserName;
-                    cc.UserName.Password = inIP.WebServiceUserPassword.UnMakeFromString();
+                    cc.UserName.Password = inIP.WebServiceUserPassword.bkb();
                     if (Debugger.DebuggingIsActive && debugger != null)
                     {
                         debugger.Information("DiscoveryProxy url: " + inIP.CrmToolingDiscoUri + "; Token address url: " + inIP.UAGADFSUrl);
@@ -139,7 +139,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 {
                     // The last resort connects straight to one organization and reports only that
                     // organization, so the list has at most one entry.
-                    CrmServiceClient crmServiceClient = connectCrm(inIP);
+                    CrmServiceClient crmServiceClient = SetHybridToolingProxy(inIP);
 
                     if (crmServiceClient != null)
                     {
@@ -332,7 +332,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             {
                 // Despite the method name, this uses the login credentials from the init
                 // parameters directly, and outConfiguration always stays null.
-                return new CrmDiscoveryServiceProxy(new Uri(discoveryServiceUrl), inIP.LoginCredentials);
+                return new DiscoveryServiceProxy(new Uri(discoveryServiceUrl), null, inIP.LoginCredentials, null);
             }
             catch (Exception ex)
             {

@@ -39,7 +39,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         public delegate void OnlineTypeMismatchEvent(bool isMso365);
 
         [MethodName("GetDiscoveryProxy")]
-        DiscoveryServiceProxy GetDiscoveryProxy(string discoveryUri, InitParameters initParams, out IServiceManagement<IDiscoveryService> serviceManagement)
+        DiscoveryServiceProxy GetDiscoveryProxyDeviceCred(string discoveryUri, InitParameters initParams, out IServiceManagement<IDiscoveryService> serviceManagement)
         {
             Stopwatch stopwatch = new Stopwatch();
             IDebugger _debugger = null;
@@ -212,7 +212,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         // The recursion has no depth limit. Every new failure can
                                         // prompt again until the user cancels, and cancelling
                                         // rethrows the fault.
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
                                         initParams.UpdateToProfile(initParams.ActiveProfile,initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -222,7 +222,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 {
                                     // The stored password is decrypted so the form can be
                                     // pre-filled with the current values.
-                                    CredentialsContainer loginDetails = FrmRequestCredentialsDetailed.GetLogin(initParams, null, "Authentication failed, please enter your credentials", initParams.UserName, EncryptionHelper.Decrypt(initParams.UserPassword));
+                                    CredentialsContainer loginDetails = FrmRequestCredentialsDetailed.GetLogin(initParams, null, "Authentication failed, please enter your credentials", initParams.UserName, jw.Decrypt(initParams.UserPassword));
                                     if (loginDetails != null)
                                     {
                                         initParams.UserName = loginDetails.UserName;
@@ -230,7 +230,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.UserPassword = loginDetails.Password;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -324,7 +324,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         if (!String.IsNullOrEmpty(loginDetails.Domain))
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -339,7 +339,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                     if (!initParams.ShowErrorDialog)
                                         throw fEx;
                                     MessageBox.Show(("Error authenticating to " + ManagedConnection.Instance.Product) + Environment.NewLine + Environment.NewLine + "For better support on diagnosing errors, install the latest version of the .Net framework.", ("Authentication Failure: " + ManagedConnection.Instance.Product));
-                                    CredentialsContainer loginDetails = FrmRequestCredentialsDetailed.GetLogin(initParams, null, "Authentication failed, please enter your credentials", initParams.UserName, EncryptionHelper.Decrypt(initParams.UserPassword));
+                                    CredentialsContainer loginDetails = FrmRequestCredentialsDetailed.GetLogin(initParams, null, "Authentication failed, please enter your credentials", initParams.UserName, jw.Decrypt(initParams.UserPassword));
                                     if (loginDetails != null)
                                     {
                                         initParams.UserName = loginDetails.UserName;
@@ -347,7 +347,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.UserPassword = loginDetails.Password;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -416,7 +416,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         // The retry passes the caller's out parameter rather than the local
                         // serviceManagement2. This overwrites what was assigned earlier in this
                         // call.
-                        return GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement);
+                        return GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement);
                     }
                     _requestCounter = 0;
                     throw new Exception("Active Directory authentication failed");
@@ -453,6 +453,15 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// Runs the request on the organisation proxy returned by GetProxyIfNull. Exceptions from
         /// Execute pass through to the caller.
         /// </summary>
+        /// <summary>
+        /// Confirms that the signed-in account may use the discovery service: asking it for the
+        /// account's organizations throws when it may not.
+        /// </summary>
+        private static void CheckAccountValidity(IDiscoveryService inDiscoveryService)
+        {
+            inDiscoveryService.Execute(new RetrieveOrganizationsRequest());
+        }
+
         private OrganizationResponse ExecuteRequest(OrganizationRequest request)
         {
             IPTMOrganizationProxy orgProxy = CreateProxyInstance();
@@ -474,6 +483,16 @@ namespace ALVORIA.CrmDataProvider.WebService
                     throw new ArgumentNullException("binding");
                 elements = binding.CreateBindingElements();
                 InitializeElements();
+            }
+
+            /// <summary>
+            /// Finds the transport and the message encoding among the copied elements.
+            /// </summary>
+            private void InitializeElements()
+            {
+                transport = elements.Find<System.ServiceModel.Channels.TransportBindingElement>();
+                mtomEncoding = elements.Find<System.ServiceModel.Channels.MtomMessageEncodingBindingElement>();
+                textEncoding = elements.Find<System.ServiceModel.Channels.TextMessageEncodingBindingElement>();
             }
 
             public override System.ServiceModel.Channels.BindingElementCollection CreateBindingElements()

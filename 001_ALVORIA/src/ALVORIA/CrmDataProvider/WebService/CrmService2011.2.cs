@@ -73,7 +73,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // Reads the caller's systemuser record with all columns; the cast below expects
                 // "businessunitid" as an EntityReference and "organizationid" as a Guid, and an
                 // absent attribute throws KeyNotFoundException.
-                Entity entity = Retrieve("systemuser", this.CreateProxyInstance().CallerId, new ColumnSet(true));
+                Microsoft.Xrm.Sdk.Entity entity = Retrieve("systemuser", this.CreateProxyInstance().CallerId, new ColumnSet(true));
 
                 // The result is also kept in _whoAmIResponse, so InnerCrmUser can reuse it when no session is
                 // available.
@@ -546,7 +546,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (Debugger.DebuggingIsActive && debug != null) debug.Information("Try Outer block - inside TU");
                 // This credential check only logs: a failed validation does not stop the method,
                 // and the "User is Valid" message is written either way.
-                if (inInitParams != null && inInitParams.CrmConnectionType == CrmToolingConnectionType.OnlineRegion)
+                if (inInitParams != null && inInitParams.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmLive)
                 {
                     if (Debugger.DebuggingIsActive && debug != null) debug.Information("Crm : Check user credentials");
 

@@ -148,8 +148,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // A URL stored in the session overrides _initParams.DiscoveryWebServiceUrl. Errors
                     // reading the session, such as HttpContext.Current being null outside a
                     // request, are ignored and the configured URL is kept.
-                    if (HttpContext.Current.Session[CrmConst.CrmWebServicesUrl] != null)
-                        DiscoWeSe = HttpContext.Current.Session[CrmConst.CrmWebServicesUrl].ToString();
+                    if (HttpContext.Current.Session[TextConstants.CrmWebServicesUrl] != null)
+                        DiscoWeSe = HttpContext.Current.Session[TextConstants.CrmWebServicesUrl].ToString();
                 }
                 catch
                 {
@@ -209,7 +209,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
 
                 // Descrypt
-                iFDPassWord = DPController.Encrypter.Encrypt(iFDPassWord);
+                iFDPassWord = jw.Encrypt(iFDPassWord);
                 credentials.UserName.Password = iFDPassWord;
                 _initParams.IFDPassWord = iFDPassWord;
                 _initParams.IFDUserName = iFDUserName;

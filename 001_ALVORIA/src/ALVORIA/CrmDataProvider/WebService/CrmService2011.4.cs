@@ -155,16 +155,16 @@ namespace ALVORIA.CrmDataProvider.WebService
             serviceEndpoint.Binding.OpenTimeout = this._proxyStandard.Timeout;
             serviceEndpoint.Binding.ReceiveTimeout = this._proxyStandard.Timeout;
             serviceEndpoint.Binding.SendTimeout = this._proxyStandard.Timeout;
-            var binding = new HasReadableQuotasCustomBinding(serviceEndpoint.Binding);
+            var binding = new CustomBinding(serviceEndpoint.Binding);
             serviceEndpoint.Binding = binding;
             // Both overloads are called with the same limit of 104857600 bytes (100 × 1024 × 1024
             // = 100 MiB). The string content quota below uses the same figure.
-            binding.SafeSetMaxReceived(104857600L);
-            binding.SafeSetMaxReceived(104857600);
-            binding.GetReadQuotasFrom().MaxStringContentLength = 104857600;
-            binding.GetReadQuotasFrom().MaxArrayLength = int.MaxValue;
-            binding.GetReadQuotasFrom().MaxBytesPerRead = int.MaxValue;
-            binding.GetReadQuotasFrom().MaxNameTableCharCount = int.MaxValue;
+            binding.SetMaxBufferSizeRecursive(104857600L);
+            binding.SetMaxBufferSizeRecursive(104857600);
+            binding.GetReaderQuotas().MaxStringContentLength = 104857600;
+            binding.GetReaderQuotas().MaxArrayLength = int.MaxValue;
+            binding.GetReaderQuotas().MaxBytesPerRead = int.MaxValue;
+            binding.GetReaderQuotas().MaxNameTableCharCount = int.MaxValue;
             binding.CloseTimeout = this._proxyStandard.Timeout;
             binding.OpenTimeout = this._proxyStandard.Timeout;
             binding.ReceiveTimeout = this._proxyStandard.Timeout;

@@ -7,6 +7,7 @@ using System.Data;
 using System.Web;
 using System.Runtime.InteropServices;
 using System.Web.Services;
+using System.ServiceModel.Channels;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
 using Microsoft.Xrm.Sdk.Discovery;
@@ -323,7 +324,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // must be complete first.
                 if (_initParams.ImpersonateCaller)
                 {
-                    _currentUserId = WhoAmI().CallerId;
+                    _currentUserId = CreateProxyInstance().CallerId;
                 }
 
                 if ((Debugger.DebuggingIsActive) && (CrmLog != null)) CrmLog.Information("createCRMServiceEndPoint: Connect Success..");
@@ -683,6 +684,18 @@ namespace ALVORIA.CrmDataProvider.WebService
                 var output7 = this.linkedOrganization.BaseCurrencyId.Id;
                 this.SetTransactionCurrency(output7);
             }
+        }
+
+        /// <summary>
+        /// Makes the currency the transaction currency of the current user: it is saved in the
+        /// user's settings in CRM, so it stays in effect for later calls.
+        /// </summary>
+        public void SetTransactionCurrency(Guid inTransactionCurrencyId)
+        {
+            Microsoft.Xrm.Sdk.Entity settings = new Microsoft.Xrm.Sdk.Entity("usersettings");
+            settings["transactioncurrencyid"] = new EntityReference("transactioncurrency", inTransactionCurrencyId);
+            this.Execute(new UpdateUserSettingsSystemUserRequest { UserId = this.GetCurrentCrmUser().UserId, Settings = settings });
+            _userSettings = null;
         }
         #endregion
 

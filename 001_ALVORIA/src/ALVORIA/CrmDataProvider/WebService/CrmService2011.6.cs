@@ -524,7 +524,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 					ManagedConnection.Instance.DebugMsg("Command is: ExecuteFetchRequest");
 
 				return ALVORIA.CrmDataProvider.WebService.FetchAll.HandleFetchPaging(req,
-					new Func<OrganizationRequest, OrganizationResponse>(this.Channel)).FetchXmlResult;
+					new Func<OrganizationRequest, OrganizationResponse>(this.ExecuteRequest)).FetchXmlResult;
 			}
 		/// <summary>
 		///     fetches the results for the fetch sent in
@@ -556,7 +556,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 						inResolveEntityImages || ManagedConnection.EnableGlobalFetchImageAwareness, impUser,
 						TraceFetchRuntime,
 						ManagedConnection.Instance.EnableFetchSplitting, ManagedConnection.Instance.UseFetchOptimizer,
-						retryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, dbg: dbg,
+						inRetryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, inDebug: dbg,
 						ExternalFileHandler: ExternalFileHandler);
 					fetchResBody = fetchRes.Item1;
 				}
@@ -588,7 +588,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 										inResolveEntityImages || ManagedConnection.EnableGlobalFetchImageAwareness, impUser,
 										TraceFetchRuntime,
 										ManagedConnection.Instance.EnableFetchSplitting, ManagedConnection.Instance.UseFetchOptimizer,
-										retryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, dbg: dbg,
+										inRetryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, inDebug: dbg,
 										ExternalFileHandler: ExternalFileHandler);
 								}
 								catch
@@ -601,7 +601,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 								inResolveEntityImages || ManagedConnection.EnableGlobalFetchImageAwareness, impUser,
 								TraceFetchRuntime,
 								ManagedConnection.Instance.EnableFetchSplitting, ManagedConnection.Instance.UseFetchOptimizer,
-								retryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, dbg: dbg,
+								inRetryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, inDebug: dbg,
 								ExternalFileHandler: ExternalFileHandler);
 						}
 						catch (Exception ex2)
@@ -619,7 +619,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 									inResolveEntityImages || ManagedConnection.EnableGlobalFetchImageAwareness, impUser,
 									TraceFetchRuntime,
 									ManagedConnection.Instance.EnableFetchSplitting, ManagedConnection.Instance.UseFetchOptimizer,
-									retryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, dbg: dbg,
+									inRetryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, inDebug: dbg,
 									ExternalFileHandler: ExternalFileHandler);
 								if (_initParams.ImpersonateCaller)
 									CreateProxyInstance().CallerId = _currentUserId;

@@ -436,7 +436,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 }
                                 catch
                                 {
-                                    this.crmCommunicationInitialize(_initParams);
+                                    this.ConnectCRMServiceWithParameters(_initParams);
                                 }
                             }
                             if (_initParams.ImpersonateCaller)
@@ -612,7 +612,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 }
                                 catch
                                 {
-                                    this.crmCommunicationInitialize(_initParams);
+                                    this.ConnectCRMServiceWithParameters(_initParams);
                                 }
                             }
                             if (_initParams.ImpersonateCaller)
@@ -802,7 +802,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                this.crmCommunicationInitialize(_initParams);
+                                this.ConnectCRMServiceWithParameters(_initParams);
                             }
                         }
                         if (_initParams.ImpersonateCaller)

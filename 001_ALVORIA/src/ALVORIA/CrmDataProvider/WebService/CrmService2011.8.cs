@@ -433,7 +433,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// </summary>
         /// <param name="entity">Entity to create</param>
         /// <returns>New created entity Guid</returns>
-        public Guid Create(Entity entity)
+        public Guid Create(Microsoft.Xrm.Sdk.Entity entity)
         {
             Exception lastException = null;
 
@@ -635,7 +635,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// </summary>
         /// <param name="entity">Entity to update which includes all attributes to change with their new values</param>
         /// <param name="inSystemUserToImpersonate">The system user to impersonate so the system attributes of the entity would be updated accordingly</param>
-        public void UpdateAs(Entity entity, Guid inSystemUserToImpersonate)
+        public void UpdateAs(Microsoft.Xrm.Sdk.Entity entity, Guid inSystemUserToImpersonate)
         {
             Exception lastException = null;
 
@@ -901,7 +901,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// Updates a CRM entity record
         /// </summary>
         /// <param name="entity">Entity to update which includes all attributes to change with their new values</param>
-        public void Update(Entity entity)
+        public void Update(Microsoft.Xrm.Sdk.Entity entity)
         {
             Exception lastException = null;
 

@@ -14,6 +14,7 @@ using Microsoft.Xrm.Tooling.Connector;
 using static ALVORIA.CrmDataProvider.Helper.Definitions;
 
 using ALVORIA.CrmDataProvider.PerfectCoding;
+using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 
 namespace ALVORIA.CrmDataProvider.WebService
 {
@@ -155,7 +156,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 // The error is swallowed here on purpose. The rebuilt proxy is
                                 // used by the attempt that follows the lock, and if that attempt
                                 // fails its exception is the one handled below.
-                                SetServiceProxy(_initParams);
+                                ConnectCRMServiceWithParameters(_initParams);
                             }
                         }
 
@@ -219,13 +220,13 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// Follows the same retry and reconnect sequence as RetrieveMultiple, but for a single
         /// record by id.
         /// </summary>
-        public Entity Retrieve(string entityName, Guid entityID, ColumnSet columns)
+        public Microsoft.Xrm.Sdk.Entity Retrieve(string entityName, Guid entityID, ColumnSet columns)
         {
             Exception exception = null;
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
                 debugger = Debugger.UserDebugger.StartMemberDebugging("T:\\Source\\Repos\\alvoria-crm-data\\CrmDataProvider\\WebService\\CrmService2011.cs");
-            Entity entRet = null;
+            Microsoft.Xrm.Sdk.Entity entRet = null;
 
             // Invoke the service.
             try
@@ -322,7 +323,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                SetServiceProxy(_initParams);
+                                ConnectCRMServiceWithParameters(_initParams);
                             }
                         }
                         if (_initParams.ImpersonateCaller)
@@ -488,7 +489,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             // instance, so it picks up that communicator's retry and impersonation behaviour.
             EntityCollection queryRet = ManagedConnection.Instance.CrmCommunicator.RetrieveMultiple(apiQuery);
             List<UserQueryList> lQueryRet = new List<UserQueryList>();
-            foreach (Entity e in queryRet.Entities)
+            foreach (Microsoft.Xrm.Sdk.Entity e in queryRet.Entities)
             {
                 useQuery = new UserQueryList();
                 // The indexer throws KeyNotFoundException when a requested column is absent from
@@ -578,7 +579,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // arguments and places the domain before the password.
                     if (String.IsNullOrEmpty(inInitParameters.UserDomain))
                     {
-                        toolingConnectionString = String.Format(_secondDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, Encryption.Decrypt(inInitParameters.UserPassword), connectionString);
+                        toolingConnectionString = String.Format(_secondDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, jw.Decrypt(inInitParameters.UserPassword), connectionString);
                         // The logged copy masks the password with asterisks, so the decrypted
                         // value does not reach the debug output.
                         if (Debugger.DebuggingIsActive)
@@ -586,7 +587,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                     else
                     {
-                        toolingConnectionString = String.Format(_firstDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, inInitParameters.UserDomain, Encryption.Decrypt(inInitParameters.UserPassword), connectionString);
+                        toolingConnectionString = String.Format(_firstDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, inInitParameters.UserDomain, jw.Decrypt(inInitParameters.UserPassword), connectionString);
                         if (Debugger.DebuggingIsActive)
                             debugger.Information("Conn" + String.Format(_firstDefaultText, inInitParameters.CrmToolingBaseUri, inInitParameters.UserName, inInitParameters.UserDomain, "********", connectionString));
                     }

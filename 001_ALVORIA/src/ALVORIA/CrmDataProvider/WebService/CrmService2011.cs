@@ -159,6 +159,8 @@ namespace ALVORIA.CrmDataProvider.WebService
         private bool _isCrmOffline;
         private string _errorMessage;
         private bool _traceFetchRuntime;
+        private string webApplicationUrl;
+        private static readonly object lockAllBindings = new object();
 
         /// <summary>
         /// The delegate passed in must be an AuthenticationFailure, or the cast throws. It is

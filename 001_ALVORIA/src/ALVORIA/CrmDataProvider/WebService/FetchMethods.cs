@@ -4,17 +4,13 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using SSFieldDef;
 using ALVORIA.CrmDataProvider.WebApi.CRM;
-using ALVORIA.CrmDataProvider.WebApi.CRM.JSON;
 using System.IO;
-using ALVORIA.CrmDataProvider.CRMContext;
 using System.Xml.Linq;
 using System.Reflection;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
-using ALVORIA.CrmDataProvider.WebApi.CRM.OAuth;
 using System.Text;
 using Microsoft.Xrm.Sdk.Query;
 using Microsoft.Xrm.Sdk.Messages;
@@ -1444,7 +1440,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 				var fileUrls       = new Dictionary<Guid, string>();
 				var entitySets     = new Dictionary<string, Tuple<string, int>>();
 
-				foreach (Entity entity in entities.Entities)
+				foreach (Microsoft.Xrm.Sdk.Entity entity in entities.Entities)
 				{
 					try
 					{
@@ -1645,7 +1641,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 										var definitions = (EntityDefinitionCollection)DynamicsWebRequest.Create(serviceUrl + "/api/data/v9.0/EntityDefinitions?$select=EntitySetName,LogicalName,ObjectTypeCode&$filter=" + String.Join(" or ", logicalNameFilters), accessToken, "GET").Execute(null);
 										entitySets = entitySets.Concat(definitions.EntityDefinitions.Select(definition => new KeyValuePair<string, Tuple<string, int>>(definition.LogicalName, new Tuple<string, int>(definition.EntitySetName, Convert.ToInt32(definition.ObjectTypeCode))))).ToDictionary(entry => entry.Key, entry => entry.Value);
 									}
-									foreach (Entity attachment in fileAttachments.Entities)
+									foreach (Microsoft.Xrm.Sdk.Entity attachment in fileAttachments.Entities)
 									{
 										EntityReference owner = (EntityReference)attachment["objectid"];
 										// Builds the download path from the owner's entity set,

@@ -33,14 +33,7 @@ using System.Net.Security;
     #region Using defined by user
 
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.DbLayer;
-using ALVORIA.CrmDataProvider.ProviderBase;
-using ALVORIA.CrmDataProvider.ProviderBase.Common;
-using ALVORIA.CrmDataProvider.Xrm;
-using ALVORIA.CrmDataProvider.Funktions;
 
-using Interfaces_connection;
-using Database_core;
 
 using Extensions = global::System.Extensions;
 
@@ -827,7 +820,7 @@ using Extensions = global::System.Extensions;
                             debug.Information(dx.ars(-1282954367));
                         }
 
-                        return FetchMethods.PreProcessFetchImageAttributes(root.ToString(), FetchMethods.kkq);
+                        return FetchMethods.PreProcessFetchImageAttributes(root.ToString(), FetchMethods.NotesAttachmentLogicalNames);
                     }
 
                     return root.ToString();
@@ -934,7 +927,7 @@ using Extensions = global::System.Extensions;
 
                         try
                         {
-                            return FetchMethods.PreProcessFetchImageAttributes(newDoc.ToString(), FetchMethods.kkq);
+                            return FetchMethods.PreProcessFetchImageAttributes(newDoc.ToString(), FetchMethods.NotesAttachmentLogicalNames);
                         }
                         catch
                         {

@@ -3,7 +3,7 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
     using System;
     using ALVORIA.CrmDataProvider.Titan.Settings;
     using System.Collections.Generic;
-    using ALVORIA.IdentityModel.Clients.ActiveDirectory;
+    using Microsoft.IdentityModel.Clients.ActiveDirectory;
 
 
     /// <summary>
@@ -150,7 +150,7 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
         {
             if (!_cnfgs.ContainsKey(inProduct))
                 _cnfgs.Add(inProduct, null);
-            var resultset = (JsonConfig)JsonHelper.Deserialize(inSettingsString);
+            var resultset = (JsonConfig)inSettingsString;
             _cnfgs[inProduct] = new AdalSettings(resultset);
         }
 

@@ -1,7 +1,7 @@
 namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
 {
     using System;
-    using ALVORIA.IdentityModel.Clients.ActiveDirectory;
+    using Microsoft.IdentityModel.Clients.ActiveDirectory;
 
     /// <summary>
     /// Raised when user consent is needed; carries one consent address for the general client and

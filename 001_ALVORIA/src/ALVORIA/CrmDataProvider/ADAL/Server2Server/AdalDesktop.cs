@@ -1,9 +1,7 @@
 using Microsoft.Xrm.Sdk.Discovery;
 using Microsoft.Xrm.Sdk.Query;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.IdentityModel.Clients.ActiveDirectory;
-using ALVORIA.Security;
-using ALVORIA.SystemEvents.Web;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;

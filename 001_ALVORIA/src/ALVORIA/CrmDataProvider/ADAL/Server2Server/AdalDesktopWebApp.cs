@@ -3,11 +3,8 @@ using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Discovery;
 using Microsoft.Xrm.Sdk.Query;
 using ALVORIA.CrmDataProvider.Attributes;
-using ALVORIA.CrmDataProvider.ConnectionProvider;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.IdentityModel.Clients.ActiveDirectory;
-using ALVORIA.Security;
-using ALVORIA.SystemEvents.Web;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -222,7 +219,7 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
             // MissingTokenException.
             try
             {
-                var decodedToken = CrmContextHelper.Base64Decode(inSecurityToken);
+                var decodedToken = Base64EncodeDecode.Base64Decode(inSecurityToken);
                 if (!string.IsNullOrEmpty(decodedToken))
                 {
                     inSecurityToken = decodedToken;

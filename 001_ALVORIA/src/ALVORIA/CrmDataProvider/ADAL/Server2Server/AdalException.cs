@@ -19,6 +19,14 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
 
         int _errorCode;
 
+        public AdalException()
+        {
+        }
+
+        public AdalException(string message, System.Exception innerException) : base(message, innerException)
+        {
+        }
+
         public static readonly Dictionary<int, string> AdalErrors = new Dictionary<int, string>()
         {
             { retrievePrivilegeForUserError, "The user doesn't have access to the AD Privilege table or it is offsynch with the Azure. Invite the user to log in with fresh password!" },

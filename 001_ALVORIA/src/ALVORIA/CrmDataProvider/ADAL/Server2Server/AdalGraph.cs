@@ -1,4 +1,4 @@
-using ALVORIA.IdentityModel.Clients.ActiveDirectory;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using ALVORIA.SystemEvents.Web;
 using System;
 

@@ -5,8 +5,7 @@ using System.Windows.Forms;
 
 using ALVORIA.CrmDataProvider.ADAL;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.CrmDataProvider.QueryProvider;
-using ALVORIA.IdentityModel.Clients.ActiveDirectory;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
 using Microsoft.Xrm.Sdk.WebServiceClient;

@@ -1,4 +1,3 @@
-using ALVORIA.Abstractions;
 using System;
 
 namespace ALVORIA.CrmDataProvider.ADAL.Server2Server

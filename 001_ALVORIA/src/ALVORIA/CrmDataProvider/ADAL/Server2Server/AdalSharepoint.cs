@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using Microsoft.SharePoint.Client;
-using ALVORIA.IdentityModel.Clients.ActiveDirectory;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using ALVORIA.Extensions;
 using NORVIRA;
 

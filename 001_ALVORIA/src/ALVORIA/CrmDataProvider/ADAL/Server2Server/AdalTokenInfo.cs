@@ -1,4 +1,3 @@
-using Microsoft.SharePoint.Client;
 using System;
 using System.Collections.Generic;
 using System.Data;

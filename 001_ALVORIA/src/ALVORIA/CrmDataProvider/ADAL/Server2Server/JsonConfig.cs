@@ -10,11 +10,8 @@ using Microsoft.Xrm.Sdk.Discovery;
 using Microsoft.Xrm.Sdk.Query;
 using Microsoft.Xrm.Tooling.Connector;
 using Microsoft.Win32;
-using INIFile;
 using ALVORIA.CrmDataProvider;
 using NORVIRA;
-using Titan.Data.MSSql.Configuration;
-using Titan.Info;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 
 namespace ALVORIA.CrmDataProvider.ADAL.Server2Server

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Security;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using System.EnterpriseServices;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
 using Microsoft.Xrm.Sdk.Messages;
