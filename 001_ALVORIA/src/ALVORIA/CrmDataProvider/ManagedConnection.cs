@@ -451,7 +451,7 @@ namespace ALVORIA.CrmDataProvider
 						EntityReference parentRef = apps.Entities[0].GetAttributeValue<EntityReference>(firm_App.Fields.firm_TenantRoot);
 						while (parentRef != null)
 						{
-							Entity parent = inCrm.Retrieve(parentRef.LogicalName, parentRef.Id, new ColumnSet(firm_App.Fields.firm_SharePointLibraryURL, firm_App.Fields.firm_SharePointURI, firm_App.Fields.firm_TenantRoot));
+							Microsoft.Xrm.Sdk.Entity parent = inCrm.Retrieve(parentRef.LogicalName, parentRef.Id, new ColumnSet(firm_App.Fields.firm_SharePointLibraryURL, firm_App.Fields.firm_SharePointURI, firm_App.Fields.firm_TenantRoot));
 
 							if (parent.Contains(firm_App.Fields.firm_SharePointLibraryURL))
 							{

@@ -40,11 +40,11 @@ namespace ALVORIA.CrmDataProvider.DPController
                 // before anything is read or written.
                 if (path.StartsWith(@"HKLM"))
                 {
-                    ManagedConnection.Instance.ProductType = Settings.eProductType.server;
+                    ManagedConnection.Instance.ProductType = Titan.Settings.eProductType.server;
                     active = false;
                 }
                 else if (path.StartsWith(@"HKCU"))
-                    ManagedConnection.Instance.ProductType = Settings.eProductType.client2011;
+                    ManagedConnection.Instance.ProductType = Titan.Settings.eProductType.client2011;
                 else
                     throw new Exception("Invalid Registry Key path passed to RegistryImporter.ImportKeys Method.");
 

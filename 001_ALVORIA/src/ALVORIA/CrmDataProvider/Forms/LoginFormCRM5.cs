@@ -29,7 +29,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         /// </summary>
         private InitParameters initPara = null;
 
-        private FrmManageProfiles frm = new FrmManageProfiles();
+        private ManageProfilesForm frm = new ManageProfilesForm();
 
         /// <summary>
         /// The preset is the selected Combobox item

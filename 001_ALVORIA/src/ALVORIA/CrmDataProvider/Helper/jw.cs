@@ -81,5 +81,43 @@ namespace ALVORIA.CrmDataProvider
         {
             return bkb(inEncoded);
         }
+
+        /// <summary>
+        /// Encodes the text as bjy does, with a key made from inKey instead of the own key.
+        /// </summary>
+        public static string bjz(this string inPlain, string inKey)
+        {
+            if (string.IsNullOrEmpty(inPlain))
+                return inPlain;
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(inKey ?? string.Empty));
+                aes.GenerateIV();
+                byte[] plain = Encoding.UTF8.GetBytes(inPlain);
+                byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+                byte[] result = new byte[aes.IV.Length + cipher.Length];
+                aes.IV.CopyTo(result, 0);
+                cipher.CopyTo(result, aes.IV.Length);
+                return Convert.ToBase64String(result);
+            }
+        }
+
+        /// <summary>
+        /// Decodes text encoded by bjz with the same inKey; other text throws.
+        /// </summary>
+        public static string bjx(this string inEncoded, string inKey)
+        {
+            if (string.IsNullOrEmpty(inEncoded))
+                return inEncoded;
+            byte[] data = Convert.FromBase64String(inEncoded);
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(inKey ?? string.Empty));
+                byte[] iv = new byte[aes.BlockSize / 8];
+                Array.Copy(data, iv, iv.Length);
+                aes.IV = iv;
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, iv.Length, data.Length - iv.Length));
+            }
+        }
     }
 }

@@ -15,6 +15,10 @@ namespace ALVORIA.CrmDataProvider.HttpRequest
     /// </summary>
     public class ALVORIAJsonHttpRequest : ALVORIAWebHttpRequest
     {
+        public ALVORIAJsonHttpRequest(Uri inResource, NORVIRA.SharePointConnection.SupportedRESTCommands inCommand, Guid? inDebuggerGuid) : base(inResource, inCommand, inDebuggerGuid)
+        {
+        }
+
         /// <summary>
         /// Executes REST commands in WebRequest
         /// </summary>

@@ -248,7 +248,7 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                             strDomain = registryKeyReadOnly.GetValue("Domain" + spid.OrganisationName, string.Empty).ToString();
                             // The stored password is encrypted and is decrypted here before
                             // LogonUser is called.
-                            strPwd = registryKeyReadOnly.GetValue("Password" + spid.OrganisationName, string.Empty).ToString().SimpleStringDecrypt();
+                            strPwd = registryKeyReadOnly.GetValue("Password" + spid.OrganisationName, string.Empty).ToString().bkb();
 
                             if (Debugger.DebuggingIsActive == true)
                             {
@@ -370,7 +370,7 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                     }
                     // PW is stored encrypted. ImpersonateUser may still replace these credentials
                     // with organisation-specific ones.
-                    return ImpersonateUser(strDomain, strLogin, ALVORIA.CrmDataProvider.Helper.StringStuff.SimpleStringDecrypt(stPwd), logonType, logonProvider);
+                    return ImpersonateUser(strDomain, strLogin, stPwd.bkb(), logonType, logonProvider);
                 }
                 else
                 {

@@ -324,7 +324,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         $"{String.Join( ",", entities.Entities.Select( e => ( object )e.Id ))}" );
 
                     /* process entity objects */
-                    foreach( Entity entity in entities.Entities )
+                    foreach( Microsoft.Xrm.Sdk.Entity entity in entities.Entities )
                     {
                         kvp.Value[ entity.Id ] = entity.GetAttributeValue< string >( kvp.Key.MetaData.BodyField );
                     };

@@ -4,7 +4,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using SSFieldDef;
 using ALVORIA.CrmDataProvider.WebApi.CRM;
+using ALVORIA.CrmDataProvider.WebApi.CRM.JSON;
 using System.IO;
 using System.Xml.Linq;
 using System.Reflection;
@@ -242,7 +244,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 					}
 				}
 			}
-			return FetchFiles.JsonFormatRequired(version);
+			return FetchFiles.RequestRequireFileFetchHandling(version);
 		}
 
 		/// <summary>
@@ -401,7 +403,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 						{
 							debugger.Information("Fetching Optimizing...");
 						}
-						FetchOptimizer.RemoveChildFiltersInSubLinkEntities(ref inFetchXmlStatement);
+						FetchOptimizer.OptimizeFetchXml(ref inFetchXmlStatement);
 						if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger != null)
 						{
 							debugger.Information("Fetching Optimizing done.");
@@ -709,7 +711,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 											{
 												debugger.Information("Fetching Optimizing split...");
 											}
-											FetchOptimizer.RemoveChildFiltersInSubLinkEntities(ref modQuery);
+											FetchOptimizer.OptimizeFetchXml(ref modQuery);
 											if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger != null)
 											{
 												debugger.Information("Fetching Optimizing split done.");

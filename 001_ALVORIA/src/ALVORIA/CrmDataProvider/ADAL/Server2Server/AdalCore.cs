@@ -166,9 +166,14 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
             return AuthenticationContext.AcquireTokenByAuthorizationCodeAsync(code, redirectUri, new ClientCredential(AdalWebApplicationID, AdalConfig.ClientWebAppKey), _resourceAddress).GetAwaiter().GetResult();
         }
 
-        public string BearerToken
+        public string AccessToken
         {
             get { return AuthenticationResult.AccessToken; }
+        }
+
+        public string BearerToken
+        {
+            get { return AccessToken; }
         }
 
         public virtual string RefreshTokenCid()

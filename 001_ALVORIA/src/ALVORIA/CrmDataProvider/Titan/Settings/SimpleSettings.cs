@@ -43,6 +43,18 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
             return inKey == eSimpleSettingKeys.EnableFetchSpliting ? bool.TrueString : bool.FalseString;
         }
 
+        /// <summary>
+        /// The SHA-1 hash of the text (UTF-8) as lower-case hex: a fixed-length key safe for any
+        /// setting or cache name.
+        /// </summary>
+        public static string SHA1(string inText)
+        {
+            using (var sha = System.Security.Cryptography.SHA1.Create())
+            {
+                return string.Concat(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(inText ?? string.Empty)).Select(b => b.ToString("x2")));
+            }
+        }
+
         public static String RetrieveSingleSettingsKeyGlobal(eSimpleSettingKeys inKey, ManagedConnection inCrmConnection, string inDefault)
         {
             return RetrieveSingleSettingsKeyGlobal(inKey.ToString(), inCrmConnection, inDefault);
