@@ -8,7 +8,6 @@ using Microsoft.Xrm.Sdk.Metadata.Query;
 using Microsoft.Xrm.Sdk.Query;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.MetaData.Cache;
-using ALVORIA.CrmDataProvider.MetaData.Serializer;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;
 using System.Collections.Generic;
