@@ -14,7 +14,7 @@ using Microsoft.Xrm.Tooling.Connector;
 using Microsoft.Xrm.Sdk.Discovery;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.DPController;
-using ALVORIA.CrmDataProvider.Helper.Definitions;
+using static ALVORIA.CrmDataProvider.Helper.Definitions;
 using System.Diagnostics;
 using Microsoft.Web.Administration;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
@@ -630,7 +630,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             int returnResult;
             try
             {
-                returnResult = upg_Install(inApplication);
+                returnResult = StartInstallation(inApplication);
             }
             catch(Exception exc)
             {
@@ -650,7 +650,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
         public int Backup(IBackupHandler backupHandler)
         {
-            return upg_Backup(backupHandler);
+            return _doInstall(backupHandler);
         }
 
         #endregion Public Methods

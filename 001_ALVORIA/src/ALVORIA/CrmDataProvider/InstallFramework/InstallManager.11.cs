@@ -14,15 +14,12 @@ using Microsoft.Web.Administration;
 using System.Threading;
 using ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap;
 using ALVORIA.CrmDataProvider.Crm5.Solutions;
-using ALVORIA.CrmDataProvider.Crm5.Configuration;
 using System.IO;
 using Microsoft.Xrm.Sdk.Discovery;
-using ALVORIA.CrmDataProvider.Crm5.Configuration.ItemTypes;
 using Microsoft.Crm.Sdk.Messages;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
 using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
 using ALVORIA.CrmDataProvider.Forms;
-using ALVORIA.CrmDataProvider.CrmDataAccess;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 
@@ -40,7 +37,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
             try
             {
-                hkt(uninstallHandler);
+                WireUp_ForUninstall(uninstallHandler);
                 debugToFile = false;
                 // Debugging is switched on only if it was off. In that case output is also
                 // directed to a debug file below.
@@ -50,12 +47,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     Debugger.DebuggingIsActive = true;
                 }
 
-                uninstallContainer = hjt();
-                if (hju != null)
+                uninstallContainer = OnApplicationUninstallStart();
+                if (OnPrepareUninstallInfoContainer != null)
                 {
                     // The hook may replace the container. A null result keeps the container built
-                    // by hjt().
-                    processedContainer = hju(uninstallContainer);
+                    // by OnApplicationUninstallStart().
+                    processedContainer = OnPrepareUninstallInfoContainer(uninstallContainer);
                     if (processedContainer != null)
                     {
                         uninstallContainer = processedContainer;
@@ -152,9 +149,9 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 if (isUninstall)
                 {
                     ManagedConnection.Instance.DebugMsg(dx.ars(-1282752151));
-                    // The browser runs only when hjv() agrees and the container asks for the
-                    // browser. hjv() is evaluated first and is always called.
-                    bool run = hjv() && uninstallContainer.InvokeOrganizationBrowser;
+                    // The browser runs only when OnContinueUpgradingUninstallListOrganizationsRequest() agrees and the container asks for the
+                    // browser. OnContinueUpgradingUninstallListOrganizationsRequest() is evaluated first and is always called.
+                    bool run = OnContinueUpgradingUninstallListOrganizationsRequest() && uninstallContainer.InvokeOrganizationBrowser;
                     if (run)
                     {
                         ManagedConnection.Instance.DebugMsg(dx.ars(-1282752167));
@@ -162,8 +159,8 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     }
                     ManagedConnection.Instance.DebugMsg(dx.ars(-1282752247));
 
-                    // hka() runs before the early return whether or not the browser was started.
-                    hka();
+                    // OnUpgradingUninstallFinished() runs before the early return whether or not the browser was started.
+                    OnUpgradingUninstallFinished();
                     return;
                 }
 
@@ -184,7 +181,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                         if (uninstallOption == UninstallOptionsDialog.eUninstallOption.cancelUninstall)
                         {
                             // Cancelling throws out of Uninstall. The finally block still calls
-                            // hku, and none of the later removal steps run.
+                            // RemoveUpgradingUninstallListener, and none of the later removal steps run.
                             throw new Exception(dx.ars(-1282752107));
                         }
                         if (uninstallOption == UninstallOptionsDialog.eUninstallOption.validationOnly)
@@ -206,15 +203,15 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     if (uninstallContainer.InvokeConfigOrganizationUnaware && uninstallContainer.ConfigPath != null)
                     {
                         ManagedConnection.Instance.DebugMsg(dx.ars(-1282752463));
-                        hjj();
+                        BeforeLaunchConfig();
                         Process executableProcess = new Process();
                         String executableFilePath = Path.Combine(DPRegistryController.ApplicationInstallationPath, uninstallContainer.ConfigPath);
                         if (!File.Exists(executableFilePath))
                         {
                             ManagedConnection.Instance.DebugMsg(dx.ars(-1282752278) + executableFilePath);
-                            // hjk may supply a different path through its out parameter. The
+                            // OnConfigurationNotFound may supply a different path through its out parameter. The
                             // existence check below is repeated on whatever path comes back.
-                            hjk(executableFilePath, out executableFilePath);
+                            OnConfigurationNotFound(executableFilePath, out executableFilePath);
                         }
                         if (File.Exists(executableFilePath))
                         {
@@ -236,26 +233,26 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                             // The uninstall blocks until the configuration tool exits. Its exit
                             // code is not inspected.
                             executableProcess.WaitForExit();
-                            hjl();
+                            AfterLaunchConfig();
                         }
                         else
                         {
-                            hjm(executableFilePath);
+                            OnLaunchConfigFailed(executableFilePath);
                         }
                     }
 
-                    // hik holds the container only while the browser runs, because the browser
+                    // defaultUninstallContainer holds the container only while the browser runs, because the browser
                     // callbacks read their solution list and settings from it. It is cleared right
                     // after the browser returns.
-                    hik = uninstallContainer;
+                    defaultUninstallContainer = uninstallContainer;
                     ManagedConnection.Instance.DebugMsg(dx.ars(-1282750612));
 
                     if (uninstallContainer.InvokeOrganizationBrowser)
                     {
                         ManagedConnection.Instance.DebugMsg(dx.ars(-1282752167));
-                        OrganizationBrowser.Instance.Start(this, connection, uninstallContainer.LimitUninstallToOrganisations, hik);
+                        OrganizationBrowser.Instance.Start(this, connection, uninstallContainer.LimitUninstallToOrganisations, defaultUninstallContainer);
                     }
-                    hik = null;
+                    defaultUninstallContainer = null;
                 }
                 else
                 {
@@ -397,8 +394,8 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             }
             finally
             {
-                // hku runs on every exit, including the early returns and thrown exceptions.
-                hku(uninstallHandler);
+                // RemoveUpgradingUninstallListener runs on every exit, including the early returns and thrown exceptions.
+                RemoveUpgradingUninstallListener(uninstallHandler);
             }
         }
 
@@ -407,9 +404,9 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             ManagedConnection.Instance.DebugMsg(dx.ars(-1282750819));
             // An empty or null organization list means every organization qualifies. Otherwise
             // organizations whose unique name is not in the list are logged and left untouched.
-            if (hik.LimitUninstallToOrganisations != null &&
-                hik.LimitUninstallToOrganisations.Count > 0 &&
-                !hik.LimitUninstallToOrganisations.Contains(inOrganization.UniqueName))
+            if (defaultUninstallContainer.LimitUninstallToOrganisations != null &&
+                defaultUninstallContainer.LimitUninstallToOrganisations.Count > 0 &&
+                !defaultUninstallContainer.LimitUninstallToOrganisations.Contains(inOrganization.UniqueName))
             {
                 ManagedConnection.Instance.DebugMsg(dx.ars(-1282745624) + inOrganization.UniqueName + dx.ars(-1282745636));
             }
@@ -417,15 +414,15 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             {
                 Boolean anySolutionRemoved = false;
 
-                foreach (var sln in hik.RemoveSolutions)
+                foreach (var sln in defaultUninstallContainer.RemoveSolutions)
                 {
                     ManagedConnection.Instance.DebugMsg(dx.ars(-1282745720) + sln);
                     Solution solutionInstall = MsCrmLiveSolution.RetrieveLatestSolutions(sln, connection, false);
                     if (solutionInstall != null)
                     {
-                        // hjx decides for each organization whether this found solution is
+                        // OnContinueDeleteSolutionRequest decides for each organization whether this found solution is
                         // removed. A solution that is not found is only logged.
-                        if (hjx(inOrganization, solutionInstall, hik))
+                        if (OnContinueDeleteSolutionRequest(inOrganization, solutionInstall, defaultUninstallContainer))
                         {
                             ManagedConnection.Instance.DebugMsg(dx.ars(-1282751159) + solutionInstall.UniqueName + dx.ars(-1282655899) + solutionInstall.Version);
                             try
@@ -448,7 +445,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 }
                 // Publishing happens once per organization, after all the deletes, and only if at
                 // least one delete was attempted.
-                Boolean publishAll = anySolutionRemoved && hik.RemoveSolutions.Count > 0;
+                Boolean publishAll = anySolutionRemoved && defaultUninstallContainer.RemoveSolutions.Count > 0;
                 if (publishAll)
                 {
                     ManagedConnection.Instance.DebugMsg(dx.ars(-1282751212));
@@ -460,9 +457,9 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
         void ALVORIA.CrmDataProvider.InstallFramework.Interfaces.IOrganizationBrowser.OnSolutionVersionInfo(OrganizationDetail inOrganization, SolutionVersionInfo versionInfo)
         {
-            if (hji != null)
+            if (OnSolutionVersionInfo != null)
             {
-                hji(versionInfo);
+                OnSolutionVersionInfo(versionInfo);
             }
         }
 
@@ -476,31 +473,31 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             string keyName = DPRegistryController.ApplicationRegistryRoot;
             RegistryKey key = Registry.LocalMachine.OpenSubKey(keyName, true);
 
-            // This is the same registry flag as in Uninstall. When it is set, only tracing and hjy
+            // This is the same registry flag as in Uninstall. When it is set, only tracing and OnUpgradingUninstallOrganizationHasSettings
             // run for this organization, and the rest of the method is skipped.
             Boolean isUninstall = Boolean.Parse(key.GetValue(dx.ars(-1282762701), dx.ars(-1282629533)).ToString());
 
             if (isUninstall)
             {
                 Validation.TraceMultipleSettings(inSettings.ParsedConnection, true);
-                hjy(inOrganization, inSettings);
+                OnUpgradingUninstallOrganizationHasSettings(inOrganization, inSettings);
                 return;
             }
             else
             {
-                hjz(inOrganization, inSettings);
+                OnRemoveUninstallOrganizationHasSettings(inOrganization, inSettings);
             }
 
-            if (hik != null
-                && hik.InvokeConfigOrganizationAware)
+            if (defaultUninstallContainer != null
+                && defaultUninstallContainer.InvokeConfigOrganizationAware)
             {
-                hkb(inOrganization);
+                BeforeLaunchConfigForOrganization(inOrganization);
                 executableProcess = new Process();
                 // A null ConfigPath is turned into an empty string so that Path.Combine gets a
                 // string. The result then names the installation folder itself, which File.Exists
                 // reports as missing, so hkc is consulted.
-                if (hik.ConfigPath == null) hik.ConfigPath = String.Empty;
-                configFile = System.IO.Path.Combine(DPRegistryController.ApplicationInstallationPath, hik.ConfigPath);
+                if (defaultUninstallContainer.ConfigPath == null) defaultUninstallContainer.ConfigPath = String.Empty;
+                configFile = System.IO.Path.Combine(DPRegistryController.ApplicationInstallationPath, defaultUninstallContainer.ConfigPath);
                 if (!System.IO.File.Exists(configFile))
                 {
                     hkc(inOrganization, configFile, out configFile);
@@ -509,7 +506,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 {
                     executableProcess.StartInfo.FileName = configFile;
                     string arguments = String.Empty;
-                    foreach (String argument in hik.ParseToConfigBeforeOrganisationNameParameters)
+                    foreach (String argument in defaultUninstallContainer.ParseToConfigBeforeOrganisationNameParameters)
                     {
                         arguments += (argument + dx.ars(-1282668594));
                     }
@@ -530,7 +527,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             }
 
 
-            if (hix())
+            if (OnContinueRetrieveSitemap())
             {
                 SiteMap siteMap = SiteMap.RetrieveSitemap(inSettings.ParsedConnection);
                 hkf(siteMap);
@@ -617,7 +614,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                             + Environment.NewLine +
                             dx.ars(-1282744411) + Environment.NewLine +
                             dx.ars(-1282744786),
-                            hik.UnInstallProduct.ToString() + dx.ars(-1282744588),
+                            defaultUninstallContainer.UnInstallProduct.ToString() + dx.ars(-1282744588),
                             MessageBoxButtons.YesNo, MessageBoxIcon.Error, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
                         {
 
@@ -661,7 +658,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                                         .Append(dx.ars(-1282745060))
                                         .Append(Environment.NewLine)
                                         .Append(dx.ars(-1282744854)).ToString(),
-                                    hik.UnInstallProduct.ToString() + dx.ars(-1282744952),
+                                    defaultUninstallContainer.UnInstallProduct.ToString() + dx.ars(-1282744952),
                                     MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes)
                                     {
                                         try
@@ -696,7 +693,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
         void ALVORIA.CrmDataProvider.InstallFramework.Interfaces.IOrganizationBrowser.NoOrganizationsFound()
         {
-            hjw();
+            NoOrganizationsFound();
         }
 
         /// <summary>

@@ -1,7 +1,4 @@
-using ALVORIA.CrmDataProvider.InstallFramework.CrmConnector;
-using ALVORIA.CrmDataProvider.InstallFramework.HelperClasses;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
-using ALVORIA.CrmDataProvider.InstallFramework.RegistrationRelatedLogic;
 
 namespace ALVORIA.CrmDataProvider.InstallFramework
 {

@@ -21,16 +21,16 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 				{
 					// The null check makes this lazy. Without it, every read would add another
 					// tray icon.
-					if (this.hkm == null)
+					if (this.notifyIcon == null)
 					{
-						this.hkm = new NotifyIcon
+						this.notifyIcon = new NotifyIcon
 						{
 							Icon = Resources.logo,
 							Text = "Configuring ALVORIA Payout Processing",
 							Visible = true
 						};
 					}
-					return this.hkm;
+					return this.notifyIcon;
 				}
 				catch
 				{
@@ -127,6 +127,17 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             }
             return false;
         }
+        // Backing fields of the events below; the install steps raise the events through them.
+        private InstallManager.RequestConfigLauncherForOrganization hkc;
+        private OrganizationBrowser.OrganizationEvent hkd;
+        private InstallManager.LaunchConfigFailedForOrganization hke;
+        private InstallManager.ChangeSitemap hkf;
+        private InstallManager.ContinueRequestSiteMapFailed hkg;
+        private InstallManager.ContinueRequest hkh;
+        private InstallManager.RequestControlInfoUpgrade hki;
+        private InstallManager.OnRequestIISSiteInstallation hkj;
+        private InstallManager.IISSiteRequestApplicatioPort hkk;
+        private InstallManager.VoidDelegate hkl;
         /// <summary>
         /// Each add and remove below follows the same lock-free pattern. It reads the current
         /// delegate, builds the combined or reduced one, and publishes it with CompareExchange only
@@ -421,12 +432,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
         /// <summary>
         /// Subscribes every install-phase event to the matching method of the given handler and
-        /// keeps the handler in hkn. Each call adds one more subscription. Calling it twice without
+        /// keeps the handler in installHandler. Each call adds one more subscription. Calling it twice without
         /// WireDown_ForConfigure would invoke each handler method twice.
         /// </summary>
         internal void WireUp_ForConfigure(ALVORIA.CrmDataProvider.InstallFramework.Interfaces.IInstallHandler inInstallHandler)
 		{
-			this.hkn = inInstallHandler;
+			this.installHandler = inInstallHandler;
 			// Every subscription here has a matching removal in WireDown_ForConfigure. Keep both
 			// lists in step when adding events.
 			this.OnApplicationStart += new InstallManager.RequestControlInfoInstall(inInstallHandler.StartInstallation);
@@ -465,7 +476,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
 		/// <summary>
 		/// Undoes WireUp_ForConfigure for the same handler instance, event by event. It does not
-		/// clear hkn.
+		/// clear installHandler.
 		/// </summary>
 		internal void WireDown_ForConfigure(ALVORIA.CrmDataProvider.InstallFramework.Interfaces.IInstallHandler handler)
 		{
@@ -504,12 +515,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 		}
 
 		/// <summary>
-		/// Wires the upgrade events to the given handler and keeps it in hko. WireDown_ForUpgrade
+		/// Wires the upgrade events to the given handler and keeps it in upgradeHandler. WireDown_ForUpgrade
 		/// removes exactly these five.
 		/// </summary>
 		internal void WireUp_ForUpgrade(ALVORIA.CrmDataProvider.InstallFramework.Interfaces.IUpgradeHandler inUpgradeHandler)
 		{
-			this.hko = inUpgradeHandler;
+			this.upgradeHandler = inUpgradeHandler;
 			this.OnApplicationUpgradeStart += new InstallManager.RequestControlInfoUpgrade(inUpgradeHandler.OnApplicationUpgradeStart);
 			this.OnContinueCustomUpgradeActionRequest += new InstallManager.ContinueRequest(inUpgradeHandler.OnContinueCustomUpgradeActionRequest);
 			this.OnUpgradeFinished += new InstallManager.VoidDelegate(inUpgradeHandler.OnUpgradeFinished);
@@ -530,12 +541,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 		}
 
 		/// <summary>
-		/// Wires the backup events to the given handler and keeps it in hkp. WireDown_ForBackup
+		/// Wires the backup events to the given handler and keeps it in backupHandler. WireDown_ForBackup
 		/// removes the same three.
 		/// </summary>
 		internal void WireUp_ForBackup(ALVORIA.CrmDataProvider.InstallFramework.Interfaces.IBackupHandler inBackupHandler)
 		{
-			this.hkp = inBackupHandler;
+			this.backupHandler = inBackupHandler;
 			this.OnApplicationBackupStart += new InstallManager.RequestControlInfoBackup(inBackupHandler.OnApplicationBackupStart);
 			this.OnContinueCustomBackupActionRequest += new InstallManager.ContinueRequest(inBackupHandler.OnContinueCustomBackupActionRequest);
 			this.OnBackupFinished += new InstallManager.VoidDelegate(inBackupHandler.OnBackupFinished);
@@ -552,12 +563,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 		}
 
 		/// <summary>
-		/// Wires the uninstall flow to the given handler and keeps it in hkq. This includes the
+		/// Wires the uninstall flow to the given handler and keeps it in uninstallHandler. This includes the
 		/// per-organization launch-config and sitemap-removal events.
 		/// </summary>
 		internal void WireUp_ForUninstall(ALVORIA.CrmDataProvider.InstallFramework.Interfaces.IUninstallHandler inUninstallHandler)
 		{
-			this.hkq = inUninstallHandler;
+			this.uninstallHandler = inUninstallHandler;
 			this.OnApplicationUninstallStart += new InstallManager.RequestControlInfoUninstall(inUninstallHandler.OnApplicationUninstallStart);
 			this.OnContinueUpgradingUninstallListOrganizationsRequest += new InstallManager.ContinueRequest(inUninstallHandler.OnContinueUpgradingUninstallListOrganizationsRequest);
 			this.OnUpgradingUninstallOrganizationHasSettings += new OrganizationBrowser.OrganizationSettingsEvent(inUninstallHandler.OnUpgradingUninstallOrganizationHasSettings);

@@ -4,7 +4,6 @@ using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
-using ALVORIA.CrmDataProvider.InstallFramework.Sorter;
 using ALVORIA.CrmDataProvider.MetaData;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;

@@ -1,13 +1,10 @@
 using Microsoft.Win32;
-using ALVORIA.CrmDataProvider.DALControllerFramework;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Exceptions;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
-using ALVORIA.CrmDataProvider.InstallFramework.Utility;
 using ALVORIA.CrmDataProvider.BrimeZa;
-using ALVORIA.CrmDataProvider.Security;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.VirtualDirectoryHelper;
 using System;
@@ -453,7 +450,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                     continue;
                 }
                 selectedIISSite = iisiteCreationContainer;
-                if (Instance.hiz(selectedIISSite)) {
+                if (Instance.OnContinueIISSiteInstallation(selectedIISSite)) {
                     if (Debugger.DebuggingIsActive && debug != null) {
                         debug.Information("User request new web page..");
                     }
@@ -492,8 +489,8 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                         int_newPort = presetPort;
                         if (int_newPort < 0) {
                             try {
-                                if (Instance.hjc != null) {
-                                    int_newPort = Instance.hjc();
+                                if (Instance.OnIISSiteRequestApplicationPort != null) {
+                                    int_newPort = Instance.OnIISSiteRequestApplicationPort();
                                 }
                                 else {
                                     if (Debugger.DebuggingIsActive && debug != null) {
@@ -543,7 +540,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                                 debug.Information("Requesting failure resolution..");
                             }
                             InfoContainer.IISSiteCreationContainer retryIISSite;
-                            if (Instance.hja(out retryIISSite, exception)) {
+                            if (Instance.OnRetryIISSiteInstallation(out retryIISSite, exception)) {
                                 try {
                                     VirtualDirectoryHelper.VirtualDirectoryHelper
                                     .CreateProductDefaultPage(int_newPort, true, selectedIISSite.OverrideWebSiteProduct);
@@ -554,7 +551,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                                 catch {
                                     // A false result here aborts the whole installation. Any other
                                     // result skips this site and goes on.
-                                    if (Instance.hjb(selectedIISSite) == false) {
+                                    if (Instance.OnContinueIISSiteInstallationFailed(selectedIISSite) == false) {
                                         if (Debugger.DebuggingIsActive && debug != null) {
                                             debug.Information("Aborting installation process..");
                                         }
@@ -566,7 +563,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                             }
                             // Reached when no retry was offered. The same abort-or-skip rule
                             // applies.
-                            if (Instance.hjb(selectedIISSite) == false) {
+                            if (Instance.OnContinueIISSiteInstallationFailed(selectedIISSite) == false) {
                                 if (Debugger.DebuggingIsActive && debug != null) {
                                     debug.Information("Aborting installation process..");
                                 }

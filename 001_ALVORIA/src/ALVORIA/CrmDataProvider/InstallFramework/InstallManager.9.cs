@@ -11,22 +11,14 @@ using Microsoft.Xrm.Sdk.Query;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.CrmDataProvider.Helper.Generic;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.PluginLauncher;
-using ALVORIA.CrmDataProvider.Related;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.Crm5.Solutions;
 using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
-using ALVORIA.CrmDataProvider.InstallFramework.SalesLogic;
-using ALVORIA.CrmDataProvider.SPE;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using CrmDataProvider.CRMWebService;
-using ALVORIA.CrmDataProvider.InstallFramework.InstallRobots;
-using ALVORIA.CrmDataProvider.InstallFramework.InstallRobots.CommunicationFoundation.Wcf.eLicense;
-using ALVORIA.CrmDataProvider.Localization;
 
 namespace ALVORIA.CrmDataProvider.InstallFramework
 {
@@ -44,7 +36,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             try
             {
                 Assembly ass = null;
-                string fileName = hkt(inInstallInfo.InstallProduct, inInstallInfo.InstallLocation);
+                string fileName = getDllPathForSetAssembly(inInstallInfo.InstallProduct, inInstallInfo.InstallLocation);
                 if (File.Exists(fileName))
                 {
                     // The assembly is loaded reflection-only, so only its name and version are
@@ -218,7 +210,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             {
                 string installationPath = DPRegistryController.ApplicationInstallationPathVolatile(inProduct, eProductType.server);
                 Assembly ass = null;
-                string fileName = hkt(inProduct, installationPath);
+                string fileName = getDllPathForSetAssembly(inProduct, installationPath);
                 // The target file may be the running assembly itself; its version is returned
                 // directly instead of loading the same file a second time.
                 if (Assembly.GetExecutingAssembly().Location.ToLower() == fileName.ToLower())
@@ -293,7 +285,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             string registryRoot;
             try
             {
-                hkt(inInstallInformationProvider);
+                WireUp_ForBackup(inInstallInformationProvider);
                 // The debug file name is always set below, and debugging is forced on for the
                 // whole install.
                 writeDebugFile = true;
@@ -302,7 +294,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     Debugger.DebuggingIsActive = true;
                 }
 
-                backupContainer = hjr.Invoke();
+                backupContainer = OnApplicationBackupStart.Invoke();
                 // A silent run only marks the product as installed and returns success, skipping
                 // the connection, server checks, VOID backup and organization selection.
                 if (RunSilent)
@@ -405,13 +397,13 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
                 // When this returns false, the method returns installSuccess before organization
                 // selection and the reference-path step.
-                if (!hjq.Invoke())
+                if (!OnContinueCustomBackupActionRequest.Invoke())
                 {
                     ManagedConnection.Instance.DebugMsg("Jump over th Organization Browser Workaround  issue #61 and #66 with return...");
                     return installSuccess;
                 }
 
-                if (hjq.Invoke())
+                if (OnContinueCustomBackupActionRequest.Invoke())
                 {
                     ManagedConnection.Instance.DebugMsg("Start organization browser.");
                     // The handler passed in must also implement IOrganizationBrowser; the cast
@@ -419,7 +411,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     OrganizationBrowser.Instance.Start((IOrganizationBrowser)inInstallInformationProvider, crmConnection);
                 }
                 ManagedConnection.Instance.DebugMsg("Start the reference path class method.");
-                hjs.Invoke();
+                OnBackupFinished.Invoke();
                 // The container's return code is the result of a full run, whereas the early exit
                 // returns installSuccess instead.
                 return backupContainer.ReturnCode;
@@ -427,7 +419,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             finally
             {
                 // Runs on every exit path, including the silent run and the early return.
-                hku(inInstallInformationProvider);
+                WireDown_ForBackup(inInstallInformationProvider);
             }
         }
         #endregion private sub methods
@@ -437,14 +429,14 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             // The result is cached in a static nullable after the first call, so the product
             // passed on later calls has no effect.
-            if (!hkr.HasValue)
+            if (!cachedCheckResult.HasValue)
             {
                 try
                 {
                     // The cache is set to false before the registry is read, so any failure below
                     // leaves the switch cached as false and the registry is not read again for the
                     // life of the process.
-                    hkr = false;
+                    cachedCheckResult = false;
                     ManagedConnection.Instance.DebugMsg("Read azure server switch ...");
                     RegistryKey applicationKey =
                         Registry.LocalMachine.OpenSubKey(
@@ -461,33 +453,33 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                             // The switch counts as enabled only when the flag parses as true and
                             // the encoded API value is present and not blank; a true flag with no
                             // API value yields false.
-                            hkr =
+                            cachedCheckResult =
                                 !string.IsNullOrWhiteSpace(
                                     RegistryHelper.ReadOptionalEncodedRegString(
                                         applicationKey,
                                         CrmSettings.s_sBelmeTixServerApiRegValue,
                                         null));
-                            ManagedConnection.Instance.DebugMsg("    azure server switch is enabled with " + hkr);
+                            ManagedConnection.Instance.DebugMsg("    azure server switch is enabled with " + cachedCheckResult);
                         }
                     }
                 }
                 catch
                 { }
             }
-            return (bool)hkr;
+            return (bool)cachedCheckResult;
         }
 
         public static int MaxDegreesOfParallelism(eProduct inProduct)
         {
             // The result is cached after the first call for the whole process, whatever product is
             // passed later.
-            if (!hks.HasValue)
+            if (!cachedCheckValue.HasValue)
             {
                 try
                 {
                     // The default of 8 is cached before the registry read, so a missing key or any
                     // exception still returns 8, and later calls never read the registry again.
-                    hks = 8;
+                    cachedCheckValue = 8;
                     ManagedConnection.Instance.DebugMsg("Read degrees of parallelism ...");
                     RegistryKey applicationKey =
                         Registry.LocalMachine.OpenSubKey(
@@ -501,17 +493,17 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     {
                         // A parsed value is taken as is; zero or negative numbers are not
                         // range-checked here.
-                        hks = degreesOfParallelism;
+                        cachedCheckValue = degreesOfParallelism;
                     }
                     else
                     {
-                        hks = 8;
+                        cachedCheckValue = 8;
                     }
                 }
                 catch
                 { }
             }
-            return (int)hks;
+            return (int)cachedCheckValue;
         }
         #endregion static properties
     }

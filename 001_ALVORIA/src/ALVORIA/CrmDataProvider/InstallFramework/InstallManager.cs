@@ -1,17 +1,8 @@
 using Microsoft.Win32;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Query;
-using ALVORIA.CrmDataProvider.InfoContainer;
-using ALVORIA.CrmDataProvider.InstallFramework.Base_Installation;
-using ALVORIA.CrmDataProvider.InstallFramework.CrmHelper.Impersonator;
-using ALVORIA.CrmDataProvider.InstallFramework.Dialog_Forms;
 using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
-using ALVORIA.CrmDataProvider.InstallFramework.Installation;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
-using ALVORIA.CrmDataProvider.InstallFramework.Languages;
-using ALVORIA.CrmDataProvider.InstallFramework.Properties;
-using ALVORIA.CrmDataProvider.InstallFramework.SolutionHandler.SitemapXmlHandler;
-using ALVORIA.CrmDataProvider.InstallFramework.Templates;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;
 using System.DirectoryServices;

@@ -12,10 +12,7 @@ using ALVORIA.CrmDataProvider.WebService;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Titan.Settings;
-using ALVORIA.CrmDataProvider.Debugging;
 using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
-using ALVORIA.CrmDataProvider.Crm12.DependencyMonitor;
-using ALVORIA.CrmDataProvider.LiveGroup;
 
 
 namespace ALVORIA.CrmDataProvider.InstallFramework

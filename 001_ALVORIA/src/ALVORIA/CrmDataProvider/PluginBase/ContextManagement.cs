@@ -1,4 +1,3 @@
-using CrmEarlyBound;
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Messages;
@@ -33,6 +32,10 @@ namespace ALVORIA.CrmDataProvider.PluginBase
         /// som sedan kan skrivas ut.
         /// </summary>
         internal StringBuilder trace = new StringBuilder();
+        /// <summary>
+        /// The trace text collected so far; the workers store it as debug records.
+        /// </summary>
+        public StringBuilder DebugInfo { get { return trace; } }
         /// <summary>
         /// Avgör maxlängden för meddelanden som trackas.
         /// </summary>

@@ -4,9 +4,8 @@ using Microsoft.Xrm.Sdk.Metadata.Query;
 using Microsoft.Xrm.Sdk.Query;
 using Microsoft.Xrm.Sdk.Workflow;
 using ALVORIA.CrmDataProvider;
-using ALVORIA.CrmDataProvider.CrmDataProvider.Helper.CrmDataProviderRunningHelper;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
+using static ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 using ALVORIA.CrmDataProvider.PluginBase;
 using System;
 using System.Activities;
@@ -284,6 +283,16 @@ namespace ALVORIA.CrmDataProvider.PluginBase
         /// Текущее состояние отладки плагина.
         /// </summary>
         public string DebugToEntityEnabledFlag { get; set; } = SupportKeyDebugEntity;
+
+        /// <summary>
+        /// Default name of the configuration record that switches saving the trace as debug records on.
+        /// </summary>
+        public const string SupportKeyDebugEntity = "SupportKeyDebugEntity";
+
+        /// <summary>
+        /// Put between the product name and the time in the name of each debug record.
+        /// </summary>
+        public const string ExecutePluginAppendName = "_ExecutePlugin_";
 
         #endregion
 

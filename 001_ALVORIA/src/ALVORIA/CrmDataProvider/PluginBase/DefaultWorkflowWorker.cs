@@ -87,7 +87,7 @@ namespace ALVORIA.CrmDataProvider.PluginBase
 							// The tick count makes the key differ between runs. The page number
 							// appended below makes it differ between records of one run.
 							var executeUniqueId = entityName + typeDescription + executeTime.Ticks.ToString() + dx.ars(-1282657705);
-							string debugMemo = PluginManager.DebugValue?.ToString();
+							string debugMemo = PluginManager.DebugInfo?.ToString();
 							if (!string.IsNullOrWhiteSpace(debugMemo))
 							{
 								var pageNumber = 1;

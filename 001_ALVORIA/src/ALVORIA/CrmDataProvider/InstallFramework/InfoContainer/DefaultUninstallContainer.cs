@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ALVORIA.CrmDataProvider.CrmConnection;
 using tas = ALVORIA.CrmDataProvider.Titan.Settings;
 
 namespace ALVORIA.CrmDataProvider.InstallFramework.InfoContainer

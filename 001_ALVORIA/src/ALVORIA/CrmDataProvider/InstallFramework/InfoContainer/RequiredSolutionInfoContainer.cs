@@ -1,4 +1,3 @@
-using ALVORIA.CrmDataProvider.InstallFramework.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -5,10 +5,8 @@ using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
 
 using Microsoft.Xrm.Sdk.Discovery;
 using ALVORIA.CrmDataProvider.Titan.Settings;
-using Sylato.DataAccess.Carrier;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.Crm5.Solutions.PluginRegistration;
 
 namespace ALVORIA.CrmDataProvider.InstallFramework.TemplateClasses
 {
