@@ -4,7 +4,7 @@ using ALVORIA.CrmDataProvider.Exceptions;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
-using ALVORIA.CrmDataProvider.BrimeZa;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.VirtualDirectoryHelper;
 using System;
