@@ -15,7 +15,6 @@ using xml = CrmDataProvider.CRMWebService;
 using ALVORIA.CrmDataProvider.Crm5.Solutions;
 using ALVORIA.CrmDataProvider.InstallFramework;
 using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
-using FNER = ALVORIA.CrmDataProvider.Forms.frmRestoreOrganizationName;
 using Microsoft.Xrm.Tooling.Connector;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
 using ALVORIA.CrmDataProvider.PerfectCoding;
