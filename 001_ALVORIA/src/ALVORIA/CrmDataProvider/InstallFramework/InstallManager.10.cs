@@ -43,7 +43,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
             try
             {
-                AttachUpgradeHandler(inApplication);
+                WireUp_ForUpgrade(inApplication);
 
      	        // Debugging is switched on here only if it was off. keepDebuggingStatus records
      	        // that case, and later it is the only case in which the debug file name is set to
@@ -543,7 +543,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             }
             finally
             {
-                DetachUpgradeHandler(inApplication);
+                WireDown_ForUpgrade(inApplication);
             }
 
             return retVal;

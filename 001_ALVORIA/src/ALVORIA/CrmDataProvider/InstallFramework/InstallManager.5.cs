@@ -600,9 +600,9 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     MsCrmExportedSolution loSolutionZip = loExportedSolutionZip;
                     // The before-import handler may supply a replacement zip through its out
                     // parameter. A null replacement keeps the zip that was loaded from disk.
-                    if (triggerEvents == true && HandleBeforeImportExportedSolution != null)
+                    if (triggerEvents == true && BeforeSolutionProcessing != null)
                     {
-                        HandleBeforeImportExportedSolution(out loSolutionZip);
+                        BeforeSolutionProcessing(out loSolutionZip);
                     }
 
                     if (loSolutionZip != null)
@@ -831,9 +831,9 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                                 // this point.
                                 if (triggerEvents)
                                 {
-                                    if (OnFailedImport != null)
+                                    if (OnSolutionProcessingFailed != null)
                                     {
-                                        if (OnFailedImport(loExportedSolutionZip, loExportedSolutionZip.ImportDetails) == false)
+                                        if (OnSolutionProcessingFailed(loExportedSolutionZip, loExportedSolutionZip.ImportDetails) == false)
                                         {
                                             lbReturn = false;
                                         }
@@ -968,13 +968,13 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                             else
                             {
                                 // No failure was reported, but no job was returned either. This is
-                                // treated like a failed import and passed to OnFailedImport with
+                                // treated like a failed import and passed to OnSolutionProcessingFailed with
                                 // null details.
                                 if (triggerEvents)
                                 {
-                                    if (OnFailedImport != null)
+                                    if (OnSolutionProcessingFailed != null)
                                     {
-                                        if (OnFailedImport(loExportedSolutionZip, null) == false)
+                                        if (OnSolutionProcessingFailed(loExportedSolutionZip, null) == false)
                                         {
                                             lbReturn = false;
                                         }

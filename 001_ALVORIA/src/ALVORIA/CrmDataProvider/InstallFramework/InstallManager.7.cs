@@ -60,7 +60,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
             try
             {
-                OnInitializeAction(InstallHandler);
+                WireUp_ForConfigure(InstallHandler);
 
                 #region Enable Debugging
                 // Debugging is forced on for the rest of the run when it was off. Because
@@ -74,14 +74,14 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 }
                 #endregion
 
-                InfoContainer.DefaultInstallContainer installContainer = OnCreateInstallContainer();
+                InfoContainer.DefaultInstallContainer installContainer = OnApplicationStart();
 
                 // An optional hook may replace the default container. A null result keeps the
                 // default, so the hook can also just change the default container in place and
                 // return null.
-                if (onCreateContainer != null)
+                if (OnPrepareInstallInfoContainer != null)
                 {
-                    InfoContainer.DefaultInstallContainer installContainer2 = onCreateContainer(installContainer);
+                    InfoContainer.DefaultInstallContainer installContainer2 = OnPrepareInstallInfoContainer(installContainer);
 
                     if (installContainer2 != null)
                         installContainer = installContainer2;
@@ -150,7 +150,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 // The hook writes the new application registry settings. This must happen before
                 // the connection dialog and before SetApplicationRegistry, which both read from
                 // this registry root.
-                OnReadWriteAppRegistryBeforeInstall(appRootPath);
+                BeforeRetrieveInitParameters(appRootPath);
 
                 if (Debugger.DebuggingIsActive && xDebugger != null)
                     xDebugger.Information("New installation registry settings written to the registry");
@@ -455,7 +455,7 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
 
                 // Every step below uses connectionConfig and connection. Both are non-null on
                 // every path that gets here.
-                InitializeAction(connectionConfig);
+                AfterRetrieveInitParameters(connectionConfig);
 
                 if (installContainer.ShowProgressMessageBoxes)
                     MessageBox.Show("End initialisation from install handler");
@@ -515,7 +515,7 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
                 // Returns null when there is nothing to check. Otherwise notOkSecurityList holds
                 // the entries the current user lacks. An empty list means field security was
                 // applied.
-                VerifyMissingLicences(out securityList);
+                OnRequestAdditionalPrivileges(out securityList);
 
                 if (securityList != null)
                 {
@@ -532,7 +532,7 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
                     {
                         // Ends the setup only when this handler returns false for the missing
                         // privileges.
-                        if (!FieldSecurityPrivilegeRequired(notOkSecurityList))
+                        if (!OnContinueAdditionalPrivilegeCheckFailed(notOkSecurityList))
                         {
                             if (Debugger.DebuggingIsActive && xDebugger != null)
                                 xDebugger.Information("User has no permissions to apply field security. Installation failed");
@@ -756,7 +756,7 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
 
                 // Skipped for solution-only installs. The sitemap is read, extended through the
                 // hook and saved and published in one go.
-                if (OnSiteMapUpdateNeeded() && installContainer.InstallProductType != eProductType.solution)
+                if (OnContinueRetrieveSitemap() && installContainer.InstallProductType != eProductType.solution)
                 {
                     if (Debugger.DebuggingIsActive && xDebugger != null)
                         xDebugger.Information("Retrieving Site Map");
@@ -767,7 +767,7 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
                     if (installContainer.ShowProgressMessageBoxes)
                         MessageBox.Show("Site Map update AddSiteMapEntries() - to do start");
 
-                    AddSiteMapEntries(siteMap);
+                    OnChangeSiteMap(siteMap);
 
                     siteMap.SaveAndPublishToCRM(connection);
                 }
@@ -920,8 +920,8 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
                         SolutionVersionInfo solutionInfo = new SolutionVersionInfo(settings.GetValue("VersionInformation.Product.Product", "<empty>"),
                             settings.GetValue("VersionInformation.Product.Version", "<empty>"), settings.GetValue("VersionInformation.Product.Suffix", "<empty>"));
 
-                        if (OnLicenseCheckAction != null)
-                            OnLicenseCheckAction(solutionInfo);
+                        if (OnSolutionVersionInfo != null)
+                            OnSolutionVersionInfo(solutionInfo);
 
                         // Version information is written before the settings are traced and
                         // checked, so both see the new version.
@@ -1057,7 +1057,7 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
                         if (Debugger.DebuggingIsActive && xDebugger != null)
                             xDebugger.Information("Will not install scheduled tasks2");
 
-                        ShowTaskSchedulerRuntimeError();
+                        OnStartTaskSchedulerFailed();
                     }
 
 
@@ -1071,11 +1071,11 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
                         try
                         {
                             CreateScheduledTask(element, installContainer.InstallLocation);
-                            OnScheduledTaskCreationSucceeded(element);
+                            OnScheduledTaskCreationSuccess(element);
                         }
                         catch (Exception ex)
                         {
-                            OnScheduledTaskCreationFailured(element, ex);
+                            OnScheduledTaskCreationFailed(element, ex);
                         }
                     }
                 }
@@ -1144,7 +1144,7 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
             {
                 // Runs on every exit path, including the early returns, so the handler's finish
                 // action is always called exactly once.
-                OnFinishInstallationAction(InstallHandler);
+                WireDown_ForConfigure(InstallHandler);
 
                 //Disable debugging mode
                 if (Debugger.DebuggingIsActive && xDebugger != null)
