@@ -149,6 +149,8 @@ namespace Microsoft.Xrm.Tooling.Connector
             }
             object value = entity == null ? null : Get(entity, condition.AttributeName);
             var values = Flatten(condition.Values).ToList();
+            if (values.Count == 0 && !NoValue.Contains(condition.Operator))
+                throw InMemoryOrganizationService.Fault(unchecked((int)0x80040203), "The condition on " + condition.AttributeName + " (" + condition.Operator + ") needs a value.");
             switch (condition.Operator)
             {
                 case ConditionOperator.Null: return value == null;
@@ -161,8 +163,6 @@ namespace Microsoft.Xrm.Tooling.Connector
                 case ConditionOperator.GreaterEqual: return Compare(value, values[0]) >= 0;
                 case ConditionOperator.LessThan: return Compare(value, values[0]) < 0;
                 case ConditionOperator.LessEqual: return Compare(value, values[0]) <= 0;
-                case ConditionOperator.Between: return Compare(value, values[0]) >= 0 && Compare(value, values[1]) <= 0;
-                case ConditionOperator.NotBetween: return value != null && !(Compare(value, values[0]) >= 0 && Compare(value, values[1]) <= 0);
                 case ConditionOperator.Like: return value != null && Like(value, (string)values[0]);
                 case ConditionOperator.NotLike: return value != null && !Like(value, (string)values[0]);
                 case ConditionOperator.BeginsWith: return value != null && Like(value, values[0] + "%");
@@ -171,8 +171,6 @@ namespace Microsoft.Xrm.Tooling.Connector
                 case ConditionOperator.DoesNotEndWith: return value != null && !Like(value, "%" + values[0]);
                 case ConditionOperator.EqualUserId: return Compare(value, _store.UserId) == 0;
                 case ConditionOperator.NotEqualUserId: return value != null && Compare(value, _store.UserId) != 0;
-                case ConditionOperator.EqualBusinessId: return Compare(value, BusinessUnitId) == 0;
-                case ConditionOperator.NotEqualBusinessId: return value != null && Compare(value, BusinessUnitId) != 0;
                 case ConditionOperator.On: return value is DateTime onDay && onDay.Date == ToDate(values[0]).Date;
                 case ConditionOperator.OnOrBefore: return value is DateTime before && before.Date <= ToDate(values[0]).Date;
                 case ConditionOperator.OnOrAfter: return value is DateTime after && after.Date >= ToDate(values[0]).Date;
@@ -180,10 +178,10 @@ namespace Microsoft.Xrm.Tooling.Connector
             throw InMemoryOrganizationService.Fault(unchecked((int)0x8004111C), "The condition operator " + condition.Operator + " is not supported by the in-memory organization service.");
         }
 
-        private Guid BusinessUnitId
+        private static readonly ConditionOperator[] NoValue =
         {
-            get { return _store.Find("systemuser", _store.UserId).GetAttributeValue<EntityReference>("businessunitid")?.Id ?? Guid.Empty; }
-        }
+            ConditionOperator.Null, ConditionOperator.NotNull, ConditionOperator.EqualUserId, ConditionOperator.NotEqualUserId,
+        };
 
         private static DateTime ToDate(object value)
         {
@@ -293,7 +291,12 @@ namespace Microsoft.Xrm.Tooling.Connector
             var rows = Select(query);
             var entities = rows.Select(r => ToEntity(query, r)).ToList();
             if (query.Distinct)
+            {
+                string idName = _store.Data.PrimaryIdName(query.EntityName);
+                if (query.ColumnSet != null && !query.ColumnSet.AllColumns && !query.ColumnSet.Columns.Contains(idName))
+                    foreach (var entity in entities) entity.Attributes.Remove(idName);
                 entities = entities.GroupBy(Signature).Select(g => g.First()).ToList();
+            }
             return Page(query.EntityName, entities, query.TopCount, query.PageInfo);
         }
 
@@ -339,7 +342,7 @@ namespace Microsoft.Xrm.Tooling.Connector
                     {
                         if (!link.Columns.AllColumns && !link.Columns.Columns.Contains(attribute.Key)) continue;
                         string key = alias + "." + attribute.Key;
-                        entity[key] = new AliasedValue(link.LinkToEntityName, attribute.Key, InMemoryOrganizationService.CloneValue(attribute.Value));
+                        entity[key] = new AliasedValue(link.LinkToEntityName, attribute.Key, _store.Output(attribute.Value));
                         if (formatted.ContainsKey(attribute.Key)) entity.FormattedValues[key] = formatted[attribute.Key];
                     }
                 }
