@@ -3,13 +3,15 @@ using System;
 namespace ALVORIA.CrmDataProvider.UserControls
 {
     /// <summary>
-    /// An item of an InfoListItemContainer: it can be checked, tells when that changes, and
-    /// carries a value.
+    /// An entry of an InfoListItemContainer: a control with a check box whose changes the container
+    /// relays.
     /// </summary>
     public interface IInfoListItem
     {
         event EventHandler OnCheckedChanged;
+
         bool IsChecked { get; set; }
+
         object Tag { get; set; }
     }
 }
