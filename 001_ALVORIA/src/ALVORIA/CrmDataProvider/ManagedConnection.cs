@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.WebService;
 using ALVORIA.CrmDataProvider.PerfectCoding;
+using CrmDataProvider.CRMWebService;
 using ALVORIA.CrmDataProvider.Licensing;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.MetaData;
@@ -36,6 +37,7 @@ using System.Reflection;
 using ALVORIA.MSGraphAPI;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
 using ALVORIA.CrmDataProvider.PerfectCoding;
+using CrmDataProvider.CRMWebService;
 
 #endregion
 

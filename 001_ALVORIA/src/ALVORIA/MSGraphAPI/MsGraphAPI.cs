@@ -880,13 +880,13 @@ namespace ALVORIA.MSGraphAPI
         /// <returns></returns>
         public UserCollection GetUsers(string pageInfo, int AADPageLimit)
         {
-            AADUserCollection aadUsers = getUsers(null, pageInfo);
+            UserCollection aadUsers = getUsers(null, pageInfo);
             string odatanextLink = aadUsers.NextLink;
             int i = 1;
             while (!string.IsNullOrEmpty(odatanextLink))
             {
                 if (AADPageLimit > -1 && i >= AADPageLimit) break;
-                AADUserCollection joinUsers = getUsers(odatanextLink, dx.ars(-1282938988));
+                UserCollection joinUsers = getUsers(odatanextLink, dx.ars(-1282938988));
                 // Union drops users that compare equal, so an item repeated across pages is kept
                 // once, depending on how AADUser defines equality.
                 aadUsers.AADUsers = new List<AADUser>(Enumerable.Union(aadUsers.AADUsers, joinUsers.AADUsers));
@@ -1117,7 +1117,7 @@ namespace ALVORIA.MSGraphAPI
                 }
             }
         }
-        private AADUserCollection getUsers(string inQuery, string inPageInfo)
+        private UserCollection getUsers(string inQuery, string inPageInfo)
         {
             IDebugger debug = null;
             if (ExternalDebuggerGuid != Guid.Empty)
@@ -1144,7 +1144,7 @@ namespace ALVORIA.MSGraphAPI
                     {
                         debug?.Information(dx.ars(-1282934149));
                     }
-                    return (AADUserCollection)tp.Item2;
+                    return (UserCollection)tp.Item2;
                 }
                 else
                 {

@@ -6,7 +6,6 @@ using Microsoft.Win32;
 using Microsoft.Crm.Sdk.Messages;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
 using ALVORIA.CrmDataProvider.Titan.Settings;
-using ALVORIA.CrmDataProvider.VirtualDirectoryHelper;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Query;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.CrmDataProvider.VirtualDirectoryHelper;
 using Microsoft.Win32;
 using ALVORIA.CrmDataProvider.DPController;
 using CrmDataProvider.CRMWebService;

@@ -6,7 +6,6 @@ using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.Titan.Settings;
-using ALVORIA.CrmDataProvider.VirtualDirectoryHelper;
 using System;
 using System.Collections.Generic;
 using System.Data;

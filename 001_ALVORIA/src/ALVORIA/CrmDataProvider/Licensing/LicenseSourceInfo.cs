@@ -419,7 +419,7 @@ namespace ALVORIA.CrmDataProvider.Licensing
             return returnSetting;
         }
 
-        public static List<Entity> GetCrmFullUserCountInternal(ManagedConnection inParsedConnection, int inAccessModeFilter = 0, string inPerUserFieldName = null)
+        public static List<Microsoft.Xrm.Sdk.Entity> GetCrmFullUserCountInternal(ManagedConnection inParsedConnection, int inAccessModeFilter = 0, string inPerUserFieldName = null)
         {
             // The first delegate pages with the extra flag set. The second groups rows per entity
             // with EntityComparer and collects the non-null aliased values for each. Only the

@@ -4,10 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using ALVORIA.CrmDataProvider.Assignment;
 using ALVORIA.CrmDataProvider.Titan;
 using ALVORIA.CrmDataProvider.Interfaces;
-using ALVORIA.CrmDataProvider.Utility;
 using ALVORIA.MSGraphAPI;
 
 namespace ALVORIA.CrmDataProvider.Licensing

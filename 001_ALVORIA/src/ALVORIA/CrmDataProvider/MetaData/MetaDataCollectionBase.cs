@@ -15,7 +15,6 @@ using Microsoft.Xrm.Sdk.Query;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.Extensions;
 
 namespace ALVORIA.CrmDataProvider.MetaData
 {

@@ -12,7 +12,6 @@ namespace ALVORIA.CrmDataProvider.MetaData {
     using ALVORIA.CrmDataProvider.Helper;
     using ALVORIA.CrmDataProvider.PerfectCoding;
     using ALVORIA.CrmDataProvider.Plugins;
-    using ALVORIA.CrmDataProvider.Extensions;
 
     
     public static class PrivilegeManagement

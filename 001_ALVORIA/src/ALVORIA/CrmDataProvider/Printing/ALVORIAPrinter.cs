@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 
 
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.BasisClasses;
 
 
 namespace ALVORIA.CrmDataProvider.Printing

@@ -31,10 +31,10 @@ namespace ALVORIA.CrmDataProvider.Printing
 
 		private Type sourceClass;
 
-		[JsonProperty("options", Required = Required.Default)]
+		[JsonProperty("options")]
 		public List<CapabilityItem> capabilitValues = new List<CapabilityItem>();
 
-		[JsonProperty("psf:SelectionType", Required = Required.Default)]
+		[JsonProperty("psf:SelectionType")]
 		public string SelectionType
 		{
 			get
@@ -47,10 +47,10 @@ namespace ALVORIA.CrmDataProvider.Printing
 			}
 		}
 
-		[JsonProperty("name", Required = Required.Default)]
+		[JsonProperty("name")]
 		public string Name { get; set; }
 
-		[JsonProperty("psk:DisplayName", Required = Required.Default)]
+		[JsonProperty("psk:DisplayName")]
 		public string DisplayName
 		{
 			get
@@ -65,7 +65,7 @@ namespace ALVORIA.CrmDataProvider.Printing
 			}
 		}
 
-		[JsonProperty("type", Required = Required.Default)]
+		[JsonProperty("type")]
 		public string DataType
 		{
 			get

@@ -2,7 +2,6 @@ using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.Printing;
 using System.Linq;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
-using ALVORIA.CrmDataProvider.Crm;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Query;
 

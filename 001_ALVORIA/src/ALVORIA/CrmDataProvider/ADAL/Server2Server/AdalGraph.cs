@@ -1,5 +1,4 @@
 using Microsoft.IdentityModel.Clients.ActiveDirectory;
-using ALVORIA.SystemEvents.Web;
 using System;
 
 namespace ALVORIA.CrmDataProvider.ADAL.Server2Server

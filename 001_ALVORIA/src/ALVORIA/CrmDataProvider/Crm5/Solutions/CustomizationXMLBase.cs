@@ -53,6 +53,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             }
             return rawXML;
         }
+
+        /// <summary>
+        /// The document of the file; a derived file type may build a default one instead.
+        /// </summary>
+        internal virtual XmlDocument Document
+        {
+            get { return GetXmlDocument(); }
+        }
         #endregion
 
         #region Private Method

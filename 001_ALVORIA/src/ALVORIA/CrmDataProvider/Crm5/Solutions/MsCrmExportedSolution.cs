@@ -1,6 +1,5 @@
 using CrmDataProvider;
 using CrmDataProvider.CRMWebService;
-using CrmDataProvider.Extensions;
 using ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.InstallFramework;

@@ -3,8 +3,6 @@ using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Metadata;
 using Microsoft.Xrm.Sdk.Query;
-using ALVORIA.CrmDataProvider.Crm;
-using ALVORIA.CrmDataProvider.Crm2015;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;
