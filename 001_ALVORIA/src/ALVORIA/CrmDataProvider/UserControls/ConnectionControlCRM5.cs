@@ -493,7 +493,7 @@ public partial class ConnectionControlCRM5 : UserControl
             tbUserName.Text = inIP.UserName;
             tbDomain.Text = inIP.UserDomain;
             // The stored password is protected and is shown in unprotected form.
-            tbPassword.Text = inIP.UserPassword.UnProtectString();
+            tbPassword.Text = inIP.UserPassword.bkb();
             UserDomainPanel.Enabled = true;
             ResetOrganisations();
             Application.DoEvents();
@@ -977,7 +977,7 @@ public partial class ConnectionControlCRM5 : UserControl
             Server2ServerActive = false;
             if (rbSTDConnection.Checked)
             {
-                OnConnectionTypeSelected?.Invoke(chkWebServiceIntegratedSecurity.Checked ? InitParameters.eConnectionType.Onpremise : InitParameters.eConnectionType.OnPremiseCredentials);
+                OnConnectionTypeSelected?.Invoke(chkWebServiceIntegratedSecurity.Checked ? InitParameters.eConnectionType.OnPremiseIntegrated : InitParameters.eConnectionType.OnPremiseCredentials);
             }
             else
             {
@@ -1162,7 +1162,7 @@ public partial class ConnectionControlCRM5 : UserControl
             {
                 // Any browser session left over from a previous sign-in is ended first, so the
                 // next authentication starts fresh. A failure here is ignored.
-                ALVORIA.ADAL.Server2Server.WinInetHelper.EndBrowserSession();
+                ALVORIA.CrmDataProvider.ADAL.Server2Server.WinInetHelper.EndBrowserSession();
             }
             catch
             {
@@ -1348,7 +1348,7 @@ public partial class ConnectionControlCRM5 : UserControl
                                 {
                                     // A typed password is protected before verification. A
                                     // password entered in the input box is passed unprotected.
-                                    desktopWebApp.VerifySecurityToken(desktopWebApp.CrmUserName, password.ProtectString(), initParameters);
+                                    desktopWebApp.VerifySecurityToken(desktopWebApp.CrmUserName, password.bjy(), initParameters);
                                 }
                             }
                             catch (TokenSecurityException tokenException)
@@ -1385,7 +1385,7 @@ public partial class ConnectionControlCRM5 : UserControl
                             // VerifySecurityToken may have set UserPassword on the parameters; it
                             // is shown back in unprotected form so the box matches what was
                             // verified.
-                            tbPassword.Text = initParameters.UserPassword.UnProtectString();
+                            tbPassword.Text = initParameters.UserPassword.bkb();
                         }
                         catch
                         {
@@ -1439,7 +1439,7 @@ public partial class ConnectionControlCRM5 : UserControl
                         list = ManagedConnection.Instance.CrmCommunicatorVolatile.CrmOrganisations(initParameters);
                         debugger?.Information("Organisations found: " + (list?.Count ?? 0));
                     }
-                    catch (AdalException ex4)
+                    catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException ex4)
                     {
                         debugger?.Error("Error in CRM Organisations method", ex4);
                         ex = ex4;
@@ -1488,7 +1488,7 @@ public partial class ConnectionControlCRM5 : UserControl
                         string text3 = null;
                         if (ex != null)
                         {
-                            text3 = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
+                            text3 = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
                         }
 
                         CurrentInitParameters.SkipCrmOrganisationsMethod = true;
@@ -1503,7 +1503,7 @@ public partial class ConnectionControlCRM5 : UserControl
                         if (num <= 0)
                         {
                             string message = null;
-                            message = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
+                            message = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
                             MessageBox.Show(this, "Unable to connect to " + ManagedConnection.Instance.ProductDisplayName + " to retrieve organisations for " + ManagedConnection.Instance.Product + Environment.NewLine + Environment.NewLine + "No Dynamics 365 organisation could be retrieved from the given address." + message, "Unable to Connect to " + ManagedConnection.Instance.Product);
                         }
                     }
@@ -1933,7 +1933,7 @@ public partial class ConnectionControlCRM5 : UserControl
             // For direct addresses, the token of the working connection is kept in the parameters.
             if (flag4 && useDirectAddress)
             {
-                initParameters.Server2ServerConnection = obj.GetAdalConnection().SaveConnection(null);
+                initParameters.Server2ServerConnection = obj.Server2ServerConnection().SaveConnection(null);
             }
 
             Cursor = Cursors.Default;
