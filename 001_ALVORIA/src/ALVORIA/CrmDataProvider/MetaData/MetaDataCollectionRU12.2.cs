@@ -1,0 +1,13 @@
+namespace ALVORIA.CrmDataProvider.MetaData
+{
+	public partial class MetaDataCollectionRU12
+	{
+		/// <summary>
+		/// Where the metadata ids of this collection come from: the connection it reads through.
+		/// </summary>
+		internal string ids
+		{
+			get { return this.crmConnection == null ? "<none>" : this.crmConnection.ToString(); }
+		}
+	}
+}
