@@ -22,7 +22,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         private System.Collections.Generic.List<Control> _Content = new System.Collections.Generic.List<Control>();
         private Size _MinimumSize;
         private Size _MaximumSize;
-        private Graphics _Graphic;
+        private System.Drawing.Graphics _Graphic;
 
         private IContainer components;
         private Panel pnlButtons;
