@@ -112,7 +112,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 tbUsername.Text = inIP.UserName;
                 tbDomain.Text = inIP.UserDomain;
                 // The stored password is encoded, so it is decoded before being shown.
-                tbPassword.Text = Simple3Des.ImprovedDecodePassword(inIP.UserPassword);
+                tbPassword.Text = inIP.UserPassword.bkb();
                 Application.DoEvents();
             }
             catch

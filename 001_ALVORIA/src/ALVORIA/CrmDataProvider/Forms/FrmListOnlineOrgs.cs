@@ -96,6 +96,33 @@ namespace ALVORIA.CrmDataProvider.Forms
       parentContext.Send(FinishWork, null);
     }
 
+    // The steps of the scan, run on the UI thread through parentContext.
+
+    /// <summary>Empties the list before the candidates are added.</summary>
+    private void CreaterLinkButtons(object state) {
+      ListViewItemTool.Items.Clear();
+    }
+
+    /// <summary>Shows which host is being looked up.</summary>
+    private void UpdateStatus(object hostName) {
+      labSearchInfo.Text = "Searching " + hostName + " ...";
+    }
+
+    /// <summary>Shows that the host was found.</summary>
+    private void HostResolveFinished(object hostName) {
+      labSearchInfo.Text = hostName + " found";
+    }
+
+    private void AddListViewItem(object item) {
+      ListViewItemTool.Items.Add((ListViewItem)item);
+    }
+
+    /// <summary>Ends the scan: the list is complete.</summary>
+    private void FinishWork(object state) {
+      labSearchInfo.Text = string.Empty;
+      Cursor = Cursors.Default;
+    }
+
     public delegate void UpdateEvent(string data);
     public event UpdateEvent OnUpdateDataCenter;
 

@@ -111,7 +111,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 {
                     // loadConnection is passed on as false, so the control only fills in the
                     // preset without starting a connect.
-                    this.ucConnectionControl1.LoadConnection(inPresetProfile, loadConnection:false);
+                    this.ucConnectionControl1.LoadConnection(inPresetProfile, displayConnectionError:false);
                 }
             }
 
@@ -418,7 +418,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                             // In a server product that is not treating the AppDomain as a client,
                             // current-user profiles are hidden, except the one matching the
                             // preset, which is added below.
-                            if (!(ManagedConnection.Instance.ProductType == Settings.eProductType.server && !InitParameters.TreatAppDomainAsClient))
+                            if (!(ManagedConnection.Instance.ProductType == Titan.Settings.eProductType.server && !InitParameters.TreatAppDomainAsClient))
                             {
                                 sortedList.Add(key, cbi);
                             }
@@ -608,7 +608,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         private void btnContextManger_Click(object sender, EventArgs e)
         {
             this.ucConnectionControl1.ResetConnection();
-            this.ucConnectionControl1.jbj(true);
+            this.ucConnectionControl1.SetNewConnection(true);
             this.cbProfiles.SelectedItem = null;
         }
 

@@ -16,6 +16,30 @@ namespace ALVORIA.CrmDataProvider.Forms
             load_profiles();
         }
 
+        /// <summary>
+        /// Raised with the profile chosen for editing when the dialog is closed through Edit.
+        /// </summary>
+        public event Action<InitParamProxy> ApplySelected;
+
+        /// <summary>
+        /// The number of profiles when the dialog was shown and when it was closed; they differ
+        /// once a profile was deleted.
+        /// </summary>
+        public int cntBefore;
+        public int cntAfter;
+
+        protected override void OnShown(EventArgs e)
+        {
+            cntBefore = profiles_listbox.Items.Count;
+            base.OnShown(e);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            cntAfter = profiles_listbox.Items.Count;
+            base.OnFormClosed(e);
+        }
+
         private void load_profiles()
         {
             // The wait cursor is reset in finally, so it is restored even if reading the registry
@@ -83,6 +107,8 @@ namespace ALVORIA.CrmDataProvider.Forms
 
         private void edit_button_Click(object sender, EventArgs e)
         {
+            if (profiles_listbox.SelectedItem != null)
+                ApplySelected?.Invoke(new InitParamProxy { ProfileKey = ((ComboBoxItem)profiles_listbox.SelectedItem).DataValue });
             Close();
         }
 

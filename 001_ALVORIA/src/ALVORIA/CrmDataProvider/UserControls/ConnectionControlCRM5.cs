@@ -238,7 +238,7 @@ public partial class ConnectionControlCRM5 : UserControl
         LogTextBox = tbLog;
         // UI debug output is added to the existing targets, and each log line is routed into the
         // log box.
-        PerfectCoding.Debugger.Debugtarget |= PerfectCoding.Debugger.eDebugTarget.UIAll;
+        PerfectCoding.Debugger.Debugtarget |= PerfectCoding.Debugger.eDebugTarget.eObjectEvent;
         PerfectCoding.Debugger.OnLogObjectCollectorEvent += WriteLogLine;
         btnAlternativeProfile.Visible = false;
         try
@@ -2203,6 +2203,54 @@ public partial class ConnectionControlCRM5 : UserControl
     private void btnCancelAuthentication_Click(object sender, EventArgs e)
     {
         cancellationTokenSource?.Cancel();
+    }
+
+    /// <summary>
+    /// Waits until the application user has completed the authorization in the browser: every
+    /// few seconds the sign-in is tried again, until it works (its connection is then kept in the
+    /// parameters) or the wait is cancelled.
+    /// </summary>
+    private bool WaitForAppAuthentication(string serverUrl, string appUserInfo, InitParameters initParameters, CancellationToken token)
+    {
+        while (!token.IsCancellationRequested)
+        {
+            try
+            {
+                AdalDesktopWebApp desktopWebApp = new AdalDesktopWebApp(appUserInfo, new Uri(serverUrl), initParameters.CustomCredentialsHandler);
+                desktopWebApp.RefreshToken();
+                desktopWebApp.Execute(new WhoAmIRequest());
+                initParameters.Server2ServerConnection = desktopWebApp.SaveConnection(null);
+                return true;
+            }
+            catch (Exception)
+            {
+                token.WaitHandle.WaitOne(TimeSpan.FromSeconds(5));
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Ends the wait for the browser authorization on the UI thread: the progress controls give way
+    /// to the Discover button again, and after a successful authorization the organisations are
+    /// discovered with the new connection.
+    /// </summary>
+    private void CompleteAppAuthentication(Task<bool> task, string serverUrl, string appUserInfo, InitParameters initParameters)
+    {
+        if (InvokeRequired)
+        {
+            BeginInvoke(new Action(() => CompleteAppAuthentication(task, serverUrl, appUserInfo, initParameters)));
+            return;
+        }
+        HideAuthenticationProgress(pbAuthentication);
+        HideAuthenticationLabel(lblAuthentication);
+        btnCancelAuthentication.Visible = false;
+        btnCancelAuthentication.Enabled = false;
+        btnSTDLogin.Visible = true;
+        if (task.Status == TaskStatus.RanToCompletion && task.Result)
+        {
+            DiscoverOrganisations(initParameters, new DiscoveryRefreshEventArgs());
+        }
     }
 
     /// <summary>
