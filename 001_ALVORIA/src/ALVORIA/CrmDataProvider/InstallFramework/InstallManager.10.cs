@@ -6,7 +6,6 @@ using Microsoft.Win32;
 using Microsoft.Crm.Sdk.Messages;
 using ALVORIA.CrmDataProvider.InstallFramework.Interfaces;
 using ALVORIA.CrmDataProvider.Titan.Settings;
-using ALVORIA.CrmDataProvider.VirtualDirectoryHelper;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Query;
@@ -43,7 +42,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
             try
             {
-                AttachUpgradeHandler(inApplication);
+                WireUp_ForUpgrade(inApplication);
 
      	        // Debugging is switched on here only if it was off. keepDebuggingStatus records
      	        // that case, and later it is the only case in which the debug file name is set to
@@ -255,7 +254,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 // On this path connMgr is dereferenced. If the product is a server type that does
                 // not require a CRM connection, a null connMgr would throw here.
                 if (infos.InstallProductType == eProductType.server 
-                    && connMgr.InitParameters.CrmConnectionType == eCrmConnectionType.local
+                    && connMgr.InitParameters.CrmConnectionType == eCrmConnectionType.crmStandard
                     && string.IsNullOrEmpty(infos.PresetInstallationOrganizationName))
                 {
                     if (infos.RequiresCRM || infos.UseWebSiteIfCRMPresent)
@@ -543,7 +542,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             }
             finally
             {
-                DetachUpgradeHandler(inApplication);
+                WireDown_ForUpgrade(inApplication);
             }
 
             return retVal;
@@ -630,7 +629,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             int returnResult;
             try
             {
-                returnResult = upg_Install(inApplication);
+                returnResult = StartInstallation(inApplication);
             }
             catch(Exception exc)
             {
@@ -650,7 +649,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
         public int Backup(IBackupHandler backupHandler)
         {
-            return upg_Backup(backupHandler);
+            return _doInstall(backupHandler);
         }
 
         #endregion Public Methods

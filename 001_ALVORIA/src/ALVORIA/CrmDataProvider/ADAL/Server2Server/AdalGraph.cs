@@ -1,5 +1,4 @@
-using ALVORIA.IdentityModel.Clients.ActiveDirectory;
-using ALVORIA.SystemEvents.Web;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using System;
 
 namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
