@@ -1043,7 +1043,7 @@ namespace ALVORIA.CrmDataProvider
 			return LoginFormCRM5.ShowConnectionDialog(saveToCurrentUser, inPresetProfile, inAllowContinueWithoutSavedProfile, loadConnection);
 		}
 
-		public InitParameters ShowConnectionDialog(bool saveToCurrentUser, InitParameters inPresetProfile, bool inAllowContinueWithoutSavedProfile)
+		public InitParameters ShowConnectionDialog(bool saveToCurrentUser, InitParameters inPresetProfile, bool inAllowContinueWithoutSavedProfile = false)
 		{
 			return LoginFormCRM5.ShowConnectionDialog(saveToCurrentUser, inPresetProfile, inAllowContinueWithoutSavedProfile);
 		}

@@ -126,6 +126,20 @@ namespace CrmDataProvider.CRMWebService
 			get { return this.GetAttributeValue<Microsoft.Xrm.Sdk.EntityReference>("transactioncurrencyid"); }
 			set { this.SetAttributeValue("transactioncurrencyid", value); }
 		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("uilanguageid")]
+		public System.Nullable<int> UILanguageId
+		{
+			get { return this.GetAttributeValue<System.Nullable<int>>("uilanguageid"); }
+			set { this.SetAttributeValue("uilanguageid", value); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("localeid")]
+		public System.Nullable<int> LocaleId
+		{
+			get { return this.GetAttributeValue<System.Nullable<int>>("localeid"); }
+			set { this.SetAttributeValue("localeid", value); }
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]
