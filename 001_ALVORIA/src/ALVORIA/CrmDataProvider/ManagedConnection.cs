@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.WebService;
 using ALVORIA.CrmDataProvider.PerfectCoding;
+using CrmDataProvider.CRMWebService;
 using ALVORIA.CrmDataProvider.Licensing;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.MetaData;
@@ -36,6 +37,7 @@ using System.Reflection;
 using ALVORIA.MSGraphAPI;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
 using ALVORIA.CrmDataProvider.PerfectCoding;
+using CrmDataProvider.CRMWebService;
 
 #endregion
 
@@ -451,7 +453,7 @@ namespace ALVORIA.CrmDataProvider
 						EntityReference parentRef = apps.Entities[0].GetAttributeValue<EntityReference>(firm_App.Fields.firm_TenantRoot);
 						while (parentRef != null)
 						{
-							Entity parent = inCrm.Retrieve(parentRef.LogicalName, parentRef.Id, new ColumnSet(firm_App.Fields.firm_SharePointLibraryURL, firm_App.Fields.firm_SharePointURI, firm_App.Fields.firm_TenantRoot));
+							Microsoft.Xrm.Sdk.Entity parent = inCrm.Retrieve(parentRef.LogicalName, parentRef.Id, new ColumnSet(firm_App.Fields.firm_SharePointLibraryURL, firm_App.Fields.firm_SharePointURI, firm_App.Fields.firm_TenantRoot));
 
 							if (parent.Contains(firm_App.Fields.firm_SharePointLibraryURL))
 							{
