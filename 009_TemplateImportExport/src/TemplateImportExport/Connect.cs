@@ -4,7 +4,7 @@ using System;
 using System.IO;
 using System.Runtime;
 using System.Xml.Linq;
-using ALVORIA.CrmDataProvider.Helper.Definitions;
+using static ALVORIA.CrmDataProvider.Helper.Definitions;
 using System.Linq;
 
 

@@ -1,6 +1,7 @@
 namespace TemplateImportExport.TemplateImportManager
 {
     using ALVORIA.CrmDataProvider.BrimeZa;
+    using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
     using System.Windows.Forms;
 
     public partial class MemoryBox : Form
