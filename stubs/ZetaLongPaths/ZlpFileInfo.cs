@@ -2,6 +2,7 @@
 // template library calls, doing the file work for real over System.IO.
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Microsoft.Win32.SafeHandles;
 
 namespace ZetaLongPaths
@@ -31,15 +32,19 @@ namespace ZetaLongPaths
         }
 
         /// <summary>
-        /// Opens the file for reading (GenericRead is the only access called) and hands its handle to the caller, who owns it from then on.
+        /// Opens the file for reading (GenericRead is the only access called) and hands its handle to
+        /// the caller. Under Mono a FileStream built on a handle never closes it, so the share mode is
+        /// not held: the opening stream stays alive as long as the handle and closes it once both are
+        /// collected, and an exclusive share would lock the file for the rest of the run.
         /// </summary>
         public SafeFileHandle CreateHandle(Native.CreationDisposition creationDisposition, Native.FileAccess fileAccess, Native.FileShare fileShare)
         {
-            var stream = new FileStream(FullName, (FileMode)creationDisposition, System.IO.FileAccess.Read, (System.IO.FileShare)fileShare);
-            // The stream must not close the handle when it is collected: the caller's stream does.
-            System.GC.SuppressFinalize(stream);
+            var stream = new FileStream(FullName, (FileMode)creationDisposition, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+            OpenStreams.Add(stream.SafeFileHandle, stream);
             return stream.SafeFileHandle;
         }
+
+        private static readonly ConditionalWeakTable<SafeFileHandle, FileStream> OpenStreams = new ConditionalWeakTable<SafeFileHandle, FileStream>();
 
         public override string ToString()
         {

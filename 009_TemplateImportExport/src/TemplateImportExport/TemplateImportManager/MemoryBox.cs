@@ -1,7 +1,6 @@
 namespace TemplateImportExport.TemplateImportManager
 {
-    using ALVORIA.CrmDataProvider.BrimeZa;
-    using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
+    using ALVORIA.CrmDataProvider.PerfectCoding;
     using System.Windows.Forms;
 
     public partial class MemoryBox : Form
