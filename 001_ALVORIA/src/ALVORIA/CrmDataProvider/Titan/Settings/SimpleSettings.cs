@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Security;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using System.EnterpriseServices;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
 using Microsoft.Xrm.Sdk.Messages;
@@ -30,6 +29,24 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
         // stellt das letzte gelesene Settings Objekt pro Crm und Produkt bereit
         private static System.Collections.Generic.Dictionary<string,System.Collections.Generic.Dictionary<ALVORIA.CrmDataProvider.Titan.Settings.eProduct,SimpleSettings>> cache = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ALVORIA.CrmDataProvider.Titan.Settings.eProduct, SimpleSettings>>();
 
+
+        /// <summary>
+        /// Keys of global settings the data provider reads itself.
+        /// </summary>
+        public enum eSimpleSettingKeys { EnableExclusiveUserCounting, EnableExperimentalPreEmptiveFetch, EnableFetchSpliting }
+
+        /// <summary>
+        /// The value a key has while CRM holds none: fetch splitting is on, the other switches off.
+        /// </summary>
+        public static string GetDefaultValueString(eSimpleSettingKeys inKey)
+        {
+            return inKey == eSimpleSettingKeys.EnableFetchSpliting ? bool.TrueString : bool.FalseString;
+        }
+
+        public static String RetrieveSingleSettingsKeyGlobal(eSimpleSettingKeys inKey, ManagedConnection inCrmConnection, string inDefault)
+        {
+            return RetrieveSingleSettingsKeyGlobal(inKey.ToString(), inCrmConnection, inDefault);
+        }
 
         #region Settings
 
