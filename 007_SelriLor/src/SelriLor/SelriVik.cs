@@ -53,6 +53,8 @@ namespace SelriLor
 
         internal Timer serviceTimer;
         internal bool ShutDown = false;
+        internal bool fc = false;
+        public const string _SERVICE_NAME = Properties.Resources.ModuleName;
 
         SelriLor.Helper.Configuration _Configuration;
         public SelriLor.Helper.Configuration Configuration

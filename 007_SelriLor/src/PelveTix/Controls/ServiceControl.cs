@@ -273,7 +273,7 @@ namespace PelveTix.Controls
                                     // there. Starting from an empty value, "" + ";" + "tiupdate"
                                     // gives ";tiupdate". The leading separator stays, because ";;"
                                     // is the only pattern collapsed.
-                                    if (mLinkedConfig.GetLicense().LicenseState == ALVORIA.CrmDataProvider.Licensing.LicenseResult.eLicenseStates.LICSTATE_UNLIMITED && lActiveUpdateService.IndexOf(GetService().ServiceName.ToLower()) == -1)
+                                    if (mLinkedConfig.GetLicense().LicenseState == ALVORIA.CrmDataProvider.Licensing.LicenseResult.eLicenseStates.valid && lActiveUpdateService.IndexOf(GetService().ServiceName.ToLower()) == -1)
                                     {
                                         lActiveUpdateService = lActiveUpdateService + ";" + GetService().ServiceName.ToLower();
                                         lActiveUpdateService = lActiveUpdateService.Replace(";;", ";");
@@ -555,7 +555,7 @@ namespace PelveTix.Controls
         /// <summary>
         /// Refreshes, then stops the service if Stop is enabled.
         /// </summary>
-        internal void TryToInstall()
+        internal void TryStopService()
         {
             OnTick();
 
@@ -563,6 +563,15 @@ namespace PelveTix.Controls
             {
                 OnStopClick(null, null);
             }
+        }
+
+        /// <summary>
+        /// Stops the service when it runs, then removes its registration.
+        /// </summary>
+        public void StopAndUninstallService()
+        {
+            OnStopClick(null, null);
+            OnUninstallServiceClick(null, null);
         }
 
         private void OnInstallServiceClick(object sender, EventArgs e)

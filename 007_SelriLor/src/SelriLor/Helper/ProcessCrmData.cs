@@ -1,4 +1,3 @@
-using Debugging;
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Messages;
@@ -21,6 +20,7 @@ using Microsoft.Win32;
 
 using Debug = ALVORIA.CrmDataProvider.ManagedConnection;
 using TI = ALVORIA.Plugins;
+using Entity = Microsoft.Xrm.Sdk.Entity;
 
 namespace SelriLor.Helper
 {

@@ -6,7 +6,7 @@ namespace ALVORIA.CrmDataProvider.Helper
 {
     public class Serialization
     {
-        public static bool Deserialize<T>(string inFile, out T result)
+        public static bool Deserialize<T>(string inFile, ref T result)
         {
             if (File.Exists(inFile))
             {
@@ -32,7 +32,7 @@ namespace ALVORIA.CrmDataProvider.Helper
         }
 
 
-        public static bool Deserialize<T>(Stream inStream, out T result)
+        public static bool Deserialize<T>(Stream inStream, ref T result)
         {
             if (inStream != null)
             {
