@@ -630,7 +630,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             int returnResult;
             try
             {
-                returnResult = upg_Install(inApplication);
+                returnResult = StartInstallation(inApplication);
             }
             catch(Exception exc)
             {
@@ -650,7 +650,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
         public int Backup(IBackupHandler backupHandler)
         {
-            return upg_Backup(backupHandler);
+            return _doInstall(backupHandler);
         }
 
         #endregion Public Methods
