@@ -53,7 +53,7 @@ namespace ALVORIA.CrmDataProvider.ListMenuControl {
             if (!string.IsNullOrEmpty(this.lblCaption.Text)) {
                 // A 1x1 bitmap only provides a Graphics to measure with; nothing is drawn on it.
                 using (Bitmap bmp = new Bitmap(1, 1))
-                using (Graphics g = Graphics.FromImage(bmp)) {
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp)) {
                     int textWidth = this.lblCaption.Width - this.lblCaption.Padding.Left - this.lblCaption.Padding.Right;
                     // The width limit makes MeasureString wrap the text as the label will.
                     SizeF textSize = g.MeasureString(this.lblCaption.Text, this.lblCaption.Font, textWidth);

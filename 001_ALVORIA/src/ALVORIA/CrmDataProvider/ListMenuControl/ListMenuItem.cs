@@ -156,6 +156,11 @@ namespace ALVORIA.CrmDataProvider.ListMenuControl {
             get { return tag3; }
             set { tag3 = value; }
         }
+        /// <summary>
+        /// Index of the state image the owner shows for this item (the License Manager sets it from the licence state).
+        /// </summary>
+        [DefaultValue( -1 )]
+        public int ImageIndex { get; set; } = -1;
         #endregion
         #region Tooltip
         /// <summary>
