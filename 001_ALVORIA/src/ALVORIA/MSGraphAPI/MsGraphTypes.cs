@@ -3,21 +3,6 @@ using System.Runtime.Serialization;
 namespace ALVORIA.MSGraphAPI
 {
     /// <summary>
-    /// Holds unit counts in the enabled, suspended and warning states.
-    /// </summary>
-    public class PrepaidUnits
-    {
-        [DataMember]
-        public int enabled { get; set; }
-
-        [DataMember]
-        public int suspended { get; set; }
-
-        [DataMember]
-        public int warning { get; set; }
-    }
-
-    /// <summary>
     /// A generic response wrapper with id, status, headers and a typed body.
     /// </summary>
     [DataContract()]

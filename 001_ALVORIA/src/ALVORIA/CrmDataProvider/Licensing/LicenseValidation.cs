@@ -1,4 +1,3 @@
-using LicenseMgt.DTO;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using System;

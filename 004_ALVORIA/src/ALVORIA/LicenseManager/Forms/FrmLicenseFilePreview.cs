@@ -49,8 +49,8 @@ namespace ALVORIA.LicenseManager.Forms
             LoadLicense(inLicenseFile, inAvailableProducts);
             // Install is offered only for a valid license that was not flagged as incompatible
             // during loading.
-            btnInstallLicense.Visible = licenseInfo.LicenseResult.LicenseState == eLicenseStates.Valid && !_ignoreLicense;
-            btnCopySerial.Visible = licenseInfo.LicenseResult.LicenseType == eLicenseType.DeviceBased;
+            btnInstallLicense.Visible = licenseInfo.LicenseResult.LicenseState == eLicenseStates.valid && !_ignoreLicense;
+            btnCopySerial.Visible = licenseInfo.LicenseResult.LicenseType == eLicenseType.perDevice;
         }
 
         public LicenseResult SelectedLicense
@@ -205,7 +205,7 @@ namespace ALVORIA.LicenseManager.Forms
             connection.ResetLicense();
             var license = connection.CheckLicense(licenseProduct.Item1, assembly, LicenseInfoString);
             UIController.Instance.DefaultDebugger.Information("UIController default debugger " + Assembly.GetExecutingAssembly().ToString());
-            if (license.LicenseState == eLicenseStates.NotFound || license.LicenseMessage == "Application license was not found.")
+            if (license.LicenseState == eLicenseStates.undefined || license.LicenseMessage == "Application license was not found.")
             {
                 MessageBox.Show("Invalid license found for selected product", "ALVORIA - License File");
             }
@@ -279,7 +279,7 @@ namespace ALVORIA.LicenseManager.Forms
             string licensedPC = null, content = null;
             try
             {
-                if (Result.LicenseType == eLicenseType.ComputerBased)
+                if (Result.LicenseType == eLicenseType.perDevice)
                 {
                     licensedPC = settings.GetValue("LicensedPC", string.Empty);
                     if (string.IsNullOrEmpty(licensedPC) || licensedPC.ToLower().EndsWith(StringResolver.ResolveString(1977217204).ToLower()))
@@ -321,7 +321,7 @@ namespace ALVORIA.LicenseManager.Forms
             if (frm.DevicesUpdated == true)
             {
                 LoadLicense(_licenseFile, availableProducts);
-                btnInstallLicense.Visible = licenseInfo.LicenseResult.LicenseState == eLicenseStates.Valid && !_ignoreLicense;
+                btnInstallLicense.Visible = licenseInfo.LicenseResult.LicenseState == eLicenseStates.valid && !_ignoreLicense;
             }
         }
 

@@ -495,7 +495,7 @@ namespace ALVORIA.LicenseManager.Forms
                 // Image index mapping: valid gives 0, valid with expired maintenance gives 3,
                 // invalid gives 1, expired trial gives 2, running trial gives 3. Any other state
                 // leaves the index unchanged.
-                if (licenseResultTmp.LicenseState == ALVORIA.CrmDataProvider.Licensing.LicenseResult.eLicenseStates.Valid)
+                if (licenseResultTmp.LicenseState == ALVORIA.CrmDataProvider.Licensing.LicenseResult.eLicenseStates.valid)
                 {
                     if (licenseResultTmp.MaintainanceExpired)
                     {
@@ -506,11 +506,11 @@ namespace ALVORIA.LicenseManager.Forms
                         menuItem.InvokeIfRequired(n => n.ImageIndex = 0);
                     }
                 }
-                else if (licenseResultTmp.LicenseState == ALVORIA.CrmDataProvider.Licensing.LicenseResult.eLicenseStates.Invalid)
+                else if (licenseResultTmp.LicenseState == ALVORIA.CrmDataProvider.Licensing.LicenseResult.eLicenseStates.invalid)
                 {
                     menuItem.InvokeIfRequired(n => n.ImageIndex = 1);
                 }
-                else if (licenseResultTmp.LicenseState == ALVORIA.CrmDataProvider.Licensing.LicenseResult.eLicenseStates.Trial)
+                else if (licenseResultTmp.LicenseState == ALVORIA.CrmDataProvider.Licensing.LicenseResult.eLicenseStates.trial)
                 {
                     if (licenseResultTmp.TrialExpired)
                     {
@@ -604,18 +604,18 @@ namespace ALVORIA.LicenseManager.Forms
                 // expired maintenance, green for invalid, green for expired trial, error for
                 // running trial.
                 System.Drawing.Image imageOverlay = keyIconBlue;
-                if (licenseResultTmp.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.Valid)
+                if (licenseResultTmp.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.valid)
                 {
                     if (licenseResultTmp.MaintainanceExpired)
                     {
                         imageOverlay = keyIconError;
                     }
                 }
-                else if (licenseResultTmp.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.Invalid)
+                else if (licenseResultTmp.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.invalid)
                 {
                     imageOverlay = keyIconGreen;
                 }
-                else if (licenseResultTmp.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.Trial)
+                else if (licenseResultTmp.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.trial)
                 {
                     if (licenseResultTmp.TrialExpired)
                     {
@@ -964,7 +964,7 @@ namespace ALVORIA.LicenseManager.Forms
             {
                 // Only a licence of type PductEdition marks the licence as imported. Any other
                 // type, or a failure while reading it, leaves it unmarked or as it was.
-                if (CrmDataProvider.Licensing.LicenseValidation.GetLicenseType(new ALVORIA.CrmDataProvider.Licensing.LicenseRequiredInformation() { LicenseKey = licenseData }, null) == CrmDataProvider.Licensing.LicenseResult.eLicenseType.PductEdition)
+                if (CrmDataProvider.Licensing.LicenseValidation.GetLicenseType(new ALVORIA.CrmDataProvider.Licensing.LicenseRequiredInformation() { LicenseKey = licenseData }, null) == CrmDataProvider.Licensing.LicenseResult.eLicenseType.legacyLicense)
                 {
                     mySelectedSettings.SetValue("isimportedliclicense", bool.TrueString);
                 }
@@ -1001,7 +1001,7 @@ namespace ALVORIA.LicenseManager.Forms
 
             thisLicenseResult = licenseResult;
             // Both branches load the same "Logo_" image named after the product.
-            if (licenseResult.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.Trial || licenseResult.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.Expired)
+            if (licenseResult.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.trial || licenseResult.TrialExpired)
             {
                 pbBxProgramVersion.Image = ALVORIA.LicenseManager.Controller.RessourceController.GetImage("Logo_" + licenseResult.ProductName);
                 return;
@@ -1219,7 +1219,7 @@ namespace ALVORIA.LicenseManager.Forms
             UIController.Instance.DefaultDebugger.Information("Load Assembly: " + Assembly.GetExecutingAssembly().ToString());
 
             // The convert button is only offered for trial licences.
-            btnConvertInFullLicense.Visible = newLicenseResult.LicenseType == CrmDataProvider.Licensing.LicenseResult.eLicenseType.Trial;
+            btnConvertInFullLicense.Visible = newLicenseResult.LicenseState == CrmDataProvider.Licensing.LicenseResult.eLicenseStates.trial;
 
             this.UpdateLicensePanel(newLicenseResult);
             lblConnectedUserInfo.Text = "Verbunden mit dem User-Benutzerkonto: " + ALVORIA.CrmDataProvider.ManagedConnection.Instance.InitParameters.OrganisationName + " auf " + ALVORIA.CrmDataProvider.ManagedConnection.Instance.InitParameters.AccessibleCrmServerName;
