@@ -35,6 +35,7 @@ using System.Web;
 using System.Reflection;
 using ALVORIA.MSGraphAPI;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
+using ALVORIA.CrmDataProvider.PerfectCoding;
 
 #endregion
 
@@ -450,7 +451,7 @@ namespace ALVORIA.CrmDataProvider
 						EntityReference parentRef = apps.Entities[0].GetAttributeValue<EntityReference>(firm_App.Fields.firm_TenantRoot);
 						while (parentRef != null)
 						{
-							Entity parent = inCrm.Retrieve(parentRef.LogicalName, parentRef.Id, new ColumnSet(firm_App.Fields.firm_SharePointLibraryURL, firm_App.Fields.firm_SharePointURI, firm_App.Fields.firm_TenantRoot));
+							Microsoft.Xrm.Sdk.Entity parent = inCrm.Retrieve(parentRef.LogicalName, parentRef.Id, new ColumnSet(firm_App.Fields.firm_SharePointLibraryURL, firm_App.Fields.firm_SharePointURI, firm_App.Fields.firm_TenantRoot));
 
 							if (parent.Contains(firm_App.Fields.firm_SharePointLibraryURL))
 							{
@@ -2741,7 +2742,7 @@ namespace ALVORIA.CrmDataProvider
 							// the user has both the config roles and the isolated plugin roles.
 							// FoundRoles keeps the result of the second call.
 							needInit &= PrivilegeManagement.UserHasIsolatedPluginRoles(returnValue.CrmCommunicator.GetCurrentCrmUser().UserId, out FoundRoles, returnValue);
-							if (returnValue.InitParameters.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmAD
+							if (returnValue.InitParameters.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmStandard
 								|| returnValue.InitParameters.CrmConnectionType == ALVORIA.CrmDataProvider.Helper.Definitions.eCrmConnectionType.crmHosted)
 							{
 								hasRequiredRole = PrivilegeManagement.IsUserAbleToInstallPlugin(returnValue);
@@ -3187,6 +3188,24 @@ namespace ALVORIA.CrmDataProvider
 			}
 		}
 		private CultureInfo localizedCultureInfo = null;
+
+		/// <summary>
+		/// Takes the UI language the provider read for the user, so the localized culture needs
+		/// no further lookup; zero, a negative value or an unknown LCID leaves it to be looked up.
+		/// </summary>
+		internal void ApplyLcid(int inLcid)
+		{
+			try
+			{
+				if (inLcid > 0)
+				{
+					this.localizedCultureInfo = CultureInfo.GetCultureInfo(inLcid);
+				}
+			}
+			catch (CultureNotFoundException)
+			{
+			}
+		}
 
 		public CultureInfo CRMLocalizedUserCultureInfo2
 		{

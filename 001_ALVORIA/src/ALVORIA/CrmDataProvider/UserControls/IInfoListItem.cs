@@ -3,13 +3,15 @@ using System;
 namespace ALVORIA.CrmDataProvider.UserControls
 {
     /// <summary>
-    /// An entry of InfoListItemContainer (InfoListItem, InfoListItem2013): its tag, its check box and
-    /// the event raised when the user changes the check.
+    /// An entry of an InfoListItemContainer: a control with a check box whose changes the container
+    /// relays.
     /// </summary>
     public interface IInfoListItem
     {
-        object Tag { get; set; }
-        bool IsChecked { get; set; }
         event EventHandler OnCheckedChanged;
+
+        bool IsChecked { get; set; }
+
+        object Tag { get; set; }
     }
 }

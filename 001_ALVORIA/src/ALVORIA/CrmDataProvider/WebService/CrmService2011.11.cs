@@ -7,18 +7,10 @@ using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Metadata;
 using Microsoft.Xrm.Sdk.Query;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
-using ALVORIA.CrmDataProvider.Enums;
 using ALVORIA.CrmDataProvider.Exceptions;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.CrmDataProvider.LocaleHelper;
-using ALVORIA.CrmDataProvider.OAuth;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.Properties;
-using ALVORIA.CrmDataProvider.Services;
-using ALVORIA.CrmDataProvider.WebService.UnsupportedExchange2010.Exchange3;
-using ALVORIA.CrmDataProvider.WebService.UnsupportedExchange2010.lStorage;
-using ALVORIA.CrmDataProvider.WebService.UnsupportedExchange2010.MessageCommon;
 using SharepointRESTAPI;
 using System;
 using System.Collections;
@@ -47,7 +39,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         public delegate void OnlineTypeMismatchEvent(bool isMso365);
 
         [MethodName("GetDiscoveryProxy")]
-        DiscoveryServiceProxy GetDiscoveryProxy(string discoveryUri, InitParameters initParams, out IServiceManagement<IDiscoveryService> serviceManagement)
+        DiscoveryServiceProxy GetDiscoveryProxyDeviceCred(string discoveryUri, InitParameters initParams, out IServiceManagement<IDiscoveryService> serviceManagement)
         {
             Stopwatch stopwatch = new Stopwatch();
             IDebugger _debugger = null;
@@ -200,12 +192,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                             // endpoint-specific flow.
                             if (code == "FederatedSecurityTokenServiceSecurityFault" && AdvancedExceptionHandling)
                             {
-                                // A registered kcw callback takes precedence over the built-in
+                                // A registered OnInstanceAuthenticationFailure callback takes precedence over the built-in
                                 // credentials form. If the callback returns null, the fault is
                                 // rethrown and the form is not tried.
-                                if (kcw != null)
+                                if (OnInstanceAuthenticationFailure != null)
                                 {
-                                    CredentialsContainer loginDetails = kcw.Invoke(creds, initParams);
+                                    CredentialsContainer loginDetails = OnInstanceAuthenticationFailure.Invoke(creds, initParams);
                                     if (loginDetails != null)
                                     {
                                         initParams.UserName = loginDetails.UserName;
@@ -220,7 +212,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         // The recursion has no depth limit. Every new failure can
                                         // prompt again until the user cancels, and cancelling
                                         // rethrows the fault.
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
                                         initParams.UpdateToProfile(initParams.ActiveProfile,initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -230,7 +222,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 {
                                     // The stored password is decrypted so the form can be
                                     // pre-filled with the current values.
-                                    CredentialsContainer loginDetails = FrmRequestCredentialsDetailed.GetLogin(initParams, null, "Authentication failed, please enter your credentials", initParams.UserName, EncryptionHelper.Decrypt(initParams.UserPassword));
+                                    CredentialsContainer loginDetails = FrmRequestCredentialsDetailed.GetLogin(initParams, null, "Authentication failed, please enter your credentials", initParams.UserName, jw.Decrypt(initParams.UserPassword));
                                     if (loginDetails != null)
                                     {
                                         initParams.UserName = loginDetails.UserName;
@@ -238,7 +230,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.UserPassword = loginDetails.Password;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -322,9 +314,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 _debugger.Information("Fault subcode: " + code);
                             if (code == "FederatedSecurityTokenServiceSecurityFault" && AdvancedExceptionHandling)
                             {
-                                if (kcw != null)
+                                if (OnInstanceAuthenticationFailure != null)
                                 {
-                                    CredentialsContainer loginDetails = kcw.Invoke(creds, initParams);
+                                    CredentialsContainer loginDetails = OnInstanceAuthenticationFailure.Invoke(creds, initParams);
                                     if (loginDetails != null)
                                     {
                                         initParams.UserName = loginDetails.UserName;
@@ -332,7 +324,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         if (!String.IsNullOrEmpty(loginDetails.Domain))
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -347,7 +339,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                     if (!initParams.ShowErrorDialog)
                                         throw fEx;
                                     MessageBox.Show(("Error authenticating to " + ManagedConnection.Instance.Product) + Environment.NewLine + Environment.NewLine + "For better support on diagnosing errors, install the latest version of the .Net framework.", ("Authentication Failure: " + ManagedConnection.Instance.Product));
-                                    CredentialsContainer loginDetails = FrmRequestCredentialsDetailed.GetLogin(initParams, null, "Authentication failed, please enter your credentials", initParams.UserName, EncryptionHelper.Decrypt(initParams.UserPassword));
+                                    CredentialsContainer loginDetails = FrmRequestCredentialsDetailed.GetLogin(initParams, null, "Authentication failed, please enter your credentials", initParams.UserName, jw.Decrypt(initParams.UserPassword));
                                     if (loginDetails != null)
                                     {
                                         initParams.UserName = loginDetails.UserName;
@@ -355,7 +347,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.UserPassword = loginDetails.Password;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -407,26 +399,26 @@ namespace ALVORIA.CrmDataProvider.WebService
                     // CreateManagement failed with ShowErrorDialog set, the endpoint type
                     // defaulted to ActiveDirectory above and this is the branch that runs.
                     DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(serviceManagement2, initParams.LoginCredentials);
-                    keg = 0;
+                    _requestCounter = 0;
                     return discoverProxy;
                 }
                 catch
                 {
-                    // keg allows exactly one retry of the Active Directory path: the first failure
+                    // _requestCounter allows exactly one retry of the Active Directory path: the first failure
                     // sets it to 1 and calls this method again, and a second failure resets it to
                     // 0 and throws. Both the success path and the final failure reset it, so the
                     // next call starts from zero.
-                    if (keg < 1)
+                    if (_requestCounter < 1)
                     {
-                        keg++;
+                        _requestCounter++;
                         if (Debugger.DebuggingIsActive && _debugger != null)
-                            _debugger.Information("AD authfailure - apply user default credentials - count: " + keg);
+                            _debugger.Information("AD authfailure - apply user default credentials - count: " + _requestCounter);
                         // The retry passes the caller's out parameter rather than the local
                         // serviceManagement2. This overwrites what was assigned earlier in this
                         // call.
-                        return GetDiscoveryProxy(discoveryUri, initParams, out serviceManagement);
+                        return GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement);
                     }
-                    keg = 0;
+                    _requestCounter = 0;
                     throw new Exception("Active Directory authentication failed");
                 }
             }
@@ -461,9 +453,18 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// Runs the request on the organisation proxy returned by GetProxyIfNull. Exceptions from
         /// Execute pass through to the caller.
         /// </summary>
+        /// <summary>
+        /// Confirms that the signed-in account may use the discovery service: asking it for the
+        /// account's organizations throws when it may not.
+        /// </summary>
+        private static void CheckAccountValidity(IDiscoveryService inDiscoveryService)
+        {
+            inDiscoveryService.Execute(new RetrieveOrganizationsRequest());
+        }
+
         private OrganizationResponse ExecuteRequest(OrganizationRequest request)
         {
-            IPTMOrganizationProxy orgProxy = GetProxyIfNull();
+            IPTMOrganizationProxy orgProxy = CreateProxyInstance();
             OrganizationRequest localRequest = request;
             OrganizationResponse response = orgProxy.Execute(localRequest);
             return response;
@@ -482,6 +483,16 @@ namespace ALVORIA.CrmDataProvider.WebService
                     throw new ArgumentNullException("binding");
                 elements = binding.CreateBindingElements();
                 InitializeElements();
+            }
+
+            /// <summary>
+            /// Finds the transport and the message encoding among the copied elements.
+            /// </summary>
+            private void InitializeElements()
+            {
+                transport = elements.Find<System.ServiceModel.Channels.TransportBindingElement>();
+                mtomEncoding = elements.Find<System.ServiceModel.Channels.MtomMessageEncodingBindingElement>();
+                textEncoding = elements.Find<System.ServiceModel.Channels.TextMessageEncodingBindingElement>();
             }
 
             public override System.ServiceModel.Channels.BindingElementCollection CreateBindingElements()
