@@ -110,9 +110,9 @@ namespace ALVORIA.MSGraphAPI
         }
         private string _adalConnectionString = null;
         object _lockObj = new object();
-        internal an LicenseSettings()
+        internal LicenseSkuModel LicenseSettings()
         {
-            return ki.bll().nyg();
+            return LicenseRegistry.Current().SkuModel();
         }
         internal string AccessToken()
         {
@@ -1246,9 +1246,9 @@ namespace ALVORIA.MSGraphAPI
                                 }
                                 else
                                 {
-                                    if (LicenseSettings().ahn().Keys.Count > 0)
+                                    if (LicenseSettings().SingleAssignmentIgnoreSkus().Keys.Count > 0)
                                     {
-                                        if (als.Select(l => l.skuId).Except(LicenseSettings().ahn().Keys).Count() == 0)
+                                        if (als.Select(l => l.skuId).Except(LicenseSettings().SingleAssignmentIgnoreSkus().Keys).Count() == 0)
                                         {
                                             ret.Add(users[response.id]);
                                             // Without a debugger the user is added and the loop
@@ -1339,7 +1339,7 @@ namespace ALVORIA.MSGraphAPI
                 // SKUs named in settings but absent from the tenant are added as placeholders with
                 // no prepaid units or plans. Their assigned licenses then count as known, not as
                 // unknown.
-                foreach (var rs in LicenseSettings().aho())
+                foreach (var rs in LicenseSettings().KnownCommonSkus())
                 {
                     var skud = rs.Key.ToLower();
                     if (!skus.ContainsKey(skud))
@@ -1364,23 +1364,23 @@ namespace ALVORIA.MSGraphAPI
                 }
                 if (debug != null)
                 {
-                    debug.Information(dx.ars(-1282933657) + string.Join(dx.ars(-1282714731), LicenseSettings().ntd().Select(kvp => kvp.Key)));
+                    debug.Information(dx.ars(-1282933657) + string.Join(dx.ars(-1282714731), LicenseSettings().TeamMemberSkus().Select(kvp => kvp.Key)));
                 }
                 if (debug != null)
                 {
-                    debug.Information(dx.ars(-1282933674) + string.Join(dx.ars(-1282714731), LicenseSettings().ahn().Select(kvp => kvp.Key)));
+                    debug.Information(dx.ars(-1282933674) + string.Join(dx.ars(-1282714731), LicenseSettings().SingleAssignmentIgnoreSkus().Select(kvp => kvp.Key)));
                 }
                 if (debug != null)
                 {
-                    debug.Information(dx.ars(-1282933741) + string.Join(dx.ars(-1282714731), LicenseSettings().ntg()));
+                    debug.Information(dx.ars(-1282933741) + string.Join(dx.ars(-1282714731), LicenseSettings().KnownCrmSkus()));
                 }
                 if (debug != null)
                 {
-                    debug.Information(dx.ars(-1282933509) + string.Join(dx.ars(-1282714731), LicenseSettings().nte()));
+                    debug.Information(dx.ars(-1282933509) + string.Join(dx.ars(-1282714731), LicenseSettings().CrmSkuNameFilter()));
                 }
                 if (debug != null)
                 {
-                    debug.Information(dx.ars(-1282933593) + string.Join(dx.ars(-1282714731), LicenseSettings().nti()));
+                    debug.Information(dx.ars(-1282933593) + string.Join(dx.ars(-1282714731), LicenseSettings().AccumulativePowAppPerAppSkus()));
                 }
                 if (debug != null)
                 {
@@ -1421,7 +1421,7 @@ namespace ALVORIA.MSGraphAPI
                     List<AssignedLicense> als = (src_user.assignedLicenses ?? new List<AssignedLicense>());
                     // Number of assigned SKU ids that appear in the ntg() list. Zero means no CRM
                     // license as this list defines it.
-                    int crmLicenseCount = LicenseSettings().ntg().Intersect(als.Select(al => al.skuId)).Count();
+                    int crmLicenseCount = LicenseSettings().KnownCrmSkus().Intersect(als.Select(al => al.skuId)).Count();
                     StringBuilder tmsb = new StringBuilder();
                     try
                     {
@@ -1478,7 +1478,7 @@ namespace ALVORIA.MSGraphAPI
                         // Except yields the assigned SKU ids missing from the ahn() set, so a
                         // count of zero means every assigned SKU is in that set. A user with no
                         // licenses at all also passes this test whenever the set is non-empty.
-                        if (LicenseSettings().ahn().Keys.Count > 0 && als.Select(l => l.skuId).Except(LicenseSettings().ahn().Keys).Count() == 0)
+                        if (LicenseSettings().SingleAssignmentIgnoreSkus().Keys.Count > 0 && als.Select(l => l.skuId).Except(LicenseSettings().SingleAssignmentIgnoreSkus().Keys).Count() == 0)
                         {
                             ret.Add(tmUser);
                             tmUser.IsTeamMember = true;
@@ -1646,7 +1646,7 @@ namespace ALVORIA.MSGraphAPI
                     List<SubscribedSku> subscribedSkus = SubscribedSkus();
                     if (Debugger.DebuggingIsActive)
                     {
-                        debug?.Information(dx.ars(-1282936599) + string.Join(dx.ars(-1282649187), LicenseSettings().ntd()?.Keys.ToArray()));
+                        debug?.Information(dx.ars(-1282936599) + string.Join(dx.ars(-1282649187), LicenseSettings().TeamMemberSkus()?.Keys.ToArray()));
                     }
                     SubscribedSku teamLicense = subscribedSkus.Where(skuIsRegistered).FirstOrDefault();
                     if (Debugger.DebuggingIsActive)
@@ -1655,7 +1655,7 @@ namespace ALVORIA.MSGraphAPI
                     }
                     if (Debugger.DebuggingIsActive)
                     {
-                        debug?.Information(dx.ars(-1282936615) + LicenseSettings().ntf());
+                        debug?.Information(dx.ars(-1282936615) + LicenseSettings().StackSku());
                     }
                     SubscribedSku otherLicense = subscribedSkus.Where(skuIsNamedInStack).FirstOrDefault();
                     if (Debugger.DebuggingIsActive)
@@ -1873,7 +1873,7 @@ namespace ALVORIA.MSGraphAPI
         /// </summary>
         private bool skuIsRegistered(AssignedLicense inL)
         {
-            return LicenseSettings().ntd().Keys.Where(g => inL.skuId.Like(g)).FirstOrDefault() != null;
+            return LicenseSettings().TeamMemberSkus().Keys.Where(g => inL.skuId.Like(g)).FirstOrDefault() != null;
         }
         private HttpRequestMessage RequestHrmUser()
         {
@@ -1884,7 +1884,7 @@ namespace ALVORIA.MSGraphAPI
         }
         private bool skuIsRegisteredForOtherLicense(AssignedLicense inL)
         {
-            return LicenseSettings().ntd().Keys.Where(g => inL.skuId.Like(g)).FirstOrDefault() != null;
+            return LicenseSettings().TeamMemberSkus().Keys.Where(g => inL.skuId.Like(g)).FirstOrDefault() != null;
         }
         /// <summary>
         /// Exact, case-sensitive lookup of the dictionary key in nti(). No pattern matching here,
@@ -1892,29 +1892,29 @@ namespace ALVORIA.MSGraphAPI
         /// </summary>
         private bool skuIsRegistered(KeyValuePair<string, SubscribedSku> inK)
         {
-            return LicenseSettings().nti().Contains(inK.Key);
+            return LicenseSettings().AccumulativePowAppPerAppSkus().Contains(inK.Key);
         }
         /// <summary>
         /// Matches a SKU part number, not a SKU id, against the nte() patterns.
         /// </summary>
         private bool skuIsEnforcingPappRole(string inSkuId)
         {
-            return LicenseSettings().nte().Where(j => inSkuId.Like(j)).FirstOrDefault() != null;
+            return LicenseSettings().CrmSkuNameFilter().Where(j => inSkuId.Like(j)).FirstOrDefault() != null;
         }
         private bool skuIsRegisteredForTeamMember(AssignedLicense inL)
         {
-            return LicenseSettings().ntd().Keys.Where(g => inL.skuId.Like(g)).FirstOrDefault() != null;
+            return LicenseSettings().TeamMemberSkus().Keys.Where(g => inL.skuId.Like(g)).FirstOrDefault() != null;
         }
         private bool skuIsRegistered(SubscribedSku inSku)
         {
-            return LicenseSettings().ntd()?.Keys.Where(k => inSku.skuId.Like(k)).FirstOrDefault() != null;
+            return LicenseSettings().TeamMemberSkus()?.Keys.Where(k => inSku.skuId.Like(k)).FirstOrDefault() != null;
         }
         /// <summary>
         /// Matches against the single ntf() pattern.
         /// </summary>
         private bool skuIsNamedInStack(SubscribedSku inSku)
         {
-            return inSku.skuId.Like(LicenseSettings().ntf());
+            return inSku.skuId.Like(LicenseSettings().StackSku());
         }
     }
 }

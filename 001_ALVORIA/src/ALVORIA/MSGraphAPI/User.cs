@@ -96,6 +96,20 @@ namespace ALVORIA.MSGraphAPI
 
         public string TeamMemberReason { get; set; }
 
+        /// <summary>The directory's accountEnabled flag; true when the JSON lacks it.</summary>
+        [DataMember(Name = "accountEnabled")]
+        public bool AccountEnabled { get; set; } = true;
+
+        /// <summary>The sign-in name, which CRM keeps as the user's domain name.</summary>
+        public string DomainName => userPrincipalName;
+
+        /// <summary>Team members are the users with read-only (team member) access.</summary>
+        public bool UserIsReadOnlyUsers => IsTeamMember;
+
+        public bool UserIsLicensed => IsCrmLicensed;
+
+        public bool IsGuest => IsExternal;
+
 
         [DataMember]
         public List<AssignedLicense> assignedLicenses { get; set; }

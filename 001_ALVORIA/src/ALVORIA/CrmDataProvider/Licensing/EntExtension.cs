@@ -23,5 +23,16 @@ namespace ALVORIA.CrmDataProvider.Licensing
             return lReturn;
         }
 
+        /// <summary>
+        /// Sets the attribute, adding it when the entity does not hold it yet.
+        /// </summary>
+        public static void UpsertAttribute(this Entity source, String inFieldName, Object inFieldValue)
+        {
+            if (source.Contains(inFieldName))
+                source[inFieldName] = inFieldValue;
+            else
+                source.Attributes.Add(inFieldName, inFieldValue);
+        }
+
     }
 }

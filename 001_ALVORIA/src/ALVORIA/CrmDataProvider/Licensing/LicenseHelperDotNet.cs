@@ -176,7 +176,7 @@ namespace ALVORIA.CrmDataProvider.Licensing
 			{
 				licenseRequiredInformation.JsonLicenseMessage += dx.ars(-1282852064);
 			};
-			inParsedConnection.iaz();
+			inParsedConnection.InitializeSKUInformation();
 			inParsedConnection.EnableUserCountCache = true;
 			FetchAll.FetchXML_FetchAllRecords = true;
 			try
@@ -1698,7 +1698,7 @@ namespace ALVORIA.CrmDataProvider.Licensing
 			{
 				licenseRequiredInformation.JsonLicenseMessage += dx.ars(-1282852064);
 			};
-			inParsedConnection.iaz();
+			inParsedConnection.InitializeSKUInformation();
 			inParsedConnection.EnableUserCountCache = true;
 			FetchAll.FetchXML_FetchAllRecords = true;
 			try
@@ -2016,7 +2016,7 @@ namespace ALVORIA.CrmDataProvider.Licensing
 			{
 				licenseRequiredInformation.JsonLicenseMessage += dx.ars(-1282852064);
 			};
-			inParsedConnection.iaz();
+			inParsedConnection.InitializeSKUInformation();
 			inParsedConnection.EnableUserCountCache = true;
 			FetchAll.FetchXML_FetchAllRecords = true;
 			AttachGraphMessageSink(inParsedConnection, licenseRequiredInformation);

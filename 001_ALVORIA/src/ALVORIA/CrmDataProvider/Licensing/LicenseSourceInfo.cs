@@ -11,6 +11,7 @@ using System.Xml.Linq;
 using ALVORIA.MSGraphAPI;
 using System.Security;
 using System.Net;
+using Entity = Microsoft.Xrm.Sdk.Entity;
 
 namespace ALVORIA.CrmDataProvider.Licensing
 {
@@ -713,8 +714,8 @@ namespace ALVORIA.CrmDataProvider.Licensing
                             if (_debug != null) _debug("Will call CreateUserRoleMapCSV");
                             // The CSV gets only the per-app, PowerApp and CDS groups. Any of them
                             // may be null.
-                            var _return = new LicenseSourceInfoCSV(inManagedConnection, _grantAllLicenses, _grantAllToPowerApp, _grantAllToCDS, CSVSeparator);
-                            return _return.GetCSV();
+                            var _return = new LicenseSummaryBuilder(inManagedConnection, _grantAllLicenses, _grantAllToPowerApp, _grantAllToCDS, CSVSeparator);
+                            return _return.Build();
                         }
                         catch (Exception _thrown)
                         {
