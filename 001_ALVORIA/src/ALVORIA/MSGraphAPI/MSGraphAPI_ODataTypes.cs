@@ -228,11 +228,11 @@ namespace ALVORIA.MSGraphAPI
             _debug?.Invoke()?.Information("Entering TeamMemberCacheItem ctor");
 
             //A) get system setting blob cipher
-            var cipher = ALVORIA.CrmDataProvider.Titan.Settings.SimpleSettings.GetSetting<string>(
+            var cipher = ALVORIA.CrmDataProvider.Titan.Settings.SimpleSettings.RetrieveSingleSettingsKey<string>(
                 ALVORIA.CrmDataProvider.Titan.Settings.eProduct.GlobalSettings,
                 CacheSettingsName, 
                 inCrmDataReader, string.Empty,
-                debug
+                debug?.Invoke()
                 );
 
             AzureFunctions.AFTeamMemberCacheItem settingsCacheItem = null, blobCacheItem = null;
@@ -392,9 +392,9 @@ namespace ALVORIA.MSGraphAPI
 
                 // The settings copy is reread so the grace stamp is compared with what other
                 // instances may have written since this object was built.
-                var cipher = ALVORIA.CrmDataProvider.Titan.Settings.SimpleSettings.GetSetting<string>(
+                var cipher = ALVORIA.CrmDataProvider.Titan.Settings.SimpleSettings.RetrieveSingleSettingsKey<string>(
                         ALVORIA.CrmDataProvider.Titan.Settings.eProduct.GlobalSettings,
-                        CacheSettingsName, _dataReader, string.Empty, _debug
+                        CacheSettingsName, _dataReader, string.Empty, _debug?.Invoke()
                     );
                 AzureFunctions.AFTeamMemberCacheItem settingsCacheItem = null;
                 if (!string.IsNullOrWhiteSpace(cipher))

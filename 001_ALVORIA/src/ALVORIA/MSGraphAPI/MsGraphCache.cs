@@ -183,7 +183,7 @@ namespace ALVORIA.MSGraphAPI
                         // The timestamp is set before the read, so a read that throws also waits
                         // the full interval before the next attempt.
                         this.lastSettingsRead = DateTime.UtcNow;
-                        var rrwa = SimpleSettings.ValueOrDefault(ALVORIA.CrmDataProvider.Titan.Settings.eProduct.GlobalSettings, "PTMSGRAPHAPI_TENANTID", this.dataReader, string.Empty, this.debug);
+                        var rrwa = SimpleSettings.RetrieveSingleSettingsKey(ALVORIA.CrmDataProvider.Titan.Settings.eProduct.GlobalSettings, "PTMSGRAPHAPI_TENANTID", this.dataReader, string.Empty, this.debug);
 
                         if (string.IsNullOrWhiteSpace(rrwa))
                         {
@@ -192,7 +192,7 @@ namespace ALVORIA.MSGraphAPI
                             // GlobalSettings.
                             if (this.parentProduct != eProduct.GlobalSettings)
                             {
-                                rrwa = SimpleSettings.ValueOrDefault(this.parentProduct, "PTMSGRAPHAPI_TENANTID", this.dataReader, string.Empty, this.debug);
+                                rrwa = SimpleSettings.RetrieveSingleSettingsKey(this.parentProduct, "PTMSGRAPHAPI_TENANTID", this.dataReader, string.Empty, this.debug);
                             }
                         }
 

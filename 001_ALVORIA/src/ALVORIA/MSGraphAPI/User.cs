@@ -103,6 +103,16 @@ namespace ALVORIA.MSGraphAPI
         /// <summary>The sign-in name, which CRM keeps as the user's domain name.</summary>
         public string DomainName => userPrincipalName;
 
+        public string UPN => userPrincipalName;
+
+        public string upn => userPrincipalName;
+
+        public string emailAddress => mail;
+
+        /// <summary>The licences this user holds, as the team member cache keeps them.</summary>
+        [DataMember]
+        public UPNLicense SkuLicense { get; set; }
+
         /// <summary>Team members are the users with read-only (team member) access.</summary>
         public bool UserIsReadOnlyUsers => IsTeamMember;
 

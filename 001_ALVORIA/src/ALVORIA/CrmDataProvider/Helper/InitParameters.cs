@@ -1867,6 +1867,15 @@ namespace ALVORIA.CrmDataProvider.Helper
         }
 
         /// <summary>
+        /// True when this program runs on a Linux host (a container), where a licence key must
+        /// carry the container marker.
+        /// </summary>
+        public static bool HttpGetLocalRequestIsLinux()
+        {
+            return Environment.OSVersion.Platform == PlatformID.Unix;
+        }
+
+        /// <summary>
         /// Retrieves a setting based on whether CRM is offline and hosted on a client PC (Version 3 Outlook Offline)
         /// </summary>
         public static bool IsCrmOffline

@@ -10,6 +10,10 @@ public class LicenseCacheEntryAutoMerge : LicenseCacheEntry
 {
 	private static DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof(LicenseCacheEntryAutoMerge));
 
+	public LicenseCacheEntryAutoMerge(int inAzureProductId) : base(inAzureProductId)
+	{
+	}
+
 	protected override DataContractJsonSerializer Serializer => jsonSerializer;
 
 	public static explicit operator LicenseCacheEntryAutoMerge(string inJson)

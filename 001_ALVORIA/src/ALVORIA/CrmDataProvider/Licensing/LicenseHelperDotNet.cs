@@ -1043,6 +1043,31 @@ namespace ALVORIA.CrmDataProvider.Licensing
 			return result;
 		}
 
+		/// <summary>
+		/// The users a count query returns, as their domain names; outEmpty tells that none came back.
+		/// </summary>
+		private static List<string> FetchUsersCrmDomainIdIntInternalString(ManagedConnection inParsedConnection, string inFetchXml, out bool outEmpty)
+		{
+			List<string> domainIds = FetchAll.HandleFetchPaging(new FetchExpression(inFetchXml), (QueryBase query) => inParsedConnection.CrmCommunicator.RetrieveMultiple(query), true).Entities
+				.Select((Entity user) => user.GetAttributeValue<string>(dx.ars(-1282568586))).Where((string domainId) => domainId != null).ToList();
+			outEmpty = domainIds.Count == 0;
+			return domainIds;
+		}
+
+		/// <summary>
+		/// The rows of an aggregate query grouped by the user field inAggregateField, each user with
+		/// the non-null values of the aliased column inAggregateAlias (its role names or ids).
+		/// </summary>
+		private static Dictionary<string, List<string>> FetchUsersCrmDomainIdIntInternalString(ManagedConnection inParsedConnection, string inFetchXml, out bool outEmpty, string inAggregateField, string inAggregateAlias)
+		{
+			Dictionary<string, List<string>> domainIds = FetchAll.HandleFetchPaging(new FetchExpression(inFetchXml), (QueryBase query) => inParsedConnection.CrmCommunicator.RetrieveMultiple(query), true).Entities
+				.Where((Entity row) => row.GetAttributeValue<string>(inAggregateField) != null)
+				.GroupBy((Entity row) => row.GetAttributeValue<string>(inAggregateField))
+				.ToDictionary((IGrouping<string, Entity> user) => user.Key, (IGrouping<string, Entity> user) => user.Select((Entity row) => row.GetAttributeValue<AliasedValue>(inAggregateAlias)?.Value?.ToString()).Where((string value) => value != null).ToList());
+			outEmpty = domainIds.Count == 0;
+			return domainIds;
+		}
+
 		public static Tuple<List<T>, Dictionary<T, List<string>>> GetCrmFullUserCountInternal<T>(ManagedConnection inParsedConnection, Func<string, List<T>> fetchHandler, Func<string, string, string, Dictionary<T, List<string>>> fetchAggreagteHandler, IEqualityComparer<T> inComparer = null, int inAccessModeFilter = 0, string inPerUserFieldName = null, bool includeRoleNames = false)
 		{
 			// The field name is XML-escaped once here, because it is spliced into several fetch

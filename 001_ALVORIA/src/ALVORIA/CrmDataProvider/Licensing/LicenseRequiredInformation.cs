@@ -161,6 +161,12 @@ namespace ALVORIA.CrmDataProvider.Licensing
         [System.Runtime.Serialization.DataMemberAttribute()]
         public string JsonLicenseMessage { get; set; } = null;
 
+        /// <summary>
+        /// What the directory (MS Graph) reported while the licence information was read.
+        /// </summary>
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string GraphMessage { get; set; } = null;
+
         [System.Runtime.Serialization.DataMemberAttribute()]
         public string PerUserLicenseFieldSchemaName { get; set; } = null;
 
