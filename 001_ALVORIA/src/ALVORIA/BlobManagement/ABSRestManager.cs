@@ -17,6 +17,14 @@ namespace ALVORIA.BlobManagement
         private static string BlobListDelimeterFormat = "&delimiter={0}";
         private static string BlobElementTagName = "Blob";
         private static string BlobPrefixTagName = "BlobPrefix";
+
+        /// <summary>
+        /// Connects with a SAS Uri that names the account and the default container.
+        /// </summary>
+        public ABSRestManager(Uri inSASUri) : base(inSASUri)
+        {
+        }
+
         public bool DeleteBlob(string blob)
         {
             if (string.IsNullOrWhiteSpace(ABSDefaultContainer))
@@ -637,7 +645,7 @@ namespace ALVORIA.BlobManagement
                     BlobAlreadyExistsException exc = new BlobAlreadyExistsException("Blob: " + inOptionalBlobFileName + " already exists in blob container.") { FileName = inOptionalBlobFileName };
                     // The found properties travel with the exception so the caller can inspect the
                     // existing blob.
-                    exc.SetParameter(blobProperties);
+                    exc.Properties = blobProperties;
                     throw exc;
                 }
             }
@@ -685,7 +693,9 @@ namespace ALVORIA.BlobManagement
                     blobAddress = container + "/" + blob;
 
 
-                    HttpWebRequest restRequest = CreateRestRequest("PUT", blobAddress, requestBody, requestHeaders, string.Empty, string.Empty, inContentType);
+                    if (!string.IsNullOrEmpty(inContentType))
+                        requestHeaders[BlobContentTypeHeaderName] = inContentType;
+                    HttpWebRequest restRequest = CreateRestRequestStringBuilder("PUT", blobAddress, requestBody, requestHeaders, string.Empty, string.Empty);
                     Trace("PutBlob", "send REST request to URL:" + restRequest.Address);
                     blobAddress = restRequest.Address.ToString();
                     response = restRequest.GetResponse() as HttpWebResponse;

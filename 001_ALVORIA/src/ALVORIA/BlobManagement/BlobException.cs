@@ -6,6 +6,14 @@ namespace ALVORIA.BlobManagement
     {
         private string blobOperation;
 
+        public BlobException()
+        {
+        }
+
+        public BlobException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+
         public string BlobOperation { get => blobOperation; set => blobOperation = value; }
 
         public override string Message

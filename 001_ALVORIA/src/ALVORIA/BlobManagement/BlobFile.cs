@@ -14,6 +14,10 @@ namespace ALVORIA.BlobManagement
         {
         }
 
+        public BlobFile() : base(null, BlobItemType.File)
+        {
+        }
+
         public Dictionary<String, String> Properties
         {
             get

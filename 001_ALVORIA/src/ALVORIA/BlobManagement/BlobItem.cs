@@ -7,7 +7,7 @@ namespace ALVORIA.BlobManagement
     /// <summary>
     /// Base Class for Blob based management
     /// </summary>
-    public abstract class BlobItem
+    public class BlobItem
     {
         string id;
         string name;
@@ -26,6 +26,10 @@ namespace ALVORIA.BlobManagement
         {
             this._source = source;
             ItemType = inType;
+        }
+
+        public BlobItem() : this(null, BlobItemType.Undefined)
+        {
         }
         /// <summary>
         /// Get the Item Identifier, the Files relative name between the container and the file
@@ -73,6 +77,7 @@ namespace ALVORIA.BlobManagement
                 // this can be null.
                 return this.id ; 
             }
+            set { name = value; }
         }
 
         public BlobItemType ItemType { get => _BlobItemType; private set => _BlobItemType = value; }

@@ -20,5 +20,10 @@ namespace ALVORIA.MSGraphAPI
         /// </summary>
         [DataMember(Name = "error")]
         public Error error { get; set; }
+
+        /// <summary>
+        /// The error text of the body, null when the call succeeded.
+        /// </summary>
+        public string Content => error?.message;
     }
 }

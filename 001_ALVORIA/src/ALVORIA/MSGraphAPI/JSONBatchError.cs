@@ -11,6 +11,8 @@ namespace ALVORIA.MSGraphAPI
         public int status { get; set; }
         public string code { get; set; }
         public string message { get; set; }
+        public string id { get; set; }
+        public JSONGenericError error { get; set; }
 
 
         public bool Equals(JSONBatchError other)

@@ -889,7 +889,7 @@ namespace ALVORIA.MSGraphAPI
                 UserCollection joinUsers = getUsers(odatanextLink, dx.ars(-1282938988));
                 // Union drops users that compare equal, so an item repeated across pages is kept
                 // once, depending on how AADUser defines equality.
-                aadUsers.AADUsers = new List<AADUser>(Enumerable.Union(aadUsers.AADUsers, joinUsers.AADUsers));
+                aadUsers.Users = new List<User>(Enumerable.Union(aadUsers.Users, joinUsers.Users));
                 odatanextLink = joinUsers.NextLink;
                 i++;
             }
@@ -897,7 +897,7 @@ namespace ALVORIA.MSGraphAPI
             users.Users = new List<User>();
             users.odatacontext = aadUsers.odatacontext;
             users.NextLink = aadUsers.NextLink;
-            foreach (var aadUser in aadUsers.AADUsers)
+            foreach (var aadUser in aadUsers.Users)
             {
                 users.Users.Add(new User()
                 {

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ALVORIA.MSGraphAPI
+{
+    /// <summary>
+    /// Reads the record of a batch reply body: a request for one user answers with that user.
+    /// </summary>
+    internal static class dc
+    {
+        internal static T api<T>(IEnumerable<T> inContent) where T : class
+        {
+            return inContent?.FirstOrDefault();
+        }
+    }
+}
