@@ -96,6 +96,30 @@ namespace ALVORIA.MSGraphAPI
 
         public string TeamMemberReason { get; set; }
 
+        /// <summary>The directory's accountEnabled flag; true when the JSON lacks it.</summary>
+        [DataMember(Name = "accountEnabled")]
+        public bool AccountEnabled { get; set; } = true;
+
+        /// <summary>The sign-in name, which CRM keeps as the user's domain name.</summary>
+        public string DomainName => userPrincipalName;
+
+        public string UPN => userPrincipalName;
+
+        public string upn => userPrincipalName;
+
+        public string emailAddress => mail;
+
+        /// <summary>The licences this user holds, as the team member cache keeps them.</summary>
+        [DataMember]
+        public UPNLicense SkuLicense { get; set; }
+
+        /// <summary>Team members are the users with read-only (team member) access.</summary>
+        public bool UserIsReadOnlyUsers => IsTeamMember;
+
+        public bool UserIsLicensed => IsCrmLicensed;
+
+        public bool IsGuest => IsExternal;
+
 
         [DataMember]
         public List<AssignedLicense> assignedLicenses { get; set; }
