@@ -1067,6 +1067,7 @@ namespace ALVORIA.CrmDataProvider.Helper
             write(DPRegistryController.eRegKeys.LastUpdateAdalGlobalDisco, LastUpdateAdalGlobalDisco.Ticks.ToString());
             write(DPRegistryController.eRegKeys.GraphTenantId, GraphTenantId ?? string.Empty);
             write(DPRegistryController.eRegKeys.ToolingConnectionEnabled, ToolingConnectionEnabled.ToString());
+            write(DPRegistryController.eRegKeys.ToolingConnectionString, ToolingConnectionString ?? string.Empty);
             write(DPRegistryController.eRegKeys.OrganizationID, OrganizationID.ToString());
             write(DPRegistryController.eRegKeys.Server2ServerConnectionDisco, Server2ServerConnectionDisco?.ToString() ?? string.Empty);
             write(DPRegistryController.eRegKeys.UseLocalDiscovery, UseLocalDiscovery.ToString());
