@@ -1738,6 +1738,37 @@ namespace ALVORIA.MSGraphAPI
             }
         }
         /// <summary>
+        /// Sends one Graph request below the API version (inRelativeUrl plus an optional query
+        /// text) and reads the reply as T; an empty reply gives null, a failed call throws with
+        /// the reply text.
+        /// </summary>
+        internal T Query<T>(string inRelativeUrl, string inQuery, HttpMethod inMethod, Stream inBody) where T : class
+        {
+            Func<HttpRequestMessage> requestMethod = () =>
+            {
+                HttpRequestMessage hrm = new HttpRequestMessage(inMethod, dx.ars(-1282940654) + apiVersion + '/' + inRelativeUrl + inQuery);
+                hrm.Headers.Authorization = new AuthenticationHeaderValue(dx.ars(-1282940477), AccessToken());
+                return hrm;
+            };
+            MemoryStream body = null;
+            if (inBody != null)
+            {
+                body = new MemoryStream();
+                inBody.CopyTo(body);
+                body.Seek(0, SeekOrigin.Begin);
+            }
+            var tp = ExternalDebugger(requestMethod, ExternalDebuggerGuid, body, false, __debug, null);
+            if (!tp.Item1)
+            {
+                throw new Exception(tp.Item2);
+            }
+            if (string.IsNullOrWhiteSpace(tp.Item2))
+            {
+                return null;
+            }
+            return (T)new DataContractJsonSerializer(typeof(T)).ReadObject(new MemoryStream(Encoding.UTF8.GetBytes(tp.Item2)));
+        }
+        /// <summary>
         /// Sends one request with up to three attempts in total and returns (success, body or last
         /// error). The request is rebuilt from the factory on every attempt because an
         /// HttpRequestMessage can be sent only once. After every failed attempt, including the

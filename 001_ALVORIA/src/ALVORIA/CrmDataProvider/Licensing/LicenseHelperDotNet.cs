@@ -1044,6 +1044,14 @@ namespace ALVORIA.CrmDataProvider.Licensing
 		}
 
 		/// <summary>
+		/// The counted CRM users (domain names) with their roles, as the licence count sees them.
+		/// </summary>
+		public static Tuple<List<string>, Dictionary<string, List<string>>> GetCRMUserNames(ManagedConnection inCRMConnection, bool inShowCRMUserDisabledInMessageList, int? inUserLCID)
+		{
+			return GetCrmFullUserCountCached(inCRMConnection, 0, null);
+		}
+
+		/// <summary>
 		/// The users a count query returns, as their domain names; outEmpty tells that none came back.
 		/// </summary>
 		private static List<string> FetchUsersCrmDomainIdIntInternalString(ManagedConnection inParsedConnection, string inFetchXml, out bool outEmpty)

@@ -124,7 +124,7 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
         {
             // The upload goes straight to the session's upload URL, not a Graph path, and the
             // media type set here replaces the content type on the body.
-            MsGraphAPI.Query(() => new HttpRequestMessage(HttpMethod.Put, session.uploadUrl),
+            MsGraphAPI.ExternalDebugger(() => new HttpRequestMessage(HttpMethod.Put, session.uploadUrl),
                 _handler.ExternalDebuggerGuid, new MemoryStream(content), false, null,
                 (req) =>
             {
