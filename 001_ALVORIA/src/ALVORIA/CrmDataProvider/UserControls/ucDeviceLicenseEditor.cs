@@ -329,7 +329,17 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
     private void LoadDomains()
     {
-      Domain current = Domain.GetDomain(new DirectoryContext(DirectoryContextType.Domain));
+      Domain current;
+      // Outside a Windows domain (and under Mono, which has no directory client) there is no
+      // domain to list; the editor then offers the typed-in devices only.
+      try
+      {
+        current = Domain.GetDomain(new DirectoryContext(DirectoryContextType.Domain));
+      }
+      catch (Exception)
+      {
+        return;
+      }
       DomainCollection domains = current.Forest.Domains;
       ComboBoxItem selectedItem = null;
       cmbDomain.Items.Clear();
@@ -502,7 +512,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
         }
         // When the typed name lacks the current domain name the user may accept a suffixed form,
         // for example "PC7" becomes "PC7.corp.local".
-        if (deviceName.ToLower().IndexOf(domain.Name.ToLower()) < 0 && MessageBox.Show("Das Gerät " + deviceName + " enthält keinen Domänennamen." + Environment.NewLine + "Soll stattdessen " + deviceName + "." + domain.Name + " verwendet werden?", "Domäne ergänzen", MessageBoxButtons.YesNo) == DialogResult.Yes)
+        if (domain != null && deviceName.ToLower().IndexOf(domain.Name.ToLower()) < 0 && MessageBox.Show("Das Gerät " + deviceName + " enthält keinen Domänennamen." + Environment.NewLine + "Soll stattdessen " + deviceName + "." + domain.Name + " verwendet werden?", "Domäne ergänzen", MessageBoxButtons.YesNo) == DialogResult.Yes)
         {
           deviceName = deviceName + "." + domain.Name;
         }
