@@ -1,7 +1,6 @@
-using ALVORIA.CrmDataProvider.MetaData;
 using Microsoft.Xrm.Sdk.Metadata;
 
-namespace ALVORIA.CrmDataProvider.Extensions
+namespace ALVORIA.CrmDataProvider.MetaData
 {
 	/// <summary>
 	/// Parts of an entity's metadata that a collection loads only on demand: when the cached
