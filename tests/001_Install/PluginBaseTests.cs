@@ -1,3 +1,7 @@
+// The plug-in managers switch the process-wide debugger on or off (PerfectCoding.Debugger.DebuggingIsActive),
+// which other tests rely on: the tests of this assembly run one after the other.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Suite.Tests.Install
 {
     using System;
