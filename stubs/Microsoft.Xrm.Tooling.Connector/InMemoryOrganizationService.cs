@@ -6,32 +6,30 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;
-using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Query;
 
 namespace Microsoft.Xrm.Tooling.Connector
 {
     /// <summary>
-    /// In-memory organization service over one data file. Every change is written back to the file.
-    /// Instances are shared per file path inside a process, and the file is read again when another
-    /// process (or a test) has rewritten it.
+    /// In-memory organization service over one data file, acting for one user. Every change is written
+    /// back to the file. The data of a file is shared by every service on it inside a process, and the
+    /// file is read again when another process (or a test) has rewritten it.
     /// </summary>
     public sealed partial class InMemoryOrganizationService : IOrganizationService
     {
-        private static readonly Dictionary<string, InMemoryOrganizationService> Open =
-            new Dictionary<string, InMemoryOrganizationService>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, DataFile> Open = new Dictionary<string, DataFile>(StringComparer.OrdinalIgnoreCase);
 
-        internal readonly object Sync = new object();
         internal readonly DataFile Data;
 
-        /// <summary>The connected user (systemuser record) whose id WhoAmI answers.</summary>
+        /// <summary>The user (systemuser record) the service acts for: whom WhoAmI answers.</summary>
         public Guid UserId { get; private set; }
 
-        private InMemoryOrganizationService(string path)
+        internal object Sync { get { return Data; } }
+
+        private InMemoryOrganizationService(DataFile data)
         {
-            Data = new DataFile(path);
+            Data = data;
         }
 
         /// <summary>Opens the store kept in <paramref name="path"/> for the user <paramref name="userName"/>
@@ -39,18 +37,31 @@ namespace Microsoft.Xrm.Tooling.Connector
         public static InMemoryOrganizationService Connect(string path, string userName)
         {
             path = System.IO.Path.GetFullPath(path);
-            InMemoryOrganizationService store;
+            DataFile data;
             lock (Open)
             {
-                if (!Open.TryGetValue(path, out store))
-                    Open[path] = store = new InMemoryOrganizationService(path);
+                if (!Open.TryGetValue(path, out data))
+                    Open[path] = data = new DataFile(path);
             }
+            var store = new InMemoryOrganizationService(data);
             lock (store.Sync)
             {
                 store.Data.Refresh();
                 store.UserId = store.EnsureUser(string.IsNullOrEmpty(userName) ? Environment.UserName : userName);
                 return store;
             }
+        }
+
+        /// <summary>The same store acting for another user (impersonation through CallerId).</summary>
+        internal InMemoryOrganizationService As(Guid userId)
+        {
+            if (userId == Guid.Empty || userId == UserId) return this;
+            lock (Sync)
+            {
+                Data.Refresh();
+                Find("systemuser", userId);
+            }
+            return new InMemoryOrganizationService(Data) { UserId = userId };
         }
 
         #region Organization, business unit and user rows
@@ -63,6 +74,7 @@ namespace Microsoft.Xrm.Tooling.Connector
                 if (org != null) return org;
                 org = new Entity("organization", Guid.NewGuid());
                 org["name"] = System.IO.Path.GetFileNameWithoutExtension(Data.Path);
+                org["languagecode"] = 1033;
                 return Insert(org);
             }
         }
@@ -82,6 +94,7 @@ namespace Microsoft.Xrm.Tooling.Connector
 
         private Guid EnsureUser(string userName)
         {
+            int rows = Data.Tables.Values.Sum(t => t.Count);
             var user = Data.Rows("systemuser").Values.FirstOrDefault(u => string.Equals(u.GetAttributeValue<string>("domainname"), userName, StringComparison.OrdinalIgnoreCase));
             if (user == null)
             {
@@ -92,7 +105,8 @@ namespace Microsoft.Xrm.Tooling.Connector
                 user["isdisabled"] = false;
                 Insert(user);
             }
-            Data.Save();
+            if (rows != Data.Tables.Values.Sum(t => t.Count) || !System.IO.File.Exists(Data.Path))
+                Data.Save();
             return user.Id;
         }
 
@@ -274,7 +288,7 @@ namespace Microsoft.Xrm.Tooling.Connector
             foreach (var attribute in row.Attributes)
             {
                 if (columns == null || columns.AllColumns || columns.Columns.Contains(attribute.Key) || attribute.Key == idName)
-                    result[attribute.Key] = CloneValue(attribute.Value);
+                    result[attribute.Key] = Output(attribute.Value);
             }
             foreach (var formatted in FormattedValues(row))
             {
@@ -295,9 +309,28 @@ namespace Microsoft.Xrm.Tooling.Connector
                 }
                 else if (attribute.Value is bool flag)
                     yield return new KeyValuePair<string, string>(attribute.Key, flag ? "Yes" : "No");
-                else if (attribute.Value is EntityReference reference && reference.Name != null)
-                    yield return new KeyValuePair<string, string>(attribute.Key, reference.Name);
+                else if (attribute.Value is EntityReference reference && (reference.Name ?? NameOf(reference)) != null)
+                    yield return new KeyValuePair<string, string>(attribute.Key, reference.Name ?? NameOf(reference));
             }
+        }
+
+        /// <summary>A copy of a stored value as the server returns it: a lookup carries the current
+        /// primary name of the record it points to.</summary>
+        internal object Output(object value)
+        {
+            var copy = CloneValue(value);
+            if (copy is EntityReference reference)
+                reference.Name = NameOf(reference) ?? reference.Name;
+            return copy;
+        }
+
+        private string NameOf(EntityReference reference)
+        {
+            Entity target;
+            if (!Data.Rows(reference.LogicalName).TryGetValue(reference.Id, out target)) return null;
+            string name = (string)Data.Hint(reference.LogicalName)?["primaryname"]
+                ?? new[] { "name", "fullname", "subject", "title" }.FirstOrDefault(target.Contains);
+            return name == null ? null : target.GetAttributeValue<object>(name) as string;
         }
 
         internal static Entity Clone(Entity entity)
