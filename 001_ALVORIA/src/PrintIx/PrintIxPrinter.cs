@@ -80,6 +80,27 @@ namespace PrintIx
 
         }
 
+        // Headers of the upload link replace those of the same name; content headers such as
+        // Content-Type go on the content.
+        private static void AddUploadHeaders(HttpRequestMessage a, Dictionary<string, string> b)
+        {
+            if (b == null)
+                return;
+            foreach (var h in b)
+            {
+                if (a.Content != null && h.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
+                {
+                    a.Content.Headers.Remove(h.Key);
+                    a.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                }
+                else
+                {
+                    a.Headers.Remove(h.Key);
+                    a.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                }
+            }
+        }
+
         private JSONPrintIxJob CreateJob(string a, JSONPrintIxJobDetails inDetails)
         {
             if (inDetails == null)

@@ -62,7 +62,7 @@ namespace PrintNode
         if (!capabilitiesReady)
         {
           base.Capabilities = new List<PrinterCapability>();
-          foreach (var c in GetCapabilities(Debugger, this))
+          foreach (var c in PrintNodeCapabilities(Debugger, this))
             base.Capabilities.Add(c);
           capabilitiesReady = true;
         }
@@ -70,14 +70,14 @@ namespace PrintNode
       }
     }
 
-    internal static List<PrinterCapability> GetCapabilities(IDebugger Debugger, PrintNodePrinter _this)
+    internal static List<PrinterCapability> PrintNodeCapabilities(IDebugger Debugger, PrintNodePrinter _this)
     {
       List<PrinterCapability> ret = new List<PrinterCapability>();
       var c = _this.PrintNodePrinterObject;
 
       #region 1: Color
       if (c.Capabilities.Color)
-        ret.Add(AttachCapabilites<PDFPrinter.eColorMode>("COLOR", "SELECT", true, PDFPrinter.eColorMode.COLOR.ToString(), string.Empty, "ORDER_COLOR"));
+        ret.Add(AttachCapabilites<PDFPrinter.eColorMode>("COLOR", "SELECT", true, PDFPrinter.eColorMode.Color.ToString(), string.Empty, "ORDER_COLOR"));
       #endregion 1: Color
 
       #region 2: Copies

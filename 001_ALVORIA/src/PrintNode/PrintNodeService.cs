@@ -1,5 +1,4 @@
 using PrintNode.JSON;
-using ALVORIA.CrmDataProvider.Generic;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 
 
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.BasisClasses;
 
 
 namespace ALVORIA.CrmDataProvider.Printing
@@ -310,7 +309,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                         // so a non-empty list always ends up with a default. An empty list keeps
                         // no default.
                         if (result.DefaultItem == null && result.capabilitValues.Count > 0)
-                            result.capabilitValues[0].SetDefault(true);
+                            result.capabilitValues[0].SetDefaultFlag(true);
 
                         return result;
 

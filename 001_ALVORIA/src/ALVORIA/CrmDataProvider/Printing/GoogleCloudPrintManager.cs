@@ -7,6 +7,7 @@ using System.Net;
 using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Diagnostics;
+using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 using CrmDataProvider.GoogleCloudPrinting.GoogleCloud;
 using System.Net.Http;
 
@@ -364,6 +365,22 @@ namespace ALVORIA.CrmDataProvider.Printing
         /// Prefixes the body with "post=" but passes it as the url argument of the two-argument
         /// overload, which then posts with no body.
         /// </summary>
+        /// <summary>
+        /// Posts a print job (its parts in inTicket) for the user to the cloud print path given.
+        /// </summary>
+        /// <summary>
+        /// The JSON description of one printer, capabilities included.
+        /// </summary>
+        public string GetPrinter(string inToken, string inPrinterId)
+        {
+            return ServerExec(inToken, "https://www.google.com/cloudprint/printer?printerid=" + Uri.EscapeDataString(inPrinterId));
+        }
+
+        public string Print(string inUserName, string inPath, Dictionary<string, object> inTicket, string inSeparator)
+        {
+            return ServerExec(TokenManager.Instance.GetAccessToken(inUserName), "https://www.google.com/cloudprint" + inPath, inTicket, inSeparator);
+        }
+
         internal string ServerExecPost(string token, string post)
         {
 

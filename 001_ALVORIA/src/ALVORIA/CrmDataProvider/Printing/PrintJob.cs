@@ -1,13 +1,13 @@
 using PdfPrintingNet;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.PrintIx.JSON;
+using PrintIx.JSON;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
-using ALVORIA.CrmDataProvider.PrintIx;
+using PrintIx;
 
 namespace ALVORIA.CrmDataProvider.Printing
 {

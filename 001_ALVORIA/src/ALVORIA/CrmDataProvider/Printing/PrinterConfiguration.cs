@@ -531,6 +531,13 @@ namespace ALVORIA.CrmDataProvider.Printing
             return new PrintJob(this);
         }
         /// <summary>
+        /// The account cloud print jobs are sent for: the configured user.
+        /// </summary>
+        public string GetCloudPrintUser()
+        {
+            return this.UserName;
+        }
+        /// <summary>
         /// Constructs the ticket from the configured data
         /// </summary>
         public string ToTicket(int inJobCopies = -1, string inFileName = null)

@@ -9,7 +9,7 @@ namespace ALVORIA.CrmDataProvider.Printing.GoogleCloud
     [AttributeUsage(AttributeTargets.Class|AttributeTargets.Method|AttributeTargets.Property)]
     public class PrinterCapabilities : Attribute
     {
-        public PrinterCapabilities(string inCapabilityName, string inCollectionName, string inSelectionType, string inDataType)
+        public PrinterCapabilities(string inCapabilityName, string inCollectionName = null, string inSelectionType = null, string inDataType = null)
         {
             CollectionName = inCollectionName;
             CapabilityName = inCapabilityName;

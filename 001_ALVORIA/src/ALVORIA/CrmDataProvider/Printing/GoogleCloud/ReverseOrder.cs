@@ -18,6 +18,15 @@ namespace ALVORIA.CrmDataProvider.Printing.GoogleCloud
         public static bool Default { get { return false; } }
 
         /// <summary>
+        /// The two page orders; each is the xsd:boolean text ToTicket writes for it.
+        /// </summary>
+        public static class Possibles
+        {
+            public const string TopBottom = "false";
+            public const string BottomTop = "true";
+        }
+
+        /// <summary>
         /// Top-to-bottom is the default option and bottom-to-top the alternative; the type value
         /// doubles as the display name.
         /// </summary>
@@ -61,7 +70,7 @@ namespace ALVORIA.CrmDataProvider.Printing.GoogleCloud
         {
             var item = new CapabilityItem(d.DataKey, d.DisplayName, d.IsDefault);
             item.SetVendorId(d.vendor_id);
-            item.SetAtts(d);
+            item.SetLinkedOption(d);
             return item;
         }
     }

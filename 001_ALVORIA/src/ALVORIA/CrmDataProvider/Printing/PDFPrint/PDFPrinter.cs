@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Drawing.Printing;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using PdfPrintingNet.PdfPrint;
+using static PdfPrintingNet.PdfPrint;
 
 namespace ALVORIA.CrmDataProvider.Printing.PDFPrint
 {
@@ -34,6 +34,12 @@ namespace ALVORIA.CrmDataProvider.Printing.PDFPrint
         private IDebugger _iDebug;
         bool _capac = false;
         #endregion
+
+        private const string DbgScpe = "PDFPrinter::ctor";
+
+        private PDFPrinter()
+        {
+        }
 
         #region Overrides
         /// <summary>
