@@ -33,6 +33,10 @@ namespace ALVORIA.CrmDataProvider.PluginBase
         /// </summary>
         internal StringBuilder trace = new StringBuilder();
         /// <summary>
+        /// The trace text collected so far; the workers store it as debug records.
+        /// </summary>
+        public StringBuilder DebugInfo { get { return trace; } }
+        /// <summary>
         /// Avgör maxlängden för meddelanden som trackas.
         /// </summary>
         private int mMaxTraceEntryLength = 200000;
