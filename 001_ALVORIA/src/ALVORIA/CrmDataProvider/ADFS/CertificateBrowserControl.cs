@@ -5,8 +5,6 @@ using ALVORIA.CrmDataProvider.Helper;
 using System.ComponentModel;
 using System.Drawing;
 using System.Collections.Generic;
-using ALVORIA.CrmDataProvider.Resources;
-using ALVORIA.CrmDataProvider.Base;
 namespace ALVORIA.CrmDataProvider.ADFS
 {
     /// <summary>

@@ -4,15 +4,6 @@ using System.Runtime.InteropServices;
 namespace ALVORIA.CrmDataProvider.NetworkIO
 {
     /// <summary>
-    /// Passed as the dwLogonType integer of LogonUser.
-    /// </summary>
-    public enum LogonType
-    {
-        LOGON32_LOGON_NETWORK = 3,
-        LOGON32_LOGON_NEW_CREDENTIALS = 9
-    }
-
-    /// <summary>
     /// Passed as the dwLogonProvider integer; zero selects the system default provider.
     /// </summary>
     public enum LogonProvider
