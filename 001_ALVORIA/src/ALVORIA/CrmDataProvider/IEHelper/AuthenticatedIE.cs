@@ -7,7 +7,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Net.Http;
 using System.Text;
 using System.Linq;
-using ALVORIA.CrmDataProvider.Properties;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 
