@@ -44,3 +44,18 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         }
     }
 }
+
+namespace ALVORIA.CrmDataProvider.Crm5.Solutions
+{
+    /// <summary>
+    /// The entity's view of the steps registered outside the sandbox; CreateOrRetrieveStep creates
+    /// no-sandbox steps for it.
+    /// </summary>
+    public class VirtualSDKMessageStepsNoSandBox : VirtualSDKMessageSteps
+    {
+        public VirtualSDKMessageStepsNoSandBox(CustomizationXMLClasses.Entity inParentEntity, SDKMessageSteps inSolutionSteps)
+            : base(inParentEntity, inSolutionSteps)
+        {
+        }
+    }
+}

@@ -5,6 +5,8 @@ using ALVORIA.CrmDataProvider.Titan.Settings;
 
 namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 	public partial class Button : Control {
+		internal Button(Controls inParent, XmlNode inNode) : base(inParent, inNode) { }
+
 		/// <summary>
 		/// Writes the label for one language under the key Id + "_button", creating the entry the
 		/// first time. The tooltip title shares this key, so a later SetToolTipTitle call

@@ -110,7 +110,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             if (b != null)
                 return b;
 
-            b = Button.CreateButtonNode(inButtonID, this);
+            b = Button.Create(inButtonID, this);
             return b;
         }
 
@@ -130,7 +130,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             if (b != null)
                 return b;
 
-            b = FlyOutButton.CreateFlyOutButtonNode(inButtonID, this);
+            b = FlyOutButton.Create(inButtonID, this);
             return b;
         }
 

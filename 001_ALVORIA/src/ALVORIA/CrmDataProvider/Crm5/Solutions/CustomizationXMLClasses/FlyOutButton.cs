@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using ALVORIA.CrmDataProvider.Crm5.Helper;
-using ALVORIA.CrmDataProvider.Entities.Interface;
 
 
 namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
@@ -10,6 +8,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
     public partial class FlyOutButton : Button
     {
+        internal FlyOutButton(Controls inParent, System.Xml.XmlNode inNode) : base(inParent, inNode) { }
 
         /// <summary>
         /// Cached command definitions; when null, the getters and setters look the command up again

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.CrmDataProvider.Crm5.Helper;
 
 namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 {

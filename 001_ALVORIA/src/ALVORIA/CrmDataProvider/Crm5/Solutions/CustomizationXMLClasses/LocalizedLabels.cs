@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using ALVORIA.CrmDataProvider.Crm5.Solutions.Ribbon;
 
 namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 {

@@ -1,7 +1,5 @@
 using Microsoft.Win32;
-using ALVORIA.CrmDataProvider.Crm5.Plugin;
 using ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses;
-using ALVORIA.CrmDataProvider.Crm5.Solutions.xml;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;

@@ -1,4 +1,3 @@
-using ALVORIA.CrmDataProvider.Crm5.Solutions.xml;
 using System.Xml;
 
 namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses

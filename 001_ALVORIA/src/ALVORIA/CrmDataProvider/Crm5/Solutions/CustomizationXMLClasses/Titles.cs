@@ -1,4 +1,3 @@
-using ALVORIA.CrmDataProvider.Crm5.Solutions.xml;
 using System.Collections.Generic;
 using System.Xml;
 

@@ -12,7 +12,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// </summary>
         internal CustomActionGroupForm CreateOrRetrieveGroup(
             string groupName, RuleDefinitions.eEnableRoles enableRules, RuleDefinitions.eDisplayRoles displayRules)
-        { CustomActionGroupForm group = (CustomActionGroupForm)GetRibbon().CustomActionGroup(false, groupName, enableRules, displayRules); return group; }
+        { CustomActionGroupForm group = (CustomActionGroupForm)GetRibbon().FindOrCreateGroup(false, groupName, enableRules, displayRules); return group; }
 
         /// <summary>
         /// Returns null when no group has this name; a group of another type makes the cast throw.

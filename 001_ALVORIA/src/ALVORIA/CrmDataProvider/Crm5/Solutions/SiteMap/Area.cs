@@ -7,6 +7,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
 
     public partial class Area : NodeItem
     {
+        internal Area(XmlNode inNode, SiteMap inConfig) : base(inNode, inConfig) { }
 
         /// <summary>
         /// Get a Group
@@ -147,7 +148,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             // The node is created by the site map's document but not appended to it; the caller
             // must add the area. OwnerDocument is already set, so the setters below can create
             // attributes.
-            Area retArea = new Area(inConfig.GetDocument().CreateNode(XmlNodeType.Element, "Area", null), inConfig);
+            Area retArea = new Area(inConfig.GetConfig().CreateNode(XmlNodeType.Element, "Area", null), inConfig);
             retArea.SetConfig(inConfig);
             retArea.Id = areaID;
             // For example, SFA gives "SFA_label" and the icon "/_imgs/area/SFA_16x16.gif".

@@ -19,6 +19,25 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
 
         internal SiteMap config;
 
+        /// <summary>The site map this item belongs to (the same field as config).</summary>
+        protected SiteMap m_config { get { return config; } set { config = value; } }
+
+        internal NodeItem(XmlNode inNode, SiteMap inConfig)
+        {
+            root = inNode;
+            config = inConfig;
+        }
+
+        internal void Initialize(SiteMap inConfig)
+        {
+            SetConfig(inConfig);
+        }
+
+        internal XmlNode GetNode()
+        {
+            return root;
+        }
+
         internal void SetConfig(SiteMap inConfig)
         {
             config = inConfig;
@@ -36,7 +55,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
         /// </summary>
         public static NodeItem New(SiteMap.eItemType type, SiteMap inConfig)
         {
-            XmlNode newNode = inConfig.fcs().CreateNode(XmlNodeType.Element, type.ToString(), null);
+            XmlNode newNode = inConfig.GetConfig().CreateNode(XmlNodeType.Element, type.ToString(), null);
             NodeItem itm = new NodeItem(newNode, inConfig);
             // Sets config a second time, after the constructor has been given the same SiteMap.
             itm.SetConfig(inConfig);

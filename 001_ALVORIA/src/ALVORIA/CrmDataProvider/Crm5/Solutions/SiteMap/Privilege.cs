@@ -34,7 +34,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
         public static Privilege New(SiteMap inConfig)
         {
             XmlNode newNode =
-                inConfig.fcs().CreateNode(XmlNodeType.Element, "PrivilegeType", null);
+                inConfig.GetConfig().CreateNode(XmlNodeType.Element, "PrivilegeType", null);
             Privilege new1 = new Privilege(newNode, inConfig);
             // Repeats the config assignment that the constructor has already made.
             new1.SetConfig(inConfig);

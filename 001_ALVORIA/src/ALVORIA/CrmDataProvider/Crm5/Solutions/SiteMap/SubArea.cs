@@ -7,6 +7,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
 {
     public partial class SubArea : NodeItem
     {
+        internal SubArea(XmlNode inNode, SiteMap inConfig) : base(inNode, inConfig) { }
         #region Statics
 
         /// <summary>

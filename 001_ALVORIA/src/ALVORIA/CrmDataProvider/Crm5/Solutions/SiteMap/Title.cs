@@ -4,6 +4,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
 {
     public partial class Title : NodeItem
     {
+        internal Title(XmlNode inNode, SiteMap inConfig) : base(inNode, inConfig) { }
         #region Statics
 
         /// <summary>
