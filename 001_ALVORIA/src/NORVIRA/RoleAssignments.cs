@@ -1,4 +1,3 @@
-using ALVORIA.Common;
 
 namespace NORVIRA
 {

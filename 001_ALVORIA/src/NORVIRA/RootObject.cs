@@ -3,14 +3,13 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using System.Runtime.Serialization.Json;
-using ALVORIA.Common;
 using ALVORIA.CrmDataProvider;
 
 namespace NORVIRA
 {
 	public class RootObject
 	{
-		public ResultEnvelope Envelope { get; set; }
+		public ResultEnvelope d { get; set; }
 
 		public RestError error { get; set; }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.Serialization.Json;
 using Microsoft.SharePoint.Client;
-using FdERPAPI;
 using NORVIRA;
 
 namespace NORVIRA

@@ -31,7 +31,6 @@ using Microsoft.IdentityModel.Claims;
 using System.Web.Services.Protocols;
 using System.Security.Cryptography;
 using System.ServiceModel.Dispatcher;
-using AuthenticationHelper_Internal = SharepointRestAPI.AuthenticationHelper;
 using PerfectCoding = ALVORIA.CrmDataProvider.PerfectCoding;
 using System.ServiceModel.Channels;
 #endif

@@ -7,7 +7,6 @@ using ALVORIA.CrmDataProvider.PerfectCoding;
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices;
-using System.EnterpriseServices;
 using System.IO;
 using System.Linq;
 using System.Net;

@@ -1,7 +1,6 @@
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.SharePoint.Client;
 using Microsoft.SharePoint.Client.Utilities;
-using Microsoft.SharePoint.Client.WebParts;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
 using Microsoft.Xrm.Sdk.Messages;

@@ -14,7 +14,6 @@ using System.Web.Script.Serialization;
 
 #region NuGetPackages
 using NORVIRA;
-using NORVIRA.SharePointInterface;
 
 #endregion
 

@@ -5,7 +5,6 @@ using Microsoft.SharePoint.Client;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Query;
 using System.Security;
-using KKTMIntegration;
 using System.IO;
 using System.ServiceModel.Description;
 using System.ServiceModel;
@@ -14,9 +13,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 
 using ALVORIA.CrmDataProvider;
-using ALVORIA.CrmDataProvider.UIMessages;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using SharepointMultifileUpload;
 using Microsoft.Xrm.Sdk.Workflow;
 
 namespace NORVIRA

@@ -604,6 +604,35 @@ namespace NORVIRA
         {
             this.SPLibraryRelativeURL = inSPLibraryRelativeURL;
         }
+        /// <summary>
+        /// Sets a connection up again from the parameters another connection kept.
+        /// </summary>
+        public SharePointConnection(PersitantInitParameters p)
+            : this(p.inSharePointUser, p.inSharePointPassword, p.inSharePointDomain, p.inSharepointServerContainingURL, p.inGuid, p.inServerNameWithSites, p.inRelativeUrl, p.inFilename,
+                  p.inHomeRealmAdfs, p.inAuthAdfs, p.inRelyingPartyTrustIdentifiersCrm, p.inRelyingPartyTrustIdentifiersSP, p.inAlternativeSPConfiguration, p.inURLExceptionList, p.inCreateDocumentLocation,
+                  p.inExternalContextUrl, p.inDisableContextApi, p.inPreloadLists, p.inEnableFormsAuthentication, p.inAdalEnabled, p.inAdalConnection)
+        {
+        }
+
+        /// <summary>
+        /// Characters SharePoint refuses in file and folder names, used when no expression is given.
+        /// </summary>
+        public const string DefaultRegExFileAndFolder = @"[~""#%&*:<>?/\\{|}]";
+
+        /// <summary>
+        /// Returns the name with every match of inRegEx (the default expression when empty)
+        /// replaced by "_"; a folder name also loses leading and trailing blanks and trailing dots.
+        /// </summary>
+        public static string VerifyFileOrFolderNameRules(string inName, bool inIsFolder, string inRegEx)
+        {
+            if (inName == null)
+                return null;
+            string result = System.Text.RegularExpressions.Regex.Replace(inName, string.IsNullOrEmpty(inRegEx) ? DefaultRegExFileAndFolder : inRegEx, "_");
+            if (inIsFolder)
+                result = result.Trim().TrimEnd('.');
+            return result;
+        }
+
         private SharePointConnection(string inSharePointUser, string inSharePointPassword, string inSharePointDomain, Uri inSharepointServerContainingURL, Guid? inGuid,
             string inServerNameWithSites, string inRelativeUrl, string inFilename, string inHomeRealmAdfs = null, string inAuthAdfs = null, List<string> inRelyingPartyTrustIdentifiersCrm = null, List<string> inRelyingPartyTrustIdentifiersSP = null,
             string inAlternativeSPConfiguration = null, string inURLExceptionList = "", bool inCreateDocumentLocation = true, string inExternalContextUrl = null, bool inDisableContextApi = false, bool inPreloadLists = true,

@@ -1,8 +1,5 @@
-using Microsoft.IdentityModel.Protocols.WSFederation;
 using Microsoft.SharePoint.Client;
-using ALVORIA.CrmDataProvider.ConfigProviders;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.Sharepoint.REST.Metadata;
 using System;
 using System.DirectoryServices;
 using System.IdentityModel.Selectors;

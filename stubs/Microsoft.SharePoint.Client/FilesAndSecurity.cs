@@ -1,0 +1,89 @@
+// Stand-in for the SharePoint client object model (Microsoft.SharePoint.Client, not served on NuGet):
+// files, folders, fields and role definitions as 001's NORVIRA names them. Nothing here reaches a
+// server; ExecuteQuery refuses, so the REST path through SharepointBase does the work.
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Microsoft.SharePoint.Client
+{
+    /// <summary>Column types, numbered as the REST FieldTypeKind values.</summary>
+    public enum FieldType
+    {
+        Invalid = 0, Integer = 1, Text = 2, Note = 3, DateTime = 4, Counter = 5, Choice = 6, Lookup = 7,
+        Boolean = 8, Number = 9, Currency = 10, URL = 11, Computed = 12, Threading = 13, Guid = 14,
+        MultiChoice = 15, GridChoice = 16, Calculated = 17, File = 18, Attachments = 19, User = 20
+    }
+
+    public enum PermissionKind
+    {
+        EmptyMask = 0, ViewListItems = 1, AddListItems = 2, EditListItems = 3, DeleteListItems = 4,
+        ApproveItems = 5, OpenItems = 6, ViewVersions = 7, DeleteVersions = 8, CancelCheckout = 9,
+        ManagePersonalViews = 10, ManageLists = 12, ViewFormPages = 13, Open = 17, ViewPages = 18,
+        BrowseDirectories = 26, UseClientIntegration = 37
+    }
+
+    public class SecurableObject : ClientObject
+    {
+        protected SecurableObject(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public void BreakRoleInheritance(bool copyRoleAssignments, bool clearSubscopes) { }
+    }
+
+    public class RoleDefinition : ClientObject
+    {
+        internal RoleDefinition(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public string Name { get; set; }
+    }
+
+    public class Field : ClientObject
+    {
+        internal Field(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public string Title { get; set; }
+        public string InternalName { get; set; }
+    }
+
+    public class File : ClientObject
+    {
+        internal File(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public string Name { get; internal set; }
+        public string ServerRelativeUrl { get; internal set; }
+        public bool Exists { get; internal set; }
+
+        public void CheckIn(string comment, CheckinType checkinType) { }
+        public void DeleteObject() { }
+    }
+
+    public class FileCollection : ClientObject, IEnumerable<File>
+    {
+        private readonly List<File> files = new List<File>();
+
+        internal FileCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public IEnumerator<File> GetEnumerator() => files.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => files.GetEnumerator();
+    }
+
+    public class Folder : SecurableObject
+    {
+        internal Folder(ClientRuntimeContext inContext) : base(inContext)
+        {
+            Files = new FileCollection(inContext);
+        }
+
+        public string Name { get; internal set; }
+        public string ServerRelativeUrl { get; internal set; }
+        public FileCollection Files { get; }
+
+        public void Update() { }
+    }
+
+    public class CamlQuery
+    {
+        public string ViewXml { get; set; }
+        public string FolderServerRelativeUrl { get; set; }
+    }
+}
