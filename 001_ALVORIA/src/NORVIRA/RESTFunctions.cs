@@ -54,7 +54,7 @@ inRequest.Headers.Remove("User-Agent");
 /// If it is a POST or PUT should post a GetContextWebInformation
 if ((inRequest.Method == "POST") || (inRequest.Method == "PUT")) {
 // Need to add Digest if is not already added
-string sdigest = SharePointConnection.GetRequestDigestOnDemandAuthenticatedMode(inSPSiteUrl, inCredentials, _cookieController, debuggerguid, inOptions);
+string sdigest = SharePointConnection.GetFormDigest(inSPSiteUrl, inCredentials, _cookieController, debuggerguid, inOptions);
 if (Debugger.DebuggingIsActive && (d != null)) {
 d.Information("POST/PUT - Digest is: " + (sdigest == null ? "null" : "set"));
 }

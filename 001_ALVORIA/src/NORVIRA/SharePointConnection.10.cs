@@ -25,12 +25,12 @@ namespace NORVIRA
             {
                 if (Debugger.DebuggingIsActive)
                 {
-                    // An empty mjz selects the user-level debugger; otherwise the debugger tied to
+                    // An empty contextInstanceId selects the user-level debugger; otherwise the debugger tied to
                     // that plugin id is used.
-                    if (mjz == Guid.Empty)
+                    if (contextInstanceId == Guid.Empty)
                         debugger = Debugger.UserDebugger.StartMemberDebugging(MethodBase.GetCurrentMethod());
                     else
-                        debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging(MethodBase.GetCurrentMethod());
+                        debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(MethodBase.GetCurrentMethod());
                 }
 
                 try
@@ -58,11 +58,11 @@ namespace NORVIRA
                         debugger.Information("AttributeCount: " + (inAttributes?.Count ?? 0));
                     }
 
-                    // A null URL returns null and clears mkv before any server call. This runs
+                    // A null URL returns null and clears lastUploadError before any server call. This runs
                     // after ApplyRedirects, so a redirect that yields null also ends here.
                     if (inCompleteUrl == null)
                     {
-                        mkv = "";
+                        lastUploadError = "";
                         return null;
                     }
 
@@ -81,7 +81,7 @@ namespace NORVIRA
                         {
                             debugger.Information("url missmatch.");
                         }
-                        inCompleteUrl = StripDefaultPortsFromUrl(inCompleteUrl, this.mjz);
+                        inCompleteUrl = StripDefaultPortsFromUrl(inCompleteUrl, this.contextInstanceId);
                     }
 
                     string sharepointServerRelativeUrl = null;
@@ -256,26 +256,26 @@ namespace NORVIRA
         /// </summary>
         internal HashSet<string> ReturnParentCache()
         {
-            if (mkr == null)
-                mkr = new HashSet<string>();
-            if (mkr.Count > 10000)
+            if (processedUrls == null)
+                processedUrls = new HashSet<string>();
+            if (processedUrls.Count > 10000)
             {
-                mkr.Clear();
+                processedUrls.Clear();
             }
 
-            return mkr;
+            return processedUrls;
         }
 
         [MethodName("ClearSharepointParentCache")]
         public int ClearSharepointParentCache()
         {
             int clearedElements = 0;
-            if (mkr != null)
+            if (processedUrls != null)
             {
                 // Counted before clearing. Because the cache clears itself above 10000 entries,
                 // this can return 0 even though entries existed.
                 clearedElements = ReturnParentCache().Count;
-                mkr.Clear();
+                processedUrls.Clear();
             }
             return clearedElements;
         }

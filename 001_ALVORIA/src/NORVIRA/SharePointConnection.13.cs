@@ -13,17 +13,17 @@ namespace NORVIRA
     {
         /// <summary>
         /// Runs when an upload completes. It sets the success flag and LastUploadError, then
-        /// signals the wait handles. Signalling comes last, so a thread waiting on mkt or mks reads
+        /// signals the wait handles. Signalling comes last, so a thread waiting on workerStartEvent or workerCompleteEvent reads
         /// the final LastUploadError and not a stale one.
         /// </summary>
         private void mlg(object sender, UploadDataCompletedEventArgs e) {
 			// The flag is cleared before anything else, so any failure further down leaves the
 			// upload marked as unsuccessful.
-			this.mku = false;
+			this.workerActive = false;
 			this.mlg((Exception)null);
 
 			try {
-				this.mku = (e.Error == null);
+				this.workerActive = (e.Error == null);
 			} catch {
 			}
 
@@ -31,14 +31,14 @@ namespace NORVIRA
 			// this point.
 			this.mlg(e?.Error);
 
-			if (!this.mku) {
-				// Error texts are appended to mkv, which is not reset here. Text from earlier
+			if (!this.workerActive) {
+				// Error texts are appended to lastUploadError, which is not reset here. Text from earlier
 				// uploads stays in front of the new text.
 				if (e.Error != null)
-					this.mkv = this.mkv + "ERROR: " + e.Error.Message;
+					this.lastUploadError = this.lastUploadError + "ERROR: " + e.Error.Message;
 
 				if (e.Error.InnerException != null)
-					this.mkv = this.mkv + "\nINNER ERROR: " + e.Error.InnerException.Message;
+					this.lastUploadError = this.lastUploadError + "\nINNER ERROR: " + e.Error.InnerException.Message;
 
 				// The HTTP status and response body help diagnosis, but reading them must not stop
 				// LastUploadError from being set. The empty catch keeps this step optional.
@@ -54,24 +54,24 @@ namespace NORVIRA
 							using (var reader = new System.IO.StreamReader(data)) {
 								string text = reader.ReadToEnd();
 
-								this.mkv = this.mkv + "Error: (" + httpResponse.StatusCode + "/" + text;
+								this.lastUploadError = this.lastUploadError + "Error: (" + httpResponse.StatusCode + "/" + text;
 							}
 						}
 					}
 				} catch {
 				}
 
-				this.LastUploadError = this.mkv;
+				this.LastUploadError = this.lastUploadError;
 			} else {
 				this.LastUploadError = string.Empty;
 			}
 
 			// Both handles are set if present, so either style of waiter is released.
-			if (mkt != null)
-				mkt.Set();
+			if (workerStartEvent != null)
+				workerStartEvent.Set();
 
-			if (mks != null)
-				mks.Set();
+			if (workerCompleteEvent != null)
+				workerCompleteEvent.Set();
         }
 
 		/// <summary>
@@ -85,10 +85,10 @@ namespace NORVIRA
 			ClientContext context;
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive) {
-				if (this.mjz == Guid.Empty)
+				if (this.contextInstanceId == Guid.Empty)
 					debugger = Debugger.UserDebugger.StartMemberDebugging("CreateSharepointSubFolder");
 				else
-					debugger = Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CreateSharepointSubFolder");
+					debugger = Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("CreateSharepointSubFolder");
 			}
 
 			outActualSubFolderName = subFolderName;
@@ -288,10 +288,10 @@ namespace NORVIRA
         {
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive) {
-				if (this.mjz == Guid.Empty)
+				if (this.contextInstanceId == Guid.Empty)
 					debugger = Debugger.UserDebugger.StartMemberDebugging("FileExistsSharePoint");
 				else
-					debugger = Debugger.PluginDebugger(this.mjz).StartMemberDebugging("FileExistsSharePoint");
+					debugger = Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("FileExistsSharePoint");
 			}
 
 			string retVal = string.Empty;
@@ -371,10 +371,10 @@ namespace NORVIRA
         public bool DeleteFileFromSharePoint(string inFullFileName) {
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive) {
-				if (this.mjz == Guid.Empty)
+				if (this.contextInstanceId == Guid.Empty)
 					debugger = Debugger.UserDebugger.StartMemberDebugging("DeleteFileFromSharePoint");
 				else
-					debugger = Debugger.PluginDebugger(this.mjz).StartMemberDebugging("DeleteFileFromSharePoint");
+					debugger = Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("DeleteFileFromSharePoint");
 			}
 
 			string retVal = string.Empty;
@@ -486,10 +486,10 @@ namespace NORVIRA
 		{
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive) {
-				if (this.mjz == Guid.Empty)
+				if (this.contextInstanceId == Guid.Empty)
 					debugger = Debugger.UserDebugger.StartMemberDebugging("AssignRWUserAccess");
 				else
-					debugger = Debugger.PluginDebugger(this.mjz).StartMemberDebugging("AssignRWUserAccess");
+					debugger = Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("AssignRWUserAccess");
 			}
 
 			string retVal = string.Empty; 
@@ -532,7 +532,7 @@ namespace NORVIRA
 
 				// The account name is the prefix joined to the user. A null inUpnPrefix is
 				// concatenated as empty, so the user name is used as given.
-				Security.AssignUserToListItem(inFullFileName, inUpnPrefix + inAssignToUser, this.clientContext, this.mjz);
+				Security.AssignUserToListItem(inFullFileName, inUpnPrefix + inAssignToUser, this.clientContext, this.contextInstanceId);
 
 				returnValue = true;
 			} catch (Exception ex)

@@ -32,10 +32,10 @@ namespace NORVIRA
             {
                 // Alternatively you can use Debugger.PluginDebugger() to get a better experience 
                 // when you are inside a plugin context.
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     msg = Debugger.UserDebugger.StartMemberDebugging("ChangeOwnerOfFile");
                 else
-                    msg = Debugger.PluginDebugger(mjz).StartMemberDebugging("ChangeOwnerOfFile");
+                    msg = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("ChangeOwnerOfFile");
             }
 
             string returnMessage = string.Empty;
@@ -244,10 +244,10 @@ namespace NORVIRA
             {
                 // Alternatively you can use Debugger.PluginDebugger() to get a better experience 
                 // when you are inside a plugin context.
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     msg = Debugger.UserDebugger.StartMemberDebugging("CheckinFile");
                 else
-                    msg = Debugger.PluginDebugger(mjz).StartMemberDebugging("CheckinFile");
+                    msg = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("CheckinFile");
             }
 
             string returnMessage = string.Empty;
@@ -357,10 +357,10 @@ namespace NORVIRA
             {
                 // Alternatively you can use Debugger.PluginDebugger() to get a better experience 
                 // when you are inside a plugin context.
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     msg = Debugger.UserDebugger.StartMemberDebugging("FileExistsSharePointByRelativeUrl");
                 else
-                    msg = Debugger.PluginDebugger(mjz).StartMemberDebugging("FileExistsSharePointByRelativeUrl");
+                    msg = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("FileExistsSharePointByRelativeUrl");
             }
 
             string returnMessage = string.Empty;
@@ -459,10 +459,10 @@ namespace NORVIRA
             {
                 // Alternatively you can use Debugger.PluginDebugger() to get a better experience 
                 // when you are inside a plugin context.
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     msg = Debugger.UserDebugger.StartMemberDebugging("DownLoadFileFromSharepoint");
                 else
-                    msg = Debugger.PluginDebugger(mjz).StartMemberDebugging("DownLoadFileFromSharepoint");
+                    msg = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("DownLoadFileFromSharepoint");
             }
 
             try
@@ -472,7 +472,7 @@ namespace NORVIRA
 
                 //Remove default ports
                 if (!inCompleteUrl.ToLowerInvariant().StartsWith(SharepointServerURL.ToLowerInvariant()))
-                    inCompleteUrl = StripDefaultPortsFromUrl(inCompleteUrl, mjz);
+                    inCompleteUrl = StripDefaultPortsFromUrl(inCompleteUrl, contextInstanceId);
 
                 string serverRelativeUrl = null;
                 // On a match, StartsWithUrl hands back the server-relative part, and that part is
@@ -535,10 +535,10 @@ namespace NORVIRA
             {
                 // Alternatively you can use Debugger.PluginDebugger() to get a better experience 
                 // when you are inside a plugin context.
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     msg = Debugger.UserDebugger.StartMemberDebugging("DownLoadFileFromSharepoint");
                 else
-                    msg = Debugger.PluginDebugger(mjz).StartMemberDebugging("DownLoadFileFromSharepoint");
+                    msg = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("DownLoadFileFromSharepoint");
             }
 
             try

@@ -115,8 +115,8 @@ namespace NORVIRA
         private Tuple<bool, RootObject> FileExistsREST(string sFormattedSharepointURI, RootObject file_library, string fileGUID, ICredentials credentials, RESTOptions options)
         {
             var debug = PerfectCoding.Debugger.DebuggingIsActive ?
-                (mjz == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
-                        PerfectCoding.Debugger.PluginDebugger(mjz).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
+                (contextInstanceId == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
+                        PerfectCoding.Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
             try
             {
                 if (options == null)
@@ -150,7 +150,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Requesting file information to url" + sCollectionName);
 
-                var data = ExecuteRESTQuery(sFormattedSharepointURI, sCollectionName, credentials, SharePointConnection.SupportedRESTCommands.GET, null, true, options);
+                var data = ExecuteRESTUrl(sFormattedSharepointURI, sCollectionName, credentials, SharePointConnection.SupportedRESTCommands.GET, null, true, options);
 
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Response Received from REST: " + data);
@@ -188,8 +188,8 @@ namespace NORVIRA
         private Tuple<string, RootObject> GetLibraryShortenedURI(string sFormattedSharepointURI, string GUIDorPath , string ProvidedFolderId, ICredentials credentials, out string ObjectTypeName, RESTOptions options)
         {
             var debug = PerfectCoding.Debugger.DebuggingIsActive ?
-                (mjz == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
-                        PerfectCoding.Debugger.PluginDebugger(mjz).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
+                (contextInstanceId == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
+                        PerfectCoding.Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
             ObjectTypeName = null;
             try
             {
@@ -212,7 +212,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Requesting GUIDs From webURL" + request);
 
-                data = ExecuteRESTQuery(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, false, options);
+                data = ExecuteRESTUrl(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, false, options);
 
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Response Received from REST: " + data);
@@ -240,8 +240,8 @@ namespace NORVIRA
         private Tuple<string, RootObject> GetFolderShortenedURI(string sFormattedSharepointURI, string GUIDorPath , ICredentials credentials, out string ObjectTypeName, RESTOptions options)
         {
             var debug = PerfectCoding.Debugger.DebuggingIsActive ?
-                (mjz == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
-                        PerfectCoding.Debugger.PluginDebugger(mjz).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
+                (contextInstanceId == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
+                        PerfectCoding.Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
             ObjectTypeName = null;
             try
             {
@@ -281,7 +281,7 @@ namespace NORVIRA
                     if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                         debug.Information("Requesting GUIDs From webURL" + request);
 
-                    data = ExecuteRESTQuery(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, false, options);
+                    data = ExecuteRESTUrl(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, false, options);
 
                     if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                         debug.Information("Response Received from REST: " + data);
@@ -293,7 +293,7 @@ namespace NORVIRA
                         request = parse.d.__metadata.uri;
                         request = request.ConcatPath('/', "" + folderName + "");
 
-                        data = ExecuteRESTQuery(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, true, options);
+                        data = ExecuteRESTUrl(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, true, options);
 
                         if (data.Like(""))
                             return new Tuple<string, RootObject>(null, new RootObject() { ErrorResponse = data });
@@ -313,7 +313,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Requesting GUIDs From webURL" + request);
 
-                data = ExecuteRESTQuery(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, true, options);
+                data = ExecuteRESTUrl(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, true, options);
 
                 if (data.Like(""))
                     return new Tuple<string, RootObject>(null, new RootObject() { ErrorResponse = data });
@@ -347,8 +347,8 @@ namespace NORVIRA
         private Tuple<string, RootObject> GetFolderShortenedURI(string sFormattedSharepointURI,  string folderId, string serverRelativeUrl, ICredentials credentials, out string ObjectTypeName, RESTOptions options)
         {
             var debug = PerfectCoding.Debugger.DebuggingIsActive ?
-                (mjz == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
-                        PerfectCoding.Debugger.PluginDebugger(mjz).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
+                (contextInstanceId == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
+                        PerfectCoding.Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
             ObjectTypeName = null;
             try
             {
@@ -365,7 +365,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Requesting GUIDs From webURL" + request);
 
-                var data = ExecuteRESTQuery(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, false, options);
+                var data = ExecuteRESTUrl(sFormattedSharepointURI, request, credentials, SharePointConnection.SupportedRESTCommands.GET, null, false, options);
 
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Response Received from REST: " + data);
@@ -405,8 +405,8 @@ namespace NORVIRA
         private Tuple<string, RootObject> GetFileShortenedURI(string sFormattedSharepointURI, RootObject library, string serverRelativeUrl, ICredentials credentials, RESTOptions options)
         {
             var debug = PerfectCoding.Debugger.DebuggingIsActive ?
-                (mjz == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
-                        PerfectCoding.Debugger.PluginDebugger(mjz).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
+                (contextInstanceId == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
+                        PerfectCoding.Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
             try
             {
                 if (options == null)
@@ -420,7 +420,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Requesting GUIDs From webURL" + sRest_CollectionURI_File);
 
-                var data = ExecuteRESTQuery(sFormattedSharepointURI, sRest_CollectionURI_File, credentials, SharePointConnection.SupportedRESTCommands.GET, null, false, options);
+                var data = ExecuteRESTUrl(sFormattedSharepointURI, sRest_CollectionURI_File, credentials, SharePointConnection.SupportedRESTCommands.GET, null, false, options);
 
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Response Received from REST: " + data);
@@ -445,8 +445,8 @@ namespace NORVIRA
         private Tuple<bool, RootObject> CreateFolderREST(string sFormattedSharepointURI, string serverRelativeUrl, ICredentials credentials, RESTOptions options)
         {
             var debug = PerfectCoding.Debugger.DebuggingIsActive ?
-                (mjz == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
-                        PerfectCoding.Debugger.PluginDebugger(mjz).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
+                (contextInstanceId == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
+                        PerfectCoding.Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
             try
             {
                 if (options == null)
@@ -467,7 +467,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Creating Rest Post request to" + uri);
 
-                var data = ExecuteRESTQuery(sFormattedSharepointURI, uri, credentials, SharePointConnection.SupportedRESTCommands.POST, bytes, false, options);
+                var data = ExecuteRESTUrl(sFormattedSharepointURI, uri, credentials, SharePointConnection.SupportedRESTCommands.POST, bytes, false, options);
 
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Response Received from REST: " + data);
@@ -492,8 +492,8 @@ namespace NORVIRA
         private bool CheckinFileToSharepointREST(string sFormattedSharepointURI, RootObject file, string ServerRelativeFileURL, string comment, ICredentials credentials, bool majorVersion, bool publish, RESTOptions options)
         {
             var debug = PerfectCoding.Debugger.DebuggingIsActive ?
-                (mjz == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
-                        PerfectCoding.Debugger.PluginDebugger(mjz).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
+                (contextInstanceId == Guid.Empty ? PerfectCoding.Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null) :
+                        PerfectCoding.Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(MethodInfo.GetCurrentMethod().GetFullyQualifiedName(), null)) : null;
             var exception = default(Exception);
             var SharePointMessage = string.Empty;
 
@@ -507,7 +507,7 @@ namespace NORVIRA
                     return false;
                 }
 
-                mku = false;
+                workerActive = false;
 
                 try
                 {
@@ -535,7 +535,7 @@ namespace NORVIRA
 
                         try
                         {
-                            var data = ExecuteRESTQuery(sFormattedSharepointURI, sCollectionName, credentials, SharePointConnection.SupportedRESTCommands.MERGE, new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes("Comment=" + comment + "'")), false, options);
+                            var data = ExecuteRESTUrl(sFormattedSharepointURI, sCollectionName, credentials, SharePointConnection.SupportedRESTCommands.MERGE, new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes("Comment=" + comment + "'")), false, options);
 
                             if (data != null)
                             {
@@ -547,7 +547,7 @@ namespace NORVIRA
                                         debug.Information(data);
                                     }
 
-                                    mku = true;
+                                    workerActive = true;
 
                                     if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                                         debug.Information("Post checkin happened");
@@ -573,7 +573,7 @@ namespace NORVIRA
                                             if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                                                 debug.Information(s);
 
-                                            mkv += " - " + s;
+                                            lastUploadError += " - " + s;
                                         }
                                     }
                                     finally
@@ -587,9 +587,9 @@ namespace NORVIRA
                                     if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                                         debug.Error(@"Unhandled Exception on REST POST", ert);
 
-                                    mkv += " - " + ert.Message;
+                                    lastUploadError += " - " + ert.Message;
                                     if (ert.InnerException != null)
-                                        mkv += " - " + ert.InnerException.Message;
+                                        lastUploadError += " - " + ert.InnerException.Message;
 
                                     if (exception == null)
                                         exception = ert;

@@ -39,12 +39,12 @@ namespace NORVIRA
       IDebugger debugger = null;
       if (Debugger.DebuggingIsActive)
         {
-          // When mjz is Guid.Empty the user debugger is used; otherwise the plugin debugger for
+          // When contextInstanceId is Guid.Empty the user debugger is used; otherwise the plugin debugger for
           // that id is used. The same selection appears in each method here.
-          if (mjz == Guid.Empty)
+          if (contextInstanceId == Guid.Empty)
           debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
           else
-          debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
         }
 
       string strDescription = string.Empty;
@@ -61,7 +61,7 @@ namespace NORVIRA
             return false;
           }
 
-        this.mku = false;
+        this.workerActive = false;
 
         try
           {
@@ -82,7 +82,7 @@ namespace NORVIRA
           try
             {
             // A failure of this call is caught further down, logged, and ends in a false result.
-            string response = this.CallSharepointRESTapi(inFulURLOfFileWithoutApi, url, inCredentials, SharePointConnection.SupportedRESTCommands.GET, null, false, inOptions);
+            string response = this.ExecuteRESTUrl(inFulURLOfFileWithoutApi, url, inCredentials, SharePointConnection.SupportedRESTCommands.GET, null, false, inOptions);
 
             if (response != null)
               {
@@ -119,7 +119,7 @@ namespace NORVIRA
                           if (Debugger.DebuggingIsActive && debugger != null)
                             debugger.Information(strContent);
 
-                            mkv = mkv + "HTTP GET Response:ErrorResponse" + strContent;
+                            lastUploadError = lastUploadError + "HTTP GET Response:ErrorResponse" + strContent;
                           }
                       }
                   }
@@ -135,10 +135,10 @@ namespace NORVIRA
                     debugger.Error("Exception", exinercheckout);
                   }
 
-                  mkv = mkv + "EnsureFileIsCheckedOutREST >> Ex:" + exinercheckout.Message;
+                  lastUploadError = lastUploadError + "EnsureFileIsCheckedOutREST >> Ex:" + exinercheckout.Message;
 
                   if (exinercheckout.InnerException != null)
-                    mkv = mkv + "EnsureFileIsCheckedOutREST > > Inner Ex:" + exinercheckout.InnerException.Message;
+                    lastUploadError = lastUploadError + "EnsureFileIsCheckedOutREST > > Inner Ex:" + exinercheckout.InnerException.Message;
 
                   if (exceptionStack == null)
                     {
@@ -198,10 +198,10 @@ namespace NORVIRA
       IDebugger debugger = null;
       if (Debugger.DebuggingIsActive)
         {
-          if (mjz == Guid.Empty)
+          if (contextInstanceId == Guid.Empty)
           debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
           else
-          debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
         }
 
       string strDescription = string.Empty;
@@ -216,7 +216,7 @@ namespace NORVIRA
             return false;
           }
 
-        this.mku = false;
+        this.workerActive = false;
 
         try
           {
@@ -238,7 +238,7 @@ namespace NORVIRA
           try
             {
             // This is sent as a POST with no payload.
-            string response = this.CallSharepointRESTapi(inFulURLOfFileWithoutApi, url, inCredentials, SharePointConnection.SupportedRESTCommands.POST, null, false, inOptions);
+            string response = this.ExecuteRESTUrl(inFulURLOfFileWithoutApi, url, inCredentials, SharePointConnection.SupportedRESTCommands.POST, null, false, inOptions);
 
             if (response != null)
               {
@@ -275,7 +275,7 @@ namespace NORVIRA
                           if (Debugger.DebuggingIsActive && debugger != null)
                             debugger.Information(strContent);
 
-                            mkv = mkv + "HTTP GET Response:ErrorResponse" + strContent;
+                            lastUploadError = lastUploadError + "HTTP GET Response:ErrorResponse" + strContent;
                           }
                       }
                   }
@@ -291,10 +291,10 @@ namespace NORVIRA
                     debugger.Error("Exception", exinercheckout);
                   }
 
-                  mkv = mkv + "EnsureFileIsCheckedOutREST >> Ex:" + exinercheckout.Message;
+                  lastUploadError = lastUploadError + "EnsureFileIsCheckedOutREST >> Ex:" + exinercheckout.Message;
 
                   if (exinercheckout.InnerException != null)
-                    mkv = mkv + "EnsureFileIsCheckedOutREST > > Inner Ex:" + exinercheckout.InnerException.Message;
+                    lastUploadError = lastUploadError + "EnsureFileIsCheckedOutREST > > Inner Ex:" + exinercheckout.InnerException.Message;
 
                   if (exceptionStack == null)
                     {
@@ -355,10 +355,10 @@ namespace NORVIRA
       IDebugger debugger = null;
       if (Debugger.DebuggingIsActive)
       {
-        if (mjz == Guid.Empty)
+        if (contextInstanceId == Guid.Empty)
           debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
         else
-          debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
       }
 
       try
@@ -375,7 +375,7 @@ namespace NORVIRA
         {
           // Default ports and the "sites/:/" form are normalised again on every pass, because the
           // url is reassigned from the trimmed path after each failed attempt.
-          url = StripDefaultPortsFromUrl(url, mjz);
+          url = StripDefaultPortsFromUrl(url, contextInstanceId);
           url = HttpUtility.UrlKeyValueDecode(url.Replace(@"sites/:/", @"/sites"));
 
           if (Debugger.DebuggingIsActive && debugger != null)
@@ -412,7 +412,7 @@ namespace NORVIRA
           // This call sits outside the inner try, so a SAMLException raised here propagates to the
           // caller. A SAMLException raised while reading the response is absorbed by the inner
           // catch like any other failure.
-          RESTFunctions.EnsureAuthentication(midRequest, inCredentials, _cookieController, mjz);
+          RESTFunctions.EnsureAuthentication(midRequest, inCredentials, _cookieController, contextInstanceId);
           // The POST carries no body, so the content length is set to zero explicitly.
           midRequest.ContentLength = 0;
           midRequest.ContentType = "application/json;charset=utf-8";
@@ -560,7 +560,7 @@ namespace NORVIRA
       if (inOptions == null) _ = RESTDefaultOptions;
 
       //remove default ports
-      inFileName = StripDefaultPortsFromUrl(inFileName, mjz);
+      inFileName = StripDefaultPortsFromUrl(inFileName, contextInstanceId);
 
       //Decode Url
       inFileName = HttpUtility.UrlKeyValueDecode(inFileName.Replace(@"sites/:/", @"/sites"));
@@ -630,7 +630,7 @@ namespace NORVIRA
             if (Debugger.DebuggingIsActive)
               debugger?.Information("APICall Folder:" + urlListItemAttributeCalled);
 
-            var response = (RootObject)this.CallSharepointRESTapi(inFulURLOfFileWithoutApi, urlListItemAttributeCalled, inCredentials, SharePointConnection.SupportedRESTCommands.GET, null, true, inOptions);
+            var response = (RootObject)this.ExecuteRESTUrl(inFulURLOfFileWithoutApi, urlListItemAttributeCalled, inCredentials, SharePointConnection.SupportedRESTCommands.GET, null, true, inOptions);
 
             // Get folder content type
             idFolderType = response.d.__metadata.type;
@@ -741,7 +741,7 @@ namespace NORVIRA
 
               // MERGE updates only the listed fields of the folder's list item and leaves the
               // others as they are.
-              this.CallSharepointRESTapi(inFulURLOfFileWithoutApi, uriFolderListItem, inCredentials, SharePointConnection.SupportedRESTCommands.MERGE, payloadReq, true, inOptions);
+              this.ExecuteRESTUrl(inFulURLOfFileWithoutApi, uriFolderListItem, inCredentials, SharePointConnection.SupportedRESTCommands.MERGE, payloadReq, true, inOptions);
               }
           }
         else

@@ -47,13 +47,13 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                 {
                     debugger = Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
                 };
             }
 
@@ -64,7 +64,7 @@ namespace NORVIRA
                 contentType = null;
 
                 //Remove default ports
-                inFullUrlAndFileName = StripDefaultPortsFromUrl(inFullUrlAndFileName, mjz);
+                inFullUrlAndFileName = StripDefaultPortsFromUrl(inFullUrlAndFileName, contextInstanceId);
 
                 // "%2f" is turned into "/" before decoding so that encoded separators count as
                 // path segments in the split below. Only the lowercase form is replaced here.
@@ -74,7 +74,7 @@ namespace NORVIRA
 
                 var url = new Uri(inFullUrlAndFileName).GetLeftPart(UriPartial.Authority);
 
-                var site = GetSiteFromFullUrl(inFullUrlAndFileName, inCredentials, _ADFSCookieController, mjz, inOptions);
+                var site = GetSiteFromFullUrl(inFullUrlAndFileName, inCredentials, _ADFSCookieController, contextInstanceId, inOptions);
 
                 string relativePath = string.Empty;
                 try
@@ -205,13 +205,13 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                 {
                     debugger = Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
                 };
             }
             try
@@ -282,13 +282,13 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                 {
                     debugger = Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
                 };
             }
 
@@ -373,7 +373,7 @@ namespace NORVIRA
                 catch
                 { }
 
-                var site = GetSiteFromFullUrl(inFullUrlAndFileName, inCredentials, _ADFSCookieController, mjz);
+                var site = GetSiteFromFullUrl(inFullUrlAndFileName, inCredentials, _ADFSCookieController, contextInstanceId);
 
                 try
                 {
@@ -605,11 +605,11 @@ namespace NORVIRA
                             uri = GetFormDigestShell(site, tupleResponse.Item2.d.ServerRelativeUrl, inCredentials, out id, inOptions).Item1.ConcatPath('/', "add(url='{0}',overwrite={1})");
                             uri = string.Format(uri, fileName, options.Overwrite.ToString().ToLower());
 
-                            response = Read(site, uri, inCredentials, SupportedRESTCommands.POST, inFileContent, true);
+                            response = ExecuteRESTUrl(site, uri, inCredentials, SupportedRESTCommands.POST, inFileContent, true);
                         }
                         else
                         {
-                            response = Read(site, uri, inCredentials, SupportedRESTCommands.POST, inFileContent, true);
+                            response = ExecuteRESTUrl(site, uri, inCredentials, SupportedRESTCommands.POST, inFileContent, true);
                         }
 
 
@@ -636,9 +636,9 @@ namespace NORVIRA
 
                                 var uploadedFileUrl = new Uri(responseCast.d.__metadata.uri);
 
-                                // mku marks that the file reached the server. The check-in failure
+                                // workerActive marks that the file reached the server. The check-in failure
                                 // handling uses it to tell a moved file apart from a real failure.
-                                mku = true;
+                                workerActive = true;
 
                                 if (Debugger.DebuggingIsActive && debugger != null)
                                 {
@@ -650,7 +650,7 @@ namespace NORVIRA
                                 if (inAttributes != null && inAttributes.Count > 0)
                                 {
                                     //Update fields
-                                    CheckUpdateFieldsREST(site, tupleResponse.Item2, fileName, inAttributes, inCredentials, mjz, false);
+                                    CheckUpdateFieldsREST(site, tupleResponse.Item2, fileName, inAttributes, inCredentials, contextInstanceId, false);
                                 }
 
                                 if (!string.IsNullOrEmpty(inAssignToUser))
@@ -665,12 +665,12 @@ namespace NORVIRA
                                         if (!CheckInREST(site, tupleResponse.Item2, fileName, contentType, inCredentials, forceTryCheckOutBeforCall, forceTryCheckoutInCatch, inOptions))
                                         {
                                             // A failed check-in does not fail the upload. Only the
-                                            // logged message depends on mkv holding both "not
+                                            // logged message depends on lastUploadError holding both "not
                                             // found" texts.
-                                            if (mku &&
-                                                mkv != null &&
-                                                mkv.Contains("Objeto no encontrado") &&
-                                                mkv.Contains("No se puede ubicar el archivo desde el URI de cadena"))
+                                            if (workerActive &&
+                                                lastUploadError != null &&
+                                                lastUploadError.Contains("Objeto no encontrado") &&
+                                                lastUploadError.Contains("No se puede ubicar el archivo desde el URI de cadena"))
                                             {
                                                 if (Debugger.DebuggingIsActive && debugger != null)
                                                 {
@@ -681,17 +681,17 @@ namespace NORVIRA
                                             {
                                                 if (Debugger.DebuggingIsActive && debugger != null)
                                                 {
-                                                    debugger.Error("No fue posible realizar el checkin: " + mkv);
+                                                    debugger.Error("No fue posible realizar el checkin: " + lastUploadError);
                                                 }
                                             }
                                         }
                                     }
                                     catch
                                     {
-                                        if (mku &&
-                                            mkv != null &&
-                                            mkv.Contains("Objeto no encontrado") &&
-                                            mkv.Contains("No se puede ubicar el archivo desde el URI de cadena"))
+                                        if (workerActive &&
+                                            lastUploadError != null &&
+                                            lastUploadError.Contains("Objeto no encontrado") &&
+                                            lastUploadError.Contains("No se puede ubicar el archivo desde el URI de cadena"))
                                         {
                                             if (Debugger.DebuggingIsActive && debugger != null)
                                             {
@@ -702,7 +702,7 @@ namespace NORVIRA
                                         {
                                             if (Debugger.DebuggingIsActive && debugger != null)
                                             {
-                                                debugger.Error("No fue posible realizar el checkin: " + mkv);
+                                                debugger.Error("No fue posible realizar el checkin: " + lastUploadError);
                                             }
                                         }
                                     }
@@ -721,14 +721,14 @@ namespace NORVIRA
                                     debugger.Error("Error al intentar uploadfiles", ex);
                                 }
 
-                                // Errors are appended to mkv, so it collects messages across calls
+                                // Errors are appended to lastUploadError, so it collects messages across calls
                                 // on the same instance.
-                                mkv = mkv + "[ERROR]: " + ex.Message;
+                                lastUploadError = lastUploadError + "[ERROR]: " + ex.Message;
 
 
                                 if (ex.InnerException != null)
                                 {
-                                    mkv = mkv + " - Inner Exception: " + ex.InnerException.Message;
+                                    lastUploadError = lastUploadError + " - Inner Exception: " + ex.InnerException.Message;
                                 }
 
                                 if (exceptionForException == null)
@@ -806,13 +806,13 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                 {
                     debugger = Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
                 };
             }
             try

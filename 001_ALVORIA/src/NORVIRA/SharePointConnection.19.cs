@@ -20,19 +20,19 @@ namespace NORVIRA
             HttpWebResponse response = null;
             Stream stream = null;
 
-            // Tracing pattern used throughout the file: if mjz is Guid.Empty the user debugger is
-            // used, otherwise the plugin debugger keyed by mjz. Every Start is paired with the
+            // Tracing pattern used throughout the file: if contextInstanceId is Guid.Empty the user debugger is
+            // used, otherwise the plugin debugger keyed by contextInstanceId. Every Start is paired with the
             // Stop in the finally block.
             ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
             if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
-                if (this.mjz==Guid.Empty)
+                if (this.contextInstanceId==Guid.Empty)
                 {
                     debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("ExecuteRESTUrlShell",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("ExecuteRESTUrlShell",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("ExecuteRESTUrlShell",null);
                 }
                
             }
@@ -178,7 +178,7 @@ namespace NORVIRA
                                 {
                                     debugger.Information(result);
                                 }
-                                mkv = mkv + Environment.NewLine + result;
+                                lastUploadError = lastUploadError + Environment.NewLine + result;
                             }
                             finally
                             {
@@ -228,13 +228,13 @@ namespace NORVIRA
             ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
             if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
-                if (this.mjz==Guid.Empty)
+                if (this.contextInstanceId==Guid.Empty)
                 {
                     debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("FolderExistsREST",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("FolderExistsREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("FolderExistsREST",null);
                 }
                
             }
@@ -286,13 +286,13 @@ namespace NORVIRA
             ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
             if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
-                if (this.mjz==Guid.Empty)
+                if (this.contextInstanceId==Guid.Empty)
                 {
                     debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("FolderExistsREST",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("FolderExistsREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("FolderExistsREST",null);
                 }
                
             }
@@ -346,13 +346,13 @@ namespace NORVIRA
             ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
             if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
-                if (this.mjz==Guid.Empty)
+                if (this.contextInstanceId==Guid.Empty)
                 {
                     debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("SetupDirectoryStructure",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("SetupDirectoryStructure",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("SetupDirectoryStructure",null);
                 }
                
             }
@@ -414,13 +414,13 @@ namespace NORVIRA
             ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
             if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
-                if (this.mjz == Guid.Empty)
+                if (this.contextInstanceId == Guid.Empty)
                 {
                     debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("GetFolderUrl",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("GetFolderUrl",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("GetFolderUrl",null);
                 }
                
             }
@@ -475,13 +475,13 @@ namespace NORVIRA
             ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debugger = null;
             if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
-                if (this.mjz==Guid.Empty)
+                if (this.contextInstanceId==Guid.Empty)
                 {
                     debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("CreateFolderREST",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CreateFolderREST",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("CreateFolderREST",null);
                 }
                
             }
@@ -542,25 +542,25 @@ namespace NORVIRA
             string shortExceptionStack = string.Empty;
             if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive)
             {
-                if (this.mjz==Guid.Empty)
+                if (this.contextInstanceId==Guid.Empty)
                 {
                     debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.StartMemberDebugging("CheckinDocuments",null);
                 }
                 else
                 {
-                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CheckinDocuments",null);
+                    debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("CheckinDocuments",null);
                 }
                
             }
             try
             {
-                // A null path returns false before any server call, and mku keeps its previous
+                // A null path returns false before any server call, and workerActive keeps its previous
                 // value.
                 if (inRelativeFolderAndFileName == null)
                     return false;
 
                 string folderUrl = null;
-                mku = false;
+                workerActive = false;
                 string inSharepointRelativeFoldername = Path.GetDirectoryName(inRelativeFolderAndFileName);
                 string fileName = Path.GetFileName(inRelativeFolderAndFileName);
                 // Path.GetDirectoryName returns backslashes, so they are turned back into URL
@@ -679,9 +679,9 @@ namespace NORVIRA
                                     }
 
 
-                                    // mku was reset to false at the start, so it ends up true only
+                                    // workerActive was reset to false at the start, so it ends up true only
                                     // when the check-in call returned a non-null response.
-                                    mku = true;
+                                    workerActive = true;
 
 
                                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
@@ -690,7 +690,7 @@ namespace NORVIRA
                                     }
                                     // The check-in counts as successful only when the response
                                     // body is exactly empty. Any non-null body, even one written
-                                    // to the trace, returns false. mku is still left true.
+                                    // to the trace, returns false. workerActive is still left true.
                                     return result == "";
 
                                 }
@@ -716,7 +716,7 @@ namespace NORVIRA
                                                 {
                                                     debugger.Information(results);
                                                 }
-                                                mkv += Environment.NewLine + results;
+                                                lastUploadError += Environment.NewLine + results;
                                             }
                                         }
                                     }
@@ -734,10 +734,10 @@ namespace NORVIRA
                                     }
 
 
-                                    this.mkv = this.mkv + Environment.NewLine + ex.Message;
+                                    this.lastUploadError = this.lastUploadError + Environment.NewLine + ex.Message;
                                     if (ex.InnerException != null)
                                     {
-                                        this.mkv = this.mkv + Environment.NewLine + ex.InnerException.Message;
+                                        this.lastUploadError = this.lastUploadError + Environment.NewLine + ex.InnerException.Message;
                                     }
                                     if (exResult == null)
                                     {

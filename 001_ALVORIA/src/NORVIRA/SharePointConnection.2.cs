@@ -57,7 +57,7 @@ namespace NORVIRA
             else
             {
                 // The Guid is stored only when it is neither null nor empty.
-                mjz = inGuid.Value;
+                contextInstanceId = inGuid.Value;
                 if (Debugger.DebuggingIsActive) if (inDebugger != null) inDebugger.Information("Guid:" + inGuid.Value);
             }
 

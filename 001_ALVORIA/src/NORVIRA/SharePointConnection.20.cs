@@ -12,8 +12,8 @@ namespace NORVIRA
         #region SharePoint REST API
         /// <summary>
         /// Returns true when the file is reported checked out, and false on null input, on an
-        /// unresolved file, on a null response and on any failure of the REST call. Resets mku and
-        /// appends error text to mkv.
+        /// unresolved file, on a null response and on any failure of the REST call. Resets workerActive and
+        /// appends error text to lastUploadError.
         /// </summary>
         [MethodName("CheckFileIsCheckedOutSharepointREST")]
         public bool CheckFileIsCheckedOutSharepointRESTShell(string inSPServer, string inRelativeFolderAndFileName, ICredentials inCredentials)
@@ -26,26 +26,26 @@ namespace NORVIRA
             debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                // An empty mjz means no plugin context, so traces go to the user debugger.
-                if (this.mjz == Guid.Empty)
+                // An empty contextInstanceId means no plugin context, so traces go to the user debugger.
+                if (this.contextInstanceId == Guid.Empty)
                 {
                     debugger = Debugger.UserDebugger.StartMemberDebugging("CheckFileIsCheckedOutSharepointREST", null);
                 }
                 else
                 {
-                    debugger = Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CheckFileIsCheckedOutSharepointREST", null);
+                    debugger = Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("CheckFileIsCheckedOutSharepointREST", null);
                 }
             }
             try
             {
-                // A null path returns false without touching mku; an empty string goes on and
+                // A null path returns false without touching workerActive; an empty string goes on and
                 // GetDirectoryName yields null, so the Replace below throws a
                 // NullReferenceException, and that is not caught as a REST failure.
                 if (inRelativeFolderAndFileName == null)
                 {
                     return false;
                 }
-                this.mku = false;
+                this.workerActive = false;
                 folderpath = Path.GetDirectoryName(inRelativeFolderAndFileName);
                 filepath = Path.GetFileName(inRelativeFolderAndFileName);
                 folderpath = folderpath.Replace('\\', '/');
@@ -125,7 +125,7 @@ namespace NORVIRA
                         }
                         try
                         {
-                            response = this.GetHttpResponseFromReSTAPI(inSPServer, checkOutEndPoint, inCredentials, SupportedRESTCommands.GET, null);
+                            response = this.ExecuteRESTUrlShell(inSPServer, checkOutEndPoint, inCredentials, SupportedRESTCommands.GET, null);
 
                             // A null response falls through to the final return false, so "no
                             // answer" reads the same as "not checked out".
@@ -164,7 +164,7 @@ namespace NORVIRA
                                             {
                                                 debugger.Information(errorResponseText);
                                             }
-                                            mkv += "\r\n\r\n" + errorResponseText;
+                                            lastUploadError += "\r\n\r\n" + errorResponseText;
                                         }
                                     }
                                 }
@@ -174,8 +174,8 @@ namespace NORVIRA
                                     {
                                         debugger.Error("Error in CheckFileIsCheckedOutSharepointREST Sending REST message", ex);
                                     }
-                                    mkv += "\r\n\r\nError in CheckFileIsCheckedOutSharepointREST:" + ex.Message;
-                                    if (ex.InnerException != null) { mkv += "inner exception: " + ex.InnerException.Message; }
+                                    lastUploadError += "\r\n\r\nError in CheckFileIsCheckedOutSharepointREST:" + ex.Message;
+                                    if (ex.InnerException != null) { lastUploadError += "inner exception: " + ex.InnerException.Message; }
                                     if (innerException == null)
                                         innerException = ex;
                                     else
@@ -221,7 +221,7 @@ namespace NORVIRA
 
         /// <summary>
         /// Checks the file out and returns true only when the service reports success. Returns
-        /// false on null input, on an unresolved file and on a failed call, with details in mkv.
+        /// false on null input, on an unresolved file and on a failed call, with details in lastUploadError.
         /// Path handling is the same as in CheckFileIsCheckedOutSharepointRESTShell.
         /// </summary>
         [MethodName("CheckOutFileSharepointREST")]
@@ -235,13 +235,13 @@ namespace NORVIRA
             debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (this.mjz == Guid.Empty)
+                if (this.contextInstanceId == Guid.Empty)
                 {
                     debugger = Debugger.UserDebugger.StartMemberDebugging("CheckOutFileSharepointREST", null);
                 }
                 else
                 {
-                    debugger = Debugger.PluginDebugger(this.mjz).StartMemberDebugging("CheckOutFileSharepointREST", null);
+                    debugger = Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging("CheckOutFileSharepointREST", null);
                 }
             }
             try
@@ -250,7 +250,7 @@ namespace NORVIRA
                 {
                     return false;
                 }
-                this.mku = false;
+                this.workerActive = false;
                 folderpath = Path.GetDirectoryName(inRelativeFolderAndFileName);
                 filepath = Path.GetFileName(inRelativeFolderAndFileName);
                 folderpath = folderpath.Replace('\\', '/');
@@ -322,7 +322,7 @@ namespace NORVIRA
                         {
 
 
-                            response = this.GetHttpResponseFromReSTAPI(inSPServer, checkOutEndPoint, inCredentials, SupportedRESTCommands.POST, null);
+                            response = this.ExecuteRESTUrlShell(inSPServer, checkOutEndPoint, inCredentials, SupportedRESTCommands.POST, null);
 
                             if (response != null)
                             {
@@ -340,8 +340,8 @@ namespace NORVIRA
                                         debugger.Information("Returning true");
                                     }
                                     // Success is signalled only by this exact marker string from
-                                    // GetHttpResponseFromReSTAPI; any other non-null body is
-                                    // treated as a refusal and replaces mkv rather than appending
+                                    // ExecuteRESTUrlShell; any other non-null body is
+                                    // treated as a refusal and replaces lastUploadError rather than appending
                                     // to it.
                                     if (response == "ALVORIA_SUCCESSFUL_OUTPUT")
                                     {
@@ -349,7 +349,7 @@ namespace NORVIRA
                                     }
                                     else
                                     {
-                                        mkv = response;
+                                        lastUploadError = response;
                                         return false;
                                     }
                                 }
@@ -374,7 +374,7 @@ namespace NORVIRA
                                                 debugger.Information(errorResponseText);
 
                                             }
-                                            mkv += "\r\n\r\n" + errorResponseText;
+                                            lastUploadError += "\r\n\r\n" + errorResponseText;
                                         }
                                     }
                                 }
@@ -384,8 +384,8 @@ namespace NORVIRA
                                     {
                                         debugger.Error("Error in CheckOutFileSharepointREST Sending REST message", ex);
                                     }
-                                    mkv += "\r\n\r\nError in CheckOutFileSharepointREST:" + ex.Message;
-                                    if (ex.InnerException != null) { mkv += "inner exception: " + ex.InnerException.Message; }
+                                    lastUploadError += "\r\n\r\nError in CheckOutFileSharepointREST:" + ex.Message;
+                                    if (ex.InnerException != null) { lastUploadError += "inner exception: " + ex.InnerException.Message; }
                                     if (innerException == null)
                                         innerException = ex;
                                     else

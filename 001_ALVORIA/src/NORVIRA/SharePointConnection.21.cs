@@ -31,13 +31,13 @@ namespace NORVIRA
 
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                 {
                     md = Debugger.UserDebugger.StartMemberDebugging("UploadFileToSharepointRESTShell", null);
                 }
                 else
                 {
-                    md = Debugger.PluginDebugger(mjz).StartMemberDebugging("UploadFileToSharepointRESTShell", null);
+                    md = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("UploadFileToSharepointRESTShell", null);
                 }
             }
 
@@ -81,7 +81,7 @@ namespace NORVIRA
                 }
 
                 //if passed in a complete url, truncate server part and use only relative path to file
-                mku = false;
+                workerActive = false;
                 // Folder and file name are split from the path as given, before any full URL is
                 // reduced. Path APIs return backslashes, so those are turned into slashes.
                 string getFileContents = Path.GetDirectoryName(inRelativeFolderAndFileName);
@@ -225,7 +225,7 @@ namespace NORVIRA
                         // The library's real server-relative URL is queried because the segment in
                         // the path may differ from it. If the query returns null, the raw segment
                         // stays in use.
-                        string jsonResult = ProcessRESTShell(inSPServer, getDocumentUrl, inCredentials, SupportedRESTCommands.GET, null);
+                        string jsonResult = ExecuteRESTUrlShell(inSPServer, getDocumentUrl, inCredentials, SupportedRESTCommands.GET, null);
 
                         if (jsonResult != null)
                         {
@@ -472,7 +472,7 @@ namespace NORVIRA
                             }
                             try
                             {
-                                var jsonResult = ProcessRESTShell(inSPServer, preparedCommand, inCredentials, SupportedRESTCommands.POST, inFileContent);
+                                var jsonResult = ExecuteRESTUrlShell(inSPServer, preparedCommand, inCredentials, SupportedRESTCommands.POST, inFileContent);
 
                                 if (jsonResult != null)
                                 {
@@ -489,10 +489,10 @@ namespace NORVIRA
                                         Uri documentUrlUR = new Uri(rootObject.d.__metadata.uri);
                                         newDocumentRelativeUrl = documentUrlUR.GetLeftPart(UriPartial.Authority) + rootObject.d.ServerRelativeUrl;
 
-                                        // mku is set before check-in runs. That way the
+                                        // workerActive is set before check-in runs. That way the
                                         // prohibited-file-type test below can tell a
                                         // created-but-rejected file from a failed upload.
-                                        mku = true;
+                                        workerActive = true;
 
                                         if (Debugger.DebuggingIsActive && (md != null))
                                         {
@@ -508,7 +508,7 @@ namespace NORVIRA
                                                 // was created.
                                                 if (!CheckinFileToSharepointRESTShell(inSPServer, rootObject.d.ServerRelativeUrl, checkOutFileUrl, inCredentials, fileWasCheckedOut))
                                                 {
-                                                    if ((mku) && (mkv != null) && (mkv.Contains("prohibited_file_type")) && (mkv.Contains("isn't a supported file type")))
+                                                    if ((workerActive) && (lastUploadError != null) && (lastUploadError.Contains("prohibited_file_type")) && (lastUploadError.Contains("isn't a supported file type")))
                                                     {
                                                         if (Debugger.DebuggingIsActive && (md != null))
                                                         {
@@ -519,14 +519,14 @@ namespace NORVIRA
                                                     {
                                                         if (Debugger.DebuggingIsActive && (md != null))
                                                         {
-                                                            md.Error("Checkin not completed due to a non-regular condition: " + mkv);
+                                                            md.Error("Checkin not completed due to a non-regular condition: " + lastUploadError);
                                                         }
                                                     }
                                                 }
                                             }
                                             catch
                                             {
-                                                if ((mku) && (mkv != null) && (mkv.Contains("prohibited_file_type")) && (mkv.Contains("isn't a supported file type")))
+                                                if ((workerActive) && (lastUploadError != null) && (lastUploadError.Contains("prohibited_file_type")) && (lastUploadError.Contains("isn't a supported file type")))
                                                 {
                                                     if (Debugger.DebuggingIsActive && (md != null))
                                                     {
@@ -537,7 +537,7 @@ namespace NORVIRA
                                                 {
                                                     if (Debugger.DebuggingIsActive && (md != null))
                                                     {
-                                                        md.Error("Checkin not completed due to a non-regular condition: " + mkv);
+                                                        md.Error("Checkin not completed due to a non-regular condition: " + lastUploadError);
                                                     }
                                                 }
                                             }
@@ -560,11 +560,11 @@ namespace NORVIRA
                                             md.Error("Cannot deserialize file creation response", exc);
                                         }
 
-                                        mkv = mkv + "; " + exc.Message;
+                                        lastUploadError = lastUploadError + "; " + exc.Message;
 
                                         if (exc.InnerException != null)
                                         {
-                                            mkv = mkv + "-" + exc.InnerException.Message;
+                                            lastUploadError = lastUploadError + "-" + exc.InnerException.Message;
                                         }
                                         if (lastException == null)
                                         {
@@ -755,9 +755,9 @@ namespace NORVIRA
             string tempValue;
             string adfsFedPassiveSignInUrl;
 
-            // mld serializes all HookToNORVIRA overloads, so settings lookup and connection setup
+            // syncRoot serializes all HookToNORVIRA overloads, so settings lookup and connection setup
             // never interleave across threads.
-            lock (mld)
+            lock (syncRoot)
             {
                 cred = new Credentials(inSPUser, inSPDomain);
 
@@ -861,7 +861,7 @@ namespace NORVIRA
                             , string inAdalConnection = null
                             )
         {
-            lock (mld)
+            lock (syncRoot)
             {
                 return HookToNORVIRA(
                          inTmpSC: inTmpSC,
@@ -914,7 +914,7 @@ namespace NORVIRA
                             , string inAdalConnection = null
                             )
         {
-            lock (mld)
+            lock (syncRoot)
             {
                 string tempValue = inSettings.GetValue("SPADFSHomeRealm");
                 string adfsFedPassiveSignInUrl = inSettings.GetValue("SPADFSAuth");

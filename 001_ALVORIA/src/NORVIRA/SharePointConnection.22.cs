@@ -30,7 +30,7 @@ namespace NORVIRA
         public static SharePointConnection HookToNORVIRA(SharePointConnection inTmpSC, string inHomeRealmADFS, string inAuthADFS, string inSPCompleteFilePath, string subFolderName, bool inRemoveFileNameFromURL, string inSPUser, string inSPPwd, string inSPDomain, string inServerNameWithSites, string inRelativeUrl, string inFilename, List<string> inRelyingPartyTrustIdentifiersCrm = null, List<string> inRelyingPartyTrustIdentifiersSP = null, string inAlternativeSPConfiguration = null, string inURLExceptionList = "", string inExternalContextUrl = null, bool inDisableContextApi = false, bool inPreloadLists = true, bool inInitializeContextOnCreate = false, bool inAdalEnabled = false, string inAdalConnection = null)
         {
             // each file download to the sharepoint server needs to have a subfolder - can not be single folder, as CRM writes them all with the same name...
-            lock (mld)
+            lock (syncRoot)
             {
                 SPInitDataExchange tmpNORVIRAInit;
                 string documentPath = string.Empty;
@@ -76,11 +76,11 @@ namespace NORVIRA
         {
             get
             {
-                return mle;
+                return maxPathLength;
             }
             set
             {
-                mle = value;
+                maxPathLength = value;
             }
         }
         /// <summary>
@@ -90,11 +90,11 @@ namespace NORVIRA
         {
             get
             {
-                return mlf;
+                return maxUrlLength;
             }
             set
             {
-                mlf = value;
+                maxUrlLength = value;
             }
         }
         public enum SupportedRESTCommands

@@ -277,10 +277,10 @@ namespace NORVIRA
 		{
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
-				if (mjz == Guid.Empty)
+				if (contextInstanceId == Guid.Empty)
 					debugger = Debugger.UserDebugger.StartMemberDebugging(dx.ars(-1283050214), null);
 				else
-					debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging(dx.ars(-1283050214), null);
+					debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(dx.ars(-1283050214), null);
 			try
 			{
 				inCompleteUrl = ApplyRedirects(inCompleteUrl);
@@ -332,10 +332,10 @@ namespace NORVIRA
 		{
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
-				if (mjz == Guid.Empty)
+				if (contextInstanceId == Guid.Empty)
 					debugger = Debugger.UserDebugger.StartMemberDebugging(dx.ars(-1283049998), null);
 				else
-					debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging(dx.ars(-1283049998), null);
+					debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(dx.ars(-1283049998), null);
 			try
 			{
 				inCompleteUrl = ApplyRedirects(inCompleteUrl);

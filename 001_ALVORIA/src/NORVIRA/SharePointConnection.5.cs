@@ -508,10 +508,10 @@ namespace NORVIRA
 			IDebugger __debbuger = null;
 			if (Debugger.DebuggingIsActive)
 			{
-				if (mjz == Guid.Empty)
+				if (contextInstanceId == Guid.Empty)
 					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+					__debbuger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
 			}			
 			
 			if (AdalDesktopConnection != null)
@@ -544,10 +544,10 @@ namespace NORVIRA
 			IDebugger __debbuger = null;
 			if (Debugger.DebuggingIsActive)
 			{
-				if (mjz == Guid.Empty)
+				if (contextInstanceId == Guid.Empty)
 					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+					__debbuger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
 			}
 			// This header asks the server to accept forms-based authentication for the request.
 			e.WebRequestExecutor.RequestHeaders.Add(@"X-FORMS_BASED_AUTH_ACCEPTED", @"f");
@@ -568,10 +568,10 @@ namespace NORVIRA
 			IDebugger __debbuger = null;
 			if (Debugger.DebuggingIsActive)
 			{
-				if (mjz == Guid.Empty)
+				if (contextInstanceId == Guid.Empty)
 					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+					__debbuger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
 			}
 			bool _isSecondAuthAttempt = false;
 

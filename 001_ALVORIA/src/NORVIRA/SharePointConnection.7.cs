@@ -37,12 +37,12 @@ namespace NORVIRA
             IDebugger debug = null;
             if (Debugger.DebuggingIsActive)
             {
-                // An empty mjz selects the user debugger. Any other value selects the plugin
+                // An empty contextInstanceId selects the user debugger. Any other value selects the plugin
                 // debugger for that id.
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debug = Debugger.UserDebugger.StartMemberDebugging();
                 else
-                    debug = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+                    debug = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
             }
 
             // The out value must be set on every path. It stays null unless the contextinfo call
@@ -68,7 +68,7 @@ namespace NORVIRA
                 else
                 {
                     // always strip the default ports from a URL in this library
-                    inFullurl = StripDefaultPortsFromUrl(inFullurl, mjz);
+                    inFullurl = StripDefaultPortsFromUrl(inFullurl, contextInstanceId);
 
                     // "%3A//" is rewritten to "://" before decoding, so an encoded scheme
                     // separator still yields a valid absolute address for WebRequest.Create.
@@ -165,7 +165,7 @@ namespace NORVIRA
                         // an id that is already set is never overwritten.
                         if (_ADFSCookieController != null && _ADFSCookieController.externalDebuggerGuid == Guid.Empty)
                         {
-                            _ADFSCookieController.externalDebuggerGuid = mjz;
+                            _ADFSCookieController.externalDebuggerGuid = contextInstanceId;
                         }
 
                         if (Debugger.DebuggingIsActive && debug != null)

@@ -16,16 +16,16 @@ namespace NORVIRA
             System.Net.HttpWebRequest Request;
             IDebugger debugging = null;
             // A debugger is only created while debugging is active. The plugin debugger is chosen
-            // when mjz is a non-empty Guid. Every log call also checks debugging for null.
+            // when contextInstanceId is a non-empty Guid. Every log call also checks debugging for null.
             if (Debugger.DebuggingIsActive)
             {
-                if (this.mjz == Guid.Empty)
+                if (this.contextInstanceId == Guid.Empty)
                 {
                     debugging = Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    debugging = Debugger.PluginDebugger(this.mjz).StartMemberDebugging();
+                    debugging = Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging();
                 }
             }
             try
@@ -68,7 +68,7 @@ namespace NORVIRA
                     // Default ports are removed before decoding. Spaces become %20 first, so the
                     // decode step cannot mistake them for something else, and the resulting text
                     // is what WebRequest.Create parses.
-                    inFullurl = this.StripDefaultPortsFromUrl(inFullurl, this.mjz);
+                    inFullurl = this.StripDefaultPortsFromUrl(inFullurl, this.contextInstanceId);
                     inFullurl = HttpUtility.UrlKeyValueDecode(inFullurl.Replace(" ", "%20"));
                     if (Debugger.DebuggingIsActive && debugging != null)
                         debugging.Information("SharePoint Attachement URL: " + inFullurl);
@@ -518,13 +518,13 @@ namespace NORVIRA
             IDebugger debugging = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (this.mjz == Guid.Empty)
+                if (this.contextInstanceId == Guid.Empty)
                 {
                     debugging = Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    debugging = Debugger.PluginDebugger(this.mjz).StartMemberDebugging();
+                    debugging = Debugger.PluginDebugger(this.contextInstanceId).StartMemberDebugging();
                 }
             }
             try
@@ -541,7 +541,7 @@ namespace NORVIRA
                         var x = this.FileExistsSharePoint(clientContext, inFullurl);
                         return x;
                     }
-                    inFullurl = this.StripDefaultPortsFromUrl(inFullurl, this.mjz);
+                    inFullurl = this.StripDefaultPortsFromUrl(inFullurl, this.contextInstanceId);
                     inFullurl = HttpUtility.UrlKeyValueDecode(inFullurl.Replace(" ", "%20"));
                     if (Debugger.DebuggingIsActive && debugging != null)
                         debugging.Information("SharePoint Attachement URL: " + inFullurl);

@@ -32,10 +32,10 @@ namespace NORVIRA
 
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(InitSharepointObjects));
                 else
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging(nameof(InitSharepointObjects));
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(InitSharepointObjects));
 
             try
             {
@@ -76,22 +76,22 @@ namespace NORVIRA
 
                     if (Debugger.DebuggingIsActive) if (null != debugger) debugger.Information("using url: " + inSPIncludingSitesUrl);
                     #region from cache
-                    if (string.IsNullOrWhiteSpace(mkn) == false && string.IsNullOrWhiteSpace(inSPIncludingSitesUrl) == false && null != mko &&
-                    mkn.ToLowerInvariant().TrimEnd('/') == inSPIncludingSitesUrl.ToLowerInvariant().TrimEnd('/'))
+                    if (string.IsNullOrWhiteSpace(currentContextUrl) == false && string.IsNullOrWhiteSpace(inSPIncludingSitesUrl) == false && null != previousContext &&
+                    currentContextUrl.ToLowerInvariant().TrimEnd('/') == inSPIncludingSitesUrl.ToLowerInvariant().TrimEnd('/'))
                     {
                         if (Debugger.DebuggingIsActive) if (null != debugger) debugger.Information("context was retrieved from cache");
-                        if (null != mko)
+                        if (null != previousContext)
                         {
                             if (Debugger.DebuggingIsActive) if (null != debugger) debugger.Information("using context");
                             // A cached transient context becomes the persistent one only when
                             // persist is set and it is not already that context.
-                            if (persist && mko != clientContext)
+                            if (persist && previousContext != clientContext)
                             {
                                 if (Debugger.DebuggingIsActive) if (null != debugger) debugger.Information("adjusting context url to: " + inSPIncludingSitesUrl);
-                                clientContext = mko;
+                                clientContext = previousContext;
                                 SharepointServerURL = inSPIncludingSitesUrl;
                             }
-                            return mko;
+                            return previousContext;
                         }
                         else
                         {
@@ -101,13 +101,13 @@ namespace NORVIRA
                     #endregion //from cache
 
                     // Errors from GetContextFromFullUrl are swallowed. A null result falls through
-                    // to a plain ClientContext on the same URL. This call also overwrites mkn with
+                    // to a plain ClientContext on the same URL. This call also overwrites currentContextUrl with
                     // its out value.
                     if (persistantContext == null)
                     {
                         try
                         {
-                            context = GetContextFromFullUrl(claimsHelper, inSPIncludingSitesUrl, out mkn, inDisableContextApi, inPreloadLists, false);
+                            context = GetContextFromFullUrl(claimsHelper, inSPIncludingSitesUrl, out currentContextUrl, inDisableContextApi, inPreloadLists, false);
                         }
                         catch { }
                     }
@@ -275,7 +275,7 @@ namespace NORVIRA
                     #endregion //debug
 
                     // Persist replaces the shared context and moves SharepointServerURL to this
-                    // URL. A transient context is only cached in mkn/mko and returned, so
+                    // URL. A transient context is only cached in currentContextUrl/previousContext and returned, so
                     // clientContext stays unchanged.
                     if(persist)
                     {
@@ -290,8 +290,8 @@ namespace NORVIRA
                         if (Debugger.DebuggingIsActive) if (null != debugger) debugger.Information("storing transient context reference");
                         if (null != context)
                         {
-                            mkn = inSPIncludingSitesUrl;
-                            mko = context;
+                            currentContextUrl = inSPIncludingSitesUrl;
+                            previousContext = context;
                         }
                         return context;
                     }                        
@@ -323,8 +323,8 @@ namespace NORVIRA
             // now is cached under this URL.
             if (null != clientContext)
             {
-                mkn = inSPIncludingSitesUrl;
-                mko = clientContext;
+                currentContextUrl = inSPIncludingSitesUrl;
+                previousContext = clientContext;
             }
 
             return clientContext;
@@ -392,10 +392,10 @@ namespace NORVIRA
 
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(VerifySharepointFolderExists));
                 else
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging(nameof(VerifySharepointFolderExists));
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(VerifySharepointFolderExists));
 
 
             try
@@ -486,10 +486,10 @@ namespace NORVIRA
 
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(UploadFileWithContext), inCompleteUrl);
                 else
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging(nameof(UploadFileWithContext), inCompleteUrl);
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(UploadFileWithContext), inCompleteUrl);
 
             try
             {
@@ -591,18 +591,18 @@ namespace NORVIRA
         }
         public static bool EnforceContextAwareness
         {
-            get { return mkp; }
-            set { mkp = value; }
+            get { return globalInitDone; }
+            set { globalInitDone = value; }
         }
         public bool ReEvaluateContext
         {
             get
             {
-                return mkq;
+                return initDone;
             }
             set
             {
-                mkq = value;
+                initDone = value;
             }
         }
         #endregion //upload files

@@ -42,14 +42,14 @@ namespace NORVIRA
             //------------------------------------------------------------------------------
             //gets a instance to a debugger for this method (if the debugger is null, the method will continue to run, without debugging any message)
             IDebugger debugger = null;
-            // No tracing happens unless debugging is active. The user debugger is chosen when mjz
-            // is empty, and the plugin debugger for mjz otherwise.
+            // No tracing happens unless debugging is active. The user debugger is chosen when contextInstanceId
+            // is empty, and the plugin debugger for contextInstanceId otherwise.
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(VerifySharepointFolderExists), (string)null);
                 else
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging(nameof(VerifySharepointFolderExists), (string)null);
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(VerifySharepointFolderExists), (string)null);
             }
 
             //try catch to execute the method 
@@ -658,10 +658,10 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(FileExistsSharePoint), (string)null);
                 else
-                    debugger = Debugger.PluginDebugger(mjz).StartMemberDebugging(nameof(FileExistsSharePoint), (string)null);
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(FileExistsSharePoint), (string)null);
             }
 
             try
@@ -769,7 +769,7 @@ namespace NORVIRA
             lClient.UseDefaultCredentials = false;
             lClient.Credentials = lCreds;
 
-            lClient.UploadDataCompleted += AsyncUpload;
+            lClient.UploadDataCompleted += mlg;
 
             // The bytes are sent with an HTTP PUT to the decoded url, and the call returns before
             // the upload finishes.

@@ -148,7 +148,7 @@ namespace NORVIRA
         private SPInitDataExchange InitializeSharepointContext(string inCompleteUrl, string inUsr, string inDomain, string inPwd, Guid inExecutionContext,
             string inServerNameWithSites, string inRelativeUrl, string inFilename, string inUrlExceptionList, bool inCreateDocumentLocation, string inExternalContextUrl, bool inDisableContextApi, bool inPreloadLists, bool inEnableFormsAuthentication)
         {
-            mjz = inExecutionContext;
+            contextInstanceId = inExecutionContext;
 
             inCompleteUrl = ApplyRedirects(inCompleteUrl);
 
@@ -182,13 +182,13 @@ namespace NORVIRA
             IDebugger dbg = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                 {
                     dbg = Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+                    dbg = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
                 }
             }
 
@@ -295,8 +295,8 @@ namespace NORVIRA
 
             // The pending SAML state is cleared, so that a stale value cannot make a later walk
             // rethrow.
-            mkn = null;
-            mko = null;
+            currentContextUrl = null;
+            previousContext = null;
 
             // If a forced external context url left no client context, the resolution is repeated
             // once without it.
@@ -326,13 +326,13 @@ namespace NORVIRA
             IDebugger dbg = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (mjz == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                 {
                     dbg = Debugger.UserDebugger.StartMemberDebugging();
                 }
                 else
                 {
-                    dbg = Debugger.PluginDebugger(mjz).StartMemberDebugging();
+                    dbg = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
                 }
             }
 
@@ -488,11 +488,11 @@ namespace NORVIRA
                             catch (SAMLException)
                             {
                                 // A SAML failure is swallowed for intermediate urls. It is
-                                // rethrown only when the pending request url (mko) is the file url
+                                // rethrown only when the pending request url (previousContext) is the file url
                                 // itself, because then the walk cannot get any further.
-                                if (mko != null)
+                                if (previousContext != null)
                                 {
-                                    if (mko.Url.ToLowerInvariant().TrimEnd('/') == (inCompleteFileUrl ?? string.Empty).ToLowerInvariant().TrimEnd('/'))
+                                    if (previousContext.Url.ToLowerInvariant().TrimEnd('/') == (inCompleteFileUrl ?? string.Empty).ToLowerInvariant().TrimEnd('/'))
                                     {
                                         throw;
                                     }
