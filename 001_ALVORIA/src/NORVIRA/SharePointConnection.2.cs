@@ -6,12 +6,8 @@ using Microsoft.Xrm.Sdk.Query;
 using Microsoft.Xrm.Sdk.WebServiceClient;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
-using ALVORIA.CrmDataProvider.BLL;
-using ALVORIA.CrmDataProvider.BLL.Exchange;
-using ALVORIA.CrmDataProvider.Extentions;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.PerfectCoding;
-using ALVORIA.CrmDataProvider.WS05;
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;
@@ -29,7 +25,6 @@ using SharepointRESTAPI;
 using System.Net.Http;
 using Folder = Microsoft.SharePoint.Client.Folder;
 using System.Net.Security;
-using Microsoft.SharePoint.Client.Sharing;
 using Microsoft.Xrm.Sdk;
 using System.Web.Security;
 
@@ -62,7 +57,7 @@ namespace NORVIRA
             else
             {
                 // The Guid is stored only when it is neither null nor empty.
-                mjz = inGuid.Value;
+                contextInstanceId = inGuid.Value;
                 if (Debugger.DebuggingIsActive) if (inDebugger != null) inDebugger.Information("Guid:" + inGuid.Value);
             }
 
