@@ -1,0 +1,61 @@
+namespace Suite.Tests.Rest
+{
+    using System.IO;
+    using System.Net;
+    using System.Net.Http;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using PrintNode;
+    using PrintNode.JSON;
+    using Xunit;
+
+    public class PrintNodeTests
+    {
+        private sealed class Reply : HttpMessageHandler
+        {
+            public HttpStatusCode Status;
+            public string Body;
+            public HttpRequestMessage Request;
+
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                Request = request;
+                Body = request.Content == null ? null : await request.Content.ReadAsStringAsync();
+                return new HttpResponseMessage(Status) { Content = new StringContent("1") };
+            }
+        }
+
+        private static bool PrintThrough(Reply reply)
+        {
+            var saved = PrintNodeService._httpClient;
+            PrintNodeService._httpClient = new HttpClient(reply);
+            try
+            {
+                var printer = new PrintNodePrinter(new JSONPrintNodePrinter { Id = 42, Name = "Office" }, new PrintNodeService("key"));
+                return printer.Print(new MemoryStream(new byte[] { 0x25, 0x50, 0x44, 0x46 }));
+            }
+            finally
+            {
+                PrintNodeService._httpClient = saved;
+            }
+        }
+
+        [Fact]
+        public void Print_PostsThePdfAsBase64JobForThePrinter_AndCountsCreatedAsSuccess()
+        {
+            var reply = new Reply { Status = HttpStatusCode.Created };
+
+            Assert.True(PrintThrough(reply));
+            Assert.Equal(HttpMethod.Post, reply.Request.Method);
+            Assert.Contains("\"printerId\":42", reply.Body);
+            Assert.Contains("\"contentType\":\"pdf_base64\"", reply.Body);
+            Assert.Contains("\"content\":\"JVBERg==\"", reply.Body);
+        }
+
+        [Fact]
+        public void Print_AnOkReplyThatIsNotCreatedCountsAsFailure()
+        {
+            Assert.False(PrintThrough(new Reply { Status = HttpStatusCode.OK }));
+        }
+    }
+}
