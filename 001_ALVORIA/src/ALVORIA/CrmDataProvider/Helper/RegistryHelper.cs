@@ -26,7 +26,7 @@ namespace ALVORIA.CrmDataProvider.Helper
         {
             var encKey = (string)configRoot.GetValue(inSettingsName + inEncSuffix, string.Empty);
             if (!string.IsNullOrEmpty(encKey))
-                return ((string)encKey).Decode64();
+                return Base64EncodeDecode.Base64Decode(encKey);
             return (string)configRoot.GetValue(inSettingsName, string.Empty);
         }
 

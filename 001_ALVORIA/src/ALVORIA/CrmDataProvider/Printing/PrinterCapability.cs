@@ -31,10 +31,10 @@ namespace ALVORIA.CrmDataProvider.Printing
 
 		private Type sourceClass;
 
-		[JsonProperty("options")]
+		[JsonProperty("options", Required = Required.Default)]
 		public List<CapabilityItem> capabilitValues = new List<CapabilityItem>();
 
-		[JsonProperty("psf:SelectionType")]
+		[JsonProperty("psf:SelectionType", Required = Required.Default)]
 		public string SelectionType
 		{
 			get
@@ -47,10 +47,10 @@ namespace ALVORIA.CrmDataProvider.Printing
 			}
 		}
 
-		[JsonProperty("name")]
+		[JsonProperty("name", Required = Required.Default)]
 		public string Name { get; set; }
 
-		[JsonProperty("psk:DisplayName")]
+		[JsonProperty("psk:DisplayName", Required = Required.Default)]
 		public string DisplayName
 		{
 			get
@@ -65,7 +65,7 @@ namespace ALVORIA.CrmDataProvider.Printing
 			}
 		}
 
-		[JsonProperty("type")]
+		[JsonProperty("type", Required = Required.Default)]
 		public string DataType
 		{
 			get
