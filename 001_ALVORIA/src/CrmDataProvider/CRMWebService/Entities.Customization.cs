@@ -361,6 +361,12 @@ namespace CrmDataProvider.CRMWebService
 			set { this.SetAttributeValue("invocationsource", value); }
 		}
 
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("ismanaged")]
+		public System.Nullable<bool> IsManaged
+		{
+			get { return this.GetAttributeValue<System.Nullable<bool>>("ismanaged"); }
+		}
+
 		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("mode")]
 		public Microsoft.Xrm.Sdk.OptionSetValue Mode
 		{

@@ -68,7 +68,7 @@ namespace ALVORIA.CrmDataProvider.Plugins
         /// <returns>The number of updated steps</returns>
         public static int ChangePluginUser(IOrganizationService inService, string inAssemblyName, Guid inExecutingUserReference, List<string> sdkMessageStepFilter = null)
         {
-            return ChangePluginUser(inService, inAssemblyName, new EntityReference(User.EntityLogicalName, inExecutingUserReference), sdkMessageStepFilter);
+            return ChangePluginUser(inService, inAssemblyName, new EntityReference(SystemUser.EntityLogicalName, inExecutingUserReference), sdkMessageStepFilter);
         }
         /// <summary>
         /// Changes the user the plugin steps of an assembly execute as
@@ -83,7 +83,7 @@ namespace ALVORIA.CrmDataProvider.Plugins
             int steps_updated = 0;
             // Rejects a reference to any other entity type before any step is touched, so a bad
             // reference never leaves the assembly half updated.
-            if (inExecutingUserReference.LogicalName != User.EntityLogicalName || inService.Retrieve(User.EntityLogicalName, inExecutingUserReference.Id, new ColumnSet()) == null)
+            if (inExecutingUserReference.LogicalName != SystemUser.EntityLogicalName || inService.Retrieve(SystemUser.EntityLogicalName, inExecutingUserReference.Id, new ColumnSet()) == null)
             {
                 throw new System.ArgumentOutOfRangeException("The passed User reference with Guid {" + inExecutingUserReference.Id + "} does not exist as a User on the server");
             }
