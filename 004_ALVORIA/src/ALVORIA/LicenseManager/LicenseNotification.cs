@@ -1,4 +1,3 @@
-using ALVORIA.CrmDataProvider.Uncommon;
 
 namespace ALVORIA.LicenseManager
 {
@@ -11,7 +10,6 @@ namespace ALVORIA.LicenseManager
     using Microsoft.Xrm.Sdk;
     using Microsoft.Xrm.Sdk.Query;
     using ALVORIA.CrmDataProvider;
-    using ALVORIA.LicenseManager.Entities;
     using ALVORIA.CrmDataProvider.Licensing;
     using ALVORIA.CrmDataProvider.Titan.Settings;
     using ALVORIA.CrmDataProvider.Translation;
@@ -19,7 +17,6 @@ namespace ALVORIA.LicenseManager
     using Microsoft.Xrm.Sdk.Metadata.Query;
     using Microsoft.Xrm.Sdk.Metadata;
     using Email = Chilkat.Email;
-    using ALVORIA.CrmDataProvider.Titan.Attributes;
     using System.Xml;
     using ALVORIA.CrmDataProvider.DPController;
 

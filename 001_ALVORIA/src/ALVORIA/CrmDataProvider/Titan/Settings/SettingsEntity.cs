@@ -178,6 +178,15 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
         }
 
         /// <summary>
+        /// The value rows of this record as last loaded (the License Manager reads its version
+        /// file from them).
+        /// </summary>
+        public EntityCollection SettingsCache
+        {
+            get { return new EntityCollection(values.Values.ToList()); }
+        }
+
+        /// <summary>
         /// Reads all values of this record again.
         /// </summary>
         public void Refresh()
