@@ -16,7 +16,7 @@ using Microsoft.Win32;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Query;
-using OutBoundCallConfig.Controller.ConfigurationChangerDataManager;
+using static OutBoundCallConfig.Controller.ConfigurationChangerDataManager;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Helper;
