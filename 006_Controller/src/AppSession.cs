@@ -9,12 +9,10 @@ using System.ServiceProcess;
 
 using alvoria = ALVORIA;
 using cdp = ALVORIA.CrmDataProvider;
-using uns = ALVORIA.CrmDataProvider.UICore.Security;
 using titan = ALVORIA.CrmDataProvider.Titan.Configuration;
 using prod = ALVORIA.Plugins;
 using pec = ALVORIA.CrmDataProvider.PerfectCoding;
 using crm = ALVORIA.CrmDataProvider.Crm5.Solutions;
-using asl = ALVORIA.CrmDataProvider.Helper.AssemblyLoader;
 using ms = System;
 using msf = System.Linq;
 using ALVORIA.CrmDataProvider.MetaData;

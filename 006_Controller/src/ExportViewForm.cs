@@ -82,7 +82,7 @@ public sealed partial class ExportViewForm : Form {
                 dataSet = new DataSet();
                 // The organisation value is read here as the XML text of the whole configuration,
                 // not as a file path.
-                var reader = new StringReader(AppSession.GetInstance().OrganisationName());
+                var reader = new StringReader(AppSession.GetInstance().OrganisationName);
                 dataSet.ReadXml(reader);
                 reader.Close();
             } catch (Exception ex) {
@@ -357,7 +357,7 @@ public sealed partial class ExportViewForm : Form {
             // it, which stores the configuration.
             XmlWriter writer = XmlWriter.Create(builder);
             GetDataSet().WriteXml(writer);
-            AppSession.GetInstance().OrganisationName(builder.ToString());
+            AppSession.GetInstance().OrganisationName = builder.ToString();
         } catch (Exception ex) {
             _ = MessageBox.Show("No se ha podido guardar el fichero de configuración correctamente. Compruebe si esta en uso la ruta donde esta el fichero de configuración TelephonyIntegration_ALVORIA.xml. Mensaje:" + ex.Message);
         }
@@ -379,7 +379,7 @@ public sealed partial class ExportViewForm : Form {
     }
 
     private void OnFormLoad(object sender, EventArgs e) {
-        qa();
+        LoadFilterItems();
     }
 
     /// <summary>
@@ -390,7 +390,7 @@ public sealed partial class ExportViewForm : Form {
         var editor = new XmlEditorForm(GetViewName());
         editor.SetXmlContent(GetSelectedOption());
         if (editor.ShowDialog(this) == DialogResult.OK) {
-            SetSelectedOption(editor.XmlContent());
+            SetSelectedOption(editor.XmlContent);
         }
     }
     #endregion

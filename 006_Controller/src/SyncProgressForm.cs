@@ -20,8 +20,8 @@ using static OutBoundCallConfig.Controller.ConfigurationChangerDataManager;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Helper;
-using ALVORIA.CrmDataProvider.RuleManager;
 using ALVORIA.Plugins;
+using Label = System.Windows.Forms.Label;
 
 /// <summary>
 /// Progress dialog that counts the records a change set touches, collects their ids, works through
@@ -114,11 +114,11 @@ public sealed class SyncProgressForm : Form {
                 string request = "<fetch distinct='false' mapping='logical' aggregate='true' >" +
                     "  <entity name='" + entity.Key +
                     "'>" +
-                    "<attribute name='" + ALVORIA.CrmDataProvider.MetaData.MetaDataManager.Instance.GetMetaData(AppSession.GetInstance().Connection(), false, false, null)[entity.Key.ToLower()].PrimaryIdAttribute + "' alias='CountID' aggregate='count'/>" +
+                    "<attribute name='" + ALVORIA.CrmDataProvider.MetaData.MetaDataManager.Instance.GetMetaData(AppSession.GetInstance().Connection, false, false, null)[entity.Key.ToLower()].PrimaryIdAttribute + "' alias='CountID' aggregate='count'/>" +
                     "  </entity>" +
                     "</fetch>";
 
-                string respons = AppSession.GetInstance().Connection().CrmCommunicator.Fetch(request, false, null);
+                string respons = AppSession.GetInstance().Connection.CrmCommunicator.Fetch(request, false, null);
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(respons);
                 numberOfEntities = int.Parse(XmlHelper.FindNode("CountID", doc.ChildNodes).InnerText);
@@ -146,11 +146,11 @@ public sealed class SyncProgressForm : Form {
                 string request = "<fetch distinct='false' mapping='logical' aggregate='true' >" +
                     "  <entity name='" + entity.Key +
                     "'>" +
-                    "<attribute name='" + ALVORIA.CrmDataProvider.MetaData.MetaDataManager.Instance.GetMetaData(AppSession.GetInstance().Connection(), false, false, null)[entity.Key.ToLower()].PrimaryIdAttribute + "' alias='CountID' aggregate='count'/>" +
+                    "<attribute name='" + ALVORIA.CrmDataProvider.MetaData.MetaDataManager.Instance.GetMetaData(AppSession.GetInstance().Connection, false, false, null)[entity.Key.ToLower()].PrimaryIdAttribute + "' alias='CountID' aggregate='count'/>" +
                     "  </entity>" +
                     "</fetch>";
 
-                string respons = AppSession.GetInstance().Connection().CrmCommunicator.Fetch(request, false, null);
+                string respons = AppSession.GetInstance().Connection.CrmCommunicator.Fetch(request, false, null);
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(respons);
                 numberOfEntities = int.Parse(XmlHelper.FindNode("CountID", doc.ChildNodes).InnerText);
@@ -212,7 +212,7 @@ public sealed class SyncProgressForm : Form {
     }
 
     private DataSet GetDataSetInspect(string url) {
-        string data = AppSession.GetInstance().Connection().CrmCommunicator.Fetch(url, false, null);
+        string data = AppSession.GetInstance().Connection.CrmCommunicator.Fetch(url, false, null);
         DataSet output = new DataSet();
         StringReader s = new StringReader(data);
         output.ReadXml(s);
@@ -239,7 +239,7 @@ public sealed class SyncProgressForm : Form {
         req.Query = queryExpr;
 
         do {
-            RetrieveMultipleResponse resp = (RetrieveMultipleResponse)AppSession.GetInstance().Connection().CrmCommunicator.Execute(req);
+            RetrieveMultipleResponse resp = (RetrieveMultipleResponse)AppSession.GetInstance().Connection.CrmCommunicator.Execute(req);
 
             entities.AddRange(resp.EntityCollection.Entities);
             // Check for more records, if it returns 1.
@@ -582,7 +582,7 @@ public sealed class SyncProgressForm : Form {
                         // A failed delete is only logged. The record stays, and the progress bar
                         // does not advance for it.
                         try {
-                            AppSession.GetInstance().Connection().CrmCommunicator.Delete(ConfigSchema.ApplicationDataManner.EntityName, del.Id);
+                            AppSession.GetInstance().Connection.CrmCommunicator.Delete(ConfigSchema.ApplicationDataManner.EntityName, del.Id);
                             // The guard keeps Value from going past Maximum, because ProgressBar
                             // throws when Value is set beyond it.
                             if (this.progressBar1.Value < this.progressBar1.Maximum) {

@@ -543,7 +543,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
             _indentString = string.Empty;
             for (int i = 0; i < _indenting; i++)
             {
-                _indentString += _indent == IndentFormatting.Tab ? "\t" : " ";
+                _indentString += _indent == IndentFormatting.Tab ? "\t" : _indent == IndentFormatting.Off ? string.Empty : " ";
             }
         }
         #endregion
@@ -559,7 +559,10 @@ namespace ALVORIA.CrmDataProvider.UserControls
             Tab = 0,
 
             /// <summary>The ' ' character.</summary>
-            Space = 1
+            Space = 1,
+
+            /// <summary>No indent character.</summary>
+            Off = 2
         }
         #endregion
     }
