@@ -1,6 +1,7 @@
 using System.IO;
 using System;
 using ALVORIA.CrmDataProvider.DPController;
+using ALVORIA.CrmDataProvider.Titan.Crm.Solutions;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 

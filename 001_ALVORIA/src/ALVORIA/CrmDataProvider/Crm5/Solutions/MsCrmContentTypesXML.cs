@@ -8,6 +8,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
     /// </summary>
     public class MsCrmContentTypesXML : CustomizationXMLBase
     {
+        public MsCrmContentTypesXML(string inFile, MsCrmExportedSolution inParent) : base(inFile, inParent) { }
+
         internal override XmlDocument Document
         {
             get

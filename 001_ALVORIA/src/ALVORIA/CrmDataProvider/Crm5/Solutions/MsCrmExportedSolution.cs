@@ -274,7 +274,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                         {
                             Directory.Delete(packageDirectory, true);
                         }
-                        ZipFile.ExtractToDirectory(inPackagePath, packageDirectory);
+                        System.IO.Compression.ZipFile.ExtractToDirectory(inPackagePath, packageDirectory);
                     }
                 }
                 catch (Exception e)

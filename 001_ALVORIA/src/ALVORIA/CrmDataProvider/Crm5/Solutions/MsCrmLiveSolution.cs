@@ -155,7 +155,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             MsCrmSolutionXML MyMsCrmSolutionXML = loMsCrmSolutionXML;
             if (MyMsCrmSolutionXML != null)
             {
-                XmlNode loNode = Helper.XmlHelper.FindNode("RootComponents", MyMsCrmSolutionXML.Xml.ChildNodes);
+                XmlNode loNode = Helper.XmlHelper.FindNode("RootComponents", MyMsCrmSolutionXML.Document.ChildNodes);
                 if (loNode != null)
                 {
                     List<XmlNode> loNodeList = Helper.XmlHelper.FindNodes("RootComponent", loNode.ChildNodes, true);
@@ -211,10 +211,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                     // nothing.
                     if (XmlHelper.FindNodeByNameAndAttribute("MsCrmRoleId", lostr_Webresource, "IncludedWebResources", loNode.ChildNodes, true) == null)
                     {
-                        XmlNode loNewRootComponent = MyMsCrmSolutionXML.Xml.CreateElement("RootComponent");
-                        XmlNode loNewNode = MyMsCrmSolutionXML.Xml.CreateElement("RootComponent");
+                        XmlNode loNewRootComponent = MyMsCrmSolutionXML.Document.CreateElement("RootComponent");
+                        XmlNode loNewNode = MyMsCrmSolutionXML.Document.CreateElement("RootComponent");
 
-                        XmlAttribute loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("VersionNumber");
+                        XmlAttribute loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("VersionNumber");
                         String lostr_attrib = lostr_Webresource;
                         // Reuses the number already tied to this role id; otherwise takes the next
                         // free number and records it, so the IncludedWebResources node below gets
@@ -232,19 +232,19 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
                         loNewNode.Attributes.Append(loAttrib);
 
-                        loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("Behavior");
+                        loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("Behavior");
                         loAttrib.Value = "2";
                         loNewNode.Attributes.Append(loAttrib);
 
-                        loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("MsCrmRoleId");
+                        loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("MsCrmRoleId");
                         loAttrib.Value = lostr_attrib;
                         loNewNode.Attributes.Append(loAttrib);
 
-                        loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("SchemaName");
+                        loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("SchemaName");
                         loAttrib.Value = lostr_attrib;
                         loNewNode.Attributes.Append(loAttrib);
 
-                        loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("solution");
+                        loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("solution");
                         // This queries CRM for each newly added web resource; when no matching web
                         // resource is found, the solution attribute gets the product name followed
                         // by a tab and "Non managed".
@@ -262,9 +262,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
                         loNewRootComponent.AppendChild(loNewNode);
 
-                        loNewNode = MyMsCrmSolutionXML.Xml.CreateElement("IncludedWebResources");
+                        loNewNode = MyMsCrmSolutionXML.Document.CreateElement("IncludedWebResources");
 
-                        loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("VersionNumber");
+                        loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("VersionNumber");
                         lostr_attrib = lostr_Webresource;
                         if (loRoleIds.ContainsKey(lostr_attrib))
                         {
@@ -278,15 +278,15 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                         }
                         loNewNode.Attributes.Append(loAttrib);
 
-                        loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("Behavior");
+                        loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("Behavior");
                         loAttrib.Value = "2";
                         loNewNode.Attributes.Append(loAttrib);
 
-                        loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("MsCrmRoleId");
+                        loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("MsCrmRoleId");
                         loAttrib.Value = lostr_attrib;
                         loNewNode.Attributes.Append(loAttrib);
 
-                        loAttrib = MyMsCrmSolutionXML.Xml.CreateAttribute("SchemaName");
+                        loAttrib = MyMsCrmSolutionXML.Document.CreateAttribute("SchemaName");
                         loAttrib.Value = lostr_attrib;
                         loNewNode.Attributes.Append(loAttrib);
 
@@ -762,7 +762,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             //  The biggest version number is newer than a smaller version number
             //
             long loVersionNumber = Int64.MinValue;
-            foreach (SiteMap loSiteMap in loResults.Entities)
+            foreach (global::CrmDataProvider.CRMWebService.SiteMap loSiteMap in loResults.Entities)
             {
                 long loVersion = loSiteMap.VersionNumber.Value;
                 if (loVersion > loVersionNumber)

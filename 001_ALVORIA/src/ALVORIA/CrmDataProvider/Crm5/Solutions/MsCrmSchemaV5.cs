@@ -169,6 +169,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
     /// </summary>
     public class MsCrmSolutionXML : CustomizationXMLBase
     {
+        public MsCrmSolutionXML(string inFile, MsCrmExportedSolution inParent) : base(inFile, inParent) { }
 
         public string LanguageCode
         {

@@ -54,7 +54,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 				ManagedConnection.Instance.DebugMsg("Creating new instance of CrmDataProvider.Plugins.PluginRegistration.SdkMessageSteps for '" + pluginAssemblyNameReference);
 
 			_MsCrmCustomizationsXML = msCrmCustomizationsXML;
-			_XmlNode = XmlHelper.FindNode("SdkMessageSteps", _MsCrmCustomizationsXML.GetXml().ChildNodes);
+			_XmlNode = XmlHelper.FindNode("SdkMessageSteps", _MsCrmCustomizationsXML.GetXmlDocument().ChildNodes);
 
 			// A step is loaded when its outer XML contains the assembly name reference anywhere as
 			// plain text, not only in a plugin type attribute, so any name that contains the
@@ -98,7 +98,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 		{
 			SDKMessageStep _SDKMessageStep = FindSdkMessageStep(primaryEntity, assemblyWithNamespaceAndClass, sdkMessageName);
 
-			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().CrmConnection().Solution.GetXml();
+			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().CrmConnection().Solution.GetXmlDocument();
 			global::CrmDataProvider.CRMWebService.Solution _Solution = MsCrmLiveSolution.RetrieveLatestSolutions(this.pluginAssemblySolutionReference, this._MsCrmCustomizationsXML.CrmConnection().Service, false);
 			Dictionary<string, string> _Version;
 			int versionIndexer;
@@ -122,12 +122,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 				// reference appends it at the end.
 				if (this._XmlNode == null)
 				{
-					this._XmlNode = GetMsCrmCustomizationsXML().GetXml().CreateElement("SdkMessageSteps");
-					XmlNode _XmlNode_Placeholder = XmlHelper.FindNode("PluginAssemblies", GetMsCrmCustomizationsXML().GetXml().DocumentElement.ChildNodes);
-					GetMsCrmCustomizationsXML().GetXml().DocumentElement.InsertBefore(this._XmlNode, _XmlNode_Placeholder);
+					this._XmlNode = GetMsCrmCustomizationsXML().GetXmlDocument().CreateElement("SdkMessageSteps");
+					XmlNode _XmlNode_Placeholder = XmlHelper.FindNode("PluginAssemblies", GetMsCrmCustomizationsXML().GetXmlDocument().DocumentElement.ChildNodes);
+					GetMsCrmCustomizationsXML().GetXmlDocument().DocumentElement.InsertBefore(this._XmlNode, _XmlNode_Placeholder);
 				}
 
-				_XmlNode_SdkMessageProcessingStep = GetMsCrmCustomizationsXML().GetXml().CreateElement("SdkMessageProcessingStep");
+				_XmlNode_SdkMessageProcessingStep = GetMsCrmCustomizationsXML().GetXmlDocument().CreateElement("SdkMessageProcessingStep");
 				this._XmlNode.AppendChild(_XmlNode_SdkMessageProcessingStep);
 
 				_SDKMessageStep = new SDKMessageStep(_XmlNode_SdkMessageProcessingStep, this, assemblyWithNamespaceAndClass, primaryEntity, sdkMessageName);
@@ -396,7 +396,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			#region Clear Dependencies
 
-			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().CrmConnection().Solution.GetXml();
+			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().CrmConnection().Solution.GetXmlDocument();
 			XmlNode _XmlNode;
 
 			_XmlNode = XmlHelper.FindNode("MissingDependencies", _XmlDocument.ChildNodes);

@@ -57,32 +57,32 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
 
             // This lookup is repeated and overwritten inside InitConfig; here it only feeds the
             // debug message.
-            this.m_btns = XmlHelper.FindNode("SiteMap", this.m_owner.Doc.ChildNodes);
+            this.m_btns = XmlHelper.FindNode("SiteMap", this.m_owner.Document.ChildNodes);
             if (this.m_btns == null)
             {
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("The Sitemap ist empty.");
             }
-            InitConfig(this.m_owner.Doc);
+            InitConfig(this.m_owner.Document);
 
-            MsCrmSolutionXML solution = this.m_owner.Manifest.Solution;
+            MsCrmSolutionXML solution = this.m_owner.GetParent().Solution;
 
             // Adds an HTML Resource entry to the solution's AppModules when none exists, so
             // calling this constructor twice does not add a second one. Without an AppModules node
             // nothing is added.
-            XmlNode appModules = XmlHelper.FindNode("AppModules", solution.Doc.ChildNodes);
+            XmlNode appModules = XmlHelper.FindNode("AppModules", solution.Document.ChildNodes);
             if (appModules != null)
             {
                 XmlNode appModuleResource = XmlHelper.FindNodeByNameAndAttribute("Resource", "type", "HTML", appModules.ChildNodes, true);
                 if (appModuleResource == null)
                 {
-                    appModuleResource = solution.Doc.CreateElement("Resource");
+                    appModuleResource = solution.Document.CreateElement("Resource");
 
-                    XmlAttribute appModuleResourceTypeAttribute = solution.Doc.CreateAttribute("type");
+                    XmlAttribute appModuleResourceTypeAttribute = solution.Document.CreateAttribute("type");
                     appModuleResourceTypeAttribute.Value = "HTML";
                     appModuleResource.Attributes.Append(appModuleResourceTypeAttribute);
 
-                    XmlAttribute appModuleResourceIdAttribute = solution.Doc.CreateAttribute("id");
+                    XmlAttribute appModuleResourceIdAttribute = solution.Document.CreateAttribute("id");
                     appModuleResourceIdAttribute.Value = "$webresource:alvoria_DynamicSitemap.html";
                     appModuleResource.Attributes.Append(appModuleResourceIdAttribute);
 

@@ -325,7 +325,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             Titles titles = CreateTitles();
             // Needs m_owner, which is set only by the solution-based SiteMap constructor; on a map
             // fetched from the server this throws. A non-numeric LCID makes Int32.Parse throw.
-            inText = this.m_config.m_owner.Manifest.Customization.GetOrCreateSubAreaLabel(this.Id, Int32.Parse(inLCID), inText);
+            inText = this.m_config.m_owner.GetParent().Customization.GetOrCreateSubAreaLabel(this.Id, Int32.Parse(inLCID), inText);
             // Updates the first Title with the same LCID string; "1031" and " 1031" are treated as
             // different.
             foreach (Title t in titles.GetChildren())

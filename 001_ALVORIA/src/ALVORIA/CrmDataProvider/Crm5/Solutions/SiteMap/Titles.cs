@@ -48,7 +48,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             // The node is new and still empty here, so this list is empty and every language gets
             // a Title.
             var titles = newItem.GetChildren();
-            foreach (int LCID in inConfig.m_owner.Manifest.Internationalization.AvailableLanguages)
+            foreach (int LCID in inConfig.m_owner.GetParent().Internationalization.AvailableLanguages)
             {
                 bool alreadyExisting = false;
                 foreach (Title title in titles)
@@ -58,7 +58,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
                 if (!alreadyExisting)
                 {
                     string defaultTitle = inDefaultTitle;
-                    defaultTitle = inConfig.m_owner.Manifest.Customization.GetOrCreateSubAreaLabel(newItem.m_parent.Id, LCID, defaultTitle);
+                    defaultTitle = inConfig.m_owner.GetParent().Customization.GetOrCreateSubAreaLabel(newItem.m_parent.Id, LCID, defaultTitle);
                     Title newTitle2 = newItem.CreateTitle();
                     newTitle2.LCID = LCID.ToString();
                     newTitle2.Text = defaultTitle;
