@@ -297,7 +297,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 					// rather than replaced.
 					System.Xml.XmlNode inNode = this.EnsureNode(
 						dx.ars(-1282719401), pluginTypeName + dx.ars(-1282463435) + steps.pluginAssemblyNameReference + dx.ars(-1282719448) +
-						steps.fcf().PluginAssembly.Version + dx.ars(-1282719431) + steps.fcf().PluginAssembly.PublicKeyToken, false);
+						steps.GetPluginAssemblyReference().PluginAssembly.Version + dx.ars(-1282719431) + steps.GetPluginAssemblyReference().PluginAssembly.PublicKeyToken, false);
 
 					pluginTypeNameNode = inNode;
 					// The type name is the text before the first separator. If the node is empty
@@ -310,7 +310,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 					// The reference is rewritten with overwrite on, so the stored version and
 					// public key token follow the current plugin assembly even when the step held
 					// older ones.
-					inNode = this.EnsureNode(dx.ars(-1282719401), pluginTypeName + dx.ars(-1282463435) + steps.pluginAssemblyNameReference + dx.ars(-1282719448) + steps.fcf().PluginAssembly.Version + dx.ars(-1282719431) + steps.fcf().PluginAssembly.PublicKeyToken ?? string.Empty, true);
+					inNode = this.EnsureNode(dx.ars(-1282719401), pluginTypeName + dx.ars(-1282463435) + steps.pluginAssemblyNameReference + dx.ars(-1282719448) + steps.GetPluginAssemblyReference().PluginAssembly.Version + dx.ars(-1282719431) + steps.GetPluginAssemblyReference().PluginAssembly.PublicKeyToken ?? string.Empty, true);
 					
 					pluginTypeNameNode = inNode;
 				}
@@ -322,7 +322,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 			else
 			{
 				pluginTypeNameNode = this.EnsureNode(dx.ars(-1282719401), 
-					pluginTypeName + dx.ars(-1282463435) + steps.pluginAssemblyNameReference + dx.ars(-1282719448) + steps.fcf().PluginAssembly.Version + dx.ars(-1282719431) + steps.fcf().PluginAssembly.PublicKeyToken ?? string.Empty, true);
+					pluginTypeName + dx.ars(-1282463435) + steps.pluginAssemblyNameReference + dx.ars(-1282719448) + steps.GetPluginAssemblyReference().PluginAssembly.Version + dx.ars(-1282719431) + steps.GetPluginAssemblyReference().PluginAssembly.PublicKeyToken ?? string.Empty, true);
 			}
 
 			RawPluginName = pluginTypeName;
@@ -336,7 +336,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             // The message id is looked up only when the node is empty, so an id already in the XML
             // is kept even if the message name no longer resolves.
             if (string.IsNullOrEmpty(this.sdkMessageIdNode.InnerText)) {
-                System.Guid messageId = PluginRegistration.oiv(messageName, steps.ofh().eum().fag);
+                System.Guid messageId = PluginRegistration.GetSdkMessageId(messageName, steps.GetMsCrmCustomizationsXML().CrmConnection().Service);
                 // An unknown message gives Guid.Empty, and the step is rejected rather than saved
                 // without a message id.
                 if ((messageId == System.Guid.Empty)) {
@@ -348,7 +348,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             if (string.IsNullOrEmpty(this.pluginTypeIdNode.InnerText)) {
                 // Plugin types are matched without regard to case, and the first match wins. This
                 // needs the type name recovered above, so the order of these steps matters.
-                foreach (PluginRegistration.PluginTypeStructure pluginType in this.steps.fcf().PluginTypes) {
+                foreach (PluginRegistration.PluginTypeStructure pluginType in this.steps.GetPluginAssemblyReference().PluginTypes) {
                     if ((pluginType.PluginType.TypeName.ToLower() == pluginTypeName.ToLower())) {
                         this.pluginTypeIdNode = this.EnsureNode(dx.ars(-1282580724), (dx.ars(-1282622861) + (pluginType.PluginType.Id.ToString() + dx.ars(-1282622869))), true);
                         break;
@@ -416,7 +416,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         {
             System.Xml.XmlNode node = XmlHelper.FindNode(nodeName, this.stepNode.ChildNodes);
             if ((node == null)) {
-                node = this.steps.ofh().__n247e3e0e1b05b87759a96a8a().CreateNode(System.Xml.XmlNodeType.Element, nodeName, null);
+                node = this.steps.GetMsCrmCustomizationsXML().GetXmlDocument().CreateNode(System.Xml.XmlNodeType.Element, nodeName, null);
                 this.stepNode.AppendChild(node);
             }
             // The non-short-circuit | makes no difference here, since both sides are plain values.
@@ -432,8 +432,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         /// </summary>
         internal static SDKMessageStep Create(SDKMessageSteps steps, string pluginTypeName, string primaryEntity, string messageName)
         {
-            System.Xml.XmlNode node = steps.ofh().__n247e3e0e1b05b87759a96a8a().CreateNode(System.Xml.XmlNodeType.Element, dx.ars(-1282719519), null);
-            steps.ofi().AppendChild(node);
+            System.Xml.XmlNode node = steps.GetMsCrmCustomizationsXML().GetXmlDocument().CreateNode(System.Xml.XmlNodeType.Element, dx.ars(-1282719519), null);
+            steps.GetXmlNode().AppendChild(node);
             SDKMessageStep step = new SDKMessageStep(node, steps, pluginTypeName, primaryEntity, messageName);
             return step;
         }
