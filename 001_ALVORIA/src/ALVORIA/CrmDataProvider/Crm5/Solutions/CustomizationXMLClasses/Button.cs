@@ -148,18 +148,18 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		internal static Button Create(string id, Controls parent, RuleDefinitions.eEnableRoles enableRole, RuleDefinitions.eDisplayRoles displayRole) {
 			XmlAttribute attr;
-			XmlNode controlNode = parent.GetNode()
+			XmlNode controlNode = parent.GetControlsNode()
 				.OwnerDocument.CreateElement("button");
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("Id");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Id");
 			attr.Value = id;
 			controlNode.Attributes.Append(attr);
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("displaylabel");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("displaylabel");
 			// The displaylabel value is the same Id + "_btnCommandLabel" key used to find the
 			// command definition.
 			attr.Value = id + "_btnCommandLabel";
 			controlNode.Attributes.Append(attr);
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("sequence");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("sequence");
 			int largestButtonPosition = 0;
 			// Every sibling must have a numeric "sequence" attribute, or int.Parse throws. With
 			// siblings at 10 and 30, the new button gets 40. With no siblings, it gets 10.
@@ -173,21 +173,21 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			attr.Value = (largestButtonPosition + 10).ToString();
 			controlNode.Attributes.Append(attr);
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("LabelId");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("LabelId");
 			attr.Value = string.Empty;
 			controlNode.Attributes.Append(attr);
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("ToolTipTitle");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("ToolTipTitle");
 			attr.Value = string.Empty;
 			controlNode.Attributes.Append(attr);
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("TooltipDescription");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("TooltipDescription");
 			attr.Value = string.Empty;
 			controlNode.Attributes.Append(attr);
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("alt");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("alt");
 			attr.Value = "Alternate Text";
 			controlNode.Attributes.Append(attr);
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("Image16by16");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Image16by16");
 			var resource16by16 = "alvoria_icon16x16";
 			// The form may replace the default icon name for this button id. Without a
 			// replacement, the default resource is used.
@@ -197,7 +197,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			controlNode.Attributes.Append(attr);
 
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("Image32by32");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Image32by32");
 			var resource32by32 = "alvoria_icon32x32";
 			resource32by32 = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
 				.OnRequestImageWrapper(id, resource32by32, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
@@ -205,14 +205,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			controlNode.Attributes.Append(attr);
 
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("Image32by32Name");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Image32by32Name");
 			var image32By32Name = "image32x32";
 			attr.Value = image32By32Name;
 			controlNode.Attributes.Append(attr);
 
 			// The node must be in the document before the Button is built and before CreateCommand
 			// runs, since both navigate through the parent.
-			parent.GetNode().AppendChild(controlNode);
+			parent.GetControlsNode().AppendChild(controlNode);
 			parent.AddControl();
 
 			var btn = new Button(parent, controlNode);

@@ -65,18 +65,18 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		internal void SetAction(string url, bool passParams) {
 			XmlNode actionCallUrl = XmlHelper.FindNode("CallWebResource", actions.ChildNodes);
 			if (actionCallUrl == null) {
-				actionCallUrl = parent.GetNode().OwnerDocument.CreateElement("CallWebResource");
+				actionCallUrl = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("CallWebResource");
 				actions.AppendChild(actionCallUrl);
 			}
 			if (actionCallUrl.Attributes["WebResource"] == null) {
-				var actionCallUrlLocation = parent.GetNode().OwnerDocument.CreateAttribute("WebResource");
+				var actionCallUrlLocation = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("WebResource");
 				actionCallUrlLocation.Value = url;
 				actionCallUrl.Attributes.Append(actionCallUrlLocation);
 			} else {
 				actionCallUrl.Attributes["WebResource"].Value = url;
 			}
 			if (actionCallUrl.Attributes["PassParams"] == null) {
-				var actionCallUrlLocation = parent.GetNode().OwnerDocument.CreateAttribute("PassParams");
+				var actionCallUrlLocation = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("PassParams");
 				actionCallUrlLocation.Value = passParams.ToString().ToLower();
 				actionCallUrl.Attributes.Append(actionCallUrlLocation);
 			} else {
@@ -148,7 +148,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 				library = "$webresource:" + library;
 			}
 
-			var entityName = GetFormXML().GetRibbonDiffXml().ParentEntityName;
+			var entityName = GetFormXML().GetParentRibbonDiffXml().ParentEntityName;
 
 			//Register source data if customization xml is present
 			var libraryClean = library;
@@ -157,7 +157,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 				libraryClean = libraryClean.Substring(13);
 			}
 
-			var msCrmSolution = GetFormXML().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution;
+			var msCrmSolution = GetFormXML().GetParentRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution;
 			if (msCrmSolution != null) {
 				var ribbonDiffXml = XmlHelper.FindNode("RibbonDiffXml", msCrmSolution.GetCustomizationsNode().ChildNodes);
 				if (ribbonDiffXml != null) {
@@ -195,7 +195,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						var templateAlias = XmlHelper.FindNode("ImageKey", entityNode.ParentNode.ChildNodes);
 						var webResource = libraryClean;
 						templateAlias.Attributes["WebResource"].Value = webResource;
-						templateAlias.Attributes["BaseUrl"].Value = GetFormXML().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.Product.ToString() +
+						templateAlias.Attributes["BaseUrl"].Value = GetFormXML().GetParentRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.Product.ToString() +
 																	"://#HOST#:#PORT#/";
 					} else {
 						var utilityTemplateAlias = msCrmSolution.GetCustomizationsNode().CreateElement("UtilityTemplateAlias");
@@ -221,7 +221,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						attribute.Value = value;
 						imageKey.Attributes.Append(attribute);
 						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("BaseUrl");
-						attribute.Value = GetFormXML().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.Product.ToString() +
+						attribute.Value = GetFormXML().GetParentRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.Product.ToString() +
 										  "://#HOST#:#PORT#/";
 						imageKey.Attributes.Append(attribute);
 						utilityTemplateAlias.AppendChild(imageKey);
@@ -233,7 +233,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						// calls.
 						value = "$Metadata:" +
 								MetaDataManager.Instance.GetMetaData(
-									GetFormXML().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection, false, false, null)[entityName]
+									GetFormXML().GetParentRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection, false, false, null)[entityName]
 									.MetadataId.ToString() +
 								".FormCreationScripts";
 						if (imageKeys.ContainsKey(value)) {
@@ -260,7 +260,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			}
 
 			if (actionCallFunction == null) {
-				actionCallFunction = parent.GetNode()
+				actionCallFunction = parent.GetCommandDefinitionsNode()
 					.OwnerDocument.CreateElement("JavaScriptFunction");
 				actions.AppendChild(actionCallFunction);
 			}
@@ -276,8 +276,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						node == eJavaScriptCommands.BoolParameter) {
 						var parameter = XmlHelper.FindNode(node.ToString(), actionCallFunction.ChildNodes);
 						if (parameter == null) {
-							parameter = parent.GetNode().OwnerDocument.CreateElement(node.ToString());
-							var nodeHelp = parent.GetNode().OwnerDocument.CreateAttribute("value");
+							parameter = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement(node.ToString());
+							var nodeHelp = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("value");
 							nodeHelp.Value = nodeValue.Value;
 							parameter.Attributes.Append(nodeHelp);
 							actionCallFunction.AppendChild(parameter);
@@ -286,8 +286,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						var parameter = XmlHelper.FindNodeByNameAndAttribute("value", node.ToString(), "NoSpaceSeparator",
 							actionCallFunction.ChildNodes, true);
 						if (parameter == null) {
-							parameter = parent.GetNode().OwnerDocument.CreateElement("NoSpaceSeparator");
-							var nodeHelp = parent.GetNode().OwnerDocument.CreateAttribute("value");
+							parameter = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("NoSpaceSeparator");
+							var nodeHelp = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("value");
 							nodeHelp.Value = node.ToString();
 							parameter.Attributes.Append(nodeHelp);
 							actionCallFunction.AppendChild(parameter);
@@ -298,14 +298,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			// FunctionName and Library are overwritten on every call, so the last call's function
 			// and library win.
 			if (actionCallFunction.Attributes["FunctionName"] == null) {
-				attribute = parent.GetNode().OwnerDocument.CreateAttribute("FunctionName");
+				attribute = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("FunctionName");
 				attribute.Value = javaScriptFunction;
 				actionCallFunction.Attributes.Append(attribute);
 			} else {
 				actionCallFunction.Attributes["FunctionName"].Value = javaScriptFunction;
 			}
 			if (actionCallFunction.Attributes["Library"] == null) {
-				attribute = parent.GetNode().OwnerDocument.CreateAttribute("Library");
+				attribute = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("Library");
 				attribute.Value = library;
 				actionCallFunction.Attributes.Append(attribute);
 			} else {
@@ -331,17 +331,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// RuleDefinitions. Actions starts empty.
 		/// </summary>
 		internal static CommandDefinition Create(string id, CommandDefinitions parent, RuleDefinitions.eEnableRoles enableRole, RuleDefinitions.eDisplayRoles displayRole) {
-			var commandDefinition = parent.GetNode().OwnerDocument.CreateElement("CommandDefinition");
-			var attr = parent.GetNode().OwnerDocument.CreateAttribute("Id");
+			var commandDefinition = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("CommandDefinition");
+			var attr = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("Id");
 			attr.Value = id;
 			commandDefinition.Attributes.Append(attr);
 
 
 			//EnableRules
-			var enableRulesNode = parent.GetNode().OwnerDocument.CreateElement("EnableRules");
+			var enableRulesNode = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("EnableRules");
 			foreach (string enableRuleId in parent.GetRibbonDiffXml().RuleDefinitions.GetEnableRuleIds(enableRole)) {
-				var enableRuleRef = parent.GetNode().OwnerDocument.CreateElement("EnableRuleRef");
-				attr = parent.GetNode().OwnerDocument.CreateAttribute("Id");
+				var enableRuleRef = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("EnableRuleRef");
+				attr = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("Id");
 				attr.Value = enableRuleId;
 				enableRuleRef.Attributes.Append(attr);
 				enableRulesNode.AppendChild(enableRuleRef);
@@ -349,7 +349,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			commandDefinition.AppendChild(enableRulesNode);
 
 			//DisplayRules
-			var displayRulesNode = parent.GetNode().OwnerDocument.CreateElement("DisplayRules");
+			var displayRulesNode = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("DisplayRules");
 			List<string> ruleList = null;
 			// Ids containing "SubGrid" ask for display rules with false as the second argument.
 			if (id.Contains("SubGrid")) {
@@ -361,8 +361,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			}
 
 			foreach (string displayRuleId in ruleList) {
-				var displayRuleRef = parent.GetNode().OwnerDocument.CreateElement("DisplayRuleRef");
-				attr = parent.GetNode().OwnerDocument.CreateAttribute("Id");
+				var displayRuleRef = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("DisplayRuleRef");
+				attr = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("Id");
 				attr.Value = displayRuleId;
 				displayRuleRef.Attributes.Append(attr);
 				displayRulesNode.AppendChild(displayRuleRef);
@@ -370,13 +370,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			commandDefinition.AppendChild(displayRulesNode);
 
 			//Actions
-			var actions = parent.GetNode().OwnerDocument.CreateElement("Actions");
+			var actions = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("Actions");
 			commandDefinition.AppendChild(actions);
 
 
 			// The element is added to the document before the wrapper is built, so the constructor
 			// finds the child nodes created above.
-			parent.GetNode().AppendChild(commandDefinition);
+			parent.GetCommandDefinitionsNode().AppendChild(commandDefinition);
 			return new CommandDefinition(parent, commandDefinition);
 		}
 

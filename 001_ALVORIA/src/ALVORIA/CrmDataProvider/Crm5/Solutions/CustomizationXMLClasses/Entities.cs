@@ -36,7 +36,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 ManagedConnection.Instance.DebugMsg("Entities constructor");
             }
             this.mCustomizationXML = customizationXML;
-            this.__XmlNode = XmlHelper.FindNode("Entities", mCustomizationXML.XmlNode.ChildNodes);
+            this.__XmlNode = XmlHelper.FindNode("Entities", mCustomizationXML.Document.ChildNodes);
             if (__XmlNode == null)
             {
                 if (Debugger.DebuggingIsActive)
@@ -57,7 +57,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             this.entities.Remove(target.Name);
             this.entitiesByObjectTypeCode.Remove(target.ObjectTypeCode);
             //delete in solution xml
-            XmlDocument solutionXmlDocument = this.CustomizationXML.Solution.XmlDocument;
+            XmlDocument solutionXmlDocument = this.CustomizationXML.GetParent().Solution.Document;
             XmlNode __xmlNode18 = XmlHelper.FindNode("RootComponents", solutionXmlDocument.ChildNodes);
             if (__xmlNode18 != null)
             {
@@ -282,14 +282,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             XmlAttribute __xmlAttribute;
             EntityMetadata entityMetadata = MetaData.MetaDataManager.Instance.GetMetaData(ManagedConnection.Instance)[entity.ToLower()];
-            MsCrmSolutionXML solution = this.CustomizationXML.Solution;
+            MsCrmSolutionXML solution = this.CustomizationXML.GetParent().Solution;
             System.Xml.XmlNode rootComponentNode;
             XmlNode entityMapsNode;
             __xmlAttribute = null;
             // The RootComponent entries are written only when the solution contains an
             // IconVectorNames node. Each one is added only if no RootComponent with that type
             // exists yet.
-            System.Xml.XmlNode iconNode = XmlHelper.FindNode("IconVectorNames", solution.XmlDocument.ChildNodes);
+            System.Xml.XmlNode iconNode = XmlHelper.FindNode("IconVectorNames", solution.Document.ChildNodes);
 
             if (iconNode != null)
             {
@@ -297,14 +297,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 rootComponentNode = XmlHelper.FindNodeByNameAndAttribute("RootComponent", entityMetadata.SchemaName, "type", iconNode.ChildNodes, true);
                 if (rootComponentNode == null)
                 {
-                    rootComponentNode = solution.XmlDocument.CreateElement("RootComponent");
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("behavior");
+                    rootComponentNode = solution.Document.CreateElement("RootComponent");
+                    __xmlAttribute = solution.Document.CreateAttribute("behavior");
                     __xmlAttribute.Value = "2";
                     rootComponentNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("type");
+                    __xmlAttribute = solution.Document.CreateAttribute("type");
                     __xmlAttribute.Value = entityMetadata.SchemaName;
                     rootComponentNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("key");
+                    __xmlAttribute = solution.Document.CreateAttribute("key");
                     __xmlAttribute.Value = "DisplayName";
                     rootComponentNode.Attributes.Append(__xmlAttribute);
                     iconNode.AppendChild(rootComponentNode);
@@ -314,14 +314,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 rootComponentNode = XmlHelper.FindNodeByNameAndAttribute("RootComponent", "DisplayName", "type", iconNode.ChildNodes, true);
                 if (rootComponentNode == null)
                 {
-                    rootComponentNode = solution.XmlDocument.CreateElement("RootComponent");
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("behavior");
+                    rootComponentNode = solution.Document.CreateElement("RootComponent");
+                    __xmlAttribute = solution.Document.CreateAttribute("behavior");
                     __xmlAttribute.Value = "2";
                     rootComponentNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("type");
+                    __xmlAttribute = solution.Document.CreateAttribute("type");
                     __xmlAttribute.Value = "DisplayName";
                     rootComponentNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("key");
+                    __xmlAttribute = solution.Document.CreateAttribute("key");
                     __xmlAttribute.Value = "DisplayName";
                     rootComponentNode.Attributes.Append(__xmlAttribute);
                     iconNode.AppendChild(rootComponentNode);
@@ -329,7 +329,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 #endregion
             }
 
-            entityMapsNode = XmlHelper.FindNode("EntityMaps", solution.XmlDocument.ChildNodes);
+            entityMapsNode = XmlHelper.FindNode("EntityMaps", solution.Document.ChildNodes);
             if (entityMapsNode != null)
             {
                 var getAttributeNodes = XmlHelper.FindNodes("EntityMap", entityMapsNode.ChildNodes, true);
@@ -371,11 +371,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 // calls from adding the group twice.
                 if (XmlHelper.FindNodeByNameAndAttribute("EntityMap", entityMetadata.SchemaName + "DisplayName", "logicalName", entityMapsNode.ChildNodes, true) == null)
                 {
-                    var mapGroupNode = solution.XmlDocument.CreateElement("EntityMapGroup");
-                    var EntityMapNode = solution.XmlDocument.CreateElement("EntityMap");
+                    var mapGroupNode = solution.Document.CreateElement("EntityMapGroup");
+                    var EntityMapNode = solution.Document.CreateElement("EntityMap");
 
                     #region EntityMap
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("id");
+                    __xmlAttribute = solution.Document.CreateAttribute("id");
                     var itemValue = "DisplayName";
                     if (possibleExistingAttributes.ContainsKey(itemValue))
                     {
@@ -388,21 +388,21 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                         possibleExistingAttributes.Add(itemValue, __xmlAttribute.Value);
                     }
                     EntityMapNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("type");
+                    __xmlAttribute = solution.Document.CreateAttribute("type");
                     __xmlAttribute.Value = "2";
                     EntityMapNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("logicalName");
+                    __xmlAttribute = solution.Document.CreateAttribute("logicalName");
                     __xmlAttribute.Value = itemValue;
                     EntityMapNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("originalName");
+                    __xmlAttribute = solution.Document.CreateAttribute("originalName");
                     __xmlAttribute.Value = "MISSING SOLUTION INFORMATION";
                     EntityMapNode.Attributes.Append(__xmlAttribute);
                     mapGroupNode.AppendChild(EntityMapNode);
                     #endregion
 
                     #region AttributeMap
-                    EntityMapNode = solution.XmlDocument.CreateElement("AttributeMap");
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("id");
+                    EntityMapNode = solution.Document.CreateElement("AttributeMap");
+                    __xmlAttribute = solution.Document.CreateAttribute("id");
                     itemValue = entityMetadata.SchemaName + "DisplayName";
                     if (possibleExistingAttributes.ContainsKey(itemValue))
                     {
@@ -415,10 +415,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                         possibleExistingAttributes.Add(itemValue, __xmlAttribute.Value);
                     }
                     EntityMapNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("type");
+                    __xmlAttribute = solution.Document.CreateAttribute("type");
                     __xmlAttribute.Value = "2";
                     EntityMapNode.Attributes.Append(__xmlAttribute);
-                    __xmlAttribute = solution.XmlDocument.CreateAttribute("logicalName");
+                    __xmlAttribute = solution.Document.CreateAttribute("logicalName");
                     __xmlAttribute.Value = itemValue;
                     EntityMapNode.Attributes.Append(__xmlAttribute);
                     mapGroupNode.AppendChild(EntityMapNode);

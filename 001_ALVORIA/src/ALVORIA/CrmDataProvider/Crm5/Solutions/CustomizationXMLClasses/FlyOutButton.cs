@@ -38,23 +38,23 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
                 // The element is created in parent's owning document so that it can be appended to
                 // parent's node.
-                System.Xml.XmlNode node = parent.xmlNode.OwnerDocument.CreateElement("control");
+                System.Xml.XmlNode node = parent.GetControlsNode().OwnerDocument.CreateElement("control");
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("id");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("id");
                 attrib.Value = uniqueName;
                 node.Attributes.Append(attrib);
 
                 // Starts as a static menu; PopulateDynamically is switched to true only once a
                 // fill command is established.
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("PopulateDynamically");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("PopulateDynamically");
                 attrib.Value = "false";
                 node.Attributes.Append(attrib);
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("control");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("control");
                 attrib.Value = "FlyOutButton";
                 node.Attributes.Append(attrib);
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("Sequence");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("Sequence");
 
                 // The new button goes 10 after the highest existing Sequence, e.g. siblings at 10
                 // and 30 give 40; with no siblings it gets 10. Every sibling must carry a numeric
@@ -62,29 +62,29 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 int seq = 0;
                 foreach (Control ctrl in parent.ControlsList)
                 {
-                    if (int.Parse(ctrl.xmlNode.Attributes["Sequence"].Value) > seq)
-                        seq = int.Parse(ctrl.xmlNode.Attributes["Sequence"].Value);
+                    if (int.Parse(ctrl.GetControlNode().Attributes["Sequence"].Value) > seq)
+                        seq = int.Parse(ctrl.GetControlNode().Attributes["Sequence"].Value);
                 }
                 attrib.Value = (seq + 10).ToString();
                 node.Attributes.Append(attrib);
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("ContextValue");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("ContextValue");
                 attrib.Value = string.Empty;
                 node.Attributes.Append(attrib);
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("DefaultFormHeaderValue");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("DefaultFormHeaderValue");
                 attrib.Value = string.Empty;
                 node.Attributes.Append(attrib);
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("DefaultMobileValue");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("DefaultMobileValue");
                 attrib.Value = string.Empty;
                 node.Attributes.Append(attrib);
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("Width");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("Width");
                 attrib.Value = "100";
                 node.Attributes.Append(attrib);
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("small_16_x_16_web_resource");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("small_16_x_16_web_resource");
                 string lib = "alvoria_flyout_icon_16_16.png";
                 // The default icon name is only a proposal; the solution's image callback returns
                 // the resource name that is actually written.
@@ -92,7 +92,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 attrib.Value = lib;
                 node.Attributes.Append(attrib);
 
-                attrib = parent.xmlNode.OwnerDocument.CreateAttribute("large_32_x_32_web_resource");
+                attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("large_32_x_32_web_resource");
                 lib = "alvoria_flyout_icon_32_32.png";
                 lib = parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.OnRequestImageWrapper(uniqueName, lib, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
                 attrib.Value = lib;
@@ -100,7 +100,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
                 // Labels are attached after the node is appended, so the new control is already
                 // present under parent at that point.
-                parent.xmlNode.AppendChild(node);
+                parent.GetControlsNode().AppendChild(node);
                 parent.AttachLocalizedLabels();
 
                 FlyOutButton retVal = new FlyOutButton(parent, node);
@@ -128,7 +128,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             {
                 try
                 {
-                    return bool.Parse(this.xmlNode.Attributes["PopulateDynamically"].Value.ToLower());
+                    return bool.Parse(this.GetControlNode().Attributes["PopulateDynamically"].Value.ToLower());
                 }
                 catch { }
 
@@ -139,14 +139,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 System.Xml.XmlAttribute attrib = null;
                 try
                 {
-                    attrib = this.xmlNode.Attributes["PopulateDynamically"];
+                    attrib = this.GetControlNode().Attributes["PopulateDynamically"];
                 }
                 catch { }
 
                 if (attrib == null)
                 {
-                    attrib = this.xmlNode.OwnerDocument.CreateAttribute("PopulateDynamically");
-                    this.xmlNode.Attributes.Append(attrib);
+                    attrib = this.GetControlNode().OwnerDocument.CreateAttribute("PopulateDynamically");
+                    this.GetControlNode().Attributes.Append(attrib);
                 }
 
                 attrib.Value = value.ToString().ToLower();
@@ -160,7 +160,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             try
             {
-                return this.xmlNode.Attributes["FillCommand"].Value;
+                return this.GetControlNode().Attributes["FillCommand"].Value;
             }
             catch { }
 
@@ -175,13 +175,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             System.Xml.XmlAttribute attrib = null;
             try
             {
-                attrib = this.xmlNode.Attributes["FillCommand"];
+                attrib = this.GetControlNode().Attributes["FillCommand"];
             }
             catch { }
             if (attrib == null)
             {
-                attrib = this.xmlNode.OwnerDocument.CreateAttribute("FillCommand");
-                this.xmlNode.Attributes.Append(attrib);
+                attrib = this.GetControlNode().OwnerDocument.CreateAttribute("FillCommand");
+                this.GetControlNode().Attributes.Append(attrib);
             }
 
             attrib.Value = inCommandName.ToString();

@@ -68,13 +68,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             this.m_Owner = owner;
             // The search covers only the direct children of the owner node, so a RuleDefinitions
             // element nested deeper is not reused.
-            this.m_RuleDefinitionNode = XmlHelper.FindNodeFlat("RuleDefinitions", m_Owner.XmlNodeOf.ChildNodes);
+            this.m_RuleDefinitionNode = XmlHelper.FindNodeFlat("RuleDefinitions", m_Owner.ribbonDiffXmlNode().ChildNodes);
             if (this.m_RuleDefinitionNode == null)
             {
-                this.m_RuleDefinitionNode = m_Owner.XmlNodeOf.OwnerDocument.CreateElement("RuleDefinitions");
+                this.m_RuleDefinitionNode = m_Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("RuleDefinitions");
                 // AppendChild returns the node it appended, so the field keeps pointing at the
                 // element that is now in the document.
-                this.m_RuleDefinitionNode = m_Owner.XmlNodeOf.AppendChild(this.m_RuleDefinitionNode);
+                this.m_RuleDefinitionNode = m_Owner.ribbonDiffXmlNode().AppendChild(this.m_RuleDefinitionNode);
             }
             // Each container below is looked up among the RuleDefinitions children and appended
             // there when absent, so the constructor can run again on the same document without
@@ -82,13 +82,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             this.m_DisplayRulesNode = XmlHelper.FindNode("DisplayRules", this.m_RuleDefinitionNode.ChildNodes);
             if (this.m_DisplayRulesNode == null)
             {
-                this.m_DisplayRulesNode = m_Owner.XmlNodeOf.OwnerDocument.CreateElement("DisplayRules");
+                this.m_DisplayRulesNode = m_Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("DisplayRules");
                 this.m_RuleDefinitionNode.AppendChild(this.m_DisplayRulesNode);
             }
             this.m_DisplayRuleNode = XmlHelper.FindNode("DisplayRule", this.m_RuleDefinitionNode.ChildNodes);
             if (this.m_DisplayRuleNode == null)
             {
-                this.m_DisplayRuleNode = m_Owner.XmlNodeOf.OwnerDocument.CreateElement("DisplayRule");
+                this.m_DisplayRuleNode = m_Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("DisplayRule");
                 this.m_RuleDefinitionNode.AppendChild(this.m_DisplayRuleNode);
             }
             // Enable rules are created under the node found or created here, and their lookups
@@ -96,7 +96,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             this.m_EnableRulesNode = XmlHelper.FindNode("EnableRule", this.m_RuleDefinitionNode.ChildNodes);
             if (this.m_EnableRulesNode == null)
             {
-                this.m_EnableRulesNode = m_Owner.XmlNodeOf.OwnerDocument.CreateElement("EnableRule");
+                this.m_EnableRulesNode = m_Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("EnableRule");
                 this.m_RuleDefinitionNode.AppendChild(this.m_EnableRulesNode);
             }
         }
@@ -135,23 +135,23 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 {
                     if (allowOutlook == true)
                     {
-                        displayRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("DisplayRule");
-                        idAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                        displayRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("DisplayRule");
+                        idAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                         idAttribute.Value = displayRuleId;
                         displayRuleNode.Attributes.Append(idAttribute);
-                        newAndRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("And");
+                        newAndRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("And");
                         displayRuleNode.AppendChild(newAndRuleNode);
-                        newClientTypeWebRule = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("CommandClientTypeRule");
+                        newClientTypeWebRule = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CommandClientTypeRule");
                         newAndRuleNode.AppendChild(newClientTypeWebRule);
-                        outlookClientAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("CommandClientTypeRule");
-                        tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Type");
+                        outlookClientAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CommandClientTypeRule");
+                        tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Type");
                         tmpAttribute.Value = "Web";
                         outlookClientAttribute.Attributes.Append(tmpAttribute);
                         newClientTypeWebRule.AppendChild(outlookClientAttribute);
-                        newClientTypeOutlookRule = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("CommandClientTypeRule");
+                        newClientTypeOutlookRule = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CommandClientTypeRule");
                         newAndRuleNode.AppendChild(newClientTypeOutlookRule);
-                        webClientAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("CommandClientTypeRule");
-                        tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Type");
+                        webClientAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CommandClientTypeRule");
+                        tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Type");
                         tmpAttribute.Value = "Outlook";
                         webClientAttribute.Attributes.Append(tmpAttribute);
                         newClientTypeOutlookRule.AppendChild(webClientAttribute);
@@ -159,13 +159,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                     }
                     else
                     {
-                        displayRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("DisplayRule");
-                        idAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                        displayRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("DisplayRule");
+                        idAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                         idAttribute.Value = displayRuleId;
                         displayRuleNode.Attributes.Append(idAttribute);
                         // web client only, no Outlook rule required
-                        outlookClientAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("CommandClientTypeRule");
-                        tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Type");
+                        outlookClientAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CommandClientTypeRule");
+                        tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Type");
                         tmpAttribute.Value = "Web";
                         outlookClientAttribute.Attributes.Append(tmpAttribute);
                         displayRuleNode.AppendChild(outlookClientAttribute);
@@ -184,12 +184,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 displayRuleNode = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + DisplayRole.ToString(), this.m_DisplayRuleNode.ChildNodes, true);
                 if (displayRuleNode == null)
                 {
-                    displayRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("DisplayRule");
-                    idAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    displayRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("DisplayRule");
+                    idAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     idAttribute.Value = "" + this.Owner.ParentEntityName + "_" + DisplayRole.ToString();
                     displayRuleNode.Attributes.Append(idAttribute);
-                    outlookClientAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("CommandClientTypeRule");
-                    tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Type");
+                    outlookClientAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CommandClientTypeRule");
+                    tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Type");
                     tmpAttribute.Value = "Outlook";
                     outlookClientAttribute.Attributes.Append(tmpAttribute);
                     displayRuleNode.AppendChild(outlookClientAttribute);
@@ -204,12 +204,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 displayRuleNode = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + DisplayRole.ToString(), this.m_DisplayRuleNode.ChildNodes, true);
                 if (displayRuleNode == null)
                 {
-                    displayRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("DisplayRule");
-                    idAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    displayRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("DisplayRule");
+                    idAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     idAttribute.Value = "" + this.Owner.ParentEntityName + "_" + DisplayRole.ToString();
                     displayRuleNode.Attributes.Append(idAttribute);
-                    outlookClientAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("CommandClientTypeRule");
-                    tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Type");
+                    outlookClientAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CommandClientTypeRule");
+                    tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Type");
                     tmpAttribute.Value = "Web";
                     outlookClientAttribute.Attributes.Append(tmpAttribute);
                     displayRuleNode.AppendChild(outlookClientAttribute);
@@ -224,15 +224,15 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 displayRuleNode = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + DisplayRole.ToString(), this.m_DisplayRuleNode.ChildNodes, true);
                 if (displayRuleNode == null)
                 {
-                    displayRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("DisplayRule");
-                    idAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    displayRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("DisplayRule");
+                    idAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     idAttribute.Value = "" + this.Owner.ParentEntityName + "_" + DisplayRole.ToString();
                     displayRuleNode.Attributes.Append(idAttribute);
-                    newAndRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("FormStateRule");
-                    tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("State");
+                    newAndRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("FormStateRule");
+                    tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("State");
                     tmpAttribute.Value = "Create";
                     newAndRuleNode.Attributes.Append(tmpAttribute);
-                    tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Inverted");
+                    tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Inverted");
                     tmpAttribute.Value = "false";
                     newAndRuleNode.Attributes.Append(tmpAttribute);
                     displayRuleNode.AppendChild(newAndRuleNode);
@@ -247,17 +247,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 displayRuleNode = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + DisplayRole.ToString(), this.m_DisplayRuleNode.ChildNodes, true);
                 if (displayRuleNode == null)
                 {
-                    displayRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("DisplayRule");
-                    idAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    displayRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("DisplayRule");
+                    idAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     idAttribute.Value = "" + this.Owner.ParentEntityName + "_" + DisplayRole.ToString();
                     displayRuleNode.Attributes.Append(idAttribute);
                     // The same FormStateRule as DisplayOnFormCreate, told apart only by
                     // Inverted="true" and by its own Id.
-                    newAndRuleNode = this.Owner.XmlNodeOf.OwnerDocument.CreateElement("FormStateRule");
-                    tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("State");
+                    newAndRuleNode = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("FormStateRule");
+                    tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("State");
                     tmpAttribute.Value = "Create";
                     newAndRuleNode.Attributes.Append(tmpAttribute);
-                    tmpAttribute = this.Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Inverted");
+                    tmpAttribute = this.Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Inverted");
                     tmpAttribute.Value = "true";
                     newAndRuleNode.Attributes.Append(tmpAttribute);
                     displayRuleNode.AppendChild(newAndRuleNode);
@@ -283,8 +283,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 System.Xml.XmlNode Generater = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + ManagedConnection.Instance.Product.ToString(), this.m_EnableRulesNode.ChildNodes, true);
                 if (Generater == null)
                 {
-                    Generater = Owner.XmlNodeOf.OwnerDocument.CreateElement("CrmClientTypeRule");
-                    var newId = Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    Generater = Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CrmClientTypeRule");
+                    var newId = Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     newId.Value = "" + Owner.ParentEntityName + "_" + ManagedConnection.Instance.Product;
                     Generater.Attributes.Append(newId);
                     var otherProd = Generater.OwnerDocument.CreateElement("OtherClientProductTypeRule");
@@ -317,20 +317,20 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 System.Xml.XmlNode Generater = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + EnableRole.ToString(), this.m_EnableRulesNode.ChildNodes, true);
                 if (Generater == null)
                 {
-                    Generater = Owner.XmlNodeOf.OwnerDocument.CreateElement("CrmClientTypeRule");
-                    var newId = Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    Generater = Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CrmClientTypeRule");
+                    var newId = Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     newId.Value = "" + Owner.ParentEntityName + "_" + EnableRole.ToString();
                     Generater.Attributes.Append(newId);
                     // Requires Write privilege on the selected record. Default="Write" is set here
                     // but not for EnableGridMultiSelect, and the Ids keep the two rules apart.
-                    var om = Owner.XmlNodeOf.OwnerDocument.CreateElement("CheckPermissionRule");
-                    var om1 = Owner.XmlNodeOf.OwnerDocument.CreateAttribute("AppliesTo");
+                    var om = Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CheckPermissionRule");
+                    var om1 = Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("AppliesTo");
                     om1.Value = "SelectedEntity";
                     om.Attributes.Append(om1);
-                    var om2 = Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Default");
+                    var om2 = Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Default");
                     om2.Value = "Write";
                     om.Attributes.Append(om2);
-                    var om3 = Owner.XmlNodeOf.OwnerDocument.CreateAttribute("PrivilegeType");
+                    var om3 = Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("PrivilegeType");
                     om3.Value = "Write";
                     om.Attributes.Append(om3);
                     Generater.AppendChild(om);
@@ -343,8 +343,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 System.Xml.XmlNode Generater = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + EnableRole.ToString(), this.m_EnableRulesNode.ChildNodes, true);
                 if (Generater == null)
                 {
-                    Generater = Owner.XmlNodeOf.OwnerDocument.CreateElement("CrmClientTypeRule");
-                    var newId = Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    Generater = Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CrmClientTypeRule");
+                    var newId = Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     newId.Value = "" + Owner.ParentEntityName + "_" + EnableRole.ToString();
                     Generater.Attributes.Append(newId);
                     // Also checks Write on the selected records, but without a Default attribute.
@@ -365,8 +365,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 System.Xml.XmlNode Generater = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + EnableRole.ToString(), this.m_EnableRulesNode.ChildNodes, true);
                 if (Generater == null)
                 {
-                    Generater = Owner.XmlNodeOf.OwnerDocument.CreateElement("CrmClientTypeRule");
-                    var newId = Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    Generater = Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CrmClientTypeRule");
+                    var newId = Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     newId.Value = "" + Owner.ParentEntityName + "_" + EnableRole.ToString();
                     Generater.Attributes.Append(newId);
                     // Inverted="false" means the rule holds only while the form is in the Create
@@ -390,8 +390,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 System.Xml.XmlNode Generater = XmlHelper.FindNodeByAttribute("Id", "" + this.Owner.ParentEntityName + "_" + EnableRole.ToString(), this.m_EnableRulesNode.ChildNodes, true);
                 if (Generater == null)
                 {
-                    Generater = Owner.XmlNodeOf.OwnerDocument.CreateElement("CrmClientTypeRule");
-                    var newId = Owner.XmlNodeOf.OwnerDocument.CreateAttribute("Id");
+                    Generater = Owner.ribbonDiffXmlNode().OwnerDocument.CreateElement("CrmClientTypeRule");
+                    var newId = Owner.ribbonDiffXmlNode().OwnerDocument.CreateAttribute("Id");
                     newId.Value = "" + Owner.ParentEntityName + "_" + EnableRole.ToString();
                     Generater.Attributes.Append(newId);
                     var a = Generater.OwnerDocument.CreateElement("FormStateRule");
