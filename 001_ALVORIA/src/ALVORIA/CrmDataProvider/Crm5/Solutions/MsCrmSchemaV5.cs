@@ -550,7 +550,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         public void Delete()
         {
             // Removal is delegated to the owning step list, which holds the parent node.
-            this.steps.fcf(this);
+            this.steps.Remove(this);
         }
     }
 }

@@ -389,7 +389,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			// Throws when no SdkMessageSteps node was loaded or created, and also when the step's
 			// node is not a child of that node.
-			this._XmlNode.RemoveChild(sDKMessageStep.GetXmlNode());
+			this._XmlNode.RemoveChild(sDKMessageStep.GetNode());
 			_SDKMessageSteps.Remove(sDKMessageStep);
 
 			#endregion

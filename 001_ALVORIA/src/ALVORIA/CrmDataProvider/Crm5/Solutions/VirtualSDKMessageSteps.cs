@@ -19,7 +19,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
         public List<SDKMessageStep> Steps
         {
-            get { return this.m_solutionSteps.GetSteps(this.m_parentEntity.Name); }
+            get { return this.m_solutionSteps.FindSdkMessageSteps(this.m_parentEntity.Name); }
         }
 
         public SDKMessageStep CreateOrRetrieveStep(string inPluginName, string inMessageName)
@@ -28,19 +28,19 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             // instance creates normal steps. Both go through the parent entity.
             if (this is VirtualSDKMessageStepsNoSandBox)
             {
-                return this.m_parentEntity.GetOrCreateNoSandBoxStep(inPluginName, inMessageName);
+                return this.m_parentEntity.GetSDKMessageStepNoSandbox(inPluginName, inMessageName);
             }
             else
             {
-                return this.m_parentEntity.GetOrCreateStep(inPluginName, inMessageName);
+                return this.m_parentEntity.GetSDKMessageStep(inPluginName, inMessageName);
             }
         }
 
         public SDKMessageStep RetrieveStep(string inPluginName, string inMessageName)
         {
-            // Only looks up an existing step; returns whatever GetStep returns when nothing
+            // Only looks up an existing step; returns whatever FindSdkMessageStep returns when nothing
             // matches.
-            return this.m_solutionSteps.GetStep(this.m_parentEntity.Name, inPluginName, inMessageName);
+            return this.m_solutionSteps.FindSdkMessageStep(this.m_parentEntity.Name, inPluginName, inMessageName);
         }
     }
 }

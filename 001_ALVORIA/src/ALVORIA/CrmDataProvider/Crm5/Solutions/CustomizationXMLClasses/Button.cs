@@ -79,13 +79,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public void SetImage16x16(string imageLocation) {
 			root.Attributes["Image16by16"].Value = imageLocation;
-			MsCrmLiveSolution.AddChildToSolution(GetParent().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
+			MsCrmLiveSolution.AddChildToSolution(GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
 				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution, imageLocation);
 		}
 
 		public void SetImage32x32(string imageLocation) {
 			root.Attributes["Image32by32"].Value = imageLocation;
-			MsCrmLiveSolution.AddChildToSolution(GetParent().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
+			MsCrmLiveSolution.AddChildToSolution(GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
 				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution, imageLocation);
 		}
 
@@ -165,8 +165,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			// siblings at 10 and 30, the new button gets 40. With no siblings, it gets 10.
 			foreach (Control control in parent.ControlsList) {
 				var ctrl = control;
-				if (int.Parse(ctrl.GetXMLNode().Attributes["sequence"].Value) > largestButtonPosition) {
-					var currentPosition = int.Parse(ctrl.GetXMLNode().Attributes["sequence"].Value);
+				if (int.Parse(ctrl.GetControlNode().Attributes["sequence"].Value) > largestButtonPosition) {
+					var currentPosition = int.Parse(ctrl.GetControlNode().Attributes["sequence"].Value);
 					largestButtonPosition = currentPosition;
 				}
 			}
@@ -220,9 +220,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 			// Both default icons are always added to the solution, even when OnRequestImageWrapper
 			// returned other resources.
-			MsCrmLiveSolution.AddChildToSolution(btn.GetParent().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
+			MsCrmLiveSolution.AddChildToSolution(btn.GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
 				"alvoria_icon32x32");
-			MsCrmLiveSolution.AddChildToSolution(btn.GetParent().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
+			MsCrmLiveSolution.AddChildToSolution(btn.GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
 				"alvoria_icon16x16");
 
 			return btn;
@@ -310,17 +310,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			LocalizedLabel label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
 			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
 			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_btnTooltip");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
 
 			//Remove from parent
@@ -345,17 +345,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			LocalizedLabel label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
 			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
 			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_btnTooltip");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
 
 			//Remove from parent

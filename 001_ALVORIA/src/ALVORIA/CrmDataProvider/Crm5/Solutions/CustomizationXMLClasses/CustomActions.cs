@@ -26,9 +26,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             parent = p;
             if (parent != null)
             {
-                if (parent.GetCustomActionsNode() != null)
+                if (parent.ribbonDiffXmlNode() != null)
                 {
-                    ca = XmlHelper.FindNode("CustomActions", parent.GetCustomActionsNode().ChildNodes);
+                    ca = XmlHelper.FindNode("CustomActions", parent.ribbonDiffXmlNode().ChildNodes);
                 }
             }
         }

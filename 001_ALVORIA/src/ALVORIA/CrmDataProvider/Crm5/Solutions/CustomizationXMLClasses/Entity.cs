@@ -141,11 +141,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
         internal SDKMessageStep GetSDKMessageStep(string name, string category)
         {
-            return this.Parent.ManagedCon.SDKMessageSteps.GetStep(this._name, name, category);
+            return this.Parent.ManagedCon.SDKMessageSteps.GetSdkMessageStep(this._name, name, category);
         }
         internal SDKMessageStep GetSDKMessageStepNoSandbox(string name, string category)
         {
-            return this.Parent.ManagedCon.SDKMessageStepsNoSandBox.GetStep(this._name, name, category);
+            return this.Parent.ManagedCon.SDKMessageStepsNoSandBox.GetSdkMessageStep(this._name, name, category);
         }
         public VirtualSDKMessageSteps SDKMessageSteps
         {

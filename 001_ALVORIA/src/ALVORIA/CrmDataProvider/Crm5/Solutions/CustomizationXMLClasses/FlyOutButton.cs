@@ -357,21 +357,21 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             if (label != null)
             {
-                label.Delete();
+                label.RemoveLocalizedLabel();
             }
 
             label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.information");
 
             if (label != null)
             {
-                label.Delete();
+                label.RemoveLocalizedLabel();
             }
 
             label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.disclaimer");
 
             if (label != null)
             {
-                label.Delete();
+                label.RemoveLocalizedLabel();
             }
 
             base.parent.DeleteControl(this);
@@ -419,21 +419,21 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             if (label != null)
             {
-                label.Delete();
+                label.RemoveLocalizedLabel();
             }
 
             label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.information");
 
             if (label != null)
             {
-                label.Delete();
+                label.RemoveLocalizedLabel();
             }
 
             label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.disclaimer");
 
             if (label != null)
             {
-                label.Delete();
+                label.RemoveLocalizedLabel();
             }
 
             base.parent.RemoveControl(this);
