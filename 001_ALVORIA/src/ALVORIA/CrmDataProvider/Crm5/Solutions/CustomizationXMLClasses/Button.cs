@@ -13,9 +13,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// overwrites the text shown as the label for that language.
 		/// </summary>
 		public LocalizedLabel SetLabel(int languageCode, string label) {
-			LocalizedLabel result = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
+			LocalizedLabel result = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
 			if (result == null) {
-				result = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_button", languageCode, label);
+				result = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_button", languageCode, label);
 			} else {
 				result.SetTitle(languageCode, label);
 			}
@@ -55,9 +55,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public LocalizedLabel SetLabel(string label) {
 			int languageCode = 0;
-			int currentLanguage = int.Parse(parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
+			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml()
 				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
-			foreach (int language in parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
+			foreach (int language in parent.GetParentCAG().GetRibbonDiffXml()
 				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.AvailableLanguages) {
 				languageCode = language;
 				// Labels is rebuilt on every pass through the loop, so an update made earlier in
@@ -90,7 +90,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		}
 
 		public LocalizedLabel SetToolTipTitle(string label) {
-			int currentLanguage = int.Parse(parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().
+			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml().
 				GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
 			var res = SetToolTipTitle(currentLanguage, label);
 			return res;
@@ -101,9 +101,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// label share one localized text per language.
 		/// </summary>
 		public LocalizedLabel SetToolTipTitle(int languageCode, string label) {
-			LocalizedLabel localizedLabel = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
+			LocalizedLabel localizedLabel = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
 			if (localizedLabel == null) {
-				localizedLabel = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_button", languageCode, label);
+				localizedLabel = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_button", languageCode, label);
 			} else {
 				localizedLabel.SetTitle(languageCode, label);
 			}
@@ -112,7 +112,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		}
 
 		public LocalizedLabel SetToolTipDescription(string label) {
-			int currentLanguage = int.Parse(parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().
+			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml().
 				GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
 			var res = SetToolTipDescription(currentLanguage, label);
 			return res;
@@ -123,9 +123,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// is deleted separately.
 		/// </summary>
 		public LocalizedLabel SetToolTipDescription(int languageCode, string label) {
-			LocalizedLabel localizedLabel = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_btnTooltip");
+			LocalizedLabel localizedLabel = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_btnTooltip");
 			if (localizedLabel == null) {
-				localizedLabel = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_btnTooltip", languageCode, label);
+				localizedLabel = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_btnTooltip", languageCode, label);
 			} else {
 				localizedLabel.SetTitle(languageCode, label);
 			}
@@ -191,7 +191,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			var resource16by16 = "alvoria_icon16x16";
 			// The form may replace the default icon name for this button id. Without a
 			// replacement, the default resource is used.
-			resource16by16 = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
+			resource16by16 = parent.GetParentCAG().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
 				.OnRequestImageWrapper(id, resource16by16, MsCrmCustomizationsXML.eImgSize.alvoria_icon16x16);
 			attr.Value = resource16by16;
 			controlNode.Attributes.Append(attr);
@@ -199,7 +199,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Image32by32");
 			var resource32by32 = "alvoria_icon32x32";
-			resource32by32 = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
+			resource32by32 = parent.GetParentCAG().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
 				.OnRequestImageWrapper(id, resource32by32, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
 			attr.Value = resource32by32;
 			controlNode.Attributes.Append(attr);
@@ -238,7 +238,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 				if (itemCommand != null) {
 					return itemCommand;
 				}
-				return parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_btnCommandLabel");
+				return parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 		}
 
@@ -248,12 +248,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		internal void CreateCommand(RuleDefinitions.eEnableRoles enableRoles, RuleDefinitions.eDisplayRoles displayRoles) {
 			// An existing definition with the same id is deleted first, so the rules are replaced
 			// and no duplicate CommandDefinition ids occur.
-			itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+			itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 				.FindCommandDefinition(Id + "_btnCommandLabel");
 			if (itemCommand != null) {
 				itemCommand.Delete();
 			}
-			itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+			itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 				.CreateCommandDefinition(Id + "_btnCommandLabel", enableRoles, displayRoles);
 		}
 
@@ -265,7 +265,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			// The command is looked up, then created with no restrictions, so an action can be set
 			// on a button whose command was never made.
 			if (itemCommand == null) {
-				itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+				itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 					.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 			if (itemCommand == null) {
@@ -283,7 +283,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 		public void SetUrl(string url, bool passParams) {
 			if (itemCommand == null) {
-				itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+				itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 					.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 			if (itemCommand == null) {
@@ -298,7 +298,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public bool Delete() {
 			if (itemCommand == null) {
-				itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+				itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 					.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 			if (itemCommand != null) {
@@ -307,17 +307,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			}
 
 			//Delete label
-			LocalizedLabel label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			LocalizedLabel label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
 				label.RemoveLocalizedLabel();
 			}
-			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
 				label.RemoveLocalizedLabel();
 			}
-			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_btnTooltip");
 			if (label != null) {
 				label.RemoveLocalizedLabel();
@@ -334,7 +334,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public bool DeleteNoCascade() {
 			if (itemCommand == null) {
-				itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+				itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 					.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 			if (itemCommand != null) {
@@ -342,17 +342,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 				itemCommand = null;
 			}
 			//Delete label
-			LocalizedLabel label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			LocalizedLabel label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
 				label.RemoveLocalizedLabel();
 			}
-			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
 				label.RemoveLocalizedLabel();
 			}
-			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_btnTooltip");
 			if (label != null) {
 				label.RemoveLocalizedLabel();

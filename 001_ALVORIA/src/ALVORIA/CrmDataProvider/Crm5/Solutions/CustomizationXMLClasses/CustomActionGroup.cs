@@ -32,6 +32,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             }
         }
 
+        /// <summary>The ribbon diff this group's CustomActions belong to.</summary>
+        internal RibbonDiffXml GetRibbonDiffXml()
+        {
+            return this.parent.GetRibbonDiffXml();
+        }
+
         /// <summary>Drops the whole group once its last control is gone.</summary>
         internal bool RemoveControlsGroup(Controls emptyControls)
         {

@@ -199,7 +199,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 {
                     return fillMenuCommand;
                 }
-                return base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
+                return base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
             }
         }
 
@@ -213,14 +213,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             // Looking the command up first prevents a duplicate definition with the same name when
             // this is called again.
-            fillMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
+            fillMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
             if (fillMenuCommand != null)
             {
                 fillMenuCommand.Delete();
             }
             this.SetCommandDefinition(Id + "_filterButtonClickAction_Command");
             this.PopulateDynamically = true;
-            fillMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.CreateCommandDefinition(Id + "_filterButtonClickAction_Command", enableRoles, displayRoles);
+            fillMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.CreateCommandDefinition(Id + "_filterButtonClickAction_Command", enableRoles, displayRoles);
 
         }
 
@@ -233,7 +233,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 {
                     return clickMenuCommand;
                 }
-                return base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
+                return base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
 
             }
         }
@@ -245,12 +245,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         internal void EstablishFormAccessRuleForClickMenuButton(RuleDefinitions.eEnableRoles enableRoles, RuleDefinitions.eDisplayRoles displayRoles)
         {
 
-            clickMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
+            clickMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
             if (clickMenuCommand != null)
             {
                 clickMenuCommand.Delete();
             }
-            clickMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.CreateCommandDefinition(Id + "_subMenuClickMenuAction_Command", enableRoles, displayRoles);
+            clickMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.CreateCommandDefinition(Id + "_subMenuClickMenuAction_Command", enableRoles, displayRoles);
 
         }
 
@@ -262,7 +262,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             if (fillMenuCommand == null)
             {
-                fillMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
+                fillMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
             }
             if (fillMenuCommand == null)
             {
@@ -289,7 +289,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             if (clickMenuCommand == null)
             {
-                clickMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
+                clickMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
             }
             if (clickMenuCommand == null)
             {
@@ -323,7 +323,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             // load left behind are removed as well.
             if (itemCommand == null)
             {
-                itemCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_flyoutItemCommand_Command");
+                itemCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_flyoutItemCommand_Command");
             }
             if (itemCommand != null)
             {
@@ -333,7 +333,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             if (fillMenuCommand == null)
             {
-                fillMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
+                fillMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
             }
             if (fillMenuCommand != null)
             {
@@ -343,7 +343,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             if (clickMenuCommand == null)
             {
-                clickMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
+                clickMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
             }
             if (clickMenuCommand != null)
             {
@@ -353,21 +353,21 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             // The information label is looked up and deleted twice; the second lookup finds
             // nothing unless a second label with the same name exists.
-            LocalizedLabel label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.information");
+            LocalizedLabel label = base.parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + ".general.information");
 
             if (label != null)
             {
                 label.RemoveLocalizedLabel();
             }
 
-            label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.information");
+            label = base.parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + ".general.information");
 
             if (label != null)
             {
                 label.RemoveLocalizedLabel();
             }
 
-            label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.disclaimer");
+            label = base.parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + ".general.disclaimer");
 
             if (label != null)
             {
@@ -387,7 +387,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             if (itemCommand == null)
             {
-                itemCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_flyoutItemCommand_Command");
+                itemCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_flyoutItemCommand_Command");
             }
             if (itemCommand != null)
             {
@@ -397,7 +397,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             if (fillMenuCommand == null)
             {
-                fillMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
+                fillMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_filterButtonClickAction_Command");
             }
             if (fillMenuCommand != null)
             {
@@ -407,7 +407,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             if (clickMenuCommand == null)
             {
-                clickMenuCommand = base.parent.ParentForm.ParentEntity.Owner.CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
+                clickMenuCommand = base.parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_subMenuClickMenuAction_Command");
             }
             if (clickMenuCommand != null)
             {
@@ -415,21 +415,21 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 clickMenuCommand = null;
             }
 
-            LocalizedLabel label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.information");
+            LocalizedLabel label = base.parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + ".general.information");
 
             if (label != null)
             {
                 label.RemoveLocalizedLabel();
             }
 
-            label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.information");
+            label = base.parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + ".general.information");
 
             if (label != null)
             {
                 label.RemoveLocalizedLabel();
             }
 
-            label = base.parent.ParentForm.ParentEntity.Owner.LocalizedLabels.FindLabel(Id + ".general.disclaimer");
+            label = base.parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + ".general.disclaimer");
 
             if (label != null)
             {
