@@ -339,7 +339,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 			//EnableRules
 			var enableRulesNode = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("EnableRules");
-			foreach (string enableRuleId in parent.GetRibbonDiffXml().RuleDefinitions.GetEnableRuleIds(enableRole)) {
+			foreach (string enableRuleId in parent.GetParentRibbonDiffXml().RuleDefinitions.GetEnableRuleIds(enableRole)) {
 				var enableRuleRef = parent.GetCommandDefinitionsNode().OwnerDocument.CreateElement("EnableRuleRef");
 				attr = parent.GetCommandDefinitionsNode().OwnerDocument.CreateAttribute("Id");
 				attr.Value = enableRuleId;
@@ -353,10 +353,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			List<string> ruleList = null;
 			// Ids containing "SubGrid" ask for display rules with false as the second argument.
 			if (id.Contains("SubGrid")) {
-				ruleList = parent.GetRibbonDiffXml()
+				ruleList = parent.GetParentRibbonDiffXml()
 					.RuleDefinitions.GetDisplayRuleIds(displayRole, false);
 			} else {
-				ruleList = parent.GetRibbonDiffXml()
+				ruleList = parent.GetParentRibbonDiffXml()
 					.RuleDefinitions.GetDisplayRuleIds(displayRole);
 			}
 

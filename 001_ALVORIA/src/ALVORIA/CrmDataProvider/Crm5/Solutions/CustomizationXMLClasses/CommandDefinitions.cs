@@ -19,7 +19,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             this.baseXml = inRibbonDiffXml;
             // Resolved once at construction, so a CommandDefinitions element added to the diff
             // node later is not picked up by this instance.
-            this.commandDefinitionsNode = XmlHelper.FindNode("CommandDefinitions", this.baseXml.GetDiffXmlNode().ChildNodes);
+            this.commandDefinitionsNode = XmlHelper.FindNode("CommandDefinitions", this.baseXml.ribbonDiffXmlNode().ChildNodes);
         }
 
         /// <summary>

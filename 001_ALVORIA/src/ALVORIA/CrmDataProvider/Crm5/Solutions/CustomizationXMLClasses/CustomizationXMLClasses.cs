@@ -687,7 +687,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
         internal bool RemoveLocalizedLabel()
         {
-            return parent.RemoveLocalizedLabel(this);
+            return parent.___DeleteLabel(this);
         }
     }
 }

@@ -53,7 +53,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// </summary>
         public void DeleteEntity(Entity target)
         {
-            this.__XmlNode.RemoveChild(target.XmlNode);
+            this.__XmlNode.RemoveChild(target._xmlNode);
             this.entities.Remove(target.Name);
             this.entitiesByObjectTypeCode.Remove(target.ObjectTypeCode);
             //delete in solution xml
@@ -573,11 +573,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// </summary>
         internal void DeleteFormXml(Entity target)
         {
-            XmlNode formXmlNode = XmlHelper.FindNode("EntityInfo", target.XmlNode.ChildNodes);
+            XmlNode formXmlNode = XmlHelper.FindNode("EntityInfo", target._xmlNode.ChildNodes);
             if (formXmlNode != null)
             {
-                target.XmlNode.RemoveChild(formXmlNode);
-                AddEntityAttributes(target.XmlNode, target.Name);
+                target._xmlNode.RemoveChild(formXmlNode);
+                AddEntityAttributes(target._xmlNode, target.Name);
             }
         }
         public Entity this[string entity]

@@ -148,7 +148,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 if (handlers == null)
                 {
                     handlers = this._node.OwnerDocument.CreateElement("Handlers");
-                    XmlAttribute action = this._parent._xmlNode.OwnerDocument.CreateAttribute("action");
+                    XmlAttribute action = this._parent.EventsNode.OwnerDocument.CreateAttribute("action");
                     action.Value = "append";
                     handlers.Attributes.Append(action);
                     this._node.AppendChild(handlers);

@@ -169,7 +169,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             if (evt != null)
             {
-                eventsNode.RemoveChild(evt.Node);
+                eventsNode.RemoveChild(evt._xmlNode);
                 mEvents.Remove(evt);
 
                 // When the last event is removed, the owner removes its whole events section.

@@ -19,11 +19,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             mvarRibbonDiffXML = ribbonDiffXML;
             // The LocLabels element is created and appended when absent, so every later lookup and
             // insert has a parent node to work on.
-            mvarLocLabelsNode = Helper.XmlHelper.FindNode("LocLabels", mvarRibbonDiffXML.___DiffNode().ChildNodes);
+            mvarLocLabelsNode = Helper.XmlHelper.FindNode("LocLabels", mvarRibbonDiffXML.ribbonDiffXmlNode().ChildNodes);
             if (mvarLocLabelsNode == null)
             {
-                mvarLocLabelsNode = mvarRibbonDiffXML.___DiffNode().OwnerDocument.CreateElement("LocLabels");
-                mvarRibbonDiffXML.___DiffNode().AppendChild(mvarLocLabelsNode);
+                mvarLocLabelsNode = mvarRibbonDiffXML.ribbonDiffXmlNode().OwnerDocument.CreateElement("LocLabels");
+                mvarRibbonDiffXML.ribbonDiffXmlNode().AppendChild(mvarLocLabelsNode);
             }
         }
 
