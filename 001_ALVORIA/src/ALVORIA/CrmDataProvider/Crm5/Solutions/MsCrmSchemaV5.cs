@@ -336,7 +336,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             // The message id is looked up only when the node is empty, so an id already in the XML
             // is kept even if the message name no longer resolves.
             if (string.IsNullOrEmpty(this.sdkMessageIdNode.InnerText)) {
-                System.Guid messageId = PluginRegistration.GetSdkMessageId(messageName, steps.GetMsCrmCustomizationsXML().CrmConnection().Service);
+                System.Guid messageId = PluginRegistration.GetSdkMessageId(messageName, steps.GetMsCrmCustomizationsXML().GetParent().connection);
                 // An unknown message gives Guid.Empty, and the step is rejected rather than saved
                 // without a message id.
                 if ((messageId == System.Guid.Empty)) {

@@ -69,7 +69,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 		{
 			// The lookup result is cached in PluginAssemblyStructure; a failed lookup is swallowed
 			// and returns null, and the next call tries again.
-			try { if (PluginAssemblyStructure == null) { PluginAssemblyStructure = PluginRegistration.RetrievePluginAssemblyByAssemblyName(_PluginAssemblyNameReference, _MsCrmCustomizationsXML.CrmConnection().Service, false); } }
+			try { if (PluginAssemblyStructure == null) { PluginAssemblyStructure = PluginRegistration.RetrievePluginAssemblyByAssemblyName(_PluginAssemblyNameReference, _MsCrmCustomizationsXML.GetParent().connection, false); } }
 			catch { }
 
 			return (PluginAssemblyStructure);
@@ -98,8 +98,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 		{
 			SDKMessageStep _SDKMessageStep = FindSdkMessageStep(primaryEntity, assemblyWithNamespaceAndClass, sdkMessageName);
 
-			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().CrmConnection().Solution.GetXmlDocument();
-			global::CrmDataProvider.CRMWebService.Solution _Solution = MsCrmLiveSolution.RetrieveLatestSolutions(this.pluginAssemblySolutionReference, this._MsCrmCustomizationsXML.CrmConnection().Service, false);
+			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().GetParent().Solution.GetXmlDocument();
+			global::CrmDataProvider.CRMWebService.Solution _Solution = MsCrmLiveSolution.RetrieveLatestSolutions(this.pluginAssemblySolutionReference, this._MsCrmCustomizationsXML.GetParent().connection, false);
 			Dictionary<string, string> _Version;
 			int versionIndexer;
 			string _Key = string.Empty;
@@ -335,7 +335,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			List<SDKMessageStep> _SDKMessageSteps = FindSdkMessageSteps(primaryEntity);
 
-			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().CrmConnection().Service);
+			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().GetParent().connection);
 			_Guid = guid;
 
 			foreach (SDKMessageStep _SDKMessageStep_ in _SDKMessageSteps)
@@ -354,7 +354,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			List<SDKMessageStep> _SDKMessageSteps = FindSdkMessageSteps(primaryEntity);
 
-			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().CrmConnection().Service);
+			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().GetParent().connection);
 			_Guid = guid;
 
 			foreach (SDKMessageStep _SDKMessageStep_ in _SDKMessageSteps)
@@ -396,7 +396,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			#region Clear Dependencies
 
-			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().CrmConnection().Solution.GetXmlDocument();
+			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().GetParent().Solution.GetXmlDocument();
 			XmlNode _XmlNode;
 
 			_XmlNode = XmlHelper.FindNode("MissingDependencies", _XmlDocument.ChildNodes);

@@ -194,7 +194,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             // XmlNode.RemoveChild throws when the node is not a child of tabsNode, so this only
             // returns false if removal yields null.
-            return tabsNode.RemoveChild(inTab.OwnerHierarchyObject()) != null;
+            return tabsNode.RemoveChild(inTab.Node) != null;
         }
 
         public FormTab FindTab(string inName)
@@ -353,7 +353,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             if (retVal != null)
                 return retVal;
 
-            XmlNode handlerNode = eventNode.OwnerHierarchyObject().OwnerDocument.CreateElement("Handler");
+            XmlNode handlerNode = eventNode._xmlNode.OwnerDocument.CreateElement("Handler");
             // The new element goes under this collection's node, while only the owning event's
             // node is used to reach the document that creates it; both must belong to the same
             // XmlDocument.
@@ -384,7 +384,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             if (node != null)
             {
-                handlerNode.RemoveChild(node.OwnerHierarchyObject());
+                handlerNode.RemoveChild(node.GetNode());
                 handlersCollection.Remove(node);
 
                 // Once the last handler is gone, the owning event is asked to drop its handlers
@@ -596,15 +596,15 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             XmlAttribute att;
             // The label element is returned without being attached; callers must append it to the
             // localizedLabels node themselves.
-            XmlElement retVal = inOwner.OwnerHierarchyObject().OwnerDocument.CreateElement("label");
+            XmlElement retVal = inOwner.___locLabelsNode().OwnerDocument.CreateElement("label");
 
             // Create the languagecode attribute
-            att = inOwner.OwnerHierarchyObject().OwnerDocument.CreateAttribute("languagecode");
+            att = inOwner.___locLabelsNode().OwnerDocument.CreateAttribute("languagecode");
             att.Value = languageCode.ToString();
             retVal.Attributes.Append(att);
 
             // Create the description attribute
-            att = inOwner.OwnerHierarchyObject().OwnerDocument.CreateAttribute("description");
+            att = inOwner.___locLabelsNode().OwnerDocument.CreateAttribute("description");
             att.Value = inTitle;
             retVal.Attributes.Append(att);
             return retVal;
@@ -662,20 +662,20 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 labelTitle = parent.LibraryRoot.FormRoot.EForm.ParentEntity.MassageTitleForLanguage(labelID, languageCode, labelTitle);
 
                 XmlAttribute att;
-                XmlNode retVal = (XmlNode)parent.OwnerHierarchyObject().OwnerDocument.CreateElement("localizedLabel");
+                XmlNode retVal = (XmlNode)parent.___locLabelsNode().OwnerDocument.CreateElement("localizedLabel");
 
-                att = parent.OwnerHierarchyObject().OwnerDocument.CreateAttribute("labelid");
+                att = parent.___locLabelsNode().OwnerDocument.CreateAttribute("labelid");
                 att.Value = labelID;
                 retVal.Attributes.Append(att);
 
-                XmlNode labels = parent.OwnerHierarchyObject().OwnerDocument.CreateElement("localizedLabels");
+                XmlNode labels = parent.___locLabelsNode().OwnerDocument.CreateElement("localizedLabels");
                 retVal.AppendChild(labels);
 
                 labels.AppendChild(LocalizedLabel.GenerateLocalizedLabel(languageCode, labelTitle, parent));
 
                 // The new localizedLabel is attached to the parent only after it is fully built,
                 // so a failure before this point leaves the parent unchanged and returns null.
-                parent.OwnerHierarchyObject().AppendChild(retVal);
+                parent.___locLabelsNode().AppendChild(retVal);
                 return new LocalizedLabel(parent, retVal);
             }
             catch

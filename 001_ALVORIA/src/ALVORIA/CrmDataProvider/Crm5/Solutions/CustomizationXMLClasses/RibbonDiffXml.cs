@@ -133,7 +133,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 // The cached wrapper is rebuilt when its node is null, which happens after
                 // FindOrCreateGroup creates the RibbonDiffXml section; rule, command and label
                 // wrappers are cached without that check.
-                if (_customActions == null || _customActions.ribbonDiffXmlNode() == null) //Don't return a null value...
+                if (_customActions == null || _customActions.GetCustomActionsNode() == null) //Don't return a null value...
                 {
                     if (Debugger.DebuggingIsActive)
                         ManagedConnection.Instance.DebugMsg("CustomActions.getter");
