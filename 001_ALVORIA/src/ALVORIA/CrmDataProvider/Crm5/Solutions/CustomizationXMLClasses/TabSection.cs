@@ -72,7 +72,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 			{
 				// The whole row holding the old cell is removed, not just the cell, so the control
 				// ends up once, in a new row at the end.
-				XmlNode existingRow = existingCell.GetCellXmlNode().ParentNode;
+				XmlNode existingRow = existingCell.rowXmlNode().ParentNode;
 				layout.RemoveChild(existingRow);
 			}
 			XmlNode row = tabSection.OwnerDocument.CreateElement("row");

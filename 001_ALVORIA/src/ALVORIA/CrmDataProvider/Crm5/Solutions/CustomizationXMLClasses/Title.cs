@@ -111,7 +111,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 		/// </summary>
 		public static Title New(Titles inParent)
 		{
-			XmlElement xmlElement = inParent.iNavBarItem.iRoot().OwnerDocument.CreateElement("label");
+			XmlElement xmlElement = inParent.iNavBarItem.___NavBarItemNode().OwnerDocument.CreateElement("label");
 			Title title = new Title(xmlElement, inParent);
 			return title;
 		}

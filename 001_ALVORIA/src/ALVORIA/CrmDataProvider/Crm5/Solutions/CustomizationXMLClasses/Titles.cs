@@ -24,7 +24,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 		/// </summary>
 		internal static Titles AddTitlesToNavBarItem(NavBarItem inNavBarItem)
 		{
-			XmlElement xmlElement = inNavBarItem.iRoot().OwnerDocument.CreateElement("LabelCollection");
+			XmlElement xmlElement = inNavBarItem.___NavBarItemNode().OwnerDocument.CreateElement("LabelCollection");
 			Titles titles = new Titles(xmlElement, inNavBarItem);
 			return titles;
 		}
