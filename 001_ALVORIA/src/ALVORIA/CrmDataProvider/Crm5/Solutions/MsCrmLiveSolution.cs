@@ -248,14 +248,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                         // This queries CRM for each newly added web resource; when no matching web
                         // resource is found, the solution attribute gets the product name followed
                         // by a tab and "Non managed".
-                        String str_RoleId = ResolveManaged(lostr_attrib, loMsCrmSolutionXML.SolutionComponentConverter.CrmConnection);
+                        String str_RoleId = ResolveManaged(lostr_attrib, loMsCrmSolutionXML.GetParent().connection);
                         if (str_RoleId != null)
                         {
                             loAttrib.Value = str_RoleId;
                         }
                         else
                         {
-                            loAttrib.Value = loMsCrmSolutionXML.SolutionComponentConverter.CrmConnection.Product.ToString() + " \t Non managed";
+                            loAttrib.Value = loMsCrmSolutionXML.GetParent().connection.Product.ToString() + " \t Non managed";
                         }
 
                         loNewNode.Attributes.Append(loAttrib);
