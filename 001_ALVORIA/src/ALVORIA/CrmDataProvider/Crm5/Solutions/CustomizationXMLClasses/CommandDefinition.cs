@@ -384,7 +384,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// Removal is delegated to the parent collection, which returns whether it succeeded.
 		/// </summary>
 		internal bool Delete() {
-			return GetFormXML().RemoveControl(this);
+			return GetFormXML().RemoveCommandDefinition(this);
 		}
 		#endregion
 	}

@@ -93,13 +93,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             {
                 // Remove the existing element so we can re-create it.
 
-                cmdDef.RemoveSelf();
+                cmdDef.Delete();
                 cmdDef = null;
             }
 
             // Create the command element
 
-            cmdDef = CommandDefinition.CreateCommandNode(inCommandID, this, enableRules, displayRules);
+            cmdDef = CommandDefinition.Create(inCommandID, this, enableRules, displayRules);
             // Dropping the cache makes the next read rebuild from XML, which includes the new node
             // and excludes the removed one.
             this.m_CommandDefinitions = null; // tell the collection to refresh
@@ -122,13 +122,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             {
                 // Remove the existing element so we can re-create it.
 
-                cmdDef.RemoveSelf();
+                cmdDef.Delete();
                 cmdDef = null;
             }
 
             // Create the command element
 
-            cmdDef = CommandDefinition.CreateCommandNode(inCommandID, this, eEnableRoles.NoRestrictions, eDisplayRoles.NoRestrictions);
+            cmdDef = CommandDefinition.Create(inCommandID, this, eEnableRoles.NoRestrictions, eDisplayRoles.NoRestrictions);
             this.m_CommandDefinitions = null; // tell the collection to refresh
 
             // return the element.
@@ -144,7 +144,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             // Removes the node first, then the wrapper; if the cache is null at this point the
             // second line throws, so the list must have been read since the last create.
-            GetCommandDefinitionsNode().RemoveChild(command.GetCommandDefNode());
+            GetCommandDefinitionsNode().RemoveChild(command.GetXMLNode());
             this.m_CommandDefinitions.Remove(command);
             return true;
         }

@@ -38,7 +38,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             // Removal goes through the parent so that the parent collection and the XML are
             // updated together.
-            return this.GetParentCustomActions().RemoveCustomAction(this);
+            return this.GetParentCustomActions().RemoveSubElement(this);
         }
     }
 }

@@ -195,8 +195,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// </summary>
         internal bool RemoveSubElement(CustomAction act)
         {
-            // The command definition node must be a direct child of ca, or RemoveChild throws.
-            this.ca.RemoveChild(act.GetCommandDefinitionNode());
+            // The custom action node must be a direct child of ca, or RemoveChild throws.
+            this.ca.RemoveChild(act.GetCustomActionNode());
             this.actions.Remove(act);
             return true;
         }
