@@ -54,7 +54,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 				ManagedConnection.Instance.DebugMsg("Creating new instance of CrmDataProvider.Plugins.PluginRegistration.SdkMessageSteps for '" + pluginAssemblyNameReference);
 
 			_MsCrmCustomizationsXML = msCrmCustomizationsXML;
-			_XmlNode = XmlHelper.FindNode("SdkMessageSteps", _MsCrmCustomizationsXML.GetXml().ChildNodes);
+			_XmlNode = XmlHelper.FindNode("SdkMessageSteps", _MsCrmCustomizationsXML.GetXmlDocument().ChildNodes);
 
 			// A step is loaded when its outer XML contains the assembly name reference anywhere as
 			// plain text, not only in a plugin type attribute, so any name that contains the
@@ -69,7 +69,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 		{
 			// The lookup result is cached in PluginAssemblyStructure; a failed lookup is swallowed
 			// and returns null, and the next call tries again.
-			try { if (PluginAssemblyStructure == null) { PluginAssemblyStructure = PluginRegistration.RetrievePluginAssemblyByAssemblyName(_PluginAssemblyNameReference, _MsCrmCustomizationsXML.CrmConnection().Service, false); } }
+			try { if (PluginAssemblyStructure == null) { PluginAssemblyStructure = PluginRegistration.RetrievePluginAssemblyByAssemblyName(_PluginAssemblyNameReference, _MsCrmCustomizationsXML.GetParent().connection, false); } }
 			catch { }
 
 			return (PluginAssemblyStructure);
@@ -98,8 +98,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 		{
 			SDKMessageStep _SDKMessageStep = FindSdkMessageStep(primaryEntity, assemblyWithNamespaceAndClass, sdkMessageName);
 
-			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().CrmConnection().Solution.GetXml();
-			global::CrmDataProvider.CRMWebService.Solution _Solution = MsCrmLiveSolution.RetrieveLatestSolutions(this.pluginAssemblySolutionReference, this._MsCrmCustomizationsXML.CrmConnection().Service, false);
+			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().GetParent().Solution.GetXmlDocument();
+			global::CrmDataProvider.CRMWebService.Solution _Solution = MsCrmLiveSolution.RetrieveLatestSolutions(this.pluginAssemblySolutionReference, this._MsCrmCustomizationsXML.GetParent().connection, false);
 			Dictionary<string, string> _Version;
 			int versionIndexer;
 			string _Key = string.Empty;
@@ -122,12 +122,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 				// reference appends it at the end.
 				if (this._XmlNode == null)
 				{
-					this._XmlNode = GetMsCrmCustomizationsXML().GetXml().CreateElement("SdkMessageSteps");
-					XmlNode _XmlNode_Placeholder = XmlHelper.FindNode("PluginAssemblies", GetMsCrmCustomizationsXML().GetXml().DocumentElement.ChildNodes);
-					GetMsCrmCustomizationsXML().GetXml().DocumentElement.InsertBefore(this._XmlNode, _XmlNode_Placeholder);
+					this._XmlNode = GetMsCrmCustomizationsXML().GetXmlDocument().CreateElement("SdkMessageSteps");
+					XmlNode _XmlNode_Placeholder = XmlHelper.FindNode("PluginAssemblies", GetMsCrmCustomizationsXML().GetXmlDocument().DocumentElement.ChildNodes);
+					GetMsCrmCustomizationsXML().GetXmlDocument().DocumentElement.InsertBefore(this._XmlNode, _XmlNode_Placeholder);
 				}
 
-				_XmlNode_SdkMessageProcessingStep = GetMsCrmCustomizationsXML().GetXml().CreateElement("SdkMessageProcessingStep");
+				_XmlNode_SdkMessageProcessingStep = GetMsCrmCustomizationsXML().GetXmlDocument().CreateElement("SdkMessageProcessingStep");
 				this._XmlNode.AppendChild(_XmlNode_SdkMessageProcessingStep);
 
 				_SDKMessageStep = new SDKMessageStep(_XmlNode_SdkMessageProcessingStep, this, assemblyWithNamespaceAndClass, primaryEntity, sdkMessageName);
@@ -335,7 +335,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			List<SDKMessageStep> _SDKMessageSteps = FindSdkMessageSteps(primaryEntity);
 
-			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().CrmConnection().Service);
+			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().GetParent().connection);
 			_Guid = guid;
 
 			foreach (SDKMessageStep _SDKMessageStep_ in _SDKMessageSteps)
@@ -354,7 +354,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			List<SDKMessageStep> _SDKMessageSteps = FindSdkMessageSteps(primaryEntity);
 
-			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().CrmConnection().Service);
+			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().GetParent().connection);
 			_Guid = guid;
 
 			foreach (SDKMessageStep _SDKMessageStep_ in _SDKMessageSteps)
@@ -389,14 +389,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			// Throws when no SdkMessageSteps node was loaded or created, and also when the step's
 			// node is not a child of that node.
-			this._XmlNode.RemoveChild(sDKMessageStep.GetXmlNode());
+			this._XmlNode.RemoveChild(sDKMessageStep.GetNode());
 			_SDKMessageSteps.Remove(sDKMessageStep);
 
 			#endregion
 
 			#region Clear Dependencies
 
-			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().CrmConnection().Solution.GetXml();
+			XmlDocument _XmlDocument = GetMsCrmCustomizationsXML().GetParent().Solution.GetXmlDocument();
 			XmlNode _XmlNode;
 
 			_XmlNode = XmlHelper.FindNode("MissingDependencies", _XmlDocument.ChildNodes);

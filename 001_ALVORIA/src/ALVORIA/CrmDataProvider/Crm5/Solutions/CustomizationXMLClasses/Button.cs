@@ -13,9 +13,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// overwrites the text shown as the label for that language.
 		/// </summary>
 		public LocalizedLabel SetLabel(int languageCode, string label) {
-			LocalizedLabel result = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
+			LocalizedLabel result = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
 			if (result == null) {
-				result = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_button", languageCode, label);
+				result = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_button", languageCode, label);
 			} else {
 				result.SetTitle(languageCode, label);
 			}
@@ -55,9 +55,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public LocalizedLabel SetLabel(string label) {
 			int languageCode = 0;
-			int currentLanguage = int.Parse(parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
+			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml()
 				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
-			foreach (int language in parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
+			foreach (int language in parent.GetParentCAG().GetRibbonDiffXml()
 				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.AvailableLanguages) {
 				languageCode = language;
 				// Labels is rebuilt on every pass through the loop, so an update made earlier in
@@ -79,18 +79,18 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public void SetImage16x16(string imageLocation) {
 			root.Attributes["Image16by16"].Value = imageLocation;
-			MsCrmLiveSolution.AddChildToSolution(GetParent().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
+			MsCrmLiveSolution.AddChildToSolution(GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
 				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution, imageLocation);
 		}
 
 		public void SetImage32x32(string imageLocation) {
 			root.Attributes["Image32by32"].Value = imageLocation;
-			MsCrmLiveSolution.AddChildToSolution(GetParent().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
+			MsCrmLiveSolution.AddChildToSolution(GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
 				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution, imageLocation);
 		}
 
 		public LocalizedLabel SetToolTipTitle(string label) {
-			int currentLanguage = int.Parse(parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().
+			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml().
 				GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
 			var res = SetToolTipTitle(currentLanguage, label);
 			return res;
@@ -101,9 +101,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// label share one localized text per language.
 		/// </summary>
 		public LocalizedLabel SetToolTipTitle(int languageCode, string label) {
-			LocalizedLabel localizedLabel = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
+			LocalizedLabel localizedLabel = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
 			if (localizedLabel == null) {
-				localizedLabel = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_button", languageCode, label);
+				localizedLabel = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_button", languageCode, label);
 			} else {
 				localizedLabel.SetTitle(languageCode, label);
 			}
@@ -112,7 +112,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		}
 
 		public LocalizedLabel SetToolTipDescription(string label) {
-			int currentLanguage = int.Parse(parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().
+			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml().
 				GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
 			var res = SetToolTipDescription(currentLanguage, label);
 			return res;
@@ -123,9 +123,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// is deleted separately.
 		/// </summary>
 		public LocalizedLabel SetToolTipDescription(int languageCode, string label) {
-			LocalizedLabel localizedLabel = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_btnTooltip");
+			LocalizedLabel localizedLabel = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_btnTooltip");
 			if (localizedLabel == null) {
-				localizedLabel = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_btnTooltip", languageCode, label);
+				localizedLabel = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels.CreateLabel(Id + "_btnTooltip", languageCode, label);
 			} else {
 				localizedLabel.SetTitle(languageCode, label);
 			}
@@ -148,71 +148,71 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		internal static Button Create(string id, Controls parent, RuleDefinitions.eEnableRoles enableRole, RuleDefinitions.eDisplayRoles displayRole) {
 			XmlAttribute attr;
-			XmlNode controlNode = parent.GetNode()
+			XmlNode controlNode = parent.GetControlsNode()
 				.OwnerDocument.CreateElement("button");
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("Id");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Id");
 			attr.Value = id;
 			controlNode.Attributes.Append(attr);
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("displaylabel");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("displaylabel");
 			// The displaylabel value is the same Id + "_btnCommandLabel" key used to find the
 			// command definition.
 			attr.Value = id + "_btnCommandLabel";
 			controlNode.Attributes.Append(attr);
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("sequence");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("sequence");
 			int largestButtonPosition = 0;
 			// Every sibling must have a numeric "sequence" attribute, or int.Parse throws. With
 			// siblings at 10 and 30, the new button gets 40. With no siblings, it gets 10.
 			foreach (Control control in parent.ControlsList) {
 				var ctrl = control;
-				if (int.Parse(ctrl.GetXMLNode().Attributes["sequence"].Value) > largestButtonPosition) {
-					var currentPosition = int.Parse(ctrl.GetXMLNode().Attributes["sequence"].Value);
+				if (int.Parse(ctrl.GetControlNode().Attributes["sequence"].Value) > largestButtonPosition) {
+					var currentPosition = int.Parse(ctrl.GetControlNode().Attributes["sequence"].Value);
 					largestButtonPosition = currentPosition;
 				}
 			}
 			attr.Value = (largestButtonPosition + 10).ToString();
 			controlNode.Attributes.Append(attr);
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("LabelId");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("LabelId");
 			attr.Value = string.Empty;
 			controlNode.Attributes.Append(attr);
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("ToolTipTitle");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("ToolTipTitle");
 			attr.Value = string.Empty;
 			controlNode.Attributes.Append(attr);
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("TooltipDescription");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("TooltipDescription");
 			attr.Value = string.Empty;
 			controlNode.Attributes.Append(attr);
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("alt");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("alt");
 			attr.Value = "Alternate Text";
 			controlNode.Attributes.Append(attr);
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("Image16by16");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Image16by16");
 			var resource16by16 = "alvoria_icon16x16";
 			// The form may replace the default icon name for this button id. Without a
 			// replacement, the default resource is used.
-			resource16by16 = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
+			resource16by16 = parent.GetParentCAG().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
 				.OnRequestImageWrapper(id, resource16by16, MsCrmCustomizationsXML.eImgSize.alvoria_icon16x16);
 			attr.Value = resource16by16;
 			controlNode.Attributes.Append(attr);
 
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("Image32by32");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Image32by32");
 			var resource32by32 = "alvoria_icon32x32";
-			resource32by32 = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
+			resource32by32 = parent.GetParentCAG().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
 				.OnRequestImageWrapper(id, resource32by32, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
 			attr.Value = resource32by32;
 			controlNode.Attributes.Append(attr);
 
 
-			attr = parent.GetNode().OwnerDocument.CreateAttribute("Image32by32Name");
+			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Image32by32Name");
 			var image32By32Name = "image32x32";
 			attr.Value = image32By32Name;
 			controlNode.Attributes.Append(attr);
 
 			// The node must be in the document before the Button is built and before CreateCommand
 			// runs, since both navigate through the parent.
-			parent.GetNode().AppendChild(controlNode);
+			parent.GetControlsNode().AppendChild(controlNode);
 			parent.AddControl();
 
 			var btn = new Button(parent, controlNode);
@@ -220,9 +220,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 			// Both default icons are always added to the solution, even when OnRequestImageWrapper
 			// returned other resources.
-			MsCrmLiveSolution.AddChildToSolution(btn.GetParent().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
+			MsCrmLiveSolution.AddChildToSolution(btn.GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
 				"alvoria_icon32x32");
-			MsCrmLiveSolution.AddChildToSolution(btn.GetParent().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
+			MsCrmLiveSolution.AddChildToSolution(btn.GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
 				"alvoria_icon16x16");
 
 			return btn;
@@ -238,7 +238,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 				if (itemCommand != null) {
 					return itemCommand;
 				}
-				return parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_btnCommandLabel");
+				return parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 		}
 
@@ -248,12 +248,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		internal void CreateCommand(RuleDefinitions.eEnableRoles enableRoles, RuleDefinitions.eDisplayRoles displayRoles) {
 			// An existing definition with the same id is deleted first, so the rules are replaced
 			// and no duplicate CommandDefinition ids occur.
-			itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+			itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 				.FindCommandDefinition(Id + "_btnCommandLabel");
 			if (itemCommand != null) {
 				itemCommand.Delete();
 			}
-			itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+			itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 				.CreateCommandDefinition(Id + "_btnCommandLabel", enableRoles, displayRoles);
 		}
 
@@ -265,7 +265,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			// The command is looked up, then created with no restrictions, so an action can be set
 			// on a button whose command was never made.
 			if (itemCommand == null) {
-				itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+				itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 					.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 			if (itemCommand == null) {
@@ -283,7 +283,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 		public void SetUrl(string url, bool passParams) {
 			if (itemCommand == null) {
-				itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+				itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 					.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 			if (itemCommand == null) {
@@ -298,7 +298,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public bool Delete() {
 			if (itemCommand == null) {
-				itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+				itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 					.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 			if (itemCommand != null) {
@@ -307,20 +307,20 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			}
 
 			//Delete label
-			LocalizedLabel label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			LocalizedLabel label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
-			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
-			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_btnTooltip");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
 
 			//Remove from parent
@@ -334,7 +334,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public bool DeleteNoCascade() {
 			if (itemCommand == null) {
-				itemCommand = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().CommandDefinitions
+				itemCommand = parent.GetParentCAG().GetRibbonDiffXml().CommandDefinitions
 					.FindCommandDefinition(Id + "_btnCommandLabel");
 			}
 			if (itemCommand != null) {
@@ -342,20 +342,20 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 				itemCommand = null;
 			}
 			//Delete label
-			LocalizedLabel label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			LocalizedLabel label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
-			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_button");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
-			label = parent.GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().LocalizedLabels
+			label = parent.GetParentCAG().GetRibbonDiffXml().LocalizedLabels
 				.FindLabel(Id + "_btnTooltip");
 			if (label != null) {
-				label.Delete();
+				label.RemoveLocalizedLabel();
 			}
 
 			//Remove from parent
