@@ -25,12 +25,15 @@ namespace Suite.Tests.Templates
         public TemplateOrg()
         {
             Directory.CreateDirectory(Root);
-            data = new JObject(
-                new JProperty("metadata", new JObject(
-                    new JProperty("account", new JObject(new JProperty("objecttypecode", 1), new JProperty("primaryid", "accountid"), new JProperty("primaryname", "name"), new JProperty("displayname", "Account"))),
-                    new JProperty(TemplateEntity, new JObject(new JProperty("objecttypecode", 10050), new JProperty("primaryid", TemplateEntity + "id"), new JProperty("primaryname", "alvoria_name"), new JProperty("displayname", "Template"),
-                        new JProperty("attributes", new JObject(new JProperty("alvoria_labeltemplate", "Boolean"))))))),
-                new JProperty("records", new JObject(new JProperty(TemplateEntity, new JArray()), new JProperty("annotation", new JArray()))));
+            // The template entity with its state names, and the product's server solution, whose
+            // version decides whether a preview image is made.
+            data = JObject.Parse(@"{
+  'metadata': {
+    'account': { 'objecttypecode': 1, 'primaryid': 'accountid', 'primaryname': 'name', 'displayname': 'Account' },
+    'alvoria_belmetix_dcptemplates': { 'objecttypecode': 10050, 'primaryid': 'alvoria_belmetix_dcptemplatesid', 'primaryname': 'alvoria_name', 'displayname': 'Template',
+      'attributes': { 'alvoria_labeltemplate': 'Boolean', 'statecode': { 'type': 'State', 'options': { '0': 'Active', '1': 'Inactive' } } } } },
+  'records': { 'alvoria_belmetix_dcptemplates': [], 'annotation': [],
+    'solution': [ { 'solutionid': '" + Guid.NewGuid() + @"', 'uniquename': 'AutoMergeServerCore', 'version': '2018.1.0.0' } ] } }");
             Save();
             using (var key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\ALVORIA EDV-Systeme\\Profiles\\" + Profile))
             {
