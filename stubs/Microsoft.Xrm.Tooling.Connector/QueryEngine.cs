@@ -149,6 +149,10 @@ namespace Microsoft.Xrm.Tooling.Connector
             }
             object value = entity == null ? null : Get(entity, condition.AttributeName);
             var values = Flatten(condition.Values).ToList();
+            // An option given by its name, as "Active" for statecode, is compared with the option's label.
+            decimal number;
+            if (value is OptionSetValue option && values.Count > 0 && values[0] is string name && !decimal.TryParse(name, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                value = _store.Data.OptionLabel(entity.LogicalName, condition.AttributeName, option.Value) ?? value;
             if (values.Count == 0 && !NoValue.Contains(condition.Operator))
                 throw InMemoryOrganizationService.Fault(unchecked((int)0x80040203), "The condition on " + condition.AttributeName + " (" + condition.Operator + ") needs a value.");
             switch (condition.Operator)
