@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
+using System.Linq;
 using System.Text;
 using System.Web.Script.Serialization;
 
@@ -115,6 +116,28 @@ internal sealed partial class DynamicJsonConverter : JavaScriptConverter
                 return true;
             }
             return base.TryGetIndex(binder, indexes, out result);
+        }
+
+        private void ais(StringBuilder sb)
+        {
+            var first = true;
+            foreach (var pair in dictionary)
+            {
+                sb.Append(first ? "\"" : ",\"").Append(pair.Key).Append("\":");
+                first = false;
+                if (pair.Value is IDictionary<string, object> inner) { sb.Append('{'); new DynamicJsonObject(inner).ais(sb); }
+                else sb.Append(new JavaScriptSerializer().Serialize(pair.Value));
+            }
+            sb.Append('}');
+        }
+
+        private static object ais(object result)
+        {
+            if (result is IDictionary<string, object> inner)
+                return new DynamicJsonObject(inner);
+            if (result is System.Collections.ArrayList list)
+                return list.ToArray().Select(ais).ToList();
+            return result;
         }
 
         #endregion Methods

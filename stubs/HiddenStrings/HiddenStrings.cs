@@ -53,3 +53,18 @@ namespace ALVORIA.cLexicon
         public static string br(int inId) { return HiddenStrings.Placeholder.For(inId); }
     }
 }
+
+/// <summary>Stand-in for the hidden string decoder Dx of the port form.</summary>
+public static class Dx
+{
+    public static string rs(int inId) { return HiddenStrings.Placeholder.For(inId); }
+}
+
+namespace ALVORIA.CrmDataProvider.PerfectCoding
+{
+    /// <summary>Stand-in for the hidden string decoder PerfectCoding.dx of the install manager.</summary>
+    public static class dx
+    {
+        public static string ars(int inId) { return HiddenStrings.Placeholder.For(inId); }
+    }
+}

@@ -8,7 +8,6 @@ using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 using Microsoft.Xrm.Sdk;
-using Crm;
 
 using System.Web.Script.Serialization;
 

@@ -54,6 +54,8 @@ namespace ALVORIA.CrmDataProvider
 		private static Dictionary<Guid, ManagedConnection> _connectionInstances = new Dictionary<Guid, ManagedConnection>();
 
 		public static string globalOptions = string.Empty;
+		public static string globalSetupAlias = string.Empty;
+		public static string DefaultInstallFile = "Eula.txt";
 
 		public static Version RequiredEntityVersion = new Version("0.0.0.0");
 

@@ -1417,7 +1417,7 @@ namespace ALVORIA.CrmDataProvider.Forms
             {
                 try
                 {
-                    OrganizationListState state = new OrganizationListState();
+                    OrganizationListState state = new OrganizationListState { Owner = this };
                     state.Owner = this;
 
                     if (Debugger.DebuggingIsActive && memberDb != null)
@@ -1760,6 +1760,12 @@ namespace ALVORIA.CrmDataProvider.Forms
             public int OrganizationCount;
             public List<OrganizationDetail> AllOrganizations;
             public InstallStatus Owner;
+
+            /// <summary>On the UI thread: the limited view shows the organization panel when the quick list is allowed.</summary>
+            public void ApplyOrganizationLimit(object inState)
+            {
+                Owner.panOrgPanel.Visible = Owner.ShowQuickOrgList;
+            }
         }
         #endregion 
 

@@ -14,7 +14,8 @@ namespace ALVORIA.CrmDataProvider.Forms
         { 
             applicationOnly,
             fullUninstall,
-            cancelUninstall
+            cancelUninstall,
+            validationOnly
         }
         /// <summary>
         /// Closing the window without pressing OK keeps this default, so the caller gets

@@ -9,6 +9,8 @@ namespace ALVORIA.CrmDataProvider.Forms
     /// </summary>
     internal static class WinAPIExternals
     {
+        internal static string WindowsDirectory => Environment.GetFolderPath(Environment.SpecialFolder.Windows);
+
         private static readonly IntPtr HWND_TOPMOST = new IntPtr(-1);
         private const uint SWP_NOSIZE = 0x0001;
         private const uint SWP_NOMOVE = 0x0002;

@@ -560,7 +560,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                             // The rich dialog is used only when message parts exist. If it throws,
                             // the plain message box with ConfirmImportMessage is shown instead, so
                             // the user is still asked.
-                            if (inSolutionInfo.RichTextContent != null && inSolutionInfo.RichTextContent.MessageParts != null && inSolutionInfo.RichTextContent.MessageParts.Count > 0)
+                            if (inSolutionInfo.RichTextContent != null && inSolutionInfo.RichTextContent._Content != null && inSolutionInfo.RichTextContent._Content.Count > 0)
                             {
                                 try
                                 {
@@ -568,7 +568,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                                     {
                                         loDebugger.Information("\tRich Message Box will be used");
                                     }
-                                    lnReturn = RichMessageBox.ShowDialog(inSolutionInfo.RichTextContent.MessageParts, inSolutionInfo.ConfirmImportMessageHeader, null, null, false, inSolutionInfo.ConfirmImportOptions, MessageBoxIcon.Asterisk);
+                                    lnReturn = RichMessageBox.ShowDialog(inSolutionInfo.RichTextContent._Content, inSolutionInfo.ConfirmImportMessageHeader, null, null, false, inSolutionInfo.ConfirmImportOptions, MessageBoxIcon.Asterisk);
                                 }
                                 catch (Exception loEx)
                                 {

@@ -250,7 +250,7 @@ public class JSONLicensingRules
 					}
 					else
 					{
-						text = text + "<condition attribute=\"accessright\" operator=\"notin\">" + string.Join("", IgnorePrivilegeAccessRight) + "</condition>";
+						text = text + "<condition attribute=\"accessright\" operator=\"not-in\">" + string.Join("", IgnorePrivilegeAccessRight) + "</condition>";
 					}
 				}
 				if (AllowedPrivileges.Count > 0)

@@ -7,6 +7,7 @@ using CrmDataProvider.CRMWebService;
 using System.Reflection;
 using Microsoft.Xrm.Sdk.Query;
 using Microsoft.Xrm.Sdk;
+using ALVORIA.CrmDataProvider.Licensing;
 
 namespace ALVORIA.CrmDataProvider.Plugins
 {

@@ -33,6 +33,22 @@ namespace ALVORIA.CrmDataProvider.UserControls
             }
         }
 
+        /// <summary>The menu shown below the button when its arrow area is pressed.</summary>
+        public ContextMenu SplitMenu
+        {
+            get { return _splitMenu; }
+            set { _splitMenu = value; ShowSplit = value != null; }
+        }
+        private ContextMenu _splitMenu;
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            if (_splitMenu != null && showSplit && e.Button == MouseButtons.Left && dropDownRectangle.Contains(e.Location))
+                _splitMenu.Show(this, new Point(0, Height));
+            else
+                base.OnMouseDown(e);
+        }
+
         protected PushButtonState State
         {
             get { return _state; }

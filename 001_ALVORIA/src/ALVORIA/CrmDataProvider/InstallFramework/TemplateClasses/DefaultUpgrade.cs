@@ -128,7 +128,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework.TemplateClasses
         {
             // Base64 encoding keeps special characters intact when stored; it is encoding, not
             // encryption, so the text is recoverable by anyone who reads it.
-            return Crypto.EncodeStringToBase64(inString);
+            return Helper.Base64EncodeDecode.Base64Encode(inString);
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework.TemplateClasses
         {
             // The input must be output of SaveString; arbitrary text that is not valid Base64 will
             // not decode.
-            return Crypto.DecodeStringFromBase64(inString);
+            return Helper.Base64EncodeDecode.Base64Decode(inString);
         }
 #endregion
     }

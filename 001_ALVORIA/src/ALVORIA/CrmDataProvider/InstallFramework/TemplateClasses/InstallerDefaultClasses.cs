@@ -618,7 +618,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework.TemplateClasses
         {
             // Delegates to the same helper as SaveStringStatic, so both return the same result for
             // the same input.
-            return dxInstaller.GetNeutralSpaceReferenceUsageString(inString);
+            return Base64EncodeDecode.Base64Encode(inString);
         }
 
         /// <summary>
@@ -629,7 +629,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework.TemplateClasses
         public static string SaveStringStatic(string inString)
         {
             // A static variant for callers that have no DefaultInstaller instance.
-            return dxInstaller.GetNeutralSpaceReferenceUsageString(inString);
+            return Base64EncodeDecode.Base64Encode(inString);
         }
     }
 }
