@@ -528,7 +528,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
             if (OnContinueRetrieveSitemap())
             {
-                SiteMap siteMap = SiteMap.RetrieveSitemap(inSettings.ParsedConnection);
+                Crm5.Solutions.SiteMap.SiteMap siteMap = Crm5.Solutions.SiteMap.SiteMap.RetrieveSitemap(inSettings.ParsedConnection);
                 hkf(siteMap);
                 siteMap.SaveAndPublishToCRM(inSettings.ParsedConnection);
             }

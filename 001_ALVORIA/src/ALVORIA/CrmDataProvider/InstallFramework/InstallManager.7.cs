@@ -474,7 +474,7 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
                         // whether to go on. Silent installs go on without asking. Errors while
                         // reading the user, such as a missing attribute, are swallowed and the
                         // setup goes on.
-                        Microsoft.Xrm.Sdk.Entity currentSystemUser = connection.CrmCommunicator.Retrieve(CrmSchema.SystemUser.EntityLogicalName,
+                        Microsoft.Xrm.Sdk.Entity currentSystemUser = connection.CrmCommunicator.Retrieve(global::CrmDataProvider.CRMWebService.SystemUser.EntityLogicalName,
                             connection.CrmCommunicator.GetCurrentCrmUser().UserId, new Microsoft.Xrm.Sdk.Query.ColumnSet(true));
 
                         if (((Microsoft.Xrm.Sdk.OptionSetValue)currentSystemUser.Attributes["accessmode"]).Value != 0)

@@ -1577,6 +1577,15 @@ namespace ALVORIA.CrmDataProvider.MetaData {
             return rval;
         }
         
+        /// <summary>The field security profiles of the list that the user is no member of; empty when all are applied.</summary>
+        public static Dictionary<Guid, bool> VerifyFieldSecurityPrivilege(Dictionary<Guid, bool> inProfiles, Guid inUserId, ManagedConnection inCrmConnection)
+        {
+            var query = new QueryExpression("systemuserprofiles") { ColumnSet = new ColumnSet("fieldsecurityprofileid") };
+            query.Criteria.AddCondition("systemuserid", ConditionOperator.Equal, inUserId);
+            var memberOf = inCrmConnection.CrmCommunicator.RetrieveMultiple(query).Entities.Select(e => e.GetAttributeValue<Guid>("fieldsecurityprofileid")).ToList();
+            return inProfiles.Where(p => !memberOf.Contains(p.Key)).ToDictionary(p => p.Key, p => p.Value);
+        }
+
         /// <summary>
         /// Determines whether this instance [can install core package].
         /// </summary>

@@ -102,7 +102,7 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
             var printerSettings = new PrinterSettings();
             if (true)
             {
-                list.Add(ALVORIAPrinter.AttachCapabilites<ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.eColorMode>(ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.CapabilitesColorMode, ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.CapabilitesColorMode, true, ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.eColorMode.COLOR.ToString(), string.Empty, ""));
+                list.Add(ALVORIAPrinter.AttachCapabilites<ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.eColorMode>(ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.CapabilitesColorMode, ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.CapabilitesColorMode, true, ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.eColorMode.Color.ToString(), string.Empty, ""));
             }
             // The copies default comes from the local default printer's settings.
             item = ALVORIAPrinter.AttachCapabilites<short>(ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.CapabilitesCopies, ALVORIA.CrmDataProvider.Printing.PDFPrint.PDFPrinter.CapabilitesCopies, printerSettings.Copies, null, null, string.Empty);

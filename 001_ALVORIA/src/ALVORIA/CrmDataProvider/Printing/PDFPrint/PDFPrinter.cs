@@ -29,6 +29,13 @@ namespace ALVORIA.CrmDataProvider.Printing.PDFPrint
         };
         #endregion
 
+        public const string CapabilitesColorMode = "PrintInColor";
+        public const string CapabilitesCopies = "Copies";
+        public const string CapabilitesPaperSize = "DefaultPaperSize";
+        public const string DescPaperSize = "Paper size";
+        public const string CapabilitesOrientation = "Orientation";
+        public const string CapabilitesDescOrientation = "Page orientation";
+
         #region Private Members
         protected PrinterSettings settings;
         private IDebugger _iDebug;
