@@ -19,17 +19,17 @@ namespace ALVORIA.CrmDataProvider.Printing
         {
             get
             {
-                return ___pConfiguration.GetCapability(inCapabilityName);
+                return ___pConfiguration.GetCapabilityValue(inCapabilityName);
             }
             set
             {
-                ___pConfiguration.SetCapability(inCapabilityName, value);
+                ___pConfiguration.SetCapabilityValue(inCapabilityName, value);
             }
         }
 
         public bool Contains(string inKey)
         {
-            return ___pConfiguration.GetCompleteConfiguration().ContainsKey(inKey);
+            return ___pConfiguration.GetCapabilityValues().ContainsKey(inKey);
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace ALVORIA.CrmDataProvider.Printing
         /// </summary>
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return ___pConfiguration.GetCompleteConfiguration().GetEnumerator();
+            return ___pConfiguration.GetCapabilityValues().GetEnumerator();
         }
     }
 }

@@ -478,7 +478,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                                         colorMode = load.PrintInColor ? "color" : null,
                                         copies = load.Copies,
                                         mediaSize = load.PaperSize?.PaperName ?? "na",
-                                        orientation = load.IsLandscape ? OrientationType.Landscape : OrientationType.Portrait
+                                        orientation = load.IsLandscape ? ALVORIA.MSGraphAPI.UniversalPrint.OrientationType.Landscape : ALVORIA.MSGraphAPI.UniversalPrint.OrientationType.Portrait
                                     };
 
                                     var lJobLaunched = PdfPrint.Status.Success;
@@ -578,7 +578,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                                 if (true == vRetVal)
                                 {
                                     LatestPrintInformation = "Loading pdf file on to host: " + inFilePath;
-                                    var printer = PrintingConfiguration.ToPrintNode();
+                                    var printer = PrintingConfiguration.ToPrintNodePrinter();
                                     // Unlike the other cloud branches, no job settings are passed
                                     // here. Copies, duplex, paper and colour are therefore left to
                                     // the printer object returned by ToPrintNode.

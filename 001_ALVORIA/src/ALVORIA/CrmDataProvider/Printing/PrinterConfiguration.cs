@@ -24,6 +24,13 @@ namespace ALVORIA.CrmDataProvider.Printing
     {
         public static string PDFPrintPassCode = "5l1p3eI5qBebrhGA";
 
+        // Where printer configurations are kept in CRM: settings values whose key begins with the
+        // number of the printer type; the value holds the configuration.
+        public const string EntityName = "alvoria_settingskeyvalue";
+        public const string FieldNameType = "alvoria_key";
+        public const string FieldNameUri = "alvoria_value";
+        public static readonly string PrinterTypeInt = ((int)ePrinterType.universalPrint).ToString();
+
         private XmlDocument m_xmlConfiguration;
         private XmlNode m_rootCapabilityNode;
         private XmlNode m_capabilityContainerNode;
@@ -1051,7 +1058,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                         ps.Height = int.Parse(prx[2]);
                         ps.Width = int.Parse(prx[3]);
                         ps.PaperName = prx[4];
-                        p.ALVORIAConfig.PaperSize = ps;
+                        p.ALVORIAConfig.SetPaperSize(ps);
                     }
                 }
                 else
@@ -1283,7 +1290,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                             ps.Height = int.Parse(prx[2]);
                             ps.Width = int.Parse(prx[3]);
                             ps.PaperName = prx[4];
-                            p.ALVORIAConfig.PaperSize = ps;
+                            p.ALVORIAConfig.SetPaperSize(ps);
                         }
                     }
                     else

@@ -8,6 +8,13 @@ using System.Web.UI.WebControls;
 
 namespace ALVORIA.MSGraphAPI.UniversalPrint
 {
+    /// <summary>The values of a print job's orientation (printOrientationTypes).</summary>
+    public static class OrientationType
+    {
+        public const string Portrait = "portrait";
+        public const string Landscape = "landscape";
+    }
+
 	// SchemaClassPath="ALVORIA.MSGraphAPI.UniversalPrint" Name="PrintJob"	//{
 	//	"feedOrientation": ["long-edge", "short-edge"],
 	//	"pageRanges": [{
