@@ -96,12 +96,6 @@ namespace NORVIRA
                 maxUrlLength = value;
             }
         }
-        public enum SupportedRESTCommands
-        {
-            POST = 0,
-            GET = 1,
-            MERGE = 2
-        }
         public enum ePathLengthReference
         {
             serverRelative = 0,
