@@ -17,6 +17,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 { "morerecords", () => Value.MoreRecords ? "1" : "0" },
                 { "paging-cookie", () => Value.PagingCookie }
             };
+            _ = Attributes;
             foreach (var entity in inEC.Entities)
             {
                 var result = inContext.CreateElement("result");
