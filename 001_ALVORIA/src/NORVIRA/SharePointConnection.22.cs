@@ -8,7 +8,6 @@ using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
 using Microsoft.Xrm.Sdk;
-using Crm;
 
 using System.Web.Script.Serialization;
 
@@ -96,12 +95,6 @@ namespace NORVIRA
             {
                 maxUrlLength = value;
             }
-        }
-        public enum SupportedRESTCommands
-        {
-            POST = 0,
-            GET = 1,
-            MERGE = 2
         }
         public enum ePathLengthReference
         {
