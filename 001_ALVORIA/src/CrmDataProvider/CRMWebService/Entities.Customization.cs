@@ -163,6 +163,29 @@ namespace CrmDataProvider.CRMWebService
 			get { return this.GetAttributeValue<string>("sitemapxml"); }
 			set { this.SetAttributeValue("sitemapxml", value); }
 		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("sitemapid")]
+		public System.Nullable<System.Guid> SiteMapId
+		{
+			get { return this.GetAttributeValue<System.Nullable<System.Guid>>("sitemapid"); }
+		}
+
+		[Microsoft.Xrm.Sdk.AttributeLogicalNameAttribute("versionnumber")]
+		public System.Nullable<long> VersionNumber
+		{
+			get { return this.GetAttributeValue<System.Nullable<long>>("versionnumber"); }
+		}
+	}
+
+	[System.Runtime.Serialization.DataContractAttribute()]
+	[Microsoft.Xrm.Sdk.Client.EntityLogicalNameAttribute("solutioncomponent")]
+	public class SolutionComponent : Microsoft.Xrm.Sdk.Entity
+	{
+		public const string EntityLogicalName = "solutioncomponent";
+
+		public SolutionComponent() : base(EntityLogicalName)
+		{
+		}
 	}
 
 	[System.Runtime.Serialization.DataContractAttribute()]

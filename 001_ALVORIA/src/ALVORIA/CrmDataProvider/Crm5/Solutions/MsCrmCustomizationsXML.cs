@@ -166,7 +166,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 XmlNode langs = XmlHelper.FindNode("Languages", this.Document.ChildNodes);
                 // If no Languages node is found, langs is null, and the exception is swallowed by
                 // the catch below, so nothing is added.
-                foreach (int LangCode in this.parent.Settings.AvailableLanguages)
+                foreach (int LangCode in this.parent.connection.AvailableLanguages)
                 {
                     XmlNode langNode = XmlHelper.FindNodeByValue(LangCode.ToString(), langs.ChildNodes);
                     if (langNode == null)

@@ -154,10 +154,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         {
             MsCrmLiveSolution solution = null;
             if (inIsManaged) {
-                solution = new MsCrmLiveSolution(this.ManagedPublisher, inVersion, this.crmConnection);
+                solution = new MsCrmLiveSolution(this.ManagedPublisher, null, inVersion, this.crmConnection);
             }
             else {
-                solution = new MsCrmLiveSolution(this.UnmanagedPublisher, inVersion, this.crmConnection);
+                solution = new MsCrmLiveSolution(this.UnmanagedPublisher, null, inVersion, this.crmConnection);
             }
             return solution;
         }
@@ -336,7 +336,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             // The message id is looked up only when the node is empty, so an id already in the XML
             // is kept even if the message name no longer resolves.
             if (string.IsNullOrEmpty(this.sdkMessageIdNode.InnerText)) {
-                System.Guid messageId = PluginRegistration.GetSdkMessageId(messageName, steps.GetMsCrmCustomizationsXML().GetParent().connection);
+                System.Guid messageId = PluginRegistration.RetrieveSdkMessageId(messageName, steps.GetMsCrmCustomizationsXML().GetParent().connection);
                 // An unknown message gives Guid.Empty, and the step is rejected rather than saved
                 // without a message id.
                 if ((messageId == System.Guid.Empty)) {

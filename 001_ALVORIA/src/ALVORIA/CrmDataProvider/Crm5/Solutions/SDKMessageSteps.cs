@@ -62,7 +62,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 			if (_XmlNode != null)
 				foreach (XmlNode _PluginAssemblyXmlNode_ in _XmlNode.ChildNodes)
 					if (_PluginAssemblyXmlNode_.OuterXml.Contains(_PluginAssemblyNameReference))
-						_SDKMessageSteps.Add(new SDKMessageStep(_PluginAssemblyXmlNode_, this));
+						_SDKMessageSteps.Add(new SDKMessageStep(_PluginAssemblyXmlNode_, this, null, null, null));
 		}
 
 		internal PluginRegistration.PluginAssemblyStructure GetPluginAssemblyReference()
@@ -335,7 +335,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			List<SDKMessageStep> _SDKMessageSteps = FindSdkMessageSteps(primaryEntity);
 
-			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().GetParent().connection);
+			Guid guid = PluginRegistration.RetrieveSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().GetParent().connection);
 			_Guid = guid;
 
 			foreach (SDKMessageStep _SDKMessageStep_ in _SDKMessageSteps)
@@ -354,7 +354,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 
 			List<SDKMessageStep> _SDKMessageSteps = FindSdkMessageSteps(primaryEntity);
 
-			Guid guid = PluginRegistration.GetSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().GetParent().connection);
+			Guid guid = PluginRegistration.RetrieveSdkMessageId(sdkMessageName, GetMsCrmCustomizationsXML().GetParent().connection);
 			_Guid = guid;
 
 			foreach (SDKMessageStep _SDKMessageStep_ in _SDKMessageSteps)

@@ -480,7 +480,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 fetchEntity.AddOrder("type", OrderType.Descending);
                 fetchEntity.AddOrder("datetimetapassover", OrderType.Descending);
 
-                var ret = this.CustomizationXML.Solution.CrmCommunicator.RetrieveMultiple(fetchEntity);
+                var ret = this.CustomizationXML.GetParent().connection.CrmCommunicator.RetrieveMultiple(fetchEntity);
 
                 if (ret.Entities.Count > 0)
                 {

@@ -52,8 +52,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 (ManagedConnection.Instance).DebugMsg($"CustomizationXMLClasses::Entity::Ctor::already loaded");
             // Needs Parent and its ManagedCon to be non-null; the step views are built over the
             // connection-wide step collections.
-            _messages = new VirtualSDKMessageSteps(this, this.Parent.ManagedCon.SDKMessageSteps);
-            _messagesnosandbox = new VirtualSDKMessageStepsNoSandBox(this, this.Parent.ManagedCon.SDKMessageStepsNoSandBox);
+            _messages = new VirtualSDKMessageSteps(this, this.Parent.CustomizationXML.SDKMessageSteps);
+            _messagesnosandbox = new VirtualSDKMessageStepsNoSandBox(this, this.Parent.CustomizationXML.SDKMessageStepsNoSandBox);
         }
         public int ObjectTypeCode { get => this._objectTypeCode; set => this._objectTypeCode = value; }
 
@@ -141,11 +141,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
         internal SDKMessageStep GetSDKMessageStep(string name, string category)
         {
-            return this.Parent.ManagedCon.SDKMessageSteps.GetSdkMessageStep(this._name, name, category);
+            return this.Parent.CustomizationXML.SDKMessageSteps.GetSdkMessageStep(this._name, name, category);
         }
         internal SDKMessageStep GetSDKMessageStepNoSandbox(string name, string category)
         {
-            return this.Parent.ManagedCon.SDKMessageStepsNoSandBox.GetSdkMessageStep(this._name, name, category);
+            return this.Parent.CustomizationXML.SDKMessageStepsNoSandBox.GetSdkMessageStep(this._name, name, category);
         }
         public VirtualSDKMessageSteps SDKMessageSteps
         {

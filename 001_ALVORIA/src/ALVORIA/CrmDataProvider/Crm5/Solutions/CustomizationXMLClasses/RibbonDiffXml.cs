@@ -231,11 +231,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                     // call is dropped so the next getter reloads it, and the local node is
                     // refreshed. Without that refresh, the CustomActions getter would keep a
                     // wrapper over a null node.
-                    if (parent().ribbonDiffXml().ribbonDiffXmlNode() == null) //There is no <RibbonDiffXml> node at all. We need to create one and save it
+                    if (parent().RibbonDiffXml_.ribbonDiffXmlNode() == null) //There is no <RibbonDiffXml> node at all. We need to create one and save it
                     {
                         parent().connection().CreateCustomAction(parent().entityInfoNode(), parent().Name);
                         parent().DeleteRibbonDiffCall();
-                        _ribbonDiffXmlNode = parent().ribbonDiffXml().ribbonDiffXmlNode(); //this is the important part. the getter will return null until this gets set.
+                        _ribbonDiffXmlNode = parent().RibbonDiffXml_.ribbonDiffXmlNode(); //this is the important part. the getter will return null until this gets set.
                     }
 
                     if (Debugger.DebuggingIsActive)

@@ -48,7 +48,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             // The node is new and still empty here, so this list is empty and every language gets
             // a Title.
             var titles = newItem.GetChildren();
-            foreach (int LCID in inConfig.m_owner.GetParent().Internationalization.AvailableLanguages)
+            foreach (int LCID in inConfig.m_owner.GetParent().connection.AvailableLanguages)
             {
                 bool alreadyExisting = false;
                 foreach (Title title in titles)
