@@ -166,6 +166,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             return new CustomActionScale(parent, mapnode);
         }
 
+        // A sub-grid scale is the one Create placed under an "Mscrm.SubGrid." location.
+        internal bool IsSubGridAction()
+        {
+            return this.GroupID.StartsWith("Mscrm.SubGrid.");
+        }
+
         internal bool IsThisSubGrid()
         {
             return this.IsSubGridAction();

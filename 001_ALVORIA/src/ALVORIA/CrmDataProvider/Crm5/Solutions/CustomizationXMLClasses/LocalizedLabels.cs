@@ -104,7 +104,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 foundLabel.SetTitle(lngCode, label);
             else
             {
-                foundLabel = LocalizedLabel.___New(inLabelId, lngCode, label, this);
+                foundLabel = LocalizedLabel.GenerateLocalizedLabel(inLabelId, lngCode, label, this);
                 // Drops the cached list so that Labels re-reads the XML and includes the new
                 // element.
                 mvarLabels = null;
@@ -135,7 +135,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             // The XML node is removed first, and the cached list is only touched when it has been
             // built, so an unbuilt cache stays null.
-            ___locLabelsNode().RemoveChild(inLocalizedLabel.___LabelNode());
+            ___locLabelsNode().RemoveChild(inLocalizedLabel.OwnerHierarchyObject());
             if (mvarLabels != null)
                 mvarLabels.Remove(inLocalizedLabel);
 

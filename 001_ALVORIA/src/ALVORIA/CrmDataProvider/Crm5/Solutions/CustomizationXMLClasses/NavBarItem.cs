@@ -431,7 +431,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             // the returned wrapper sits on the inserted node.
             if (Titles == null)
             {
-                Titles newTitles = Titles.___FromNothing(this);
+                Titles newTitles = Titles.AddTitlesToNavBarItem(this);
                 this.___titles(newTitles);
             }
 
@@ -442,9 +442,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             // Titles is inserted as the first child, ahead of any existing children.
             if (this.mvarNavBarItemXMLNode.HasChildNodes)
-                this.mvarNavBarItemXMLNode.InsertBefore(pTitles.___titlesNode(), this.mvarNavBarItemXMLNode.ChildNodes[0]);
+                this.mvarNavBarItemXMLNode.InsertBefore(pTitles.iRoot(), this.mvarNavBarItemXMLNode.ChildNodes[0]);
             else
-                this.mvarNavBarItemXMLNode.AppendChild(pTitles.___titlesNode());
+                this.mvarNavBarItemXMLNode.AppendChild(pTitles.iRoot());
         }
 
         public void SetLanguageTitle(String inLCID, String inText)
@@ -466,7 +466,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             inText = this.GetTranslatedTitle(this.Id, Int32.Parse(inLCID), inText);
 
             // Create Title
-            Title newTitle = tempTitles.___newTitle();
+            Title newTitle = tempTitles.NewTitle();
             newTitle.LCID = inLCID;
             newTitle.Text = inText;
         }
