@@ -213,7 +213,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			// The node must be in the document before the Button is built and before CreateCommand
 			// runs, since both navigate through the parent.
 			parent.GetControlsNode().AppendChild(controlNode);
-			parent.AddControl();
+			parent.MarkAsDirty();
 
 			var btn = new Button(parent, controlNode);
 			btn.CreateCommand(enableRole, displayRole);
@@ -329,7 +329,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		}
 
 		/// <summary>
-		/// Same cleanup as Delete, but the button is detached with DeleteReference instead of
+		/// Same cleanup as Delete, but the button is detached with RemoveControlNoCheck instead of
 		/// RemoveControl.
 		/// </summary>
 		public bool DeleteNoCascade() {
@@ -359,7 +359,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			}
 
 			//Remove from parent
-			parent.DeleteReference(this);
+			parent.RemoveControlNoCheck(this);
 			return true;
 		}
 	}

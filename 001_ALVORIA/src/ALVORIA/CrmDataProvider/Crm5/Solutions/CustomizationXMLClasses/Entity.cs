@@ -175,7 +175,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             XmlNode FormXml = Helper.XmlHelper.FindNodeByNameAndAttribute("entities", "name", "Navigation", this._node.ChildNodes, true);
             XmlNode navigation = this.Parent.CreateNavigationXML(this._node, this._name, formGuid, createIfNotExists, returnNavInfoNodeInCaseOfZuneBug);
-            this.Parent.Refresh();
+            this.Parent.loadEntities();
             return navigation;
         }
 
@@ -194,7 +194,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 if (formNavigationNode == null)
                     return false;
 
-                NavigationTyped<Entity> formNavigation = new NavigationTyped<Entity>(formNavigationNode, this);
+                Navigation formNavigation = new Navigation(formNavigationNode, this);
                 return formNavigation.HasNavBar();
             }
             return false;
@@ -239,7 +239,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                         rules.AppendChild(navigation);
                     }
 
-                    return new NavigationTyped<Entity>(navigation, this);
+                    return new Navigation(navigation, this);
                 }
 
                 throw new ArgumentOutOfRangeException("found no entity");

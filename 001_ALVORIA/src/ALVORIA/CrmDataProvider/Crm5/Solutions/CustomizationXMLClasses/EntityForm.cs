@@ -46,7 +46,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             if (formNavigationNode == null)
                 return false;
 
-            NavigationTyped<EntityForm> formNavigation = new NavigationTyped<EntityForm>(formNavigationNode, this);
+            Navigation formNavigation = new Navigation(formNavigationNode, this);
             return formNavigation.HasNavBar();
         }
 
@@ -73,7 +73,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                         this._rules.AppendChild(navigation);
                     }
 
-                    return new NavigationTyped<EntityForm>(navigation, this);
+                    return new Navigation(navigation, this);
                 }
                 throw new ArgumentOutOfRangeException("found no entity");
             }
