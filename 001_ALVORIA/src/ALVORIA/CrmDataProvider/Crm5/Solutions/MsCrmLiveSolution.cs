@@ -142,16 +142,18 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         #endregion
 
         #region Apply inclusion to MsCrmSolutionXML
+        internal static void AddChildToSolution(MsCrmSolutionXML solution, String webResourceName)
+        {
+            ApplyInclusionToMsCrmSolutionXML(solution, "IncludeWebresource:" + webResourceName);
+        }
+
         //! \brief  Applies the inclusion IncludeWebresource:* to MsCrmSolutionXML
         //! \param  loMsCrmSolutionXML [in/out]     MsCrmSolutionXML object that will be updated
         //! \param  inInclude [in]  Inclusion reference
         internal static void ApplyInclusionToMsCrmSolutionXML(MsCrmSolutionXML loMsCrmSolutionXML, String inInclude)
         {
             if (inInclude.ToLower().StartsWith("includewebresource:") == false) return;
-            // The prefix "includewebresource:" is 19 characters, but only the first 13 are cut, so
-            // the name keeps the text after that point; the prefix check is case-insensitive while
-            // the cut is by position only.
-            String lostr_Webresource = inInclude.Substring(13);
+            String lostr_Webresource = inInclude.Substring(19);
             MsCrmSolutionXML MyMsCrmSolutionXML = loMsCrmSolutionXML;
             if (MyMsCrmSolutionXML != null)
             {

@@ -35,7 +35,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		public System.Collections.Generic.Dictionary<int, string> Labels {
 			get {
 				var dictionary = new System.Collections.Generic.Dictionary<int, string>();
-				var localizedLabel = parent.GetFormXML().GetFormXMLCustomizations()
+				var localizedLabel = parent.GetParentCAG()
 					.GetRibbonDiffXml().LocalizedLabels.FindLabel(Id + "_button");
 				if (localizedLabel != null) {
 					foreach (var value in localizedLabel.TitlesCollection) {
@@ -56,9 +56,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		public LocalizedLabel SetLabel(string label) {
 			int languageCode = 0;
 			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml()
-				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
+				.parent().Parent.CustomizationXML.GetParent().Language);
 			foreach (int language in parent.GetParentCAG().GetRibbonDiffXml()
-				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.AvailableLanguages) {
+				.parent().Parent.CustomizationXML.GetParent().connection.AvailableLanguages) {
 				languageCode = language;
 				// Labels is rebuilt on every pass through the loop, so an update made earlier in
 				// the loop is seen here.
@@ -79,19 +79,19 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// </summary>
 		public void SetImage16x16(string imageLocation) {
 			root.Attributes["Image16by16"].Value = imageLocation;
-			MsCrmLiveSolution.AddChildToSolution(GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
-				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution, imageLocation);
+			MsCrmLiveSolution.AddChildToSolution(GetParentSection().GetParentCAG().GetRibbonDiffXml()
+				.parent().Parent.CustomizationXML.GetParent().Solution, imageLocation);
 		}
 
 		public void SetImage32x32(string imageLocation) {
 			root.Attributes["Image32by32"].Value = imageLocation;
-			MsCrmLiveSolution.AddChildToSolution(GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml()
-				.GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution, imageLocation);
+			MsCrmLiveSolution.AddChildToSolution(GetParentSection().GetParentCAG().GetRibbonDiffXml()
+				.parent().Parent.CustomizationXML.GetParent().Solution, imageLocation);
 		}
 
 		public LocalizedLabel SetToolTipTitle(string label) {
 			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml().
-				GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
+				parent().Parent.CustomizationXML.GetParent().Language);
 			var res = SetToolTipTitle(currentLanguage, label);
 			return res;
 		}
@@ -113,7 +113,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 		public LocalizedLabel SetToolTipDescription(string label) {
 			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml().
-				GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Language);
+				parent().Parent.CustomizationXML.GetParent().Language);
 			var res = SetToolTipDescription(currentLanguage, label);
 			return res;
 		}
@@ -191,7 +191,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 			var resource16by16 = "alvoria_icon16x16";
 			// The form may replace the default icon name for this button id. Without a
 			// replacement, the default resource is used.
-			resource16by16 = parent.GetParentCAG().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
+			resource16by16 = parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML
 				.OnRequestImageWrapper(id, resource16by16, MsCrmCustomizationsXML.eImgSize.alvoria_icon16x16);
 			attr.Value = resource16by16;
 			controlNode.Attributes.Append(attr);
@@ -199,7 +199,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 			attr = parent.GetControlsNode().OwnerDocument.CreateAttribute("Image32by32");
 			var resource32by32 = "alvoria_icon32x32";
-			resource32by32 = parent.GetParentCAG().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm()
+			resource32by32 = parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML
 				.OnRequestImageWrapper(id, resource32by32, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
 			attr.Value = resource32by32;
 			controlNode.Attributes.Append(attr);
@@ -220,9 +220,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 
 			// Both default icons are always added to the solution, even when OnRequestImageWrapper
 			// returned other resources.
-			MsCrmLiveSolution.AddChildToSolution(btn.GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
+			MsCrmLiveSolution.AddChildToSolution(btn.GetParentSection().GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().Solution,
 				"alvoria_icon32x32");
-			MsCrmLiveSolution.AddChildToSolution(btn.GetParentSection().GetFormXML().GetFormXMLCustomizations().GetRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution,
+			MsCrmLiveSolution.AddChildToSolution(btn.GetParentSection().GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().Solution,
 				"alvoria_icon16x16");
 
 			return btn;

@@ -157,7 +157,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 				libraryClean = libraryClean.Substring(13);
 			}
 
-			var msCrmSolution = GetFormXML().GetParentRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Solution;
+			var msCrmSolution = GetFormXML().GetParentRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().Solution;
 			if (msCrmSolution != null) {
 				var ribbonDiffXml = XmlHelper.FindNode("RibbonDiffXml", msCrmSolution.GetCustomizationsNode().ChildNodes);
 				if (ribbonDiffXml != null) {
@@ -195,7 +195,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						var templateAlias = XmlHelper.FindNode("ImageKey", entityNode.ParentNode.ChildNodes);
 						var webResource = libraryClean;
 						templateAlias.Attributes["WebResource"].Value = webResource;
-						templateAlias.Attributes["BaseUrl"].Value = GetFormXML().GetParentRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.Product.ToString() +
+						templateAlias.Attributes["BaseUrl"].Value = GetFormXML().GetParentRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().connection.Product.ToString() +
 																	"://#HOST#:#PORT#/";
 					} else {
 						var utilityTemplateAlias = msCrmSolution.GetCustomizationsNode().CreateElement("UtilityTemplateAlias");
@@ -221,7 +221,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						attribute.Value = value;
 						imageKey.Attributes.Append(attribute);
 						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("BaseUrl");
-						attribute.Value = GetFormXML().GetParentRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection.Product.ToString() +
+						attribute.Value = GetFormXML().GetParentRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().connection.Product.ToString() +
 										  "://#HOST#:#PORT#/";
 						imageKey.Attributes.Append(attribute);
 						utilityTemplateAlias.AppendChild(imageKey);
@@ -233,7 +233,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						// calls.
 						value = "$Metadata:" +
 								MetaDataManager.Instance.GetMetaData(
-									GetFormXML().GetParentRibbonDiffXml().GetEntityXML().GetParentEntity().GetForm().GetSyncTextTable().Connection, false, false, null)[entityName]
+									GetFormXML().GetParentRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().connection, false, false, null)[entityName]
 									.MetadataId.ToString() +
 								".FormCreationScripts";
 						if (imageKeys.ContainsKey(value)) {

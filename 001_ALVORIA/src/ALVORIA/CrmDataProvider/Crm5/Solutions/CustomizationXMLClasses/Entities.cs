@@ -580,6 +580,16 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 AddEntityAttributes(target._xmlNode, target.Name);
             }
         }
+        internal void DeleteRibbonDiffXml(Entity target)
+        {
+            XmlNode ribbonDiffXmlNode = XmlHelper.FindNode("RibbonDiffXml", target._xmlNode.ChildNodes);
+            if (ribbonDiffXmlNode != null)
+            {
+                target._xmlNode.RemoveChild(ribbonDiffXmlNode);
+                target.SetRibbonDiffXml();
+            }
+        }
+
         public Entity this[string entity]
         {
             get

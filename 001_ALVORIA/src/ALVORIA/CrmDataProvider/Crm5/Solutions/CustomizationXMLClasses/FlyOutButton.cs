@@ -110,8 +110,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
                 // Both default icon file names are added to the manifest even when the image
                 // callback returned a different name.
-                MsCrmLiveSolution.UpdateManifest(parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.LiveSolution.Solution, "alvoria_flyout_icon_32_32.png");
-                MsCrmLiveSolution.UpdateManifest(parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.LiveSolution.Solution, "alvoria_flyout_icon_16_16.png");
+                MsCrmLiveSolution.AddChildToSolution(parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.LiveSolution.Solution, "alvoria_flyout_icon_32_32.png");
+                MsCrmLiveSolution.AddChildToSolution(parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.LiveSolution.Solution, "alvoria_flyout_icon_16_16.png");
 
                 return retVal;
 
@@ -203,6 +203,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             }
         }
 
+        internal void EstablishFormAccessRule(RuleDefinitions.eEnableRoles enableRoles, RuleDefinitions.eDisplayRoles displayRoles)
+        {
+            EstablishFormAccessRuleForFillMenu(enableRoles, displayRoles);
+            EstablishFormAccessRuleForClickMenuButton(enableRoles, displayRoles);
+        }
+
         /// <summary>
         /// Replaces any existing fill command: the old one is deleted before a new one is created
         /// under the same name. The FillCommand attribute and PopulateDynamically are set so that
@@ -268,7 +274,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             {
                 this.EstablishFormAccessRuleForFillMenu(RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
             }
-            fillMenuCommand.SetOnClickAction(jsLibraryResource, javaScriptFunction, inCommandParamaters);
+            fillMenuCommand.SetAction(jsLibraryResource, javaScriptFunction, inCommandParamaters);
 
         }
 
@@ -295,7 +301,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             {
                 this.EstablishFormAccessRuleForClickMenuButton(RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
             }
-            clickMenuCommand.SetOnClickAction(jsLibraryResource, javaScriptFunction, inCommandParamaters);
+            clickMenuCommand.SetAction(jsLibraryResource, javaScriptFunction, inCommandParamaters);
         }
 
         /// <summary>
@@ -374,7 +380,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 label.RemoveLocalizedLabel();
             }
 
-            base.parent.DeleteControl(this);
+            base.parent.RemoveControl(this);
 
             return true;
         }

@@ -249,20 +249,20 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// </summary>
         private ManagedConnection GetConnection()
         {
-            if (this.___navigation().___container() is Entity)
-                return ((this.___navigation().___container() as Entity).___form().___customization().___parent().Connection);
+            if (this.___navigation().parent() is Entity)
+                return ((this.___navigation().parent() as Entity).Parent.CustomizationXML.GetParent().connection);
             else
-                return ((this.___navigation().___container() as EntityForm).___customization().___form().___customization().___parent().Connection);
+                return ((this.___navigation().parent() as EntityForm).Parent.Parent.CustomizationXML.GetParent().connection);
         }
         /// <summary>
         /// Resolves the image through the same container split as GetConnection.
         /// </summary>
         private String RequestImage(String pName, String pFolder, MsCrmCustomizationsXML.eImgSize pSize)
         {
-            if (this.___navigation().___container() is Entity)
-                return ((this.___navigation().___container() as Entity).___form().___customization().OnRequestImageWrapper(pName, pFolder, pSize));
+            if (this.___navigation().parent() is Entity)
+                return ((this.___navigation().parent() as Entity).Parent.CustomizationXML.OnRequestImageWrapper(pName, pFolder, pSize));
             else
-                return ((this.___navigation().___container() as EntityForm).___customization().___form().___customization().OnRequestImageWrapper(pName, pFolder, pSize));
+                return ((this.___navigation().parent() as EntityForm).Parent.Parent.CustomizationXML.OnRequestImageWrapper(pName, pFolder, pSize));
         }
         /// <summary>
         /// Retrieve product link or create new one.

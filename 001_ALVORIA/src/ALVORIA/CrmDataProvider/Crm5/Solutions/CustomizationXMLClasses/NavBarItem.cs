@@ -240,7 +240,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 // Every non-null icon, including the empty string set by ___New, is passed to
                 // solution web-resource registration after the attribute is written.
                 prop.Value = value;
-                MsCrmLiveSolution.___RegisterWebResource(this.GetSolution(), value);
+                MsCrmLiveSolution.AddChildToSolution(this.GetSolution(), value);
             }
         }
 
@@ -250,18 +250,18 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// </summary>
         private MsCrmSolutionXML GetSolution()
         {
-            if (this.___navBar().___navigation().___container() is Entity)
-                return ((this.___navBar().___navigation().___container() as Entity).___form().___customization().___parent().Solution);
+            if (this.___navBar().___navigation().parent() is Entity)
+                return ((this.___navBar().___navigation().parent() as Entity).Parent.CustomizationXML.GetParent().Solution);
             else
-                return ((this.___navBar().___navigation().___container() as EntityForm).___customization().___form().___customization().___parent().Solution);
+                return ((this.___navBar().___navigation().parent() as EntityForm).Parent.Parent.CustomizationXML.GetParent().Solution);
         }
 
         private String GetTranslatedTitle(String pName, Int32 pFolder, String pURL)
         {
-            if (this.___navBar().___navigation().___container() is Entity)
-                return ((this.___navBar().___navigation().___container() as Entity).___form().___customization().___NavBarItemTranslation(pName, pFolder, pURL));
+            if (this.___navBar().___navigation().parent() is Entity)
+                return ((this.___navBar().___navigation().parent() as Entity).Parent.CustomizationXML.___NavBarItemTranslation(pName, pFolder, pURL));
             else
-                return ((this.___navBar().___navigation().___container() as EntityForm).___customization().___form().___customization().___NavBarItemTranslation(pName, pFolder, pURL));
+                return ((this.___navBar().___navigation().parent() as EntityForm).Parent.Parent.CustomizationXML.___NavBarItemTranslation(pName, pFolder, pURL));
         }
 
         /// <summary>

@@ -245,11 +245,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                     // than in the subgrid location used by CreateCustomActionGroup.
                     if (createIfDoesNotExist)
                     {
-                        c = CustomActions.CreateCustomActionGroup(formType, enableRoles, displayRoles);
+                        c = CustomActions.FindOrCreateGroup(formType, enableRoles, displayRoles);
                     }
                     else
                     {
-                        c = CustomActions.CreateGroupButAddItToTheDiffXmlInsteadOfSubGrid100(formType, enableRoles, displayRoles);
+                        c = CustomActions.FindOrCreateGroupToReturn(formType, enableRoles, displayRoles);
                     }
                 }
 
