@@ -157,9 +157,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 				libraryClean = libraryClean.Substring(13);
 			}
 
-			var msCrmSolution = GetFormXML().GetParentRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().Solution;
+			var msCrmSolution = GetFormXML().GetParentRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().Customization;
 			if (msCrmSolution != null) {
-				var ribbonDiffXml = XmlHelper.FindNode("RibbonDiffXml", msCrmSolution.GetCustomizationsNode().ChildNodes);
+				var ribbonDiffXml = XmlHelper.FindNode("RibbonDiffXml", msCrmSolution.Document.ChildNodes);
 				if (ribbonDiffXml != null) {
 					// This collects the existing ImageKey and WebResource nodes, maps each web
 					// resource to its Id, and finds the largest numeric Id, so new entries get
@@ -198,9 +198,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						templateAlias.Attributes["BaseUrl"].Value = GetFormXML().GetParentRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().connection.Product.ToString() +
 																	"://#HOST#:#PORT#/";
 					} else {
-						var utilityTemplateAlias = msCrmSolution.GetCustomizationsNode().CreateElement("UtilityTemplateAlias");
-						var imageKey = msCrmSolution.GetCustomizationsNode().CreateElement("ImageKey");
-						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("Id");
+						var utilityTemplateAlias = msCrmSolution.Document.CreateElement("UtilityTemplateAlias");
+						var imageKey = msCrmSolution.Document.CreateElement("ImageKey");
+						attribute = msCrmSolution.Document.CreateAttribute("Id");
 						var value = libraryClean;
 						if (imageKeys.ContainsKey(value)) {
 							attribute.Value = imageKeys[value];
@@ -214,20 +214,20 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 						imageKey.Attributes.Append(attribute);
 						// BaseUrl is set twice. Appending an attribute with the same name replaces
 						// the earlier one, so the product-based URL ends up as the value.
-						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("BaseUrl");
+						attribute = msCrmSolution.Document.CreateAttribute("BaseUrl");
 						attribute.Value = "http://#HOST#:#PORT#/";
 						imageKey.Attributes.Append(attribute);
-						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("WebResource");
+						attribute = msCrmSolution.Document.CreateAttribute("WebResource");
 						attribute.Value = value;
 						imageKey.Attributes.Append(attribute);
-						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("BaseUrl");
+						attribute = msCrmSolution.Document.CreateAttribute("BaseUrl");
 						attribute.Value = GetFormXML().GetParentRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().connection.Product.ToString() +
 										  "://#HOST#:#PORT#/";
 						imageKey.Attributes.Append(attribute);
 						utilityTemplateAlias.AppendChild(imageKey);
 
-						imageKey = msCrmSolution.GetCustomizationsNode().CreateElement("WebResource");
-						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("Id");
+						imageKey = msCrmSolution.Document.CreateElement("WebResource");
+						attribute = msCrmSolution.Document.CreateAttribute("Id");
 						// The entity's form creation script is keyed by its metadata id. The
 						// Prefix attribute marks the entry so the lookup above finds it on later
 						// calls.
@@ -244,13 +244,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 							imageKeys.Add(value, attribute.Value);
 						}
 						imageKey.Attributes.Append(attribute);
-						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("BaseUrl");
+						attribute = msCrmSolution.Document.CreateAttribute("BaseUrl");
 						attribute.Value = "http://#HOST#:#PORT#/";
 						imageKey.Attributes.Append(attribute);
-						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("WebResource");
+						attribute = msCrmSolution.Document.CreateAttribute("WebResource");
 						attribute.Value = value;
 						imageKey.Attributes.Append(attribute);
-						attribute = msCrmSolution.GetCustomizationsNode().CreateAttribute("Prefix");
+						attribute = msCrmSolution.Document.CreateAttribute("Prefix");
 						attribute.Value = entityName;
 						imageKey.Attributes.Append(attribute);
 						utilityTemplateAlias.AppendChild(imageKey);

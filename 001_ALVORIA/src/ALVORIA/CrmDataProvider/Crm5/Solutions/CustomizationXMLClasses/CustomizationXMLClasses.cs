@@ -113,7 +113,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             // Each language the solution lists gets one label carrying the same tab text, so the
             // tab shows this caption whatever the user's language. With no languages listed, the
             // labels element stays empty.
-            foreach (int langCode in entityForm.FormHierarchy.EForm.ParentEntity.ParentSolution.SolutionHierarchyObject.AvailableLanguages)
+            foreach (int langCode in entityForm.Parent.Parent.CustomizationXML.GetParent().connection.AvailableLanguages)
             {
                 textNode = tabsNode.OwnerDocument.CreateElement("label");
 
@@ -166,7 +166,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             #region Create Labels
             // Create labels node for the section
-            foreach (int langCode in entityForm.FormHierarchy.EForm.ParentEntity.ParentSolution.SolutionHierarchyObject.AvailableLanguages)
+            foreach (int langCode in entityForm.Parent.Parent.CustomizationXML.GetParent().connection.AvailableLanguages)
             {
                 textNode = tabsNode.OwnerDocument.CreateElement("label");
 
@@ -578,7 +578,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             // The solution's Language string must parse as an int, or int.Parse throws
             // FormatException.
-            int code = int.Parse(parent.LibraryRoot.FormRoot.EForm.ParentEntity.ParentSolution.Language);
+            int code = int.Parse(parent.___RibbonDiffXML().parent().Parent.CustomizationXML.GetParent().Language);
 
             return GenerateLocalizedLabel(code, inTitle, parent);
         }

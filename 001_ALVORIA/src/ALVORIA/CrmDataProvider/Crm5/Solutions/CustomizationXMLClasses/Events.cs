@@ -181,7 +181,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                     }
                     else if (owner is EntityForm)
                     {
-                        ((EntityForm)owner).FindForm().RemoveEvents();
+                        ((EntityForm)owner).RemoveEvents();
                     }
                 }
             }

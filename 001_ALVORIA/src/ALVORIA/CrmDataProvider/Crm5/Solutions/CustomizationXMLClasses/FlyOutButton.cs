@@ -88,13 +88,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 string lib = "alvoria_flyout_icon_16_16.png";
                 // The default icon name is only a proposal; the solution's image callback returns
                 // the resource name that is actually written.
-                lib = parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.OnRequestImageWrapper(uniqueName, lib, MsCrmCustomizationsXML.eImgSize.alvoria_icon16x16);
+                lib = parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.OnRequestImageWrapper(uniqueName, lib, MsCrmCustomizationsXML.eImgSize.alvoria_icon16x16);
                 attrib.Value = lib;
                 node.Attributes.Append(attrib);
 
                 attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("large_32_x_32_web_resource");
                 lib = "alvoria_flyout_icon_32_32.png";
-                lib = parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.OnRequestImageWrapper(uniqueName, lib, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
+                lib = parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.OnRequestImageWrapper(uniqueName, lib, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
                 attrib.Value = lib;
                 node.Attributes.Append(attrib);
 
@@ -110,8 +110,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
                 // Both default icon file names are added to the manifest even when the image
                 // callback returned a different name.
-                MsCrmLiveSolution.AddChildToSolution(parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.LiveSolution.Solution, "alvoria_flyout_icon_32_32.png");
-                MsCrmLiveSolution.AddChildToSolution(parent.ParentForm.ParentEntity.Owner.ParentSolution.SolutionPackage.ownerSolution.LiveSolution.Solution, "alvoria_flyout_icon_16_16.png");
+                MsCrmLiveSolution.AddChildToSolution(parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().Solution, "alvoria_flyout_icon_32_32.png");
+                MsCrmLiveSolution.AddChildToSolution(parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.GetParent().Solution, "alvoria_flyout_icon_16_16.png");
 
                 return retVal;
 

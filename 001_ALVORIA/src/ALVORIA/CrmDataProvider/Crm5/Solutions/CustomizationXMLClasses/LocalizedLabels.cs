@@ -77,7 +77,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                         // Fills every available language that has no title with the title in the
                         // solution's own language; any failure, such as a language string that
                         // does not parse, is swallowed and the label is still returned.
-                        VerifyLabels(currentLabel, currentLabel.GetTitle(Int32.Parse(___RibbonDiffXML().___RibbonDiff().___RibbonXml().___customization().___parent().Language)));
+                        VerifyLabels(currentLabel, currentLabel.GetTitle(Int32.Parse(___RibbonDiffXML().parent().Parent.CustomizationXML.GetParent().Language)));
                     }
                     catch { }
 
@@ -123,7 +123,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         {
             try
             {
-                foreach (Int32 AVAILABLELANGUAGE in mvarRibbonDiffXML.___RibbonDiff().___RibbonXml().___customization().___parent().Connection.AvailableLanguages)
+                foreach (Int32 AVAILABLELANGUAGE in mvarRibbonDiffXML.parent().Parent.CustomizationXML.GetParent().connection.AvailableLanguages)
                     if (lbl.GetTitle(AVAILABLELANGUAGE) == null)
                         lbl.SetTitle(AVAILABLELANGUAGE, label);
             }

@@ -234,7 +234,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                     if (parent().RibbonDiffXml_.ribbonDiffXmlNode() == null) //There is no <RibbonDiffXml> node at all. We need to create one and save it
                     {
                         parent().connection().CreateCustomAction(parent().entityInfoNode(), parent().Name);
-                        parent().DeleteRibbonDiffCall();
+                        parent().SetRibbonDiffXml();
                         _ribbonDiffXmlNode = parent().RibbonDiffXml_.ribbonDiffXmlNode(); //this is the important part. the getter will return null until this gets set.
                     }
 

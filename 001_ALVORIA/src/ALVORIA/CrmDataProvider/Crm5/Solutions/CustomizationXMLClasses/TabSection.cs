@@ -91,7 +91,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 			cell.AppendChild(labels);
 			// One label per installed language, each with the control id as its text, so every
 			// language sees a caption.
-			foreach (int availableLanguage in tabSections.FormTab().ProvisionedForm().Entity().Solution().CrmProduct().Organization1().Server().ServerInfo.AvailableLanguages)
+			foreach (int availableLanguage in tabSections.FormTab().ParentTabs.FormHierarchy.Parent.Parent.CustomizationXML.GetParent().connection.AvailableLanguages)
 			{
 				XmlNode label = tabSection.OwnerDocument.CreateElement("label");
 				makeAttribute(label, "description", inControlId);
