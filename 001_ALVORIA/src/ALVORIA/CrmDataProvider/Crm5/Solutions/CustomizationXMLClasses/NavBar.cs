@@ -338,7 +338,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
         internal void ___DeleteIfEmpty()
         {
-            this.___navigation().___PublishByCall();
+            this.___navigation().DeleteNavBar();
         }
 
         internal Boolean ___DeleteNavBarItem(NavBarItem navigationNavBarItem)
