@@ -311,9 +311,9 @@ namespace NORVIRA
                         {
                             f_fileStream.Position = 0;
 
-                            uploadRunning = new AutoResetEvent(false);
-                            isFileUploaded = false;
-                            uploadErrorMessage = string.Empty;
+                            workerStartEvent = new AutoResetEvent(false);
+                            workerActive = false;
+                            lastUploadError = string.Empty;
 
                             if (Debugger.DebuggingIsActive && Debug != null)
                                 Debug.Information("Hochladen starten...");
@@ -347,9 +347,9 @@ namespace NORVIRA
                                     Debug.Information("wartet auf Thread InTransit[UploadFromStream]...");
 
                                 // 50 * 10000 ms means the wait gives up after 500 seconds. If the
-                                // thread has not signalled by then, isFileUploaded is still false
+                                // thread has not signalled by then, workerActive is still false
                                 // and the attempt counts as failed. The thread is not stopped.
-                                uploadRunning.WaitOne(50 * 10000);
+                                workerStartEvent.WaitOne(50 * 10000);
                             }
                             else
                             {
@@ -381,31 +381,31 @@ namespace NORVIRA
                                 catch { }
 
                                 var p_RESTResult = UploadFileWithContext(inFileContent, inRelativeFolderAndFileName, overwrite);
-                                isFileUploaded = !string.IsNullOrEmpty(p_RESTResult);
+                                workerActive = !string.IsNullOrEmpty(p_RESTResult);
                             }
 
-                            if (isFileUploaded)
+                            if (workerActive)
                             {
                                 retry = 0;
                             }
                             else
                             {
-                                if (this.AsyncUploadAdalException != null)
+                                if (this.lastException != null)
                                 {
                                     // A 401 is reported as status 409, and a null reference is
                                     // reported as 503. These statuses only change the wording of
                                     // the exception thrown further down.
-                                    if (this.AsyncUploadAdalException.Message?.Contains("401") ?? false)
+                                    if (this.lastException.Message?.Contains("401") ?? false)
                                     {
                                         retry = 0;
                                         errorRespondedStatus = 409;
                                     }
-                                    else if (this.AsyncUploadAdalException.Message?.Contains("Object reference") ?? false)
+                                    else if (this.lastException.Message?.Contains("Object reference") ?? false)
                                     {
                                         retry = 0;
                                         errorRespondedStatus = 503;
                                     }
-                                    else if (this.AsyncUploadAdalException.Message?.Contains("remote dataset was specified as RecordsAffected") != true)
+                                    else if (this.lastException.Message?.Contains("remote dataset was specified as RecordsAffected") != true)
                                     {
                                         retry = 0;
                                     }
@@ -420,31 +420,31 @@ namespace NORVIRA
                         }
 
                         if (Debugger.DebuggingIsActive && Debug != null)
-                            Debug.Information("isFileUploaded = " + isFileUploaded.ToString());
+                            Debug.Information("workerActive = " + workerActive.ToString());
 
                         if (Debugger.DebuggingIsActive && Debug != null)
-                            Debug.Information("isFileUploaded = " + uploadErrorMessage.ToString());
+                            Debug.Information("workerActive = " + lastUploadError.ToString());
 
-                        if (!isFileUploaded)
+                        if (!workerActive)
                         {
                             Exception exThrow = null;
                             if (errorRespondedStatus > 0)
                                 exThrow = new Exception(string.Format("({0}) The http request fail to upload the file. {1}! Server: {2}. ", errorRespondedStatus, inRelativeFolderAndFileName, inSPServer) +
-                                    uploadTarget + " ExceptionInfo: " + uploadErrorMessage + ".");
+                                    uploadTarget + " ExceptionInfo: " + lastUploadError + ".");
                             else
                                 exThrow = new Exception("Das Dokument konnte nicht hochgeladen werden. Dokument:" +
                                     inRelativeFolderAndFileName + "\r\nServer: " + inSPServer +
-                                    Environment.NewLine + uploadTarget + " Ausnahmeinfo: " + uploadErrorMessage);
+                                    Environment.NewLine + uploadTarget + " Ausnahmeinfo: " + lastUploadError);
                             if (Debugger.DebuggingIsActive && Debug != null)
-                                Debug.Information("Ausnahmename gesendet: " + uploadErrorMessage);
-                            uploadErrorMessage = string.Empty;
+                                Debug.Information("Ausnahmename gesendet: " + lastUploadError);
+                            lastUploadError = string.Empty;
                             throw exThrow;
                         }
 
-                        uploadErrorMessage = string.Empty;
+                        lastUploadError = string.Empty;
                         // These shared fields are cleared so the next call starts without leftover
                         // state.
-                        isFileUploaded = false;
+                        workerActive = false;
 
                         return result;
                     }
@@ -780,9 +780,9 @@ namespace NORVIRA
                                     while (retry > 0)
                                     {
                                         f_fileStream.Position = 0;
-                                        uploadCompleted = new AutoResetEvent(false);
-                                        isFileUploaded = false;
-                                        uploadErrorMessage = string.Empty;
+                                        workerCompleteEvent = new AutoResetEvent(false);
+                                        workerActive = false;
+                                        lastUploadError = string.Empty;
 
                                         if (Debugger.DebuggingIsActive && Debug != null)
                                             Debug.Information("Hochladen starten...");
@@ -803,14 +803,14 @@ namespace NORVIRA
                                             if (Debugger.DebuggingIsActive && Debug != null)
                                                 Debug.Information("wartet auf Thread InTransit[UploadFromStream]...");
 
-                                            uploadCompleted.WaitOne(50 * 10000);
+                                            workerCompleteEvent.WaitOne(50 * 10000);
                                         }
                                         else
                                         {//adal authenticated by JWT
                                             var p_RESTResult = UploadFileWithContext(inFileContent, inRelativeFolderAndFileName, overwrite);
-                                            isFileUploaded = !string.IsNullOrEmpty(p_RESTResult);
+                                            workerActive = !string.IsNullOrEmpty(p_RESTResult);
 
-                                            if (isFileUploaded)
+                                            if (workerActive)
                                             {
                                                 var clientContxtServerURLFull = ((ClientRuntimeContext)clientContext).Url;
                                                 var clientContxtServerURLBase = new Uri(clientContxtServerURLFull).GetLeftPart(UriPartial.Authority).TrimEnd('/');
@@ -835,25 +835,25 @@ namespace NORVIRA
                                             }
                                         }
 
-                                        if (isFileUploaded)
+                                        if (workerActive)
                                         {
                                             retry = 0;
                                         }
                                         else
                                         {
-                                            if (this.AsyncUploadAdalException != null)
+                                            if (this.lastException != null)
                                             {
-                                                if (this.AsyncUploadAdalException.Message?.Contains("401") ?? false)
+                                                if (this.lastException.Message?.Contains("401") ?? false)
                                                 {
                                                     retry = 0;
                                                     errorRespondedStatus = 409;
                                                 }
-                                                else if (this.AsyncUploadAdalException.Message?.Contains("Object reference") ?? false)
+                                                else if (this.lastException.Message?.Contains("Object reference") ?? false)
                                                 {
                                                     retry = 0;
                                                     errorRespondedStatus = 503;
                                                 }
-                                                else if (this.AsyncUploadAdalException.Message?.Contains("remote dataset was specified as RecordsAffected") != true)
+                                                else if (this.lastException.Message?.Contains("remote dataset was specified as RecordsAffected") != true)
                                                 {
                                                     retry = 0;
                                                 }
@@ -868,26 +868,26 @@ namespace NORVIRA
                                     }
 
                                     if (Debugger.DebuggingIsActive && Debug != null)
-                                        Debug.Information("isFileUploaded = " + isFileUploaded.ToString());
+                                        Debug.Information("workerActive = " + workerActive.ToString());
 
-                                    if (!isFileUploaded)
+                                    if (!workerActive)
                                     {
                                         Exception exThrow = null;
                                         if (errorRespondedStatus > 0)
                                             exThrow = new Exception(string.Format("({0}) The http request fail to upload the file. {1}! Server: {2}. ", errorRespondedStatus, inRelativeFolderAndFileName, inSPServer) +
-                                                uploadErrorMessage + ".");
+                                                lastUploadError + ".");
                                         else
                                             exThrow = new Exception("Das Dokument konnte nicht hochgeladen werden. Dokument:" +
                                                 inRelativeFolderAndFileName + "\r\nServer: " + inSPServer +
-                                                Environment.NewLine + "Ausnahmeinfo: " + uploadErrorMessage);
+                                                Environment.NewLine + "Ausnahmeinfo: " + lastUploadError);
                                         if (Debugger.DebuggingIsActive && Debug != null)
-                                            Debug.Information("Ausnahmename gesendet: " + uploadErrorMessage);
-                                        uploadErrorMessage = string.Empty;
+                                            Debug.Information("Ausnahmename gesendet: " + lastUploadError);
+                                        lastUploadError = string.Empty;
                                         throw exThrow;
                                     }
 
-                                    uploadErrorMessage = string.Empty;
-                                    isFileUploaded = false;
+                                    lastUploadError = string.Empty;
+                                    workerActive = false;
                                 }
                                 else
                                 {

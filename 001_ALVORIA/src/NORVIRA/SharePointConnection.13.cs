@@ -20,7 +20,7 @@ namespace NORVIRA
 			// The flag is cleared before anything else, so any failure further down leaves the
 			// upload marked as unsuccessful.
 			this.workerActive = false;
-			this.mlg((Exception)null);
+			this.SetLastException(null);
 
 			try {
 				this.workerActive = (e.Error == null);
@@ -29,7 +29,7 @@ namespace NORVIRA
 
 			// Called with e?.Error so that a null event args passes null instead of throwing at
 			// this point.
-			this.mlg(e?.Error);
+			this.SetLastException(e?.Error);
 
 			if (!this.workerActive) {
 				// Error texts are appended to lastUploadError, which is not reset here. Text from earlier

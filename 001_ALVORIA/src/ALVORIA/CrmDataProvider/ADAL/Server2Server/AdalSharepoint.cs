@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using Microsoft.SharePoint.Client;
 using Microsoft.IdentityModel.Clients.ActiveDirectory;
-using ALVORIA.Extensions;
 using NORVIRA;
 
 namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
