@@ -25,10 +25,10 @@ namespace NORVIRA
             IDebugger Debug = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (ThisPluginAssemblyRealm == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     Debug = Debugger.UserDebugger.StartMemberDebugging("UploadFileToSharepoint", null);
                 else
-                    Debug = Debugger.PluginDebugger(ThisPluginAssemblyRealm).StartMemberDebugging("UploadFileToSharepoint", null);
+                    Debug = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("UploadFileToSharepoint", null);
             }
             // This holds the document address that is returned. It can be rewritten several times
             // along the way.
@@ -154,7 +154,7 @@ namespace NORVIRA
                         // not. processedFileName can be a corrected form of the name, and it
                         // replaces validatedFileName.
                         if (!SharepointLocationLengthValid(validatedFileName, out processedFileName, minimumFileNameLength: inMinFileNameLength,
-                            maximumFileNameLength: inMaxFileNameLength, realmId: ThisPluginAssemblyRealm, reservedLength: 0))
+                            maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: 0))
                         {
                             var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname: " + validatedFileName + "!");
                             SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -227,7 +227,7 @@ namespace NORVIRA
                                 // reservedLength 4 sets aside room for growth in the counter when
                                 // names are renamed again.
                                 if (!SharepointLocationLengthValid(validatedFileName, out processedFileNameDup, minimumFileNameLength: inMinFileNameLength,
-                                    maximumFileNameLength: inMaxFileNameLength, realmId: ThisPluginAssemblyRealm, reservedLength: 4))
+                                    maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: 4))
                                 {
                                     var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname: " + validatedFileName + "!");
                                     SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -329,7 +329,7 @@ namespace NORVIRA
 
                                 uploadTarget = "Upload: " + result + ". ";
 
-                                var threadParameters = new object[]{StripDefaultPortsFromUrl(result, ThisPluginAssemblyRealm), inCredentials, rclientCredentialsHelper ??
+                                var threadParameters = new object[]{StripDefaultPortsFromUrl(result, contextInstanceId), inCredentials, rclientCredentialsHelper ??
                                         inClaimsHelper, f_fileStream};
 
                                 try
@@ -528,7 +528,7 @@ namespace NORVIRA
                                 Debug.Information("Before SharepointLocationLengthValid : new_sharepointFileFolderPath = " + new_sharepointFileFolderPath);
 
                             if (!SharepointLocationLengthValid(new_fileName2, out new_fileName2, minimumFileNameLength: inMinFileNameLength,
-                                maximumFileNameLength: inMaxFileNameLength, realmId: ThisPluginAssemblyRealm, reservedLength: 0))
+                                maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: 0))
                             {
                                 var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
                                 SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -583,7 +583,7 @@ namespace NORVIRA
                                     // reservedLength is the length of the inserted marker, so the
                                     // length check sets aside room for the timestamp text.
                                     if (!SharepointLocationLengthValid(serverRelPath, out new_serverRelPath, minimumFileNameLength: inMinFileNameLength,
-                                        maximumFileNameLength: inMaxFileNameLength, realmId: ThisPluginAssemblyRealm, reservedLength: removal.Length))
+                                        maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: removal.Length))
                                     {
                                         var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
                                         SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -620,7 +620,7 @@ namespace NORVIRA
                                         Debug.Information("Before SharepointLocationLengthValid : new_sharepointFileFolderPath = " + new_sharepointFileFolderPath);
 
                                     if (!SharepointLocationLengthValid(new_fileName2, out new_fileName2, minimumFileNameLength: inMinFileNameLength,
-                                        maximumFileNameLength: inMaxFileNameLength, realmId: ThisPluginAssemblyRealm, reservedLength: 4))
+                                        maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: 4))
                                     {
                                         var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
                                         SPException.ThrowSpecialized<SP414Exception>(genException);

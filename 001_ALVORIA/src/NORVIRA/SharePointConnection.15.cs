@@ -196,10 +196,10 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (PluginGuid == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging("ExecuteRESTUrl");
                 else
-                    debugger = Debugger.PluginDebugger(PluginGuid).StartMemberDebugging("ExecuteRESTUrl");
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("ExecuteRESTUrl");
             }
             try
             {
@@ -231,7 +231,7 @@ namespace NORVIRA
 
                 // Credentials, cookies and options are attached before the body is written,
                 // because headers cannot change once the request stream is opened.
-                httpWebRequest.EnsureRequest(restUri, SPCredentials, _ADFSCookieController,PluginGuid, RESTOptions);
+                httpWebRequest.EnsureRequest(restUri, SPCredentials, _ADFSCookieController,contextInstanceId, RESTOptions);
 
                 // ContentLength must be set before GetRequestStream. Only POST and MERGE carry a
                 // body, and every other command is sent with length 0.
@@ -361,10 +361,10 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (PluginGuid == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging("GetUserIDRest");
                 else
-                    debugger = Debugger.PluginDebugger(PluginGuid).StartMemberDebugging("GetUserIDRest");
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("GetUserIDRest");
             }
             string res = string.Empty;
             Tuple<string, RootObject> retVal = new Tuple<string, RootObject>(null, null);
@@ -468,10 +468,10 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (PluginGuid == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging("ChangeOwnerOfFile");
                 else
-                    debugger = Debugger.PluginDebugger(PluginGuid).StartMemberDebugging("ChangeOwnerOfFile");
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("ChangeOwnerOfFile");
             }
             string ret = string.Empty;
             
@@ -547,10 +547,10 @@ namespace NORVIRA
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
             {
-                if (PluginGuid == Guid.Empty)
+                if (contextInstanceId == Guid.Empty)
                     debugger = Debugger.UserDebugger.StartMemberDebugging("ListItemExistsREST");
                 else
-                    debugger = Debugger.PluginDebugger(PluginGuid).StartMemberDebugging("ListItemExistsREST");
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("ListItemExistsREST");
             }
             try
             {

@@ -149,8 +149,8 @@ namespace NORVIRA
             // full server URL.
             if (AdalDesktopConnection == null)
             {
-                // The alternative configuration is handed to mlh before the overloaded mlg runs.
-                mlh(inAlternativeSPConfiguration);
+                // The alternative configuration is handed to EvaluateRedirects before the overloaded mlg runs.
+                EvaluateRedirects(inAlternativeSPConfiguration);
 
                 if (Debugger.DebuggingIsActive && inDebugger != null) inDebugger.Information("AdalDesktopConnection is NOT available, manual constructor activation...");
                 this.mlg(inServerURL, inUsername, inPassword, inDomain, inGuid, inRelyingPartyTrustIdentifiersCrm, inRelyingPartyTrustIdentifiersSP);

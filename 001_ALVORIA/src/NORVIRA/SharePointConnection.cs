@@ -572,6 +572,8 @@ namespace NORVIRA
         private AutoResetEvent workerStartEvent;
         private AutoResetEvent workerCompleteEvent;
         private bool workerActive;
+        private string mki, mkj; // home realm and authentication address of the ADFS sign-in
+        private static string mla, mlb, mlc; // relying party trust identifiers (Crm, SP) and credential key handed on by HookToNORVIRA
 
         /// <summary>
         /// For optimized library usage you can use this constructor to create the object once 

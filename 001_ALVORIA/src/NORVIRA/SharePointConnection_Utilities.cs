@@ -73,7 +73,7 @@ namespace NORVIRA
                             debugger.Information("No client context available, logging in");
 
                         //call the login method
-                        Login(SharePointUser, SharePointPassword, SharePointDomain, new Uri(server), _persitantInitParameters.inGuid
+                        mlg(SharePointUser, SharePointPassword, SharePointDomain, new Uri(server), _persitantInitParameters.inGuid
                                          , _persitantInitParameters.inServerNameWithSites
                                         , _persitantInitParameters.inRelativeUrl
                                         , null

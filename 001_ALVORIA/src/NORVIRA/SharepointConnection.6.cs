@@ -390,7 +390,7 @@ namespace NORVIRA
 
                     // The alternative configuration is applied before any context is opened, so
                     // that every probe below uses it.
-                    mlh(inAlternativeSPConfiguration);
+                    EvaluateRedirects(inAlternativeSPConfiguration);
 
                     returnObject.outServerNameWithSites = myUri.GetLeftPart(UriPartial.Authority);
 
