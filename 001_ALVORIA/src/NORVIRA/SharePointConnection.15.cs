@@ -124,9 +124,9 @@ namespace NORVIRA
         {
             get
             {
-                if (_RESTDefaultOptions == null)
-                    _RESTDefaultOptions = new RESTOptions();
-                return _RESTDefaultOptions;
+                if (restOptions == null)
+                    restOptions = new RESTOptions();
+                return restOptions;
             }
         }
 
@@ -162,7 +162,7 @@ namespace NORVIRA
                     pathFormat = OdataPathString;
                 else if (RESTOptions.EnableFormsBased)
                     pathFormat = RestPathString;
-                else if (!string.IsNullOrEmpty(cookie))
+                else if (!string.IsNullOrEmpty(authenticationCookie))
                     pathFormat = ODataNoFormsBasedString;
                 // A format is returned only when both parts were found. Otherwise control falls
                 // through to the exception below.

@@ -808,5 +808,18 @@ namespace NORVIRA
 
       return result;
       }
+
+    /// <summary>
+    /// Converts inValue to T into outValue; returns false, leaving outValue, when it cannot.
+    /// </summary>
+    private static bool TryParseToType<T>(object inValue, ref object outValue)
+    {
+      try
+      {
+        outValue = inValue is T ? inValue : System.ComponentModel.TypeDescriptor.GetConverter(typeof(T)).ConvertFrom(inValue.ToString());
+        return true;
+      }
+      catch { return false; }
+    }
     }
   }

@@ -121,9 +121,9 @@ namespace NORVIRA
 
                         // The last response that carried d_Attributes is kept so it can be put
                         // back on whatever response is finally returned.
-                        if (tupleResponse.Item2 != null && tupleResponse.Item2.d_Attributes != null)
+                        if (tupleResponse.Item2 != null && tupleResponse.Item2.GetFields() != null)
                         {
-                            errorResponse = tupleResponse.Item2.d_Attributes;
+                            errorResponse = tupleResponse.Item2.GetFields();
                         }
 
                         //Verify if file or folder doesn't exists
@@ -157,15 +157,15 @@ namespace NORVIRA
                     // full folder description. The content type from this call goes into the field
                     // mla, not into the out parameter.
                     var response = VerifyFileOrFolderExistsREST(site, folderCreationPath, inCredentials, out mla, inOptions).Item2;
-                    response.d_Attributes = errorResponse;
+                    response.SetFields(errorResponse);
 
                     return new Tuple<bool, RootObject>(true, response);
                 }
                 else
                 {
-                    if (tupleResponse.Item2 != null && tupleResponse.Item2.d_Attributes != null)
+                    if (tupleResponse.Item2 != null && tupleResponse.Item2.GetFields() != null)
                     {
-                        tupleResponse.Item2.d_Attributes = errorResponse;
+                        tupleResponse.Item2.SetFields(errorResponse);
                     }
                     return tupleResponse;
                 }

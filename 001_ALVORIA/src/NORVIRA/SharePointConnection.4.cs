@@ -122,25 +122,25 @@ namespace NORVIRA
 										isAllowed = true;
 										break;
 									case FieldType.Boolean:
-										// Try<T> converts the value into value and returns false
+										// TryParseToType<T> converts the value into value and returns false
 										// when it cannot; a failed conversion is reported as not
 										// allowed instead of throwing.
-										isAllowed = Try<bool>(pair.Value, ref value);
+										isAllowed = TryParseToType<bool>(pair.Value, ref value);
 										break;
 									case FieldType.DateTime:
-										isAllowed = Try<DateTime>(pair.Value, ref value);
+										isAllowed = TryParseToType<DateTime>(pair.Value, ref value);
 										break;
 									case FieldType.Currency:
-										isAllowed = Try<decimal>(pair.Value, ref value);
+										isAllowed = TryParseToType<decimal>(pair.Value, ref value);
 										break;
 									case FieldType.Guid:
-										isAllowed = Try<Guid>(pair.Value, ref value);
+										isAllowed = TryParseToType<Guid>(pair.Value, ref value);
 										break;
 									case FieldType.Integer:
-										isAllowed = Try<int>(pair.Value, ref value);
+										isAllowed = TryParseToType<int>(pair.Value, ref value);
 										break;
 									case FieldType.Number:
-										isAllowed = Try<double>(pair.Value, ref value);
+										isAllowed = TryParseToType<double>(pair.Value, ref value);
 										break;
 									case FieldType.Text:
 									case FieldType.URL:
