@@ -154,7 +154,7 @@ namespace NORVIRA
 						if (Debugger.DebuggingIsActive && debugger != null)
 							debugger.Information("serverRelativeURl: " + serverRelativeURl);
 
-						Folder folder = context.Web.GetFolderByServerRelativeUrl(serverRelativeURl);
+						Microsoft.SharePoint.Client.Folder folder = context.Web.GetFolderByServerRelativeUrl(serverRelativeURl);
 						context.Load(folder);
 
 						context.ExecuteQuery();
@@ -168,7 +168,7 @@ namespace NORVIRA
 						// folder with the plain name exists, the name is used unchanged.
 						try {
 							k = 1;
-							Folder oldFolder = context.Web.GetFolderByServerRelativeUrl(serverRelativeURl + "/" + subFolderName);
+							Microsoft.SharePoint.Client.Folder oldFolder = context.Web.GetFolderByServerRelativeUrl(serverRelativeURl + "/" + subFolderName);
 
 							context.Load(oldFolder);
 							context.ExecuteQuery();

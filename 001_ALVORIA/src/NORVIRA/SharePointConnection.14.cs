@@ -73,7 +73,7 @@ namespace NORVIRA
 
                 if (Debugger.DebuggingIsActive && msg != null) msg.Information(@"deleting this from url: " + filePath);
 
-                File spFile = clientContext.Web.GetFileByServerRelativeUrl(filePath);
+                Microsoft.SharePoint.Client.File spFile = clientContext.Web.GetFileByServerRelativeUrl(filePath);
                 clientContext.Load(spFile);
                 clientContext.ExecuteQuery();
 
@@ -165,7 +165,7 @@ namespace NORVIRA
                         msg.Information(@"Updated, file should have now a new Author");
                         try
                         {
-                            File spFileUpdated = clientContext.Web.GetFileByServerRelativeUrl(filePath);
+                            Microsoft.SharePoint.Client.File spFileUpdated = clientContext.Web.GetFileByServerRelativeUrl(filePath);
                             clientContext.Load(spFileUpdated);
                             clientContext.ExecuteQuery();
 
@@ -285,7 +285,7 @@ namespace NORVIRA
 
                 if (Debugger.DebuggingIsActive && msg != null) msg.Information(@"deleting this from url: " + filePath);
 
-                File spFile = clientContext.Web.GetFileByServerRelativeUrl(filePath);
+                Microsoft.SharePoint.Client.File spFile = clientContext.Web.GetFileByServerRelativeUrl(filePath);
                 clientContext.Load(spFile);
                 clientContext.ExecuteQuery();
 
@@ -350,7 +350,7 @@ namespace NORVIRA
         /// You must create a sharepoint connection first.
         /// </remarks>
         [MethodName("FileExistsSharePoint")]
-        public bool FileExistsSharePointByRelativeUrl(string inServerRelativeFileUrl,out File spFile, out string actualPathUsed)
+        public bool FileExistsSharePointByRelativeUrl(string inServerRelativeFileUrl,out Microsoft.SharePoint.Client.File spFile, out string actualPathUsed)
         {
             IDebugger msg = null;
             if (Debugger.DebuggingIsActive)
@@ -395,7 +395,7 @@ namespace NORVIRA
                         inServerRelativeFileUrl2 = (clientContext.Web.ServerRelativeUrl + inServerRelativeFileUrl2).Replace("//", "/");
                     }
 
-                    File foundSpFile = clientContext.Web.GetFileByServerRelativeUrl(inServerRelativeFileUrl2);
+                    Microsoft.SharePoint.Client.File foundSpFile = clientContext.Web.GetFileByServerRelativeUrl(inServerRelativeFileUrl2);
                     clientContext.Load(foundSpFile);
                     clientContext.ExecuteQuery();
 
@@ -554,7 +554,7 @@ namespace NORVIRA
                 serverRelativeUrl = CheckUrl(context, serverRelativeUrl, msg);
 
                 // Double slashes are collapsed before the file is addressed.
-                File file = context.Web.GetFileByServerRelativeUrl(serverRelativeUrl.Replace(@"//", @"/"));
+                Microsoft.SharePoint.Client.File file = context.Web.GetFileByServerRelativeUrl(serverRelativeUrl.Replace(@"//", @"/"));
 
                 MemoryStream memoryStream = new MemoryStream();
 
@@ -573,7 +573,7 @@ namespace NORVIRA
                                 bool checkedOut = true;
                                 int maxTry = 0;
 
-                                File spFile = file;
+                                Microsoft.SharePoint.Client.File spFile = file;
                                 context.Load(spFile);
                                 context.ExecuteQuery();
 

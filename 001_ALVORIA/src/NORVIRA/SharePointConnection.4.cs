@@ -273,7 +273,7 @@ namespace NORVIRA
 		/// </summary>
 		/// <param name="inCompleteUrl">Complete Url for Folder</param>
 		[MethodName("EnumerateSubItems")]
-		public List<Folder> EnumerateSubItems(string inCompleteUrl)
+		public List<Microsoft.SharePoint.Client.Folder> EnumerateSubItems(string inCompleteUrl)
 		{
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
@@ -291,7 +291,7 @@ namespace NORVIRA
 				}
 				// Requires clientContext to be initialised already; unlike SaveAttributes, this
 				// method does not initialise it, and any failure ends in the catch below.
-				Folder list = clientContext.Web.GetFolderByServerRelativeUrl(relativeFolderPath);
+				Microsoft.SharePoint.Client.Folder list = clientContext.Web.GetFolderByServerRelativeUrl(relativeFolderPath);
 				clientContext.Load(list);
 				// The folder is loaded first so that its Folders collection can be loaded in a
 				// second round trip.
@@ -344,7 +344,7 @@ namespace NORVIRA
 				{
 					relativeFolderPath = inCompleteUrl.Substring(new Uri(inCompleteUrl).GetLeftPart(UriPartial.Authority).Length);
 				}
-				Folder list = clientContext.Web.GetFolderByServerRelativeUrl(relativeFolderPath);
+				Microsoft.SharePoint.Client.Folder list = clientContext.Web.GetFolderByServerRelativeUrl(relativeFolderPath);
 				clientContext.Load(list);
 				clientContext.ExecuteQuery();
 				if (qry != null)

@@ -253,7 +253,7 @@ namespace NORVIRA
                                         clientContext.ExecuteQuery();
 
                                         bool _changeSet = false;
-                                        foreach (ContentType _ct in _listItem.ParentList.ContentTypes)
+                                        foreach (Microsoft.SharePoint.Client.ContentType _ct in _listItem.ParentList.ContentTypes)
                                         {
                                             // Every matching content type is assigned in turn, so
                                             // when several names match, the last one in the list's

@@ -543,7 +543,7 @@ namespace NORVIRA
                 #endregion //serverealtiveurlconsistency
 
 
-                Folder folder = clientContext.Web.GetFolderByServerRelativeUrl(uploaderUrl);
+                Microsoft.SharePoint.Client.Folder folder = clientContext.Web.GetFolderByServerRelativeUrl(uploaderUrl);
                 clientContext.Load(folder);
                 clientContext.ExecuteQuery();
 

@@ -264,8 +264,8 @@ namespace NORVIRA
                         if (Debugger.DebuggingIsActive && debugger != null)
                             debugger.Information("Server: " + lPathFolder);
 
-                        Folder lNewFolder = null;
-                        Folder lNewLastFolder = null;
+                        Microsoft.SharePoint.Client.Folder lNewFolder = null;
+                        Microsoft.SharePoint.Client.Folder lNewLastFolder = null;
                         //---
 
                         foreach (var PpDir in lArrPath)
@@ -313,13 +313,13 @@ namespace NORVIRA
                                 // The verified folders cache holds lower-cased encoded paths. Only
                                 // successful lookups are added, so a failed lookup is tried again
                                 // on the next call.
-                                if (!GetVerifiedFolders().Contains(lPath.ToLowerInvariant()))
+                                if (!ReturnParentCache().Contains(lPath.ToLowerInvariant()))
                                 {
                                     lNewFolder = context.Web.GetFolderByServerRelativeUrl(lPath);
                                     context.Load(lNewFolder);
                                     context.ExecuteQuery();
 
-                                    GetVerifiedFolders().Add(lPath.ToLowerInvariant());
+                                    ReturnParentCache().Add(lPath.ToLowerInvariant());
                                 }
                             }
                             catch (Exception ex)
@@ -366,13 +366,13 @@ namespace NORVIRA
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Information("Getting the folder: " + lPath);
 
-                                    if (!GetVerifiedFolders().Contains(lPath.ToLowerInvariant()))
+                                    if (!ReturnParentCache().Contains(lPath.ToLowerInvariant()))
                                     {
                                         lNewLastFolder = context.Web.GetFolderByServerRelativeUrl(lPath);
                                         context.Load(lNewLastFolder);
                                         context.ExecuteQuery();
 
-                                        GetVerifiedFolders().Add(lPath.ToLowerInvariant());
+                                        ReturnParentCache().Add(lPath.ToLowerInvariant());
                                     }
 
                                     if (Debugger.DebuggingIsActive && debugger != null)
@@ -416,14 +416,14 @@ namespace NORVIRA
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Information("Getting the folder: [" + lPathFolder + "] [" + lPath + "]");
 
-                                    if (!GetVerifiedFolders().Contains(lPath.ToLowerInvariant()))
+                                    if (!ReturnParentCache().Contains(lPath.ToLowerInvariant()))
                                     {
 
                                         lNewLastFolder = context.Web.GetFolderByServerRelativeUrl(lPath);
                                         context.Load(lNewLastFolder);
                                         context.ExecuteQuery();
 
-                                        GetVerifiedFolders().Add(lPath.ToLowerInvariant());
+                                        ReturnParentCache().Add(lPath.ToLowerInvariant());
                                     }
 
                                     if (Debugger.DebuggingIsActive && debugger != null)
