@@ -96,6 +96,7 @@ namespace Microsoft.SharePoint.Client
         public ClientContext(string inWebFullUrl) : base(inWebFullUrl)
         {
             Web = new Web(this);
+            Site = new Site(this);
         }
 
         public ClientContext(Uri inWebFullUrl) : this(inWebFullUrl.ToString())
@@ -103,6 +104,25 @@ namespace Microsoft.SharePoint.Client
         }
 
         public Web Web { get; }
+        public Site Site { get; }
+        public Version ServerVersion { get; internal set; }
+    }
+
+    public class Site : ClientObject
+    {
+        internal Site(ClientRuntimeContext inContext) : base(inContext)
+        {
+            RootWeb = new Web(inContext);
+        }
+
+        public Web RootWeb { get; }
+        public UsageInfo Usage { get; } = new UsageInfo();
+    }
+
+    public class UsageInfo
+    {
+        public long Storage { get; internal set; }
+        public double StoragePercentageUsed { get; internal set; }
     }
 
     public class Web : ClientObject
@@ -113,6 +133,10 @@ namespace Microsoft.SharePoint.Client
         }
 
         public ListCollection Lists { get; }
+        public string ServerRelativeUrl { get; internal set; }
+
+        public Folder GetFolderByServerRelativeUrl(string inServerRelativeUrl) => new Folder(Context) { ServerRelativeUrl = inServerRelativeUrl };
+        public File GetFileByServerRelativeUrl(string inServerRelativeUrl) => new File(Context) { ServerRelativeUrl = inServerRelativeUrl };
     }
 
     public class List : ClientObject
@@ -123,6 +147,7 @@ namespace Microsoft.SharePoint.Client
 
         public string Title { get; internal set; }
         public string DefaultViewUrl { get; internal set; }
+        public Folder RootFolder => new Folder(Context);
     }
 
     public class ListCollection : ClientObject, IEnumerable<List>
@@ -133,6 +158,7 @@ namespace Microsoft.SharePoint.Client
         {
         }
 
+        public List GetByTitle(string inTitle) => new List(Context) { Title = inTitle };
         public IEnumerator<List> GetEnumerator() => lists.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => lists.GetEnumerator();
     }

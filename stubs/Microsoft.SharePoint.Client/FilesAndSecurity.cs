@@ -72,13 +72,32 @@ namespace Microsoft.SharePoint.Client
         internal Folder(ClientRuntimeContext inContext) : base(inContext)
         {
             Files = new FileCollection(inContext);
+            Folders = new FolderCollection(inContext);
         }
 
         public string Name { get; internal set; }
         public string ServerRelativeUrl { get; internal set; }
         public FileCollection Files { get; }
+        public FolderCollection Folders { get; }
 
         public void Update() { }
+    }
+
+    public class FolderCollection : ClientObject, IEnumerable<Folder>
+    {
+        private readonly List<Folder> folders = new List<Folder>();
+
+        internal FolderCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public Folder Add(string inUrl)
+        {
+            var folder = new Folder(Context) { Name = inUrl, ServerRelativeUrl = inUrl };
+            folders.Add(folder);
+            return folder;
+        }
+
+        public IEnumerator<Folder> GetEnumerator() => folders.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => folders.GetEnumerator();
     }
 
     public class CamlQuery
