@@ -130,7 +130,11 @@ namespace Microsoft.SharePoint.Client
         internal Web(ClientRuntimeContext inContext) : base(inContext)
         {
             Lists = new ListCollection(inContext);
+            RoleDefinitions = new RoleDefinitionCollection(inContext);
         }
+
+        public RoleDefinitionCollection RoleDefinitions { get; }
+        public Principal EnsureUser(string inLogonName) => new Principal(Context) { LoginName = inLogonName };
 
         public ListCollection Lists { get; }
         public string ServerRelativeUrl { get; internal set; }

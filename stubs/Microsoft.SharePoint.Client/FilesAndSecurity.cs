@@ -25,9 +25,77 @@ namespace Microsoft.SharePoint.Client
 
     public class SecurableObject : ClientObject
     {
-        protected SecurableObject(ClientRuntimeContext inContext) : base(inContext) { }
+        protected SecurableObject(ClientRuntimeContext inContext) : base(inContext)
+        {
+            RoleAssignments = new RoleAssignmentCollection(inContext);
+        }
+
+        public RoleAssignmentCollection RoleAssignments { get; }
 
         public void BreakRoleInheritance(bool copyRoleAssignments, bool clearSubscopes) { }
+    }
+
+    public enum RoleType
+    {
+        None = 0, Guest = 1, Reader = 2, Contributor = 3, WebDesigner = 4, Administrator = 5, Editor = 6
+    }
+
+    public class Principal : ClientObject
+    {
+        internal Principal(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public string LoginName { get; internal set; }
+    }
+
+    public class BasePermissions
+    {
+        private readonly HashSet<PermissionKind> kinds = new HashSet<PermissionKind>();
+
+        public void Set(PermissionKind inPermissionKind) => kinds.Add(inPermissionKind);
+        public bool Has(PermissionKind inPermissionKind) => kinds.Contains(inPermissionKind);
+    }
+
+    public class RoleDefinitionCreationInformation
+    {
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public BasePermissions BasePermissions { get; set; }
+    }
+
+    public class RoleDefinitionCollection : ClientObject, IEnumerable<RoleDefinition>
+    {
+        private readonly List<RoleDefinition> roles = new List<RoleDefinition>();
+
+        internal RoleDefinitionCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public RoleDefinition GetByName(string inName) => roles.Find(r => r.Name == inName) ?? new RoleDefinition(Context) { Name = inName };
+        public RoleDefinition GetByType(RoleType inRoleType) => new RoleDefinition(Context) { Name = inRoleType.ToString() };
+
+        public RoleDefinition Add(RoleDefinitionCreationInformation inInformation)
+        {
+            var role = new RoleDefinition(Context) { Name = inInformation.Name };
+            roles.Add(role);
+            return role;
+        }
+
+        public IEnumerator<RoleDefinition> GetEnumerator() => roles.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => roles.GetEnumerator();
+    }
+
+    public class RoleDefinitionBindingCollection : ClientObject
+    {
+        private readonly List<RoleDefinition> bindings = new List<RoleDefinition>();
+
+        public RoleDefinitionBindingCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public void Add(RoleDefinition inRoleDefinition) => bindings.Add(inRoleDefinition);
+    }
+
+    public class RoleAssignmentCollection : ClientObject
+    {
+        internal RoleAssignmentCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public void Add(Principal inPrincipal, RoleDefinitionBindingCollection inRoleBindings) { }
     }
 
     public class RoleDefinition : ClientObject
