@@ -131,6 +131,13 @@ namespace Microsoft.SharePoint.Client
 
         internal FileCollection(ClientRuntimeContext inContext) : base(inContext) { }
 
+        public File Add(FileCreationInformation inInformation)
+        {
+            var file = new File(Context) { Name = Path.GetFileName(inInformation.Url), ServerRelativeUrl = inInformation.Url };
+            files.Add(file);
+            return file;
+        }
+
         public IEnumerator<File> GetEnumerator() => files.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => files.GetEnumerator();
     }
@@ -166,6 +173,14 @@ namespace Microsoft.SharePoint.Client
 
         public IEnumerator<Folder> GetEnumerator() => folders.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => folders.GetEnumerator();
+    }
+
+    public class FileCreationInformation
+    {
+        public byte[] Content { get; set; }
+        public Stream ContentStream { get; set; }
+        public bool Overwrite { get; set; }
+        public string Url { get; set; }
     }
 
     public class CamlQuery
