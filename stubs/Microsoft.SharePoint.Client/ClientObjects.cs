@@ -152,6 +152,8 @@ namespace Microsoft.SharePoint.Client
         public string Title { get; internal set; }
         public string DefaultViewUrl { get; internal set; }
         public Folder RootFolder => new Folder(Context);
+        public FieldCollection Fields => fields ?? (fields = new FieldCollection(Context));
+        private FieldCollection fields;
     }
 
     public class ListCollection : ClientObject, IEnumerable<List>

@@ -12,7 +12,8 @@ namespace Microsoft.SharePoint.Client
     {
         Invalid = 0, Integer = 1, Text = 2, Note = 3, DateTime = 4, Counter = 5, Choice = 6, Lookup = 7,
         Boolean = 8, Number = 9, Currency = 10, URL = 11, Computed = 12, Threading = 13, Guid = 14,
-        MultiChoice = 15, GridChoice = 16, Calculated = 17, File = 18, Attachments = 19, User = 20
+        MultiChoice = 15, GridChoice = 16, Calculated = 17, File = 18, Attachments = 19, User = 20,
+        Recurrence = 21, CrossProjectLink = 22, ModStat = 23, Error = 24, ContentTypeId = 25, OutcomeChoice = 32
     }
 
     public enum PermissionKind
@@ -111,6 +112,32 @@ namespace Microsoft.SharePoint.Client
 
         public string Title { get; set; }
         public string InternalName { get; set; }
+        public FieldType FieldTypeKind { get; set; }
+        public string SchemaXml { get; set; }
+    }
+
+    public enum AddFieldOptions
+    {
+        DefaultValue = 0, AddToDefaultContentType = 1, AddToNoContentType = 2, AddToAllContentTypes = 4
+    }
+
+    public class FieldCollection : ClientObject, IEnumerable<Field>
+    {
+        private readonly List<Field> fields = new List<Field>();
+
+        internal FieldCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public Field GetByInternalNameOrTitle(string inName) => fields.Find(f => f.InternalName == inName || f.Title == inName) ?? new Field(Context) { InternalName = inName };
+
+        public Field AddFieldAsXml(string inSchemaXml, bool inAddToDefaultView, AddFieldOptions inOptions)
+        {
+            var field = new Field(Context) { SchemaXml = inSchemaXml };
+            fields.Add(field);
+            return field;
+        }
+
+        public IEnumerator<Field> GetEnumerator() => fields.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => fields.GetEnumerator();
     }
 
     public class File : ClientObject

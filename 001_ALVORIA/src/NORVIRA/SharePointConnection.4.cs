@@ -314,7 +314,7 @@ namespace NORVIRA
 				if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(dx.ars(-1282656023));
 				// Failures are logged and produce an empty list, so callers cannot tell an error
 				// apart from a folder without subfolders.
-				return new List<Folder>();
+				return new List<Microsoft.SharePoint.Client.Folder>();
 			}
 			finally
 			{

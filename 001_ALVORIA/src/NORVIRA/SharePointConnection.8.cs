@@ -33,7 +33,7 @@ namespace NORVIRA
                 System.IO.MemoryStream returnValue = new System.IO.MemoryStream();
                 try
                 {
-                    inFullurl = this.ApplyRedirects(inFullurl);
+                    inFullurl = ApplyRedirects(inFullurl);
 
                     // When both a client context and an ADAL connection exist, the download goes
                     // through the client object model, and none of the HTTP logic below runs. Lock
@@ -68,7 +68,7 @@ namespace NORVIRA
                     // Default ports are removed before decoding. Spaces become %20 first, so the
                     // decode step cannot mistake them for something else, and the resulting text
                     // is what WebRequest.Create parses.
-                    inFullurl = this.StripDefaultPortsFromUrl(inFullurl, this.contextInstanceId);
+                    inFullurl = StripDefaultPortsFromUrl(inFullurl, this.contextInstanceId);
                     inFullurl = HttpUtility.UrlKeyValueDecode(inFullurl.Replace(" ", "%20"));
                     if (Debugger.DebuggingIsActive && debugging != null)
                         debugging.Information("SharePoint Attachement URL: " + inFullurl);
@@ -531,7 +531,7 @@ namespace NORVIRA
             {
                 try
                 {
-                    inFullurl = this.ApplyRedirects(inFullurl);
+                    inFullurl = ApplyRedirects(inFullurl);
 
                     // With a client context and an ADAL connection, the check goes through the
                     // client object model instead. The URL is passed without the path trimming
@@ -541,7 +541,7 @@ namespace NORVIRA
                         var x = this.FileExistsSharePoint(clientContext, inFullurl);
                         return x;
                     }
-                    inFullurl = this.StripDefaultPortsFromUrl(inFullurl, this.contextInstanceId);
+                    inFullurl = StripDefaultPortsFromUrl(inFullurl, this.contextInstanceId);
                     inFullurl = HttpUtility.UrlKeyValueDecode(inFullurl.Replace(" ", "%20"));
                     if (Debugger.DebuggingIsActive && debugging != null)
                         debugging.Information("SharePoint Attachement URL: " + inFullurl);
