@@ -67,6 +67,8 @@ namespace Microsoft.SharePoint.Client
         }
 
         public string Url { get; }
+        public string ApplicationName { get; set; }
+        public Version ServerLibraryVersion { get; internal set; }
         public ClientAuthenticationMode AuthenticationMode { get; set; }
         public bool FormDigestHandlingEnabled { get; set; } = true;
         public ICredentials Credentials { get; set; }

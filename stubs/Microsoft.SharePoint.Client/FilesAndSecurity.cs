@@ -46,6 +46,8 @@ namespace Microsoft.SharePoint.Client
         internal Principal(ClientRuntimeContext inContext) : base(inContext) { }
 
         public string LoginName { get; internal set; }
+        public string Title { get; internal set; }
+        public string Email { get; internal set; }
     }
 
     public class BasePermissions
