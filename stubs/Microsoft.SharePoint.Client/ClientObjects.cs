@@ -67,6 +67,8 @@ namespace Microsoft.SharePoint.Client
         }
 
         public string Url { get; }
+        public string ApplicationName { get; set; }
+        public Version ServerLibraryVersion { get; internal set; }
         public ClientAuthenticationMode AuthenticationMode { get; set; }
         public bool FormDigestHandlingEnabled { get; set; } = true;
         public ICredentials Credentials { get; set; }
@@ -96,6 +98,7 @@ namespace Microsoft.SharePoint.Client
         public ClientContext(string inWebFullUrl) : base(inWebFullUrl)
         {
             Web = new Web(this);
+            Site = new Site(this);
         }
 
         public ClientContext(Uri inWebFullUrl) : this(inWebFullUrl.ToString())
@@ -103,6 +106,25 @@ namespace Microsoft.SharePoint.Client
         }
 
         public Web Web { get; }
+        public Site Site { get; }
+        public Version ServerVersion { get; internal set; }
+    }
+
+    public class Site : ClientObject
+    {
+        internal Site(ClientRuntimeContext inContext) : base(inContext)
+        {
+            RootWeb = new Web(inContext);
+        }
+
+        public Web RootWeb { get; }
+        public UsageInfo Usage { get; } = new UsageInfo();
+    }
+
+    public class UsageInfo
+    {
+        public long Storage { get; internal set; }
+        public double StoragePercentageUsed { get; internal set; }
     }
 
     public class Web : ClientObject
@@ -110,9 +132,17 @@ namespace Microsoft.SharePoint.Client
         internal Web(ClientRuntimeContext inContext) : base(inContext)
         {
             Lists = new ListCollection(inContext);
+            RoleDefinitions = new RoleDefinitionCollection(inContext);
         }
 
+        public RoleDefinitionCollection RoleDefinitions { get; }
+        public Principal EnsureUser(string inLogonName) => new Principal(Context) { LoginName = inLogonName };
+
         public ListCollection Lists { get; }
+        public string ServerRelativeUrl { get; internal set; }
+
+        public Folder GetFolderByServerRelativeUrl(string inServerRelativeUrl) => new Folder(Context) { ServerRelativeUrl = inServerRelativeUrl };
+        public File GetFileByServerRelativeUrl(string inServerRelativeUrl) => new File(Context) { ServerRelativeUrl = inServerRelativeUrl };
     }
 
     public class List : ClientObject
@@ -123,6 +153,9 @@ namespace Microsoft.SharePoint.Client
 
         public string Title { get; internal set; }
         public string DefaultViewUrl { get; internal set; }
+        public Folder RootFolder => new Folder(Context);
+        public FieldCollection Fields => fields ?? (fields = new FieldCollection(Context));
+        private FieldCollection fields;
     }
 
     public class ListCollection : ClientObject, IEnumerable<List>
@@ -133,6 +166,7 @@ namespace Microsoft.SharePoint.Client
         {
         }
 
+        public List GetByTitle(string inTitle) => new List(Context) { Title = inTitle };
         public IEnumerator<List> GetEnumerator() => lists.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => lists.GetEnumerator();
     }

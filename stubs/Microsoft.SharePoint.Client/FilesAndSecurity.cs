@@ -12,7 +12,8 @@ namespace Microsoft.SharePoint.Client
     {
         Invalid = 0, Integer = 1, Text = 2, Note = 3, DateTime = 4, Counter = 5, Choice = 6, Lookup = 7,
         Boolean = 8, Number = 9, Currency = 10, URL = 11, Computed = 12, Threading = 13, Guid = 14,
-        MultiChoice = 15, GridChoice = 16, Calculated = 17, File = 18, Attachments = 19, User = 20
+        MultiChoice = 15, GridChoice = 16, Calculated = 17, File = 18, Attachments = 19, User = 20,
+        Recurrence = 21, CrossProjectLink = 22, ModStat = 23, Error = 24, ContentTypeId = 25, OutcomeChoice = 32
     }
 
     public enum PermissionKind
@@ -25,9 +26,79 @@ namespace Microsoft.SharePoint.Client
 
     public class SecurableObject : ClientObject
     {
-        protected SecurableObject(ClientRuntimeContext inContext) : base(inContext) { }
+        protected SecurableObject(ClientRuntimeContext inContext) : base(inContext)
+        {
+            RoleAssignments = new RoleAssignmentCollection(inContext);
+        }
+
+        public RoleAssignmentCollection RoleAssignments { get; }
 
         public void BreakRoleInheritance(bool copyRoleAssignments, bool clearSubscopes) { }
+    }
+
+    public enum RoleType
+    {
+        None = 0, Guest = 1, Reader = 2, Contributor = 3, WebDesigner = 4, Administrator = 5, Editor = 6
+    }
+
+    public class Principal : ClientObject
+    {
+        internal Principal(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public string LoginName { get; internal set; }
+        public string Title { get; internal set; }
+        public string Email { get; internal set; }
+    }
+
+    public class BasePermissions
+    {
+        private readonly HashSet<PermissionKind> kinds = new HashSet<PermissionKind>();
+
+        public void Set(PermissionKind inPermissionKind) => kinds.Add(inPermissionKind);
+        public bool Has(PermissionKind inPermissionKind) => kinds.Contains(inPermissionKind);
+    }
+
+    public class RoleDefinitionCreationInformation
+    {
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public BasePermissions BasePermissions { get; set; }
+    }
+
+    public class RoleDefinitionCollection : ClientObject, IEnumerable<RoleDefinition>
+    {
+        private readonly List<RoleDefinition> roles = new List<RoleDefinition>();
+
+        internal RoleDefinitionCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public RoleDefinition GetByName(string inName) => roles.Find(r => r.Name == inName) ?? new RoleDefinition(Context) { Name = inName };
+        public RoleDefinition GetByType(RoleType inRoleType) => new RoleDefinition(Context) { Name = inRoleType.ToString() };
+
+        public RoleDefinition Add(RoleDefinitionCreationInformation inInformation)
+        {
+            var role = new RoleDefinition(Context) { Name = inInformation.Name };
+            roles.Add(role);
+            return role;
+        }
+
+        public IEnumerator<RoleDefinition> GetEnumerator() => roles.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => roles.GetEnumerator();
+    }
+
+    public class RoleDefinitionBindingCollection : ClientObject
+    {
+        private readonly List<RoleDefinition> bindings = new List<RoleDefinition>();
+
+        public RoleDefinitionBindingCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public void Add(RoleDefinition inRoleDefinition) => bindings.Add(inRoleDefinition);
+    }
+
+    public class RoleAssignmentCollection : ClientObject
+    {
+        internal RoleAssignmentCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public void Add(Principal inPrincipal, RoleDefinitionBindingCollection inRoleBindings) { }
     }
 
     public class RoleDefinition : ClientObject
@@ -43,6 +114,32 @@ namespace Microsoft.SharePoint.Client
 
         public string Title { get; set; }
         public string InternalName { get; set; }
+        public FieldType FieldTypeKind { get; set; }
+        public string SchemaXml { get; set; }
+    }
+
+    public enum AddFieldOptions
+    {
+        DefaultValue = 0, AddToDefaultContentType = 1, AddToNoContentType = 2, AddToAllContentTypes = 4
+    }
+
+    public class FieldCollection : ClientObject, IEnumerable<Field>
+    {
+        private readonly List<Field> fields = new List<Field>();
+
+        internal FieldCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public Field GetByInternalNameOrTitle(string inName) => fields.Find(f => f.InternalName == inName || f.Title == inName) ?? new Field(Context) { InternalName = inName };
+
+        public Field AddFieldAsXml(string inSchemaXml, bool inAddToDefaultView, AddFieldOptions inOptions)
+        {
+            var field = new Field(Context) { SchemaXml = inSchemaXml };
+            fields.Add(field);
+            return field;
+        }
+
+        public IEnumerator<Field> GetEnumerator() => fields.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => fields.GetEnumerator();
     }
 
     public class File : ClientObject
@@ -63,6 +160,13 @@ namespace Microsoft.SharePoint.Client
 
         internal FileCollection(ClientRuntimeContext inContext) : base(inContext) { }
 
+        public File Add(FileCreationInformation inInformation)
+        {
+            var file = new File(Context) { Name = Path.GetFileName(inInformation.Url), ServerRelativeUrl = inInformation.Url };
+            files.Add(file);
+            return file;
+        }
+
         public IEnumerator<File> GetEnumerator() => files.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => files.GetEnumerator();
     }
@@ -72,13 +176,40 @@ namespace Microsoft.SharePoint.Client
         internal Folder(ClientRuntimeContext inContext) : base(inContext)
         {
             Files = new FileCollection(inContext);
+            Folders = new FolderCollection(inContext);
         }
 
         public string Name { get; internal set; }
         public string ServerRelativeUrl { get; internal set; }
         public FileCollection Files { get; }
+        public FolderCollection Folders { get; }
 
         public void Update() { }
+    }
+
+    public class FolderCollection : ClientObject, IEnumerable<Folder>
+    {
+        private readonly List<Folder> folders = new List<Folder>();
+
+        internal FolderCollection(ClientRuntimeContext inContext) : base(inContext) { }
+
+        public Folder Add(string inUrl)
+        {
+            var folder = new Folder(Context) { Name = inUrl, ServerRelativeUrl = inUrl };
+            folders.Add(folder);
+            return folder;
+        }
+
+        public IEnumerator<Folder> GetEnumerator() => folders.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => folders.GetEnumerator();
+    }
+
+    public class FileCreationInformation
+    {
+        public byte[] Content { get; set; }
+        public Stream ContentStream { get; set; }
+        public bool Overwrite { get; set; }
+        public string Url { get; set; }
     }
 
     public class CamlQuery

@@ -60,7 +60,7 @@ namespace NORVIRA
 					// The context is created lazily from the stored init parameters, using this
 					// document's URL, so the first call on an uninitialised connection also
 					// authenticates.
-					Initialize(SharePointUser, SharePointPassword, SharePointDomain, new Uri(inFullFileName), _persitantInitParameters.inGuid, _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null, _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs, _persitantInitParameters.inRelyingPartyTrustIdentifiersCrm, _persitantInitParameters.inRelyingPartyTrustIdentifiersSP, _persitantInitParameters.inAlternativeSPConfiguration, _persitantInitParameters.inURLExceptionList, true, null, false, true, _persitantInitParameters.inEnableFormsAuthentication, _persitantInitParameters.inAdalEnabled, _persitantInitParameters.inAdalConnection);
+					mlg(SharePointUser, SharePointPassword, SharePointDomain, new Uri(inFullFileName), _persitantInitParameters.inGuid, _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null, _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs, _persitantInitParameters.inRelyingPartyTrustIdentifiersCrm, _persitantInitParameters.inRelyingPartyTrustIdentifiersSP, _persitantInitParameters.inAlternativeSPConfiguration, _persitantInitParameters.inURLExceptionList, true, null, false, true, _persitantInitParameters.inEnableFormsAuthentication, _persitantInitParameters.inAdalEnabled, _persitantInitParameters.inAdalConnection);
 				}
 				Dictionary<string, string> result = new Dictionary<string, string>();
 				Dictionary<string, object> attributesForBulkAssign = new Dictionary<string, object>();
@@ -122,25 +122,25 @@ namespace NORVIRA
 										isAllowed = true;
 										break;
 									case FieldType.Boolean:
-										// Try<T> converts the value into value and returns false
+										// TryParseToType<T> converts the value into value and returns false
 										// when it cannot; a failed conversion is reported as not
 										// allowed instead of throwing.
-										isAllowed = Try<bool>(pair.Value, ref value);
+										isAllowed = TryParseToType<bool>(pair.Value, ref value);
 										break;
 									case FieldType.DateTime:
-										isAllowed = Try<DateTime>(pair.Value, ref value);
+										isAllowed = TryParseToType<DateTime>(pair.Value, ref value);
 										break;
 									case FieldType.Currency:
-										isAllowed = Try<decimal>(pair.Value, ref value);
+										isAllowed = TryParseToType<decimal>(pair.Value, ref value);
 										break;
 									case FieldType.Guid:
-										isAllowed = Try<Guid>(pair.Value, ref value);
+										isAllowed = TryParseToType<Guid>(pair.Value, ref value);
 										break;
 									case FieldType.Integer:
-										isAllowed = Try<int>(pair.Value, ref value);
+										isAllowed = TryParseToType<int>(pair.Value, ref value);
 										break;
 									case FieldType.Number:
-										isAllowed = Try<double>(pair.Value, ref value);
+										isAllowed = TryParseToType<double>(pair.Value, ref value);
 										break;
 									case FieldType.Text:
 									case FieldType.URL:
@@ -273,7 +273,7 @@ namespace NORVIRA
 		/// </summary>
 		/// <param name="inCompleteUrl">Complete Url for Folder</param>
 		[MethodName("EnumerateSubItems")]
-		public List<Folder> EnumerateSubItems(string inCompleteUrl)
+		public List<Microsoft.SharePoint.Client.Folder> EnumerateSubItems(string inCompleteUrl)
 		{
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
@@ -291,7 +291,7 @@ namespace NORVIRA
 				}
 				// Requires clientContext to be initialised already; unlike SaveAttributes, this
 				// method does not initialise it, and any failure ends in the catch below.
-				Folder list = clientContext.Web.GetFolderByServerRelativeUrl(relativeFolderPath);
+				Microsoft.SharePoint.Client.Folder list = clientContext.Web.GetFolderByServerRelativeUrl(relativeFolderPath);
 				clientContext.Load(list);
 				// The folder is loaded first so that its Folders collection can be loaded in a
 				// second round trip.
@@ -314,7 +314,7 @@ namespace NORVIRA
 				if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(dx.ars(-1282656023));
 				// Failures are logged and produce an empty list, so callers cannot tell an error
 				// apart from a folder without subfolders.
-				return new List<Folder>();
+				return new List<Microsoft.SharePoint.Client.Folder>();
 			}
 			finally
 			{
@@ -344,7 +344,7 @@ namespace NORVIRA
 				{
 					relativeFolderPath = inCompleteUrl.Substring(new Uri(inCompleteUrl).GetLeftPart(UriPartial.Authority).Length);
 				}
-				Folder list = clientContext.Web.GetFolderByServerRelativeUrl(relativeFolderPath);
+				Microsoft.SharePoint.Client.Folder list = clientContext.Web.GetFolderByServerRelativeUrl(relativeFolderPath);
 				clientContext.Load(list);
 				clientContext.ExecuteQuery();
 				if (qry != null)
