@@ -621,7 +621,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             try
             {
                 // Massage the title if the caller has indicated that we should
-                inTitle = parent.LibraryRoot.FormRoot.EForm.ParentEntity.MassageTitleForLanguage(this.Id, languageCode, inTitle);
+                inTitle = parent.___RibbonDiffXML().parent().Parent.CustomizationXML.OnRequestTranslationWrapper(this.Id, languageCode, inTitle);
 
                 // The final true ignores case differences in the attribute value; when a label for
                 // the language exists it is overwritten, otherwise a new label is appended, so
@@ -659,7 +659,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             {
                 // The title is massaged before any XML is built, so the stored text matches what
                 // SetTitle would store for the same id and language.
-                labelTitle = parent.LibraryRoot.FormRoot.EForm.ParentEntity.MassageTitleForLanguage(labelID, languageCode, labelTitle);
+                labelTitle = parent.___RibbonDiffXML().parent().Parent.CustomizationXML.OnRequestTranslationWrapper(labelID, languageCode, labelTitle);
 
                 XmlAttribute att;
                 XmlNode retVal = (XmlNode)parent.___locLabelsNode().OwnerDocument.CreateElement("localizedLabel");
