@@ -553,6 +553,48 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             return systemFormNode;
         }
 
+        /// <summary>
+        /// Finds, or with createIfNotExists appends, the entity's Navigation node (entities="name")
+        /// with its rules child and, for a form id, the form holding that objectid and its rules.
+        /// Returns the form node, or the Navigation node when no form id is given or, with
+        /// returnNavInfoNodeInCaseOfZuneBug, when the form is missing; otherwise null.
+        /// </summary>
+        internal XmlNode CreateNavigationXML(XmlNode entityNode, string entityName, Guid? formGuid, bool createIfNotExists, bool returnNavInfoNodeInCaseOfZuneBug)
+        {
+            XmlDocument doc = entityNode.OwnerDocument;
+            XmlNode navigation = XmlHelper.FindNodeByNameAndAttribute("entities", "name", "Navigation", entityNode.ChildNodes, true);
+            if (navigation == null)
+            {
+                if (!createIfNotExists)
+                    return null;
+                navigation = doc.CreateElement("Navigation");
+                XmlAttribute entities = doc.CreateAttribute("entities");
+                entities.Value = "name";
+                navigation.Attributes.Append(entities);
+                navigation.AppendChild(doc.CreateElement("rules"));
+                entityNode.AppendChild(navigation);
+            }
+            if (!formGuid.HasValue)
+                return navigation;
+
+            foreach (XmlNode form in navigation.ChildNodes)
+            {
+                XmlNode objectId = form.Name == "form" ? XmlHelper.FindNode("objectid", form.ChildNodes) : null;
+                if (objectId != null && Guid.TryParse(objectId.InnerText, out Guid id) && id == formGuid.Value)
+                    return form;
+            }
+            if (!createIfNotExists)
+                return returnNavInfoNodeInCaseOfZuneBug ? navigation : null;
+
+            XmlNode newForm = doc.CreateElement("form");
+            XmlNode newObjectId = doc.CreateElement("objectid");
+            newObjectId.InnerText = formGuid.Value.ToString("B");
+            newForm.AppendChild(newObjectId);
+            newForm.AppendChild(doc.CreateElement("rules"));
+            navigation.AppendChild(newForm);
+            return newForm;
+        }
+
         public List<Entity> Items
         {
             get
