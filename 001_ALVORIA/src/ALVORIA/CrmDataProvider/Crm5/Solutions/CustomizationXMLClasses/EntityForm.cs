@@ -144,6 +144,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             }
         }
 
+        /// <summary>The entity that holds this form.</summary>
+        internal Entity FindForm() { return this.Parent; }
+
         internal Entity Parent
         {
             get { return this._parent; }
