@@ -3407,6 +3407,15 @@ namespace ALVORIA.CrmDataProvider
 			return SimpleSettings.Upsert(eProduct.GlobalSettings, key, this, value);
 		}
 
+		/// <summary>
+		/// Adds an empty RibbonDiffXml section right after the entity's EntityInfo node, for an
+		/// entity that has none yet.
+		/// </summary>
+		internal void CreateCustomAction(System.Xml.XmlNode entityInfoNode, string entityName)
+		{
+			entityInfoNode.ParentNode.InsertAfter(entityInfoNode.OwnerDocument.CreateElement("RibbonDiffXml"), entityInfoNode);
+		}
+
 		public delegate bool ConnectionErrorNoRetry(Exception ex);
 
 		public delegate void CriticalExceptionEncountered(Exception ex, string msg, string method);

@@ -123,6 +123,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             get { return this._node; }
         }
 
+        /// <summary>The entity node; Events creates its new elements in this node's document.</summary>
+        internal XmlNode EventNodes { get { return this._node; } }
+        internal XmlNode entityInfoNode() { return Helper.XmlHelper.FindNode("EntityInfo", this._node.ChildNodes); }
+        internal ManagedConnection connection() { return this.Parent.CustomizationXML.GetParent().connection; }
+
         internal Entities Parent
         {
             get { return this._parent; }
