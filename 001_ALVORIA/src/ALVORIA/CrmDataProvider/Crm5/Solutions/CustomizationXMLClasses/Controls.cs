@@ -139,6 +139,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// </summary>
         internal void MarkAsDirty() { this.m_ControlsList = null; }
 
+        /// <summary>
+        /// Called after a control is appended: the list is rebuilt on its next read and the ribbon's
+        /// LocLabels element, which holds the control's labels, is created if missing.
+        /// </summary>
+        internal void AttachLocalizedLabels() { MarkAsDirty(); _ = GetParentCAG().GetRibbonDiffXml().LocalizedLabels; }
+
         internal bool RemoveControl(Control deadControl)
         {
             this.GetControlsNode().RemoveChild(deadControl.GetControlNode());
