@@ -54,6 +54,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             return currentValue;
         }
 
+        /// <summary>Title of a new navbar item or site map subarea label, through the translation handler.</summary>
+        internal string ___NavBarItemTranslation(string id, int languageCode, string title) => OnRequestTranslationWrapper(id, languageCode, title);
+        internal string GetOrCreateSubAreaLabel(string id, int languageCode, string title) => OnRequestTranslationWrapper(id, languageCode, title);
+
         public XmlDocument BaseDocument { get => Document; }
 
         public string OnRequestImageWrapper( string controlID,
