@@ -40,6 +40,45 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
     }
 
     /// <summary>
+    /// The short names of the products (the capitals of the product name), used in rule names of
+    /// the ribbon; same values as eProduct.
+    /// </summary>
+    public enum eProductAbbreviation
+    {
+        None = eProduct.None,
+        DCP = eProduct.DocumentsCorePack,
+        AT = eProduct.ActivityTools,
+        GC = eProduct.GroupCalendar,
+        PS = eProduct.PowerSearch,
+        AM = eProduct.AutoMerge,
+        Plugin = eProduct.Plugin,
+        SB = eProduct.SmartBar,
+        AE = eProduct.AttachmentExtractor,
+        Titan = eProduct.Titan,
+        TTFM = eProduct.TitanTFM,
+        GS = eProduct.GlobalSettings,
+        PLATIN = eProduct.PLATIN,
+        CTI4CRM = eProduct.CTI4CRM,
+        RM = eProduct.RecordManager,
+        Docflow = eProduct.Docflow,
+        MC = eProduct.ManagedConnection,
+        SC = eProduct.SnippetCompiler,
+        MergeCenter = eProduct.MergeCenter,
+        IC = eProduct.IntelliCoder,
+        KB = eProduct.KanzleieBeweis,
+        KMDE = eProduct.KMDocEx,
+        FF = eProduct.FamousFour,
+        DES = eProduct.DocumentEingangsScan,
+        DR = eProduct.DigitalRegistratur,
+        DCDPU = eProduct.DalCrmDataProviderUpdate,
+        Belegerkennung = eProduct.Belegerkennung,
+        AQAB = eProduct.AQAB,
+        Internal = eProduct.Internal,
+        Unknown = eProduct.Unknown,
+        Undefined = eProduct.Undefined
+    }
+
+    /// <summary>
     /// The display names of the products. Casts go both ways by value, so every product has the
     /// same value here as in eProduct; the entries after it name tools and editions only.
     /// </summary>
