@@ -83,13 +83,13 @@ namespace Microsoft.Xrm.Tooling.Connector
             Set(metadata, "IsManaged", false);
             Set(metadata, "EntitySetName", (string)hint["entitysetname"] ?? logicalName + "s");
             var attributes = Attributes(logicalName);
-            Set(metadata, "Attributes", (filters & EntityFilters.Attributes) != 0 ? attributes.ToArray() : new AttributeMetadata[0]);
-            Set(metadata, "Privileges", (filters & EntityFilters.Privileges) != 0 ? Privileges(metadata.SchemaName) : new SecurityPrivilegeMetadata[0]);
+            Set(metadata, "Attributes", (filters & EntityFilters.Attributes) != 0 ? attributes.ToArray() : null);
+            Set(metadata, "Privileges", (filters & EntityFilters.Privileges) != 0 ? Privileges(metadata.SchemaName) : null);
             bool relations = (filters & EntityFilters.Relationships) != 0;
-            Set(metadata, "ManyToOneRelationships", relations ? Lookups(logicalName).ToArray() : new OneToManyRelationshipMetadata[0]);
+            Set(metadata, "ManyToOneRelationships", relations ? Lookups(logicalName).ToArray() : null);
             Set(metadata, "OneToManyRelationships", relations
-                ? Data.EntityNames.SelectMany(Lookups).Where(r => r.ReferencedEntity == logicalName).ToArray() : new OneToManyRelationshipMetadata[0]);
-            Set(metadata, "ManyToManyRelationships", new ManyToManyRelationshipMetadata[0]);
+                ? Data.EntityNames.SelectMany(Lookups).Where(r => r.ReferencedEntity == logicalName).ToArray() : null);
+            Set(metadata, "ManyToManyRelationships", relations ? ManyToMany(logicalName).ToArray() : null);
             return metadata;
         }
 

@@ -147,6 +147,8 @@ namespace Microsoft.Xrm.Tooling.Connector
                 row["modifiedby"] = new EntityReference("systemuser", UserId);
                 if (!row.Contains("statecode")) row["statecode"] = new OptionSetValue(0);
                 if (!row.Contains("statuscode")) row["statuscode"] = new OptionSetValue(1);
+                // As the server does, a plug-in step also names its plug-in type in plugintypeid.
+                if (row.LogicalName == "sdkmessageprocessingstep" && row.GetAttributeValue<EntityReference>("eventhandler")?.LogicalName == "plugintype") row["plugintypeid"] = row["eventhandler"];
                 Insert(row);
                 Data.Save();
                 return id;

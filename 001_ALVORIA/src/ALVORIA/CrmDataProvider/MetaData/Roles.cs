@@ -418,12 +418,12 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 stringReader.Close();
                 retVal = new List<Role>();
 
-                // When the user has no matching roles the data set has no role table, and an empty
+                // When the user has no matching roles the data set has no result table, and an empty
                 // list is returned.
-                if (dataSet.Tables["role"] != null)
+                if (dataSet.Tables["result"] != null)
                 {
 
-                    foreach (DataRow row in dataSet.Tables["role"].Rows)
+                    foreach (DataRow row in dataSet.Tables["result"].Rows)
                     {
                         role = new Role();
 
@@ -559,10 +559,10 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 fetch.Append("</entity>");
                 fetch.Append("</fetch>");
 
-                // A non-empty fetch result always starts with its wrapper element, so a role
+                // A non-empty fetch result always starts with its wrapper element, so a result
                 // element can never sit at index zero. Any match counts as holding the role, and
                 // an empty or failed result gives false.
-                return (inCrmConnection.CrmCommunicator.Fetch(fetch.ToString()).IndexOf("<role>") > 0);
+                return (inCrmConnection.CrmCommunicator.Fetch(fetch.ToString()).IndexOf("<result>") > 0);
 
             }
             catch

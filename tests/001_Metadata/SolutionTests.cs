@@ -1,0 +1,61 @@
+namespace Suite.Tests.Metadata
+{
+    using System;
+    using System.IO;
+    using System.IO.Compression;
+    using ALVORIA.CrmDataProvider.Crm5.Solutions;
+    using CrmDataProvider.CRMWebService;
+    using Xunit;
+
+    /// <summary>DP7: a solution zip loaded, imported, published, exported and deleted through the solution classes.</summary>
+    public class SolutionTests
+    {
+        private const string User = "{\"records\":{\"systemuser\":[{\"domainname\":\"CONTOSO\\\\admin\"}]}}";
+
+        /// <summary>The three files of an exported solution, the manifest naming the solution and its publisher.</summary>
+        internal static string SolutionZip(string uniqueName, string version)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "sln-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, uniqueName + ".zip");
+            using (var zip = System.IO.Compression.ZipFile.Open(path, ZipArchiveMode.Create))
+            {
+                Action<string, string> add = (name, text) => { using (var w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text); };
+                add("[Content_Types].xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"xml\" ContentType=\"application/octet-stream\" /></Types>");
+                add("solution.xml", "<ImportExportXml version=\"9.0.0.0\" SolutionPackageVersion=\"9.0\" languagecode=\"1033\"><SolutionManifest><UniqueName>" + uniqueName + "</UniqueName>"
+                    + "<LocalizedNames><LocalizedName description=\"" + uniqueName + "\" languagecode=\"1033\" /></LocalizedNames><Descriptions /><Version>" + version + "</Version><Managed>0</Managed>"
+                    + "<Publisher><UniqueName>alvoria</UniqueName><LocalizedNames><LocalizedName description=\"ALVORIA\" languagecode=\"1033\" /></LocalizedNames><CustomizationPrefix>alvoria</CustomizationPrefix></Publisher>"
+                    + "<RootComponents /><MissingDependencies /></SolutionManifest></ImportExportXml>");
+                add("customizations.xml", "<ImportExportXml><Entities /><Roles /><Workflows /><EntityMaps /><EntityRelationships /><OrganizationSettings /><optionsets /><Languages><Language>1033</Language></Languages></ImportExportXml>");
+            }
+            return path;
+        }
+
+        [Fact]
+        public void SolutionZip_IsImported_Published_Exported_AndDeleted()
+        {
+            var conn = MetaCrm.Connect(User);
+            string zip = SolutionZip("AlvoriaTest", "1.0.0.0");
+
+            var live = MsCrmExportedSolution.LoadExportedSolutionFromZip(zip, conn).Import();
+
+            Assert.Equal("1.0.0.0", MsCrmLiveSolution.RetrieveLatestSolutions("AlvoriaTest", conn).Version);
+            Assert.True(live.Publish());
+            Assert.NotNull(live.Export(Path.GetDirectoryName(zip)));
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(zip), "AlvoriaTest", "1.0.0.0", "AlvoriaTest.zip")));
+            Assert.True(live.Delete());
+            Assert.Null(MsCrmLiveSolution.RetrieveLatestSolutions("AlvoriaTest", conn));
+        }
+
+        [Fact]
+        public void ImportJob_FailsOnAnyResultButSuccessOrWarning()
+        {
+            Func<string, ImportJob> job = result => new ImportJob { Data = "<importexportxml><solutionManifests><solutionManifest><result result=\"" + result + "\" /></solutionManifest></solutionManifests></importexportxml>" };
+
+            Assert.False(MsCrmExportedSolution.ImportJobFailed(job("success")));
+            Assert.False(MsCrmExportedSolution.ImportJobFailed(job("Warning")));
+            Assert.True(MsCrmExportedSolution.ImportJobFailed(job("failure")));
+            Assert.True(MsCrmExportedSolution.ImportJobFailed(null));
+        }
+    }
+}
