@@ -311,6 +311,28 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
             return values.TryGetValue((TEMP_KEY_PREFIX + inName).ToLower(), out row) ? row.Id.ToString() : null;
         }
 
+        /// <summary>
+        /// Writes the configuration kept in CRM under the file name of inTargetFile (the newest
+        /// attachment of the temporary value of that name, as the metadata cache keeps its zip) to
+        /// inTargetFile. False when CRM holds none.
+        /// </summary>
+        public bool GetLatestCrmBackedConfiguration(string inTargetFile)
+        {
+            string name = System.IO.Path.GetFileName(inTargetFile);
+            RefreshUnsplitKey(TEMP_KEY_PREFIX + name);
+            string keyId = GetTemporarySettingsKeyID(name);
+            if (keyId == null)
+                return false;
+            var query = new QueryExpression("annotation") { ColumnSet = new ColumnSet("documentbody") };
+            query.Criteria.AddCondition("objectid", ConditionOperator.Equal, new Guid(keyId));
+            query.AddOrder("createdon", OrderType.Descending);
+            Entity latest = ParsedConnection.CrmCommunicator.RetrieveMultiple(query).Entities.FirstOrDefault(a => a.Contains("documentbody"));
+            if (latest == null)
+                return false;
+            System.IO.File.WriteAllBytes(inTargetFile, Convert.FromBase64String(latest.GetAttributeValue<string>("documentbody")));
+            return true;
+        }
+
         public bool DeleteTempValue(string inName)
         {
             string key = (TEMP_KEY_PREFIX + inName).ToLower();
