@@ -262,11 +262,24 @@ namespace Microsoft.Xrm.Tooling.Connector
                 Type[] types;
                 try { types = assembly.GetTypes(); }
                 catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
-                var found = types.FirstOrDefault(t => typeof(Entity).IsAssignableFrom(t) && !t.IsAbstract
-                    && t.GetCustomAttribute<EntityLogicalNameAttribute>()?.LogicalName == logicalName);
+                var found = types.FirstOrDefault(t => IsProxyFor(t, logicalName));
                 if (found != null) return found;
             }
             return null;
+        }
+
+        /// <summary>A type that cannot be loaded here (its base or a field's type is missing under Mono) is no proxy type.</summary>
+        private static bool IsProxyFor(Type type, string logicalName)
+        {
+            try
+            {
+                return typeof(Entity).IsAssignableFrom(type) && !type.IsAbstract
+                    && type.GetCustomAttribute<EntityLogicalNameAttribute>()?.LogicalName == logicalName;
+            }
+            catch (Exception ex) when (ex is TypeLoadException || ex is ReflectionTypeLoadException || ex is FileNotFoundException)
+            {
+                return false;
+            }
         }
     }
 

@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using ALVORIA.CrmDataProvider;
+using ALVORIA.CrmDataProvider.Titan.Settings;
+using ALVORIA.CrmDataProvider.Interfaces;
+using ALVORIA.CrmDataProvider.WebService;
+using Microsoft.Crm.Sdk.Messages;
+using Microsoft.Xrm.Sdk;
+using Microsoft.Xrm.Sdk.Query;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Entity = Microsoft.Xrm.Sdk.Entity;
+
+namespace Suite.Tests.Connection
+{
+    /// <summary>
+    /// DP1, DP3, DP5 through the program's own path: a saved profile -> InitParameters ->
+    /// ManagedConnection -> CrmService2011 -> the tooling client over the stand-in's data file.
+    /// </summary>
+    [Collection("Connection")]
+    public class ConnectionTests
+    {
+        [Fact]
+        public void DP1_SavedProfile_Connects_AndWhoAmIAnswersTheProfileUser()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+
+                var who = (WhoAmIResponse)mc.CrmCommunicator.Execute(new WhoAmIRequest());
+                Assert.Equal(CrmOrg.UserId, who.UserId);
+                Assert.Equal(CrmOrg.UserId, mc.CrmCommunicator.GetCurrentCrmUser().UserId);
+                Assert.True(mc.InitParameters.ConnectionSuccess);
+                Assert.Equal(org.Name, mc.InitParameters.OrganisationName);
+            }
+        }
+
+        [Fact]
+        public void DP1_ProfileWhoseDataFileCannotBeOpened_FailsTheConnection()
+        {
+            using (var org = new CrmOrg())
+            {
+                org.SaveProfile("DataFile=" + Path.Combine(org.Root, "missing", "crm.json") + ";Username=CONTOSO\\ann");
+
+                Assert.Throws<ArgumentException>(() => org.Connect());
+            }
+        }
+
+        [Fact]
+        public void DP3_RecordCreatedThroughTheCommunicator_ComesBackThroughFetchXml()
+        {
+            using (var org = new CrmOrg())
+            {
+                ICrmCommunication crm = org.Connect().CrmCommunicator;
+
+                Guid id = crm.Create(new Entity("account") { ["name"] = "Contoso" });
+                crm.Create(new Entity("account") { ["name"] = "Fabrikam" });
+                string xml = crm.Fetch("<fetch><entity name='account'><attribute name='name'/><filter><condition attribute='accountid' operator='eq' value='" + id + "'/></filter></entity></fetch>");
+
+                Assert.Equal(new[] { "Contoso" }, XDocument.Parse(xml).Root.Elements("result").Select(r => (string)r.Element("name")));
+                Assert.Equal(2, org.Records("account").Length);
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DP3_FetchPaging_JoinsEveryPageInOrder_WithOrWithoutThePagingCookie(bool suppressCookie)
+        {
+            using (var org = new CrmOrg())
+            {
+                ICrmCommunication crm = org.Connect().CrmCommunicator;
+                foreach (string name in new[] { "e", "c", "a", "d", "b" })
+                    crm.Create(new Entity("account") { ["name"] = name });
+
+                EntityCollection all = FetchAll.HandleFetchPaging(new FetchExpression("<fetch count='2'><entity name='account'><attribute name='name'/><order attribute='name'/></entity></fetch>"),
+                    query => crm.RetrieveMultiple(query), suppressCookie);
+
+                Assert.Equal(new[] { "a", "b", "c", "d", "e" }, all.Entities.Select(e => e.GetAttributeValue<string>("name")));
+            }
+        }
+
+        [Fact]
+        public void DP3_FetchPaging_StartsAtThePageTheQueryNames()
+        {
+            using (var org = new CrmOrg())
+            {
+                ICrmCommunication crm = org.Connect().CrmCommunicator;
+                foreach (string name in new[] { "e", "c", "a", "d", "b" })
+                    crm.Create(new Entity("account") { ["name"] = name });
+
+                EntityCollection rest = FetchAll.HandleFetchPaging(new FetchExpression("<fetch count='2' page='2'><entity name='account'><attribute name='name'/><order attribute='name'/></entity></fetch>"),
+                    query => crm.RetrieveMultiple(query));
+
+                Assert.Equal(new[] { "c", "d", "e" }, rest.Entities.Select(e => e.GetAttributeValue<string>("name")));
+            }
+        }
+
+        [Fact]
+        public void DP5_SimpleSettings_ReadsTheProductKey_AndUpsertWritesANewOne()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+
+                Assert.Equal("Templates", SimpleSettings.RetrieveSingleSettingsKey(eProduct.DocumentsCorePack, "TemplateFolder", mc));
+                Assert.Equal("none", SimpleSettings.RetrieveSingleSettingsKey(eProduct.DocumentsCorePack, "Missing", mc, "none"));
+
+                Assert.True(SimpleSettings.Upsert(eProduct.DocumentsCorePack, "Printer", mc, "Office"));
+
+                Assert.Equal("Office", SimpleSettings.RetrieveSingleSettingsKey(eProduct.DocumentsCorePack, "Printer", mc));
+                Assert.Contains(org.Records("alvoria_settingskeyvalue"), r => (string)r["alvoria_key"] == "Printer" && (string)r["alvoria_value"] == "Office");
+            }
+        }
+    }
+}
