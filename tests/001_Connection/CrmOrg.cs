@@ -17,7 +17,7 @@ namespace Suite.Tests.Connection
     {
         public static readonly Guid UserId = new Guid("5d1b3c49-1c7e-4b8a-9b0e-0a7d1c2e3f41");
         public readonly string Root = Path.Combine(Path.GetTempPath(), "conn-" + Guid.NewGuid().ToString("N"));
-        public readonly string Name = "Org" + Guid.NewGuid().ToString("N");
+        public readonly string Name = "org" + Guid.NewGuid().ToString("N");
         public readonly string Profile;
         private readonly JObject data;
 
@@ -28,6 +28,7 @@ namespace Suite.Tests.Connection
             data = JObject.Parse(@"{
   'metadata': { 'account': { 'objecttypecode': 1, 'primaryid': 'accountid', 'primaryname': 'name' } },
   'records': {
+    'organization': [ { 'organizationid': '" + Guid.NewGuid() + @"', 'name': 'Contoso', 'uniquename': '" + Name + @"' } ],
     'systemuser': [ { 'systemuserid': '" + UserId + @"', 'domainname': 'CONTOSO\\ann', 'fullname': 'Ann Smith' } ],
     'usersettings': [ { 'systemuserid': '" + UserId + @"', 'uilanguageid': " + uiLanguageId + @" } ],
     'alvoria_settings': [ { 'alvoria_settingsid': '" + settings + @"', 'alvoria_key': 'DocumentsCorePack', 'alvoria_type': 'server' } ],

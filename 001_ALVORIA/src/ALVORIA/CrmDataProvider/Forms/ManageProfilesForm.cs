@@ -181,11 +181,11 @@ namespace ALVORIA.CrmDataProvider.Forms
 								else
 									sub_reg = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot + "\\" + profile_item.DataValue, true); //true: read/write
 					                	
-						        // Only the ProfileName value changes; the subkey name stored in
+						        // Only the profile name (the Description value) changes; the subkey name stored in
 						        // DataValue stays the same, so the profile keeps its registry
 						        // location. If the subkey is gone, sub_reg is null and the
 						        // exception is swallowed.
-						        sub_reg.SetValue("ProfileName", val1);
+						        sub_reg.SetValue(DPRegistryController.eRegKeys.Description.ToString(), val1);
 						        profile_item.DisplayName = val1;
 						        this.profiles_listbox.SelectedItem = profile_item;
 

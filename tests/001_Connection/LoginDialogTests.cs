@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ALVORIA.CrmDataProvider;
+using ALVORIA.CrmDataProvider.DPController;
+using ALVORIA.CrmDataProvider.Forms;
+using ALVORIA.CrmDataProvider.Helper;
+using Microsoft.Crm.Sdk.Messages;
+using Microsoft.Win32;
+using Microsoft.Xrm.Sdk.Discovery;
+using Xunit;
+
+namespace Suite.Tests.Connection
+{
+    /// <summary>
+    /// DP2 under Xvfb: the login dialog, the profile manager and the organization selector, each
+    /// driven through its own handlers while it is shown modally.
+    /// </summary>
+    [Collection("Connection")]
+    public class LoginDialogTests
+    {
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void Click(object owner, string handler)
+        {
+            owner.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(owner, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>Runs the modal call while each shown dialog is answered, in turn, by the step for its type.</summary>
+        private static T WhileAnswering<T>(Func<T> modal, params KeyValuePair<Func<Form, bool>, Action<Form>>[] steps)
+        {
+            var pending = new Queue<KeyValuePair<Func<Form, bool>, Action<Form>>>(steps);
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                if (pending.Count > 0 && top != null && pending.Peek().Key(top))
+                    pending.Dequeue().Value(top);
+            };
+            timer.Start();
+            try { return modal(); }
+            finally { timer.Stop(); Assert.Empty(pending); }
+        }
+
+        private static KeyValuePair<Func<Form, bool>, Action<Form>> On<TForm>(Action<Form> step)
+        {
+            return new KeyValuePair<Func<Form, bool>, Action<Form>>(form => form is TForm, step);
+        }
+
+        /// <summary>A dialog the profile manager opens over itself (input box, confirmation).</summary>
+        private static KeyValuePair<Func<Form, bool>, Action<Form>> OverProfiles(Action<Form> step)
+        {
+            return new KeyValuePair<Func<Form, bool>, Action<Form>>(form => !(form is ManageProfilesForm), step);
+        }
+
+        [Fact]
+        public void DP2_LoginDialog_ConnectsWithTheSavedProfile_AndSavesTheChangedOneAsANewProfile()
+        {
+            using (var org = new CrmOrg())
+            {
+                org.Connect();
+                string emptyNameMessage = null;
+
+                InitParameters saved = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
+                    On<LoginFormCRM5>(login =>
+                    {
+                        object control = Field(login, "ucConnectionControl1");
+                        Assert.Equal(1, ((ListView)Field(control, "lvDiscoveredOrgs")).SelectedItems.Count);
+                        ((TextBox)Field(control, "tbUserName")).Text = "bob";
+                        Click(control, "btnSTDConnect_Click");
+                    }),
+                    On<ProfileOptions>(options => Click(options, "create_button_Click")),
+                    On<FrmSaveProfile>(save =>
+                    {
+                        Click(save, "btnSave_Click");
+                        emptyNameMessage = ((Label)Field(save, "lblMessage")).Text;
+                        ((TextBox)Field(save, "txtName")).Text = "Sales";
+                        Click(save, "btnSave_Click");
+                    }));
+
+                try
+                {
+                    Assert.Equal("Please enter a profile name.", emptyNameMessage);
+                    Assert.NotEqual(org.Profile, saved.ActiveProfile);
+                    Assert.Equal(saved.ActiveProfile, DPRegistryController.ActiveProfile);
+                    var stored = new InitParameters(saved.ActiveProfile);
+                    Assert.Equal("Sales", stored.ProfileName);
+                    Assert.Equal("bob", stored.UserName);
+                    Assert.Equal(org.Name, stored.OrganisationName);
+
+                    ManagedConnection mc = ManagedConnection.GetManagedConnection(ALVORIA.CrmDataProvider.Titan.Settings.eProduct.DocumentsCorePack, ALVORIA.CrmDataProvider.Titan.Settings.eProductType.client, saved.ActiveProfile);
+                    Assert.Equal(CrmOrg.UserId, ((WhoAmIResponse)mc.CrmCommunicator.Execute(new WhoAmIRequest())).UserId);
+                }
+                finally
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(saved.ActiveProfile, false);
+                }
+            }
+        }
+
+        [Fact]
+        public void DP2_LoginDialog_UnchangedPresetProfile_IsReturnedWithoutSavingAnother()
+        {
+            using (var org = new CrmOrg())
+            {
+                org.Connect();
+                int before = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).SubKeyCount;
+
+                InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
+                    On<LoginFormCRM5>(login => Click(Field(login, "ucConnectionControl1"), "btnSTDConnect_Click")));
+
+                Assert.Equal(org.Profile, chosen.ActiveProfile);
+                Assert.Equal(before, Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).SubKeyCount);
+            }
+        }
+
+        [Fact]
+        public void DP2_ManageProfiles_RenamesAndDeletesTheSelectedProfile()
+        {
+            using (var org = new CrmOrg())
+            using (var form = new ManageProfilesForm())
+            {
+                form.Show();
+                var list = (ListBox)Field(form, "profiles_listbox");
+                Func<ComboBoxItem> item = () => list.Items.Cast<ComboBoxItem>().Single(i => i.DataValue == org.Name);
+
+                list.SelectedItem = item();
+                WhileAnswering(() => { Click(form, "rename_button_Click"); return 0; },
+                    OverProfiles(input => { input.Controls.OfType<TextBox>().Single().Text = "Renamed"; input.DialogResult = DialogResult.OK; }));
+                Assert.Equal("Renamed", new InitParameters(org.Profile).ProfileName);
+                Assert.EndsWith("Renamed", item().DisplayName);
+
+                list.SelectedItem = item();
+                WhileAnswering(() => { Click(form, "delete_button_Click"); return 0; },
+                    OverProfiles(confirm => confirm.DialogResult = DialogResult.OK));
+                Assert.Null(Registry.CurrentUser.OpenSubKey(org.Profile));
+                Assert.DoesNotContain(list.Items.Cast<ComboBoxItem>(), i => i.DataValue == org.Name);
+            }
+        }
+
+        [Fact]
+        public void DP2_SelectOrganization_OkTakesTheChosenOrganization()
+        {
+            var orgs = new List<OrganizationDetail> { new OrganizationDetail { UniqueName = "sales", FriendlyName = "Sales" }, new OrganizationDetail { UniqueName = "service", FriendlyName = "Service" } };
+            using (var form = new SelectOrganization(orgs))
+            {
+                form.Show();
+                Assert.Same(orgs[0], form.cbOrganizations.SelectedItem);
+                form.cbOrganizations.SelectedIndex = 1;
+
+                Click(form, "btnOk_Click");
+
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                Assert.Same(orgs[1], form.SelectedOrganization);
+            }
+        }
+    }
+}
