@@ -11,8 +11,6 @@ public class ConfigurationForm : Form
 
     private static string[] startupArguments = new string[0];
 
-    private static string activeProfileName;
-
     public ConfigurationForm(string[] args)
     {
         startupArguments = args ?? new string[0];
@@ -28,10 +26,13 @@ public class ConfigurationForm : Form
         return startupArguments.Length > 0 && startupArguments[0] == LaunchedWithArguments;
     }
 
-    /// <summary>The profile the tool works on, or null for the default connection.</summary>
+    /// <summary>
+    /// The organisation the install framework launched the form for (the argument after the
+    /// marker), which the session connects to; null otherwise.
+    /// </summary>
     public static string GetActiveProfileName()
     {
-        return activeProfileName;
+        return my() && startupArguments.Length > 1 ? startupArguments[1] : null;
     }
 
     public static string[] GetStartupArguments()
