@@ -68,3 +68,12 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
         public static string ars(int inId) { return HiddenStrings.Placeholder.For(inId); }
     }
 }
+
+namespace Languages
+{
+    /// <summary>Stand-in for the hidden string decoder Languages.l of the 007 plug-ins.</summary>
+    public static class l
+    {
+        public static string br(int inId) { return HiddenStrings.Placeholder.For(inId); }
+    }
+}

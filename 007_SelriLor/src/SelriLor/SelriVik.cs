@@ -20,6 +20,7 @@ using SelriLor.Helper;
 using ALVORIA.CrmDataProvider.Licensing;
 using Microsoft.Crm.Sdk.Messages;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
+using Settings = ALVORIA.CrmDataProvider.Titan.Settings;
 
 namespace SelriLor
 {

@@ -330,7 +330,7 @@ namespace PelveTix.Controls
             // 
             // ctlCRM5Connection
             // 
-            this.ctlCRM5Connection.CrmUrl = "https://{your_crm_server}";
+            this.ctlCRM5Connection.PresetServerName = "https://{your_crm_server}";
             this.ctlCRM5Connection.Dock = System.Windows.Forms.DockStyle.Fill;
             this.ctlCRM5Connection.Location = new System.Drawing.Point(0, 0);
             this.ctlCRM5Connection.Name = "ctlCRM5Connection";
