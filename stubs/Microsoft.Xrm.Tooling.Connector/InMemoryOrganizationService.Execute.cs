@@ -153,7 +153,7 @@ namespace Microsoft.Xrm.Tooling.Connector
             return Create(operation);
         }
 
-        /// <summary>Deletes every record the queries find and records the job as a completed asyncoperation.</summary>
+        /// <summary>Deletes every record the queries find and records the job as a completed asyncoperation and bulkdeleteoperation.</summary>
         private Guid BulkDelete(QueryExpression[] querySet, string jobName)
         {
             int deleted = 0;
@@ -172,7 +172,17 @@ namespace Microsoft.Xrm.Tooling.Connector
             operation["statuscode"] = new OptionSetValue(30);
             operation["friendlymessage"] = deleted + " records deleted";
             operation["ownerid"] = new EntityReference("systemuser", UserId);
-            return Create(operation);
+            Guid jobId = Create(operation);
+            // The job's own bulkdeleteoperation row beside it, with its counts.
+            var bulk = new Entity("bulkdeleteoperation");
+            bulk["name"] = jobName;
+            bulk["asyncoperationid"] = new EntityReference("asyncoperation", jobId);
+            bulk["statecode"] = new OptionSetValue(3);
+            bulk["statuscode"] = new OptionSetValue(30);
+            bulk["successcount"] = deleted;
+            bulk["failurecount"] = 0;
+            Create(bulk);
+            return jobId;
         }
 
         #endregion

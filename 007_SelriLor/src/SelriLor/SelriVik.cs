@@ -181,8 +181,8 @@ namespace SelriLor
                 TimerInterval = 100000;
                 try
                 {
-                    DPRegistryController.Product = Settings.eProduct.None;
-                    DPRegistryController.ProductType = Settings.eProductType.Update;
+                    DPRegistryController.Product = Settings.eProduct.TitanTFM;
+                    DPRegistryController.ProductType = Settings.eProductType.TitanServerModule;
                     RegistryKey rk = Registry.LocalMachine.OpenSubKey(DPRegistryController.ApplicationRegistryRoot, false);
                     TimerInterval = (int)rk.GetValue(Properties.Resources.ReqName_TimerInterval, 100000);
                 }

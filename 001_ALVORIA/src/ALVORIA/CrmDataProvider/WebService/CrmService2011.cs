@@ -315,7 +315,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             cDebug.StopMemberDebugging();
                     }
 
-                    return Server2ServerConnection();
+                    return (IOrganizationService)Server2ServerConnection() ?? _orgServiceProxy;
                 }catch
                 {
                 }

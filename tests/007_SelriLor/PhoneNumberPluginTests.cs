@@ -1,0 +1,99 @@
+namespace Suite.Tests.SelriLor
+{
+    using System;
+    using System.IO;
+    using System.Linq;
+    using ALVORIA.CrmDataProvider.Plugins;
+    using ALVORIA.Plugins;
+    using Microsoft.Xrm.Sdk;
+    using Microsoft.Xrm.Sdk.Query;
+    using Microsoft.Xrm.Tooling.Connector;
+    using Xunit;
+
+    /// <summary>PL2: the phone-number plug-in on create, update and delete, over the in-memory CRM.</summary>
+    public class PhoneNumberPluginTests
+    {
+        private const string Numbers = "irvsd_telefonnyie_nomera";
+
+        /// <summary>The platform's part: the execution context and the organization service factory.</summary>
+        private sealed class Host : IServiceProvider, IOrganizationServiceFactory
+        {
+            public readonly FakePluginExecutionContext Context = new FakePluginExecutionContext();
+            public IOrganizationService Service;
+            public object GetService(Type t)
+            {
+                return t == typeof(IPluginExecutionContext) ? Context : t == typeof(IOrganizationServiceFactory) ? (object)this : null;
+            }
+            public IOrganizationService CreateOrganizationService(Guid? userId) { return Service; }
+        }
+
+        private readonly InMemoryOrganizationService store = InMemoryOrganizationService.Connect(
+            Path.Combine(Path.GetTempPath(), "pl2-" + Guid.NewGuid().ToString("N") + ".json"), "phones");
+
+        private static string Hidden(int id) { return HiddenStrings.Placeholder.For(id); }
+
+        private readonly Guid product;
+
+        /// <summary>The plug-in's settings: the phone fields of each entity.</summary>
+        public PhoneNumberPluginTests()
+        {
+            product = store.Create(new Entity(Hidden(-1282551206)) { [Hidden(-1282548681)] = "PhoneNumberPlugin", [Hidden(-1282551270)] = Hidden(-1282916671) });
+            Setting("irvsd_settings", "<settings><contact><searchphonefields>telephone1,mobilephone</searchphonefields></contact>"
+                + "<account><searchphonefields>telephone1,telephone2,telephone3,fax,address1_telephone1</searchphonefields></account></settings>");
+        }
+
+        private void Setting(string name, string value)
+        {
+            store.Create(new Entity(Hidden(-1282548236)) { [Hidden(-1282548650)] = product, [Hidden(-1282548681)] = name, [Hidden(-1282548300)] = value });
+        }
+
+        private void Run(string message, object target)
+        {
+            var host = new Host { Service = store };
+            host.Context.MessageName = message;
+            host.Context.UserId = store.UserId;
+            host.Context.InputParameters["Target"] = target;
+            new PhoneNumberPlugin().Execute(host);
+        }
+
+        private string[] Rows(Guid id)
+        {
+            var q = new QueryExpression(Numbers) { ColumnSet = new ColumnSet("irvsd_tiid", "irvsd_phonenumber") };
+            q.Criteria.AddCondition("irvsd_entityid", ConditionOperator.Equal, id.ToString());
+            return store.RetrieveMultiple(q).Entities.Select(e => e.GetAttributeValue<string>("irvsd_tiid") + "=" + e.GetAttributeValue<string>("irvsd_phonenumber")).OrderBy(s => s).ToArray();
+        }
+
+        [Fact]
+        public void CreateUpdateDelete_KeepOneRowPerPhoneField()
+        {
+            var contact = new Entity("contact") { ["telephone1"] = "030 1234", ["mobilephone"] = "9161234567" };
+            contact.Id = store.Create(contact);
+
+            Run("Create", contact);
+            Assert.Equal(new[] { "mobilephone=79161234567", "telephone1=030 1234" }, Rows(contact.Id));
+
+            store.Update(new Entity("contact", contact.Id) { ["telephone1"] = null, ["mobilephone"] = "*0301" });
+            Run("Update", new Entity("contact", contact.Id) { ["mobilephone"] = "*0301" });
+            Assert.Equal(new[] { "mobilephone=0301" }, Rows(contact.Id));
+
+            Run("Delete", contact.ToEntityReference());
+            Assert.Empty(Rows(contact.Id));
+        }
+
+        [Fact]
+        public void Numbers_AreCleaned_DialOutStringsAndPhoneSystemMarksGo_TrunkNineGetsSeven_NamesStay()
+        {
+            Setting("OptionalDialOutStrings", "0049;;");
+            var account = new Entity("account")
+            {
+                ["telephone1"] = "0049 30 12", ["telephone2"] = "8~10***301\u00A0x1245",
+                ["telephone3"] = "Reception*", ["fax"] = "9161", ["address1_telephone1"] = "  "
+            };
+            account.Id = store.Create(account);
+
+            Run("Create", account);
+
+            Assert.Equal(new[] { "fax=79161", "telephone1= 30 12", "telephone2=30145", "telephone3=Reception*" }, Rows(account.Id));
+        }
+    }
+}

@@ -1,0 +1,94 @@
+namespace Suite.Tests.SelriLor
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Threading;
+    using ALVORIA.CrmDataProvider.DPController;
+    using ALVORIA.CrmDataProvider.Helper;
+    using ALVORIA.CrmDataProvider.Titan.Settings;
+    using global::SelriLor;
+    using Configuration = global::SelriLor.Helper.Configuration;
+    using EventLogger = global::SelriLor.Helper.EventLogger;
+    using Microsoft.Win32;
+    using Microsoft.Xrm.Sdk;
+    using Microsoft.Xrm.Sdk.Query;
+    using Microsoft.Xrm.Tooling.Connector;
+    using Xunit;
+
+    /// <summary>SV1: the service's timer tick works off the queued job over the in-memory CRM.</summary>
+    public class SelriVikTests : IDisposable
+    {
+        private const string Numbers = "irvsd_telefonnyie_nomera";
+        private readonly string root = Path.Combine(Path.GetTempPath(), "sv1-" + Guid.NewGuid().ToString("N"));
+        private readonly string profile = @"Software\ALVORIA\CrmDataProvider\Profiles\SV1" + Guid.NewGuid().ToString("N");
+        private readonly InMemoryOrganizationService store;
+
+        private static string Hidden(int id) { return HiddenStrings.Placeholder.For(id); }
+
+        public SelriVikTests()
+        {
+            Directory.CreateDirectory(root);
+            string data = Path.Combine(root, "crm.json");
+            store = InMemoryOrganizationService.Connect(data, "svc");
+            using (var key = Registry.CurrentUser.CreateSubKey(profile))
+            {
+                key.SetValue("ToolingConnectionEnabled", "True");
+                key.SetValue("ToolingConnectionString", "DataFile=" + data + ";Username=svc");
+                key.SetValue("OrganisationName", "phones");
+                key.SetValue("CrmDiscoveryName", "crm.example");
+            }
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(root, "events"));
+            // The settings of the service's own worker: the phone fields of a contact.
+            var product = store.Create(new Entity(Hidden(-1282551206)) { [Hidden(-1282548681)] = "Northwind Phone Number - TIUpdate", [Hidden(-1282551270)] = Hidden(-1282916671) });
+            store.Create(new Entity(Hidden(-1282548236)) { [Hidden(-1282548650)] = product, [Hidden(-1282548681)] = "irvsd_settings",
+                [Hidden(-1282548300)] = "<settings><contact><searchphonefields>telephone1,mobilephone</searchphonefields></contact></settings>" });
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+            Registry.CurrentUser.DeleteSubKeyTree(profile, false);
+            Registry.LocalMachine.DeleteSubKeyTree(DPRegistryController.ApplicationRegistryRootByProduct(eProduct.TitanTFM, eProductType.TitanServerModule), false);
+            File.WriteAllText("/tmp/sv1-last", root); //try { Directory.Delete(root, true); } catch (IOException) { }
+        }
+
+        private static void Call(SelriVik service, string method, params object[] args)
+        {
+            typeof(SelriVik).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
+        }
+
+        [Fact]
+        public void Tick_TakesTheQueuedJob_RebuildsThePhoneRows_LogsItsSummary_AndEmptiesTheQueue()
+        {
+            var ids = new[] { "030 1234", "9161234567", "+49 40 55" }.Select((phone, i) => store.Create(new Entity("contact") { ["lastname"] = "C" + i, ["telephone1"] = phone })).ToArray();
+            store.Create(new Entity("contact") { ["lastname"] = "No phone" });
+            store.Create(new Entity(Numbers) { ["irvsd_entitynaimenovaniie"] = "contact", ["irvsd_entityid"] = Guid.NewGuid().ToString(), ["irvsd_tiid"] = "telephone1", ["irvsd_phonenumber"] = "stale" });
+
+            // The job as the setup screen queues it under the service's registry root.
+            DPRegistryController.Product = eProduct.TitanTFM;
+            DPRegistryController.ProductType = eProductType.TitanServerModule;
+            new Configuration
+            {
+                InitParameters = new InitParameters(profile), LogFilePath = root, DeleteExistingInfo = true, Debug = true,
+                ConfigToAdd = new Dictionary<string, List<string>> { { "contact", new List<string> { "telephone1", "mobilephone" } } },
+                ConfigToRemove = new Dictionary<string, List<string>>()
+            }.Save();
+            Assert.NotEmpty(SelriVik.ActiveService);
+
+            var service = new SelriVik();
+            Call(service, "OnStart", new object[] { new string[0] });
+            for (int i = 0; i < 120 && !string.IsNullOrEmpty(SelriVik.ActiveService); i++)
+                Thread.Sleep(500);
+            Call(service, "OnStop");
+
+            Assert.Empty(SelriVik.ActiveService);
+            var rows = store.RetrieveMultiple(new QueryExpression(Numbers) { ColumnSet = new ColumnSet("irvsd_entityid", "irvsd_phonenumber") }).Entities;
+            Assert.Equal(new[] { ids[0] + "=030 1234", ids[1] + "=79161234567", ids[2] + "=+49 40 55" }.OrderBy(s => s),
+                rows.Select(r => r.GetAttributeValue<string>("irvsd_entityid") + "=" + r.GetAttributeValue<string>("irvsd_phonenumber")).OrderBy(s => s));
+            Assert.Contains(new EventLogger("SelriLor").Events, e => e.Message.Contains("work summary") && e.Message.Contains("contact\t3 : 3"));
+        }
+    }
+}
