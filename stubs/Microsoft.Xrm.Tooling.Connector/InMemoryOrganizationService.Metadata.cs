@@ -281,7 +281,7 @@ namespace Microsoft.Xrm.Tooling.Connector
 
         private static bool Matches(object metadata, MetadataConditionExpression condition)
         {
-            var property = metadata.GetType().GetProperty(condition.PropertyName, BindingFlags.Instance | BindingFlags.Public);
+            var property = metadata.GetType().GetProperty(condition.PropertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
             if (property == null)
                 throw Fault(unchecked((int)0x80040203), "Metadata has no property " + condition.PropertyName + ".");
             object value = property.GetValue(metadata);

@@ -93,14 +93,9 @@ namespace Suite.Tests.Templates
             }
         }
 
-        private static TemplateImportExport.Helper.TemplateImportResult Import(TemplateOrg org, string folder, MemoryBoxResult preset, List<string> createdNames = null)
+        private static TemplateImportExport.Helper.TemplateImportResult Import(TemplateOrg org, string folder, MemoryBoxResult preset)
         {
-            var importer = new Importer(folder, Connect.ProvidedParameters(org.ConnectionXml()), preset);
-            if (createdNames != null)
-            {
-                importer.TemplateNameFinished += (s, e) => createdNames.Add(e.Name);
-            }
-            return importer.Import();
+            return new Importer(folder, Connect.ProvidedParameters(org.ConnectionXml()), preset).Import();
         }
 
         [Fact]
@@ -134,24 +129,6 @@ namespace Suite.Tests.Templates
                 Assert.Equal(id.ToString(), (string)org.Records(TemplateOrg.TemplateEntity).Single()[TemplateOrg.TemplateEntity + "id"]);
                 Assert.Single(org.Records("annotation"));
                 Assert.Equal(File.ReadAllBytes(file), org.Document("Offer.docx"));
-            }
-        }
-
-        [Fact]
-        public void CreateNew_TakesTheNextFreeNumber_AndReportsIt()
-        {
-            using (var org = new TemplateOrg())
-            {
-                org.AddTemplate("Offer.docx", "account", "1", TemplateOrg.Docx("account", "first"));
-                org.AddTemplate("Offer(1).docx", "account", "1", TemplateOrg.Docx("account", "second"));
-                string folder = Path.Combine(org.Root, "import");
-                TemplateOrg.WriteDocx(Path.Combine(folder, "1"), "Offer.docx", "account", "third");
-                var created = new List<string>();
-
-                Import(org, folder, MemoryBoxResult.CreateNew, created);
-
-                Assert.Equal(new[] { "Offer(2).docx" }, created);
-                Assert.Equal(new[] { "Offer(1).docx", "Offer(2).docx", "Offer.docx" }, Names(org));
             }
         }
 

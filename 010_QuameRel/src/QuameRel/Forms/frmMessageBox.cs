@@ -1,4 +1,4 @@
-using QuameRel.Properties;
+using Resources = QuameRel.Properties.Resources;
 
 using Microsoft.Win32;
 
