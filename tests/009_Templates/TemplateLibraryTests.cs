@@ -93,6 +93,32 @@ namespace Suite.Tests.Templates
             }
         }
 
+        [Fact]
+        public void MessageBox_ShowsTheQuestion_AndAnswersTheClickedButton()
+        {
+            QuameRel.Forms.frmMessageForm shown = null;
+            int images = 0;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<QuameRel.Forms.frmMessageForm>().FirstOrDefault(f => f.Visible);
+                if (form != null)
+                {
+                    shown = form;
+                    images = form.Controls.OfType<PictureBox>().Count();
+                    form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(b => b.Text == "No").PerformClick();
+                }
+            };
+            timer.Start();
+
+            DialogResult result = QuameRel.Forms.MessageBox.Show("Overwrite the template?", "Templates", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            timer.Dispose();
+
+            Assert.Equal(DialogResult.No, result);
+            Assert.Equal("Templates", shown.Text);
+            Assert.Equal(1, images);
+        }
+
         private static TemplateImportExport.Helper.TemplateImportResult Import(TemplateOrg org, string folder, MemoryBoxResult preset)
         {
             return new Importer(folder, Connect.ProvidedParameters(org.ConnectionXml()), preset).Import();
