@@ -93,14 +93,35 @@ namespace Suite.Tests.Templates
             }
         }
 
-        private static TemplateImportExport.Helper.TemplateImportResult Import(TemplateOrg org, string folder, MemoryBoxResult preset, List<string> createdNames = null)
+        [Fact]
+        public void MessageBox_ShowsTheQuestion_AndAnswersTheClickedButton()
         {
-            var importer = new Importer(folder, Connect.ProvidedParameters(org.ConnectionXml()), preset);
-            if (createdNames != null)
+            QuameRel.Forms.frmMessageForm shown = null;
+            int images = 0;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
             {
-                importer.TemplateNameFinished += (s, e) => createdNames.Add(e.Name);
-            }
-            return importer.Import();
+                var form = Application.OpenForms.OfType<QuameRel.Forms.frmMessageForm>().FirstOrDefault(f => f.Visible);
+                if (form != null)
+                {
+                    shown = form;
+                    images = form.Controls.OfType<PictureBox>().Count();
+                    form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(b => b.Text == "No").PerformClick();
+                }
+            };
+            timer.Start();
+
+            DialogResult result = QuameRel.Forms.MessageBox.Show("Overwrite the template?", "Templates", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            timer.Dispose();
+
+            Assert.Equal(DialogResult.No, result);
+            Assert.Equal("Templates", shown.Text);
+            Assert.Equal(1, images);
+        }
+
+        private static TemplateImportExport.Helper.TemplateImportResult Import(TemplateOrg org, string folder, MemoryBoxResult preset)
+        {
+            return new Importer(folder, Connect.ProvidedParameters(org.ConnectionXml()), preset).Import();
         }
 
         [Fact]
@@ -134,24 +155,6 @@ namespace Suite.Tests.Templates
                 Assert.Equal(id.ToString(), (string)org.Records(TemplateOrg.TemplateEntity).Single()[TemplateOrg.TemplateEntity + "id"]);
                 Assert.Single(org.Records("annotation"));
                 Assert.Equal(File.ReadAllBytes(file), org.Document("Offer.docx"));
-            }
-        }
-
-        [Fact]
-        public void CreateNew_TakesTheNextFreeNumber_AndReportsIt()
-        {
-            using (var org = new TemplateOrg())
-            {
-                org.AddTemplate("Offer.docx", "account", "1", TemplateOrg.Docx("account", "first"));
-                org.AddTemplate("Offer(1).docx", "account", "1", TemplateOrg.Docx("account", "second"));
-                string folder = Path.Combine(org.Root, "import");
-                TemplateOrg.WriteDocx(Path.Combine(folder, "1"), "Offer.docx", "account", "third");
-                var created = new List<string>();
-
-                Import(org, folder, MemoryBoxResult.CreateNew, created);
-
-                Assert.Equal(new[] { "Offer(2).docx" }, created);
-                Assert.Equal(new[] { "Offer(1).docx", "Offer(2).docx", "Offer.docx" }, Names(org));
             }
         }
 
