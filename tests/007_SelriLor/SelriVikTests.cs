@@ -52,7 +52,7 @@ namespace Suite.Tests.SelriLor
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
             Registry.CurrentUser.DeleteSubKeyTree(profile, false);
             Registry.LocalMachine.DeleteSubKeyTree(DPRegistryController.ApplicationRegistryRootByProduct(eProduct.TitanTFM, eProductType.TitanServerModule), false);
-            File.WriteAllText("/tmp/sv1-last", root); //try { Directory.Delete(root, true); } catch (IOException) { }
+            try { Directory.Delete(root, true); } catch (IOException) { }
         }
 
         private static void Call(SelriVik service, string method, params object[] args)
@@ -72,7 +72,7 @@ namespace Suite.Tests.SelriLor
             DPRegistryController.ProductType = eProductType.TitanServerModule;
             new Configuration
             {
-                InitParameters = new InitParameters(profile), LogFilePath = root, DeleteExistingInfo = true, Debug = true,
+                InitParameters = new InitParameters(profile), LogFilePath = root, DeleteExistingInfo = true,
                 ConfigToAdd = new Dictionary<string, List<string>> { { "contact", new List<string> { "telephone1", "mobilephone" } } },
                 ConfigToRemove = new Dictionary<string, List<string>>()
             }.Save();

@@ -181,14 +181,13 @@ namespace ALVORIA.CrmDataProvider.DPController
         {
             if (string.IsNullOrEmpty(inRoot))
                 return null;
-            using (RegistryKey key = inHive.OpenSubKey(inRoot, false))
-                return key?.GetValue(inKey)?.ToString();
+            // Keys stay open: under Mono closing a key breaks every other open handle on it.
+            return inHive.OpenSubKey(inRoot, false)?.GetValue(inKey)?.ToString();
         }
 
         private static void WriteValue(RegistryKey inHive, string inRoot, string inKey, string inValue)
         {
-            using (RegistryKey key = inHive.CreateSubKey(inRoot))
-                key.SetValue(inKey, inValue ?? string.Empty);
+            inHive.CreateSubKey(inRoot).SetValue(inKey, inValue ?? string.Empty);
         }
 
         /// <summary>
