@@ -68,3 +68,9 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
         public static string ars(int inId) { return HiddenStrings.Placeholder.For(inId); }
     }
 }
+
+/// <summary>Stand-in for the hidden string decoder EncryptDecrypt of the SharePoint connection.</summary>
+public static class EncryptDecrypt
+{
+    public static T QzC<T>(int inId) { return (T)(object)HiddenStrings.Placeholder.For(inId); }
+}

@@ -57,6 +57,9 @@ namespace Microsoft.SharePoint.Client
         }
 
         public ClientRuntimeContext Context { get; }
+        public bool? ServerObjectIsNull { get; internal set; }
+
+        public void RefreshLoad() { }
     }
 
     public class ClientRuntimeContext : IDisposable
@@ -136,7 +139,9 @@ namespace Microsoft.SharePoint.Client
         }
 
         public RoleDefinitionCollection RoleDefinitions { get; }
-        public Principal EnsureUser(string inLogonName) => new Principal(Context) { LoginName = inLogonName };
+        public User EnsureUser(string inLogonName) => new User(Context) { LoginName = inLogonName };
+        public GroupCollection SiteGroups => siteGroups ?? (siteGroups = new GroupCollection(Context));
+        private GroupCollection siteGroups;
 
         public ListCollection Lists { get; }
         public string ServerRelativeUrl { get; internal set; }
@@ -156,6 +161,10 @@ namespace Microsoft.SharePoint.Client
         public Folder RootFolder => new Folder(Context);
         public FieldCollection Fields => fields ?? (fields = new FieldCollection(Context));
         private FieldCollection fields;
+        public ContentTypeCollection ContentTypes => contentTypes ?? (contentTypes = new ContentTypeCollection(Context));
+        private ContentTypeCollection contentTypes;
+
+        public ListItemCollection GetItems(CamlQuery inQuery) => new ListItemCollection(Context);
     }
 
     public class ListCollection : ClientObject, IEnumerable<List>
@@ -167,6 +176,14 @@ namespace Microsoft.SharePoint.Client
         }
 
         public List GetByTitle(string inTitle) => new List(Context) { Title = inTitle };
+        public int Count => lists.Count;
+
+        public List Add(ListCreationInformation inInformation)
+        {
+            var list = new List(Context) { Title = inInformation.Title };
+            lists.Add(list);
+            return list;
+        }
         public IEnumerator<List> GetEnumerator() => lists.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => lists.GetEnumerator();
     }
@@ -182,6 +199,24 @@ namespace Microsoft.SharePoint.Client.Utilities
         public static string UrlKeyValueDecode(string inKeyOrValueToDecode)
         {
             return inKeyOrValueToDecode == null ? null : Uri.UnescapeDataString(inKeyOrValueToDecode);
+        }
+
+        /// <summary>
+        /// Escapes a URL path: characters outside printable ASCII and those a path may not hold
+        /// become %XX (UTF-8); '/' and ':' stay, '#' stays only when allowed, non-ASCII letters stay
+        /// unless inEncodeUnicodeCharacters.
+        /// </summary>
+        public static string UrlPathEncode(string inUrl, bool inAllowHashParameter, bool inEncodeUnicodeCharacters)
+        {
+            if (inUrl == null) return null;
+            var result = new System.Text.StringBuilder();
+            foreach (char c in inUrl)
+            {
+                bool keep = c > 127 ? !inEncodeUnicodeCharacters : (c > 32 && c != 127 && "\"%<>\\^`{|}".IndexOf(c) < 0 && (c != '#' || inAllowHashParameter));
+                if (keep) result.Append(c);
+                else foreach (byte b in System.Text.Encoding.UTF8.GetBytes(c.ToString())) result.Append('%').Append(b.ToString("X2"));
+            }
+            return result.ToString();
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the SharePoint client object model (Microsoft.SharePoint.Client, not served on NuGet):
 // files, folders, fields and role definitions as 001's NORVIRA names them. Nothing here reaches a
 // server; ExecuteQuery refuses, so the REST path through SharepointBase does the work.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -150,6 +151,20 @@ namespace Microsoft.SharePoint.Client
         public string ServerRelativeUrl { get; internal set; }
         public bool Exists { get; internal set; }
 
+        public ListItem ListItemAllFields => listItem ?? (listItem = new ListItem(Context));
+        private ListItem listItem;
+        public User LockedByUser => new User(Context) { ServerObjectIsNull = true };
+
+        public ClientResult<Stream> OpenBinaryStream() => new ClientResult<Stream>();
+
+        /// <summary>
+        /// Refuses like ExecuteQuery: this stand-in has no client object server.
+        /// </summary>
+        public static void SaveBinaryDirect(ClientContext inContext, string inServerRelativeUrl, Stream inStream, bool inOverwriteIfExists)
+        {
+            throw new NotSupportedException("The client object model is not available; use the REST connection.");
+        }
+
         public void CheckIn(string comment, CheckinType checkinType) { }
         public void DeleteObject() { }
     }
@@ -183,6 +198,9 @@ namespace Microsoft.SharePoint.Client
         public string ServerRelativeUrl { get; internal set; }
         public FileCollection Files { get; }
         public FolderCollection Folders { get; }
+
+        public ListItem ListItemAllFields => listItem ?? (listItem = new ListItem(Context));
+        private ListItem listItem;
 
         public void Update() { }
     }

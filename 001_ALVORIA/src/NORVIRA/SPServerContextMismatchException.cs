@@ -9,12 +9,12 @@ namespace NORVIRA
     {
         public SPServerContextMismatchException(string message) : base(message)
         {
-            ErrorCode = FdERPAPI.ErrorCode.SPServerContextMismatch;
+            ErrorCode = (int)eSPException.ServerContextMismatch;
         }
 
         public SPServerContextMismatchException(string message, Exception innerException) : base(message, innerException)
         {
-            ErrorCode = FdERPAPI.ErrorCode.SPServerContextMismatch;
+            ErrorCode = (int)eSPException.ServerContextMismatch;
         }
     }
 }

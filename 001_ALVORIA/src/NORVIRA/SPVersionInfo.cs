@@ -20,5 +20,7 @@ namespace NORVIRA
         public string Url { get => url; set => url = value; }
         [DataMember]
         public string VersionLabel { get => versionLabel; set => versionLabel = value; }
+        [DataMember]
+        public int VersionId { get; set; }
     }
 }

@@ -119,7 +119,7 @@ namespace NORVIRA
                         var rclientCredentialsHelper = (MsOnlineClaimsHelper)null;
 
                         string orgFileName = string.Empty;
-                        CheckFileName(fileName, fileLocationRelativeURL, inSPServer, out orgFileName, out result, Debug);
+                        CalculateAllowedFileNameInSharePoint(fileName, fileLocationRelativeURL, inSPServer, out orgFileName, out result, Debug);
 
                         if (Debugger.DebuggingIsActive && Debug != null)
                             Debug.Information("overwrite = " + overwrite.ToString() + "; inRelativeFolderAndFileName = " + result);
@@ -153,8 +153,8 @@ namespace NORVIRA
                         // ThrowSpecialized throws. The plain throw after it runs only if it does
                         // not. processedFileName can be a corrected form of the name, and it
                         // replaces validatedFileName.
-                        if (!SharepointLocationLengthValid(validatedFileName, out processedFileName, minimumFileNameLength: inMinFileNameLength,
-                            maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: 0))
+                        if (!SharepointLocationLengthValid(validatedFileName, out processedFileName, inMinLength: inMinFileNameLength,
+                            inMaxLength: inMaxFileNameLength, debuggerGuid: contextInstanceId, preserverFilenameTrailingCharacterCount: 0))
                         {
                             var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname: " + validatedFileName + "!");
                             SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -177,7 +177,7 @@ namespace NORVIRA
                             // returns the existing name without uploading anything.
                             while (CheckFileExistsNoContext(inClaimsHelper, validatedFileName) && retry < 1000)// file exists
                             {
-                                if (CustomFileExistsMethod?.Invoke(validatedFileName) ?? false)
+                                if (OnUploadFileExistsReturnExisting?.Invoke(validatedFileName) ?? false)
                                 {
                                     result = validatedFileName;
                                     return result;
@@ -226,8 +226,8 @@ namespace NORVIRA
 
                                 // reservedLength 4 sets aside room for growth in the counter when
                                 // names are renamed again.
-                                if (!SharepointLocationLengthValid(validatedFileName, out processedFileNameDup, minimumFileNameLength: inMinFileNameLength,
-                                    maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: 4))
+                                if (!SharepointLocationLengthValid(validatedFileName, out processedFileNameDup, inMinLength: inMinFileNameLength,
+                                    inMaxLength: inMaxFileNameLength, debuggerGuid: contextInstanceId, preserverFilenameTrailingCharacterCount: 4))
                                 {
                                     var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname: " + validatedFileName + "!");
                                     SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -324,7 +324,7 @@ namespace NORVIRA
                                 // An STA thread is used when no token context is present. The
                                 // upload worker gets the address with default ports removed, the
                                 // credentials, a claims helper and the shared stream.
-                                Thread thread = new Thread(new ParameterizedThreadStart(UploadFile));
+                                Thread thread = new Thread(new ParameterizedThreadStart(AsyncUpload));
                                 thread.SetApartmentState(ApartmentState.STA);
 
                                 uploadTarget = "Upload: " + result + ". ";
@@ -483,7 +483,7 @@ namespace NORVIRA
                             Debug.Information("adapting inRelativeFolderAndFileName = " + inRelativeFolderAndFileName);
 
                         string orgFileName;
-                        var fileName2 = this.CheckFileName(fileName, fileLocationRelativeURL, inSPServer, out orgFileName, out result, Debug);
+                        var fileName2 = this.CalculateAllowedFileNameInSharePoint(fileName, fileLocationRelativeURL, inSPServer, out orgFileName, out result, Debug);
 
                         if (!inRelativeFolderAndFileName.EndsWith(fileName2, StringComparison.OrdinalIgnoreCase))
                             inRelativeFolderAndFileName = inRelativeFolderAndFileName.Substring(0,
@@ -527,8 +527,8 @@ namespace NORVIRA
                             if (Debugger.DebuggingIsActive && Debug != null)
                                 Debug.Information("Before SharepointLocationLengthValid : new_sharepointFileFolderPath = " + new_sharepointFileFolderPath);
 
-                            if (!SharepointLocationLengthValid(new_fileName2, out new_fileName2, minimumFileNameLength: inMinFileNameLength,
-                                maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: 0))
+                            if (!SharepointLocationLengthValid(new_fileName2, out new_fileName2, inMinLength: inMinFileNameLength,
+                                inMaxLength: inMaxFileNameLength, debuggerGuid: contextInstanceId, preserverFilenameTrailingCharacterCount: 0))
                             {
                                 var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
                                 SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -559,7 +559,7 @@ namespace NORVIRA
                             {
                                 if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("file " + serverRelPath + " existiert!");
 
-                                if (CustomFileExistsMethod?.Invoke(serverRelPath) ?? false)
+                                if (OnUploadFileExistsReturnExisting?.Invoke(serverRelPath) ?? false)
                                 {
                                     result = serverRelPath;
                                     return result;
@@ -582,8 +582,8 @@ namespace NORVIRA
                                     string new_serverRelPath = serverRelPath;
                                     // reservedLength is the length of the inserted marker, so the
                                     // length check sets aside room for the timestamp text.
-                                    if (!SharepointLocationLengthValid(serverRelPath, out new_serverRelPath, minimumFileNameLength: inMinFileNameLength,
-                                        maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: removal.Length))
+                                    if (!SharepointLocationLengthValid(serverRelPath, out new_serverRelPath, inMinLength: inMinFileNameLength,
+                                        inMaxLength: inMaxFileNameLength, debuggerGuid: contextInstanceId, preserverFilenameTrailingCharacterCount: removal.Length))
                                     {
                                         var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
                                         SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -619,8 +619,8 @@ namespace NORVIRA
                                     if (Debugger.DebuggingIsActive && Debug != null)
                                         Debug.Information("Before SharepointLocationLengthValid : new_sharepointFileFolderPath = " + new_sharepointFileFolderPath);
 
-                                    if (!SharepointLocationLengthValid(new_fileName2, out new_fileName2, minimumFileNameLength: inMinFileNameLength,
-                                        maximumFileNameLength: inMaxFileNameLength, realmId: contextInstanceId, reservedLength: 4))
+                                    if (!SharepointLocationLengthValid(new_fileName2, out new_fileName2, inMinLength: inMinFileNameLength,
+                                        inMaxLength: inMaxFileNameLength, debuggerGuid: contextInstanceId, preserverFilenameTrailingCharacterCount: 4))
                                     {
                                         var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
                                         SPException.ThrowSpecialized<SP414Exception>(genException);
@@ -791,7 +791,7 @@ namespace NORVIRA
                                         if (clientContext == null || AdalDesktopConnection == null)
                                         { //no adalAccess via AccessToken and AuthenticationResult
                                           //starte Thread in eigenem Appartment mit ADUserCookie, da es das Nutzerprofil anmeldet!
-                                            Thread thread = new Thread(new ParameterizedThreadStart(UploadFile));
+                                            Thread thread = new Thread(new ParameterizedThreadStart(AsyncUpload));
                                             thread.SetApartmentState(ApartmentState.STA);
 
                                             // Unlike the unverified path, this passes result

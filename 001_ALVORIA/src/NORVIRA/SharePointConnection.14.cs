@@ -551,7 +551,7 @@ namespace NORVIRA
 
                 string serverRelativeUrl = inRelativeFolderAndFileName;
 
-                serverRelativeUrl = CheckUrl(context, serverRelativeUrl, msg);
+                serverRelativeUrl = MRemoveWebUrlAndItsDomainFromPath(context, serverRelativeUrl, msg);
 
                 // Double slashes are collapsed before the file is addressed.
                 Microsoft.SharePoint.Client.File file = context.Web.GetFileByServerRelativeUrl(serverRelativeUrl.Replace(@"//", @"/"));

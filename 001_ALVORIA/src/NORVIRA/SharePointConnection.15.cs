@@ -158,7 +158,7 @@ namespace NORVIRA
                 // authentication, then whether a cookie is present. The first match picks the URL
                 // format.
                 string pathFormat = RestPathString;
-                if ((GetConnectionMode() ?? string.Empty).ToLower() == "" || (GetConnectionMode() ?? string.Empty).ToLower() == "")
+                if ((GetAuthenticationScheme() ?? string.Empty).ToLower() == "" || (GetAuthenticationScheme() ?? string.Empty).ToLower() == "")
                     pathFormat = OdataPathString;
                 else if (RESTOptions.EnableFormsBased)
                     pathFormat = RestPathString;
@@ -231,7 +231,7 @@ namespace NORVIRA
 
                 // Credentials, cookies and options are attached before the body is written,
                 // because headers cannot change once the request stream is opened.
-                httpWebRequest.EnsureRequest(restUri, SPCredentials, _ADFSCookieController,contextInstanceId, RESTOptions);
+                RESTFunctions.EnsureRequest(httpWebRequest, restUri, SPCredentials, _ADFSCookieController,contextInstanceId, RESTOptions);
 
                 // ContentLength must be set before GetRequestStream. Only POST and MERGE carry a
                 // body, and every other command is sent with length 0.
@@ -297,7 +297,7 @@ namespace NORVIRA
 
                             // Every error body is added to AllErrors, whether or not it is
                             // returned.
-                            AllErrors += "\r\nError:" + response;
+                            lastUploadError += "\r\nError:" + response;
                             if (retval)
                             {
                                 // Callers that pass retval true get the error text back in place
@@ -577,7 +577,7 @@ namespace NORVIRA
                             // Looks up the parent folder from the part of fieldName before its
                             // last "')". If the server says it cannot locate the folder, the item
                             // is reported as missing.
-                            Tuple<string, RootObject> Folder = ListItemExistsREST(SharePointRootUrl, fieldName.Substring(0, fieldName.LastIndexOf("')")), Credentials, out ErrorResponse, RESTOptions);
+                            Tuple<string, RootObject> Folder = ListItemExistsREST(SharePointRootUrl, fieldName.Substring(0, fieldName.LastIndexOf("')")), Credentials, RESTOptions);
                             if (Folder != null)
                                 if (Folder.Item1 != null)
                                 {
@@ -646,7 +646,7 @@ namespace NORVIRA
                         oDataPath = SharePointRootUrl.ConcatPath('/', @"Lists/" + result.d.vti_x005f_listname.Replace("}", string.Empty).Replace("{", string.Empty) + @"/Fields");
                         oDataPath = string.Format(oDataPath, fieldName);
                         FieldsObject fieldsObject=(FieldsObject)ExecuteRESTUrl(SharePointRootUrl, oDataPath, Credentials, SupportedRESTCommands.GET, null, false, RESTOptions);
-                        result.UpdateFields(fieldsObject);
+                        result.SetFields(fieldsObject);
                     }
                     if (updates != null)
                     {                     
@@ -659,7 +659,7 @@ namespace NORVIRA
                                 // A field is created only when no existing field has the update's
                                 // key as its EntityPropertyName. The update's value becomes the
                                 // new field's Title.
-                                if (result.UpdateFields().d.results.FirstOrDefault(a => a.EntityPropertyName == update.Key) == null)                                                    
+                                if (result.GetFields().d.results.FirstOrDefault(a => a.EntityPropertyName == update.Key) == null)                                                    
                                 {
                                     if (Debugger.DebuggingIsActive && debugger != null) debugger.Information("Create Field:"+update.Key+"!!!");
 

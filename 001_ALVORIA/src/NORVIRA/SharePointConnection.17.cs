@@ -42,9 +42,9 @@ namespace NORVIRA
           // When contextInstanceId is Guid.Empty the user debugger is used; otherwise the plugin debugger for
           // that id is used. The same selection appears in each method here.
           if (contextInstanceId == Guid.Empty)
-          debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMessage: null);
           else
-          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMessage: null);
         }
 
       string strDescription = string.Empty;
@@ -199,9 +199,9 @@ namespace NORVIRA
       if (Debugger.DebuggingIsActive)
         {
           if (contextInstanceId == Guid.Empty)
-          debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMessage: null);
           else
-          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMessage: null);
         }
 
       string strDescription = string.Empty;
@@ -356,9 +356,9 @@ namespace NORVIRA
       if (Debugger.DebuggingIsActive)
       {
         if (contextInstanceId == Guid.Empty)
-          debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMessage: null);
         else
-          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging("SharePointConnection.cs", inMessage: null);
       }
 
       try
@@ -602,7 +602,7 @@ namespace NORVIRA
       IDebugger debugger = null;
       if (Debugger.DebuggingIsActive)
         {
-          debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMemberName: null);
+          debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.cs", inMessage: null);
         }
 
       string stopInformation = string.Empty;
@@ -611,7 +611,7 @@ namespace NORVIRA
         {
         if (inOptions == null) _ = RESTDefaultOptions;
 
-        if (inParentRootFolder != null && inParentRootFolder.GetListItemAllFields() != null)
+        if (inParentRootFolder != null && inParentRootFolder.GetFields() != null)
           {
             if (Debugger.DebuggingIsActive && debugger != null)
               debugger.Information("FolderPath: ");
@@ -651,7 +651,7 @@ namespace NORVIRA
                 {
                   // Fields are matched by StaticName. If a key has no matching field, fieldInfo is
                   // null, the next line throws, and the whole call ends in the catch below.
-                  var fieldInfo = inParentRootFolder.GetListItemAllFields().d.results.FirstOrDefault(f => f.StaticName == p.Key);
+                  var fieldInfo = inParentRootFolder.GetFields().d.results.FirstOrDefault(f => f.StaticName == p.Key);
 
                   string field = $"\"{p.Key}\":";
                   object fieldValue = null;

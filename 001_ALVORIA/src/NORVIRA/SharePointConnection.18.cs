@@ -112,11 +112,11 @@ namespace NORVIRA
                         // parent's response instead of from the site root.
                         if (tupleResponse != null && tupleResponse.Item1)
                         {
-                            tupleResponse = VerifyFileOrFolderExistsREST(site, folderCreationPath, currentDir, tupleResponse.Item2, inCredentials, inOptions);
+                            tupleResponse = ListItemExistsREST(site, folderCreationPath, currentDir, tupleResponse.Item2, inCredentials, inOptions);
                         }
                         else
                         {
-                            tupleResponse = VerifyFileOrFolderExistsREST(site, folderCreationPath, inCredentials, out contentType, inAttributeDefinition, inCollectFieldInformation, inOptions);
+                            tupleResponse = ListItemExistsREST(site, folderCreationPath, inCredentials, out contentType, inAttributeDefinition, inCollectFieldInformation, inOptions);
                         }
 
                         // The last response that carried d_Attributes is kept so it can be put
@@ -134,11 +134,11 @@ namespace NORVIRA
 
                             if (tupleResponseForErrors != null)
                             {
-                                tupleResponse = VerifyFileOrFolderExistsREST(site, folderCreationPath, currentDir, tupleResponseForErrors.Item2, inCredentials, inOptions);
+                                tupleResponse = ListItemExistsREST(site, folderCreationPath, currentDir, tupleResponseForErrors.Item2, inCredentials, inOptions);
                             }
                             else
                             {
-                                tupleResponse = VerifyFileOrFolderExistsREST(site, folderCreationPath, currentDir, (RootObject)null, inCredentials, inOptions);
+                                tupleResponse = ListItemExistsREST(site, folderCreationPath, currentDir, (RootObject)null, inCredentials, inOptions);
                             }
                         }
 
@@ -156,7 +156,7 @@ namespace NORVIRA
                     // The final folder is read again from the site so the returned model is the
                     // full folder description. The content type from this call goes into the field
                     // mla, not into the out parameter.
-                    var response = VerifyFileOrFolderExistsREST(site, folderCreationPath, inCredentials, out mla, inOptions).Item2;
+                    var response = ListItemExistsREST(site, folderCreationPath, inCredentials, out mla, null, false, inOptions).Item2;
                     response.SetFields(errorResponse);
 
                     return new Tuple<bool, RootObject>(true, response);
@@ -342,7 +342,7 @@ namespace NORVIRA
                     return lastUrl;
                 }
 
-                var responseNewUrl = Escape(inFullUrlAndFileName, debugger, null);
+                var responseNewUrl = VerifyFileNameInFullUrl(inFullUrlAndFileName, debugger, null);
                 inFullUrlAndFileName = responseNewUrl;
 
                 var fileName = Path.GetFileName(inFullUrlAndFileName);
@@ -399,13 +399,13 @@ namespace NORVIRA
                         // The file already exists. A rebuild that succeeds still ends in an
                         // "already exists" exception. A failed rebuild falls back to rebuilding
                         // folder permissions, and that throws only when it also fails.
-                        if (VerifyFileOrFolderExists(site, tupleResponse.Item2, fileName, inCredentials, inOptions).Item1)
+                        if (FileExistsREST(site, tupleResponse.Item2, fileName, inCredentials, inOptions).Item1)
                         {
                             if (Debugger.DebuggingIsActive && debugger != null)
                             {
                                 debugger.Information("El archivo ya existe, entonces solo se tiene que reconstruir la biblioteca para realizar el CheckIn");
                             }
-                            if (!RebuildLibraryForDocument(site, tupleResponse.Item2, fileName, inCredentials, inOptions))
+                            if (!CheckInFileSharepointREST(site, tupleResponse.Item2, fileName, inCredentials, inOptions))
                             {
                                 if (Debugger.DebuggingIsActive && debugger != null)
                                 {
@@ -414,7 +414,7 @@ namespace NORVIRA
 
                                 forceTryCheckOutBeforCall = true;
 
-                                if (RebuiltFolderPermissionsREST(site, tupleResponse.Item2, fileName, inCredentials, inOptions))
+                                if (CheckFileIsCheckedOutSharepointREST(site, tupleResponse.Item2, fileName, inCredentials, inOptions))
                                 {
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                     {
@@ -480,7 +480,7 @@ namespace NORVIRA
                         string extension = Path.GetExtension(fileName);
                         string originalInFileName = fileName.Substring(0, fileName.Length - extension.Length);
                         int i = 1;
-                        while (VerifyFileOrFolderExists(site, tupleResponse.Item2, fileName, inCredentials).Item1 && i < 1000)
+                        while (FileExistsREST(site, tupleResponse.Item2, fileName, inCredentials, inOptions).Item1 && i < 1000)
                         {
                             if (Debugger.DebuggingIsActive && debugger != null)
                             {
@@ -602,14 +602,14 @@ namespace NORVIRA
                         //more then 256 chars in front of a url. Otherwise we will get an error of not valid file name.
                         if (!haveFiles && length > 256)
                         {
-                            uri = GetFormDigestShell(site, tupleResponse.Item2.d.ServerRelativeUrl, inCredentials, out id, inOptions).Item1.ConcatPath('/', "add(url='{0}',overwrite={1})");
+                            uri = GetFolderShortenedURI(site, tupleResponse.Item2.d.ServerRelativeUrl, inCredentials, out id, inOptions).Item1.ConcatPath('/', "add(url='{0}',overwrite={1})");
                             uri = string.Format(uri, fileName, options.Overwrite.ToString().ToLower());
 
-                            response = ExecuteRESTUrl(site, uri, inCredentials, SupportedRESTCommands.POST, inFileContent, true);
+                            response = ExecuteRESTUrl(site, uri, inCredentials, SupportedRESTCommands.POST, inFileContent, true, options);
                         }
                         else
                         {
-                            response = ExecuteRESTUrl(site, uri, inCredentials, SupportedRESTCommands.POST, inFileContent, true);
+                            response = ExecuteRESTUrl(site, uri, inCredentials, SupportedRESTCommands.POST, inFileContent, true, options);
                         }
 
 
@@ -650,19 +650,19 @@ namespace NORVIRA
                                 if (inAttributes != null && inAttributes.Count > 0)
                                 {
                                     //Update fields
-                                    CheckUpdateFieldsREST(site, tupleResponse.Item2, fileName, inAttributes, inCredentials, contextInstanceId, false);
+                                    SaveAttribute(site, tupleResponse.Item2, fileName, inAttributes, inCredentials, contextInstanceId, false, options);
                                 }
 
                                 if (!string.IsNullOrEmpty(inAssignToUser))
                                 {
-                                    SetAssignedToForDocumentREST(site, uriModifyMetadata, contentType, inAssignToUser, inCredentials, inOptions);
+                                    ChangeOwnerOfFile(site, uriModifyMetadata, contentType, inAssignToUser, inCredentials, inOptions);
                                 }
 
                                 if (options.RequiresCheckin)
                                 {
                                     try
                                     {
-                                        if (!CheckInREST(site, tupleResponse.Item2, fileName, contentType, inCredentials, forceTryCheckOutBeforCall, forceTryCheckoutInCatch, inOptions))
+                                        if (!CheckinFileToSharepointREST(site, tupleResponse.Item2, fileName, contentType, inCredentials, forceTryCheckOutBeforCall, forceTryCheckoutInCatch, inOptions))
                                         {
                                             // A failed check-in does not fail the upload. Only the
                                             // logged message depends on lastUploadError holding both "not

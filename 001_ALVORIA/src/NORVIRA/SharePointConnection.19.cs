@@ -84,7 +84,7 @@ namespace NORVIRA
                 {
                     debugger.Information("SharePointConnection.ExecuteRESTUrlShell: checking digest");
                 }
-                string requestDigest = this.mlg(inSPServer, inCredentials);
+                string requestDigest = this.GetFormDigestShell(inSPServer, inCredentials);
                 // If no digest comes back, the method returns null before any request is sent.
                 // Callers cannot tell this apart from an HTTP error.
                 if (requestDigest == null)
@@ -617,7 +617,7 @@ namespace NORVIRA
                         debugger.Information("SharePointConnection.CreateFolderREST: UrlEncode=" + spRelativeFolder);
                     }
                     string sRequestDigest = string.Empty;
-                    mlg(fileName, inSharepointRelativeFoldername, inSPServer, out sRequestDigest, out folderUrl, debugger);
+                    GetDocLibRelativeUrlShell(fileName, inSharepointRelativeFoldername, inSPServer, out sRequestDigest, out folderUrl, debugger);
                     // If folderUrl does not already start with the server address, the server is
                     // prefixed. Example: "/sites/a/lib" becomes inSPServer + "/sites/a/lib".
                     if (!folderUrl.StartsWithUrl(inSPServer, null))

@@ -153,14 +153,14 @@ namespace NORVIRA
                 EvaluateRedirects(inAlternativeSPConfiguration);
 
                 if (Debugger.DebuggingIsActive && inDebugger != null) inDebugger.Information("AdalDesktopConnection is NOT available, manual constructor activation...");
-                this.mlg(inServerURL, inUsername, inPassword, inDomain, inGuid, inRelyingPartyTrustIdentifiersCrm, inRelyingPartyTrustIdentifiersSP);
+                this.InitializeAdfsCookie(inServerURL, inUsername, inPassword, inDomain, inGuid, inRelyingPartyTrustIdentifiersCrm, inRelyingPartyTrustIdentifiersSP);
 
                 // A non-null inGuid always has a value here. Unlike the check above, Guid.Empty
                 // also takes this branch.
                 if (inGuid != null && inGuid.HasValue)
                 {
                     if (Debugger.DebuggingIsActive && inDebugger != null) inDebugger.Information("Guid constructor activation...");
-                    SPInitDataExchange data = this.mlg(inServerURL.ToString(), inUsername, inPassword, inDomain, inGuid.Value, SharePointInitializationData.outServerNameWithSites, SharePointInitializationData.outRelativeUrl, SharePointInitializationData.outFilename, inURLExceptionList, inTrustAllCRMOrigins, inAdalUserTenant, inADSecurityContext, inReUseAdalContext, inEnableFormsAuthentication);
+                    SPInitDataExchange data = this.InitializeSharepointContext(inServerURL.ToString(), inUsername, inDomain, inPassword, inGuid.Value, SharePointInitializationData.outServerNameWithSites, SharePointInitializationData.outRelativeUrl, SharePointInitializationData.outFilename, inURLExceptionList, inTrustAllCRMOrigins, inAdalUserTenant, inADSecurityContext, inReUseAdalContext, inEnableFormsAuthentication);
                     if (data != null)
                     {
                         try

@@ -98,7 +98,7 @@ namespace NORVIRA
                     string requestDigest = string.Empty;
                     // Called for its side effect and for webUrl; requestDigest is not used again
                     // in this method.
-                    this.GetXRequestDigest(filepath, folderpath, inSPServer, out requestDigest, out webUrl, debugger);
+                    this.GetDocLibRelativeUrlShell(filepath, folderpath, inSPServer, out requestDigest, out webUrl, debugger);
 
                     if (!System.StringExtensions.StartsWithUrl(webUrl, inSPServer, default(Guid?)))
                         webUrl = inSPServer + webUrl;
@@ -110,7 +110,7 @@ namespace NORVIRA
                     Exception innerException = null;
                     // The file endpoint is looked up from the relative path. An empty or null
                     // result skips the call and the method returns false.
-                    string fileUrl = this.GetFileUrlReST(inSPServer, inRelativeFolderAndFileName, inCredentials);
+                    string fileUrl = this.GetFolderUrlShell(inSPServer, inRelativeFolderAndFileName, inCredentials);
                     if (!string.IsNullOrEmpty(fileUrl))
                     {
                         // GET on checkoutstatus reads the status without changing it.
@@ -296,7 +296,7 @@ namespace NORVIRA
                     }
 
                     string requestDigest = string.Empty;
-                    this.GetXRequestDigest(filepath, folderpath, inSPServer, out requestDigest, out webUrl, debugger);
+                    this.GetDocLibRelativeUrlShell(filepath, folderpath, inSPServer, out requestDigest, out webUrl, debugger);
 
                     if (!System.StringExtensions.StartsWithUrl(webUrl, inSPServer, default(Guid?)))
                         webUrl = inSPServer + webUrl;
@@ -304,7 +304,7 @@ namespace NORVIRA
                     string sRelativeFolderPath = inRelativeFolderAndFileName.Substring(0, inRelativeFolderAndFileName.LastIndexOf("/"));
                     string response;
                     Exception innerException = null;
-                    string fileUrl = this.GetFileUrlReST(inSPServer, inRelativeFolderAndFileName, inCredentials);
+                    string fileUrl = this.GetFolderUrlShell(inSPServer, inRelativeFolderAndFileName, inCredentials);
                     if (!string.IsNullOrEmpty(fileUrl))
                     {
                         // Unlike the status check, this endpoint changes server state, so it is

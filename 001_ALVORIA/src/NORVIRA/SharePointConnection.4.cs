@@ -202,7 +202,7 @@ namespace NORVIRA
 										// The write result is appended on a new line to any
 										// earlier message, so a truncation note and the write
 										// outcome both survive.
-										result[pair.Key] = String.Concat(result[pair.Key], Environment.NewLine, dx.ars(-1282668594), SetListItemValue(inFullFileName, fieldOrNull.Item2.InternalName, value, inGuid));
+										result[pair.Key] = String.Concat(result[pair.Key], Environment.NewLine, dx.ars(-1282668594), SaveAttributes(inFullFileName, fieldOrNull.Item2.InternalName, value, inGuid));
 									}
 									else
 									{
@@ -239,7 +239,7 @@ namespace NORVIRA
 				}
 				// The bulk write happens only after every attribute has been checked, and only
 				// when at least one value was accepted.
-				if (bulkAssign && attributesForBulkAssign.Count > 0) result.Add(dx.ars(-1283050235), SetListItemValue(inFullFileName, attributesForBulkAssign, inGuid, false));
+				if (bulkAssign && attributesForBulkAssign.Count > 0) result.Add(dx.ars(-1283050235), SaveAttributes(inFullFileName, attributesForBulkAssign, inGuid, false));
 				return result;
 			}
 			catch (Exception ex1)

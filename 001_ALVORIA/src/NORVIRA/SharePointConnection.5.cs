@@ -210,7 +210,7 @@ namespace NORVIRA
                     if (__debbuger != null) __debbuger.Information(@"Getting " + _serverRelativeUrl + @"...");
                 }
 
-                _serverRelativeUrl = SaveAttributes(clientContext, _serverRelativeUrl, __debbuger);
+                _serverRelativeUrl = MRemoveWebUrlAndItsDomainFromPath(clientContext, _serverRelativeUrl, __debbuger);
 
                 // Encoded spaces are turned back into spaces before the lookup; other escape
                 // sequences are left as they are.

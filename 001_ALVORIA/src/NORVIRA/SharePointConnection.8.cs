@@ -397,7 +397,7 @@ namespace NORVIRA
                                     // Versions are ordered by VersionId descending before
                                     // filtering, so the newest version matching the filter wins.
                                     // If none matches, Request keeps pointing at the current file.
-                                    var versionInfo = ((SPVersionInfoCollectionResponse)lockRequest).Response.Versions.OrderByDescending(v => v.VersionId).Where(v => v.OData__UIVersionString.Like(inGetSpecificVersionVersionFilter)).FirstOrDefault();
+                                    var versionInfo = ((SPVersionInfoCollectionResponse)lockRequest).Response.Versions.OrderByDescending(v => v.VersionId).Where(v => v.VersionLabel.Like(inGetSpecificVersionVersionFilter)).FirstOrDefault();
                                     if (versionInfo != null)
                                     {
                                         // Request is replaced here with a request for the version

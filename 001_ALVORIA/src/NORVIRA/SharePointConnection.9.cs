@@ -127,7 +127,7 @@ namespace NORVIRA
                     // The claims request handler is attached only when the URL shows no claims but
                     // the configured server URL counts as online. Removing it first keeps it from
                     // being subscribed twice when this runs again on the same context.
-                    if (UrlHasClaims(context, inEnableFormsAuthentication) == false && UrlIsSharepointOnline(SharepointServerURL))
+                    if (ToggleTokenHandlingMode(context, inEnableFormsAuthentication) == false && UrlIsSharepointOnline(SharepointServerURL))
                     {
                         if (Debugger.DebuggingIsActive) if (null != debugger) debugger.Information("URL doesn't have claims, but the URL IS Sharepoint Online --> interpreting as on premises");
                         try
@@ -234,7 +234,7 @@ namespace NORVIRA
                         if (Debugger.DebuggingIsActive) if (null != debugger) debugger.Information("credentials ok");
                         if (Debugger.DebuggingIsActive) if (null != debugger) debugger.Information("server version: " + context.ServerVersion.ToString());
                         #region server version
-                        EvaluateServerVersion(context.ServerVersion);
+                        SetSharePointVersion(context.ServerVersion);
                         #endregion //server version
 
                         #region lists
@@ -493,7 +493,7 @@ namespace NORVIRA
 
             try
             {
-                ResetContextOnError(null);
+                SetLastException(null);
 
                 #region apply redirects
                 inCompleteUrl = ApplyRedirects(inCompleteUrl);
@@ -565,7 +565,7 @@ namespace NORVIRA
             }
             catch(Exception ex)
             {
-                ResetContextOnError(ex);
+                SetLastException(ex);
 
                 if (Debugger.DebuggingIsActive && null != debugger)
                 {
