@@ -1,0 +1,74 @@
+namespace Suite.Tests.SharePoint
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Net;
+    using System.Text;
+    using SharepointSwitch = NORVIRA.SharepointSwitch;
+    using SpServer = global::SharePointServer.SharePointServer;
+    using Xunit;
+
+    /// <summary>
+    /// DP8 through 001's SharepointSwitch (HookToNORVIRA, REST path) against the SharePoint
+    /// stand-in on a free loopback port, backed by a temporary folder with one library.
+    /// </summary>
+    public sealed class SharepointSwitchTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "sp-" + Guid.NewGuid().ToString("N"));
+        private readonly SpServer server;
+        private readonly string library;
+
+        public SharepointSwitchTests()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Shared Documents"));
+            server = new SpServer(folder, "/sites/dev", 0, new NetworkCredential("alice", "secret"));
+            server.Start();
+            library = server.SiteUrl + "/Shared Documents";
+        }
+
+        public void Dispose()
+        {
+            SharepointRESTAPI.Debugging.SPDebug.Register(null, true);
+            server.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        private string Get(string inApi)
+        {
+            using (var client = new System.Net.WebClient { Credentials = new NetworkCredential("alice", "secret") })
+            {
+                client.Headers["Accept"] = "application/json;odata=minimalmetadata";
+                return client.DownloadString(server.SiteUrl + "/_api/" + inApi);
+            }
+        }
+
+        [Fact]
+        public void Documents_ThroughTheSwitch_CreateUploadListDownloadTagCheckInDeleteAndRefuseAName()
+        {
+            SharepointSwitch sp = SharepointSwitch.HookToNORVIRA(null, null, null, library, null, false, "CORP\\alice", "secret", null,
+                inServerNameWithSites: null, inRelativeUrl: null, inFilename: null, UseSPRestAPI: true);
+            Assert.Null(sp.CSOM);
+            Assert.Equal(server.SiteUrl.ToString(), sp.GetRESTContextUri());
+
+            string actual;
+            Assert.True(sp.VerifySharepointFolderExists(library + "/Case 1", true, out actual));
+            byte[] second = Enumerable.Range(0, 70000).Select(i => (byte)(i * 7)).ToArray();
+            string one = sp.UploadFileToSharepointFullUrl(new MemoryStream(Encoding.UTF8.GetBytes("first document")), library + "/Case 1/one.txt", inEnableForceCheckin: true);
+            string two = sp.UploadFileToSharepointFullUrl(new MemoryStream(second), library + "/Case 1/Scans/two.bin");
+
+            Assert.Equal(new[] { "/sites/dev/Shared Documents/Case 1/Scans" }, sp.EnumerateSubFolder(library + "/Case 1"));
+            Assert.Equal(second, sp.DownloadFromFullUrl(two).ToArray());
+            sp.SaveAttributes(one, new Dictionary<string, object> { { "Title", "Contract" } }, null);
+            string file = "web/GetFileByServerRelativeUrl('/sites/dev/Shared%20Documents/Case%201/one.txt')";
+            Assert.Contains("\"Title\":\"Contract\"", Get(file + "/ListItemAllFields"));
+            Assert.Contains("\"CheckOutType\":2", Get(file));
+
+            Assert.True(sp.DeleteFileFromSharePoint(one));
+            Assert.False(File.Exists(Path.Combine(folder, "Shared Documents", "Case 1", "one.txt")));
+            var refused = Assert.Throws<ArgumentException>(() => sp.UploadFileToSharepointFullUrl(new MemoryStream(new byte[1]), library + "/_vti_bin/a.txt"));
+            Assert.Equal("Folder \"_vti_bin\" Name is reserved.", refused.Message);
+        }
+    }
+}
