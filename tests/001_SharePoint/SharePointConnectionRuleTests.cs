@@ -1,0 +1,43 @@
+namespace Suite.Tests.SharePoint
+{
+    using System;
+    using NORVIRA;
+    using Xunit;
+
+    /// <summary>
+    /// The URL and name rules of 001's SharePointConnection that every document location passes.
+    /// </summary>
+    public sealed class SharePointConnectionRuleTests
+    {
+        [Fact]
+        public void Urls_DefaultPortsAreStripped_RedirectsTakeTheLongestSource()
+        {
+            Assert.Equal("https://sp.example/sites/a", SharePointConnection.StripDefaultPortsFromUrl("https://sp.example:443/sites/a"));
+            Assert.Equal("http://sp.example/sites/a", SharePointConnection.StripDefaultPortsFromUrl("http://sp.example:80/sites/a"));
+            Assert.Equal("https://sp.example:8443/sites/a", SharePointConnection.StripDefaultPortsFromUrl("https://sp.example:8443/sites/a"));
+
+            SharePointConnection.EvaluateRedirects("https://redirect.example|https://b.example;;https://redirect.example/sites/x|https://c.example/y;broken");
+            Assert.Equal("https://c.example/y/Docs/a.txt", SharePointConnection.ApplyRedirects("https://redirect.example/sites/x/Docs/a.txt"));
+            Assert.Equal("https://b.example/sites/z", SharePointConnection.ApplyRedirects("HTTPS://redirect.example/sites/z"));
+            Assert.Equal("https://other.example/sites/x", SharePointConnection.ApplyRedirects("https://other.example/sites/x"));
+        }
+
+        [Fact]
+        public void Names_AreCutToTheMaximumKeepingTheTailAndExtension_AndRefusedWhenTheFolderLeavesNoRoom()
+        {
+            string folder = "https://sp.example/sites/dev/Docs/";
+            string modified;
+
+            Assert.True(SharePointConnection.SharepointLocationLengthValid(folder + new string('h', 50) + new string('t', 10) + ".docx", out modified, 10, 50, Guid.Empty, 10));
+            Assert.Equal(folder + new string('h', 35) + new string('t', 10) + ".docx", modified);
+
+            Assert.True(SharePointConnection.SharepointLocationLengthValid(folder + new string('n', 300) + ".pdf", out modified, 10, 500, Guid.Empty));
+            Assert.Equal(260, modified.Length);
+            Assert.EndsWith("nnn.pdf", modified);
+
+            string deep = folder + new string('d', 240) + "/";
+            Assert.False(SharePointConnection.SharepointLocationLengthValid(deep + "letter.pdf", out modified, 10, 128, Guid.Empty));
+            Assert.Equal(deep + "letter.pdf", modified);
+        }
+    }
+}
