@@ -3,7 +3,7 @@ namespace ALVORIA.CrmDataProvider.Forms
     /// <summary>
     /// The texts the organisation selection writes to the debug log.
     /// </summary>
-    internal static class Strings
+    internal static partial class Strings
     {
         internal const string OPENING___ = "Opening...";
         internal const string ___BEGINING___ = "--- Begining ---";

@@ -5,7 +5,6 @@ using Microsoft.SharePoint.Client;
 using System.Runtime.Serialization.Json;
 using System.Timers;
 using System.Net.Http;
-using Debugging;
 namespace ALVORIA.CrmDataProvider.UserControls
 {
     /// <summary>

@@ -168,7 +168,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
             AppOnlyConfig appOnlyConfig = new AppOnlyConfig();
             // Disabled whenever consent was cancelled, even if a URL and library are still filled
             // in.
-            appOnlyConfig.ConfigurationState = CancelRequested ? AppOnlyConfig.eState.Disabled : AppOnlyConfig.eState.Enabled;
+            appOnlyConfig.ConfigurationState = CancelRequested ? AppOnlyConfig.eState.cancel : AppOnlyConfig.eState.consent;
             appOnlyConfig.FallBackLibrary = SharepointFullPathToLibrary;
             appOnlyConfig.TenantID = TenantID;
             appOnlyConfig.Configuration = GetConfigurationState();
@@ -237,7 +237,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                         var spBase = SharepointBase.Connect(new Uri(txtSharepointUrl.Text), TenantID);
 
                         _cboDataSource = spBase.Lists()
-                                        .Select(item => new Helper.ComboBoxItem { Value = item.EntityTypeName, Text = item.Title, Tag = item })
+                                        .Select(item => new Helper.ComboBoxItem(item.Title, item.EntityTypeName) { Tag = item })
                                         .ToList();
                     }
                     catch (Exception) { }
