@@ -145,6 +145,7 @@ namespace Microsoft.SharePoint.Client
 
         public ListCollection Lists { get; }
         public string ServerRelativeUrl { get; internal set; }
+        public string Title { get; internal set; }
 
         public Folder GetFolderByServerRelativeUrl(string inServerRelativeUrl) => new Folder(Context) { ServerRelativeUrl = inServerRelativeUrl };
         public File GetFileByServerRelativeUrl(string inServerRelativeUrl) => new File(Context) { ServerRelativeUrl = inServerRelativeUrl };

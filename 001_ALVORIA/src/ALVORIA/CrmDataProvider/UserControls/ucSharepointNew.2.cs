@@ -19,8 +19,6 @@ using Strings = ALVORIA.CrmDataProvider.Resources.Strings;
 using System.Reflection;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using static ALVORIA.CrmDataProvider.ADAL.Server2Server.AdalTokenInfo;
-using ALVORIA.CrmDataProvider.Logging;
-using NORVIRA = ALVORIA.CrmDataProvider.PerfectCoding.SharePoint;
 using ALVORIA.CrmDataProvider.WebService;
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
 using ALVORIA.CrmDataProvider.Exceptions;
@@ -38,6 +36,8 @@ namespace ALVORIA.CrmDataProvider.UserControls
         static ImageList m_imageList;
         bool m_requiresCredentials;
         CtrlSharepointAbstractor m_spConenction;
+        internal CtrlSharepointAbstractor SharepointConnection => m_spConenction;
+        internal Web CurrentWeb => m_spConenction?.Web;
         string m_adalConnection;
         IDebugHandler m_debugCallback = new GenericSPRESTAPIDebugHandler();
 
@@ -815,7 +815,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                 if (Debugger.DebuggingIsActive == false)
                     {
                     Debugger.DebuggingIsActive = m_showLog;
-                    Debugger.Debugtarget |= Debugger.eDebugTarget.LogObjectCollector;
+                    Debugger.Debugtarget |= Debugger.eDebugTarget.eObjectEvent;
                     }
 
                 try
@@ -1125,7 +1125,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                             txtUserName.Text = splits[1] + @"@" + splits[0];
                         }
 
-                    this.txtPassword.Text = m_crmConnection.GetInitializationParameters().UserPassword.DecryptPassword();
+                    this.txtPassword.Text = jw.Decrypt(m_crmConnection.GetInitializationParameters().UserPassword);
                     }
 
                 txtSharepoint.Text = ManagedConnection.CRMSharepointIntegrationURI(this.m_crmConnection);

@@ -26,7 +26,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
         /// <summary>
         /// Shared by every instance and read once, when the type is first used.
         /// </summary>
-        private static Image myDropDownRootImage = ALVORIA.CrmDataProvider.UserControls.ucSharepointNew.CopyOrInsertDocumentFromSource().Images["Root"];
+        private static Image myDropDownRootImage = ALVORIA.CrmDataProvider.UserControls.ucSharepointNew.ImageList.Images["Root"];
         #endregion
 
         /// <summary>ctor</summary>
@@ -150,7 +150,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                     myFoundMenuItem = (ToolStripItem)myToolStripItem;
                     if ((myFoundMenuItem is ListToMenuOption)) 
                     {
-                        if (Extensions.Like(((ListToMenuOption)myFoundMenuItem).SharepointList().Title(), myLabel))
+                        if (System.Extensions.Like(((ListToMenuOption)myFoundMenuItem).SharepointList().Title(), myLabel))
                         {
                             return myFoundMenuItem;
                         }
@@ -158,7 +158,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
                     if ((myFoundMenuItem is WebToMenuOption))
                     {
-                        if (Extensions.Like(((WebToMenuOption)myFoundMenuItem).CurrentWeb.Title, myLabel))
+                        if (System.Extensions.Like(((WebToMenuOption)myFoundMenuItem).CurrentWeb.Title, myLabel))
                         {
                             return myFoundMenuItem;
                         }
@@ -186,7 +186,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                             sCleanedListURL = mySharepointList.ServerRelativeUrl().Trim(new char[] { '/' });
                         }
 
-                        if (Extensions.Like(sCleanedListURL, myLabel))
+                        if (System.Extensions.Like(sCleanedListURL, myLabel))
                         {
                             return myFoundMenuItem;
                         }
@@ -196,7 +196,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                     {
                         // Web paths are compared as they stand, without the trimming applied to
                         // list paths above.
-                        if (Extensions.Like(((WebToMenuOption)myFoundMenuItem).CurrentWeb.ServerRelativeUrl, myLabel))
+                        if (System.Extensions.Like(((WebToMenuOption)myFoundMenuItem).CurrentWeb.ServerRelativeUrl, myLabel))
                         {
                             return myFoundMenuItem;
                         }                        

@@ -1,0 +1,51 @@
+namespace Suite.Tests.SharePoint
+{
+    using System;
+    using System.IO;
+    using System.Net;
+    using System.Windows.Forms;
+    using ALVORIA.CrmDataProvider.UserControls;
+    using SpServer = global::SharePointServer.SharePointServer;
+    using Xunit;
+
+    /// <summary>
+    /// The SharePoint location screen (ucSharepointNew) under Xvfb over the SharePoint stand-in:
+    /// validating a folder address signs in over REST and walks the navigator down to it.
+    /// </summary>
+    public sealed class ucSharepointNewTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "sp-" + Guid.NewGuid().ToString("N"));
+        private readonly SpServer server;
+
+        public ucSharepointNewTests()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Shared Documents", "Case 1"));
+            server = new SpServer(folder, "/sites/dev", 0, new NetworkCredential("alice", "secret"));
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            SharepointRESTAPI.Debugging.SPDebug.Register(null, true);
+            server.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void Validate_OverRest_OpensTheSiteAndSelectsTheLibraryFolder()
+        {
+            using (var form = new Form())
+            {
+                var screen = new ucSharepointNew { ShowLog = false, UseSharepointRESTAPI = true };
+                form.Controls.Add(screen);
+                form.Show();
+
+                screen.Load(server.SiteUrl + "/Shared Documents/Case 1", "CORP\\alice", "secret", string.Empty, string.Empty);
+
+                Assert.Equal(server.SiteUrl.ToString(), screen.ContextUrl);
+                Assert.Equal(new Tuple<string, string>("/Shared Documents/Case 1", "/sites/dev/Shared Documents/Case 1"), screen.LibraryUrl);
+                Assert.True(screen.HasLibrarySelected);
+            }
+        }
+    }
+}
