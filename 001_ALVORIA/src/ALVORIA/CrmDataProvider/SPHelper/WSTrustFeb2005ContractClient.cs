@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using NORVIRA;
 
 namespace ALVORIA.CrmDataProvider.SPHelper
 {
