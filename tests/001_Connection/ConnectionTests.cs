@@ -114,5 +114,47 @@ namespace Suite.Tests.Connection
                 Assert.Contains(org.Records("alvoria_settingskeyvalue"), r => (string)r["alvoria_key"] == "Printer" && (string)r["alvoria_value"] == "Office");
             }
         }
+
+        [Fact]
+        public void DP5_SettingsEntity_CreatedForAProductWithoutOne_KeepsItsValuesInCrm()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+
+                SettingsEntity created = SettingsEntity.RetrieveSettingsEntity(eProduct.ActivityTools, eProductType.server, mc, false, true);
+                Assert.True(created.SetValue("Language", "fr"));
+
+                SettingsEntity read = SettingsEntity.RetrieveSettingsEntity(eProduct.ActivityTools, eProductType.server, mc, true);
+                Assert.Equal(created.SettingsEntityKey, read.SettingsEntityKey);
+                Assert.Equal("fr", read.GetValue("Language"));
+                Assert.Equal(2, org.Records("alvoria_settings").Length);
+            }
+        }
+
+        [Fact]
+        public void DP5_Translation_UsesTheCrmUsersLanguage_AndFallsBackToTheDefaultText()
+        {
+            using (var org = new CrmOrg(uiLanguageId: 1031))
+            {
+                ALVORIA.CrmDataProvider.Translation.Translation.Reset();
+                try
+                {
+                    ManagedConnection mc = org.Connect();
+                    File.WriteAllText(Path.Combine(org.Root, "de.xml"), "<DSLanguage><translation><name>btnOk</name><transtext>Weiter\\nbitte</transtext></translation></DSLanguage>");
+                    mc.LanguageFileLocation = org.Root;
+
+                    var translator = mc.DefaultTranslator;
+
+                    Assert.Equal("de", mc.Language);
+                    Assert.Equal("Weiter\nbitte", translator.TranslateString("btnOk", "OK"));
+                    Assert.Equal("Default", translator.TranslateString("missing", "Default"));
+                }
+                finally
+                {
+                    ALVORIA.CrmDataProvider.Translation.Translation.Reset();
+                }
+            }
+        }
     }
 }

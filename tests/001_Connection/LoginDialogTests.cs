@@ -7,6 +7,7 @@ using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Helper;
+using ALVORIA.CrmDataProvider.Titan.Settings;
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Win32;
 using Microsoft.Xrm.Sdk.Discovery;
@@ -93,12 +94,16 @@ namespace Suite.Tests.Connection
                     Assert.Equal("bob", stored.UserName);
                     Assert.Equal(org.Name, stored.OrganisationName);
 
-                    ManagedConnection mc = ManagedConnection.GetManagedConnection(ALVORIA.CrmDataProvider.Titan.Settings.eProduct.DocumentsCorePack, ALVORIA.CrmDataProvider.Titan.Settings.eProductType.client, saved.ActiveProfile);
+                    // The application's own start: its active profile, which the dialog has just set.
+                    ManagedConnection mc = ManagedConnection.GetManagedConnection(eProduct.DocumentsCorePack, eProductType.client);
+                    Assert.Equal(saved.ActiveProfile, mc.RegistryRoot);
                     Assert.Equal(CrmOrg.UserId, ((WhoAmIResponse)mc.CrmCommunicator.Execute(new WhoAmIRequest())).UserId);
                 }
                 finally
                 {
                     Registry.CurrentUser.DeleteSubKeyTree(saved.ActiveProfile, false);
+                    using (var app = Registry.CurrentUser.OpenSubKey(DPRegistryController.ApplicationRegistryRoot, true))
+                        app?.DeleteValue(RegKeys.profileKeyName, false);
                 }
             }
         }
@@ -109,13 +114,14 @@ namespace Suite.Tests.Connection
             using (var org = new CrmOrg())
             {
                 org.Connect();
-                int before = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).SubKeyCount;
+                string[] before = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).GetSubKeyNames();
 
                 InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
                     On<LoginFormCRM5>(login => Click(Field(login, "ucConnectionControl1"), "btnSTDConnect_Click")));
 
                 Assert.Equal(org.Profile, chosen.ActiveProfile);
-                Assert.Equal(before, Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).SubKeyCount);
+                // Profiles the dialog saves are named by a new Guid.
+                Assert.DoesNotContain(Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).GetSubKeyNames().Except(before), name => Guid.TryParse(name, out _));
             }
         }
 
