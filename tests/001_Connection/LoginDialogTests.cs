@@ -36,16 +36,27 @@ namespace Suite.Tests.Connection
         private static T WhileAnswering<T>(Func<T> modal, params KeyValuePair<Func<Form, bool>, Action<Form>>[] steps)
         {
             var pending = new Queue<KeyValuePair<Func<Form, bool>, Action<Form>>>(steps);
+            var shownBefore = Application.OpenForms.Cast<Form>().ToList();
+            DateTime deadline = DateTime.Now.AddSeconds(30);
+            bool timedOut = false;
             var timer = new Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
+                // A dialog nobody answers (an unexpected question) is cancelled, so the test fails instead of hanging.
+                if (DateTime.Now > deadline)
+                {
+                    timedOut = true;
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Except(shownBefore).Where(f => f.Visible).ToList())
+                        open.DialogResult = DialogResult.Cancel;
+                    return;
+                }
                 Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
                 if (pending.Count > 0 && top != null && pending.Peek().Key(top))
                     pending.Dequeue().Value(top);
             };
             timer.Start();
             try { return modal(); }
-            finally { timer.Stop(); Assert.Empty(pending); }
+            finally { timer.Stop(); Assert.False(timedOut); Assert.Empty(pending); }
         }
 
         private static KeyValuePair<Func<Form, bool>, Action<Form>> On<TForm>(Action<Form> step)
@@ -114,14 +125,42 @@ namespace Suite.Tests.Connection
             using (var org = new CrmOrg())
             {
                 org.Connect();
+                // Saved as the dialog saves profiles: below a new upper-case Guid.
+                string profile = new InitParameters(org.Profile).SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, "Sales");
                 string[] before = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).GetSubKeyNames();
+                try
+                {
+                    InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(profile), false),
+                        On<LoginFormCRM5>(login => Click(Field(login, "ucConnectionControl1"), "btnSTDConnect_Click")));
 
-                InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
-                    On<LoginFormCRM5>(login => Click(Field(login, "ucConnectionControl1"), "btnSTDConnect_Click")));
+                    Assert.Equal(profile, chosen.ActiveProfile);
+                    Assert.DoesNotContain(Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).GetSubKeyNames().Except(before), name => Guid.TryParse(name, out _));
+                }
+                finally
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(profile, false);
+                }
+            }
+        }
 
-                Assert.Equal(org.Profile, chosen.ActiveProfile);
-                // Profiles the dialog saves are named by a new Guid.
-                Assert.DoesNotContain(Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).GetSubKeyNames().Except(before), name => Guid.TryParse(name, out _));
+        [Fact]
+        public void DP2_LoginDialog_ChangedProfile_IsUpdatedInPlaceWhenTheUserChoosesUpdate()
+        {
+            using (var org = new CrmOrg())
+            {
+                org.Connect();
+
+                InitParameters updated = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
+                    On<LoginFormCRM5>(login =>
+                    {
+                        object control = Field(login, "ucConnectionControl1");
+                        ((TextBox)Field(control, "tbUserName")).Text = "bob";
+                        Click(control, "btnSTDConnect_Click");
+                    }),
+                    On<ProfileOptions>(options => Click(options, "update_button_Click")));
+
+                Assert.Equal(org.Profile, updated.ActiveProfile);
+                Assert.Equal("bob", new InitParameters(org.Profile).UserName);
             }
         }
 

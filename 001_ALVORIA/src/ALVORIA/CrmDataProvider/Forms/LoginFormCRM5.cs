@@ -402,7 +402,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                                 // When a registry profile matches the preset, the caller's
                                 // in-memory parameters replace the stored ones, so unsaved preset
                                 // values are what gets shown and loaded.
-                                if (profileFromRegistry.ActiveProfile == inPresetProfile.ActiveProfile)
+                                if (string.Equals(profileFromRegistry.ActiveProfile, inPresetProfile.ActiveProfile, StringComparison.OrdinalIgnoreCase))
                                     profileFromRegistry = inPresetProfile;
                             }
                             
@@ -426,7 +426,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                             // Lädt das Profile - its a must have for the current selected...
                             if (inPresetProfile != null)
                             {
-                                if (profileFromRegistry.ActiveProfile == inPresetProfile.ActiveProfile)
+                                if (string.Equals(profileFromRegistry.ActiveProfile, inPresetProfile.ActiveProfile, StringComparison.OrdinalIgnoreCase))
                                 {
                                     // The key check stops the preset item from being added twice
                                     // when the filter above already added it.
@@ -458,7 +458,7 @@ namespace ALVORIA.CrmDataProvider.Forms
 
                             if (inPresetProfile != null)
                             {
-                                if (profileFromRegistry.ActiveProfile == inPresetProfile.ActiveProfile)
+                                if (string.Equals(profileFromRegistry.ActiveProfile, inPresetProfile.ActiveProfile, StringComparison.OrdinalIgnoreCase))
                                     profileFromRegistry = inPresetProfile;
                             }
 
@@ -469,7 +469,7 @@ namespace ALVORIA.CrmDataProvider.Forms
 
                             if (inPresetProfile != null)
                             {
-                                if (profileFromRegistry.ActiveProfile == inPresetProfile.ActiveProfile)
+                                if (string.Equals(profileFromRegistry.ActiveProfile, inPresetProfile.ActiveProfile, StringComparison.OrdinalIgnoreCase))
                                 {
                                     // With TreatAppDomainAsClient, a current-user match found
                                     // first keeps priority. Otherwise the local-machine match
