@@ -165,6 +165,29 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void DP2_LoginDialog_MissingUserName_GetsItsOwnMessage_AndDiscoveryStaysOff()
+        {
+            using (var login = new LoginFormCRM5(null, false))
+            {
+                login.Show();
+                object control = Field(login, "ucConnectionControl1");
+                ((RadioButton)Field(control, "rbSTDConnection")).Checked = true;
+                ((TextBox)Field(control, "tbDiscoveryWebService")).Text = "http://crm.contoso.local";
+                ((CheckBox)Field(control, "chkWebServiceIntegratedSecurity")).Checked = false;
+                var userName = (TextBox)Field(control, "tbUserName");
+                var discover = (Button)Field(control, "btnSTDLogin");
+
+                userName.Text = "";
+                Assert.Equal("Please ensure to have entered all required information (Discovery Service URL,[Domain] and User Name)", ((Label)Field(control, "lblCredentialInfo")).Text);
+                Assert.False(discover.Enabled);
+
+                userName.Text = "ann";
+                Assert.Equal("Server: http://crm.contoso.local / User: ann", ((Label)Field(control, "lblCredentialInfo")).Text);
+                Assert.True(discover.Enabled);
+            }
+        }
+
+        [Fact]
         public void DP2_ManageProfiles_RenamesAndDeletesTheSelectedProfile()
         {
             using (var org = new CrmOrg())
