@@ -11,12 +11,7 @@ namespace System.DirectoryServices.AccountManagement
         ApplicationDirectory = 2,
     }
 
-    public class PrincipalException : Exception
-    {
-        public PrincipalException(string message) : base(message) { }
-    }
-
-    public class PrincipalServerDownException : PrincipalException
+    public class PrincipalServerDownException : Exception
     {
         public PrincipalServerDownException(string message) : base(message) { }
     }
@@ -25,14 +20,9 @@ namespace System.DirectoryServices.AccountManagement
     {
         public PrincipalContext(ContextType contextType)
         {
-            if (contextType != ContextType.Machine)
-                throw new PrincipalServerDownException("The server could not be contacted.");
-            ContextType = contextType;
+            throw new PrincipalServerDownException("The server could not be contacted.");
         }
 
-        public ContextType ContextType { get; private set; }
-
-        /// <summary>Local accounts are not checked here: no machine account store is reachable.</summary>
         public bool ValidateCredentials(string userName, string password)
         {
             return false;
@@ -43,18 +33,11 @@ namespace System.DirectoryServices.AccountManagement
 
     public class UserPrincipal
     {
-        private UserPrincipal(string samAccountName)
-        {
-            SamAccountName = samAccountName;
-        }
-
         /// <summary>The local account that runs this process.</summary>
         public static UserPrincipal Current
         {
-            get { return new UserPrincipal(Environment.UserName); }
+            get { return new UserPrincipal(); }
         }
-
-        public string SamAccountName { get; private set; }
 
         /// <summary>Local accounts have none.</summary>
         public string UserPrincipalName

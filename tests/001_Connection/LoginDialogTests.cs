@@ -215,7 +215,9 @@ namespace Suite.Tests.Connection
         public void DP2_SelectOrganization_OkTakesTheChosenOrganization()
         {
             var orgs = new List<OrganizationDetail> { new OrganizationDetail { UniqueName = "sales", FriendlyName = "Sales" }, new OrganizationDetail { UniqueName = "service", FriendlyName = "Service" } };
+            bool debugging = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive;
             using (var form = new SelectOrganization(orgs))
+            try
             {
                 form.Show();
                 Assert.Same(orgs[0], form.cbOrganizations.SelectedItem);
@@ -225,6 +227,11 @@ namespace Suite.Tests.Connection
 
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.Same(orgs[1], form.SelectedOrganization);
+            }
+            finally
+            {
+                // The selector switches debugging on for the whole process.
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = debugging;
             }
         }
     }
