@@ -7,6 +7,7 @@ using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Helper;
+using ALVORIA.CrmDataProvider.Titan.Settings;
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Win32;
 using Microsoft.Xrm.Sdk.Discovery;
@@ -35,16 +36,27 @@ namespace Suite.Tests.Connection
         private static T WhileAnswering<T>(Func<T> modal, params KeyValuePair<Func<Form, bool>, Action<Form>>[] steps)
         {
             var pending = new Queue<KeyValuePair<Func<Form, bool>, Action<Form>>>(steps);
+            var shownBefore = Application.OpenForms.Cast<Form>().ToList();
+            DateTime deadline = DateTime.Now.AddSeconds(30);
+            bool timedOut = false;
             var timer = new Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
+                // A dialog nobody answers (an unexpected question) is cancelled, so the test fails instead of hanging.
+                if (DateTime.Now > deadline)
+                {
+                    timedOut = true;
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Except(shownBefore).Where(f => f.Visible).ToList())
+                        open.DialogResult = DialogResult.Cancel;
+                    return;
+                }
                 Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
                 if (pending.Count > 0 && top != null && pending.Peek().Key(top))
                     pending.Dequeue().Value(top);
             };
             timer.Start();
             try { return modal(); }
-            finally { timer.Stop(); Assert.Empty(pending); }
+            finally { timer.Stop(); Assert.False(timedOut); Assert.Empty(pending); }
         }
 
         private static KeyValuePair<Func<Form, bool>, Action<Form>> On<TForm>(Action<Form> step)
@@ -93,12 +105,16 @@ namespace Suite.Tests.Connection
                     Assert.Equal("bob", stored.UserName);
                     Assert.Equal(org.Name, stored.OrganisationName);
 
-                    ManagedConnection mc = ManagedConnection.GetManagedConnection(ALVORIA.CrmDataProvider.Titan.Settings.eProduct.DocumentsCorePack, ALVORIA.CrmDataProvider.Titan.Settings.eProductType.client, saved.ActiveProfile);
+                    // The application's own start: its active profile, which the dialog has just set.
+                    ManagedConnection mc = ManagedConnection.GetManagedConnection(eProduct.DocumentsCorePack, eProductType.client);
+                    Assert.Equal(saved.ActiveProfile, mc.RegistryRoot);
                     Assert.Equal(CrmOrg.UserId, ((WhoAmIResponse)mc.CrmCommunicator.Execute(new WhoAmIRequest())).UserId);
                 }
                 finally
                 {
                     Registry.CurrentUser.DeleteSubKeyTree(saved.ActiveProfile, false);
+                    using (var app = Registry.CurrentUser.OpenSubKey(DPRegistryController.ApplicationRegistryRoot, true))
+                        app?.DeleteValue(RegKeys.profileKeyName, false);
                 }
             }
         }
@@ -109,13 +125,65 @@ namespace Suite.Tests.Connection
             using (var org = new CrmOrg())
             {
                 org.Connect();
-                int before = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).SubKeyCount;
+                // Saved as the dialog saves profiles: below a new upper-case Guid.
+                string profile = new InitParameters(org.Profile).SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, "Sales");
+                string[] before = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).GetSubKeyNames();
+                try
+                {
+                    InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(profile), false),
+                        On<LoginFormCRM5>(login => Click(Field(login, "ucConnectionControl1"), "btnSTDConnect_Click")));
 
-                InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
-                    On<LoginFormCRM5>(login => Click(Field(login, "ucConnectionControl1"), "btnSTDConnect_Click")));
+                    Assert.Equal(profile, chosen.ActiveProfile);
+                    Assert.DoesNotContain(Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).GetSubKeyNames().Except(before), name => Guid.TryParse(name, out _));
+                }
+                finally
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(profile, false);
+                }
+            }
+        }
 
-                Assert.Equal(org.Profile, chosen.ActiveProfile);
-                Assert.Equal(before, Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).SubKeyCount);
+        [Fact]
+        public void DP2_LoginDialog_ChangedProfile_IsUpdatedInPlaceWhenTheUserChoosesUpdate()
+        {
+            using (var org = new CrmOrg())
+            {
+                org.Connect();
+
+                InitParameters updated = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
+                    On<LoginFormCRM5>(login =>
+                    {
+                        object control = Field(login, "ucConnectionControl1");
+                        ((TextBox)Field(control, "tbUserName")).Text = "bob";
+                        Click(control, "btnSTDConnect_Click");
+                    }),
+                    On<ProfileOptions>(options => Click(options, "update_button_Click")));
+
+                Assert.Equal(org.Profile, updated.ActiveProfile);
+                Assert.Equal("bob", new InitParameters(org.Profile).UserName);
+            }
+        }
+
+        [Fact]
+        public void DP2_LoginDialog_MissingUserName_GetsItsOwnMessage_AndDiscoveryStaysOff()
+        {
+            using (var login = new LoginFormCRM5(null, false))
+            {
+                login.Show();
+                object control = Field(login, "ucConnectionControl1");
+                ((RadioButton)Field(control, "rbSTDConnection")).Checked = true;
+                ((TextBox)Field(control, "tbDiscoveryWebService")).Text = "http://crm.contoso.local";
+                ((CheckBox)Field(control, "chkWebServiceIntegratedSecurity")).Checked = false;
+                var userName = (TextBox)Field(control, "tbUserName");
+                var discover = (Button)Field(control, "btnSTDLogin");
+
+                userName.Text = "";
+                Assert.Equal("Please ensure to have entered all required information (Discovery Service URL,[Domain] and User Name)", ((Label)Field(control, "lblCredentialInfo")).Text);
+                Assert.False(discover.Enabled);
+
+                userName.Text = "ann";
+                Assert.Equal("Server: http://crm.contoso.local / User: ann", ((Label)Field(control, "lblCredentialInfo")).Text);
+                Assert.True(discover.Enabled);
             }
         }
 
@@ -147,7 +215,9 @@ namespace Suite.Tests.Connection
         public void DP2_SelectOrganization_OkTakesTheChosenOrganization()
         {
             var orgs = new List<OrganizationDetail> { new OrganizationDetail { UniqueName = "sales", FriendlyName = "Sales" }, new OrganizationDetail { UniqueName = "service", FriendlyName = "Service" } };
+            bool debugging = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive;
             using (var form = new SelectOrganization(orgs))
+            try
             {
                 form.Show();
                 Assert.Same(orgs[0], form.cbOrganizations.SelectedItem);
@@ -157,6 +227,11 @@ namespace Suite.Tests.Connection
 
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.Same(orgs[1], form.SelectedOrganization);
+            }
+            finally
+            {
+                // The selector switches debugging on for the whole process.
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = debugging;
             }
         }
     }
