@@ -137,10 +137,10 @@ namespace Suite.Tests.Connection
         {
             using (var org = new CrmOrg(uiLanguageId: 1031))
             {
+                ManagedConnection mc = org.Connect();
                 ALVORIA.CrmDataProvider.Translation.Translation.Reset();
                 try
                 {
-                    ManagedConnection mc = org.Connect();
                     File.WriteAllText(Path.Combine(org.Root, "de.xml"), "<DSLanguage><translation><name>btnOk</name><transtext>Weiter\\nbitte</transtext></translation></DSLanguage>");
                     mc.LanguageFileLocation = org.Root;
 
