@@ -368,7 +368,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                 xnN.AppendChild(xnTrans);
 
                 // add labels
-                foreach(DataGridViewRow row in lkv.Value.Translations.Values)
+                foreach(DataGridViewRow row in lkv.Value._labelUserControlLabels.Values)
                 {
                     XmlNode xnLang = xDoc.CreateElement(dx.ars(-1282708993));
                     xaN = xDoc.CreateAttribute(dx.ars(-1282708865));
