@@ -1,6 +1,7 @@
 namespace Suite.Tests.Controls
 {
     using System;
+    using System.Linq;
     using System.Windows.Forms;
     using ALVORIA.CrmDataProvider.Forms;
     using ALVORIA.CrmDataProvider.UserControls;
@@ -46,6 +47,31 @@ namespace Suite.Tests.Controls
             timer.Start();
 
             Assert.Null(FrmEnableMsGraph.GetConsent(tenant => new Uri("https://127.0.0.1/consent/" + tenant)));
+        }
+    
+        [Fact]
+        public void CheckedListBoxColumn_TakesOnlyItsCell_AndItsEditorStartsFromTheCellsChecks()
+        {
+            var column = new CheckedListBoxColumn { CellTemplate = new CheckedListBoxCell() };
+            Assert.Throws<InvalidCastException>(() => column.CellTemplate = new DataGridViewTextBoxCell());
+
+            using (var form = new Form())
+            {
+                var grid = new DataGridView { Dock = DockStyle.Fill };
+                grid.Columns.Add(column);
+                form.Controls.Add(grid);
+                form.Show();
+                grid.Rows.Add();
+                var cell = (CheckedListBoxCell)grid.Rows[0].Cells[0];
+                cell.ListBox.Items.AddRange(new object[] { "read", "write" });
+                cell.ListBox.SetItemChecked(1, true);
+
+                grid.CurrentCell = cell;
+                Assert.True(grid.BeginEdit(false));
+                var editor = (CheckedListBoxColumnEditingControl)grid.EditingControl;
+                Assert.Equal(new object[] { "read", "write" }, editor.Items.Cast<object>());
+                Assert.Equal(new object[] { "write" }, editor.CheckedItems.Cast<object>());
+            }
         }
     }
 }
