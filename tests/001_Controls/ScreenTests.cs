@@ -1,6 +1,7 @@
 namespace Suite.Tests.Controls
 {
     using System;
+    using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
     using ALVORIA.CrmDataProvider.Forms;
@@ -71,6 +72,60 @@ namespace Suite.Tests.Controls
                 var editor = (CheckedListBoxColumnEditingControl)grid.EditingControl;
                 Assert.Equal(new object[] { "read", "write" }, editor.Items.Cast<object>());
                 Assert.Equal(new object[] { "write" }, editor.CheckedItems.Cast<object>());
+            }
+        }
+    
+        [Fact]
+        public void Icon_ListsTheOrganizationsManagedImages_AndShowsThePickedOne()
+        {
+            string png;
+            using (var image = new System.Drawing.Bitmap(4, 4))
+            using (var stream = new System.IO.MemoryStream())
+            {
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                png = Convert.ToBase64String(stream.ToArray());
+            }
+            using (var org = new Suite.Tests.Connection.CrmOrg())
+            {
+                foreach (var resource in new[] { new { Name = "alvoria_/logo.png", Managed = true }, new { Name = "alvoria_/draft.png", Managed = false } })
+                    org.Add("webresource", Newtonsoft.Json.Linq.JObject.FromObject(new Dictionary<string, object>
+                    {
+                        ["webresourceid"] = Guid.NewGuid().ToString(), ["name"] = resource.Name, ["displayname"] = resource.Name,
+                        ["webresourcetype"] = new Dictionary<string, object> { ["$option"] = 5 }, ["ismanaged"] = resource.Managed, ["content"] = png,
+                    }));
+                org.Connect();
+
+                var icon = new ucIcon();
+                icon.SetSelected("alvoria_/draft.png");
+                Assert.False(icon.HasChanged);
+                icon.SetSelected("alvoria_/logo.png");
+                Assert.True(icon.HasChanged);
+                Assert.Equal("alvoria_/logo.png", icon.ResourceName);
+            }
+        }
+    
+        [Fact]
+        public void RibbonResources_LabelsSavedToTheSettingsRecord_LoadAgainPerLanguage()
+        {
+            using (var org = new Suite.Tests.Connection.CrmOrg())
+            {
+                org.Add("alvoria_settings", Newtonsoft.Json.Linq.JObject.FromObject(new Dictionary<string, object>
+                {
+                    ["alvoria_settingsid"] = Guid.NewGuid().ToString(), ["alvoria_key"] = "DocumentsCorePack", ["alvoria_type"] = "client",
+                }));
+                foreach (int lcid in new[] { 1033, 1031 })
+                    org.Add("languagelocale", Newtonsoft.Json.Linq.JObject.FromObject(new Dictionary<string, object> { ["languagelocaleid"] = Guid.NewGuid().ToString(), ["localeid"] = lcid }));
+                org.Connect();
+                var saved = new ucRibbonResources { SettingsName = "RibbonResources" };
+                saved.AddLabel("Button", "Print", "btnPrint");
+                saved.AddLanguageToLabel("Drucken", "btnPrint", 1031);
+                saved.Save();
+
+                var loaded = new ucRibbonResources { SettingsName = "RibbonResources" };
+                loaded.Load();
+
+                Assert.Equal("Drucken", loaded.inSolution_OnRequestTranslation("btnPrint", 1031, null));
+                Assert.Equal("Print", loaded.inSolution_OnRequestTranslation("btnPrint", 1033, null));
             }
         }
     }

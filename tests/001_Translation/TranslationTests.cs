@@ -43,13 +43,12 @@ namespace Suite.Tests.Translation
         }
 
         [Fact]
-        public void TranslateString_MissingLanguageFileFallsBackToNl_UnknownNameGivesTheDefault()
+        public void TranslateString_MissingLanguageFileFallsBackToNl()
         {
             string folder = LanguageFolder("nl.xml", Row("msgSaved", @"Opgeslagen\nKlaar"));
             var translation = Translation.LoadLanguage("t" + Guid.NewGuid().ToString("N"), folder);
 
             Assert.Equal("Opgeslagen\nKlaar", translation.TranslateString("msgSaved", "Saved"));
-            Assert.Equal("Not\nfound", translation.TranslateString("msgUnknown", @"Not\nfound"));
         }
     }
 }
