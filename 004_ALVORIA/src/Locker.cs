@@ -181,6 +181,8 @@ internal static class StringResolver
 				part = 1159292758 + seedA ^ seedB;
 				resourceName.Append((char)part);
 				Stream stream = executingAssembly.GetManifestResourceStream(resourceName.ToString());
+				// The encoded string table is not in the repository: the id's placeholder stands in.
+				if (stream == null) return HiddenStrings.Placeholder.For(id);
 
 				int skipFrames = 2;
 				StackTrace trace = new StackTrace(skipFrames, false);

@@ -13,17 +13,22 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding.Crypt
         public static Exception LastInnerException { get; private set; }
 
         /// <summary>
-        /// Returns null for every key and records why in LastInnerException.
+        /// Decrypts no key: the content is empty (no fields, which every caller refuses), and why is
+        /// recorded in LastInnerException.
         /// </summary>
         public static string Decrypt(string inLicenseKey)
         {
             LastInnerException = new CryptographicException("The licence key cannot be decrypted.");
-            return null;
+            return string.Empty;
         }
 
+        /// <summary>
+        /// No key is a key of the old format: null.
+        /// </summary>
         public static string DecryptLegacy(string inLicenseKey)
         {
-            return Decrypt(inLicenseKey);
+            Decrypt(inLicenseKey);
+            return null;
         }
     }
 }

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ALVORIA.CrmDataProvider.Licensing;
+using ALVORIA.CrmDataProvider.ListMenuControl;
+using ALVORIA.CrmDataProvider.Titan.Settings;
+using ALVORIA.CrmDataProvider.UserControls;
+using ALVORIA.LicenseManager.Forms;
+using Suite.Tests.Licensing;
+using Xunit;
+
+namespace Suite.Tests.LicenseManager
+{
+    /// <summary>
+    /// LM1-LM5: the License Manager's own forms, created headless under Xvfb, driven through the
+    /// handlers their buttons and timer call, over the in-memory CRM reached by a saved profile.
+    /// </summary>
+    public class LicenseManagerTests
+    {
+        private static object Get(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        private static void Call(object o, string name, params object[] args)
+        {
+            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        /// <summary>The main window as its start timer leaves it: connected, products listed.</summary>
+        private static FrmLicenseManager Started(LicensingOrg org)
+        {
+            var form = new FrmLicenseManager(org.Connection);
+            Call(form, "Timer_AfterStartTick", null, EventArgs.Empty);
+            return form;
+        }
+
+        [Theory]
+        [InlineData(null)]
+        [InlineData("RECORDMANAGER")]
+        public void MainWindowOpensWithMenuAndLicencePanel(string product)
+        {
+            using (var form = new FrmLicenseManager(product == null ? new string[0] : new[] { product }))
+            {
+                Assert.IsType<ListMenuControl>(Get(form, "cmMenu"));
+                var panel = (Panel)Get(form, "pnlLicenseInfo");
+                Assert.Same(Get(form, "ucLicenseInfo1"), panel.Controls.OfType<ucLicenseInfo>().Single());
+                Assert.True(((Timer)Get(form, "timer1")).Enabled);
+            }
+        }
+
+        [Fact]
+        public void StartListsTheInstalledProductsWithTheirLicenceState()
+        {
+            using (var org = new LicensingOrg())
+            using (var form = Started(org))
+            {
+                var items = (Dictionary<eProduct, ListMenuItem>)Get(form, "overallMenuItem");
+                Assert.Equal(new[] { eProduct.Docflow, eProduct.RecordManager }, items.Keys.OrderBy(p => p.ToString()).ToArray());
+                Assert.All(items.Values, i => Assert.IsType<LicenseResult>(i.Tag2));
+                Assert.Equal("Portal", items[eProduct.RecordManager].HeaderText);
+                // The start product (the connection's) is selected and its licence shown.
+                Assert.Same(items[eProduct.RecordManager].Tag2, ((ucLicenseInfo)Get(form, "ucLicenseInfo1")).LicenseResult);
+            }
+        }
+
+        [Fact]
+        public void SelectingAProductShowsItsLicenceAndRefreshChecksAgain()
+        {
+            using (var org = new LicensingOrg())
+            using (var form = Started(org))
+            {
+                var docflow = ((Dictionary<eProduct, ListMenuItem>)Get(form, "overallMenuItem"))[eProduct.Docflow];
+                var panel = (ucLicenseInfo)Get(form, "ucLicenseInfo1");
+                Call(form, "ButtonSelectProduct_Click", docflow);
+                var shown = (LicenseResult)docflow.Tag2;
+                Assert.Same(shown, panel.LicenseResult);
+                Call(form, "ButtonGetLicenseUpdate_Click", null, EventArgs.Empty);
+                Assert.NotSame(shown, docflow.Tag2);
+                Assert.Same(docflow.Tag2, panel.LicenseResult);
+            }
+        }
+
+        [Fact]
+        public void ImportedLicenceFileWithMalformedKeyIsRefused()
+        {
+            using (var org = new LicensingOrg())
+            using (var form = Started(org))
+            {
+                string file = Path.Combine(org.Root, "licence.xml");
+                File.WriteAllText(file, "<License>\r\nLicenseData=not-a-licence-key\r\n</License>");
+                // As ButtonSelectLicense_Click opens it for the chosen file.
+                using (var preview = new FrmLicenseFilePreview(file, org.Connection, (List<eProduct>)Get(form, "foundProductTypes")))
+                {
+                    preview.Show();
+                    Assert.Equal("=not-a-licence-key", preview.LicenseInfoString);
+                    Assert.Equal(LicenseResult.eLicenseStates.invalid, preview.SelectedLicense.LicenseState);
+                    Assert.StartsWith("License key is not valid!", preview.SelectedLicense.LicenseMessage);
+                    Assert.False(((Button)Get(preview, "btnInstallLicense")).Visible);
+                    Assert.False(preview.InstallLicense);
+                }
+                Assert.DoesNotContain(org.Values(), v => (string)v["alvoria_key"] == "title");
+            }
+        }
+
+        [Fact]
+        public void PackageOfLicencesWithoutAReadableOneIsRefused()
+        {
+            using (var org = new LicensingOrg())
+            {
+                string file = Path.Combine(org.Root, "licences.plic");
+                using (var zip = ZipFile.Open(file, ZipArchiveMode.Create))
+                    foreach (var name in new[] { "a.lic", "b.lic" })
+                        using (var writer = new StreamWriter(zip.CreateEntry(name).Open()))
+                            writer.Write("LicenseData=" + name);
+                // The selection dialog lists no product it can read; cancelling it leaves nothing to preview.
+                var close = new Timer { Interval = 200 };
+                close.Tick += (s, e) =>
+                {
+                    foreach (var open in Application.OpenForms.OfType<FrmMultipleLicensesSelection>().ToList())
+                        Call(open, "btnCancel_Click", null, EventArgs.Empty);
+                };
+                close.Start();
+                var error = Assert.Throws<ArgumentNullException>(() => new FrmLicenseFilePreview(file, org.Connection, new List<eProduct> { eProduct.RecordManager }));
+                close.Dispose();
+                Assert.Contains("Invalid license file content.", error.Message);
+            }
+        }
+
+        [Fact]
+        public void DeviceListIsSavedToTheProductSettings()
+        {
+            using (var org = new LicensingOrg())
+            using (var form = Started(org))
+            using (var devices = new FrmDeviceLicenses((LicenseResult)Get(form, "thisLicenseResult")))
+            {
+                var editor = devices.Controls.OfType<ucDeviceLicenseEditor>().Single();
+                ((TextBox)Get(editor, "txtDeviceName")).Text = "PC7";
+                Call(editor, "btnAdd_Click", null, EventArgs.Empty);
+                Call(editor, "btnOK_Click", null, EventArgs.Empty);
+                Assert.True(devices.DevicesUpdated);
+                Assert.Equal("PC7|", (string)org.Values().Single(v => (string)v["alvoria_key"] == "LicensedDevices")["alvoria_value"]);
+            }
+        }
+    }
+}
