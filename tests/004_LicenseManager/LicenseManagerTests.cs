@@ -61,7 +61,9 @@ namespace Suite.Tests.LicenseManager
             {
                 var items = (Dictionary<eProduct, ListMenuItem>)Get(form, "overallMenuItem");
                 Assert.Equal(new[] { eProduct.Docflow, eProduct.RecordManager }, items.Keys.OrderBy(p => p.ToString()).ToArray());
-                Assert.All(items.Values, i => Assert.IsType<LicenseResult>(i.Tag2));
+                // No key is installed, so each product's check refuses it; the menu shows that state.
+                Assert.All(items.Values, i => Assert.Equal(LicenseResult.eLicenseStates.invalid, ((LicenseResult)i.Tag2).LicenseState));
+                Assert.All(items.Values, i => Assert.NotNull(i.Image));
                 Assert.Equal("Portal", items[eProduct.RecordManager].HeaderText);
                 // The start product (the connection's) is selected and its licence shown.
                 Assert.Same(items[eProduct.RecordManager].Tag2, ((ucLicenseInfo)Get(form, "ucLicenseInfo1")).LicenseResult);
