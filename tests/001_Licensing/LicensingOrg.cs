@@ -16,7 +16,9 @@ namespace Suite.Tests.Licensing
     internal sealed class LicensingOrg : IDisposable
     {
         public readonly string Root = Path.Combine(Path.GetTempPath(), "lic-" + Guid.NewGuid().ToString("N"));
-        public readonly string Profile = @"Software\ALVORIA\CrmDataProvider\Profiles\Lic" + Guid.NewGuid().ToString("N");
+        // Lower case: Mono's registry lists key names in lower case, and the login dialog matches them.
+        public readonly string Profile = @"Software\ALVORIA\CrmDataProvider\Profiles\lic" + Guid.NewGuid().ToString("N");
+        private readonly string app = @"Software\ALVORIA\CrmDataProvider\RecordManagerProductEdition";
         public readonly ManagedConnection Connection;
 
         public LicensingOrg(eProduct product = eProduct.RecordManager)
@@ -34,7 +36,11 @@ namespace Suite.Tests.Licensing
             {
                 key.SetValue("ToolingConnectionEnabled", "True");
                 key.SetValue("ToolingConnectionString", "DataFile=" + DataFile + @";Username=CONTOSO\admin");
+                key.SetValue("OrganisationName", "crm");
             }
+            // The product's active profile, which the program's start reads.
+            using (var key = Registry.CurrentUser.CreateSubKey(app))
+                key.SetValue("ActiveProfile", Profile);
             Connection = ManagedConnection.GetManagedConnection(product, eProductType.ProductEdition, Profile);
             SettingsEntity.InvalidateCache(Connection);
             Connection.ResetLicense();
@@ -52,6 +58,8 @@ namespace Suite.Tests.Licensing
         public void Dispose()
         {
             Registry.CurrentUser.DeleteSubKeyTree(Profile, false);
+            using (var key = Registry.CurrentUser.CreateSubKey(app))
+                key.DeleteValue("ActiveProfile", false);
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }
     }

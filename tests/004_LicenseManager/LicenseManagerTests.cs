@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Licensing;
 using ALVORIA.CrmDataProvider.ListMenuControl;
 using ALVORIA.CrmDataProvider.Titan.Settings;
@@ -23,7 +24,7 @@ namespace Suite.Tests.LicenseManager
     {
         private static object Get(object o, string name)
         {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
         }
 
         private static void Call(object o, string name, params object[] args)
@@ -54,18 +55,29 @@ namespace Suite.Tests.LicenseManager
         }
 
         [Fact]
-        public void StartListsTheInstalledProductsWithTheirLicenceState()
+        public void StartConnectsThroughTheLoginDialogAndListsTheInstalledProducts()
         {
             using (var org = new LicensingOrg())
-            using (var form = Started(org))
+            using (var form = new FrmLicenseManager(new[] { "RECORDMANAGER" }))
             {
+                // The user confirms the dialog preset with the product's saved profile.
+                var answer = new Timer { Interval = 100 };
+                answer.Tick += (s, e) =>
+                {
+                    foreach (var login in Application.OpenForms.OfType<LoginFormCRM5>().Where(f => f.Visible).ToList())
+                        Call(Get(login, "ucConnectionControl1"), "btnSTDConnect_Click", null, EventArgs.Empty);
+                };
+                answer.Start();
+                Call(form, "Timer_AfterStartTick", null, EventArgs.Empty);
+                answer.Dispose();
+
                 var items = (Dictionary<eProduct, ListMenuItem>)Get(form, "overallMenuItem");
                 Assert.Equal(new[] { eProduct.Docflow, eProduct.RecordManager }, items.Keys.OrderBy(p => p.ToString()).ToArray());
                 // No key is installed, so each product's check refuses it; the menu shows that state.
                 Assert.All(items.Values, i => Assert.Equal(LicenseResult.eLicenseStates.invalid, ((LicenseResult)i.Tag2).LicenseState));
                 Assert.All(items.Values, i => Assert.NotNull(i.Image));
                 Assert.Equal("Portal", items[eProduct.RecordManager].HeaderText);
-                // The start product (the connection's) is selected and its licence shown.
+                // The product named on the command line is selected and its licence shown.
                 Assert.Same(items[eProduct.RecordManager].Tag2, ((ucLicenseInfo)Get(form, "ucLicenseInfo1")).LicenseResult);
             }
         }
