@@ -114,6 +114,8 @@ namespace Suite.Tests.LicenseManager
                     Assert.Equal("=not-a-licence-key", preview.LicenseInfoString);
                     Assert.Equal(LicenseResult.eLicenseStates.invalid, preview.SelectedLicense.LicenseState);
                     Assert.StartsWith("License key is not valid!", preview.SelectedLicense.LicenseMessage);
+                    // The preview's licence panel shows the refusal.
+                    Assert.StartsWith("License key is not valid!", preview.Controls.Find("valMessage", true).Single().Text);
                     Assert.False(((Button)Get(preview, "btnInstallLicense")).Visible);
                     Assert.False(preview.InstallLicense);
                 }
