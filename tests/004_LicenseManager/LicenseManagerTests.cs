@@ -152,13 +152,25 @@ namespace Suite.Tests.LicenseManager
         {
             using (var org = new LicensingOrg())
             using (var form = Started(org))
-            using (var devices = new FrmDeviceLicenses((LicenseResult)Get(form, "thisLicenseResult")))
             {
-                var editor = devices.Controls.OfType<ucDeviceLicenseEditor>().Single();
-                ((TextBox)Get(editor, "txtDeviceName")).Text = "PC7";
-                Call(editor, "btnAdd_Click", null, EventArgs.Empty);
-                Call(editor, "btnOK_Click", null, EventArgs.Empty);
-                Assert.True(devices.DevicesUpdated);
+                // The device editor the help button opens: a device is added and the list confirmed.
+                FrmDeviceLicenses shown = null;
+                var answer = new Timer { Interval = 100 };
+                answer.Tick += (s, e) =>
+                {
+                    foreach (var devices in Application.OpenForms.OfType<FrmDeviceLicenses>().Where(f => f.Visible).ToList())
+                    {
+                        shown = devices;
+                        var editor = devices.Controls.OfType<ucDeviceLicenseEditor>().Single();
+                        ((TextBox)Get(editor, "txtDeviceName")).Text = "PC7";
+                        Call(editor, "btnAdd_Click", null, EventArgs.Empty);
+                        Call(editor, "btnOK_Click", null, EventArgs.Empty);
+                    }
+                };
+                answer.Start();
+                Call(form, "ButtonHelp_Click", null, EventArgs.Empty);
+                answer.Dispose();
+                Assert.True(shown.DevicesUpdated);
                 Assert.Equal("PC7|", (string)org.Values().Single(v => (string)v["alvoria_key"] == "LicensedDevices")["alvoria_value"]);
             }
         }
