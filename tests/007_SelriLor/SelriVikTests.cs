@@ -60,21 +60,17 @@ namespace Suite.Tests.SelriLor
             typeof(SelriVik).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
         }
 
-        [Fact]
-        public void Tick_TakesTheQueuedJob_RebuildsThePhoneRows_LogsItsSummary_AndEmptiesTheQueue()
+        /// <summary>Queues the job as the setup screen does (Configuration.Save under the service's root), starts the
+        /// service, lets its first tick run and stops it.</summary>
+        private void RunQueued(bool deleteExistingInfo, Dictionary<string, List<string>> toRemove)
         {
-            var ids = new[] { "030 1234", "9161234567", "+49 40 55" }.Select((phone, i) => store.Create(new Entity("contact") { ["lastname"] = "C" + i, ["telephone1"] = phone })).ToArray();
-            store.Create(new Entity("contact") { ["lastname"] = "No phone" });
-            store.Create(new Entity(Numbers) { ["irvsd_entitynaimenovaniie"] = "contact", ["irvsd_entityid"] = Guid.NewGuid().ToString(), ["irvsd_tiid"] = "telephone1", ["irvsd_phonenumber"] = "stale" });
-
-            // The job as the setup screen queues it under the service's registry root.
             DPRegistryController.Product = eProduct.TitanTFM;
             DPRegistryController.ProductType = eProductType.TitanServerModule;
             new Configuration
             {
-                InitParameters = new InitParameters(profile), LogFilePath = root, DeleteExistingInfo = true,
+                InitParameters = new InitParameters(profile), LogFilePath = root, DeleteExistingInfo = deleteExistingInfo,
                 ConfigToAdd = new Dictionary<string, List<string>> { { "contact", new List<string> { "telephone1", "mobilephone" } } },
-                ConfigToRemove = new Dictionary<string, List<string>>()
+                ConfigToRemove = toRemove
             }.Save();
             Assert.NotEmpty(SelriVik.ActiveService);
 
@@ -83,12 +79,45 @@ namespace Suite.Tests.SelriLor
             for (int i = 0; i < 120 && !string.IsNullOrEmpty(SelriVik.ActiveService); i++)
                 Thread.Sleep(500);
             Call(service, "OnStop");
+        }
+
+        private string[] Rows()
+        {
+            return store.RetrieveMultiple(new QueryExpression(Numbers) { ColumnSet = new ColumnSet("irvsd_entityid", "irvsd_phonenumber") }).Entities
+                .Select(r => r.GetAttributeValue<string>("irvsd_entityid") + "=" + r.GetAttributeValue<string>("irvsd_phonenumber")).OrderBy(s => s).ToArray();
+        }
+
+        private Guid Row(string entity, string phone)
+        {
+            var id = Guid.NewGuid();
+            store.Create(new Entity(Numbers) { ["irvsd_entitynaimenovaniie"] = entity, ["irvsd_entityid"] = id.ToString(), ["irvsd_tiid"] = "telephone1", ["irvsd_phonenumber"] = phone });
+            return id;
+        }
+
+        [Fact]
+        public void Tick_TakesTheQueuedJob_RebuildsThePhoneRows_LogsItsSummary_AndEmptiesTheQueue()
+        {
+            var ids = new[] { "030 1234", "9161234567", "+49 40 55" }.Select((phone, i) => store.Create(new Entity("contact") { ["lastname"] = "C" + i, ["telephone1"] = phone })).ToArray();
+            store.Create(new Entity("contact") { ["lastname"] = "No phone" });
+            Row("contact", "stale");
+
+            RunQueued(true, new Dictionary<string, List<string>>());
 
             Assert.Empty(SelriVik.ActiveService);
-            var rows = store.RetrieveMultiple(new QueryExpression(Numbers) { ColumnSet = new ColumnSet("irvsd_entityid", "irvsd_phonenumber") }).Entities;
-            Assert.Equal(new[] { ids[0] + "=030 1234", ids[1] + "=79161234567", ids[2] + "=+49 40 55" }.OrderBy(s => s),
-                rows.Select(r => r.GetAttributeValue<string>("irvsd_entityid") + "=" + r.GetAttributeValue<string>("irvsd_phonenumber")).OrderBy(s => s));
+            Assert.Equal(new[] { ids[0] + "=030 1234", ids[1] + "=79161234567", ids[2] + "=+49 40 55" }.OrderBy(s => s), Rows());
             Assert.Contains(new EventLogger("SelriLor").Events, e => e.Message.Contains("work summary") && e.Message.Contains("contact\t3 : 3"));
+        }
+
+        [Fact]
+        public void WithoutFullDelete_OnlyTheRowsOfTheEntitiesToRemoveAreBulkDeleted_NamesInAnyCase()
+        {
+            var contact = store.Create(new Entity("contact") { ["lastname"] = "C", ["mobilephone"] = "030 99" });
+            Row("account", "gone");
+            var lead = Row("lead", "kept");
+
+            RunQueued(false, new Dictionary<string, List<string>> { { "Account", new List<string> { "telephone1" } } });
+
+            Assert.Equal(new[] { contact + "=030 99", lead + "=kept" }.OrderBy(s => s), Rows());
         }
     }
 }
