@@ -20,6 +20,7 @@ using SelriLor.Helper;
 using ALVORIA.CrmDataProvider.Licensing;
 using Microsoft.Crm.Sdk.Messages;
 using Debugger = ALVORIA.CrmDataProvider.PerfectCoding.Debugger;
+using Settings = ALVORIA.CrmDataProvider.Titan.Settings;
 
 namespace SelriLor
 {
@@ -180,8 +181,8 @@ namespace SelriLor
                 TimerInterval = 100000;
                 try
                 {
-                    DPRegistryController.Product = Settings.eProduct.None;
-                    DPRegistryController.ProductType = Settings.eProductType.Update;
+                    DPRegistryController.Product = Settings.eProduct.TitanTFM;
+                    DPRegistryController.ProductType = Settings.eProductType.TitanServerModule;
                     RegistryKey rk = Registry.LocalMachine.OpenSubKey(DPRegistryController.ApplicationRegistryRoot, false);
                     TimerInterval = (int)rk.GetValue(Properties.Resources.ReqName_TimerInterval, 100000);
                 }
