@@ -13,10 +13,9 @@ namespace Suite.Tests.Metadata
         private const string User = "{\"records\":{\"systemuser\":[{\"domainname\":\"CONTOSO\\\\admin\"}]}}";
 
         /// <summary>The three files of an exported solution, the manifest naming the solution and its publisher.</summary>
-        internal static string SolutionZip(string uniqueName, string version)
+        internal static string SolutionZip(string uniqueName, string version, string folder = null)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "sln-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            folder = folder ?? Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sln-" + Guid.NewGuid().ToString("N"))).FullName;
             string path = Path.Combine(folder, uniqueName + ".zip");
             using (var zip = System.IO.Compression.ZipFile.Open(path, ZipArchiveMode.Create))
             {
