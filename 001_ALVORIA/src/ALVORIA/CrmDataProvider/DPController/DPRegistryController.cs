@@ -48,8 +48,10 @@ namespace ALVORIA.CrmDataProvider.DPController
         {
             get
             {
+                // The controller belongs to the active connection, which activates its own when it
+                // is first made; made here first, it would be replaced while a caller still used it.
                 if (instance == null)
-                    ActivateInstance(Guid.Empty);
+                    GC.KeepAlive(ManagedConnection.Instance);
                 return instance;
             }
         }

@@ -58,7 +58,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 lblGetOrguri.Text = string.Format(lblGetOrguri.Text, inFailedUrls[0]);
             }
 
-            if (this.InitParams.CrmConnectionType != CrmConnectionTypes.ADOrganisationName)
+            if (this.InitParams.CrmConnectionType != Definitions.eCrmConnectionType.crmStandard)
             {
                 lblOrg.Text = Strings.FailWebServiceDisplayText;
             }
@@ -127,8 +127,8 @@ namespace ALVORIA.CrmDataProvider.Forms
                 }
                 // A failed attempt is added to the list and the input is cleared for another try.
                 this.lbUrls.Items.Add(url);
-                this.lblMsg.Text = Strings.RetryAgainMessage;
                 this.txtOrgName.Text = string.Empty;
+                this.lblMsg.Text = Strings.RetryAgainMessage;
             }
             finally
             {
