@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using ALVORIA.CrmDataProvider;
+using ALVORIA.CrmDataProvider.ADFS;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Helper;
@@ -59,6 +63,46 @@ namespace Suite.Tests.Connection
             finally
             {
                 Registry.CurrentUser.DeleteSubKeyTree(profile, false);
+            }
+        }
+        /// <summary>A self-signed certificate (CN=adfs.test), public part only.</summary>
+        private const string Certificate = "MIICBDCCAW2gAwIBAgIUOmM5DnFbUuphIq7DWw+wEswsNuMwDQYJKoZIhvcNAQELBQAwFDESMBAGA1UEAwwJYWRmcy50ZXN0MB4XDTI2MTIxMzE2MjAyMFoXDTM2MTIxMDE2MjAyMFowFDESMBAGA1UEAwwJYWRmcy50ZXN0MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQC6+yqIggylv9LAguKDcVYCPrbieOyFOn9p/EuAefIU2FlmChxUPOEO56aBwEfuZpxPrta2HW4UhvI/8ZWHrR2xtygkaBVV74hO29qUCL1IBc1bxzcTcdIC+yzg0YYwRYdtdb4JcSL8w5erBTqsKcNShGZh2Uylo56hUBYxFwC/XwIDAQABo1MwUTAdBgNVHQ4EFgQU36wOHN9N/w8DotnRa/8idL8yj0YwHwYDVR0jBBgwFoAU36wOHN9N/w8DotnRa/8idL8yj0YwDwYDVR0TAQH/BAUwAwEB/zANBgkqhkiG9w0BAQsFAAOBgQAdedMh9AGVI1UJbfk4enrs8Nf0kQ0rJYyxTrb9pi8hPsOJ/WY2CGu3LJic83uR3e2o1Wq3Cmr3Ai6PB51cRX8SWhmd2/x/l39jgBK2v1w0UDeXj2nyzohYXbwgh3ktj/4FGPJCx0kMj4zjPNkPSaVBjo2pgA/pXhIrME9qKtZ0Dw==";
+
+        [Fact]
+        public void AdfsConfiguration_SaveCertificate_WritesTheFederationMetadataOfTheSite()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "adfs-" + Guid.NewGuid().ToString("N"));
+            string app = DPRegistryController.ApplicationRegistryRoot;
+            Registry.CurrentUser.CreateSubKey(app).SetValue("InstallationPath", folder);
+            var certificate = new X509Certificate2(Convert.FromBase64String(Certificate));
+            try
+            {
+                using (var form = new ADFSConfiguration("https://app.contoso.test/"))
+                {
+                    form.Show();
+                    typeof(ADFSConfiguration).GetMethod("CertificateBrowserControlOnCertificateSelected", Any).Invoke(form, new object[] { certificate });
+                    // The save ends in a message box; it is closed once it shows.
+                    var timer = new Timer { Interval = 100 };
+                    timer.Tick += (s, e) => { foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Visible).ToList()) box.Close(); };
+                    timer.Start();
+                    try { typeof(ADFSConfiguration).GetMethod("UploadSaveCertButtonClick", Any).Invoke(form, new object[] { null, EventArgs.Empty }); }
+                    finally { timer.Stop(); }
+
+                    string file = Path.Combine(folder, "Federation Metadata", "Generated", "metadata.xml");
+                    Assert.Equal(file, form.FederationMetadataXmlLocation);
+                    XElement entity = XElement.Load(file);
+                    Assert.Equal("https://app.contoso.test/", (string)entity.Attribute("entityID"));
+                    Assert.Contains(Certificate, entity.Value);
+                    Assert.Equal(3, entity.Descendants().Count(d => d.Name.LocalName == "ClaimType"));
+                    Assert.Equal("https://app.contoso.test/FederationMetadata/2007-06/FederationMetadata.xml",
+                        ((TextBox)typeof(ADFSConfiguration).GetField("localhostadresslabel", Any).GetValue(form)).Text);
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.OpenSubKey(app, true).DeleteValue("InstallationPath");
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
             }
         }
     }

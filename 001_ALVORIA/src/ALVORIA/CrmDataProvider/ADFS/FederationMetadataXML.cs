@@ -1,6 +1,5 @@
 using Microsoft.IdentityModel.Protocols.WSFederation.Metadata;
 using Microsoft.IdentityModel.Protocols.WSIdentity;
-using Microsoft.IdentityModel.SecurityTokenService;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Helper;
 using System;
@@ -10,7 +9,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.Windows.Forms;
 using System.Xml;
-using extensions;
 namespace ALVORIA.CrmDataProvider.ADFS
 {
     /// <summary>
