@@ -11,6 +11,7 @@ using ALVORIA.CrmDataProvider.ADFS;
 using ALVORIA.CrmDataProvider.DPController;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Helper;
+using ALVORIA.CrmDataProvider.UserControls;
 using Microsoft.Win32;
 using Xunit;
 
@@ -103,6 +104,32 @@ namespace Suite.Tests.Connection
                 Registry.CurrentUser.OpenSubKey(app, true).DeleteValue("InstallationPath");
                 if (Directory.Exists(folder))
                     Directory.Delete(folder, true);
+            }
+        }
+        [Fact]
+        public void LoginCache_SignedInForm_IsKeptHiddenAsTheCache()
+        {
+            var parameters = new InitParameters { CrmServerName = "crm.contoso.test", CrmDiscoveryName = "crm.contoso.test", OrganisationName = "sales", IsIFDConnected = true };
+            LoginCacheProvider cache = LoginCacheProvider.Instance;
+            cache.BuildWebControlCache(parameters);
+            FrmLoginCache form = Application.OpenForms.OfType<FrmLoginCache>().Single(f => f.Visible);
+            try
+            {
+                Assert.False(cache.IsWebControlCacheAlive);
+                var browser = (CrmBrowserControl)typeof(FrmLoginCache).GetField("crmBrowserControl1", Any).GetValue(form);
+                Assert.Equal(new Uri(parameters.AccessibleCrmServerNameWithOrganisation), browser.Url);
+
+                browser.LoggedIn = true;
+                typeof(FrmLoginCache).GetMethod("crmBrowserControl1_OnBrowserLogonFinished", Any).Invoke(form, new object[] { true });
+
+                Assert.False(form.IsDisposed);
+                Assert.False(form.Visible);
+                Assert.True(cache.IsWebControlCacheAlive);
+            }
+            finally
+            {
+                typeof(LoginCacheProvider).GetMethod("CacheClosingRequest", Any).Invoke(cache, new object[] { form, EventArgs.Empty });
+                form.Dispose();
             }
         }
     }

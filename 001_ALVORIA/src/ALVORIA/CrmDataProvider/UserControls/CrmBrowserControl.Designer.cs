@@ -1,3 +1,4 @@
+using ReusableLibrary.Controls;
 namespace ALVORIA.CrmDataProvider.UserControls
 {
     partial class CrmBrowserControl

@@ -1,6 +1,5 @@
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;
-using ALVORIA.CrmDataProvider.Extension.Serialization;
 using ALVORIA.CrmDataProvider.Helper;
 using ALVORIA.CrmDataProvider.IEHelper;
 using ALVORIA.CrmDataProvider.PerfectCoding;
