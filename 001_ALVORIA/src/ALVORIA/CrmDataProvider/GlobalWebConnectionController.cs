@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using ALVORIA.CrmDataProvider.Titan;
 using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.WebService;
-using ALVORIA.Web.Helper;
 using ALVORIA.CrmDataProvider.PerfectCoding;
 using ALVORIA.CrmDataProvider.NetworkIO;
 
@@ -31,6 +30,21 @@ namespace ALVORIA.CrmDataProvider {
         #region PRIVATE VARIABLES
         static object syncObject = new object();
         private static Dictionary<string, Guid> azureRealUserInstances = new Dictionary<string, Guid>();
+
+        /// <summary>
+        /// The names of the web session's entries the controller and its web application share
+        /// (their resource is not in the repository; each name stands for itself).
+        /// </summary>
+        private static class Resources
+        {
+            internal const string USERSESSIONTOKEN = "USERSESSIONTOKEN";
+            internal const string USERSESSIONACTIONUSER = "USERSESSIONACTIONUSER";
+            internal const string USERSESSIONNAME_CRMUSER = "USERSESSIONNAME_CRMUSER";
+            internal const string USERSESSIONNAME_IFDIMPERSONATE = "USERSESSIONNAME_IFDIMPERSONATE";
+            internal const string USERSESSIONNAME_ISIFDUSER = "USERSESSIONNAME_ISIFDUSER";
+            internal const string USERSESSIONNAME_WHOAMI_POST_FIX = "USERSESSIONNAME_WHOAMI_POST_FIX";
+            internal const string KEY_NAME_CUIID_POST_FIX = "KEY_NAME_CUIID_POST_FIX";
+        }
         #endregion
 
         #region PUBLIC STATIC PROPERTIES
