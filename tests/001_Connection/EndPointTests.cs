@@ -50,11 +50,15 @@ namespace Suite.Tests.Connection
         public void SaveAsNewProfile_BeforeAnyConnectionWasMade_WritesTheWholeProfile()
         {
             var parameters = new InitParameters { OrganisationName = "sales", ToolingConnectionEnabled = true, ToolingConnectionString = "DataFile=/tmp/x.json" };
-            // As at a program's start: no connection and no registry controller yet.
-            typeof(ManagedConnection).GetField("_connectionInstance", Any).SetValue(null, null);
-            typeof(DPRegistryController).GetField("instance", Any).SetValue(null, null);
+            // As at a program's start: no connection and no registry controller yet (both put back after).
+            FieldInfo connection = typeof(ManagedConnection).GetField("_connectionInstance", Any), registry = typeof(DPRegistryController).GetField("instance", Any);
+            object[] before = { connection.GetValue(null), registry.GetValue(null) };
+            connection.SetValue(null, null);
+            registry.SetValue(null, null);
 
-            string profile = parameters.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, "Sales " + Guid.NewGuid());
+            string profile;
+            try { profile = parameters.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, "Sales " + Guid.NewGuid()); }
+            finally { connection.SetValue(null, before[0]); registry.SetValue(null, before[1]); }
             try
             {
                 var stored = new InitParameters(profile);
