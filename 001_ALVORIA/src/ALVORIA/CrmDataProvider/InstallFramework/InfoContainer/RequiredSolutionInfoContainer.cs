@@ -7,13 +7,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework.InfoContainer
     public class RequiredSolutionInfoContainer
     {
         /// <summary>
-        /// Marked as flags although crmStandard is zero, so it can never be tested with HasFlag and
-        /// combining values cannot include it.
+        /// The connection types a solution is required for, combined as flags.
         /// </summary>
         [Flags]
         public enum eCrmConnection
         {
-            crmStandard = 0,
+            crmStandard = 4,
             crmHosted = 1,
             crmLive = 2
         }
