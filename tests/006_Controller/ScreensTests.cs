@@ -82,13 +82,15 @@ namespace Suite.Tests.Controller
             return dataFile;
         }
 
-        /// <summary>The session names the shared debug log after the tool and turns debugging on: both are put back.</summary>
+        /// <summary>The session names the shared debug log after the tool, turns debugging on and metadata to load on demand: all are put back.</summary>
         private readonly string logName = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.DebugFileName;
+        private readonly bool onDemand = ALVORIA.CrmDataProvider.MetaData.MetaDataManager.Instance.LoadOnDemandRequired;
 
         public void Dispose()
         {
             ALVORIA.CrmDataProvider.PerfectCoding.Debugger.UserDebugger.DebugFileName = logName;
             ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = false;
+            ALVORIA.CrmDataProvider.MetaData.MetaDataManager.Instance.LoadOnDemandRequired = onDemand;
             Registry.CurrentUser.DeleteSubKeyTree(DPRegistryController.ProfilesRegistryRoot + "\\" + Org, false);
             using (var key = Registry.CurrentUser.OpenSubKey(DPRegistryController.ApplicationRegistryRootByProduct(eProduct.CTI4CRM, eProductType.SharedService), true))
             {
