@@ -14,36 +14,8 @@ namespace Suite.Tests.SharePoint
     /// DP8 through 001's SharepointSwitch (HookToNORVIRA, REST path) against the SharePoint
     /// stand-in on a free loopback port, backed by a temporary folder with one library.
     /// </summary>
-    public sealed class SharepointSwitchTests : IDisposable
+    public sealed class SharepointSwitchTests : SharePointSite
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "sp-" + Guid.NewGuid().ToString("N"));
-        private readonly SpServer server;
-        private readonly string library;
-
-        public SharepointSwitchTests()
-        {
-            Directory.CreateDirectory(Path.Combine(folder, "Shared Documents"));
-            server = new SpServer(folder, "/sites/dev", 0, new NetworkCredential("alice", "secret"));
-            server.Start();
-            library = server.SiteUrl + "/Shared Documents";
-        }
-
-        public void Dispose()
-        {
-            SharepointRESTAPI.Debugging.SPDebug.Register(null, true);
-            server.Dispose();
-            Directory.Delete(folder, true);
-        }
-
-        private string Get(string inApi)
-        {
-            using (var client = new System.Net.WebClient { Credentials = new NetworkCredential("alice", "secret") })
-            {
-                client.Headers["Accept"] = "application/json;odata=minimalmetadata";
-                return client.DownloadString(server.SiteUrl + "/_api/" + inApi);
-            }
-        }
-
         [Fact]
         public void Documents_ThroughTheSwitch_CreateUploadListDownloadTagCheckInDeleteAndRefuseAName()
         {

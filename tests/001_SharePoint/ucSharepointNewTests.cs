@@ -12,23 +12,11 @@ namespace Suite.Tests.SharePoint
     /// The SharePoint location screen (ucSharepointNew) under Xvfb over the SharePoint stand-in:
     /// validating a folder address signs in over REST and walks the navigator down to it.
     /// </summary>
-    public sealed class ucSharepointNewTests : IDisposable
+    public sealed class ucSharepointNewTests : SharePointSite
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "sp-" + Guid.NewGuid().ToString("N"));
-        private readonly SpServer server;
-
         public ucSharepointNewTests()
         {
             Directory.CreateDirectory(Path.Combine(folder, "Shared Documents", "Case 1"));
-            server = new SpServer(folder, "/sites/dev", 0, new NetworkCredential("alice", "secret"));
-            server.Start();
-        }
-
-        public void Dispose()
-        {
-            SharepointRESTAPI.Debugging.SPDebug.Register(null, true);
-            server.Dispose();
-            Directory.Delete(folder, true);
         }
 
         [Fact]

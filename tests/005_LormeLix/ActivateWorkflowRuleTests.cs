@@ -15,18 +15,6 @@ namespace Suite.Tests.LormeLix
     {
         private const int Daily = 956670000, Monthly = 956670001, Scheduled = 956670000;
 
-        /// <summary>The platform's part: the execution context and the organization service factory.</summary>
-        private sealed class Host : IServiceProvider, IOrganizationServiceFactory
-        {
-            public readonly FakePluginExecutionContext Context = new FakePluginExecutionContext();
-            public IOrganizationService Service;
-            public object GetService(Type t)
-            {
-                return t == typeof(IPluginExecutionContext) ? Context : t == typeof(IOrganizationServiceFactory) ? (object)this : null;
-            }
-            public IOrganizationService CreateOrganizationService(Guid? userId) { return Service; }
-        }
-
         private readonly InMemoryOrganizationService store = InMemoryOrganizationService.Connect(
             Path.Combine(Path.GetTempPath(), "pl1-" + Guid.NewGuid().ToString("N") + ".json"), "scheduler");
         private readonly Guid workflowId;
@@ -55,7 +43,7 @@ namespace Suite.Tests.LormeLix
                 ["alvoria_fetch"] = fetch, ["alvoria_fetch2"] = fetch, ["alvoria_workflowid"] = new EntityReference("workflow", workflowId)
             };
             var target = new Entity("alvoria_belmetix_scheduler", id) { ["statuscode"] = new OptionSetValue(status) };
-            var host = new Host { Service = store };
+            var host = new PluginHost { Service = store };
             host.Context.Stage = 20;
             host.Context.MessageName = "Update";
             host.Context.PrimaryEntityName = "alvoria_belmetix_scheduler";

@@ -15,18 +15,6 @@ namespace Suite.Tests.SelriLor
     {
         private const string Numbers = "irvsd_telefonnyie_nomera";
 
-        /// <summary>The platform's part: the execution context and the organization service factory.</summary>
-        private sealed class Host : IServiceProvider, IOrganizationServiceFactory
-        {
-            public readonly FakePluginExecutionContext Context = new FakePluginExecutionContext();
-            public IOrganizationService Service;
-            public object GetService(Type t)
-            {
-                return t == typeof(IPluginExecutionContext) ? Context : t == typeof(IOrganizationServiceFactory) ? (object)this : null;
-            }
-            public IOrganizationService CreateOrganizationService(Guid? userId) { return Service; }
-        }
-
         private readonly InMemoryOrganizationService store = InMemoryOrganizationService.Connect(
             Path.Combine(Path.GetTempPath(), "pl2-" + Guid.NewGuid().ToString("N") + ".json"), "phones");
 
@@ -49,7 +37,7 @@ namespace Suite.Tests.SelriLor
 
         private void Run(string message, object target)
         {
-            var host = new Host { Service = store };
+            var host = new PluginHost { Service = store };
             host.Context.MessageName = message;
             host.Context.UserId = store.UserId;
             host.Context.InputParameters["Target"] = target;

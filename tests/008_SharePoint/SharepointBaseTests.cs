@@ -14,38 +14,11 @@ namespace Suite.Tests.SharePoint
     /// 008 against the SharePoint stand-in on a free loopback port, backed by a temporary folder
     /// holding one library, "Shared Documents".
     /// </summary>
-    public sealed class SharepointBaseTests : IDisposable
+    public sealed class SharepointBaseTests : SharePointSite
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "sp-" + Guid.NewGuid().ToString("N"));
-        private readonly SpServer server;
-        private readonly string library;
-
-        public SharepointBaseTests()
-        {
-            Directory.CreateDirectory(Path.Combine(folder, "Shared Documents"));
-            server = new SpServer(folder, "/sites/dev", 0, new NetworkCredential("alice", "secret"));
-            server.Start();
-            library = server.SiteUrl + "/Shared Documents";
-        }
-
-        public void Dispose()
-        {
-            server.Dispose();
-            Directory.Delete(folder, true);
-        }
-
         private SharepointBase Connect(string inPassword = "secret")
         {
             return SharepointBase.Connect(new Uri(library), "CORP\\alice", inPassword, false, null, null);
-        }
-
-        private string Get(string inApi)
-        {
-            using (var client = new System.Net.WebClient { Credentials = new NetworkCredential("alice", "secret") })
-            {
-                client.Headers["Accept"] = "application/json;odata=minimalmetadata";
-                return client.DownloadString(server.SiteUrl + "/_api/" + inApi);
-            }
         }
 
         [Fact]
