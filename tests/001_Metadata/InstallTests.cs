@@ -54,19 +54,6 @@ namespace Suite.Tests.Metadata
             public override bool OnContinueRetrieveSitemap() { return false; }
         }
 
-        private static T Control<T>(Form form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        /// <summary>Pumps the form's messages until the condition holds.</summary>
-        private static void Until(Func<bool> condition)
-        {
-            var end = DateTime.UtcNow.AddSeconds(60);
-            while (!condition() && DateTime.UtcNow < end) { Application.DoEvents(); Thread.Sleep(20); }
-            Assert.True(condition());
-        }
-
         [Fact]
         public void Product_IsInstalled()
         {
