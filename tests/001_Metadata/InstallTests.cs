@@ -3,6 +3,7 @@ namespace Suite.Tests.Metadata
     using System;
     using System.Drawing;
     using System.IO;
+    using System.Linq;
     using System.Reflection;
     using System.Threading;
     using System.Windows.Forms;
@@ -10,14 +11,16 @@ namespace Suite.Tests.Metadata
     using ALVORIA.CrmDataProvider.PerfectCoding;
     using ALVORIA.CrmDataProvider;
     using ALVORIA.CrmDataProvider.Crm5.Solutions;
+    using ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap;
     using ALVORIA.CrmDataProvider.DPController;
     using ALVORIA.CrmDataProvider.InstallFramework;
     using ALVORIA.CrmDataProvider.InstallFramework.InfoContainer;
     using ALVORIA.CrmDataProvider.InstallFramework.TemplateClasses;
     using ALVORIA.CrmDataProvider.Titan.Settings;
+    using Microsoft.Win32;
     using Xunit;
 
-    /// <summary>DP7: the install framework installs and uninstalls a product's handler against the in-memory CRM.</summary>
+    /// <summary>DP7: the 001 install-status window installs and uninstalls a product's handler against the in-memory CRM.</summary>
     public class InstallTests
     {
         /// <summary>The product's part: its install-status handler, installer and uninstaller.</summary>
@@ -25,11 +28,13 @@ namespace Suite.Tests.Metadata
         {
             public string Folder;
             public int? Installed;
+            public DefaultUninstallContainer Uninstalling;
 
+            public InstallStatus Window { get { return (InstallStatus)createdForm; } }
             public override Image OnRequestProductLogo() { return null; }
             public override void OnLaunchConfigurationEvent(string inOrganisationName) { }
             public override void OnLaunchInstallationEvent(string inOrganizationName) { Installed = InstallManager.Instance.Install(new Installer { Product = this, Organization = inOrganizationName }); }
-            public override void OnLaunchUnInstallationEvent() { }
+            public override void OnLaunchUnInstallationEvent() { InstallManager.Instance.Uninstall(new Remover { Product = this }); }
             public override void OnLaunchReInstallationEvent(string inOrganizationName) { }
             public override string OnRetrieveLicenseManagerLaunchPathEvent() { return null; }
         }
@@ -43,7 +48,7 @@ namespace Suite.Tests.Metadata
             {
                 var container = new DefaultInstallContainer
                 {
-                    InstallProduct = eProduct.Titan, InstallProductType = eProductType.standAloneClient,
+                    InstallProduct = eProduct.Titan, InstallProductType = eProductType.server,
                     PresetInstallationOrganizationName = Organization, InstallLocation = Product.Folder, RunsAsAdministrativeUser = true,
                 };
                 container.SecurityRolesToApplyToAllUsers.Clear();
@@ -54,34 +59,131 @@ namespace Suite.Tests.Metadata
             public override bool OnContinueRetrieveSitemap() { return false; }
         }
 
+        private sealed class Remover : DefaultUninstall
+        {
+            public Product Product;
+
+            public override string ApplicationPath { get { return Product.Folder; } }
+            public override DefaultUninstallContainer OnApplicationUninstallStart()
+            {
+                Product.Uninstalling = new DefaultUninstallContainer { UnInstallProduct = eProduct.Titan, UnInstallProductType = eProductType.server };
+                Product.Uninstalling.RemoveSolutions.Add("AlvoriaTitan");
+                return Product.Uninstalling;
+            }
+
+            public override void OnRemoveSiteMap(SiteMap inSiteMap) { }
+        }
+
+        /// <summary>The product's setup, the program that shows the install-status window of the product's handler.</summary>
+        private static Product setupProduct;
+
+        private static void Main()
+        {
+            // Mono marshals every WinForms synchronization context through one control made on the first thread that
+            // used one (an earlier test's); the setup's thread takes it over while it runs, as a program's one UI thread has it
+            var marshaling = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+            object earlier = marshaling.GetValue(null);
+            var control = new Control();
+            control.CreateControl();
+            marshaling.SetValue(null, control);
+            try
+            {
+                Application.Run(setupProduct.CreateInstallStatusWindow(eProduct.Titan, true));
+            }
+            finally
+            {
+                marshaling.SetValue(null, earlier);
+            }
+        }
+
+        private static T Ui<T>(Control inControl, Func<T> inCall) { return (T)inControl.Invoke(inCall); }
+
+        private static object Run(object inOwner, string inMethod, params object[] inArguments)
+        {
+            return inOwner.GetType().GetMethod(inMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(inOwner, inArguments);
+        }
+
+        private static T Field<T>(object inOwner, string inName)
+        {
+            return (T)inOwner.GetType().GetField(inName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(inOwner);
+        }
+
+        /// <summary>The window's one organization once the window is no longer busy (its control box is back) and shows the state asked for.</summary>
+        private static ListViewItem WaitForOrganization(InstallStatus inWindow, Form[] inShownBefore, Func<ListViewItem, bool> inState)
+        {
+            var list = Field<ListView>(inWindow, "lviOrganizations");
+            for (int i = 0; i < 600; i++, Thread.Sleep(100))
+            {
+                // the window first asks to confirm the connection: the user takes the saved profile
+                foreach (var login in Application.OpenForms.OfType<LoginFormCRM5>().Except(inShownBefore).Where(f => f.Visible).ToList())
+                    Ui(login, () => Run(Field<object>(login, "ucConnectionControl1"), "btnSTDConnect_Click", null, EventArgs.Empty));
+                // an error message fails the test instead of leaving it waiting
+                var other = Application.OpenForms.Cast<Form>().Except(inShownBefore).FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                if (other != null)
+                {
+                    string text = other.Text + ": " + (other.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(other));
+                    Ui(other, () => other.DialogResult = DialogResult.Cancel);
+                    throw new InvalidOperationException(text);
+                }
+                var item = Ui(inWindow, () => inWindow.ControlBox ? list.Items.Cast<ListViewItem>().FirstOrDefault() : null);
+                if (item != null && inState(item)) return item;
+            }
+            throw new TimeoutException("the organization list did not show the expected state");
+        }
+
         [Fact]
-        public void Product_IsInstalled()
+        public void Product_IsInstalledFromTheInstallStatusWindow_AndTheUninstallOfANonInteractiveSessionKeepsIt()
         {
             var conn = MetaCrm.Connect(MetaCrm.Administered("systemuser", "role", "rolerelatedentity", "licenseentity", "configurationentity"));
             string profile = conn.RegistryRoot;
-            ManagedConnection.GetManagedConnection(eProduct.Titan, eProductType.standAloneClient, profile);
-            DPRegistryController.ofl(profile);
-            // what the product's setup leaves: its folder with the solutions, named in the application key
+            ManagedConnection.GetManagedConnection(eProduct.Titan, eProductType.server, profile);
+            // what the product's setup leaves: its folder with the solutions, named in the application keys with the active profile
             var product = new Product { Folder = Path.GetDirectoryName(SolutionTests.SolutionZip("AlvoriaTitan", "1.0.0.0")) };
             SolutionTests.SolutionZip("rollup4_managed", "1.0.0.0", product.Folder);
             foreach (var type in new[] { eProductType.server, eProductType.standAloneClient })
-                Microsoft.Win32.Registry.CurrentUser.CreateSubKey(DPRegistryController.ApplicationRegistryRootByProduct(eProduct.Titan, type)).SetValue("InstallationPath", product.Folder);
+            {
+                var key = Registry.CurrentUser.CreateSubKey(DPRegistryController.ApplicationRegistryRootByProduct(eProduct.Titan, type));
+                key.SetValue("InstallationPath", product.Folder);
+                key.SetValue(RegKeys.profileKeyName, profile);
+            }
 
             // the installer switches the process-wide debugger on into its own file: put it back afterwards
             string debugFile = Debugger.UserDebugger.DebugFileName;
+            var shownBefore = Application.OpenForms.Cast<Form>().ToArray();
+            var setup = new Thread(() => AppDomain.CurrentDomain.ExecuteAssembly(typeof(InstallTests).Assembly.Location));
+            setup.SetApartmentState(ApartmentState.STA);
             try
             {
-                product.OnLaunchInstallationEvent(conn.InitParameters.OrganisationName);
+                setupProduct = product;
+                setup.Start();
+                while (product.Window == null || !product.Window.IsHandleCreated) Thread.Sleep(100);
+                var window = product.Window;
+
+                var listed = WaitForOrganization(window, shownBefore, item => true);
+                Assert.NotEqual(0, listed.ImageIndex);
+                Ui(window, () => { listed.Selected = true; return Run(window, "btnInstallUninstall_Click", Field<Button>(window, "btnInstall"), EventArgs.Empty); });
+                listed = WaitForOrganization(window, shownBefore, item => item.ImageIndex == 0);
+                Assert.Equal(0, product.Installed);
+                Assert.Equal("1.0.0.0", MsCrmLiveSolution.RetrieveLatestSolutions("AlvoriaTitan", conn).Version);
+
+                // what the window runs once the user has confirmed the uninstall: Mono reports every session
+                // as non-interactive, and a silent uninstall stops before it connects, so the product stays
+                // the first click only drops the row Mono still holds as selected from before the reload
+                Ui(window, () => listed.Selected = true);
+                Ui(window, () => listed.Selected = true);
+                Run(window, "UnInstall");
+                Assert.Equal(new[] { conn.InitParameters.OrganisationName }, product.Uninstalling.LimitUninstallToOrganisations);
+                Assert.Equal(0, WaitForOrganization(window, shownBefore, item => true).ImageIndex);
+                Assert.NotNull(SettingsEntity.RetrieveSettingsEntity(eProduct.Titan, eProductType.server, conn, true));
+                // Mono leaves the window disabled after the connection dialog another thread showed over it
+                Ui(window, () => { window.Enabled = true; window.Close(); return 0; });
+                Assert.True(setup.Join(TimeSpan.FromSeconds(30)));
             }
             finally
             {
                 Debugger.DebuggingIsActive = false;
                 Debugger.UserDebugger.DebugFileName = debugFile;
             }
-
-            Assert.Equal(0, product.Installed);
-            Assert.NotNull(SettingsEntity.RetrieveSettingsEntity(eProduct.Titan, eProductType.server, conn, true));
-            Assert.Equal("1.0.0.0", MsCrmLiveSolution.RetrieveLatestSolutions("AlvoriaTitan", conn).Version);
         }
     }
 }
