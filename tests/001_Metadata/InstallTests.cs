@@ -149,6 +149,7 @@ namespace Suite.Tests.Metadata
 
             // the installer switches the process-wide debugger on into its own file: put it back afterwards
             string debugFile = Debugger.UserDebugger.DebugFileName;
+            var proxy = System.Net.WebRequest.DefaultWebProxy;
             var shownBefore = Application.OpenForms.Cast<Form>().ToArray();
             var setup = new Thread(() => AppDomain.CurrentDomain.ExecuteAssembly(typeof(InstallTests).Assembly.Location));
             setup.SetApartmentState(ApartmentState.STA);
@@ -183,6 +184,8 @@ namespace Suite.Tests.Metadata
             {
                 Debugger.DebuggingIsActive = false;
                 Debugger.UserDebugger.DebugFileName = debugFile;
+                // the connection of the window sets the process-wide proxy from its profile
+                System.Net.WebRequest.DefaultWebProxy = proxy;
             }
         }
     }
