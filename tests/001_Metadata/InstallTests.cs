@@ -21,6 +21,9 @@ namespace Suite.Tests.Metadata
     using Xunit;
 
     /// <summary>DP7: the 001 install-status window installs and uninstalls a product's handler against the in-memory CRM.</summary>
+    /// <remarks>Runs after every other class (collections run by name): once the window has closed, HTTP requests of this
+    /// process can stall under Mono for a minute and more, and the SharePoint tests then time out.</remarks>
+    [Collection("Window of the product's setup")]
     public class InstallTests
     {
         /// <summary>The product's part: its install-status handler, installer and uninstaller.</summary>
@@ -96,7 +99,8 @@ namespace Suite.Tests.Metadata
             }
         }
 
-        private static T Ui<T>(Control inControl, Func<T> inCall) { return (T)inControl.Invoke(inCall); }
+        /// <summary>Runs the call on the thread of the control's window: Mono's Invoke runs it on the caller's thread while the dialog's window is still being made.</summary>
+        private static T Ui<T>(Control inControl, Func<T> inCall) { return (T)inControl.EndInvoke(inControl.BeginInvoke(inCall)); }
 
         private static object Run(object inOwner, string inMethod, params object[] inArguments)
         {
@@ -109,17 +113,22 @@ namespace Suite.Tests.Metadata
         }
 
         /// <summary>The window's one organization once the window is no longer busy (its control box is back) and shows the state asked for.</summary>
-        private static ListViewItem WaitForOrganization(InstallStatus inWindow, Form[] inShownBefore, Func<ListViewItem, bool> inState)
+        private static ListViewItem WaitForOrganization(InstallStatus inWindow, Form[] inShownBefore, Func<ListViewItem, bool> inState, bool inConfirm = false)
         {
             var list = Field<ListView>(inWindow, "lviOrganizations");
             for (int i = 0; i < 600; i++, Thread.Sleep(100))
             {
                 // the window first asks to confirm the connection: the user takes the saved profile
-                foreach (var login in Application.OpenForms.OfType<LoginFormCRM5>().Except(inShownBefore).Where(f => f.Visible).ToList())
+                foreach (var login in Application.OpenForms.OfType<LoginFormCRM5>().Except(inShownBefore).Where(f => f.Visible && f.IsHandleCreated).ToList())
                     Ui(login, () => Run(Field<object>(login, "ucConnectionControl1"), "btnSTDConnect_Click", null, EventArgs.Empty));
-                // an error message fails the test instead of leaving it waiting
-                var other = Application.OpenForms.Cast<Form>().Except(inShownBefore).FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
-                if (other != null)
+                // the user confirms the question asked; any other message fails the test instead of leaving it waiting
+                var other = Application.OpenForms.Cast<Form>().Except(inShownBefore).FirstOrDefault(f => f.Visible && f.IsHandleCreated && f.GetType().Name == "MessageBoxForm");
+                if (other != null && inConfirm)
+                {
+                    Ui(other, () => other.DialogResult = DialogResult.Yes);
+                    inConfirm = false;
+                }
+                else if (other != null)
                 {
                     string text = other.Text + ": " + (other.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(other));
                     Ui(other, () => other.DialogResult = DialogResult.Cancel);
@@ -167,14 +176,14 @@ namespace Suite.Tests.Metadata
                 Assert.Equal(0, product.Installed);
                 Assert.Equal("1.0.0.0", MsCrmLiveSolution.RetrieveLatestSolutions("AlvoriaTitan", conn).Version);
 
-                // what the window runs once the user has confirmed the uninstall: Mono reports every session
-                // as non-interactive, and a silent uninstall stops before it connects, so the product stays
+                // the user uninstalls and confirms: Mono reports every session as non-interactive, and a
+                // silent uninstall stops before it connects, so the product stays
                 // the first click only drops the row Mono still holds as selected from before the reload
                 Ui(window, () => listed.Selected = true);
                 Ui(window, () => listed.Selected = true);
-                Run(window, "UnInstall");
+                window.BeginInvoke((Action)(() => Run(window, "btnInstallUninstall_Click", Field<Button>(window, "btnInstall"), EventArgs.Empty)));
+                Assert.Equal(0, WaitForOrganization(window, shownBefore, item => product.Uninstalling != null, true).ImageIndex);
                 Assert.Equal(new[] { conn.InitParameters.OrganisationName }, product.Uninstalling.LimitUninstallToOrganisations);
-                Assert.Equal(0, WaitForOrganization(window, shownBefore, item => true).ImageIndex);
                 Assert.NotNull(SettingsEntity.RetrieveSettingsEntity(eProduct.Titan, eProductType.server, conn, true));
                 // Mono leaves the window disabled after the connection dialog another thread showed over it
                 Ui(window, () => { window.Enabled = true; window.Close(); return 0; });
