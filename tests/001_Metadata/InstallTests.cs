@@ -3,10 +3,6 @@ namespace Suite.Tests.Metadata
     using System;
     using System.Drawing;
     using System.IO;
-    using System.Reflection;
-    using System.Threading;
-    using System.Windows.Forms;
-    using ALVORIA.CrmDataProvider.Forms;
     using ALVORIA.CrmDataProvider.PerfectCoding;
     using ALVORIA.CrmDataProvider;
     using ALVORIA.CrmDataProvider.Crm5.Solutions;
