@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using ALVORIA.CrmDataProvider;
 using ALVORIA.CrmDataProvider.DPController;
@@ -12,6 +11,7 @@ using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Win32;
 using Microsoft.Xrm.Sdk.Discovery;
 using Xunit;
+using static Suite.Tests.Private;
 
 namespace Suite.Tests.Connection
 {
@@ -22,16 +22,6 @@ namespace Suite.Tests.Connection
     [Collection("Connection")]
     public class LoginDialogTests
     {
-        private static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private static void Click(object owner, string handler)
-        {
-            owner.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(owner, new object[] { null, EventArgs.Empty });
-        }
-
         /// <summary>Runs the modal call while each shown dialog is answered, in turn, by the step for its type.</summary>
         private static T WhileAnswering<T>(Func<T> modal, params KeyValuePair<Func<Form, bool>, Action<Form>>[] steps)
         {
@@ -81,17 +71,17 @@ namespace Suite.Tests.Connection
                 InitParameters saved = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
                     On<LoginFormCRM5>(login =>
                     {
-                        object control = Field(login, "ucConnectionControl1");
-                        Assert.Equal(1, ((ListView)Field(control, "lvDiscoveredOrgs")).SelectedItems.Count);
-                        ((TextBox)Field(control, "tbUserName")).Text = "bob";
+                        object control = Field<object>(login, "ucConnectionControl1");
+                        Assert.Equal(1, Field<ListView>(control, "lvDiscoveredOrgs").SelectedItems.Count);
+                        Field<TextBox>(control, "tbUserName").Text = "bob";
                         Click(control, "btnSTDConnect_Click");
                     }),
                     On<ProfileOptions>(options => Click(options, "create_button_Click")),
                     On<FrmSaveProfile>(save =>
                     {
                         Click(save, "btnSave_Click");
-                        emptyNameMessage = ((Label)Field(save, "lblMessage")).Text;
-                        ((TextBox)Field(save, "txtName")).Text = "Sales";
+                        emptyNameMessage = Field<Label>(save, "lblMessage").Text;
+                        Field<TextBox>(save, "txtName").Text = "Sales";
                         Click(save, "btnSave_Click");
                     }));
 
@@ -131,7 +121,7 @@ namespace Suite.Tests.Connection
                 try
                 {
                     InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(profile), false),
-                        On<LoginFormCRM5>(login => Click(Field(login, "ucConnectionControl1"), "btnSTDConnect_Click")));
+                        On<LoginFormCRM5>(login => Click(Field<object>(login, "ucConnectionControl1"), "btnSTDConnect_Click")));
 
                     Assert.Equal(profile, chosen.ActiveProfile);
                     Assert.DoesNotContain(Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot).GetSubKeyNames().Except(before), name => Guid.TryParse(name, out _));
@@ -153,8 +143,8 @@ namespace Suite.Tests.Connection
                 InitParameters updated = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(true, new InitParameters(org.Profile), false),
                     On<LoginFormCRM5>(login =>
                     {
-                        object control = Field(login, "ucConnectionControl1");
-                        ((TextBox)Field(control, "tbUserName")).Text = "bob";
+                        object control = Field<object>(login, "ucConnectionControl1");
+                        Field<TextBox>(control, "tbUserName").Text = "bob";
                         Click(control, "btnSTDConnect_Click");
                     }),
                     On<ProfileOptions>(options => Click(options, "update_button_Click")));
@@ -170,19 +160,19 @@ namespace Suite.Tests.Connection
             using (var login = new LoginFormCRM5(null, false))
             {
                 login.Show();
-                object control = Field(login, "ucConnectionControl1");
-                ((RadioButton)Field(control, "rbSTDConnection")).Checked = true;
-                ((TextBox)Field(control, "tbDiscoveryWebService")).Text = "http://crm.contoso.local";
-                ((CheckBox)Field(control, "chkWebServiceIntegratedSecurity")).Checked = false;
-                var userName = (TextBox)Field(control, "tbUserName");
-                var discover = (Button)Field(control, "btnSTDLogin");
+                object control = Field<object>(login, "ucConnectionControl1");
+                Field<RadioButton>(control, "rbSTDConnection").Checked = true;
+                Field<TextBox>(control, "tbDiscoveryWebService").Text = "http://crm.contoso.local";
+                Field<CheckBox>(control, "chkWebServiceIntegratedSecurity").Checked = false;
+                var userName = Field<TextBox>(control, "tbUserName");
+                var discover = Field<Button>(control, "btnSTDLogin");
 
                 userName.Text = "";
-                Assert.Equal("Please ensure to have entered all required information (Discovery Service URL,[Domain] and User Name)", ((Label)Field(control, "lblCredentialInfo")).Text);
+                Assert.Equal("Please ensure to have entered all required information (Discovery Service URL,[Domain] and User Name)", Field<Label>(control, "lblCredentialInfo").Text);
                 Assert.False(discover.Enabled);
 
                 userName.Text = "ann";
-                Assert.Equal("Server: http://crm.contoso.local / User: ann", ((Label)Field(control, "lblCredentialInfo")).Text);
+                Assert.Equal("Server: http://crm.contoso.local / User: ann", Field<Label>(control, "lblCredentialInfo").Text);
                 Assert.True(discover.Enabled);
             }
         }
@@ -194,7 +184,7 @@ namespace Suite.Tests.Connection
             using (var form = new ManageProfilesForm())
             {
                 form.Show();
-                var list = (ListBox)Field(form, "profiles_listbox");
+                var list = Field<ListBox>(form, "profiles_listbox");
                 Func<ComboBoxItem> item = () => list.Items.Cast<ComboBoxItem>().Single(i => i.DataValue == org.Name);
 
                 list.SelectedItem = item();

@@ -19,6 +19,7 @@ namespace Suite.Tests.Metadata
     using ALVORIA.CrmDataProvider.Titan.Settings;
     using Microsoft.Win32;
     using Xunit;
+    using static Suite.Tests.Private;
 
     /// <summary>DP7: the 001 install-status window installs and uninstalls a product's handler against the in-memory CRM.</summary>
     /// <remarks>Runs after every other class (collections run by name): once the window has closed, HTTP requests of this
@@ -102,16 +103,6 @@ namespace Suite.Tests.Metadata
         /// <summary>Runs the call on the thread of the control's window: Mono's Invoke runs it on the caller's thread while the dialog's window is still being made.</summary>
         private static T Ui<T>(Control inControl, Func<T> inCall) { return (T)inControl.EndInvoke(inControl.BeginInvoke(inCall)); }
 
-        private static object Run(object inOwner, string inMethod, params object[] inArguments)
-        {
-            return inOwner.GetType().GetMethod(inMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(inOwner, inArguments);
-        }
-
-        private static T Field<T>(object inOwner, string inName)
-        {
-            return (T)inOwner.GetType().GetField(inName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(inOwner);
-        }
-
         /// <summary>The window's one organization once the window is no longer busy (its control box is back) and shows the state asked for.</summary>
         private static ListViewItem WaitForOrganization(InstallStatus inWindow, Form[] inShownBefore, Func<ListViewItem, bool> inState, bool inConfirm = false)
         {
@@ -120,7 +111,7 @@ namespace Suite.Tests.Metadata
             {
                 // the window first asks to confirm the connection: the user takes the saved profile
                 foreach (var login in Application.OpenForms.OfType<LoginFormCRM5>().Except(inShownBefore).Where(f => f.Visible && f.IsHandleCreated).ToList())
-                    Ui(login, () => Run(Field<object>(login, "ucConnectionControl1"), "btnSTDConnect_Click", null, EventArgs.Empty));
+                    Ui(login, () => Click(Field<object>(login, "ucConnectionControl1"), "btnSTDConnect_Click"));
                 // the user confirms the question asked; any other message fails the test instead of leaving it waiting
                 var other = Application.OpenForms.Cast<Form>().Except(inShownBefore).FirstOrDefault(f => f.Visible && f.IsHandleCreated && f.GetType().Name == "MessageBoxForm");
                 if (other != null && inConfirm)
@@ -171,7 +162,7 @@ namespace Suite.Tests.Metadata
 
                 var listed = WaitForOrganization(window, shownBefore, item => true);
                 Assert.NotEqual(0, listed.ImageIndex);
-                Ui(window, () => { listed.Selected = true; return Run(window, "btnInstallUninstall_Click", Field<Button>(window, "btnInstall"), EventArgs.Empty); });
+                Ui(window, () => { listed.Selected = true; return Call(window, "btnInstallUninstall_Click", Field<Button>(window, "btnInstall"), EventArgs.Empty); });
                 listed = WaitForOrganization(window, shownBefore, item => item.ImageIndex == 0);
                 Assert.Equal(0, product.Installed);
                 Assert.Equal("1.0.0.0", MsCrmLiveSolution.RetrieveLatestSolutions("AlvoriaTitan", conn).Version);
@@ -181,7 +172,7 @@ namespace Suite.Tests.Metadata
                 // the first click only drops the row Mono still holds as selected from before the reload
                 Ui(window, () => listed.Selected = true);
                 Ui(window, () => listed.Selected = true);
-                window.BeginInvoke((Action)(() => Run(window, "btnInstallUninstall_Click", Field<Button>(window, "btnInstall"), EventArgs.Empty)));
+                window.BeginInvoke((Action)(() => Call(window, "btnInstallUninstall_Click", Field<Button>(window, "btnInstall"), EventArgs.Empty)));
                 Assert.Equal(0, WaitForOrganization(window, shownBefore, item => product.Uninstalling != null, true).ImageIndex);
                 Assert.Equal(new[] { conn.InitParameters.OrganisationName }, product.Uninstalling.LimitUninstallToOrganisations);
                 Assert.NotNull(SettingsEntity.RetrieveSettingsEntity(eProduct.Titan, eProductType.server, conn, true));

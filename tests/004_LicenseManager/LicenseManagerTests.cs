@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using ALVORIA.CrmDataProvider.Forms;
 using ALVORIA.CrmDataProvider.Licensing;
@@ -13,6 +12,7 @@ using ALVORIA.CrmDataProvider.UserControls;
 using ALVORIA.LicenseManager.Forms;
 using Suite.Tests.Licensing;
 using Xunit;
+using static Suite.Tests.Private;
 
 namespace Suite.Tests.LicenseManager
 {
@@ -22,21 +22,11 @@ namespace Suite.Tests.LicenseManager
     /// </summary>
     public class LicenseManagerTests
     {
-        private static object Get(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-        }
-
-        private static void Call(object o, string name, params object[] args)
-        {
-            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-        }
-
         /// <summary>The main window as its start timer leaves it: connected, products listed.</summary>
         private static FrmLicenseManager Started(LicensingOrg org)
         {
             var form = new FrmLicenseManager(org.Connection);
-            Call(form, "Timer_AfterStartTick", null, EventArgs.Empty);
+            Click(form, "Timer_AfterStartTick");
             return form;
         }
 
@@ -47,10 +37,10 @@ namespace Suite.Tests.LicenseManager
         {
             using (var form = new FrmLicenseManager(product == null ? new string[0] : new[] { product }))
             {
-                Assert.IsType<ListMenuControl>(Get(form, "cmMenu"));
-                var panel = (Panel)Get(form, "pnlLicenseInfo");
-                Assert.Same(Get(form, "ucLicenseInfo1"), panel.Controls.OfType<ucLicenseInfo>().Single());
-                Assert.True(((Timer)Get(form, "timer1")).Enabled);
+                Assert.IsType<ListMenuControl>(Field<object>(form, "cmMenu"));
+                var panel = Field<Panel>(form, "pnlLicenseInfo");
+                Assert.Same(Field<object>(form, "ucLicenseInfo1"), panel.Controls.OfType<ucLicenseInfo>().Single());
+                Assert.True(Field<Timer>(form, "timer1").Enabled);
             }
         }
 
@@ -65,20 +55,20 @@ namespace Suite.Tests.LicenseManager
                 answer.Tick += (s, e) =>
                 {
                     foreach (var login in Application.OpenForms.OfType<LoginFormCRM5>().Where(f => f.Visible).ToList())
-                        Call(Get(login, "ucConnectionControl1"), "btnSTDConnect_Click", null, EventArgs.Empty);
+                        Click(Field<object>(login, "ucConnectionControl1"), "btnSTDConnect_Click");
                 };
                 answer.Start();
-                Call(form, "Timer_AfterStartTick", null, EventArgs.Empty);
+                Click(form, "Timer_AfterStartTick");
                 answer.Dispose();
 
-                var items = (Dictionary<eProduct, ListMenuItem>)Get(form, "overallMenuItem");
+                var items = Field<Dictionary<eProduct, ListMenuItem>>(form, "overallMenuItem");
                 Assert.Equal(new[] { eProduct.Docflow, eProduct.RecordManager }, items.Keys.OrderBy(p => p.ToString()).ToArray());
                 // No key is installed, so each product's check refuses it; the menu shows that state.
                 Assert.All(items.Values, i => Assert.Equal(LicenseResult.eLicenseStates.invalid, ((LicenseResult)i.Tag2).LicenseState));
                 Assert.All(items.Values, i => Assert.NotNull(i.Image));
                 Assert.Equal("Portal", items[eProduct.RecordManager].HeaderText);
                 // The product named on the command line is selected and its licence shown.
-                Assert.Same(items[eProduct.RecordManager].Tag2, ((ucLicenseInfo)Get(form, "ucLicenseInfo1")).LicenseResult);
+                Assert.Same(items[eProduct.RecordManager].Tag2, Field<ucLicenseInfo>(form, "ucLicenseInfo1").LicenseResult);
             }
         }
 
@@ -88,12 +78,12 @@ namespace Suite.Tests.LicenseManager
             using (var org = new LicensingOrg())
             using (var form = Started(org))
             {
-                var docflow = ((Dictionary<eProduct, ListMenuItem>)Get(form, "overallMenuItem"))[eProduct.Docflow];
-                var panel = (ucLicenseInfo)Get(form, "ucLicenseInfo1");
+                var docflow = Field<Dictionary<eProduct, ListMenuItem>>(form, "overallMenuItem")[eProduct.Docflow];
+                var panel = Field<ucLicenseInfo>(form, "ucLicenseInfo1");
                 Call(form, "ButtonSelectProduct_Click", docflow);
                 var shown = (LicenseResult)docflow.Tag2;
                 Assert.Same(shown, panel.LicenseResult);
-                Call(form, "ButtonGetLicenseUpdate_Click", null, EventArgs.Empty);
+                Click(form, "ButtonGetLicenseUpdate_Click");
                 Assert.NotSame(shown, docflow.Tag2);
                 Assert.Same(docflow.Tag2, panel.LicenseResult);
             }
@@ -108,7 +98,7 @@ namespace Suite.Tests.LicenseManager
                 string file = Path.Combine(org.Root, "licence.xml");
                 File.WriteAllText(file, "<License>\r\nLicenseData=not-a-licence-key\r\n</License>");
                 // As ButtonSelectLicense_Click opens it for the chosen file.
-                using (var preview = new FrmLicenseFilePreview(file, org.Connection, (List<eProduct>)Get(form, "foundProductTypes")))
+                using (var preview = new FrmLicenseFilePreview(file, org.Connection, Field<List<eProduct>>(form, "foundProductTypes")))
                 {
                     preview.Show();
                     Assert.Equal("=not-a-licence-key", preview.LicenseInfoString);
@@ -116,7 +106,7 @@ namespace Suite.Tests.LicenseManager
                     Assert.StartsWith("License key is not valid!", preview.SelectedLicense.LicenseMessage);
                     // The preview's licence panel shows the refusal.
                     Assert.StartsWith("License key is not valid!", preview.Controls.Find("valMessage", true).Single().Text);
-                    Assert.False(((Button)Get(preview, "btnInstallLicense")).Visible);
+                    Assert.False(Field<Button>(preview, "btnInstallLicense").Visible);
                     Assert.False(preview.InstallLicense);
                 }
                 Assert.DoesNotContain(org.Values(), v => (string)v["alvoria_key"] == "title");
@@ -138,7 +128,7 @@ namespace Suite.Tests.LicenseManager
                 close.Tick += (s, e) =>
                 {
                     foreach (var open in Application.OpenForms.OfType<FrmMultipleLicensesSelection>().ToList())
-                        Call(open, "btnCancel_Click", null, EventArgs.Empty);
+                        Click(open, "btnCancel_Click");
                 };
                 close.Start();
                 var error = Assert.Throws<ArgumentNullException>(() => new FrmLicenseFilePreview(file, org.Connection, new List<eProduct> { eProduct.RecordManager }));
@@ -162,13 +152,13 @@ namespace Suite.Tests.LicenseManager
                     {
                         shown = devices;
                         var editor = devices.Controls.OfType<ucDeviceLicenseEditor>().Single();
-                        ((TextBox)Get(editor, "txtDeviceName")).Text = "PC7";
-                        Call(editor, "btnAdd_Click", null, EventArgs.Empty);
-                        Call(editor, "btnOK_Click", null, EventArgs.Empty);
+                        Field<TextBox>(editor, "txtDeviceName").Text = "PC7";
+                        Click(editor, "btnAdd_Click");
+                        Click(editor, "btnOK_Click");
                     }
                 };
                 answer.Start();
-                Call(form, "ButtonHelp_Click", null, EventArgs.Empty);
+                Click(form, "ButtonHelp_Click");
                 answer.Dispose();
                 Assert.True(shown.DevicesUpdated);
                 Assert.Equal("PC7|", (string)org.Values().Single(v => (string)v["alvoria_key"] == "LicensedDevices")["alvoria_value"]);

@@ -11,6 +11,7 @@ using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using OutBoundCallConfig.Controller;
 using Xunit;
+using static Suite.Tests.Private;
 
 namespace Suite.Tests.Controller
 {
@@ -129,12 +130,6 @@ namespace Suite.Tests.Controller
         private static T Find<T>(Control form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true).Single();
-        }
-
-        /// <summary>A control of the XmlEditorForm, whose control names are hidden strings.</summary>
-        private static T Field<T>(Form form, string name)
-        {
-            return (T)form.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
         }
 
         [Fact]
