@@ -19,7 +19,7 @@ namespace TemplateImportExportConsoleApplication
         private readonly CommandLineParameter mode = new CommandLineParameter("-mode:") { Description = "export writes the templates to the folder, import reads them from it.", SupportedValues = new List<string> { "export", "import" } };
         private readonly CommandLineParameter folder = new CommandLineParameter("-folder:") { Description = "The template folder." };
         private readonly CommandLineParameter connection = new CommandLineParameter("-connection:") { Description = "The connection XML (Registry, ConnectionDialog, Parameters)." };
-        private readonly CommandLineParameter preset = new CommandLineParameter("-preset:") { Mandatory = false, DefaultValue = MemoryBoxResult.None.ToString(), Description = "Import: the answer for every template that exists already.", SupportedValues = new List<string>(Enum.GetNames(typeof(MemoryBoxResult))) };
+        private readonly CommandLineParameter preset = new CommandLineParameter("-preset:") { Mandatory = false, DefaultValue = MemoryBoxResult.None.ToString(), Description = "Import: the answer for every template that exists already.", SupportedValues = new List<string> { "None", "Yes", "No", "CreateNew" } };
         private readonly CommandLineParameter zip = new CommandLineParameter("-zip:") { Mandatory = false, Description = "Export: also pack the folder into this archive." };
         private readonly CommandLineParameter timestamp = new CommandLineParameter("-timestamp") { Mandatory = false, IsFlag = true, Description = "Export: an existing archive is kept and the new one gets a timestamp." };
         private List<CommandLineParameter> parameters;

@@ -80,11 +80,15 @@ namespace Suite.Tests.Templates
         }
 
         [Fact]
-        public void UnknownMode_IsRefusedBeforeAnyConnection()
+        public void UnknownModeOrPreset_IsRefusedBeforeAnyConnection()
         {
             string output = Run("-mode:copy", "-folder:x", "-connection:nothing.xml");
 
             Assert.Contains("Error: Invalid value -mode: Must be a value from the supported values.", output);
+            // The importer acts on None, Yes, No and CreateNew only.
+            output = Run("-mode:import", "-folder:x", "-connection:nothing.xml", "-preset:YesToAll");
+
+            Assert.Contains("Error: Invalid value -preset: Must be a value from the supported values.", output);
         }
     }
 }
