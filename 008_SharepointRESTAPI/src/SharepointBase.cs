@@ -466,13 +466,14 @@ namespace SharepointRESTAPI
         }
 
         /// <summary>
-        /// Unescaped path of a full address; relative input gets a leading '/'.
+        /// Unescaped path of a full address, with a '?' or '#' in a name kept as part of it;
+        /// relative input gets a leading '/'.
         /// </summary>
         protected static string ToServerRelative(string inUrl)
         {
             if (Uri.TryCreate(inUrl, UriKind.Absolute, out Uri uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
-                return Uri.UnescapeDataString(uri.AbsolutePath).TrimEnd('/');
+                return Uri.UnescapeDataString(uri.AbsolutePath + uri.Query + uri.Fragment).TrimEnd('/');
             }
             return '/' + inUrl.Trim('/');
         }

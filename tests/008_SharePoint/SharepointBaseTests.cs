@@ -67,6 +67,12 @@ namespace Suite.Tests.SharePoint
             Assert.False(Directory.Exists(Path.Combine(folder, "Shared Documents", "_vti_bin")));
 
             Assert.Equal(library + "/a_b_c.txt", sp.UploadFile(library + "/a*b:c.txt", new MemoryStream(new byte[1])));
+            // '#' and '?' are replaced too, not cut off as fragment or query.
+            string memo = sp.UploadFile(library + "/Case 1/Memo #2?.txt", new MemoryStream(new byte[] { 7 }));
+            Assert.Equal(library + "/Case 1/Memo _2_.txt", memo);
+            MemoryStream downloaded = new MemoryStream();
+            Assert.True(sp.DownloadFile(memo, downloaded));
+            Assert.Equal(new byte[] { 7 }, downloaded.ToArray());
 
             sp.MaxFileNameLength = 12;
             Assert.Equal(library + "/abcdefghijkl.txt", sp.UploadFile(library + "/abcdefghijklmnopqrstuvwxyz.txt", new MemoryStream(new byte[1])));
