@@ -77,7 +77,7 @@ namespace Microsoft.Xrm.Tooling.Connector
 
         public string PrimaryIdName(string logicalName)
         {
-            return (string)Hint(logicalName)?["primaryid"] ?? logicalName + "id";
+            return (string)Hint(logicalName)?["primaryid"] ?? (logicalName == "usersettings" ? "systemuserid" : logicalName + "id");
         }
 
         public string OptionLabel(string logicalName, string attribute, int value)

@@ -28,7 +28,7 @@ namespace Suite.Tests.LormeLix
 
         private void UserZone(int bias, string displayName)
         {
-            store.Create(new Entity("usersettings", store.UserId) { ["timezonecode"] = 110, ["timezonebias"] = bias, ["timezonedaylightbias"] = -60 });
+            store.Create(new Entity("usersettings") { ["systemuserid"] = store.UserId, ["timezonecode"] = 110, ["timezonebias"] = bias, ["timezonedaylightbias"] = -60 });
             store.Create(new Entity("timezonedefinition") { ["timezonecode"] = 110, ["standardname"] = "Europe/Berlin", ["userinterfacename"] = displayName });
         }
 
