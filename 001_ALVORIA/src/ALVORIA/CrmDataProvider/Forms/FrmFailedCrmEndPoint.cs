@@ -115,9 +115,9 @@ namespace ALVORIA.CrmDataProvider.Forms
                     this.XrmSvc = new OrganizationServiceProxy(new Uri(url), null, this.InitParams.LoginCredentials, null);
                 }
                 this.FinalCrmUrl = url;
-                // Hide rather than Close, because it ends ShowDialog and leaves the form readable
-                // for FinalCrmUrl.
-                this.Hide();
+                // The result ends ShowDialog and hides the form, which stays readable for
+                // FinalCrmUrl.
+                this.DialogResult = DialogResult.OK;
             }
             catch (Exception ex)
             {

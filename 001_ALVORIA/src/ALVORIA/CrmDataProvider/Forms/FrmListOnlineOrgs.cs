@@ -130,7 +130,7 @@ namespace ALVORIA.CrmDataProvider.Forms
       if (ListViewItemTool.SelectedItems.Count == 1) {
         // Hands back only the data-centre suffix from the Tag, not the full host name.
         if (OnUpdateDataCenter != null) OnUpdateDataCenter(ListViewItemTool.SelectedItems[0].Tag.ToString());
-        this.Hide();
+        this.DialogResult = DialogResult.OK;
       }
       else {
         MessageBox.Show("Please select one of the CRM Datacenters first", "CRM Datacenter");
@@ -138,7 +138,7 @@ namespace ALVORIA.CrmDataProvider.Forms
     }
 
     private void btnCancel_Click(object sender, EventArgs e) {
-      this.Hide();
+      this.DialogResult = DialogResult.Cancel;
     }
 
     private void OnDoubleClick(object sender, EventArgs e) {

@@ -355,7 +355,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         /// <param name="inIP"></param>
         private void LoginOptionsOK(InitParameters inIP)
         {
-            this.Hide();
+            this.DialogResult = DialogResult.Cancel;
             this.setInitParameters(null);
         }
 
@@ -366,7 +366,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         private void QuitForm(InitParameters inIP)
         {
             this.setInitParameters(inIP);
-            this.Hide();
+            this.DialogResult = DialogResult.OK;
         }
 
         /// <summary>

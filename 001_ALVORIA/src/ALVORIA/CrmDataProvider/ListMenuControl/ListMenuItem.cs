@@ -45,6 +45,7 @@ namespace ALVORIA.CrmDataProvider.ListMenuControl {
 
         [DllImport( "user32" )]
         private static extern IntPtr GetForegroundWindow();
+        private static readonly bool user32 = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
         /// <summary>
         /// Header and icon are set after the base constructor, so the height is recalculated and
@@ -279,8 +280,9 @@ namespace ALVORIA.CrmDataProvider.ListMenuControl {
                 if( clientRect.Contains( PointToClient( MousePosition ) ) ) {
                     // When the item sits in a form that is not the foreground window, hover,
                     // tooltip and selection are all skipped, so a background window does not react
-                    // to the mouse passing over it.
-                    if( TopMostContainer is Form && ( (Form)TopMostContainer ).Handle != GetForegroundWindow() )
+                    // to the mouse passing over it. Without user32 (Mono off Windows) there is
+                    // no foreground window to ask, so the check is skipped there.
+                    if( TopMostContainer is Form && user32 && ( (Form)TopMostContainer ).Handle != GetForegroundWindow() )
                         return false;
                     // The tooltip timer restarts on every cursor move, so the tooltip appears only
                     // after the cursor has rested for the timer interval of 1000 ms, and only

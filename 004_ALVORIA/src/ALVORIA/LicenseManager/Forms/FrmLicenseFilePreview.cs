@@ -261,13 +261,13 @@ namespace ALVORIA.LicenseManager.Forms
         void btnInstallLicense_Click(object sender, EventArgs e)
         {
             InstallLicense = true;
-            this.Hide();
+            this.DialogResult = DialogResult.OK;
         }
 
         void btnCancel_Click(object sender, EventArgs e)
         {
             InstallLicense = false;
-            this.Hide();
+            this.DialogResult = DialogResult.Cancel;
         }
 
         /// <summary>
