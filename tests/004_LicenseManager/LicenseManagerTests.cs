@@ -50,6 +50,7 @@ namespace Suite.Tests.LicenseManager
             using (var org = new LicensingOrg())
             using (var form = new FrmLicenseManager(new[] { "RECORDMANAGER" }))
             {
+                form.Show();
                 // The user confirms the dialog preset with the product's saved profile.
                 var answer = new Timer { Interval = 100 };
                 answer.Tick += (s, e) =>
@@ -60,6 +61,8 @@ namespace Suite.Tests.LicenseManager
                 answer.Start();
                 Click(form, "Timer_AfterStartTick");
                 answer.Dispose();
+                // The dialog's end gives the window back to the user.
+                Assert.True(form.Enabled);
 
                 var items = Field<Dictionary<eProduct, ListMenuItem>>(form, "overallMenuItem");
                 Assert.Equal(new[] { eProduct.Docflow, eProduct.RecordManager }, items.Keys.OrderBy(p => p.ToString()).ToArray());
@@ -80,7 +83,16 @@ namespace Suite.Tests.LicenseManager
             {
                 var docflow = Field<Dictionary<eProduct, ListMenuItem>>(form, "overallMenuItem")[eProduct.Docflow];
                 var panel = Field<ucLicenseInfo>(form, "ucLicenseInfo1");
-                Call(form, "ButtonSelectProduct_Click", docflow);
+                // A click on the side menu, as the item's message filter sees it with the cursor over the item.
+                form.Show();
+                var cursor = Cursor.Position;
+                Cursor.Position = docflow.PointToScreen(new System.Drawing.Point(docflow.Width / 2, docflow.Height / 2));
+                foreach (int button in new[] { 0x201, 0x202 })
+                {
+                    var message = Message.Create(docflow.Handle, button, IntPtr.Zero, IntPtr.Zero);
+                    docflow.PreFilterMessage(ref message);
+                }
+                Cursor.Position = cursor;
                 var shown = (LicenseResult)docflow.Tag2;
                 Assert.Same(shown, panel.LicenseResult);
                 Click(form, "ButtonGetLicenseUpdate_Click");
