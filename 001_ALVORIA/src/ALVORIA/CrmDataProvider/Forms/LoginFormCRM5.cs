@@ -693,8 +693,8 @@ namespace ALVORIA.CrmDataProvider.Forms
                     if (!string.IsNullOrEmpty(inInfoDetails))
                         crmlogin.InfoDetails = inInfoDetails;
 
-                    // ShowDialog blocks until one of the connection control's callbacks hides the
-                    // form. QuitForm leaves the tested parameters in initPara, and LoginOptionsOK
+                    // ShowDialog blocks until one of the connection control's callbacks ends the
+                    // dialog. QuitForm leaves the tested parameters in initPara, and LoginOptionsOK
                     // clears it, which the code below treats as a cancel.
                     crmlogin.ShowDialog();
                     singleProfile = crmlogin.getInitParameters();
