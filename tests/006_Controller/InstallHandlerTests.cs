@@ -27,7 +27,8 @@ namespace Suite.Tests.Controller
 
             Assert.NotNull(asked);
             Assert.Equal(eProduct.CTI4CRM, asked.InstallProduct);
-            Assert.Equal(eProductType.SharedService, asked.InstallProductType);
+            // the type whose settings record the install window looks for when it lists the organization
+            Assert.Equal(eProductType.server, asked.InstallProductType);
             Assert.Equal(DPRegistryController.ApplicationInstallationPath, asked.InstallLocation);
         }
     }

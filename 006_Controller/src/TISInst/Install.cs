@@ -21,7 +21,7 @@ namespace TISInst
 
         public override DefaultInstallContainer StartInstallation()
         {
-            return new DefaultInstallContainer { InstallProduct = eProduct.CTI4CRM, InstallProductType = eProductType.SharedService, InstallLocation = installLocation };
+            return new DefaultInstallContainer { InstallProduct = eProduct.CTI4CRM, InstallProductType = eProductType.server, InstallLocation = installLocation };
         }
     }
 }

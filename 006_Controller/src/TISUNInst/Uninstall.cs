@@ -24,7 +24,7 @@ namespace TISUNInst
 
         public override DefaultUninstallContainer OnApplicationUninstallStart()
         {
-            return new DefaultUninstallContainer { UnInstallProduct = eProduct.CTI4CRM, UnInstallProductType = eProductType.SharedService, ApplicationPath = applicationPath };
+            return new DefaultUninstallContainer { UnInstallProduct = eProduct.CTI4CRM, UnInstallProductType = eProductType.server, ApplicationPath = applicationPath };
         }
 
         /// <summary>The configuration adds no site map entries, so none are removed.</summary>
