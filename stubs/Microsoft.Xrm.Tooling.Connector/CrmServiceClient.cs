@@ -77,7 +77,7 @@ namespace Microsoft.Xrm.Tooling.Connector
 
         public Uri CrmConnectOrgUriActual { get; private set; }
 
-        public string ConnectedOrgFriendlyName { get { return _store?.Organization.GetAttributeValue<string>("name"); } }
+        public string ConnectedOrgFriendlyName { get { return _store?.Organization.GetAttributeValue<string>("name") ?? ConnectedOrgUniqueName; } }
 
         public string ConnectedOrgUniqueName
         {
