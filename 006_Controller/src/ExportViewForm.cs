@@ -69,6 +69,10 @@ public sealed partial class ExportViewForm : Form {
         SetPrimaryIdAttributeName(AppSession.GetInstance().GetMetaData()[entityName].PrimaryIdAttribute);
         SetPrimaryNameAttributeName(AppSession.GetInstance().GetMetaData()[entityName].PrimaryNameAttribute);
         SetDisplayName(AppSession.GetInstance().GetMetaData()[entityName].DisplayName.UserLocalizedLabel.Label);
+        // One row per field of the entity, nothing ticked.
+        foreach (var attribute in AppSession.GetInstance().GetMetaData()[entityName].Attributes) {
+            fieldsGrid.Rows.Add(attribute.DisplayName.UserLocalizedLabel.Label, false, false, false, attribute.LogicalName);
+        }
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -9,7 +8,6 @@ using ALVORIA.CrmDataProvider.Titan.Settings;
 using ALVORIA.CrmDataProvider.UserControls;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using OutBoundCallConfig.Controller;
 using Xunit;
 using static Suite.Tests.Private;
 
@@ -136,51 +134,57 @@ namespace Suite.Tests.Controller
         public void Screens_save_the_ticked_fields_and_edited_filter_and_apply_the_change_set()
         {
             string dataFile = Organization();
-            _ = new ConfigurationForm(new[] { "CommandLineArguments", Org });
-            Assert.Equal(Org, AppSession.GetInstance().Connection.InitParameters.OrganisationName);
-            AppSession.GetInstance().OrganisationName = "<Configuracion />";
+            // The configuration file as installed: the integration searches telephone1 and fax of the accounts.
+            string configFile = Path.Combine(Root, "TelephonyIntegration_ALVORIA.xml");
+            File.WriteAllText(configFile, "<NewDataSet><account><Campos_x0020_permitidos_x0020_por_x0020_integracion>telephone1,fax</Campos_x0020_permitidos_x0020_por_x0020_integracion></account></NewDataSet>");
 
-            // ExportViewForm: the filter entries given by its caller, two fields ticked, the
-            // filter edited in the XmlEditorForm opened from it, then saved.
-            using (var form = new ExportViewForm("account"))
+            using (var tool = new ConfigurationForm(new[] { "CommandLineArguments", Org }))
             {
-                form.SetFieldEntries(new List<string> { "Activo;1", "Baja;2" });
-                form.filterText = "2";
-                form.Show();
-                var grid = Find<DataGridView>(form, "fieldsGrid");
-                grid.Rows.Add("Name", true, false, false, "name");
-                grid.Rows.Add("Phone", true, true, true, "telephone1");
+                tool.Show();
+                Assert.Equal(Org, AppSession.GetInstance().Connection.InitParameters.OrganisationName);
+                Find<ListBox>(tool, "entityList").SelectedItem = "account";
 
-                TypeAndSave("<filter><condition attribute='statecode' /></filter>");
-                Find<Button>(form, "selectColumnsButton").PerformClick();
-                Find<Button>(form, "acceptButton").PerformClick();
-            }
+                // ExportViewForm, opened for the chosen entity: name shown in the quick view,
+                // telephone1 also searched and read on a call, the filter edited in the XmlEditorForm.
+                var timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    var form = Application.OpenForms.OfType<ExportViewForm>().FirstOrDefault();
+                    if (form == null) return;
+                    timer.Stop();
+                    foreach (DataGridViewRow field in Find<DataGridView>(form, "fieldsGrid").Rows)
+                    {
+                        string name = (string)field.Cells["attributeNameColumn"].Value;
+                        field.Cells["quickViewColumn"].Value = name == "name" || name == "telephone1";
+                        field.Cells["customerLookupColumn"].Value = field.Cells["callColumn"].Value = name == "telephone1";
+                    }
+                    TypeAndSave("<filter><condition attribute='statecode' /></filter>");
+                    Find<Button>(form, "selectColumnsButton").PerformClick();
+                    Find<Button>(form, "acceptButton").PerformClick();
+                };
+                timer.Start();
+                Find<Button>(tool, "openButton").PerformClick();
 
-            var saved = new DataSet();
-            saved.ReadXml(new StringReader(AppSession.GetInstance().OrganisationName));
-            DataRow row = saved.Tables["account"].Rows[0];
-            Assert.Equal("name,telephone1", row["Campos presentados en Consulta rapida"]);
-            Assert.Equal("telephone1", row["Campos permitidos por integracion"]);
-            Assert.Equal("telephone1", row["Campo recuperado cliente"]);
-            Assert.Equal("2", row["FiltroEntidad"]);
-            Assert.Equal("1", row["ObjectTypeCode"]);
-            Assert.Equal("<filter><condition attribute=\"statecode\" /></filter>", row["FiltrosBusqueda"]);
-
-            // SyncProgressForm: the accounts counted through FetchXML, the configuration rows of
-            // the removed attribute deleted.
-            var changes = ConfigurationChangerDataManager.GetInstance().CompareConfig(
-                new Dictionary<string, CallInfo4CRM.CommonUtilities.SearchEntity> { { "account", new CallInfo4CRM.CommonUtilities.SearchEntity { IsSearchTarget = true, SearchAttributes = new List<string> { "telephone1" } } } },
-                new Dictionary<string, CallInfo4CRM.CommonUtilities.SearchEntity>());
-            using (var sync = new SyncProgressForm(changes))
-            {
-                sync.Show();
+                // SyncProgressForm over the change: the accounts counted through FetchXML, the
+                // configuration rows of the attribute no longer searched deleted.
+                Find<Button>(tool, "applyButton").PerformClick();
+                var sync = Application.OpenForms.OfType<SyncProgressForm>().Single();
                 var counted = Find<ListView>(sync, "resultContainer").Items[0];
                 Assert.Equal(new[] { "Removed: account", "3", "3" }, counted.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
                 Find<Button>(sync, "btnStart").PerformClick();
             }
 
+            var saved = new DataSet();
+            saved.ReadXml(configFile);
+            DataRow row = saved.Tables["account"].Rows[0];
+            Assert.Equal("name,telephone1", row["Campos presentados en Consulta rapida"]);
+            Assert.Equal("telephone1", row["Campos permitidos por integracion"]);
+            Assert.Equal("telephone1", row["Campo recuperado cliente"]);
+            Assert.Equal("1", row["ObjectTypeCode"]);
+            Assert.Equal("<filter><condition attribute=\"statecode\" /></filter>", row["FiltrosBusqueda"]);
+
             var left = JObject.Parse(File.ReadAllText(dataFile))["records"]["elsarix_applicationdatamanner"].Select(r => (string)r["elsarix_destinedattribute"]);
-            Assert.Equal(new[] { "fax" }, left);
+            Assert.Equal(new[] { "telephone1" }, left);
         }
     }
 }
