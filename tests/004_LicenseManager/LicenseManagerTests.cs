@@ -112,14 +112,30 @@ namespace Suite.Tests.LicenseManager
                 // As ButtonSelectLicense_Click opens it for the chosen file.
                 using (var preview = new FrmLicenseFilePreview(file, org.Connection, Field<List<eProduct>>(form, "foundProductTypes")))
                 {
-                    preview.Show();
+                    form.Show();
+                    string shown = null;
+                    bool installOffered = true;
+                    // The user reads the refusal in the modal preview and cancels it.
+                    var answer = new Timer { Interval = 100 };
+                    answer.Tick += (s, e) =>
+                    {
+                        answer.Stop();
+                        shown = preview.Controls.Find("valMessage", true).Single().Text;
+                        installOffered = Field<Button>(preview, "btnInstallLicense").Visible;
+                        Click(preview, "btnCancel_Click");
+                    };
+                    answer.Start();
+                    preview.ShowDialog();
+                    answer.Dispose();
                     Assert.Equal("=not-a-licence-key", preview.LicenseInfoString);
                     Assert.Equal(LicenseResult.eLicenseStates.invalid, preview.SelectedLicense.LicenseState);
                     Assert.StartsWith("License key is not valid!", preview.SelectedLicense.LicenseMessage);
                     // The preview's licence panel shows the refusal.
-                    Assert.StartsWith("License key is not valid!", preview.Controls.Find("valMessage", true).Single().Text);
-                    Assert.False(Field<Button>(preview, "btnInstallLicense").Visible);
+                    Assert.StartsWith("License key is not valid!", shown);
+                    Assert.False(installOffered);
                     Assert.False(preview.InstallLicense);
+                    // The preview's end gives the window back to the user.
+                    Assert.True(form.Enabled);
                 }
                 Assert.DoesNotContain(org.Values(), v => (string)v["alvoria_key"] == "title");
             }
