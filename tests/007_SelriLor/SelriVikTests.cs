@@ -17,6 +17,7 @@ namespace Suite.Tests.SelriLor
     using Microsoft.Xrm.Sdk.Query;
     using Microsoft.Xrm.Tooling.Connector;
     using Xunit;
+    using static Suite.Tests.Private;
 
     /// <summary>SV1: the service's timer tick works off the queued job over the in-memory CRM.</summary>
     public class SelriVikTests : IDisposable
@@ -118,6 +119,18 @@ namespace Suite.Tests.SelriLor
             RunQueued(false, new Dictionary<string, List<string>> { { "Account", new List<string> { "telephone1" } } });
 
             Assert.Equal(new[] { contact + "=030 99", lead + "=kept" }.OrderBy(s => s), Rows());
+        }
+
+        /// <summary>The setup screen's page takes the job's batch size (250, as the screen sets it) and reads as unchanged.</summary>
+        [Fact]
+        public void SetupPage_LoadsTheJob_WithItsBatchSize_AndNoUnsavedChange()
+        {
+            using (var setup = new PelveTix.Controls.ucServiceSetup())
+            {
+                setup.LoadConfig(new Configuration());
+                Assert.Equal(250, Field<System.Windows.Forms.NumericUpDown>(setup, "updBatchSize").Value);
+                Assert.False(setup.HasChanged);
+            }
         }
     }
 }

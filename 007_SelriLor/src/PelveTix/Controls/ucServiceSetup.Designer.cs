@@ -385,7 +385,7 @@ namespace PelveTix.Controls
             // 
             this.updBatchSize.Location = new System.Drawing.Point(296, 49);
             this.updBatchSize.Maximum = new decimal(new int[] {
-            200,
+            250,
             0,
             0,
             0});

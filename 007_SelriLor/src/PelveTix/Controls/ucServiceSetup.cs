@@ -368,7 +368,7 @@ namespace PelveTix.Controls
                     else
                     {
                         this.txtLogPath.Text = string.Empty;
-                        // 50 lies within the picker's 25..200 range. A value outside it would
+                        // 50 lies within the picker's 25..250 range. A value outside it would
                         // throw, and the catch below would swallow it.
                         this.updBatchSize.Value = 50;
                         this.chkDebug.Checked = false;
