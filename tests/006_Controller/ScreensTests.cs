@@ -134,6 +134,8 @@ namespace Suite.Tests.Controller
         public void Screens_save_the_ticked_fields_and_edited_filter_and_apply_the_change_set()
         {
             string dataFile = Organization();
+            // as the install handler that launches the tool does: metadata with its attributes, loaded on demand
+            ALVORIA.CrmDataProvider.MetaData.MetaDataManager.Instance.LoadOnDemandRequired = true;
             // The configuration file as installed: the integration searches telephone1 and fax of the accounts.
             string configFile = Path.Combine(Root, "TelephonyIntegration_ALVORIA.xml");
             File.WriteAllText(configFile, "<NewDataSet><account><Campos_x0020_permitidos_x0020_por_x0020_integracion>telephone1,fax</Campos_x0020_permitidos_x0020_por_x0020_integracion></account></NewDataSet>");
