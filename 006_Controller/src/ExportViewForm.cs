@@ -69,10 +69,23 @@ public sealed partial class ExportViewForm : Form {
         SetPrimaryIdAttributeName(AppSession.GetInstance().GetMetaData()[entityName].PrimaryIdAttribute);
         SetPrimaryNameAttributeName(AppSession.GetInstance().GetMetaData()[entityName].PrimaryNameAttribute);
         SetDisplayName(AppSession.GetInstance().GetMetaData()[entityName].DisplayName.UserLocalizedLabel.Label);
-        // One row per field of the entity, nothing ticked.
+        // One row per field of the entity, ticked, with the options and filter, as the saved configuration has them.
+        DataTable saved = GetDataSet().Tables[entityName];
+        DataRow row = saved != null && saved.Rows.Count > 0 ? saved.Rows[0] : null;
         foreach (var attribute in AppSession.GetInstance().GetMetaData()[entityName].Attributes) {
-            fieldsGrid.Rows.Add(attribute.DisplayName.UserLocalizedLabel.Label, false, false, false, attribute.LogicalName);
+            fieldsGrid.Rows.Add(attribute.DisplayName.UserLocalizedLabel.Label, IsSaved(row, "Campos presentados en Consulta rapida", attribute.LogicalName),
+                IsSaved(row, "Campos permitidos por integracion", attribute.LogicalName), IsSaved(row, "Campo recuperado cliente", attribute.LogicalName), attribute.LogicalName);
         }
+        if (row != null) {
+            bringToFrontCheckBox.Checked = IsSaved(row, "AccionesLlamadasInternas", "1");
+            incomingPrefixesCheckBox.Checked = IsSaved(row, "PrefijosLlamadasEntrada", "1");
+            SetSelectedOption(saved.Columns.Contains("FiltrosBusqueda") ? row["FiltrosBusqueda"] as string : null);
+        }
+    }
+
+    /// <summary>True when the comma-separated value of the saved column names the value.</summary>
+    private static bool IsSaved(DataRow row, string column, string value) {
+        return row != null && row.Table.Columns.Contains(column) && Array.IndexOf(row[column].ToString().Split(','), value) >= 0;
     }
 
     /// <summary>

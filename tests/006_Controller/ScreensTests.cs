@@ -148,12 +148,14 @@ namespace Suite.Tests.Controller
 
                 // ExportViewForm, opened for the chosen entity: name shown in the quick view,
                 // telephone1 also searched and read on a call, the filter edited in the XmlEditorForm.
+                string[] searched = null;
                 var timer = new Timer { Interval = 300 };
                 timer.Tick += (s, e) =>
                 {
                     var form = Application.OpenForms.OfType<ExportViewForm>().FirstOrDefault();
                     if (form == null) return;
                     timer.Stop();
+                    searched = Find<DataGridView>(form, "fieldsGrid").Rows.Cast<DataGridViewRow>().Where(r => (bool)r.Cells["customerLookupColumn"].Value).Select(r => (string)r.Cells["attributeNameColumn"].Value).ToArray();
                     foreach (DataGridViewRow field in Find<DataGridView>(form, "fieldsGrid").Rows)
                     {
                         string name = (string)field.Cells["attributeNameColumn"].Value;
@@ -166,6 +168,8 @@ namespace Suite.Tests.Controller
                 };
                 timer.Start();
                 Find<Button>(tool, "openButton").PerformClick();
+                // the fields the configuration file searches come ticked
+                Assert.Equal(new[] { "telephone1" }, searched);
 
                 // SyncProgressForm over the change: the accounts counted through FetchXML, the
                 // configuration rows of the attribute no longer searched deleted.
