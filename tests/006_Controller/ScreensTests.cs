@@ -134,6 +134,8 @@ namespace Suite.Tests.Controller
         public void Screens_save_the_ticked_fields_and_edited_filter_and_apply_the_change_set()
         {
             string dataFile = Organization();
+            // as the install handler that launches the tool does: metadata with its attributes, loaded on demand
+            ALVORIA.CrmDataProvider.MetaData.MetaDataManager.Instance.LoadOnDemandRequired = true;
             // The configuration file as installed: the integration searches telephone1 and fax of the accounts.
             string configFile = Path.Combine(Root, "TelephonyIntegration_ALVORIA.xml");
             File.WriteAllText(configFile, "<NewDataSet><account><Campos_x0020_permitidos_x0020_por_x0020_integracion>telephone1,fax</Campos_x0020_permitidos_x0020_por_x0020_integracion></account></NewDataSet>");
@@ -146,12 +148,14 @@ namespace Suite.Tests.Controller
 
                 // ExportViewForm, opened for the chosen entity: name shown in the quick view,
                 // telephone1 also searched and read on a call, the filter edited in the XmlEditorForm.
+                string[] searched = null;
                 var timer = new Timer { Interval = 300 };
                 timer.Tick += (s, e) =>
                 {
                     var form = Application.OpenForms.OfType<ExportViewForm>().FirstOrDefault();
                     if (form == null) return;
                     timer.Stop();
+                    searched = Find<DataGridView>(form, "fieldsGrid").Rows.Cast<DataGridViewRow>().Where(r => (bool)r.Cells["customerLookupColumn"].Value).Select(r => (string)r.Cells["attributeNameColumn"].Value).ToArray();
                     foreach (DataGridViewRow field in Find<DataGridView>(form, "fieldsGrid").Rows)
                     {
                         string name = (string)field.Cells["attributeNameColumn"].Value;
@@ -164,6 +168,8 @@ namespace Suite.Tests.Controller
                 };
                 timer.Start();
                 Find<Button>(tool, "openButton").PerformClick();
+                // the fields the configuration file searches come ticked
+                Assert.Equal(new[] { "telephone1" }, searched);
 
                 // SyncProgressForm over the change: the accounts counted through FetchXML, the
                 // configuration rows of the attribute no longer searched deleted.
