@@ -71,10 +71,11 @@ namespace Suite.Tests.Templates
         }
 
         [Fact]
-        public void TemplateImportManager_ImportsAFolder_MappingEntityCodeFoldersToTheObjectTypeCode()
+        public void TemplateImportManager_ImportsAFolder_MappingEntityCodeFoldersToTheObjectTypeCode_AndCreatesNewOnTheClash()
         {
             using (var org = new TemplateOrg())
             {
+                org.AddTemplate("Offer.docx", "account", "Sales", TemplateOrg.Docx("account", "old offer"));
                 string folder = Path.Combine(org.Root, "import");
                 TemplateOrg.WriteDocx(Path.Combine(folder, "Sales"), "Offer.docx", "account", "offer");
                 TemplateOrg.WriteDocx(Path.Combine(folder, "10001"), "Letter.docx", "account", "letter");
@@ -82,14 +83,19 @@ namespace Suite.Tests.Templates
                 var manager = new QuameRel.TemplateImportManager(Isolated(org), files);
                 bool? finished = null;
                 manager.ImportFinished += (s, e) => finished = e.Successfull;
+                // No listener on the manager's events: the clash is answered in its own MemoryBox.
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) => Application.OpenForms.OfType<MemoryBox>().FirstOrDefault(f => f.Visible)?.Controls.Find("btNewWithSameName", true).OfType<Button>().Single().PerformClick();
+                timer.Start();
 
                 manager.PerformImport();
+                timer.Dispose();
 
                 Assert.True(finished);
                 var records = org.Records(TemplateOrg.TemplateEntity);
-                Assert.Equal("Sales", (string)records.Single(t => (string)t["alvoria_name"] == "Offer.docx")["alvoria_group"]);
+                Assert.Equal("Sales", (string)records.Single(t => (string)t["alvoria_name"] == "Offer(1).docx")["alvoria_group"]);
                 Assert.Equal("1", (string)records.Single(t => (string)t["alvoria_name"] == "Letter.docx")["alvoria_group"]);
-                Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "Sales", "Offer.docx")), org.Document("Offer.docx"));
+                Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "Sales", "Offer.docx")), org.Document("Offer(1).docx"));
             }
         }
 

@@ -1333,7 +1333,8 @@ namespace QuameRel
                                     }
 
                                     //throw event to notify new entity name
-                                    CreateNewEvent(this, new CreateNewExistingArgs(crmentity["alvoria_name"].ToString()));
+                                    if (CreateNewEvent != null)
+                                        CreateNewEvent(this, new CreateNewExistingArgs(crmentity["alvoria_name"].ToString()));
                                     i = 0;
                                 }
                             }
