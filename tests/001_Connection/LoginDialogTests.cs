@@ -194,7 +194,7 @@ namespace Suite.Tests.Connection
                 Assert.EndsWith("Renamed", item().DisplayName);
 
                 list.SelectedItem = item();
-                WhileAnswering(() => { Click(form, "delete_button_Click"); return 0; },
+                WhileAnswering(() => { Field<Button>(form, "delete_button").PerformClick(); return 0; },
                     OverProfiles(confirm => confirm.DialogResult = DialogResult.OK));
                 Assert.Null(Registry.CurrentUser.OpenSubKey(org.Profile));
                 Assert.DoesNotContain(list.Items.Cast<ComboBoxItem>(), i => i.DataValue == org.Name);

@@ -69,7 +69,7 @@ namespace ALVORIA.CrmDataProvider.Forms
             this.edit_button.TabIndex = 1;
             this.edit_button.Text = "Edit";
             this.edit_button.UseVisualStyleBackColor = true;
-            this.edit_button.Click += new System.EventHandler(this.delete_button_Click);
+            this.edit_button.Click += new System.EventHandler(this.edit_button_Click);
             this.delete_button.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
             this.delete_button.Location = new System.Drawing.Point(224, 6);
             this.delete_button.Name = "delete_button";
@@ -77,7 +77,7 @@ namespace ALVORIA.CrmDataProvider.Forms
             this.delete_button.TabIndex = 0;
             this.delete_button.Text = "Delete";
             this.delete_button.UseVisualStyleBackColor = true;
-            this.delete_button.Click += new System.EventHandler(this.edit_button_Click);
+            this.delete_button.Click += new System.EventHandler(this.delete_button_Click);
             this.profiles_panel.Controls.Add(this.profiles_listbox);
             this.profiles_panel.Dock = System.Windows.Forms.DockStyle.Fill;
             this.profiles_panel.Location = new System.Drawing.Point(0, 38);
