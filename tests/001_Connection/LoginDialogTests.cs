@@ -198,6 +198,22 @@ namespace Suite.Tests.Connection
                     OverProfiles(confirm => confirm.DialogResult = DialogResult.OK));
                 Assert.Null(Registry.CurrentUser.OpenSubKey(org.Profile));
                 Assert.DoesNotContain(list.Items.Cast<ComboBoxItem>(), i => i.DataValue == org.Name);
+
+                // A profile saved for the machine, as the License Manager saves them, is deleted from the machine's hive.
+                string machine = DPRegistryController.ProfilesRegistryRoot + @"\machine";
+                Registry.LocalMachine.CreateSubKey(machine).Close();
+                try
+                {
+                    Call(form, "load_profiles");
+                    list.SelectedItem = list.Items.Cast<ComboBoxItem>().Single(i => i.DataValue == "machine");
+                    WhileAnswering(() => { Field<Button>(form, "delete_button").PerformClick(); return 0; },
+                        OverProfiles(confirm => confirm.DialogResult = DialogResult.OK));
+                    Assert.Null(Registry.LocalMachine.OpenSubKey(machine));
+                }
+                finally
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(machine, false);
+                }
             }
         }
 

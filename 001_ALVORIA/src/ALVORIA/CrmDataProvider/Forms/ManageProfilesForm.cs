@@ -119,7 +119,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 ComboBoxItem selected = (ComboBoxItem)profiles_listbox.SelectedItem;
                 
                 RegistryKey profile_reg = null;
-                if (selected.DisplayName.StartsWith("Local") == true)
+                if (selected.DisplayName.StartsWith(" (local machine)") == true)
                     profile_reg = Registry.LocalMachine.OpenSubKey(DPRegistryController.ProfilesRegistryRoot, true); //true: read/write
                 else
                     profile_reg = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot, true); //true: read/write
@@ -158,7 +158,7 @@ namespace ALVORIA.CrmDataProvider.Forms
 				ComboBoxItem 	profile_item									= (ComboBoxItem)profiles_listbox.SelectedItem;
 				RegistryKey		profile_reg										= null;
 				
-				if (profile_item.DisplayName.StartsWith("Local") == true)
+				if (profile_item.DisplayName.StartsWith(" (local machine)") == true)
 					profile_reg = Registry.LocalMachine.OpenSubKey(DPRegistryController.ProfilesRegistryRoot, true); //true: read/write
 				else
 					profile_reg = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot, true); //true: read/write
@@ -176,7 +176,7 @@ namespace ALVORIA.CrmDataProvider.Forms
 							try
 							{
 								RegistryKey sub_reg = null;
-								if (profile_item.DisplayName.StartsWith("Local") == true)
+								if (profile_item.DisplayName.StartsWith(" (local machine)") == true)
 									sub_reg = Registry.LocalMachine.OpenSubKey(DPRegistryController.ProfilesRegistryRoot + "\\" + profile_item.DataValue, true); //true: read/write
 								else
 									sub_reg = Registry.CurrentUser.OpenSubKey(DPRegistryController.ProfilesRegistryRoot + "\\" + profile_item.DataValue, true); //true: read/write
