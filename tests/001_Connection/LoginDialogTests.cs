@@ -155,6 +155,17 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void DP2_LoginDialog_CancelledBeforeAProfileIsChosen_ReturnsNothing()
+        {
+            InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(false),
+                // Posted, so that the timer answers the confirmation the click opens.
+                On<LoginFormCRM5>(login => login.BeginInvoke((Action)(() => Click(Field<object>(login, "ucConnectionControl1"), "btnSTDCancel_Click")))),
+                new KeyValuePair<Func<Form, bool>, Action<Form>>(form => !(form is LoginFormCRM5), confirm => confirm.DialogResult = DialogResult.Yes));
+
+            Assert.Null(chosen);
+        }
+
+        [Fact]
         public void DP2_LoginDialog_MissingUserName_GetsItsOwnMessage_AndDiscoveryStaysOff()
         {
             using (var login = new LoginFormCRM5(null, false))

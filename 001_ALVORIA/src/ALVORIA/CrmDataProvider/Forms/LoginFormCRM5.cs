@@ -698,8 +698,8 @@ namespace ALVORIA.CrmDataProvider.Forms
                     // clears it, which the code below treats as a cancel.
                     crmlogin.ShowDialog();
                     singleProfile = crmlogin.getInitParameters();
-                    blnProfileChanged = crmlogin.ProfileChanged;
-                    blnProfileChangedExceptAdalToken = crmlogin.ProfileChangedExceptAdalToken;
+                    blnProfileChanged = singleProfile != null && crmlogin.ProfileChanged;
+                    blnProfileChangedExceptAdalToken = singleProfile != null && crmlogin.ProfileChangedExceptAdalToken;
                     blnPreSelected = crmlogin.Preset != null;
 
                     if (blnPreSelected)
