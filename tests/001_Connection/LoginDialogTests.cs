@@ -155,6 +155,17 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void DP2_LoginDialog_CancelledBeforeAProfileIsChosen_ReturnsNothing()
+        {
+            InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(false),
+                // Posted, so that the timer answers the confirmation the click opens.
+                On<LoginFormCRM5>(login => login.BeginInvoke((Action)(() => Click(Field<object>(login, "ucConnectionControl1"), "btnSTDCancel_Click")))),
+                new KeyValuePair<Func<Form, bool>, Action<Form>>(form => !(form is LoginFormCRM5), confirm => confirm.DialogResult = DialogResult.Yes));
+
+            Assert.Null(chosen);
+        }
+
+        [Fact]
         public void DP2_LoginDialog_MissingUserName_GetsItsOwnMessage_AndDiscoveryStaysOff()
         {
             using (var login = new LoginFormCRM5(null, false))
@@ -194,10 +205,26 @@ namespace Suite.Tests.Connection
                 Assert.EndsWith("Renamed", item().DisplayName);
 
                 list.SelectedItem = item();
-                WhileAnswering(() => { Click(form, "delete_button_Click"); return 0; },
+                WhileAnswering(() => { Field<Button>(form, "delete_button").PerformClick(); return 0; },
                     OverProfiles(confirm => confirm.DialogResult = DialogResult.OK));
                 Assert.Null(Registry.CurrentUser.OpenSubKey(org.Profile));
                 Assert.DoesNotContain(list.Items.Cast<ComboBoxItem>(), i => i.DataValue == org.Name);
+
+                // A profile saved for the machine, as the License Manager saves them, is deleted from the machine's hive.
+                string machine = DPRegistryController.ProfilesRegistryRoot + @"\machine";
+                Registry.LocalMachine.CreateSubKey(machine).Close();
+                try
+                {
+                    Call(form, "load_profiles");
+                    list.SelectedItem = list.Items.Cast<ComboBoxItem>().Single(i => i.DataValue == "machine");
+                    WhileAnswering(() => { Field<Button>(form, "delete_button").PerformClick(); return 0; },
+                        OverProfiles(confirm => confirm.DialogResult = DialogResult.OK));
+                    Assert.Null(Registry.LocalMachine.OpenSubKey(machine));
+                }
+                finally
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(machine, false);
+                }
             }
         }
 
