@@ -1,26 +1,28 @@
 namespace Suite.Tests.LormeLix
 {
     using System;
-    using System.IO;
-    using System.Linq;
+    using ALVORIA.CrmDataProvider;
     using ALVORIA.CrmDataProvider.Plugins;
     using ALVORIA.LormeLix;
     using Microsoft.Xrm.Sdk;
     using Microsoft.Xrm.Sdk.Query;
     using Microsoft.Xrm.Tooling.Connector;
+    using Suite.Tests.Connection;
     using Xunit;
 
     /// <summary>PL1: the scheduler plug-in on Update of an active scheduler record, over the in-memory CRM.</summary>
-    public class ActivateWorkflowRuleTests
+    public class ActivateWorkflowRuleTests : IDisposable
     {
         private const int Daily = 956670000, Monthly = 956670001, Scheduled = 956670000;
 
-        private readonly InMemoryOrganizationService store = InMemoryOrganizationService.Connect(
-            Path.Combine(Path.GetTempPath(), "pl1-" + Guid.NewGuid().ToString("N") + ".json"), "scheduler");
+        private readonly string registryRoot = ManagedConnection.Instance.RegistryRoot;
+        private readonly CrmOrg org = new CrmOrg();
+        private readonly InMemoryOrganizationService store;
         private readonly Guid workflowId;
 
         public ActivateWorkflowRuleTests()
         {
+            store = InMemoryOrganizationService.Connect(org.DataFile, "scheduler");
             workflowId = store.Create(new Entity("workflow") { ["name"] = "Call back" });
             for (int i = 0; i < 3; i++)
                 store.Create(new Entity("contact") { ["lastname"] = "C" + i });
@@ -43,15 +45,20 @@ namespace Suite.Tests.LormeLix
                 ["alvoria_fetch"] = fetch, ["alvoria_fetch2"] = fetch, ["alvoria_workflowid"] = new EntityReference("workflow", workflowId)
             };
             var target = new Entity("alvoria_belmetix_scheduler", id) { ["statuscode"] = new OptionSetValue(status) };
-            var host = new PluginHost { Service = store };
-            host.Context.Stage = 20;
-            host.Context.MessageName = "Update";
-            host.Context.PrimaryEntityName = "alvoria_belmetix_scheduler";
-            host.Context.UserId = store.UserId;
-            host.Context.InputParameters["Target"] = target;
-            host.Context.PreEntityImages["PreImage"] = pre;
+            var host = (PTMIServiceProvider)org.Connect().ToPluginServiceProvider(target.ToEntityReference());
+            host.FakeExecutionContext.Stage = 20;
+            host.FakeExecutionContext.MessageName = "Update";
+            host.FakeExecutionContext.UserId = store.UserId;
+            host.FakeExecutionContext.InputParameters["Target"] = target;
+            host.FakeExecutionContext.PreEntityImages["PreImage"] = pre;
             new ActivateWorkflowRule().Execute(host);
             return target;
+        }
+
+        public void Dispose()
+        {
+            org.Dispose();
+            ManagedConnection.Instance.RegistryRoot = registryRoot;
         }
 
         private int WorkflowsStarted()

@@ -1,22 +1,24 @@
 namespace Suite.Tests.SelriLor
 {
     using System;
-    using System.IO;
     using System.Linq;
+    using ALVORIA.CrmDataProvider;
     using ALVORIA.CrmDataProvider.Plugins;
     using ALVORIA.Plugins;
     using Microsoft.Xrm.Sdk;
     using Microsoft.Xrm.Sdk.Query;
     using Microsoft.Xrm.Tooling.Connector;
+    using Suite.Tests.Connection;
     using Xunit;
 
     /// <summary>PL2: the phone-number plug-in on create, update and delete, over the in-memory CRM.</summary>
-    public class PhoneNumberPluginTests
+    public class PhoneNumberPluginTests : IDisposable
     {
         private const string Numbers = "irvsd_telefonnyie_nomera";
 
-        private readonly InMemoryOrganizationService store = InMemoryOrganizationService.Connect(
-            Path.Combine(Path.GetTempPath(), "pl2-" + Guid.NewGuid().ToString("N") + ".json"), "phones");
+        private readonly string registryRoot = ManagedConnection.Instance.RegistryRoot;
+        private readonly CrmOrg org = new CrmOrg();
+        private readonly InMemoryOrganizationService store;
 
         private static string Hidden(int id) { return HiddenStrings.Placeholder.For(id); }
 
@@ -25,6 +27,7 @@ namespace Suite.Tests.SelriLor
         /// <summary>The plug-in's settings: the phone fields of each entity.</summary>
         public PhoneNumberPluginTests()
         {
+            store = InMemoryOrganizationService.Connect(org.DataFile, "phones");
             product = store.Create(new Entity(Hidden(-1282551206)) { [Hidden(-1282548681)] = "PhoneNumberPlugin", [Hidden(-1282551270)] = Hidden(-1282916671) });
             Setting("irvsd_settings", "<settings><contact><searchphonefields>telephone1,mobilephone</searchphonefields></contact>"
                 + "<account><searchphonefields>telephone1,telephone2,telephone3,fax,address1_telephone1</searchphonefields></account></settings>");
@@ -37,11 +40,17 @@ namespace Suite.Tests.SelriLor
 
         private void Run(string message, object target)
         {
-            var host = new PluginHost { Service = store };
-            host.Context.MessageName = message;
-            host.Context.UserId = store.UserId;
-            host.Context.InputParameters["Target"] = target;
+            var host = (PTMIServiceProvider)org.Connect().ToPluginServiceProvider((target as Entity)?.ToEntityReference() ?? (EntityReference)target);
+            host.FakeExecutionContext.MessageName = message;
+            host.FakeExecutionContext.UserId = store.UserId;
+            host.FakeExecutionContext.InputParameters["Target"] = target;
             new PhoneNumberPlugin().Execute(host);
+        }
+
+        public void Dispose()
+        {
+            org.Dispose();
+            ManagedConnection.Instance.RegistryRoot = registryRoot;
         }
 
         private string[] Rows(Guid id)
