@@ -13,6 +13,7 @@ using ALVORIA.LicenseManager.Forms;
 using Suite.Tests.Licensing;
 using Xunit;
 using static Suite.Tests.Private;
+using static Suite.Tests.Dialogs;
 
 namespace Suite.Tests.LicenseManager
 {
@@ -116,17 +117,12 @@ namespace Suite.Tests.LicenseManager
                     string shown = null;
                     bool installOffered = true;
                     // The user reads the refusal in the modal preview and cancels it.
-                    var answer = new Timer { Interval = 100 };
-                    answer.Tick += (s, e) =>
+                    WhileAnswering(() => preview.ShowDialog(), On<FrmLicenseFilePreview>(_ =>
                     {
-                        answer.Stop();
                         shown = preview.Controls.Find("valMessage", true).Single().Text;
                         installOffered = Field<Button>(preview, "btnInstallLicense").Visible;
                         Click(preview, "btnCancel_Click");
-                    };
-                    answer.Start();
-                    preview.ShowDialog();
-                    answer.Dispose();
+                    }));
                     Assert.Equal("=not-a-licence-key", preview.LicenseInfoString);
                     Assert.Equal(LicenseResult.eLicenseStates.invalid, preview.SelectedLicense.LicenseState);
                     Assert.StartsWith("License key is not valid!", preview.SelectedLicense.LicenseMessage);

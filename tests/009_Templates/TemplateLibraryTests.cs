@@ -10,6 +10,7 @@ using TemplateImportExport.Import;
 using TemplateImportExport.TemplateImportManager;
 using Xunit;
 using ZetaLongPaths;
+using static Suite.Tests.Dialogs;
 
 namespace Suite.Tests.Templates
 {
@@ -84,12 +85,8 @@ namespace Suite.Tests.Templates
                 bool? finished = null;
                 manager.ImportFinished += (s, e) => finished = e.Successfull;
                 // No listener on the manager's events: the clash is answered in its own MemoryBox.
-                var timer = new Timer { Interval = 200 };
-                timer.Tick += (s, e) => Application.OpenForms.OfType<MemoryBox>().FirstOrDefault(f => f.Visible)?.Controls.Find("btNewWithSameName", true).OfType<Button>().Single().PerformClick();
-                timer.Start();
-
-                manager.PerformImport();
-                timer.Dispose();
+                WhileAnswering(() => { manager.PerformImport(); return 0; },
+                    On<MemoryBox>(box => box.Controls.Find("btNewWithSameName", true).OfType<Button>().Single().PerformClick()));
 
                 Assert.True(finished);
                 var records = org.Records(TemplateOrg.TemplateEntity);
