@@ -49,6 +49,8 @@ namespace ALVORIA.BlobManagement
                 }
                 catch (WebException webException)
                 {
+                    if (webException.Response == null)
+                        throw;
                     using (WebResponse httpWebResponse = webException.Response)
                     {
                         using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -108,6 +110,8 @@ namespace ALVORIA.BlobManagement
                 }
                 catch (WebException webException)
                 {
+                    if (webException.Response == null)
+                        throw;
                     using (WebResponse httpWebResponse = webException.Response)
                     {
                         using (responseStream = httpWebResponse.GetResponseStream())
@@ -121,6 +125,11 @@ namespace ALVORIA.BlobManagement
                         }
                     }
                     throw new Exception(exceptionMessage, webException);
+                }
+                finally
+                {
+                    if (objStream != null)
+                        objStream.Close();
                 }
 
                 return buffer;
@@ -162,6 +171,8 @@ namespace ALVORIA.BlobManagement
                     {
                         // A missing blob yields an empty list instead of an exception. BlobExists
                         // and UploadFile rely on Count being 0 to mean "absent".
+                        if (httpWebResponse == null)
+                            throw new BlobException(webException.Message, webException) { BlobOperation = "GetBlobProperties" };
                         if (((HttpWebResponse)httpWebResponse).StatusCode == HttpStatusCode.NotFound)
                             return new SortedList<string, string>();
                         using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -197,7 +208,7 @@ namespace ALVORIA.BlobManagement
             // Appending "/" restricts the listing to the folder's contents.
             if (!String.IsNullOrEmpty(inParentFolder) && !inParentFolder.EndsWith("/"))
                 inParentFolder += "/"; // Add ending '/' to modify the assumption of the API used.
-            return EnumerateContainer<BlobItem>(container ?? ABSDefaultContainer, inParentFolder, delimeter, null, n => new BlobItem { Name = n.Value });
+            return EnumerateContainer<BlobItem>(container ?? ABSDefaultContainer, inParentFolder, delimeter, null, n => new BlobItem { Name = (string)n.Element("Name") });
         }
         public List<T> EnumerateContainer<T>(string blob)
         {
@@ -222,7 +233,7 @@ namespace ALVORIA.BlobManagement
                     // "?restType=container&comp=list&prefix=docs%2F&delimiter=%2F" for prefix
                     // "docs/". Each part is omitted when its value is empty.
                     string expression = BliblistFormatString +
- (String.IsNullOrEmpty(inPrefix) ? string.Empty : string.Format(BlobListPrefixFormat, Uri.EscapeUriString(inPrefix))) +
+ (String.IsNullOrEmpty(inPrefix) ? string.Empty : string.Format(BlobListPrefixFormat, Uri.EscapeDataString(inPrefix))) +
  (String.IsNullOrEmpty(inDelimiter) ? string.Empty : string.Format(BlobListDelimeterFormat, Uri.EscapeUriString(inDelimiter)));
 
                     requestList = CreateRestRequest("GET", container + expression, null, null, string.Empty, string.Empty);
@@ -301,6 +312,7 @@ namespace ALVORIA.BlobManagement
                 }
                 catch (WebException webException)
                 {
+                    if (webException.Response != null)
                     using (WebResponse httpWebResponse = webException.Response)
                     {
                         using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -320,6 +332,11 @@ namespace ALVORIA.BlobManagement
                 catch (Exception exp)
                 {
                     throw exp;
+                }
+                finally
+                {
+                    if (bodyIncoming != null)
+                        bodyIncoming.Close();
                 }
 
                 // sucessfully added to the list.
@@ -385,6 +402,7 @@ namespace ALVORIA.BlobManagement
                 }
                 catch (WebException webException)
                 {
+                    if (webException.Response != null)
                     using (WebResponse httpWebResponse = webException.Response)
                     {
                         using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -465,6 +483,7 @@ namespace ALVORIA.BlobManagement
                 }
                 catch (WebException webException)
                 {
+                    if (webException.Response != null)
                     using (WebResponse httpWebResponse = webException.Response)
                     {
                         using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -543,6 +562,7 @@ namespace ALVORIA.BlobManagement
                 }
                 catch (WebException webException)
                 {
+                    if (webException.Response != null)
                     using (WebResponse httpWebResponse = webException.Response)
                     {
                         using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -609,7 +629,7 @@ namespace ALVORIA.BlobManagement
                 fileExtension = inBlobFileName.Substring(lastIndex);
             }
             // query all blobs under the fileNameWithoutExtension prefix.
-            List<BlobFile> blobFiles = EnumerateContainer<BlobFile>(container ?? ABSDefaultContainer, fileNameWithoutExtension, "/", null, n => new BlobFile() { Name = n.Value });
+            List<BlobFile> blobFiles = EnumerateContainer<BlobFile>(container ?? ABSDefaultContainer, fileNameWithoutExtension, "/", null, n => new BlobFile() { Name = (string)n.Element("Name") });
             // Any listing hit under the stem skips the original name, even when only a longer name
             // such as "report-old.pdf" exists. In that case "report.pdf" becomes "report (1).pdf".
             if (blobFiles == null || blobFiles.Count == 0)
@@ -705,6 +725,7 @@ namespace ALVORIA.BlobManagement
                 }
                 catch (WebException webException)
                 {
+                    if (webException.Response != null)
                     using (WebResponse httpWebResponse = webException.Response)
                     {
                         using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -742,6 +763,7 @@ namespace ALVORIA.BlobManagement
         public bool PutBlobBlocked(string container, string blob, MemoryStream requestBody, out string outBlobAddress, string inContentType = null, SortedList<string, string> metadataList = null, SortedList<string, string> headers = null)
         {
             string contentType = inContentType;
+            long startPosition = requestBody.Position == requestBody.Length ? 0 : requestBody.Position;
             LastExceptionText = string.Empty;
             string blobAddress = "";
             bool r = Retry(new RetryDelegate<bool>(() =>
@@ -776,9 +798,9 @@ namespace ALVORIA.BlobManagement
                     // A stream left at its end, for example right after being written, is rewound
                     // so its bytes are uploaded. A stream left partway through is uploaded from
                     // its current position onward.
-                    if (requestBody.Position == requestBody.Length)
+                    if (requestBody.Position != startPosition)
                         if (requestBody.CanSeek) // there is no body if the read pointer is at the end of the read buffer. 
-                            requestBody.Seek(0, SeekOrigin.Begin); // reset to begin
+                            requestBody.Seek(startPosition, SeekOrigin.Begin); // reset to begin
                     int currentBlockId = 0;
 
                     List<string> blockIdentifierList = new List<string>();
@@ -820,12 +842,18 @@ namespace ALVORIA.BlobManagement
                     }
 
 
-                    // The commit request uses a new header set. The blob type, metadata and caller
-                    // headers sent with each block are not repeated here.
+                    // The commit request uses a new header set. The blob type is not repeated here,
+                    // but metadata and caller headers are.
                     requestHeaders = new SortedList<string, string>()
                     {
                         {"x-ms-blob-content-type",  contentType ?? ("application/"+Path.GetExtension(blob)) }
                     };
+                    if (metadataList != null)
+                        foreach (var item in metadataList)
+                            requestHeaders["x-ms-meta-" + item.Key] = item.Value;
+                    if (headers != null)
+                        foreach (var h in headers)
+                            requestHeaders[h.Key] = h.Value;
                     //Construct the body of the PutBock request
                     StringBuilder blocksStringBuilder = new StringBuilder("\xfeff<?xml version=\"1.0\" encoding=\"utf-8\"?>");//BOM false, for other operations, this might not be so
                     blocksStringBuilder.Append("<BlockList>");
@@ -835,7 +863,7 @@ namespace ALVORIA.BlobManagement
                     blocksStringBuilder.Append(string.Join("</Latest><Latest>", blockIdentifierList.ToArray()));
                     blocksStringBuilder.Append("</Latest>");
                     blocksStringBuilder.Append("</BlockList>");
-                    MemoryStream blocks = new MemoryStream(Encoding.ASCII.GetBytes(blocksStringBuilder.ToString()));
+                    MemoryStream blocks = new MemoryStream(Encoding.UTF8.GetBytes(blocksStringBuilder.ToString()));
 
                     //Construct the actual PUT Block request
                     HttpWebRequest restBlockRequest =
@@ -850,6 +878,7 @@ namespace ALVORIA.BlobManagement
                 }
                 catch (WebException webException)
                 {
+                    if (webException.Response != null)
                     using (WebResponse httpWebResponse = webException.Response)
                     {
                         using (Stream responseStream = httpWebResponse.GetResponseStream())
