@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
@@ -58,11 +59,16 @@ namespace ALVORIA.BlobManagement
         public AzureBlobConnectionREST(string inABSAccountName, string inABSAccountKey, string inABSDefaultContainer)
         {
             ABSAccountName = inABSAccountName;
-            // The account key is stored as the SAS string and appended to the URL as a query, not
-            // used to sign requests.
-            ABSSasKey = inABSAccountKey;
+            // The account key is kept out of the URL and used only to sign each request.
+            ABSSasKey = string.Empty;
+            absAccountKey = inABSAccountKey;
             ABSDefaultContainer = inABSDefaultContainer;
         }
+
+        /// <summary>
+        /// Account key used to sign requests, if any
+        /// </summary>
+        private readonly string absAccountKey;
 
         public event TraceDelegate OnTrace;
         /// <summary>
@@ -117,7 +123,9 @@ namespace ALVORIA.BlobManagement
         /// <returns>full request URL including the access key</returns>
         public string ApiEndPoint(string resource)
         {
-            // Normalises the token to start with "?"; an empty token becomes just "?".
+            // Normalises the token to start with "?"; with no token the resource is used as is.
+            if (string.IsNullOrEmpty(ABSSasKey))
+                return EndPoint + resource;
             var sasKey = ABSSasKey;
             if (sasKey.Length == 0 || sasKey[0] != '?')
                 sasKey = "?" + sasKey;
@@ -172,6 +180,8 @@ namespace ALVORIA.BlobManagement
                 }
 
                 // Add body to request
+                if (requestBody == null)
+                    SignRequest(request, 0);
                 if (requestBody != null)
                 {
                     Trace(nameof(CreateRestRequest), "enter: adding body");
@@ -179,6 +189,7 @@ namespace ALVORIA.BlobManagement
                     // The body must be a string at run time; any other object type makes this cast
                     // throw.
                     byte[] buffer = Encoding.UTF8.GetBytes((string)requestBody);
+                    SignRequest(request, buffer.Length);
                     // Opening the request stream fixes the headers, so every header has to be
                     // added before this point.
                     using (Stream stream = request.GetRequestStream())
@@ -213,14 +224,14 @@ namespace ALVORIA.BlobManagement
 
             Trace(nameof(CreateRestRequest), nameof(ApiEndPoint) + ": " + ApiEndPoint(resource));
             
-            // The block query is appended after the token, so ApiEndPoint has already supplied the
-            // "?" and a bare "&" joiner is enough.
+            // The block query is appended after the token; without a token ApiEndPoint supplies
+            // no "?", so the query then starts one.
             string endPoint = ApiEndPoint(resource);
             if (!string.IsNullOrWhiteSpace(blockID))
             {
                 // Accepts the block query with or without its leading "&", e.g. "comp=block" and
                 // "&comp=block" give the same URL.
-                endPoint = endPoint + ( blockID.StartsWith("&") ? blockID : "&" + blockID) ;
+                endPoint = endPoint + (endPoint.Contains("?") ? (blockID.StartsWith("&") ? blockID : "&" + blockID) : "?" + blockID.TrimStart('&'));
             }
             if ((request = WebRequest.Create(endPoint) as HttpWebRequest) != null)
             {
@@ -243,6 +254,8 @@ namespace ALVORIA.BlobManagement
                 }
 
                 // Add body to request
+                if (requestBody == null)
+                    SignRequest(request, 0);
                 if (requestBody != null)
                 {
                     Trace(nameof(CreateRestRequest), "enter: adding body");
@@ -250,6 +263,7 @@ namespace ALVORIA.BlobManagement
                     // ToArray copies the whole stream whatever its current position, so a stream
                     // already read to its end still sends every byte.
                     byte[] buffer = requestBody.ToArray();
+                    SignRequest(request, buffer.Length);
                     using (Stream stream = request.GetRequestStream())
                     {
                         stream.Write(buffer, 0, buffer.Length);
@@ -292,11 +306,14 @@ namespace ALVORIA.BlobManagement
                 }
 
                 // Add body to request
+                if (requestBody == null)
+                    SignRequest(request, 0);
                 if (requestBody != null)
                 {
                     Trace(nameof(CreateRestRequest), "enter: adding body");
                     request.Headers.Add("Content-Encoding", "UTF-8");
                     byte[] buffer = Encoding.UTF8.GetBytes(requestBody.ToString());
+                    SignRequest(request, buffer.Length);
                     using (Stream stream = request.GetRequestStream())
                     {
                         stream.Write(buffer, 0, buffer.Length);
@@ -344,6 +361,8 @@ namespace ALVORIA.BlobManagement
                 }
 
                 // Add body to request
+                if (string.IsNullOrEmpty(requestBody))
+                    SignRequest(request, 0);
                 if (!string.IsNullOrEmpty(requestBody))
                 {
                     Trace(nameof(CreateRestRequest), "enter: adding body");
@@ -351,6 +370,7 @@ namespace ALVORIA.BlobManagement
                     // This overload expects the body as Base64 and sends the decoded bytes; text
                     // that is not valid Base64 throws FormatException.
                     byte[] buffer = Convert.FromBase64String(requestBody);
+                    SignRequest(request, buffer.Length);
                     using (Stream stream = request.GetRequestStream())
                     {
                         stream.Write(buffer, 0, buffer.Length);
@@ -415,7 +435,7 @@ namespace ALVORIA.BlobManagement
             // For table storage only the path is kept and the query parameters are left out.
             if (!IsTableStorage)
             {
-                NameValueCollection values2 = System.Extensions.ParseQueryString(address);
+                NameValueCollection values2 = System.Web.HttpUtility.ParseQueryString(address.Query);
                 foreach (string str in values2.Keys)
                 {
                     List<string> list2 = new List<string>(values2.GetValues(str));
@@ -455,6 +475,34 @@ namespace ALVORIA.BlobManagement
                 }
             }
             return list;
+        }
+
+        /// <summary>
+        /// Adds a Shared Key Authorization header when the connection holds an account key.
+        /// </summary>
+        private void SignRequest(HttpWebRequest request, long contentLength)
+        {
+            if (absAccountKey == null)
+                return;
+            if (contentLength > 0)
+                request.ContentLength = contentLength;
+            var stringToSign = string.Join("\n",
+                request.Method,
+                request.Headers["Content-Encoding"],
+                request.Headers["Content-Language"],
+                contentLength > 0 ? contentLength.ToString(CultureInfo.InvariantCulture) : string.Empty,
+                request.Headers["Content-MD5"],
+                request.Headers["Content-Type"],
+                string.Empty,
+                request.Headers["If-Modified-Since"],
+                request.Headers["If-Match"],
+                request.Headers["If-None-Match"],
+                request.Headers["If-Unmodified-Since"],
+                request.Headers["Range"]) + "\n" + GetCanonicalizedHeaders(request) + GetCanonicalizedResource(request.RequestUri, ABSAccountName);
+            using (var hmac = new HMACSHA256(Convert.FromBase64String(absAccountKey)))
+            {
+                request.Headers.Add("Authorization", "SharedKey " + ABSAccountName + ":" + Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(stringToSign))));
+            }
         }
 
         public static T Retry<T>(RetryDelegate<T> del)
