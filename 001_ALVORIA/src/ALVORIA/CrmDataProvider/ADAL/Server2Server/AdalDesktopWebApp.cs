@@ -245,17 +245,15 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
 
 
             QueryExpression queryToken = new QueryExpression("the_usertoken");
-            queryToken.ColumnSet = new ColumnSet("the_usertokenid", "the_clientapp");
-            // One query fetches both records: the one keyed by the caller's user id and the one
-            // keyed by the supplied token.
+            queryToken.ColumnSet = new ColumnSet("the_usertokenid", "the_clientapp", "the_userprovided");
+            // The query returns the token records provided for the caller's user id; the one keyed
+            // by the supplied token is picked from them.
             queryToken.Criteria.AddCondition("the_userprovided", ConditionOperator.In, wai.UserId, securityToken);
             EntityCollection ec = RetrieveMultiple(queryToken);
-            Entity the_usertoken = ec.Entities.Where(e => e.Id == wai.UserId).FirstOrDefault();
-            Entity the_userprovided = ec.Entities.Where(e => e.Id == securityToken).FirstOrDefault();
+            Entity the_usertoken = ec.Entities.Where(e => e.Id == securityToken).FirstOrDefault();
 
-            // FirstOrDefault can yield null here, so a missing record surfaces as a
-            // NullReferenceException rather than this message.
-            if (!the_usertoken.Contains("the_usertokenid"))
+            // FirstOrDefault can yield null here; a missing record is reported with this message.
+            if (the_usertoken == null || !the_usertoken.Contains("the_usertokenid"))
             {
                 throw new MissingTokenException("The SecurityToken cannot be found or you don't have read privileges to the UserToken table in your CRM connection");
             }
@@ -263,9 +261,9 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
             // The expected application id is the custom client id when available, otherwise
             // AdalWebApplicationID; it must parse as a Guid.
             Guid appToken = new Guid(_customCredentialSource?.Invoke()?.CustomClientId ?? AdalWebApplicationID);
-            // Both conditions must hold: the user's record names this application, and the token's
-            // client-app text matches inUser.
-            if (the_usertoken.GetAttributeValue<Guid>("the_usertokenid") != appToken || the_userprovided.GetAttributeValue<string>("the_clientapp")?.Like(inUser) != true)
+            // Both conditions must hold: the token's record names this application, and it was
+            // provided for the calling user.
+            if (the_usertoken.GetAttributeValue<string>("the_clientapp")?.Like(appToken.ToString()) != true || the_usertoken.GetAttributeValue<EntityReference>("the_userprovided")?.Id != wai.UserId)
             {
                 throw new InvalidTokenException("The SecurityToken is used for an different user or different application");
             }
