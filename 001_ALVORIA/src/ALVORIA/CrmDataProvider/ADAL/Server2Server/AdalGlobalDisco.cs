@@ -37,9 +37,8 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
         protected override void SaveData(Dictionary<string, string> data)
         {
             base.SaveData(data);
-            // A null _targetUri makes this throw, so saving fails when the constructor was given
-            // an invalid URI.
-            data.Add(nameof(_targetUri), _targetUri.ToString());
+            // A null _targetUri (the constructor was given an invalid URI) is stored as a null value.
+            data.Add(nameof(_targetUri), _targetUri?.ToString());
         }
     }
 }
