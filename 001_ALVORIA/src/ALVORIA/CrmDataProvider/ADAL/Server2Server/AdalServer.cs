@@ -104,8 +104,8 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
         string strJS = @"<script type='text/javascript' language='javascript'> 
                          document.getElementById('" + this.SubmitButtonId + @"').click(); 
                          </script>";
-        // The last argument adds the script tags, and strJS already holds its own.
-        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "JS_REGISTER_CLICK_LOGIN", strJS, true);
+        // strJS already holds its own script tags, so the last argument does not add them.
+        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "JS_REGISTER_CLICK_LOGIN", strJS, false);
       }
 
       public Uri Tenant
