@@ -59,8 +59,9 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
 
                 // Base64url drops trailing padding, but Convert.FromBase64String requires a length
                 // that is a multiple of 4, so "=" is appended until it is. A 22-character segment
-                // becomes 24. Characters '-' and '_' are not mapped back to '+' and '/', so a
-                // payload containing them still fails to decode.
+                // becomes 24. Characters '-' and '_' are first mapped back to '+' and '/', so a
+                // payload containing them decodes as well.
+                lcTokenParts[1] = lcTokenParts[1].Replace('-', '+').Replace('_', '/');
                 while (lcTokenParts[1].Length % 4 != 0)
                 {
                     lcTokenParts[1] += "=";
