@@ -48,7 +48,7 @@ namespace ALVORIA.CrmDataProvider.ADAL.Server2Server
                     "\"_clientId\":\"YOUR_CLIENT_ID\"," +
                     "\"_redirectUri\":\"https://login.microsoftonline.com/organizations/oauth2/nativeclient\"," +
                     "\"_clientWebAppId\":\"YOUR_CLIENT_WEB_APP_ID\"," +
-                    "\"_clientWebAppKey\":\"YOUR_CLIENT_WEB_APP_KEY\"," +
+                    "\"_clientWebAppKey\":\"YOUR_CLIENT_WEB_APP_KEY\"" +
                     "}";
         /// <summary>
         /// Cached across calls. _registryPathRW is never set here, so every write request reopens
