@@ -150,9 +150,9 @@ namespace ALVORIA.CrmDataProvider.ADFS
             catch
             {
             }
-            // Here the parts are joined as client + "." + org, which is the reverse of the order
+            // Here the parts are joined in the same order as
             // shown in the realm label.
-            CrmConnect myCrm = new CrmConnect(new Uri(ManagedConnection.Instance.InitParameters.DiscoveryWebServiceUrl),new Uri("https://" + ManagedConnection.Instance.InitParameters.CrmDiscoveryName + "/XRMServices/2011/Organization.svc"),clientserviceurlTextBox.Text + "." + crmorgTextBox.Text,spnTextBox.Text);
+            CrmConnect myCrm = new CrmConnect(new Uri(ManagedConnection.Instance.InitParameters.DiscoveryWebServiceUrl),new Uri("https://" + ManagedConnection.Instance.InitParameters.CrmDiscoveryName + "/XRMServices/2011/Organization.svc"),crmorgTextBox.Text + (string.IsNullOrEmpty(crmorgTextBox.Text) ? string.Empty : ".") + clientserviceurlTextBox.Text,spnTextBox.Text);
             if (upn != null)
             {
                 myCrm.DoCrmStuff(upn);
