@@ -128,7 +128,24 @@ namespace ALVORIA.CrmDataProvider
         public static APIMetricNode Root
         {
             get { return APIMetrics.root; }
-            set { APIMetrics.root = value; }
+            set
+            {
+                APIMetrics.root = value;
+                hashLookup.Clear();
+                if (value != null)
+                    IndexPaths(value, null);
+            }
+        }
+
+        private static void IndexPaths(APIMetricNode node, string prefix)
+        {
+            foreach (APIMetricNode child in node.Children)
+            {
+                string key = prefix + child.MethodName;
+                if (!hashLookup.ContainsKey(key))
+                    hashLookup.Add(key, child);
+                IndexPaths(child, key);
+            }
         }
 
         public static void Track()
@@ -170,8 +187,8 @@ namespace ALVORIA.CrmDataProvider
                 parentNode = node;
             }
             // Only the deepest node is counted; ancestors see the call through TotalApiCalls. The
-            // shared dictionary and tree have no locking, and the dictionary is not cleared when
-            // Root is replaced.
+            // shared dictionary and tree have no locking, and the dictionary is rebuilt from the
+            // new tree when Root is replaced.
             parentNode.ApiCalls++;
         }
         
