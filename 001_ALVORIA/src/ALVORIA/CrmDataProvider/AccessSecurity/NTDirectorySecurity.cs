@@ -734,9 +734,9 @@ namespace ALVORIA.CrmDataProvider.AccessSecurity
         }
 
         /// <summary>
-        /// True when some rule on the directory is an Allow rule for the principal itself, or when
-        /// the principal belongs to a group named in any rule. The rights that the rule carries are
-        /// not checked. A missing directory, no match, or an unresolved principal all give false.
+        /// True when some Allow rule with full-control rights on the directory names the principal
+        /// itself, or names a group the principal belongs to. A Deny rule for such a group gives
+        /// false. A missing directory, no match, or an unresolved principal all give false.
         /// </summary>
         public static bool UserHasFullControl (string inADPrincipalOrCrmGUID, string inDirectoryName) 
         {
@@ -780,24 +780,24 @@ namespace ALVORIA.CrmDataProvider.AccessSecurity
                                 if (Debugger.DebuggingIsActive) {
                                     ManagedConnection.Instance.DebugMsg (dx.ars (-1282720551));
                                 }
-                                // A rule counts here only when it is an Allow rule. The group
-                                // check below also accepts a Deny rule, because it does not test
-                                // the control type.
-                                if (NTDirectorySecurity.EqualIdentityReferences (myUser, myWkEntry.IdentityReference) && myWkEntry.AccessControlType == AccessControlType.Allow) {
+                                // A rule counts here only when it is an Allow rule with full
+                                // control. The group check below returns false for a Deny rule.
+                                if (NTDirectorySecurity.EqualIdentityReferences (myUser, myWkEntry.IdentityReference) && myWkEntry.AccessControlType == AccessControlType.Allow && (myWkEntry.FileSystemRights & FileSystemRights.FullControl) == FileSystemRights.FullControl) {
                                     myRetVal = true;
                                     return myRetVal;
                                 }
                                 if (Debugger.DebuggingIsActive) {
                                     ManagedConnection.Instance.DebugMsg (dx.ars (-1282720614));
                                 }
-                                // Every rule's identity is tried as a group, so each rule with no
-                                // direct match costs one directory search and one identity lookup.
-                                if (NTDirectorySecurity.CheckUserInGroup (myWkEntry.IdentityReference.Value, myUser.Value)) 
+                                // Deny rules and full-control rules are tried as groups, so each
+                                // such rule with no direct match costs one directory search and
+                                // one identity lookup.
+                                if ((myWkEntry.AccessControlType == AccessControlType.Deny || (myWkEntry.FileSystemRights & FileSystemRights.FullControl) == FileSystemRights.FullControl) && NTDirectorySecurity.CheckUserInGroup (myWkEntry.IdentityReference.Value, myUser.Value)) 
                                 {
                                     if (Debugger.DebuggingIsActive) {
                                         ManagedConnection.Instance.DebugMsg (dx.ars (-1282720720) + myUser.Value + dx.ars (-1282722995) + myWkEntry.IdentityReference.Value);
                                     }
-                                    myRetVal = true;
+                                    myRetVal = myWkEntry.AccessControlType == AccessControlType.Allow;
                                     return myRetVal;
                                 }
                                 if (Debugger.DebuggingIsActive) {
@@ -1140,13 +1140,13 @@ namespace ALVORIA.CrmDataProvider.AccessSecurity
                     ManagedConnection.Instance.DebugMsg (dx.ars (-1282733157) + inDirectoryName);
                 }
                 inExceptADPrincipalMember = NTDirectorySecurity.GetNTPrincipalFromIdentifiers (inExceptADPrincipalMember);
-                // If the excepted principal resolves to nothing that a Windows identity can be
-                // built from, the comparison below is false, and the rule is removed.
+                // If the excepted principal matches the rule neither through a Windows identity
+                // nor through its SID, the comparison below is false, and the rule is removed.
                 myWkExceptIdentityReference = NTDirectorySecurity.GetIdentityReferenceFromADItem (inExceptADPrincipalMember);
                 if (Directory.Exists (inDirectoryName)) {
                     myDirectoryInfo = new DirectoryInfo (inDirectoryName);
                     DirectorySecurity myDirectorySecurity = myDirectoryInfo.GetAccessControl ();
-                    if (NTDirectorySecurity.EqualIdentityReferences (inAccessRule.IdentityReference, myWkExceptIdentityReference)) 
+                    if (NTDirectorySecurity.EqualIdentityReferences (inAccessRule.IdentityReference, myWkExceptIdentityReference) || NTDirectorySecurity.EqualSecurityIdentifiers (inAccessRule.IdentityReference, myWkExceptIdentityReference)) 
                     {
                         if (Debugger.DebuggingIsActive) {
                             ManagedConnection.Instance.DebugMsg (dx.ars (-1282733499));
@@ -1476,6 +1476,25 @@ namespace ALVORIA.CrmDataProvider.AccessSecurity
                 return false;
             }
             return false;
+        }
+
+        /// <summary>
+        /// True when both references translate to the same SID. A null reference or a failed
+        /// translation gives false.
+        /// </summary>
+        private static bool EqualSecurityIdentifiers (IdentityReference inReferenceSource, IdentityReference inReferenceTarget) 
+        {
+            try 
+            {
+                if ((inReferenceSource == null) || (inReferenceTarget == null)) {
+                    return false;
+                }
+                return inReferenceSource.Translate (typeof (SecurityIdentifier)).Value == inReferenceTarget.Translate (typeof (SecurityIdentifier)).Value;
+            }
+            catch 
+            {
+                return false;
+            }
         }
 
         /// <summary>
