@@ -16,8 +16,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         #region Constructors
 
         /// <summary>
-        /// Either node may stay null; both lookups search only the direct children of the
-        /// CustomAction element.
+        /// Either node may stay null; both lookups search the whole CustomAction element, its
+        /// CommandUIDefinition included.
         /// </summary>
         internal CustomActionScale(CustomActions customActions, XmlNode child)
             : base(customActions, child)
@@ -36,14 +36,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         }
 
         /// <summary>
-        /// A Scale element is reported as MaxSize here, and a MaxSize element with Sequence "52" as
+        /// A MaxSize element is reported as MaxSize here, and a Scale element with Sequence "52" as
         /// Popup; the Sequence values written by CreateCustomActionScale drive this mapping.
         /// </summary>
         internal mapscaleType GetUIScaleSize()
         {
-            if (mapscaleNode != null)
+            if (mapscaleLocNode != null)
                 return mapscaleType.MaxSize;
-            else if (mapscaleLocNode.Attributes["Sequence"].Value == "52")
+            else if (mapscaleNode.Attributes["Sequence"].Value == "52")
                 return mapscaleType.Popup;
             else
                 return mapscaleType.Scale;
