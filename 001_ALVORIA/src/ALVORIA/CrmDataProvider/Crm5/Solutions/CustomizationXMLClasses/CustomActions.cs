@@ -190,14 +190,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         }
 
         /// <summary>
-        /// Throws when the actions list was never built; the XML removal happens before the list
-        /// removal.
+        /// The XML removal happens before the list removal; a list not built yet is built from the
+        /// remaining XML.
         /// </summary>
         internal bool RemoveSubElement(CustomAction act)
         {
             // The custom action node must be a direct child of ca, or RemoveChild throws.
             this.ca.RemoveChild(act.GetCustomActionNode());
-            this.actions.Remove(act);
+            Actions.Remove(act);
             return true;
         }
 
