@@ -141,10 +141,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             // Create the section node for the nodes
             sectionNode = tabsNode.OwnerDocument.CreateElement("section");
             sectionsNode.AppendChild(sectionNode);
-            // The section name is unique per clock tick: "_section_" followed by the current tick
-            // count (for example "_section_637000000000000000"). Two tabs created within the same
-            // tick would get the same section name.
-            AddXmlAttribute(sectionNode, "name", "_section_" + DateTime.Now.Ticks);
+            // The section name is unique: "_section_" followed by a new GUID without separators,
+            // so tabs created in quick succession still get distinct section names.
+            AddXmlAttribute(sectionNode, "name", "_section_" + Guid.NewGuid().ToString("N"));
             AddXmlAttribute(sectionNode, "showlabel", "false");
             AddXmlAttribute(sectionNode, "showbar", "false");
             AddXmlAttribute(sectionNode, "locklevel", "1");
