@@ -370,9 +370,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         #region FormLibrary
 
         /// <summary>
-        /// The lookup here checks the entity node directly, while creation appends under rules. A
-        /// library list created earlier is therefore not found, and each read can append another
-        /// formlibraries node.
+        /// The lookup searches the whole entity node, rules included; a missing library list is
+        /// appended under rules.
         /// </summary>
         public FormLibraries FormLibraries
         {
@@ -408,8 +407,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         }
 
         /// <summary>
-        /// Same pattern as FormLibraries: the lookup is on the entity node, but a missing Events
-        /// element is appended under rules.
+        /// Same pattern as FormLibraries: the lookup searches the whole entity node, rules
+        /// included, and a missing Events element is appended under rules.
         /// </summary>
         public Events Events
         {
