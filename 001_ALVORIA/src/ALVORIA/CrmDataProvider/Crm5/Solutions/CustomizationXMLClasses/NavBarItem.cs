@@ -311,14 +311,14 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 try
                 {
                     attributeValue = this.mvarNavBarItemXMLNode.Attributes["PassParams"].Value;
-                    // Only the exact enum-name strings are recognised, so lower-case "true" (as
-                    // written by ___New) reads back as Undefined.
-                    if (attributeValue == SiteMap.SiteMap.eBoolParam.False.ToString())
+                    // The enum-name strings are compared ignoring case, so lower-case "true" (as
+                    // written by ___New) reads back as True.
+                    if (String.Equals(attributeValue, SiteMap.SiteMap.eBoolParam.False.ToString(), StringComparison.OrdinalIgnoreCase))
                     {
                         result = SiteMap.SiteMap.eBoolParam.False;
                         return (result);
                     }
-                    if (attributeValue == SiteMap.SiteMap.eBoolParam.True.ToString())
+                    if (String.Equals(attributeValue, SiteMap.SiteMap.eBoolParam.True.ToString(), StringComparison.OrdinalIgnoreCase))
                     {
                         result = SiteMap.SiteMap.eBoolParam.True;
                         return (result);
@@ -389,7 +389,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             // PassParams ' false doesnt works
             XMLNodeAttribute = pNavBar.___navBarCustomizationXMLNode().OwnerDocument.CreateAttribute("PassParams");
             // New items always get PassParams "true" in lower case, which the PassParams getter
-            // does not recognise.
+            // reads as True.
             XMLNodeAttribute.Value = "true";
             XMLNode.Attributes.Append(XMLNodeAttribute);
 
