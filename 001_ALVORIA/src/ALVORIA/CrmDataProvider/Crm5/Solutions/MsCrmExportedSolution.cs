@@ -814,11 +814,19 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                                     using (var i = e.Open())
                                     {
                                         var d = new byte[li];
-                                        // A single Read call on the entry stream can return fewer
-                                        // bytes than requested. The decoded text is then only as
-                                        // long as that first read.
-                                        i.Read(d, 0, (int)li);
-                                        solutionContent = Encoding.UTF8.GetString(d);
+                                        // The entry stream is read until the buffer is full or the
+                                        // stream ends, and only the bytes read are decoded.
+                                        int n = 0;
+                                        while (n < li)
+                                        {
+                                            int r = i.Read(d, n, (int)li - n);
+                                            if (r == 0)
+                                            {
+                                                break;
+                                            }
+                                            n += r;
+                                        }
+                                        solutionContent = Encoding.UTF8.GetString(d, 0, n);
                                         var t = "PackageType";
                                         if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                         {
@@ -1484,6 +1492,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 catch (System.Exception exc)
                 {
                     string debugMsg = exc.Message;
+                    this.lastImportJob = null;
                 }
                 if (ImportJobSuccesfull(this.lastImportJob))
                 {
