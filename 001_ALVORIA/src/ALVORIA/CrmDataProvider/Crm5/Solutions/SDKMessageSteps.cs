@@ -195,12 +195,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
 				catch { }
 
 				// Check if the SdkMessageProcessingStep dependency exists
-				_XmlNode_Temp = XmlHelper.FindNodeByNameAndAttribute("sdkmessageprocessingstepid", _SDKMessageStep.SdkMessageProcessingStepId.ToString().ToLower(), "MissingDependency", _XmlNode_MissingDependencies.ChildNodes, true);
+				_XmlNode_Temp = XmlHelper.FindNodeByNameAndAttribute("displayName", "{" + _SDKMessageStep.SdkMessageProcessingStepId.ToString().ToLower() + "}", "MissingDependency", _XmlNode_MissingDependencies.ChildNodes, true);
 				if (_XmlNode_Temp != null)
 				{
 					_Key = "{" + _SDKMessageStep.SdkMessageProcessingStepId.ToString().ToLower() + "}";
 					_XmlNode_Temp.Attributes["displayName"].Value = _Key;
-					_XmlNode_Temp.Attributes["solution"].Value = this.pluginAssemblySolutionReference + " " + _Solution.Version + " ";
+					if (_XmlNode_Temp.Attributes["solution"] != null)
+						_XmlNode_Temp.Attributes["solution"].Value = this.pluginAssemblySolutionReference + " " + _Solution.Version + " ";
 					_XmlNode_Temp = XmlHelper.FindNode("Required", _XmlNode_Temp.ParentNode.ChildNodes);
 					// The ?? binds to the whole concatenation, which is never null, so a null
 					// token only yields an empty tail. The key looks like
