@@ -234,7 +234,7 @@ namespace ALVORIA.CrmDataProvider
                     if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("CreateDirectory_SPS: - Ergebnis =" + errorMessage); }
                     // A matching code counts as success and returns an empty string instead of the
                     // error text.
-                    if (intErrorCode.ToString().Equals("80040E37"))
+                    if (intErrorCode.ToString("X").Equals("80040E37"))
                     {
                         result = "";
                         goto funcend;
@@ -505,7 +505,7 @@ namespace ALVORIA.CrmDataProvider
                 {
                     // Only paths with at least one slash are checked for a bracketed segment.
                     ls_temp = as_Filename.Substring(as_Filename.LastIndexOf("/") + 1);
-                    ls_temp = ls_temp.Substring(0, ls_temp.LastIndexOf("/") + 1);
+                    ls_temp = ls_temp.Substring(ls_temp.LastIndexOf("/") + 1);
 
                     if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("FileNameExistsSPS: - ls_temp zweiter Step =" + ls_temp); }
 
