@@ -484,6 +484,11 @@ namespace ALVORIA.CrmDataProvider
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("result deletereport: " + Result2.OuterXml);
 
+                if (ls_fileID.Length == 0 || Result2.OuterXml.ToLower().IndexOf("error code=\"0x0000\"") == -1)
+                {
+                    MyReturnValue = "ec: " + Result2.InnerText;
+                    goto ProcEnd;
+                }
                 if (Result2.OuterXml.ToLower().IndexOf("error code=\"0x0000\"") != -1)
                 {
                     if (Debugger.DebuggingIsActive)
@@ -523,6 +528,11 @@ namespace ALVORIA.CrmDataProvider
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("saopm exp ecd:" + se.Detail.InnerText);
                 MyReturnValue = se_ErrorText;
+                goto ProcEnd;
+            }
+            catch (UriFormatException ue)
+            {
+                MyReturnValue = "ec: " + ue.Message;
                 goto ProcEnd;
             }
             finally
