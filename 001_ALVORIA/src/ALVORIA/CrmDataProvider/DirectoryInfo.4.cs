@@ -523,8 +523,8 @@ namespace ALVORIA.CrmDataProvider
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("Subfolder: " + as_subfolder);
                 // as_subfolder is appended after the record folder's trailing slash. If no record
-                // folder was added, it joins directly onto the type path without a slash.
-                ls_resultversion = ls_resultversion + as_subfolder + "/";
+                // folder was added, a slash is put between the type path and the subfolder.
+                ls_resultversion = ls_resultversion + (ls_resultversion.EndsWith("/") ? string.Empty : "/") + as_subfolder + "/";
                 ls_resultversion = ls_resultversion.Replace("\\", "/");
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("Folder with subfolder: " + ls_resultversion);
