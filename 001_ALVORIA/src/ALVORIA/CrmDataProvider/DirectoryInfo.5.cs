@@ -183,13 +183,13 @@ namespace ALVORIA.CrmDataProvider
                             {
                                 if (!inUseShortIDs)
                                 {
-                                    // A location without regardingobjectid gets Guid.Empty from
-                                    // GetAttributeValue, so the suffix is still appended.
-                                    l_fn = l_fn + "_" + ent.GetAttributeValue<Guid>("regardingobjectid").ToString("D").ToUpper();
+                                    // The query matched regardingobjectid to recordId, so recordId
+                                    // supplies the suffix.
+                                    l_fn = l_fn + "_" + recordId.ToString("D").ToUpper();
                                 }
                                 else
                                 {
-                                    l_fn = l_fn + "_" + ShortID.New(ent.GetAttributeValue<Guid>("regardingobjectid"));
+                                    l_fn = l_fn + "_" + ShortID.New(recordId);
                                 }
                             }
 
@@ -586,7 +586,7 @@ namespace ALVORIA.CrmDataProvider
                             else if (resultOfCreation.StartsWith("EXISTING:"))
                             {
                                 // this folder already exists
-                                string strLastFolder = resultOfCreation.Substring(8);
+                                string strLastFolder = resultOfCreation.Substring(9);
                                 if (Debugger.DebuggingIsActive)
                                     ManagedConnection.Instance.DebugMsg("folder already existed, last folder name is: " + strLastFolder);
 
