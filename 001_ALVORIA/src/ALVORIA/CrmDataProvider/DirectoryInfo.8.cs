@@ -504,11 +504,11 @@ namespace ALVORIA.CrmDataProvider
                                         debugger.Information(Definitions.eni + entCol.EntityCollection.Entities.Count + Definitions.bfy);
 
                                     // Keeps only rows where both aliased values are non-null, then
-                                    // replaces the response's entity list in place. Because the
-                                    // query has no link-entity aliases, the filter may drop rows.
+                                    // replaces the response's entity list in place. The filter
+                                    // applies only when the query has link-entity aliases.
                                     // An exception is swallowed and leaves the unfiltered list in
                                     // place, so the count checks below may see either list.
-                                    EntityCollection newEntCol = new EntityCollection(new List<Entity>(entCol.EntityCollection.Entities.Where(o => o.GetAttributeValue<AliasedValue>(Definitions.dres) != null && o.GetAttributeValue<AliasedValue>("A."+Definitions.ddws) != null)));
+                                    EntityCollection newEntCol = new EntityCollection(new List<Entity>(entCol.EntityCollection.Entities.Where(o => queryAlvoriaMsgFoldersD365.LinkEntities.Count == 0 || (o.GetAttributeValue<AliasedValue>(Definitions.dres) != null && o.GetAttributeValue<AliasedValue>("A."+Definitions.ddws) != null))));
 
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Information(Definitions.enj + newEntCol.Entities.Count + Definitions.bfz);
@@ -1169,7 +1169,7 @@ namespace ALVORIA.CrmDataProvider
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information(Definitions.eni + entColLocations.EntityCollection.Entities.Count + Definitions.bfy);
 
-                            EntityCollection newEntColLocations = new EntityCollection(new List<Entity>(entColLocations.EntityCollection.Entities.Where(o => o.GetAttributeValue<AliasedValue>(Definitions.dres) != null && o.GetAttributeValue<AliasedValue>("A."+Definitions.exl) != null)));
+                            EntityCollection newEntColLocations = new EntityCollection(new List<Entity>(entColLocations.EntityCollection.Entities.Where(o => queryAlvoriaMsgFoldersD365.LinkEntities.Count == 0 || (o.GetAttributeValue<AliasedValue>(Definitions.dres) != null && o.GetAttributeValue<AliasedValue>("A."+Definitions.exl) != null))));
 
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information(Definitions.enj + newEntColLocations.Entities.Count + Definitions.bfz);
