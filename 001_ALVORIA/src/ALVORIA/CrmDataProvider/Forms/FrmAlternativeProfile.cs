@@ -13,6 +13,7 @@ namespace ALVORIA.CrmDataProvider.Forms
     public class FrmAlternativeProfile : Form
     {
         private InitParameters currentInitParameters;
+        private bool connectionSettingsValid;
         private IContainer components;
         private GroupBox gbCRMConfiguration;
         private TextBox tbServer;
@@ -54,6 +55,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         /// </summary>
         private void ApplyConnectionSettings()
         {
+            connectionSettingsValid = false;
             try
             {
                 if (CurrentInitParameters == null)
@@ -76,6 +78,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 CurrentInitParameters.OrganisationName = tbServer.Text.Substring(0, tbServer.Text.IndexOf("."));
                 CurrentInitParameters.CrmDiscoveryName = tbServer.Text;
                 CurrentInitParameters.DiscoveryWebServiceUrl = cbIsHTTPS.Text + tbServer.Text + "/XRMServices/2011/Discovery.svc";
+                connectionSettingsValid = true;
             }
             catch (Exception)
             {
@@ -127,6 +130,11 @@ namespace ALVORIA.CrmDataProvider.Forms
         private void BtnOk_Click(object sender, EventArgs e)
         {
             ApplyConnectionSettings();
+            if (!connectionSettingsValid)
+            {
+                return;
+            }
+
             // Throws if no handler is attached to OnDialogClose, and the form then stays open.
             OnDialogClose(CurrentInitParameters);
             Close();
