@@ -1,6 +1,7 @@
 using ALVORIA.CrmDataProvider.ADAL.Server2Server;
 using System;
 using System.Drawing;
+using System.Net;
 using System.Web;
 using System.Windows.Forms;
 
@@ -137,17 +138,42 @@ namespace ALVORIA.CrmDataProvider.Forms
                     TenantInfoObject tenantInfo;
                     if (this.txtArbeitgeberKriminalitaetsbekaempfung.Text != Strings.GetTenantIDCustomValue)
                     {
-                        tenantInfo = TenantInformation.GetTenantInformation(this.txtArbeitgeberKriminalitaetsbekaempfung.Text?.Trim());
-                        this.ConsentMessage = tenantInfo.authorization_endpoint.Substring(tenantInfo.authorization_endpoint.IndexOf('/', 9) + 1, 36);
+                        try
+                        {
+                            tenantInfo = TenantInformation.GetTenantInformation(this.txtArbeitgeberKriminalitaetsbekaempfung.Text?.Trim());
+                            this.ConsentMessage = tenantInfo.authorization_endpoint.Substring(tenantInfo.authorization_endpoint.IndexOf('/', 9) + 1, 36);
+                        }
+                        catch (NullReferenceException)
+                        {
+                            this.ConsentMessage = null;
+                        }
+                        catch (ArgumentOutOfRangeException)
+                        {
+                            this.ConsentMessage = null;
+                        }
+                        catch (WebException)
+                        {
+                            this.ConsentMessage = null;
+                        }
                     }
                     else
                     {
                         tenantid = Guid.Empty;
                         this.ConsentMessage = tenantid.ToString();
                     }
-                    // ConsentMessage holds the tenant GUID at this point and is parsed back with
-                    // new Guid, so a value that is not a GUID throws here.
-                    Uri url = this.ConsentUriFactory?.Invoke(new Guid(this.ConsentMessage));
+                    // ConsentMessage holds the tenant GUID at this point and is parsed back; a
+                    // value that is not a GUID is reported to the user.
+                    if (!Guid.TryParse(this.ConsentMessage, out tenantid))
+                    {
+                        this.ConsentMessage = null;
+                        MessageBox.Show(this, Strings.AuthConsentURLNullMesssage, Strings.EmptyDataCaptionMesssage);
+                        return;
+                    }
+                    Uri url = this.ConsentUriFactory?.Invoke(tenantid);
+                    // A Graph consent hands back only a token, so the tenant GUID is cleared; the
+                    // SharePoint dialogs return the tenant GUID when closed, as their callers expect.
+                    if (this.isGraph)
+                        this.ConsentMessage = null;
                     if (url?.AbsoluteUri == null)
                     {
                         MessageBox.Show(this, Strings.AuthConsentURLNullMesssage, Strings.EmptyDataCaptionMesssage);
