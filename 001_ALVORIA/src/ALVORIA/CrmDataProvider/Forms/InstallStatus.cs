@@ -813,6 +813,7 @@ namespace ALVORIA.CrmDataProvider.Forms
             }
             catch (Exception ex)
             {
+                HideWaitState();
                 if (Debugger.DebuggingIsActive && memberDb != null)
                 {
                     memberDb.Error(ex);
@@ -877,6 +878,7 @@ namespace ALVORIA.CrmDataProvider.Forms
             }
             catch (Exception ex)
             {
+                HideWaitState();
                 if (Debugger.DebuggingIsActive && memberDb != null)
                 {
                     memberDb.Error(ex);
@@ -1163,14 +1165,14 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             if (TemporaryConnection != null)
             {
-                if (cbxQuickOrgList.SelectedItem != null)
+                if (inOrganizationDetail != null)
                 {
                     if(TemporaryConnection.InitParameters.Server2ServerEnabled)
                     {
                         // For server-to-server connections, the discovery name becomes the
                         // organization's web application endpoint.
                         TemporaryConnection.InitParameters.CrmDiscoveryName = inOrganizationDetail.Endpoints[EndpointType.WebApplication];
-                        TemporaryConnection.InitParameters.OrganisationName = ((ComboBoxItem)cbxQuickOrgList.SelectedItem).DataValue;
+                        TemporaryConnection.InitParameters.OrganisationName = inOrganizationDetail.UniqueName;
 
                         if(TemporaryConnection.InitParameters.ContainsGlobalDiscoInfo)
                             TemporaryConnection.InitParameters.Server2ServerConnection = ADAL.Server2Server.GlobalDiscovery.GetAdalForOrganization(TemporaryConnection.InitParameters.Server2ServerConnectionDisco, (ADAL.Server2Server.OrganizationGlobalDetail)inOrganizationDetail);
@@ -1234,9 +1236,9 @@ namespace ALVORIA.CrmDataProvider.Forms
             ListViewItem hold = selectedItem;
 
             // Sub-item 2 is the status text. A second row may join the selection only if it has
-            // the same status as the first and that status ends with "framework". If newItem is
+            // the same status as the first and is marked as installed. If newItem is
             // null, this returns false.
-            if (newItem != null && hold != newItem && selectedItem.SubItems[2].Text == newItem.SubItems[2].Text && selectedItem.SubItems[2].Text.ToLower().EndsWith("framework"))
+            if (newItem != null && hold != newItem && selectedItem.SubItems[2].Text == newItem.SubItems[2].Text && newItem.ImageIndex == 0)
             {
                 return true;
             }
@@ -1546,7 +1548,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                             if (panOrgPanel.Width - panQuickList.Width - 16 < cbxWidth)
                                 cbxWidth = panOrgPanel.Width - panQuickList.Width - 16;
 
-                            panQuickOrgSelect.Width = cbxWidth;
+                            this.Invoke((MethodInvoker)(() => panQuickOrgSelect.Width = cbxWidth));
 
 
                             foreach (var dv in dic.Values)
@@ -1595,8 +1597,11 @@ namespace ALVORIA.CrmDataProvider.Forms
 
                         // The "Last Install Status" and "Installed On" columns are collapsed to
                         // width 0 on every load.
-                        lviOrganizations.Columns[columnCrmVersion.Index].Width = 0;
-                        lviOrganizations.Columns[columnServerVersion.Index].Width = 0;
+                        this.Invoke((MethodInvoker)(() =>
+                        {
+                            lviOrganizations.Columns[columnCrmVersion.Index].Width = 0;
+                            lviOrganizations.Columns[columnServerVersion.Index].Width = 0;
+                        }));
 
                         SettingsEntity settings = SettingsEntity.RetrieveSettingsEntity(TemporaryConnection.Product, TemporaryConnection.ProductType, TemporaryConnection, false, false);
                         ListViewItem lvi = new ListViewItem();
@@ -1714,7 +1719,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(this, ex.Message, "Error Loading Organizations");
+                    this.Invoke((MethodInvoker)(() => MessageBox.Show(this, ex.Message, "Error Loading Organizations")));
                 }
                 finally
                 {
