@@ -1157,6 +1157,7 @@ namespace ALVORIA.CrmDataProvider.Forms
             {
                 ManagedConnection.CriticalExceptionEncountered handler = this.crmExceptionHandling;
                 ManagedConnection.OnCriticalExceptionEncountered -= handler;
+                CrmService2011.OnAuthenticationFailure -= new CrmService2011.AuthenticationFailure(this.LogonForCredentials);
             }
             catch
             { }
@@ -1230,7 +1231,8 @@ namespace ALVORIA.CrmDataProvider.Forms
                            ((TextBox)sender).SelectAll();
                        e.Handled = true;
                        // Markierter Text ins Clipboard kopieren
-                       Clipboard.SetText(((TextBox)sender).Text);
+                       if (sender != null && ((TextBox)sender).TextLength > 0)
+                           Clipboard.SetText(((TextBox)sender).Text);
                    }
            }
         }
