@@ -64,7 +64,7 @@ namespace ALVORIA.CrmDataProvider {
             StringBuilder sb = new StringBuilder("application/json, text/javascript, */*; q=0.01");
             sb.Append("; charset=UTF-8");
             sb.Append("\", \"charset\": \"UTF-8");
-            sb.Append("\", 'Session': " + sessionToken + "', 'SDKVersion':'");
+            sb.Append("\", 'Session': '" + sessionToken + "', 'SDKVersion':'");
             sb.Append(", \"OData-Version\": \"4.0");
             return sb.ToString();
         }
@@ -376,9 +376,9 @@ namespace ALVORIA.CrmDataProvider {
         public static String ExtractServerFromUrl(String url) {
             int start = url.IndexOf("://");
             if (start > -1) {
-                var end = url.IndexOf(".", start + 2);
+                var end = url.IndexOf(".", start + 3);
                 if (end > start) {
-                    start += 2;
+                    start += 3;
                     return (url.Substring(start, end - start));
                 } 
             }
