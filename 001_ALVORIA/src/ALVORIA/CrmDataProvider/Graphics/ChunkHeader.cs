@@ -63,7 +63,7 @@ namespace ALVORIA.CrmDataProvider.Graphics
         /// <summary>
         /// Gets a value indicating whether the chunk is safe to copy.
         /// </summary>
-        public bool IsSafeToCopy => char.IsUpper(this.Name[3]);
+        public bool IsSafeToCopy => char.IsLower(this.Name[3]);
 
         /// <summary>
         /// Returns a string that represents the current object.
