@@ -136,8 +136,8 @@ namespace ALVORIA.CrmDataProvider.Helper
         {
             Uri oUri = default(Uri), nUri = default(Uri);
             bool isChanged = false;
-            // For strings only the "was empty" case is decided here; a changed non-empty string
-            // still returns false, so changing a user name or password alone never clears the
+            // For strings a first assignment, where the old value was empty, is not reported as a
+            // change; any other differing value is, so a new user name or password clears the
             // cookie cache.
             if (typeof(T) == typeof(string)) // String type
             {
@@ -146,6 +146,8 @@ namespace ALVORIA.CrmDataProvider.Helper
 
                 if (string.IsNullOrWhiteSpace(origV as string))
                     return false;
+
+                isChanged = (origV as string) != (newValue as string);
             }
             else if (typeof(T) == typeof(Uri)) // URI type
             {
@@ -643,13 +645,13 @@ namespace ALVORIA.CrmDataProvider.Helper
                 relyingPartyTrustIdentifiers = RelyingPartyTrustIdentifiersSP;
             
             // Realm is computed before the list check because both branches need it; with an empty
-            // default URL and equal ADFS addresses the realm is that same empty value and the
-            // ToLower call below throws.
+            // default URL and equal ADFS addresses the realm is that same empty value and nothing
+            // is stored.
             string realm = Realm(inDefaultURL);
 
             // An empty list is filled in place, so the realm, and the realm with the suffix added,
             // become the stored identifiers and later calls take the else branch.
-            if (relyingPartyTrustIdentifiers.Count == 0)
+            if (relyingPartyTrustIdentifiers.Count == 0 && realm != null)
             {
                 relyingPartyTrustIdentifiers.Add(realm);
                 if (!realm.ToLower().TrimEnd('/').EndsWith(dx.ars(-1282795310)))
@@ -657,9 +659,9 @@ namespace ALVORIA.CrmDataProvider.Helper
             }
             else
             {
-                // When the realm differs from the default URL it is inserted at the front on every
-                // call, so repeated calls add the same realm again each time.
-                if (realm != inDefaultURL)
+                // When the realm differs from the default URL it is inserted at the front unless
+                // the list already holds it.
+                if (realm != inDefaultURL && !relyingPartyTrustIdentifiers.Contains(realm))
                     relyingPartyTrustIdentifiers.Insert(0, realm);
             }
 
