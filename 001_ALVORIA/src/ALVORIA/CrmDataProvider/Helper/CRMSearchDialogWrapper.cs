@@ -64,7 +64,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                 }
                 url += "&ObjectTypes=" + typesStr.TrimEnd(',');
 
-                return new Uri(ServerWithOrgname + url);
+                return new Uri(ServerWithOrgname + "/" + url);
             }
         }
 
