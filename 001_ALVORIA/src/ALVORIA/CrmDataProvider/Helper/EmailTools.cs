@@ -342,6 +342,8 @@ namespace ALVORIA.CrmDataProvider.Helper
                                 destBuffer[destBufferPos] = tempBuffer[i];
                                 destBufferPos++;
                             }
+                            tempBuffer = new char[512];
+                            consecutiveIndex = 0;
                             isTag = false;
                             closeBrokenTags = false;
                         }
@@ -604,14 +606,14 @@ namespace ALVORIA.CrmDataProvider.Helper
                             foreach (var kvp in specialCharacters[source[iterations + 1]])
                             {
                                 slice = kvp.Key;
-                                // slice.Length - 1 added to the loop's own ++ skips the key letter
-                                // plus the slice. For "nbsp;" that is 1 + 4 skips, which lands
-                                // after ';'.
-                                if (MatchesAt(ref slice, iterations + 2, ref source, positionToNullTerminate, 2))
+                                // slice.Length + 1 added to the loop's own ++ skips the '&', the
+                                // key letter and the slice. For "nbsp;" that is 2 + 4 skips, which
+                                // lands after ';'.
+                                if (MatchesAt(ref slice, iterations + 2, ref source, positionToNullTerminate, 0))
                                 {
                                     destBuffer[destIndex] = kvp.Value;
                                     destIndex++;
-                                    iterations += (slice.Length - 1);
+                                    iterations += (slice.Length + 1);
                                     variant = true;
                                     break;
                                 }
@@ -631,7 +633,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                         {
                             // An opening "<!--" starts comment mode. Until a closing "-->" is
                             // found, a '>' is ignored.
-                            isComment = MatchesAt(ref HTML_Comment, posIsIteration, ref source, positionToNullTerminate, 1);
+                            isComment = MatchesAt(ref HTML_Comment, posIsIteration, ref source, positionToNullTerminate, 0);
                         }
                         hasChanged = true;
                     }
