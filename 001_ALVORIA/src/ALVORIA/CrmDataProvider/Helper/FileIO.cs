@@ -16,8 +16,8 @@ namespace ALVORIA.CrmDataProvider.Helper
         private static object _lock = new object();
 
         /// <summary>
-        /// Copies only the files directly in src into target; every per-file error is swallowed, so
-        /// a failed file is skipped silently.
+        /// Copies only the files directly in src into target, creating target when missing; a
+        /// per-file error is written to the debugger and that file is skipped.
         /// </summary>
         static internal void Copy(string src, string target, bool overwrite, IDebugger debug)
         {
@@ -27,6 +27,8 @@ namespace ALVORIA.CrmDataProvider.Helper
                     debug.Information(dx.ars(-1282774027)); // "FileIO.Copy exec."
 
                 string[] files = Directory.GetFiles(src, dx.ars(-1282774075));//"*.*"
+                if (files.Length > 0 && !Directory.Exists(target))
+                    Directory.CreateDirectory(target);
                 for (int i = 0; i < files.Length; i++)
                 {
                     string inFile = files[i];
@@ -56,7 +58,11 @@ namespace ALVORIA.CrmDataProvider.Helper
 
                         File.Copy(inFile, target + dx.ars(-1282656115) + parts[parts.Length - 1], overwrite); // "\\"
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        if (debug != null)
+                            debug.Information(ex.Message);
+                    }
                 }
             }
         }
