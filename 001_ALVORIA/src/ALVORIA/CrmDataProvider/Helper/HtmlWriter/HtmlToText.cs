@@ -175,7 +175,7 @@ namespace ALVORIA.CrmDataProvider.Helper.HtmlWriter
                         // ElementsTagsAttribute) everything up to the matching closing tag is
                         // discarded. Comments inside are skipped, so a closing tag inside a
                         // comment does not end the skip.
-                        if (ElementsTagsAttribute.IsCloseOpenTags(tagName))
+                        if (!isClosingTag && ElementsTagsAttribute.IsCloseOpenTags(tagName))
                         {
                             positionIndex = FindNext(s, positionIndex, '>');
 
@@ -288,8 +288,9 @@ namespace ALVORIA.CrmDataProvider.Helper.HtmlWriter
                                         // A value whose first 11 chars match "javascript:" clears
                                         // the attribute name, so IsTagAttribute is expected to
                                         // reject it and the value is not emitted. Leading spaces
-                                        // inside quotes are not trimmed before this check.
-                                        if (positionIndex - i >= 11 && ElementsTagsAttribute.IsEqual(s.Substring(i, 11), "javascript:"))
+                                        // and control chars inside quotes are skipped before this check.
+                                        int k = SkipWhiteSpaces(s, i);
+                                        if (j - k >= 11 && ElementsTagsAttribute.IsEqual(s.Substring(k, 11), "javascript:"))
                                             attribute = string.Empty;
                                     }
 
