@@ -101,8 +101,9 @@ namespace ALVORIA.CrmDataProvider.Helper
 
                         string name = profileName.Substring(0, profileName.Length - productType.ToString().Length);
                         // The prefix must name an eProduct exactly, with matching case. Otherwise
-                        // Enum.Parse throws, and nothing here catches that exception.
-                        product = (eProduct)Enum.Parse(typeof(eProduct), name);
+                        // the subkey is skipped.
+                        if (!Enum.TryParse(name, out product))
+                            continue;
 
                         _registerProfileProducts(reg1, profileName, product, productType, false);
 
@@ -138,9 +139,8 @@ namespace ALVORIA.CrmDataProvider.Helper
                     foreach (Microsoft.Win32.RegistryKey key in KnownRepositories)
                     {
                         var computerName = ArrayHelper.FirstItem<string>(key.Name.Split('\\'));
-                        // A hive without the Profiles key throws here, and the catch below stops
-                        // all further enumeration, including the other hives.
-                        var profiles = key.OpenSubKey(regProfileRoot, false).GetSubKeyNames();
+                        // A hive without the Profiles key contributes no profiles.
+                        var profiles = key.OpenSubKey(regProfileRoot, false)?.GetSubKeyNames() ?? new string[0];
 
                         foreach (var profile in profiles)
                         {
