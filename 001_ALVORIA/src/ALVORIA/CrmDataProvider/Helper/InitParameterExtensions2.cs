@@ -40,8 +40,8 @@ namespace ALVORIA.CrmDataProvider.Helper
               sAppend=string.Empty;
               // If the host already contains the organisation name as its first label or a later
               // dot-separated label, the name is cleared so it is not prefixed a second time. The
-              // comparison lowercases the URL but not the organisation name.
-              if (CrmURL.ToLower().Like("*//" + appW + ".*") || CrmURL.ToLower().Like("*." + appW + ".*"))
+              // comparison lowercases both the URL and the organisation name.
+              if (CrmURL.ToLower().Like(("*//" + appW + ".*").ToLower()) || CrmURL.ToLower().Like(("*." + appW + ".*").ToLower()))
                 appW=string.Empty;
 
               if (string.IsNullOrEmpty(inIP.VolatileServerName))
@@ -51,7 +51,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                 if (InitParameters.IsCrmOffline)
                   sURL=CrmURL.TrimEnd('/');
                 else
-                  sURL=CrmURL.Replace("//","//" + appW).TrimEnd('/') + sAppend;
+                  sURL=CrmURL.Replace("//","//" + (string.IsNullOrEmpty(appW) ? string.Empty : appW + ".")).TrimEnd('/') + sAppend;
               }
               else
               {
