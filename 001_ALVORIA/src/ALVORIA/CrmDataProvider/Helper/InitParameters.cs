@@ -806,7 +806,7 @@ namespace ALVORIA.CrmDataProvider.Helper
 
         private string RefreshConnection(string inSource)
         {
-            if (!string.IsNullOrWhiteSpace(Server2ServerConnection))
+            if (!string.IsNullOrWhiteSpace(inSource))
             {
                 ADAL.Server2Server.AdalCore core = ADAL.Server2Server.AdalCore.LoadConnection(inSource, CustomCredentialsHandler);
                 core.RefreshToken();
@@ -1366,9 +1366,9 @@ namespace ALVORIA.CrmDataProvider.Helper
                 int c = -1;
                 try
                 {
-                    if (CrmServerName.IndexOf(":") > -1)
+                    if (CrmServerName.LastIndexOf(":") > -1)
                     {
-                        int num = Int32.Parse(CrmServerName.Substring(CrmServerName.IndexOf(":") + 1));
+                        int num = Int32.Parse(CrmServerName.Substring(CrmServerName.LastIndexOf(":") + 1));
                         c = num;
                     }
                 }
@@ -1425,7 +1425,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                     else
                         oururl = oururl.Replace(crmDiscoveryName, "localhost:" + CrmOfflinePort);
                     if (oururl.ToLower().StartsWith("https://"))
-                        oururl = "http://" + oururl.Substring(5);
+                        oururl = "http://" + oururl.Substring(8);
                     if (Debugger.DebuggingIsActive)
                         ManagedConnection.Instance.DebugMsg("Changed Old URL: " + discoveryMetabaseServiceUrl + "\n To New URL: " + oururl);
                     return oururl;
@@ -1486,7 +1486,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                     oururl = oururl.Replace(crmDiscoveryName, "localhost:" + CrmOfflinePort);
               
                 if (oururl.ToLower().StartsWith("https://"))
-                    oururl = "http://" + oururl.Substring(5);
+                    oururl = "http://" + oururl.Substring(8);
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("Changed Old URL: " + discoveryCrmServiceUrl + "\n To New URL: " + oururl);
                 return oururl;
@@ -1557,7 +1557,11 @@ namespace ALVORIA.CrmDataProvider.Helper
                 ShowErrorDialog = bool.Parse(DPRegistryController.Instance.ReadRegistryKey(DPRegistryController.eRegKeys.ShowErrorDialog, "False"));
             }
             catch { }
-            HttpsCertificatePath = DPRegistryController.Instance.ReadRegistryKey(DPRegistryController.eRegKeys.CrmCertificatePath, string.Empty);
+            try
+            {
+                HttpsCertificatePath = DPRegistryController.Instance.ReadRegistryKey(DPRegistryController.eRegKeys.CrmCertificatePath, string.Empty);
+            }
+            catch { }
             try
             {
                 HttpsConnection = bool.Parse(DPRegistryController.Instance.ReadRegistryKey(DPRegistryController.eRegKeys.CrmUseHttps, "False"));
@@ -2274,11 +2278,11 @@ namespace ALVORIA.CrmDataProvider.Helper
                     {
                         case AuthenticationProviderType.ActiveDirectory:
                             if (this.WebServiceIntegratedSecurity == false)
-                                this._loginCredentials.Windows.ClientCredential = new System.Net.NetworkCredential(this.userName, this.WebServiceUserPassword.bkb(), domainname);
+                                this._loginCredentials.Windows.ClientCredential = new System.Net.NetworkCredential(username, this.WebServiceUserPassword.bkb(), domainname);
                             else
                                 this._loginCredentials = null;
                             if (string.IsNullOrEmpty(domainname) == false)
-                                internalUserName = domainname + @"\" + this.userName;
+                                internalUserName = domainname + @"\" + username;
                             else
                                 internalUserName = this.userName;
                             internalPwd = this.WebServiceUserPassword.bkb();
@@ -2301,6 +2305,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                                 {
                                     this._userPrincipalName = UserPrincipal.Current.UserPrincipalName;
                                 }
+                                this._loginCredentials = null;
                                 return null;
                             }
                             else
@@ -2443,7 +2448,7 @@ namespace ALVORIA.CrmDataProvider.Helper
         public InitParameters Clone()
         {
             InitParameters result = new InitParameters();
-            result.CrmServerName = this.CrmServerName;
+            result.CrmServerName = this.crmServerName;
             result.CrmServiceTimeOut = this.CrmServiceTimeOut;
             result.HttpsCertificatePath = this.HttpsCertificatePath;
             result.HttpsConnection = this.HttpsConnection;
@@ -2456,11 +2461,11 @@ namespace ALVORIA.CrmDataProvider.Helper
             result.OrganisationName = this.OrganisationName;
             result.OrganisationFriendlyName = this.OrganisationFriendlyName;
 
-            result.DiscoveryMetabaseServiceUrl = this.DiscoveryMetabaseServiceUrl;
-            result.DiscoveryWebServiceUrl = this.DiscoveryWebServiceUrl;
+            result.DiscoveryMetabaseServiceUrl = this.discoveryMetabaseServiceUrl;
+            result.DiscoveryWebServiceUrl = this.discoveryCrmServiceUrl;
             result.CrmConnectionType = this.CrmConnectionType;
             result.TimeOut = TimeOut;
-            result.CrmDiscoveryName = this.CrmDiscoveryName;
+            result.CrmDiscoveryName = this.crmDiscoveryName;
             result.HttpsDiscovery = this.HttpsDiscovery;
 
             result.UseWebProxy = this.UseWebProxy;
@@ -2480,6 +2485,14 @@ namespace ALVORIA.CrmDataProvider.Helper
             result.DomainSpoofing = this.DomainSpoofing;
             result.NLB = this.NLB;
             result.NLBEndPointUrl = this.NLBEndPointUrl;
+            result.Server2ServerEnabled = this.Server2ServerEnabled;
+            result.Server2ServerConnection = this.Server2ServerConnection;
+            result.Server2ServerConnectionDisco = this.Server2ServerConnectionDisco;
+            result.Server2ServerSharepointEnabled = this.Server2ServerSharepointEnabled;
+            result.Server2ServerSharepointConnection = this.Server2ServerSharepointConnection;
+            result.CustomClientId = this.CustomClientId;
+            result.CustomClientSecret = this.CustomClientSecret;
+            result.Version = this.Version;
 
             foreach (KeyValuePair<string, string> p in this.CustomServiceStrings)
             {
