@@ -37,8 +37,8 @@ namespace ALVORIA.CrmDataProvider.Helper
 			public IntPtr Buffer;
 		}
 		[DllImport("advapi32.dll", SetLastError = true, PreserveSig = true)]
-		private static extern long LsaAddAccountRights(IntPtr pol,
-			IntPtr sid, LSA_UNICODE_STRING[] ps, long cps);
+		private static extern UInt32 LsaAddAccountRights(IntPtr pol,
+			IntPtr sid, LSA_UNICODE_STRING[] ps, UInt32 cps);
 		[DllImport("advapi32")]
 		public static extern void FreeSid(IntPtr pSid);
 		[DllImport("advapi32.dll", SetLastError = true, PreserveSig = true, CharSet = CharSet.Auto)]
@@ -52,7 +52,7 @@ namespace ALVORIA.CrmDataProvider.Helper
 		[DllImport("kernel32.dll")]
 		private static extern int GetLastError();
 		[DllImport("advapi32.dll")]
-		private static extern long LsaNtStatusToWinError(long err);
+		private static extern UInt32 LsaNtStatusToWinError(UInt32 err);
 
 		/// <summary>
 		/// Grants one user right to the account in the local security policy. Returns 0 on success,
@@ -89,7 +89,7 @@ namespace ALVORIA.CrmDataProvider.Helper
 			// Check if LookupAccountName successfully retrieved the SID.
 			if (!sidAvailable)
 			{
-				win32Error = GetLastError();
+				win32Error = Marshal.GetLastWin32Error();
 				Console.WriteLine("LookupAccountName failed: " + win32Error);
 
 			}
@@ -114,7 +114,7 @@ namespace ALVORIA.CrmDataProvider.Helper
 				lsaObjAttrs.SecurityQualityOfService = IntPtr.Zero;
 				// Must pass System.Security.UnmanagedCodePermission
 				// to call this method.
-				win32Error = LsaNtStatusToWinError((long)LsaOpenPolicy(ref systemName, ref lsaObjAttrs,
+				win32Error = LsaNtStatusToWinError(LsaOpenPolicy(ref systemName, ref lsaObjAttrs,
 					0x00001FFF, out lsaPolicy));
 				// LsaNtStatusToWinError maps the NTSTATUS result, so zero still means success
 				// here.
