@@ -143,8 +143,8 @@ namespace ALVORIA.CrmDataProvider.Helper
             try
             {
                 // If the type is null or does not derive from SplashScreen, ss keeps its previous
-                // value. In that case Application.Run gets that old form or null, and any
-                // exception is swallowed below.
+                // value. In that case Application.Run gets that old form, or the thread ends if
+                // there is none, and any exception is swallowed below.
                 if (typeof(SplashScreen).IsAssignableFrom(_splashScreen))
                 {
                     // The type needs a public parameterless constructor. If it has none,
@@ -159,6 +159,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                 activeForm = ss;
                 int sleepTime = 50;
                 Thread.Sleep(sleepTime);
+                if (ss == null) return;
                 Application.Run(ss);
             }
             catch
@@ -251,10 +252,11 @@ namespace ALVORIA.CrmDataProvider.Helper
 
             if (PerfectCoding.Debugger.DebuggingIsActive)
             { ManagedConnection.Instance.DebugMsg("Waiting for the splash screen to be initialized."); }
-           // This loop ends only once the thread field and ActiveSplashScreen are both set. The
-           // SplashScreen constructor sets ActiveSplashScreen, so it can end before the form is
-           // shown. DoEvents keeps the caller's message queue pumped while it waits.
-           while (!ThreadActive)
+           // This loop ends once the thread field and ActiveSplashScreen are both set and the
+           // form's window exists, or when the splash thread has ended. DoEvents keeps the
+           // caller's message queue pumped while it waits.
+           Thread splashThread = SplashScreenThread;
+           while ((!ThreadActive || activeForm == null || !activeForm.IsHandleCreated) && splashThread.IsAlive)
             {  
                 Application.DoEvents(); 
             }
