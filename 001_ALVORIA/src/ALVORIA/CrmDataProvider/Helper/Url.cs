@@ -170,7 +170,7 @@ namespace ALVORIA.CrmDataProvider.Helper {
                             returnUrl += "{S:&";
                         }
 
-                        returnUrl += kvp.Key + "=" + kvp.Value + "}&";
+                        returnUrl += kvp.Key + "=" + kvp.Value + "&";
                     }
 
                     if (kvp.Key.Equals("userid") || kvp.Key.Equals("username"))
@@ -183,11 +183,16 @@ namespace ALVORIA.CrmDataProvider.Helper {
                         isBuiltInMembershipRequest = true;
                     }
                 }
+
+                if (count > 0)
+                {
+                    returnUrl = returnUrl.Remove(returnUrl.Length - 1) + "}&";
+                }
             }
 
             // Example: userid=u, password=p, a=1, b=2 builds
-            // "base?userid=u&password=p&{S:&a=1}&b=2}&", and removing from the last "}&" leaves
-            // "...{S:&a=1}&b=2".
+            // "base?userid=u&password=p&{S:&a=1&b=2}&", and removing from the last "}&" leaves
+            // "...{S:&a=1&b=2".
             if (returnUrl.EndsWith("}&"))
             {
                 int sPosition = returnUrl.LastIndexOf("}&");
