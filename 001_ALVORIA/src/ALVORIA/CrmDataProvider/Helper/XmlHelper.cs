@@ -551,9 +551,11 @@ namespace ALVORIA.CrmDataProvider.Helper
                         {
                             try
                             {
-                                // Attribute sets of different sizes are not compared here, so
-                                // l_unequal stays false and such nodes still count as matching.
-                                if (existNode.Attributes.Count == node.Attributes.Count)
+                                // Attribute sets of different sizes are not compared here; such
+                                // nodes count as different.
+                                if (existNode.Attributes.Count != node.Attributes.Count)
+                                    l_unequal = true;
+                                else
                                 {
                                     foreach (XmlAttribute attr in existNode.Attributes)
                                     {
@@ -580,11 +582,10 @@ namespace ALVORIA.CrmDataProvider.Helper
                             {
                                 l_unequal = true;
                             }
-                            // A later same-named node that differs clears isToBeMerged set by an
-                            // earlier match, so only the last same-named src child decides the
-                            // outcome.
-                            isToBeMerged = !l_unequal;
-                            if (isToBeMerged)
+                            // A later same-named node that differs keeps isToBeMerged set by an
+                            // earlier match, so any equal same-named src child leads to a merge.
+                            isToBeMerged = isToBeMerged || !l_unequal;
+                            if (!l_unequal)
                                 attributesNode = existNode;
                         }
                         else
