@@ -56,9 +56,9 @@ namespace ALVORIA.CrmDataProvider.HttpRequest
             {
                 if (inContent.CanSeek)
                 {
-                    // Rewinds only when the position is one before the end; a stream at its exact
-                    // end or in the middle is copied from where it stands.
-                    if (inContent.Position == inContent.Length - 1)
+                    // Rewinds only when the position is at or one before the end; a stream in the
+                    // middle is copied from where it stands.
+                    if (inContent.Position >= inContent.Length - 1)
                     {
                         if (Debugger.DebuggingIsActive && xDebugger != null)
                             xDebugger.Information("Set stream position in PostRaw()");
