@@ -29,9 +29,8 @@ namespace ALVORIA.CrmDataProvider.IEHelper
 
         public static string GetBasicAuthorizationHeader(string inUser, string inPassword)
         {
-            // The "==" is appended after the Base64 text no matter how long the input is, so the
-            // header value differs from plain Base64 of "user:password".
-            return "Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(inUser + ":" + inPassword)) + "==";
+            // The header value is plain Base64 of "user:password".
+            return "Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(inUser + ":" + inPassword));
         }
 
         /// <summary>
@@ -83,9 +82,9 @@ namespace ALVORIA.CrmDataProvider.IEHelper
             t.Start(parameters);
             t.Join();
             if (Debugger.DebuggingIsActive && debug != null) debug.Information("IE-Helper LoadUrlInInternetExplorer XXThread OK");
-            // Throws if the worker never wrote slot 2, for example when it failed before its last
+            // Gives null if the worker never wrote slot 2, for example when it failed before its last
             // line.
-            return parameters[2].ToString();
+            return parameters[2]?.ToString();
         }
 
         public static string LoadUrlInInternetExplorerInteractive(string inUrl, ALVORIA.CrmDataProvider.PerfectCoding.IDebugger debug, bool inIsReslutXML = false, IAuthenticatedBrowserProvider authProvider=null, bool suppressInteractive = false)
