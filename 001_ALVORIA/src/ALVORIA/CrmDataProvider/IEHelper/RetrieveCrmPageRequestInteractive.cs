@@ -131,27 +131,28 @@ namespace ALVORIA.CrmDataProvider.IEHelper
 
 
         /// <summary>
-        /// Each call adds another Elapsed handler without removing the old one, so repeated calls
-        /// make one tick run the handler several times.
+        /// Each call replaces the previous Elapsed handler, so one tick runs the handler once.
         /// </summary>
         private void PerformTimer()
         {
             _timer.Stop();
             _timer.Interval = 500;
             _timer.Enabled = true;
+            _timer.Elapsed -= new ElapsedEventHandler(_timer_Elapsed);
             _timer.Elapsed += new ElapsedEventHandler(_timer_Elapsed);
         }
 
 
         /// <summary>
-        /// Each call adds a further handler; a burst of command state changes can therefore trigger
-        /// several capture checks per tick.
+        /// Each call replaces the previous handler; a burst of command state changes triggers
+        /// one capture check per tick.
         /// </summary>
         private void PerformTimerClosing()
         {
             _timerClose.Stop();
             _timerClose.Interval = 1250;
             _timerClose.Enabled = true;
+            _timerClose.Elapsed -= new ElapsedEventHandler(_timerClose_Elapsed);
             _timerClose.Elapsed += new ElapsedEventHandler(_timerClose_Elapsed);
         }
 
@@ -160,6 +161,7 @@ namespace ALVORIA.CrmDataProvider.IEHelper
             _timerInfo.Stop();
             _timerInfo.Interval = 1250;
             _timerInfo.Enabled = true;
+            _timerInfo.Elapsed -= new ElapsedEventHandler(_timerInfo_Elapsed);
             _timerInfo.Elapsed += new ElapsedEventHandler(_timerInfo_Elapsed);
         }
 
