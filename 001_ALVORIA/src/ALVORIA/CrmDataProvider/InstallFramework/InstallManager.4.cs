@@ -173,7 +173,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                         foreach (XmlNode node in errorNodes)
                         {
                             // -- if the result succeeded => no error means
-                            if (node.Attributes["result"].Value.ToLower() != "true" && !node.Attributes["objectid"].Value.ToString().ToLower().Contains("00000000-0000-0000-0000-000000000000"))
+                            if (node.Attributes["result"].Value.ToLower() != "success" && !node.Attributes["objectid"].Value.ToString().ToLower().Contains("00000000-0000-0000-0000-000000000000"))
                             {
                                 errors += "+ Object Id: " + node.Attributes["objectid"].Value.ToString() + Environment.NewLine;
 
