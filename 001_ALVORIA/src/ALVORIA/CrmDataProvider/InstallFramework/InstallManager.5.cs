@@ -300,6 +300,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                                             haReturn = true;
                                         }
 
+                                        if (loSolutionVersion == inSolutionInfo.DependentFromSolutionVersion)
+                                        {
+                                            // if the versions are exactly equal
+                                            haReturn = true;
+                                        }
+
                                         if (Debugger.DebuggingIsActive && loDebugger != null)
                                         {
                                             if (haReturn)
@@ -396,6 +402,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                                             && loSolutionVersion.Revision > inSolutionInfo.DependentFromSolutionVersion.Revision)
                                         {
                                             // Major, Minor and Build is equal, but Revision is greater
+                                            haReturn = true;
+                                        }
+
+                                        if (loSolutionVersion == inSolutionInfo.DependentFromSolutionVersion)
+                                        {
+                                            // if the versions are exactly equal
                                             haReturn = true;
                                         }
 
