@@ -235,8 +235,8 @@ Please run this setup again.", "Information Exchange Platform - Error - " + conn
                                             xDebugger.Information("Try to check of the .net version is equal or higher than 6");
 
                                         // The key reads the "Full" value under the v4.0 policy key
-                                        // and parses it as a Version. The major number must be at
-                                        // least 6. A missing key, an empty value or an unparsable
+                                        // and parses it as a Version. The version must be at
+                                        // least 4.6. A missing key, an empty value or an unparsable
                                         // value leaves the flag false. Parse errors are swallowed
                                         // by the empty catch.
                                         RegistryKey dotNetVersionKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\.NETFramework\policy\v4.0");
@@ -255,7 +255,7 @@ Please run this setup again.", "Information Exchange Platform - Error - " + conn
                                             {
                                                 Version installedNET = new Version(key);
 
-                                                if (installedNET.Major >= 6)
+                                                if (installedNET >= new Version(4, 6))
                                                 {
                                                     installedNetVersionVerified = true;
 
