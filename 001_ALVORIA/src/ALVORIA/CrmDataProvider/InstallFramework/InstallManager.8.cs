@@ -51,10 +51,10 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                             // throws, and the outer catch ends the scan.
                             RegistryKey registryDetails = Registry.LocalMachine.OpenSubKey(
                                 "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + s_subKey, false);
-                            // Only keys whose SystemComponent value reads as "1" are collected. A
-                            // key without that value defaults to an empty string and is skipped.
+                            // Keys whose SystemComponent value reads as "1" are skipped. A key
+                            // without that value defaults to an empty string and is collected.
                             if (registryDetails.GetValue("SystemComponent", string.Empty)
-                                .ToString().ToLower() == "1".ToLower()) {
+                                .ToString().ToLower() != "1".ToLower()) {
                                 if (Debugger.DebuggingIsActive && debug != null) {
                                     debug.Information("Key not system component, valid..");
                                 }
@@ -109,7 +109,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                             RegistryKey registryDetails = Registry.LocalMachine.OpenSubKey(
                                 "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + s_subKey, false);
                             if (registryDetails.GetValue("SystemComponent", string.Empty)
-                                .ToString().ToLower() == "1".ToLower()) {
+                                .ToString().ToLower() != "1".ToLower()) {
                                 if (Debugger.DebuggingIsActive && debug != null) {
                                     debug.Information("Key not system component, valid..");
                                 }
@@ -263,7 +263,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                             RegistryKey registryDetails = Registry.LocalMachine.OpenSubKey(
                                 "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + s_subKey, false);
                             if (registryDetails.GetValue("SystemComponent", string.Empty)
-                                .ToString().ToLower() == "1".ToLower()) {
+                                .ToString().ToLower() != "1".ToLower()) {
                                 if (Debugger.DebuggingIsActive && debug != null) {
                                     debug.Information("Key not system component, valid..");
                                 }
@@ -318,7 +318,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework {
                             RegistryKey registryDetails = Registry.LocalMachine.OpenSubKey(
                                 "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + s_subKey, false);
                             if (registryDetails.GetValue("SystemComponent", string.Empty)
-                                .ToString().ToLower() == "1".ToLower()) {
+                                .ToString().ToLower() != "1".ToLower()) {
                                 if (Debugger.DebuggingIsActive && debug != null) {
                                     debug.Information("Key not system component, valid..");
                                 }
