@@ -200,6 +200,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     // End upgrade
                     if (!lSkip)
                     {
+                        ManagedConnection lOrganizationConnection = inConnection;
                         try
                         {
                             ManagedConnection.Instance.DebugMsg("OrganizationBrowser.Start => process organisation: " + lOrganizationDetail.UniqueName);
@@ -241,7 +242,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                                     catch (Exception ex)
                                     {
                                         ManagedConnection.Instance.DebugMsg("OrganizationBrowser.Start => Skipping Organization because : " + ex.Message);
-                                        inConnection = null;
+                                        inConnection = lOrganizationConnection;
 
                                         // In a silent install the failure is only logged.
                                         if (!lContainerInfo.SilentInstall)
@@ -504,9 +505,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
                         ManagedConnection.Instance.DebugMsg("OrganizationBrowser.Start ==> Solutions published for organization");
 
-                        // Runs for every organization not skipped before this point, including one
-                        // whose processing ended in the catch above.
-                        MsCrmLiveSolution.PublishAll(inConnection);
+                        // Runs for every organization not skipped before this point, unless its
+                        // processing ended in the catch above.
+                        if (inConnection != null)
+                            MsCrmLiveSolution.PublishAll(inConnection);
+                        else
+                            inConnection = lOrganizationConnection;
                     }
                     else
                     {
@@ -558,7 +562,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
                 string lAliasTrimmed = lAlias.ToLower();
 
-                if (ManagedConnection.globalOptions == "")
+                if (!String.IsNullOrEmpty(ManagedConnection.globalOptions))
                     lAliasTrimmed += "_" + ManagedConnection.globalOptions;
 
                 // An existing global setup key is kept, so values already configured are not
