@@ -94,11 +94,11 @@ namespace ALVORIA.CrmDataProvider.Licensing
 
                 // Go through each license source and create a group that contains
                 // the data for the different users
-                foreach (var group in groups.Where(x => x.IncludeCountInHeader))
+                foreach (var group in groups)
                 {
                     if (_debug != null) _debug("Creating Group [" + group.DivName);
 
-                    if (group.IncludeCountInHeader || group.Data.Count() > 0)
+                    if (group.IncludeCountInHeader || (group.Data?.Count() ?? 0) > 0)
                         CreateGroup(group.DivName, group.GroupName, group.Data);
                 }
 
