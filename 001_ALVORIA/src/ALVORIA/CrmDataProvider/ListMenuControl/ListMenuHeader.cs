@@ -116,12 +116,12 @@ namespace ALVORIA.CrmDataProvider.ListMenuControl {
             // then.
             if (item == null || relativePos < 0 || this.Parent == null) return -1;
             int thisIdx = -1;
-            int tpIdx = 0;
+            int tpIdx = -1;
             // Finds this header's child index and that of the last header ahead of it in the
-            // collection; tpIdx stays 0 when there is none.
+            // collection; tpIdx stays -1 when there is none.
             foreach (Control c in this.Parent.Controls) {
                 if (thisIdx <= -1) {
-                    if (c is ListMenuHeader) {
+                    if (c is ListMenuHeader && c != this) {
                         tpIdx = this.Parent.Controls.GetChildIndex(c);
                     }
                 }
@@ -136,14 +136,14 @@ namespace ALVORIA.CrmDataProvider.ListMenuControl {
                 // is 2.
                 int nPos = this.Parent.Controls.Count - thisIdx;
                 int tpPos = this.Parent.Controls.Count - tpIdx;
-                // With relativePos 0 in that example, rPos is 3 and nIdx is 2, so the item sits
-                // right after the header in the docked order.
+                // With relativePos 0 in that example, rPos is 3 and nIdx is 3 (the item is
+                // counted in), so the item sits right after the header in the docked order.
                 int rPos = nPos + 1 + relativePos;
                 // Clamping to tpPos keeps a large offset, such as the default int.MaxValue, from
                 // moving the item past the preceding header's group.
                 if (relativePos > tpPos) rPos = tpPos;
                 if (rPos > tpPos) rPos = tpPos;
-                int nIdx = this.Parent.Controls.Count - rPos;
+                int nIdx = this.Parent.Controls.Count + 1 - rPos;
                 // Add puts the item at the end of the collection; SetChildIndex then moves it to
                 // the computed slot.
                 this.Parent.Controls.Add(item);
@@ -153,6 +153,7 @@ namespace ALVORIA.CrmDataProvider.ListMenuControl {
                 else {
                     this.Parent.Controls.SetChildIndex(item, 0);
                 }
+                return this.Parent.Controls.GetChildIndex(item);
             }
             return -1;
         }
