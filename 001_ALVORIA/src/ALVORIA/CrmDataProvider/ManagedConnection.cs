@@ -2036,10 +2036,10 @@ namespace ALVORIA.CrmDataProvider
 							}
 							catch (Exception ex)
 							{
-								// This reads the application id from HttpContext.Current and casts
-								// it to Guid. So this catch block assumes it is running under
-								// ASP.NET with that application value set.
-								Guid appId = (Guid)HttpContext.Current.Application[TextConstants.ApplicationID];
+								// This reads the application id from HttpContext.Current when one
+								// exists. Without a web context or that application value, an empty
+								// Guid is logged.
+								Guid appId = (HttpContext.Current?.Application[TextConstants.ApplicationID] as Guid?) ?? Guid.Empty;
 								System.Diagnostics.Trace.WriteLine("Failed reusing Communicator for [" + this.initParam.CrmOnlineUserMail + Environment.NewLine + "AppID: " + appId.ToString("B") + Environment.NewLine + ex.Message + Environment.NewLine + ex.StackTrace);
 							}
 						}
@@ -2434,14 +2434,14 @@ namespace ALVORIA.CrmDataProvider
 
 				// Create a full new instance and return its reference
 				ManagedConnection newInstance = new ManagedConnection();
+				newInstance.RefreshToken = false;
+				// RegistryRoot is set first, because it builds new InitParameters from the active
+				// profile. The caller's parameters are then assigned over them.
+				newInstance.RegistryRoot = inInitParameters.ActiveProfile;
 				if (inInitParameters != null)
 				{
 					newInstance.InitParameters = inInitParameters;
 				}
-				newInstance.RefreshToken = false;
-				// The parameters are assigned first, then RegistryRoot, which replaces them with
-				// new InitParameters built from the active profile.
-				newInstance.RegistryRoot = inInitParameters.ActiveProfile;
 				if (createImmediate == true)
 				{
 					_ = newInstance.CrmCommunicator;
@@ -2604,19 +2604,19 @@ namespace ALVORIA.CrmDataProvider
 								debug.Information("Connection was not successfully");
 							}
 
-							// This assumes the debugger recorded a LastException while testing the
+							// The debugger may have recorded a LastException while testing the
 							// connection. ConnectionSuccess stores one when GetCurrentCrmUser
 							// throws.
 							Exception ex = Instance.DefaultDebugger.LastException;
-							string message = ex.Message;
-							if (ex.InnerException != null)
+							string message = ex?.Message;
+							if (ex?.InnerException != null)
 							{
 								message = message + System.Environment.NewLine + ex.InnerException.Message;
 							}
 
 							DPController.DPUIController.RaiseMessageBoxShowEvent(
 								new DPController.DPUIController.MessageBoxShowEventArgs(
-									"Could not connect to CRM!\n\nReason: " + ex.Message
+									"Could not connect to CRM!\n\nReason: " + ex?.Message
 									, "Could not connect to CRM!"
 									, MessageBoxButtons.OK
 									, MessageBoxIcon.Exclamation));
@@ -2885,14 +2885,14 @@ namespace ALVORIA.CrmDataProvider
 								message = "You must be part of the configuration role in order to use this application in configuration mode. Please " + hintString;
 							}
 
-							// When the user chooses Cancel from the org browser, only the exit
-							// code is set and the loop test does not change. The same dialog
-							// therefore comes back on the next pass.
+							// When the user chooses Cancel from the org browser, the exit code
+							// is set and the connection is returned without further checks.
 							if (MessageBox.Show(message, "CRM Setup required for " + checkFailedOrgName, mButton, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
 							{
 								if (startedFromOrgBrowser)
 								{
 									returnValue.EnvironmentExitCode = -42;
+									return returnValue;
 								}
 								else
 								{
