@@ -180,9 +180,9 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
                     // Retrieve our calling user's business unit:
                     if (this.crmConnectionObject != null)
-                        businessUnit = this.crmConnectionObject.CrmCommunicator.Retrieve("systemuser", _CrmUserId.BusinessUnitId, new ColumnSet("businessunitid"));
+                        businessUnit = this.crmConnectionObject.CrmCommunicator.Retrieve("systemuser", _CrmUserId.UserId, new ColumnSet("businessunitid"));
                     else
-                        businessUnit = this.crmConnectionService.Retrieve("systemuser", _CrmUserId.BusinessUnitId, new ColumnSet("businessunitid"));
+                        businessUnit = this.crmConnectionService.Retrieve("systemuser", _CrmUserId.UserId, new ColumnSet("businessunitid"));
 
                     // Query our business unit for the threshold:
                     if (this.crmConnectionObject != null)
