@@ -107,9 +107,9 @@ namespace ALVORIA.CrmDataProvider.MetaData
                             throw;
                     }
 
-                    // When the server reports deletions of this kind, any update in the same
-                    // response is not applied, even if this entity was not among the deleted ones.
-                    if (response.DeletedMetadata.ContainsKey(DeletedMetadataFilters.Entity))
+                    // When the server reports this entity as deleted, any update in the same
+                    // response is not applied.
+                    if (response.DeletedMetadata.ContainsKey(DeletedMetadataFilters.Entity) && response.DeletedMetadata[DeletedMetadataFilters.Entity].Contains(this.MetaData.MetadataId.Value))
                     {
                         if (response.DeletedMetadata[DeletedMetadataFilters.Entity].Contains(this.MetaData.MetadataId.Value))
                         {
@@ -163,9 +163,9 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
                 try
                 {
-                    // Note: this keeps only attributes whose IsValidForRead is not true, removing
-                    // the readable ones from the cached array itself, and it runs on every get.
-                    List<AttributeMetadata> metadataInFetch = this.attributes.MetaData.Where(a => a.IsValidForRead == true).ToList();
+                    // Note: this keeps only attributes whose IsValidForRead is true, removing
+                    // the others from the cached array itself, and it runs on every get.
+                    List<AttributeMetadata> metadataInFetch = this.attributes.MetaData.Where(a => a.IsValidForRead != true).ToList();
                     var finalList = new List<AttributeMetadata>(this.attributes.MetaData);
 
                     foreach (var attribute in metadataInFetch)
