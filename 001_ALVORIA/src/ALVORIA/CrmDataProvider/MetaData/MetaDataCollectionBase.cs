@@ -1261,18 +1261,18 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				}
 				foreach (OneToManyRelationshipMetadata oneToManyRelation in _entity.OneToManyRelationships)
 				{
-					// For one-to-many, the target entity is matched as the referenced side.
-					if (oneToManyRelation.ReferencedEntity.ToLower() == inToEntity.ToLower())
+					// For one-to-many, the target entity is matched as the referencing side.
+					if (oneToManyRelation.ReferencingEntity.ToLower() == inToEntity.ToLower())
 					{
 						_relations.Add(oneToManyRelation);
 					}
 				}
 
-				// For many-to-one, the target entity is matched as the referencing side.
+				// For many-to-one, the target entity is matched as the referenced side.
 				// Relationships from all three collections are concatenated in this order.
 				foreach (OneToManyRelationshipMetadata ManyToOne in _entity.ManyToOneRelationships)
 				{
-					if (ManyToOne.ReferencingEntity.ToLower() == inToEntity.ToLower())
+					if (ManyToOne.ReferencedEntity.ToLower() == inToEntity.ToLower())
 					{
 						_relations.Add(ManyToOne);
 					}
