@@ -293,12 +293,12 @@ namespace ALVORIA.CrmDataProvider.MetaData
             {
                 debugger = Debugger.UserDebugger.StartMemberDebugging("MetaDataCollectionPreRU12.RefreshMetaData", (string)null);
             }
+            // Forces DoNotUpdate during the reload, so LoadCache skips the server stamp check
+            // and goes straight to the disk, settings or download path. The old value is
+            // restored after the reload, also if an exception is thrown.
+            bool oldDoNoUpdateFlag = this.DoNotUpdate;
             try
             {
-                // Forces DoNotUpdate during the reload, so LoadCache skips the server stamp check
-                // and goes straight to the disk, settings or download path. The old value is
-                // restored after the reload, but not if an exception is thrown.
-                bool oldDoNoUpdateFlag = this.DoNotUpdate;
                 this.DoNotUpdate = true;
                 this.TryRetrieveFromSettingsCache = inTryRetrieveFromSettingsCache;
                 this.byEntityNames = null;
@@ -311,6 +311,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 this.byEntityTypeCodeCustomizeable = new Dictionary<int, EntityMetadata>();
                 this.byEntityNamesCustomizeable = new SortedDictionary<string, EntityMetadata>();
 
+                this.entityLoadStatus = eLoadStatus.ePartialLoaded;
                 // With only a partial (no-folder) collection the maps are just emptied. They
                 // refill on demand through the indexers.
                 if (this.desiredLoadStatus == eLoadStatus.eFullLoaded)
@@ -352,6 +353,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             }
             finally
             {
+                this.DoNotUpdate = oldDoNoUpdateFlag;
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.StopMemberDebugging();
             }
@@ -388,6 +390,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     this.byEntityTypeCode = new Dictionary<int, EntityMetadata>();
                     this.byEntityTypeCodeCustomizeable = new Dictionary<int, EntityMetadata>();
                     this.byEntityNamesCustomizeable = new SortedDictionary<string, EntityMetadata>();
+                    this.entityLoadStatus = eLoadStatus.ePartialLoaded;
 
                     if (this.desiredLoadStatus == eLoadStatus.eFullLoaded)
                     {
