@@ -306,9 +306,8 @@ namespace ALVORIA.CrmDataProvider.MetaData
             {
                 oldDoNotUpdate = this.DoNotUpdate;
 
-                // DoNotUpdate is forced on for the duration of the reload and restored afterwards;
-                // if LoadFromServer throws, the restore below is skipped and DoNotUpdate stays
-                // true unless the exception propagates past a caller that resets it.
+                // DoNotUpdate is forced on for the duration of the reload and restored afterwards,
+                // including when LoadFromServer throws.
                 this.DoNotUpdate = true;
 
                 this.TryRetrieveFromSettingsCache = inTryRetrieveFromSettingsCache;
@@ -363,6 +362,8 @@ namespace ALVORIA.CrmDataProvider.MetaData
             }
             finally
             {
+                this.DoNotUpdate = oldDoNotUpdate;
+
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.StopMemberDebugging();
             }
