@@ -22,7 +22,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
         private static MetaDataManager instance = null;
         /// <summary>
         /// Guards only the creation of the single instance. Reads and writes of the cache
-        /// dictionary take no lock.
+        /// dictionary lock on the dictionary itself.
         /// </summary>
         private static readonly object padlock = new Object();
         /// <summary>
@@ -189,9 +189,12 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 // and the stale entry is returned.
                 cacheKey += inConnection.InitParameters.GetDiscoveryWebServiceUrl(false);
                 cacheKey += inConnection.InitParameters.OrganisationName;
-                if (this._list.ContainsKey(cacheKey))
+                lock (this._list)
                 {
-                    this._list.Remove(cacheKey);
+                    if (this._list.ContainsKey(cacheKey))
+                    {
+                        this._list.Remove(cacheKey);
+                    }
                 }
                 return GetMetaDataReadAll(inConnection, DPRegistryController.ApplicationInstallationPath, inTryRetrieveFromSettingsCache, inDoNotUpdate);
             }
@@ -288,13 +291,22 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 cacheKey += inConnection.InitParameters.OrganisationName;
                 // Reuses an existing entry even if it was loaded with different folder or flag
                 // arguments.
-                if (!this._list.ContainsKey(cacheKey))
+                bool isCached;
+                lock (this._list)
+                {
+                    isCached = this._list.ContainsKey(cacheKey);
+                }
+                if (!isCached)
                 {
                     var metaDataCollection = this.GetMetaData(
                         inConnection,
                         inLocalCacheBaseFolder,
                         inTryRetrieveFromSettingsCache,
                         inDoNotUpdate);
+                    if (doNotCache)
+                    {
+                        return metaDataCollection;
+                    }
                     // Dictionary.Add throws on a duplicate key. If an entry for the key appears
                     // between the check and the Add, the exception is swallowed, the earlier entry
                     // is kept, and that entry is returned below.
@@ -302,7 +314,10 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     {
                         if (!doNotCache)
                         {
-                            this._list.Add(cacheKey, metaDataCollection);
+                            lock (this._list)
+                            {
+                                this._list.Add(cacheKey, metaDataCollection);
+                            }
                         }
                     }
                     catch (Exception)
@@ -312,8 +327,13 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 }
                 // Indexes the dictionary again rather than using the local variable, so the stored
                 // entry is what gets returned, even when it is not the one just built.
-                if (Debugger.DebuggingIsActive && memberDebugger != null) { memberDebugger.Information("returnValue = " + this._list[cacheKey]); }
-                return this._list[cacheKey];
+                MetaDataCollection returnValue;
+                lock (this._list)
+                {
+                    returnValue = this._list[cacheKey];
+                }
+                if (Debugger.DebuggingIsActive && memberDebugger != null) { memberDebugger.Information("returnValue = " + returnValue); }
+                return returnValue;
             }
             finally
             {
@@ -371,7 +391,12 @@ namespace ALVORIA.CrmDataProvider.MetaData
             try
             {
                 if (Debugger.DebuggingIsActive && memberDebugger != null) { memberDebugger.Information("inConnectionCrmVersion"); }
-                foreach (var metaDataCollection in this._list.Values)
+                System.Collections.Generic.List<MetaDataCollection> collections;
+                lock (this._list)
+                {
+                    collections = new System.Collections.Generic.List<MetaDataCollection>(this._list.Values);
+                }
+                foreach (var metaDataCollection in collections)
                 {
                     metaDataCollection.Verify();
                 }
@@ -615,9 +640,12 @@ namespace ALVORIA.CrmDataProvider.MetaData
             try
             {
                 if (Debugger.DebuggingIsActive && memberDebugger != null) { memberDebugger.Information("inConnectionCrmVersion"); }
-                if (this._list.ContainsKey(cacheKey))
+                lock (this._list)
                 {
-                    this._list.Remove(cacheKey);
+                    if (this._list.ContainsKey(cacheKey))
+                    {
+                        this._list.Remove(cacheKey);
+                    }
                 }
             }
             finally
