@@ -156,13 +156,13 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				{
 					foreach (var lMeta in lResponse.EntityMetadata[0].Privileges)
 					{
-						// Add throws if a returned privilege is already cached, for example after
-						// a full retrieval following the retry; the outer catch then returns false
-						// without advancing TimeStamp.
-						_meta.Add(lMeta.PrivilegeId, lMeta);
-						_metaByName.Add(lMeta.Name.ToLower(), lMeta);
+						// A returned privilege that is already cached replaces the cached entry,
+						// for example after a full retrieval following the retry.
+						_meta[lMeta.PrivilegeId] = lMeta;
+						_metaByName[lMeta.Name.ToLower()] = lMeta;
 					}
 
+					MetaData = _meta.Values.ToArray();
 					RaiseUpdated();
 				}
 
