@@ -680,6 +680,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     temp++;
                 }
             }
+            Array.Resize(ref roles, temp);
             List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName);
 
 
@@ -726,6 +727,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     temp++;
                 }
             }
+            Array.Resize(ref roles, temp);
 
 
             List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName);
