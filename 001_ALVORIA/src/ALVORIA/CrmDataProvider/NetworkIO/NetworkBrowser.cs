@@ -39,7 +39,7 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 				// non-zero result leaves the dictionary empty.
 				if (NetServerEnum(null, 100, ref ptr, -1, out dwEntriesRead, out dwTotalEntries, num2 | num3, null, out num6) == 0)
 				{
-					for (num = 0; num < dwTotalEntries; num++)
+					for (num = 0; num < dwEntriesRead; num++)
 					{
 						// Entries lie back to back, num7 bytes apart.
 						_SERVER_INFO_100 structure = (_SERVER_INFO_100) Marshal.PtrToStructure(new IntPtr(ptr.ToInt64() + (num * num7)), typeof(_SERVER_INFO_100));
