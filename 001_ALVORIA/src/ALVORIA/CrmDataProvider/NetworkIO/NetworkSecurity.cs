@@ -45,8 +45,8 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                 logonToken = logonTokenDefaultValue;
 
                 ManagedConnection.Instance.DebugMsg("ImpersonateUser-WMM:Calling LogonUser");
-                // On success logonToken holds a new token handle. No path here closes it, and it
-                // stays in use while the impersonation lasts.
+                // On success logonToken holds a new token handle. It is closed once the thread is
+                // impersonating, since the thread keeps its own copy.
                 logonSuccessfull = SecuUtil32.LogonUser(userName, domain, password, (int)logonType, (int)logonProvider, ref logonToken);
               
                 ManagedConnection.Instance.DebugMsg("ImpersonateUser-WMM:Result logonSuccessfull:" + logonSuccessfull.ToString());
@@ -66,6 +66,7 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                 // The result of this call is not checked, so true only means the logon itself
                 // succeeded.
                 SecuUtil32.ImpersonateLoggedOnUser(logonToken);
+                SecuUtil32.CloseHandle(logonToken);
                 return true;
             }
             catch (Exception ex)
@@ -86,9 +87,11 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                                                         LogonProvider logonProvider)
         {
             RegistryKey reg = null;
-            // OpenSubKey returns null if the key is absent. The next line then throws, and that
-            // throw happens outside the try below.
+            // OpenSubKey returns null if the key is absent, which is reported as
+            // ApplicationException.
             RegistryKey snurr = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\PerfectToolkit\\Core", false);
+            if (snurr == null)
+                throw new System.ApplicationException("Registry key Software\\PerfectToolkit\\Core not found in LocalMachine");
             object useimpersonation = snurr.GetValue("UseImpersonation", "true");
             string useimp = useimpersonation.ToString();
             // Only the text "false" in any letter case turns impersonation off. A missing value
@@ -159,8 +162,8 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                     }
 
                     // Level 2 is the impersonation level. WindowsIdentity needs an impersonation
-                    // token to call Impersonate. userHandle is not closed after a successful
-                    // duplicate.
+                    // token to call Impersonate. Both handles are closed once impersonation has
+                    // started.
                     bool ret1 = SecuUtil32.DuplicateToken(userHandle, 2, ref dupeTokenHandle);
                     // if this call fails close token handle to prevent handle leak.
                     if (false == ret1)
@@ -174,6 +177,8 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 
                     var id = new WindowsIdentity(dupeTokenHandle);
                     impersonationContext = id.Impersonate();
+                    SecuUtil32.CloseHandle(dupeTokenHandle);
+                    SecuUtil32.CloseHandle(userHandle);
 
                     return impersonationContext;
                 }
@@ -291,6 +296,8 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                 }
                 var id = new System.Security.Principal.WindowsIdentity(dupeTokenHandle);
                 returnValue = id.Impersonate();
+                SecuUtil32.CloseHandle(dupeTokenHandle);
+                SecuUtil32.CloseHandle(userHandle);
                 return returnValue;
             }
             catch (Exception ex0)
