@@ -288,8 +288,8 @@ namespace ALVORIA.CrmDataProvider.PluginBase
         }
 
         /// <summary>
-        /// Returns null when the constructor is missing or anything fails. The rethrow below is
-        /// swallowed by the outer catch, so callers see only null.
+        /// Returns null when the constructor is missing. An exception from the constructor is
+        /// traced and then rethrown to the caller.
         /// </summary>
         private static T RefflectionFactory<T>(ConstructorInfo inConstructor, object[] inParameters, ITracingService inTracingService) where T : ContextManagement
         {
@@ -314,6 +314,7 @@ namespace ALVORIA.CrmDataProvider.PluginBase
                 }
                 catch
                 {
+                    throw;
                 }
             }
             return (T)null;
