@@ -163,7 +163,8 @@ namespace ALVORIA.CrmDataProvider.PluginBase
                 if (typeof(T) == typeof(string))
                 {
                     PluginManager.Information(dx.ars(-1282916407), dx.ars(-1282916420));
-                    return (T)(object)this[inSettingsName].ToString();
+                    string stringValue = this[inSettingsName];
+                    return stringValue != null ? (T)(object)stringValue : inDefaultValue;
                 }
                 try
                 {
@@ -288,6 +289,7 @@ namespace ALVORIA.CrmDataProvider.PluginBase
                 catch (Exception errorMessage)
                 {
                     PluginManager.Error(dx.ars(-1282917117), errorMessage);
+                    throw;
                 }
                 return configQuery;
             }
