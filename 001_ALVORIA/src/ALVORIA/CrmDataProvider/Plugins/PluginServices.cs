@@ -17,9 +17,9 @@ namespace ALVORIA.CrmDataProvider.Plugins
         }
         public void Trace(string format, params object[] args)
         {
-            // A null args array skips string.Format, so a message containing literal braces is
+            // A null or empty args array skips string.Format, so a message containing literal braces is
             // logged unchanged instead of throwing FormatException.
-            if(args == null)
+            if(args == null || args.Length == 0)
             {
                 _messageBuffer.AppendLine(format);
             }
