@@ -178,7 +178,7 @@ namespace ALVORIA.CrmDataProvider.Printing.GoogleCloud
     public class FitToPage : ITicketProvider
     {
         List<SimpleOption> ____options;
-        List<SimpleOption> option { get => ____options; set => ____options = value; }
+        public List<SimpleOption> option { get => ____options; set => ____options = value; }
         public string ToTicket(SimpleOption actualValue)
         {
             // DataKey is passed through as text and is not converted to a number.
