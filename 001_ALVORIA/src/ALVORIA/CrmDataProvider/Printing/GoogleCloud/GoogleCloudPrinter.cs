@@ -91,6 +91,11 @@ namespace ALVORIA.CrmDataProvider.Printing.GoogleCloud
 			}
 		}
 
+		[Newtonsoft.Json.JsonConstructor]
+		private GoogleCloudPrinter()
+		{
+		}
+
 		/// <summary>
 		/// Construction performs a lookup through GoogleCloudPrintManager for this printer's Id.
 		/// </summary>
