@@ -17,21 +17,20 @@ namespace ALVORIA.CrmDataProvider.Printing.GoogleCloud
             }
         }
 		/// <summary>
-		/// Every fragment uses the fixed key "Custom.A4" whatever size is chosen; width goes under
-		/// vendor_id, and custom_display_name appears twice, first with the height and then with
-		/// vendor_id.
+		/// Builds the media_size fragment from the chosen size: width_microns, height_microns and
+		/// the quoted vendor_id.
 		/// </summary>
 		public string ToTicket(SimpleOption actualValue)
 		{
-            return "   \"Custom.A4\": { " +
-                "\"vendor_id\": "
+            return "   \"media_size\": { " +
+                "\"width_microns\": "
                     +((MediaSizeOption)actualValue).width_microns + "," +
-                 "\"custom_display_name\": "
+                 "\"height_microns\": "
                     +((MediaSizeOption)actualValue).height_microns + "," +
 
-                 "\"custom_display_name\": "
+                 "\"vendor_id\": \""
                     + actualValue.vendor_id
-                 +"}";
+                 +"\"}";
         }
     }
 }
