@@ -69,7 +69,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                         // appended after it.
                         if (i.Key.Like("ticket"))
                         {
-                            currentassembly.AppendLine(string.Format(contentDispotition, i.Key, NewLine));
+                            currentassembly.AppendLine(string.Format(contentDispotition, i.Key, null));
                             currentassembly.AppendLine("Content-Type:application/json;charset=utf-8" + separator);
                         }
                         else
@@ -84,6 +84,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                         {
                             responseBytes = (byte[])i.Value;
                             currentassembly = odataassembly;
+                            currentassembly.AppendLine();
                         }
                         else
                             currentassembly.AppendLine((string)i.Value);
