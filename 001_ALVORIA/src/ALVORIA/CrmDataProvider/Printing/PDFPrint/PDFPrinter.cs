@@ -214,6 +214,7 @@ namespace ALVORIA.CrmDataProvider.Printing.PDFPrint
                                                             BoolParameter.Disabled.ToString(),
                                                             String.Empty,
                                                             @"Collate");
+                _result.Add(_ct);
 
                 //Copies
                 _ct = AttachCapabilites<short>(@"Copies",
@@ -366,7 +367,7 @@ namespace ALVORIA.CrmDataProvider.Printing.PDFPrint
                                                             String.Empty,
                                                             @"Orientation"));
 
-            // Order: color, duplex, copies, name, range, hardware lists, scale, orientation. Color
+            // Order: color, duplex, collate, copies, name, range, hardware lists, scale, orientation. Color
             // and duplex may be absent.
             return _result;
         }
