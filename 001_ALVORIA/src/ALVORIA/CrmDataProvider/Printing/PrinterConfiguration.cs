@@ -239,7 +239,7 @@ namespace ALVORIA.CrmDataProvider.Printing
 
         public void UpdateToken(string newToken)
         {
-            InsertConfigurationNodeValue("PassWord", newToken);
+            InsertConfigurationNodeValue("PassWord", WebUtility.UrlEncode(newToken));
         }
 
         private string GetConfigurationNodeValue(string inName)
@@ -561,6 +561,7 @@ namespace ALVORIA.CrmDataProvider.Printing
             // Without a file name, the job name is made unique from the current tick count, for
             // example "Printing_638000000000000000".
             string jobName = inFileName != null ? inFileName : "Printing_" + DateTime.Now.Ticks;
+            jobName = WebUtility.HtmlEncode(jobName).Replace("{", "{{").Replace("}", "}}");
             string outValue = jobTemplateStart + jobName + "</psk:JobName>{0}</psf:PrintTicket></psf:JobDefinition>";
             try
             {
