@@ -74,6 +74,7 @@ namespace ALVORIA.CrmDataProvider.Threading
 
                     else if (debugger != null) debugger.Information("Task gracefull canceled ... ");
                 }
+                else if (internalException != null) throw internalException;
 
                 return result;
             }
