@@ -127,15 +127,16 @@ namespace ALVORIA.CrmDataProvider.Titan
                                     if (logEvent != null)
                                         logEvent("Valid config file found .. " + file);
                                     
-                                    CachedContent = new XmlDocument();
+                                    XmlDocument document = new XmlDocument();
 
                                     if (logEvent != null)
                                         logEvent("Read structure ... ");
 
                                         var reader = File.OpenText(file);
 
-                                        CachedContent.LoadXml(reader.ReadToEnd());
+                                        document.LoadXml(reader.ReadToEnd());
                                         reader.Close();
+                                        CachedContent = document;
 
                                         if (logEvent != null)
                                             logEvent("Url stored sucessfully under DB Settings"); 
