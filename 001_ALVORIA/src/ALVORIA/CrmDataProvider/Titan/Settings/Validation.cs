@@ -23,6 +23,8 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                 var xQuery = xUser;
                 xQuery.ColumnSet = new ColumnSet(new[]{ "internalemailaddress", "titan_producttype", "fullname", "titan_sdkver" });
                 var xLink = new LinkEntity("systemuser", "titan_titansettings", "systemuserid", "systemuserid", JoinOperator.Inner);
+                xLink.EntityAlias = "xSettings";
+                xLink.Columns = new ColumnSet("titan_titansettingsid");
                 xLink.LinkCriteria.AddCondition("titan_producttype", ConditionOperator.Equal, ((eProductDisplayName)inCrmConnection.Product).ToString());
                 xLink.LinkCriteria.AddCondition("titan_producttypename", ConditionOperator.Equal, eProductType.Server.ToString());
                 // Descending order makes the newest settings version come first within each group.
@@ -38,31 +40,31 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                     + inCrmConnection.InitParameters?.OrganisationName + " "
                     + inCrmConnection.InitParameters.DiscoveryWebServiceUrl);
 
-                // Groups by internalemailaddress, so all rows with a null address fall into one
-                // group and are treated as duplicates.
+                // Groups by user, so each group holds the settings rows of a single user, keyed by
+                // its internalemailaddress.
                 var xDSettings = xResults.Entities.GroupBy(
-                        zDSetting => zDSetting.GetAttributeValue<string>("internalemailaddress"),
-                        (zKey, zDSettings) => new KeyValuePair<string, List<Entity>>(zKey, zDSettings.ToList()));
+                        zDSetting => zDSetting.Id,
+                        (zKey, zDSettings) => new KeyValuePair<string, List<Entity>>(zDSettings.First().GetAttributeValue<string>("internalemailaddress"), zDSettings.ToList()));
                 foreach (var zSetting in xDSettings)
                 {
                     if (zSetting.Value.Count > 1)
                     {
                         // Keeps the record with the latest titan_sdkver and deletes every other
-                        // one for the same address.
+                        // one for the same user.
                         foreach (var xDelete in zSetting.Value
-                            .OrderByDescending(zUser => zUser.GetAttributeValue<DateTime>("titan_sdkver")).Skip(1))
+                            .OrderByDescending(zUser => zUser.GetAttributeValue<string>("titan_sdkver")).Skip(1))
                         {
                             try
                             {
                                 // Set before the delete, so a failed delete still marks the result
                                 // invalid and gets logged.
                                 xValid = false;
-                                inCrmConnection.CrmCommunicator.Delete(xDelete.LogicalName, xDelete.Id);
+                                inCrmConnection.CrmCommunicator.Delete("titan_titansettings", (Guid)xDelete.GetAttributeValue<AliasedValue>("xSettings.titan_titansettingsid").Value);
                                 if (traceToEventLog)
                                 {
                                     xErrors.AppendLine(string.Format("{0} {1} {2}",
                                         zSetting.Key,
-                                        xDelete.GetAttributeValue<DateTime>("titan_sdkver"),
+                                        xDelete.GetAttributeValue<string>("titan_sdkver"),
                                         xDelete.GetAttributeValue<string>("fullname")));
                                 }
                             }
