@@ -254,7 +254,7 @@ namespace ALVORIA.CrmDataProvider.Translation
 		public void TranslateControls(Form inForm)
 		{
 			System.Windows.Forms.Control.ControlCollection cc = inForm.Controls;
-			TranslateControls(inForm.Container, cc);
+			TranslateControls(inForm.Container ?? new Container(), cc);
 		}
 
 		public void TranslateControls(IContainer container, System.Windows.Forms.Control.ControlCollection controlsCollection)
