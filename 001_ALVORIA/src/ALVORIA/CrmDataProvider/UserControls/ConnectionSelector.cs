@@ -592,11 +592,10 @@ namespace ALVORIA.CrmDataProvider.UserControls
 				{
 					if( ( forceTest ) && ( !sqlConnTested ) )
 						sqlConnTested = sqlServerSelect1.RunConnectionTest();
+					Settings.SqlConnectionSuccess = sqlConnTested;
 				}
 				else
-					sqlConnTested = true;
-
-				Settings.SqlConnectionSuccess = sqlConnTested;
+					Settings.SqlConnectionSuccess = true;
 				this.Cursor = cr;
 				return Settings;
 			}
