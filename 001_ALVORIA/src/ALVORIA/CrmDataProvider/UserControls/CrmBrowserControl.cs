@@ -170,6 +170,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
             timer.Interval = 250;
             timer.Enabled = true;
+            timer.Tick -= timer_Tick;
             timer.Tick += timer_Tick;
         }
         /// <summary>
