@@ -1085,7 +1085,14 @@ namespace ALVORIA.CrmDataProvider.UserControls
 				WindowsImpersonationContext impCtx = NetworkSecurity.ImpersonateUser(SqlUserDomain, SqlUserName, 
 					SqlUserPassword, LogonType.LOGON32_LOGON_NEW_CREDENTIALS, LogonProvider.LOGON32_PROVIDER_DEFAULT);
 				DPUIController.Instance.DebugMsg("[SQL.ctor] "+impCtx.ToString());
-				GetSqlServerInfos();
+				try
+				{
+					GetSqlServerInfos();
+				}
+				finally
+				{
+					impCtx.Undo();
+				}
 			}
 			else
 				GetSqlServerInfos();
