@@ -209,13 +209,15 @@ namespace ALVORIA.CrmDataProvider.UserControls
             cbValue.Items.Clear();
             foreach (cmwebsvc.WebResource webres in webresources.Entities)
             {
+                if (!_webResourceComboBoxitems.ContainsKey(webres.Name))
+                {
                     var cbi = new ComboBoxItem(webres.DisplayName, webres.WebResourceIdUnique.ToString());
                     cbi.Tag = webres;
                     cbValue.Items.Add(cbi);
-                    // Unlike the constructor, this loop does not skip duplicate names, so a
-                    // repeated name throws here.
+                    // A name seen before keeps its first entry, so the dictionary never gets a
+                    // duplicate key.
                     _webResourceComboBoxitems.Add(webres.Name, cbi);
-                
+                }
             }
         }
     }
