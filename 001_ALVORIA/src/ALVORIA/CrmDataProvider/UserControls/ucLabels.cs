@@ -33,7 +33,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
                     var row = new DataGridViewRow();
                     // The cells are filled in column order: Language, LCID, Label.
-                    row.CreateCells(dgLanguages, lcid,displayname,inDefaultText);
+                    row.CreateCells(dgLanguages, displayname,lcid,inDefaultText);
                     // Each LCID maps to its row; a repeated LCID throws on Add.
                     this._labelUserControlLabels.Add(lcid, row);
                     dgLanguages.Rows.Add(row);
