@@ -415,8 +415,8 @@ namespace ALVORIA.CrmDataProvider.UserControls
       // 
       // Panel8
       // 
-      this.Panel8.Controls.Add(this.Panel5);
-      this.Panel8.Controls.Add(this.Panel3);
+      this.Panel8.Controls.Add(this.cmbDomain);
+      this.Panel8.Controls.Add(this.Label5);
       this.Panel8.Dock = System.Windows.Forms.DockStyle.Top;
       this.Panel8.Location = new System.Drawing.Point(0, 0);
       this.Panel8.Name = "Panel8";
