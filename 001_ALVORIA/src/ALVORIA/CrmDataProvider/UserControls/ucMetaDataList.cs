@@ -82,7 +82,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
             {
                 // Entities without a user label cannot collide by label, so they are left out of
                 // the duplicate check.
-                if (item.DisplayName.UserLocalizedLabel == null) continue;
+                if (item.DisplayName?.UserLocalizedLabel == null) continue;
 
                 metaData = item;
                 displayNames.Add(metaData.DisplayName.UserLocalizedLabel.Label);
@@ -403,7 +403,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
                     // Rows are removed from the highest index down so that each removal does not
                     // shift the indices still waiting to be removed.
-                    indices = indices.OrderByDescending(r => r).ToList();
+                    indices = indices.Distinct().OrderByDescending(r => r).ToList();
                     foreach (var rowId in indices)
                     {
                         DeleteEntityFromSelection(rowId);
