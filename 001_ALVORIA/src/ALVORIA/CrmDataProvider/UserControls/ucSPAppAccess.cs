@@ -144,7 +144,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                     // no items to match. The saved SchemaName is matched against the freshly
                     // loaded lists; if none matches, the selection stays null.
                     cboLibraries.DataSource = CboDataSource;
-                    cboLibraries.SelectedItem = CboDataSource.Where(item => ((SharepointList)item.Tag).SchemaName == (string)CBoLibraryValue).FirstOrDefault();
+                    cboLibraries.SelectedItem = CboDataSource?.Where(item => ((SharepointList)item.Tag).SchemaName == (string)CBoLibraryValue).FirstOrDefault();
                 }
 
                 return true;
