@@ -298,15 +298,16 @@ this.textBoxSP2010idpReceiver.Text,
 user + @"\" + domain,
 this.textBoxSP2010password.Text, null, null, new Guid?(), null, null, false);
                 CookieContainer result = cookieController.GetCookies(ALVORIA.CrmDataProvider.Helper.ADFSCookieController.eCookieType.SharePoint);
-                // A null or empty container is the only failure reported to the user; any
-                // exception is swallowed with no message.
+                // A null or empty container is reported to the user as no cookies; any
+                // exception is reported with its message.
                 if ((result == null) || (result.Count == 0))
                 {
                     MessageBox.Show("No cookies");
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
         #endregion
