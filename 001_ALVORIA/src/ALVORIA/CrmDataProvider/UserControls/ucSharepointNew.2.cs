@@ -1019,7 +1019,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         private void txtSharepoint_Leave(object sender, EventArgs e)
             {
-            if (!txtSharepoint.Text.ToLower().StartsWith(@"https://"))
+            if (!string.IsNullOrWhiteSpace(txtSharepoint.Text) && !txtSharepoint.Text.ToLower().StartsWith(@"https://") && !txtSharepoint.Text.ToLower().StartsWith(@"http://"))
                 {
                 if (!txtSharepoint.Text.ToLower().Contains(@".sharepoint.com"))
                     {
