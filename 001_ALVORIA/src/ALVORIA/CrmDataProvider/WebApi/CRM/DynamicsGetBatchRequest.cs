@@ -29,9 +29,9 @@ namespace ALVORIA.CrmDataProvider.WebApi.CRM
         {
             DynamicsGetBatchRequest request = new DynamicsGetBatchRequest();
 
-            // Only the scheme, host and port of inUri are kept, so any path in it is dropped and
-            // "/$batch" is appended to the authority.
-            request._request = HttpWebRequest.Create(new Uri(inUri).GetLeftPart(UriPartial.Authority) + "/$batch");
+            // The scheme, host, port and path of inUri are kept, so any query in it is dropped and
+            // "/$batch" is appended to the path.
+            request._request = HttpWebRequest.Create(new Uri(inUri).GetLeftPart(UriPartial.Path).TrimEnd('/') + "/$batch");
             
             HttpWebRequest wcfRequest = request._request as HttpWebRequest;
 
