@@ -64,11 +64,10 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         public override int GetHashCode()
         {
-            // Hashing is case-sensitive while Equals ignores case, so maps differing only in case
-            // can hash differently.
+            // The id name is hashed ignoring case and the logical name exactly, matching Equals.
             return string.IsNullOrWhiteSpace(AliasedIdFieldName)
                 ? base.GetHashCode()
-                : (AliasedIdFieldName + MetaData?.LogicalName).GetHashCode();
+                : StringComparer.OrdinalIgnoreCase.GetHashCode(AliasedIdFieldName) ^ (MetaData?.LogicalName?.GetHashCode() ?? 0);
         }
     }
 }
