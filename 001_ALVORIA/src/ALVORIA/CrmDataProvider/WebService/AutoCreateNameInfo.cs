@@ -121,7 +121,8 @@ namespace ALVORIA.CrmDataProvider.WebService
         static Dictionary<string, string> _assocDict = new Dictionary<string, string>()
         {
             { "fmDocumentMaxLengthFile", nameof(MaxFileLength) },
-            { "fmProviderDocIdElement;fm_ADN_StructureMaxLengthFolder", nameof(EntityNameAttributes) }
+            { "fmProviderDocIdElement", nameof(EntityNameAttributes) },
+            { "fm_ADN_StructureMaxLengthFolder", nameof(MaxFolderLength) }
         };
         /// <summary>
         /// Constructor 3
