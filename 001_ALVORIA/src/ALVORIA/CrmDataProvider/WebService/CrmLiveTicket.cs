@@ -123,6 +123,9 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                 //选择节点
                 mgr.AddNamespace("ps", "urn:passport:compact");
+                mgr.AddNamespace("s", "http://schemas.xmlsoap.org/soap/envelope/");
+                mgr.AddNamespace("wst", "http://schemas.xmlsoap.org/ws/2005/02/trust");
+                mgr.AddNamespace("wsse", "http://schemas.xmlsoap.org/ws/2003/06/secext");
                 var nodes = xmlDoc.SelectNodes("/s:Envelope/s:Body/wst:RequestSecurityTokenResponse/wst:RequestedSecurityToken/wsse:BinarySecurityToken", mgr);
 
                 // If no token node matches, execution falls through to the exception below, so
@@ -130,7 +133,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (nodes != null && nodes.Count > 0 && nodes[0] != null)
                 {
                     if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("Compact Ticket...");
-                    return nodes[0].Value;
+                    return nodes[0].InnerText;
                 }
 
 
