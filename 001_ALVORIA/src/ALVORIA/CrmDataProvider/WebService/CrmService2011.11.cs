@@ -363,7 +363,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         // The gateway flow is two steps. The token from the federation service is
                         // exchanged for the server's own token, and the discovery proxy is built
                         // from that second token. If the first Authenticate call failed and was
-                        // swallowed, authenticationCredentials4 is null here and this line throws.
+                        // swallowed, authenticationCredentials4 is null here and a FaultException is raised.
+                        if (authenticationCredentials4 == null)
+                            throw new FaultException("Failed to retrieve token");
                         AuthenticationCredentials authenticationCredentials5 =
                             serviceManagement2.Authenticate(new AuthenticationCredentials
                             {
