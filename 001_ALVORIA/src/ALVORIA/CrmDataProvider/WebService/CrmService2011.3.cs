@@ -442,8 +442,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // The system user record for CrmUser.UserId is read before impersonation starts.
                 // An exception here, for example a missing record or attribute, is handled by the
                 // outer catch.
-                Guid systemUserId = ((EntityReference)this.Retrieve("systemuser", CrmUser.UserId,
-                              new Microsoft.Xrm.Sdk.Query.ColumnSet(true))["systemuserid"]).Id;
+                Guid systemUserId = (Guid)this.Retrieve("systemuser", CrmUser.UserId,
+                              new Microsoft.Xrm.Sdk.Query.ColumnSet(true))["systemuserid"];
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.Information("public void \t\t Retrieve the Current Caller user-id=" + CrmUser.UserId);
                 // The previous CallerId is saved in _currentUserId before the proxy starts acting as
