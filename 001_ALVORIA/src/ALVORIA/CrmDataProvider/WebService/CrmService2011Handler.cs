@@ -146,11 +146,25 @@ namespace ALVORIA.CrmDataProvider.WebService {
                         }
                     } catch (Exception ex) {
                         if (ex.Message.ToLower().Contains("body lim")) { // CRM (Dynamics) 2013,15,16 - maximum of 671msg but not until half-way through
-                            if ((MaxBatchSize / 2) != MaxBatchSize) MaxBatchSize /= 2;
+                            if (MaxBatchSize > 1) {
+                                var remaining = new ExecuteTransactionRequest {
+                                    Requests = new OrganizationRequestCollection(),
+                                    ReturnResponses = request.ReturnResponses,
+                                    RequestName = request.RequestName
+                                };
+                                foreach (var data in request.Requests.Skip(index * MaxBatchSize)) {
+                                    remaining.Requests.Add(data);
+                                }
+                                MaxBatchSize /= 2;
 
-                            // Re-Split/Merge, and try again
-                            response = HandleExecuteTransactionRequest(request, executeHandler);
-                            return response;
+                                // Re-Split/Merge, and try again
+                                var rest = (ExecuteTransactionResponse)HandleExecuteTransactionRequest(remaining, executeHandler);
+                                if (multiResponse == null) return rest;
+                                multiResponse.Responses.AddRange(rest.Responses);
+                                if (multiResponse.ResponseName != rest.ResponseName)
+                                    multiResponse.ResponseName += rest.ResponseName;
+                                return multiResponse;
+                            }
                         }
                         throw;
                     }
