@@ -963,9 +963,9 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                                     if (defaultSites[0]["mspcsc_sourceentitytypecode"].ToString().ToLower() != "none")
                                     {
-                                        // With the organization service, these codes 1 and 2 are
-                                        // what gets looked up. The name itself is used only on the
-                                        // managed-connection path below.
+                                        // The codes 1 and 2 only mark that a source entity is
+                                        // named. The lookup below uses the name itself on both
+                                        // connection paths.
                                         nTypeCode = 1;
                                         if (defaultSites[0]["mspcsc_sourceentitytypecode"].ToString().ToLower() == "contract")
                                         {
@@ -979,7 +979,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         {
                                             if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                                                 dbg.Information("otc: " + nTypeCode);
-                                            entitySourceMetadataBO = entityMetadataWrapper(nTypeCode);
+                                            entitySourceMetadataBO = entityMetadataWrapper(defaultSites[0]["mspcsc_sourceentitytypecode"].ToString().ToLower());
                                         }
                                         else
                                         {
