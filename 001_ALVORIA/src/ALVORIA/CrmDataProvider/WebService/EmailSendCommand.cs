@@ -74,8 +74,8 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         /// <summary>
         /// Replaces the target's party list under inAttribute with a new collection, so the target
-        /// never shares the source's collection. Only parties that have a PartyId and whose PartyId
-        /// is not a "systemuser" are added, so system users are dropped from from/to/cc/bcc. The
+        /// never shares the source's collection. Parties whose PartyId is not a "systemuser", and
+        /// parties given only by an address, are added, so system users are dropped from from/to/cc/bcc. The
         /// key always exists on the target afterwards, even when the source lacks it. Errors for a
         /// single party are swallowed and the loop goes on.
         /// </summary>
@@ -112,6 +112,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 global::CrmDataProvider.CRMWebService.ActivityParty partyWithoutPartyRef = new global::CrmDataProvider.CRMWebService.ActivityParty() { AddressUsed = party.AddressUsed };
                                 partyWithoutPartyRef.PartyId = new Microsoft.Xrm.Sdk.EntityReference("email", party.ActivityPartyId.Value) { Name = party.AddressUsed };
                                 partyWithoutPartyRef.ParticipationTypeMask = party.ParticipationTypeMask;
+                                (inTargetEmail[inAttribute] as Microsoft.Xrm.Sdk.EntityCollection).Entities.Add(partyWithoutPartyRef);
                             }
                         }
                         catch { }
