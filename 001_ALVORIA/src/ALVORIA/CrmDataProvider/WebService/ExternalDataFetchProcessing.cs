@@ -134,9 +134,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                     htmlDoc.Save(outDoc);
                     return inEncoding.GetString(outDoc.ToArray());
                 }
-                else htmlDoc.Save(outDoc);
-
-                return (new ASCIIEncoding()).GetString(outDoc.ToArray());
+                var outWriter = new System.IO.StringWriter();
+                htmlDoc.Save(outWriter);
+                return outWriter.ToString();
 
                 #endregion USAGE: FIND ALL IMAGES AND RETRIEVE THE SRC URL'S..
             }
@@ -174,7 +174,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     if (debug != null) debug(dx.ars(-1282979050) + srcUrl);
 
-                    var fileMimeType = System.Web.MimeMapping.GetMimeMapping(srcUrl.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Last());
+                    var fileMimeType = System.Web.MimeMapping.GetMimeMapping(srcUrl.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault() ?? string.Empty);
 
                     #region CHECK IF THE IMAGE SHOULD QUERY CRM FOR ASSETS
                     /*
