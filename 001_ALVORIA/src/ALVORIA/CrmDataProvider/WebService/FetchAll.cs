@@ -97,8 +97,8 @@ namespace ALVORIA.CrmDataProvider.WebService
         /// </summary>
         public static EntityCollection HandleFetchPaging(FetchExpression request, Func<QueryBase, EntityCollection> handler, bool supressPagingCookie = false)
         {
-            // The first call sits outside the try, so its failures reach the caller, while
-            // failures on later pages are swallowed and leave a partial result.
+            // The first call sits outside the try, so its failures reach the caller, and
+            // failures on later pages are passed on to the caller as well.
             var retVal = handler.Invoke(request);
             try
             {
@@ -167,6 +167,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             catch
             {
+                throw;
             }
             return retVal;
         }
@@ -229,12 +230,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                     nextPageParams = FetchResultHasMoreRecords(resp);
                 }
                 oldpaging.Append(@dx.ars( -1282979284));
-                // The combined XML is only stored once the loop ends. Any failure leaves the first
-                // page's result untouched.
+                // The combined XML is only stored once the loop ends. Any failure is passed on to
+                // the caller.
                 retVal.Results["FetchXmlResult"] = oldpaging.ToString();
             }
             catch
             {
+                throw;
             }
             return retVal;
         }
