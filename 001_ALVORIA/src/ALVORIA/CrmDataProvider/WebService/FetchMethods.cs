@@ -437,7 +437,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 					try
 					{
 						// The previous CallerId is saved so it can be restored after the fetch.
-						// The restore below is skipped when an exception leaves this block.
+						// The restore in the finally block also runs when an exception leaves this block.
 						if (inImpersonateAsUser.HasValue)
 						{
 							callerId = inServiceProxy.CallerId;
@@ -1069,6 +1069,13 @@ namespace ALVORIA.CrmDataProvider.WebService
 							throw e2;
 						}
 					}
+					finally
+					{
+						if (inImpersonateAsUser.HasValue)
+						{
+							inServiceProxy.CallerId = callerId;
+						}
+					}
 
 					if (inResolveEntityImages)
 					{
@@ -1590,9 +1597,12 @@ namespace ALVORIA.CrmDataProvider.WebService
 									{
 										object imageIdValue = entity.Attributes.Where(attribute => attribute.Key == imageIdAttribute.Key).First().Value;
 										Guid imageId        = (Guid)(imageIdValue is AliasedValue ? ((AliasedValue)imageIdValue).Value : imageIdValue);
-										// Image links are keyed by image id. The same image id
-										// appearing twice across rows makes Add throw.
-										imageLinks.Add(imageId, new Tuple<string, string, string, string, int>(imageIdAttribute.Key, imageAttributeName, originalImageAttributeName, imageLink, entitySets[parameters["Entity"]].Item2));
+										// Image links are keyed by image id. An image id seen
+										// again in a later row keeps its first entry.
+										if (!imageLinks.ContainsKey(imageId))
+										{
+											imageLinks.Add(imageId, new Tuple<string, string, string, string, int>(imageIdAttribute.Key, imageAttributeName, originalImageAttributeName, imageLink, entitySets[parameters["Entity"]].Item2));
+										}
 									}
 								}
 							}
