@@ -65,7 +65,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 var clientResponse = defaultHandler == null ? null : defaultHandler(clientRequest);
 
                 // The cast throws if the handler answers with some other response type, and the
-                // catch below turns that into null.
+                // catch below passes that exception on to the caller.
                 var queryCriteria = ((FetchXmlToQueryExpressionResponse)clientResponse)?.Query;
 
                 if (queryCriteria == null)
@@ -79,13 +79,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                 var response = defaultHandler == null ? null : defaultHandler(request);
 
 
-                // Any failure while casting or reading the result is caught, and the method
-                // returns null.
+                // Any failure while casting or reading the result is passed on to the caller.
                 return ((ResultSet)((RetrieveMultipleResponse)response)?.EntityCollection).OuterXml;
             }
             catch
             {
-
+                throw;
             }
 
             return null;
