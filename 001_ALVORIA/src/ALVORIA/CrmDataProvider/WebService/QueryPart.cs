@@ -882,7 +882,7 @@ using Extensions = global::System.Extensions;
                         // An existing filter whose attribute matches the tested value is wrapped
                         // inside a new filter element, so the key condition added next is combined
                         // with it rather than mixed into it.
-                        if (Extensions.Like(multiFilter.Attribute(XName.Get(dx.ars(-1282431221), String.Empty)).Value, dx.ars(-1282667150)))
+                        if (Extensions.Like(multiFilter.Attribute(XName.Get(dx.ars(-1282431221), String.Empty))?.Value, dx.ars(-1282667150)))
                         {
                             sampleLinkFilter = new XElement(XName.Get(dx.ars(-1282977612), String.Empty), new XAttribute(XName.Get(dx.ars(-1282431221), String.Empty), dx.ars(-1282667164)));
                             multiFilter.Remove();
@@ -1447,10 +1447,12 @@ using Extensions = global::System.Extensions;
                         selected_rows =
                             keys.Where(
                                 a =>
+                                    a.Element(XName.Get(targetrefnode.Trim('.'), String.Empty)) != null &&
+                                    drdr.Element(XName.Get(targettargetnode.Trim('.'), String.Empty)) != null &&
                                     Extensions.Like(
                                           a.Element(XName.Get(targetrefnode.Trim('.'), String.Empty)).Value.ToLower(),
                                           drdr.Element(XName.Get(targettargetnode.Trim('.'), String.Empty)).Value.ToLower())
-                            );
+                            ).ToList();
                     }
                     catch (Exception ex)
                     {
@@ -1634,7 +1636,7 @@ using Extensions = global::System.Extensions;
 
             foreach (XElement drdr in data_rows)
             {
-                IEnumerable<XElement> selected_rows = null;
+                IEnumerable<XElement> selected_rows = new List<XElement>();
                 try
                 {
                     string dbg = target_node_name.Trim('.');
@@ -1646,10 +1648,12 @@ using Extensions = global::System.Extensions;
                     selected_rows =
                         keys.Where(
                             a =>
+                                a.Element(XName.Get(reference_node_name.Trim('.'), String.Empty)) != null &&
+                                drdr.Element(XName.Get(dbg, String.Empty)) != null &&
                                 Extensions.Like(
                                       a.Element(XName.Get(reference_node_name.Trim('.'), String.Empty)).Value,
                                       drdr.Element(XName.Get(dbg, String.Empty)).Value)
-                        );
+                        ).ToList();
                 }
                 catch (Exception ex)
                 {
