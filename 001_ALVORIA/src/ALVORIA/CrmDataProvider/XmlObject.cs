@@ -50,7 +50,7 @@ namespace ALVORIA.CrmDataProvider
             return;
         }
 
-        protected virtual Dictionary<string, Func<string>> XmlObjectAttributer => _attributes;
+        protected virtual Dictionary<string, Func<string>> XmlObjectAttributer => _xmlObjectAttributer;
 
         public override XmlAttributeCollection Attributes
         {
