@@ -106,6 +106,18 @@ namespace ALVORIA.MSGraphAPI
         public bool isSuccess;
 
         private string _adminConsentToken;
+        private bool _deserializing, _tokenReceived;
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context) { _deserializing = true; }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            _deserializing = false;
+            if (_tokenReceived) adminConsentToken = _adminConsentToken;
+        }
+
         [DataMember]
         public string adminConsentToken
         {
@@ -116,8 +128,8 @@ namespace ALVORIA.MSGraphAPI
             set
             {
                 // A failed consent replaces the token with the message that AwanMessage.GetMessage
-                // maps it to; during deserialization this depends on isSuccess being set before
-                // this member.
+                // maps it to; during deserialization this is applied once all members are set.
+                if (_deserializing) { _adminConsentToken = value; _tokenReceived = true; return; }
                 _adminConsentToken = (isSuccess) ? value : AwanMessage.GetMessage(value);
             }
         }
