@@ -128,7 +128,7 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
                 _handler.ExternalDebuggerGuid, new MemoryStream(content), false, null,
                 (req) =>
             {
-                req.Headers.Add("Content-Length", $"{new MemoryStream(content).Length}");
+                req.Content.Headers.ContentLength = content.Length;
                 req.Content.Headers.Remove("Content-Type");
                 req.Content.Headers.Add("Content-Type", inMediaType);
                 
