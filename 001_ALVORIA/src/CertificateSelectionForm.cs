@@ -29,12 +29,16 @@ internal sealed class CertificateSelectionForm : Form
 	private CertificateBrowserControl certificateBrowser;
 
 	/// <summary>
-	/// Returns the browser's current selection however the dialog was closed.
+	/// Returns the browser's current selection when the dialog was confirmed with OK, otherwise null.
 	/// </summary>
 	public static X509Certificate2 SelectCertificate()
 	{
 		CertificateSelectionForm form = new CertificateSelectionForm();
 		DialogResult dialogResult = form.ShowDialog();
+		if (dialogResult != DialogResult.OK)
+		{
+			return null;
+		}
 		X509Certificate2 certificate = form.certificateBrowser.SelectedCertificate;
 		return certificate;
 	}
@@ -52,6 +56,7 @@ internal sealed class CertificateSelectionForm : Form
 
 	private void OnOkClick(object sender, EventArgs e)
 	{
+		this.DialogResult = DialogResult.OK;
 		this.Close();
 	}
 
