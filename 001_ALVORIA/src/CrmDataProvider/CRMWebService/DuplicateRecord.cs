@@ -15,7 +15,8 @@ namespace CrmDataProvider.CRMWebService
 		/// <summary>
 		/// Default Constructor.
 		/// </summary>
-		public DuplicateRecord()
+		public DuplicateRecord() : 
+				base(EntityLogicalName)
 		{
 		}
 
