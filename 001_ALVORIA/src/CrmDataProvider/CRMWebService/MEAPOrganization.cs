@@ -11,7 +11,8 @@ namespace CrmDataProvider.CRMWebService
 	public class MEAPOrganization : Microsoft.Xrm.Sdk.Entity, System.ComponentModel.INotifyPropertyChanging, System.ComponentModel.INotifyPropertyChanged
 	{
 		
-		public MEAPOrganization()
+		public MEAPOrganization() : 
+				base(EntityLogicalName)
 		{
 		}
 		
