@@ -143,7 +143,7 @@ namespace CrmDataProvider.GoogleCloudPrinting.GoogleCloud
             get
             {
                 // Return it back, base64 Encoded
-                return Convert.ToBase64String(Encoding.Unicode.GetBytes(ToString()));
+                return Convert.ToBase64String(Encoding.Unicode.GetBytes(ToString() ?? string.Empty));
             }
             set
             {
@@ -233,7 +233,7 @@ namespace CrmDataProvider.GoogleCloudPrinting.GoogleCloud
                     {
                         ParamValues += "client_id=" + HttpUtility.UrlEncode("YOUR_WEB_CLIENT_ID") + "&";
                         ParamValues += "client_secret=" + HttpUtility.UrlEncode("YOUR_WEB_CLIENT_SECRET") + "&";
-                        ParamValues += "redirect_uri=" + HttpUtility.UrlEncode(RedirectUriWeb) + "&";
+                        ParamValues += "redirect_uri=" + HttpUtility.UrlEncode(RedirectUriWeb + "?code=" + googleAccount) + "&";
                     }
                     ParamValues += "grant_type=authorization_code";
                     // The code is cleared before the request is sent, so it is consumed even if
