@@ -185,8 +185,8 @@ namespace CrmDataProvider.Helper
         #region Methods
 
         /// <summary>
-        /// Runs on the UI thread every timer interval. It overwrites the description label each
-        /// tick, so text put there by UpdateText lasts only until the next tick.
+        /// Runs on the UI thread every timer interval. It copies the stored title and description
+        /// onto the labels each tick; UpdateText stores its text too, so the status stays visible.
         /// </summary>
         private void timer1_Tick(object sender, EventArgs e)
         {
@@ -254,6 +254,7 @@ namespace CrmDataProvider.Helper
         {
             try
             {
+                fixedDescription = newText;
                 // Off the UI thread the label may only be changed through Invoke. Invoke blocks
                 // the caller until the UI thread runs the update.
                 if (lblDescription.InvokeRequired)
