@@ -322,7 +322,7 @@ namespace CrmDataProvider.UserControls
                 if (!string.IsNullOrEmpty(this.siteCollectionTextBox.Text) && this.siteCollectionTextBox.Text != "<<None>>")
                     empty1 = "/" + this.siteCollectionTextBox.Text;
                 string empty2 = string.Empty;
-                if (!string.IsNullOrEmpty(this.webAppTextBox.Text))
+                if (!string.IsNullOrEmpty(this.webAppTextBox.Text) && this.webAppTextBox.Text != "!")
                     empty2 = ":" + this.webAppTextBox.Text;
                 return this.protocolButton.Text + this.serverComboBox.Text + empty2 + empty1;
             }
@@ -337,7 +337,7 @@ namespace CrmDataProvider.UserControls
                 if (string.IsNullOrEmpty(this.protocolButton.Text) || string.IsNullOrEmpty(this.serverComboBox.Text) || this.serverComboBox.Text == ServerPlaceholder)
                     return null;
                 string empty = string.Empty;
-                if (!string.IsNullOrEmpty(this.webAppTextBox.Text))
+                if (!string.IsNullOrEmpty(this.webAppTextBox.Text) && this.webAppTextBox.Text != "!")
                     empty = ":" + this.webAppTextBox.Text;
                 return this.protocolButton.Text + this.serverComboBox.Text + empty;
             }
