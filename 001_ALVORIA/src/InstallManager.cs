@@ -15,8 +15,8 @@ using System;namespace ALVORIA.CrmDataProvider.InstallFramework{using System.Col
     {
         TaskScheduler.ScheduledTasks localService=new TaskScheduler.ScheduledTasks();
         TaskScheduler.Task localTask=default(TaskScheduler.Task);
-        // Errors from building or saving the task are caught here and only traced, so they never
-        // reach the outer handler and are never rethrown, whatever Debugger.ThrowOnException says.
+        // Errors from building or saving the task are traced here and then passed on to the outer
+        // handler, which rethrows them only when Debugger.ThrowOnException is set.
         try
         {
             localTask=localService.CreateTask(inTaskInfo.TaskName);
@@ -62,8 +62,9 @@ using System;namespace ALVORIA.CrmDataProvider.InstallFramework{using System.Col
             {
                 if(localDebugger != null)localDebugger.Error("ScheduledTask Error",localException);
             }
+            throw;
         }
-        // This message is written once the inner try block ends, whether or not the task was
+        // This message is written only when the inner try block completed and the task was
         // saved.
         if(Debugger.DebuggingIsActive)
         {
