@@ -108,7 +108,7 @@ namespace NORVIRA
         }
 
         /// <summary>
-        /// Recursive: returns relativeurl when present, otherwise builds the path from the parent;
+        /// Recursive: returns relativeurl when there is no parent, otherwise builds the path from the parent;
         /// throws ArgumentException when neither field is present.
         /// </summary>
         private static string GetUrl(ICrmCommunication _connection, Guid _id)
@@ -135,9 +135,9 @@ namespace NORVIRA
 
                 if (result != null)
                 {
-                    // A record that has relativeurl returns it alone, so the parent branch below
-                    // runs only when relativeurl is absent.
-                    if ((result).Contains("relativeurl"))
+                    // A record that has relativeurl and no parent returns it alone; a record with a
+                    // parent goes to the parent branch below.
+                    if ((result).Contains("relativeurl") && !result.Contains("parentsiteorlocation"))
                     {
                         if (Debugger.DebuggingIsActive && debugger != null)
                         {
@@ -252,7 +252,9 @@ namespace NORVIRA
 
                 if (result != null)
                 {
-                    if ((result).Contains("relativeurl"))
+                    // The walk goes up only through sharepointdocumentlocation parents; a location
+                    // under a site (the root of the chain) returns its own relativeurl.
+                    if ((result).Contains("relativeurl") && !(result.Contains("parentsiteorlocation") && ((EntityReference)((result)["parentsiteorlocation"])).LogicalName == "sharepointdocumentlocation"))
                     {
                         if (Debugger.DebuggingIsActive && debugger != null)
                         {
@@ -268,8 +270,8 @@ namespace NORVIRA
                             debugger.Information("RelativeURL: " + ((EntityReference)((result)["parentsiteorlocation"])).Id);
                         }
 
-                        // Reached only when relativeurl is absent, yet it is read again here.
-                        string uri = GetUrlForLocation(_connection, ((EntityReference)((result)["parentsiteorlocation"])).Id).TrimEnd('/') + "/" + (result)["relativeurl"].ToString();
+                        // The own relative segment is appended only when it is present.
+                        string uri = GetUrlForLocation(_connection, ((EntityReference)((result)["parentsiteorlocation"])).Id).TrimEnd('/') + (result.Contains("relativeurl") ? "/" + (result)["relativeurl"].ToString() : string.Empty);
 
                         if (Debugger.DebuggingIsActive && debugger != null)
                         {
