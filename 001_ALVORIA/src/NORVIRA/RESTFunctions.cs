@@ -32,11 +32,7 @@ if (xoptions.EnableFormsBased) {
 if (Debugger.DebuggingIsActive && (d != null)) {
 d.Information("Adding UA request header");
 }
-if (!String.IsNullOrEmpty(inRequest.Headers.AllKeys.FirstOrDefault(x => x == "User-Agent"))) {
-inRequest.Headers["User-Agent"] = "NONISV|Contoso|GovernanceEnforcer/1.0";
-} else {
-inRequest.Headers.Add("User-Agent", "NONISV|Contoso|GovernanceEnforcer/1.0");
-}
+inRequest.UserAgent = "NONISV|Contoso|GovernanceEnforcer/1.0";
 if (Debugger.DebuggingIsActive && (d != null)) {
 d.Information("[DONE] Adding UA request header");
 }
@@ -48,7 +44,7 @@ d.Information("Not adding UA request header");
 // A request sent again after a 403 may still carry the header from the forms path, so it is
 // removed here.
 if (!String.IsNullOrEmpty(inRequest.Headers.AllKeys.FirstOrDefault(x => x == "User-Agent"))) {
-inRequest.Headers.Remove("User-Agent");
+inRequest.UserAgent = null;
 }
 }
 /// If it is a POST or PUT should post a GetContextWebInformation
