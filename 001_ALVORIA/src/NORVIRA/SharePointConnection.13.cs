@@ -192,7 +192,7 @@ namespace NORVIRA
 								// example, with k now 2, "Docs_1_" (7 chars) is cut to 7-2-1 = 4
 								// chars, "Docs", and becomes "Docs_2_".
 								subFolderName =
-										subFolderName.Substring(0, subFolderName.Length - 2 - k.ToString().Length);
+										subFolderName.Substring(0, subFolderName.Length - 2 - (k - 1).ToString().Length);
 
 								subFolderName = subFolderName + "_" + k + "_";
 
@@ -229,8 +229,9 @@ namespace NORVIRA
 								int _o = subFolderName.LastIndexOf('_');
 								subFolderName = subFolderName.Remove(_o, 1);
 
-								this.CreateSharepointSubFolder(
-										   serverRelativeURl, subFolderName, out outActualSubFolderName, maxRetries);
+								if (!this.CreateSharepointSubFolder(
+										   serverRelativeURl, subFolderName, out outActualSubFolderName, maxRetries))
+									return false;
 
 								subFolderName = outActualSubFolderName;
 							} else
@@ -447,7 +448,11 @@ namespace NORVIRA
 
 				var file = this.clientWeb.GetFileByServerRelativeUrl(serverRelativeUrl);
 				this.clientContext.Load(file);
-				this.clientContext.ExecuteQuery();
+				try {
+					this.clientContext.ExecuteQuery();
+				} catch (ServerException sEx) when (sEx.ServerErrorTypeName == "System.IO.FileNotFoundException") {
+					return false;
+				}
 
 				if (Debugger.DebuggingIsActive && debugger != null)
 					debugger.Information(string.Concat("File path, looking for: ", file.ServerRelativeUrl));
