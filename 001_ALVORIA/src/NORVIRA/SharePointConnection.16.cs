@@ -142,7 +142,7 @@ namespace NORVIRA
 
                 sCollectionName = sCollectionName.TrimEnd(new[] { '/' }) + @"/items?$filter=FileLeafRef%20eq%20'{0}'";
 
-                sCollectionName = string.Format(sCollectionName, fileGUID);
+                sCollectionName = string.Format(sCollectionName, fileGUID == null ? null : fileGUID.Replace("'", "''"));
 
                 if (!string.IsNullOrWhiteSpace(file_library.objectApiCallParameters))
                     sCollectionName = sCollectionName.Replace("$filter=", "$filter=" + file_library.objectApiCallParameters + "%20and%20");
@@ -199,7 +199,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Parsing SharePoint URI to get GUIDs");
 
-                var sRest_CollectionURI = sFormattedSharepointURI.TrimEnd(new[] { '/' }) + @"{0}";
+                var sRest_CollectionURI = sFormattedSharepointURI.TrimEnd(new[] { '/' }) + @"/{0}";
 
                 string request;
                 RootObject parse;
@@ -251,7 +251,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Parsing SharePoint URI to get GUIDs");
 
-                var sRest_CollectionURI = sFormattedSharepointURI.TrimEnd(new[] { '/' }) + @"/_api/web/folders(guid'{0}')";
+                var sRest_CollectionURI = sFormattedSharepointURI.TrimEnd(new[] { '/' }) + @"/_api/web/GetFolderByServerRelativeUrl('{0}')";
 
                 // Length of the request address without the "{0}" placeholder
                 var baseLength = sRest_CollectionURI.Length - 3;
@@ -275,7 +275,7 @@ namespace NORVIRA
                         separatorIndex = GUIDorPath.IndexOf(@"/", nextStart);
                     }
 
-                    request = string.Format(sFormattedSharepointURI.TrimEnd(new[] { '/' }) + @"/_api/web/folders(guid'{0}')",
+                    request = string.Format(sRest_CollectionURI,
                                         @"/" + rootPath.TrimStart(new[] { '/' }));
 
                     if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
@@ -358,7 +358,7 @@ namespace NORVIRA
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Parsing SharePoint URI to get GUIDs");
 
-                var sRest_CollectionURI = sFormattedSharepointURI.TrimEnd(new[] { '/' }) + @"/_api/web/folders(guid'{0}')";
+                var sRest_CollectionURI = sFormattedSharepointURI.TrimEnd(new[] { '/' }) + @"/_api/web/GetFolderByServerRelativeUrl('{0}')";
 
                 var request = string.Format(sRest_CollectionURI, @"/" + serverRelativeUrl.TrimStart(new[] { '/' }));
 
@@ -521,11 +521,11 @@ namespace NORVIRA
 
                         if (publish)
                             if (majorVersion)
-                                sCollectionName = sCollectionName.ConcatPath('/', @"CheckInType=1&comment='");
+                                sCollectionName = sCollectionName.Replace("CheckIn()", "CheckIn(comment='" + Uri.EscapeDataString((comment ?? string.Empty).Replace("'", "''")) + "',checkintype=1)");
                             else
-                                sCollectionName = sCollectionName.ConcatPath('/', @"CheckInType=0'");
+                                sCollectionName = sCollectionName.Replace("CheckIn()", "CheckIn(comment='" + Uri.EscapeDataString((comment ?? string.Empty).Replace("'", "''")) + "',checkintype=0)");
                         else
-                            sCollectionName = sCollectionName.ConcatPath('/', @"CheckInType=1");
+                            sCollectionName = sCollectionName.Replace("CheckIn()", "CheckIn(comment='" + Uri.EscapeDataString((comment ?? string.Empty).Replace("'", "''")) + "',checkintype=0)");
 
                         if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                             debug.Information("Requesting checkin call to " + sCollectionName);
