@@ -612,7 +612,7 @@ namespace NORVIRA
                         {
                             if (Debugger.DebuggingIsActive && _debugger != null) _debugger.Information("Field doesn't exist, creating...");
 
-                            string fieldAsXml = "<Field DisplayName='" + attr.Value + "' Type='" + attr.Key + "' ><Default>" + attr.Key + "</Default></Field>";
+                            string fieldAsXml = "<Field DisplayName='" + attr.Key + "' Type='" + attr.Value + "' ><Default>" + attr.Key + "</Default></Field>";
                             // The field is added and also attached to the list's default content
                             // type.
                             fields.AddFieldAsXml(fieldAsXml, true, AddFieldOptions.AddToDefaultContentType);
