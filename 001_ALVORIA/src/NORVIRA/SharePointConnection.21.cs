@@ -234,11 +234,11 @@ namespace NORVIRA
                                 md.Information("jsonResult = " + jsonResult);
                             }
                             int indexOfNextStart = jsonResult.IndexOf(@"""ServerRelativeUrl"":""");
-                            indexOfForwardSlash = jsonResult.IndexOf("\"", indexOfNextStart);
+                            indexOfForwardSlash = jsonResult.IndexOf("\"", indexOfNextStart + 21);
                             // The offset 22 is the 21 characters of the "ServerRelativeUrl":"
-                            // prefix plus one more character, so the extracted value starts one
-                            // character after the opening quote of the URL.
-                            var cmpWeb = jsonResult.Substring(indexOfNextStart + 22, indexOfForwardSlash - indexOfNextStart - 23);
+                            // prefix plus one more character, so the extracted value starts after
+                            // the URL's leading slash and runs up to its closing quote.
+                            var cmpWeb = jsonResult.Substring(indexOfNextStart + 22, indexOfForwardSlash - indexOfNextStart - 22);
                             if (Debugger.DebuggingIsActive && (md != null))
                             {
                                 md.Information("listLink = " + cmpWeb);
