@@ -210,7 +210,7 @@ namespace NORVIRA
                 // characters preserved, the name becomes its first 35 characters plus its last 10.
                 // If inMaxLength is smaller than the extension length, the negative Substring
                 // length throws.
-                if (fileNameReduced.Length > inMaxLength - extension.Length - preserverFilenameTrailingCharacterCount)
+                if (fileNameReduced.Length > inMaxLength - extension.Length)
                 {
                     if (preserverFilenameTrailingCharacterCount > 0 && fileNameReduced.Length > preserverFilenameTrailingCharacterCount)
                     {
