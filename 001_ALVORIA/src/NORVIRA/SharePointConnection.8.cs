@@ -49,7 +49,7 @@ namespace NORVIRA
                             {
                                 _inFullurl = "/" + _inFullurl.Substring(_clientContext.Length).TrimStart('/');
                             }
-                            _inFullurl = _inFullurl.Replace(" ", "/");
+                            _inFullurl = _inFullurl.Replace("%20", " ");
                             var x = DownLoadFileFromSharepoint(clientContext.Url, _inFullurl, clientContext, null, null, throwIfLocked);
                             return x;
                         }
@@ -351,7 +351,7 @@ namespace NORVIRA
 
                             string lockRequest = null;
 
-                            var lockCheckRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(webUrl + @"/_api/sp.file.getItemWithLockOrCheckout(decodedUrl='" + pathAndQuery + @"\'\')");
+                            var lockCheckRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(webUrl + @"/_api/sp.file.getItemWithLockOrCheckout(decodedUrl='" + pathAndQuery + @"')");
                             lockCheckRequest.ContentLength = 0;
                             lockCheckRequest.Method = "POST";
                             lockCheckRequest.ContentLength = 0;
