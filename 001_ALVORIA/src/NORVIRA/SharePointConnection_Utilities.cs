@@ -207,6 +207,9 @@ namespace NORVIRA
                                         debugger.Information("Trying the path: " + path);
                                     }
 
+                                    if (!lPath.ToLower().StartsWith("http://") && !lPath.ToLower().StartsWith("https://") && !lPath.Trim('/').ToLowerInvariant().StartsWith(context.Web.ServerRelativeUrl.Trim('/').ToLowerInvariant()))
+                                        lPath = context.Web.ServerRelativeUrl.TrimEnd('/') + '/' + lPath.TrimStart('/');
+
                                     var lTempFolderFromInPath = context.Web.GetFolderByServerRelativeUrl(lPath);
 
                                     context.Load(lTempFolderFromInPath);
@@ -615,11 +618,11 @@ namespace NORVIRA
 
             // A path that starts with the context url is cut down to the part after that url, with
             // a leading '/'.
-            if (PpDir.Like(clientContext.Url + "/*"))
+            if (PpDir.Like(Context.Url + "/*"))
 
             {
                 //remove the url from the string
-                PpDir = "/" + PpDir.Substring(clientContext.Url.Length).TrimStart('/');
+                PpDir = "/" + PpDir.Substring(Context.Url.Length).TrimStart('/');
 
             }
 
