@@ -30,7 +30,8 @@ namespace NORVIRA
                 }
             }
 
-            inAdfsUrl = ApplyRedirects(inAdfsUrl);
+            if (inAdfsUrl != null)
+                inAdfsUrl = ApplyRedirects(inAdfsUrl);
 
             // ADFS is assumed if either stored setting is filled or the url points to SharePoint
             // Online.
@@ -49,9 +50,9 @@ namespace NORVIRA
                 dbg.Information("isAdfs = " + isAdfs.ToString());
             }
 
-            // A single & is used, so both sides are always evaluated. The controller is created
+            // A single & is used, so every operand is always evaluated. The controller is created
             // only once per connection, and later calls keep the first login.
-            if (_ADFSCookieController == null & isAdfs) // if we don't have the ADFSCookieController yet, we create it. It will contain the current authentication
+            if (_ADFSCookieController == null & isAdfs & inAdfsUrl != null) // if we don't have the ADFSCookieController yet, we create it. It will contain the current authentication
             {
                 if (Debugger.DebuggingIsActive && dbg != null) dbg.Information("Create new ADFS cookie controller.");
 
