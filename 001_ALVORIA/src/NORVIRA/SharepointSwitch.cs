@@ -333,7 +333,7 @@ namespace NORVIRA
 			actualPath = null;
 
 			if (csomConnection != null)
-				return csomConnection.VerifySharepointFolderExists(path, true, out actualPath, inRetries, inRenameIfExists, inFallbackContext);
+				return csomConnection.VerifySharepointFolderExists(path, createIfNotExists, out actualPath, inRetries, inRenameIfExists, inFallbackContext);
 
 			// On REST, success means a non-empty resolved path.
 			if (restConnection != null)
