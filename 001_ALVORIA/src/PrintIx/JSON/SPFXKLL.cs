@@ -89,6 +89,12 @@ namespace PrintIx.JSON
         /// </summary>
         public System.DateTime CreatedOn { get; set; } = System.DateTime.UtcNow;
 
+        [OnDeserialized]
+        private void SetCreatedOnAfterRead(StreamingContext inContext)
+        {
+            CreatedOn = System.DateTime.UtcNow;
+        }
+
         /// <summary>
         /// Built without UseSimpleDictionaryFormat, unlike the job types; this makes no difference
         /// while the class has no dictionary members.
