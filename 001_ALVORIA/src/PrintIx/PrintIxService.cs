@@ -95,7 +95,7 @@ namespace PrintIx
                 {
                     // The printer list is loaded on first access and kept for the life of this
                     // service.
-                    _Printers = GetPrinterCollection().Printers.Select(m => CreatePrinter(m)).ToList();
+                    _Printers = (GetPrinterCollection()?.Printers ?? Enumerable.Empty<JSONPrintIxPrinter>()).Select(m => CreatePrinter(m)).ToList();
                 }
                 return _Printers;
             }
@@ -104,6 +104,7 @@ namespace PrintIx
         JSONPrintIxPrinterCollection GetPrinterCollection()
         {
             JSONPrintIxPrinterCollection c = null;
+            JSONPrintIxPrinterCollection result = null;
             foreach (KeyValuePair<string, PrintIxTenant> t in this.Root.PrintTenantsCollection)
             {
                 //Get First page
@@ -111,11 +112,13 @@ namespace PrintIx
                 // Page numbers are treated as zero-based: with TotalPages 3 and page 0 returned
                 // first, the loop fetches two more pages.
                 int v = c.Page.Number + 1;
+                string nextHref = c.Links?.Next?.Href;
                 //get other pages
                 while (v < c.Page.TotalPages)
                 {
-                    // The literal "?page=" is removed from the next link before it is requested.
-                    var inner = CallService<JSONPrintIxPrinterCollection>(c.Links.Next.Href.Replace("?page=", string.Empty));
+                    // The next link of the most recently loaded page is requested.
+                    var inner = CallService<JSONPrintIxPrinterCollection>(nextHref);
+                    nextHref = inner.Links?.Next?.Href;
                     // Union drops printers that compare equal to ones already collected.
                     c.Printers = c.Printers.Union(inner.Printers).ToList();
                     v++;
@@ -125,8 +128,12 @@ namespace PrintIx
                     // Each printer keeps the tenant it was listed under.
                     printer.Tenant = t.Value;
                 }
+                if (result == null)
+                    result = c;
+                else
+                    result.Printers = result.Printers.Concat(c.Printers).ToList();
             }
-            return c;
+            return result;
 
         }
 
