@@ -3,6 +3,7 @@ namespace Suite.Tests.Metadata
     using System;
     using System.IO;
     using System.IO.Compression;
+    using System.Xml;
     using ALVORIA.CrmDataProvider.Crm5.Solutions;
     using CrmDataProvider.CRMWebService;
     using Xunit;
@@ -44,6 +45,22 @@ namespace Suite.Tests.Metadata
             Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(zip), "AlvoriaTest", "1.0.0.0", "AlvoriaTest.zip")));
             Assert.True(live.Delete());
             Assert.Null(MsCrmLiveSolution.RetrieveLatestSolutions("AlvoriaTest", conn));
+        }
+
+        [Fact]
+        public void Import_RefusedAfterAnEarlierImport_ReturnsNoSolution()
+        {
+            var conn = MetaCrm.Connect(User);
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaAgain", "1.0.0.0"), conn);
+            Assert.NotNull(exported.Import());
+
+            // the organization refuses the next import of the package: its manifest no longer names the solution
+            var manifest = (XmlDocument)Private.Call(exported.Solution, "GetXmlDocument");
+            XmlNode name = manifest.SelectSingleNode("//SolutionManifest/UniqueName");
+            name.ParentNode.RemoveChild(name);
+
+            Assert.Null(exported.Import());
+            Assert.Null(exported.ImportDetails);
         }
 
         [Fact]
