@@ -132,6 +132,16 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void ScheduledTask_ThatCannotBeCreated_IsReportedAsFailed()
+        {
+            var task = new ScheduledTaskInfoContainer { TaskName = "Alvoria " + Guid.NewGuid().ToString("N"), RelativeTaskExecuteableLocation = "purge.exe", RelativeTaskWorkFolderLocation = "." };
+            InstallManager.CreateScheduledTask(task, Path.GetTempPath());
+
+            // a reinstall meets the task of the first install: the scheduler refuses a second task of that name
+            Assert.Throws<ArgumentException>(() => InstallManager.CreateScheduledTask(task, Path.GetTempPath()));
+        }
+
+        [Fact]
         public void Product_IsInstalledFromTheInstallStatusWindow_AndTheUninstallOfANonInteractiveSessionKeepsIt()
         {
             var conn = MetaCrm.Connect(MetaCrm.Administered("systemuser", "role", "rolerelatedentity", "licenseentity", "configurationentity"));
