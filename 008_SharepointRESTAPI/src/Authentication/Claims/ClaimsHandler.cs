@@ -157,7 +157,7 @@ namespace SharepointRESTAPI.Authentication.Claims
             // Works on the stored list, so additions persist. When the list is empty it gets the
             // realm, plus realm + "/adfs/ls/" unless the realm already ends in adfs/ls, ignoring
             // case and trailing slash.
-            if ((result.Count == 0))
+            if ((result.Count == 0) && realmUrl != null)
             {
                 result.Add(realmUrl);
                 if ((!realmUrl.ToLower().TrimEnd(new[] {
@@ -169,9 +169,9 @@ namespace SharepointRESTAPI.Authentication.Claims
           }) + "/adfs/ls/");
                 }
             }
-            else if (realmUrl != inDefaultURL)
+            else if (realmUrl != inDefaultURL && !result.Contains(realmUrl))
             {
-                // A realm derived from ADFS goes first, ahead of configured identifiers.
+                // A realm derived from ADFS goes first, ahead of configured identifiers, once.
                 result.Insert(0, realmUrl);
             }
             return result;
