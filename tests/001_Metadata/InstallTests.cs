@@ -33,12 +33,21 @@ namespace Suite.Tests.Metadata
             public string Folder;
             public int? Installed;
             public DefaultUninstallContainer Uninstalling;
+            public bool FailUninstall, UninstallFailed;
 
             public InstallStatus Window { get { return (InstallStatus)createdForm; } }
             public override Image OnRequestProductLogo() { return null; }
             public override void OnLaunchConfigurationEvent(string inOrganisationName) { }
             public override void OnLaunchInstallationEvent(string inOrganizationName) { Installed = InstallManager.Instance.Install(new Installer { Product = this, Organization = inOrganizationName }); }
-            public override void OnLaunchUnInstallationEvent() { InstallManager.Instance.Uninstall(new Remover { Product = this }); }
+            public override void OnLaunchUnInstallationEvent()
+            {
+                if (FailUninstall)
+                {
+                    UninstallFailed = true;
+                    throw new IOException("The product's folder is in use.");
+                }
+                InstallManager.Instance.Uninstall(new Remover { Product = this });
+            }
             public override void OnLaunchReInstallationEvent(string inOrganizationName) { }
             public override string OnRetrieveLicenseManagerLaunchPathEvent() { return null; }
         }
@@ -159,6 +168,7 @@ namespace Suite.Tests.Metadata
 
             // the installer switches the process-wide debugger on into its own file: put it back afterwards
             string debugFile = Debugger.UserDebugger.DebugFileName;
+            bool throwOnException = Debugger.ThrowOnException;
             var proxy = System.Net.WebRequest.DefaultWebProxy;
             var shownBefore = Application.OpenForms.Cast<Form>().ToArray();
             var setup = new Thread(() => AppDomain.CurrentDomain.ExecuteAssembly(typeof(InstallTests).Assembly.Location));
@@ -186,6 +196,15 @@ namespace Suite.Tests.Metadata
                 Assert.Equal(0, WaitForOrganization(window, shownBefore, item => product.Uninstalling != null, true).ImageIndex);
                 Assert.Equal(new[] { conn.InitParameters.OrganisationName }, product.Uninstalling.LimitUninstallToOrganisations);
                 Assert.NotNull(SettingsEntity.RetrieveSettingsEntity(eProduct.Titan, eProductType.server, conn, true));
+
+                // the product's uninstaller fails, the error not thrown on: the window leaves its wait state, and can be used and closed again
+                Debugger.ThrowOnException = false;
+                product.FailUninstall = true;
+                listed = WaitForOrganization(window, shownBefore, item => true);
+                Ui(window, () => listed.Selected = true);
+                Ui(window, () => listed.Selected = true);
+                window.BeginInvoke((Action)(() => Call(window, "btnInstallUninstall_Click", Field<Button>(window, "btnInstall"), EventArgs.Empty)));
+                Assert.Equal(0, WaitForOrganization(window, shownBefore, item => product.UninstallFailed, true).ImageIndex);
                 // Mono leaves the window disabled after the connection dialog another thread showed over it
                 Ui(window, () => { window.Enabled = true; window.Close(); return 0; });
                 Assert.True(setup.Join(TimeSpan.FromSeconds(30)));
@@ -193,6 +212,7 @@ namespace Suite.Tests.Metadata
             finally
             {
                 Debugger.DebuggingIsActive = false;
+                Debugger.ThrowOnException = throwOnException;
                 Debugger.UserDebugger.DebugFileName = debugFile;
                 // the connection of the window sets the process-wide proxy from its profile
                 System.Net.WebRequest.DefaultWebProxy = proxy;
