@@ -49,6 +49,24 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void DP1_IsolatedConnection_ConnectsWithTheCallersParameters_NotTheSavedProfile()
+        {
+            using (var saved = new CrmOrg())
+            using (var other = new CrmOrg())
+            {
+                var parameters = new ALVORIA.CrmDataProvider.Helper.InitParameters(saved.Profile, false);
+                parameters.ToolingConnectionString = "DataFile=" + other.DataFile + ";Username=CONTOSO\\ann";
+                parameters.OrganisationName = other.Name;
+
+                ManagedConnection mc = ManagedConnection.GetIsolatedManagedConnection(false, false, parameters);
+                mc.CrmCommunicator.Create(new Entity("account") { ["name"] = "Contoso" });
+
+                Assert.Single(other.Records("account"));
+                Assert.Empty(saved.Records("account"));
+            }
+        }
+
+        [Fact]
         public void DP3_RecordCreatedThroughTheCommunicator_ComesBackThroughFetchXml()
         {
             using (var org = new CrmOrg())
