@@ -681,7 +681,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 }
             }
             Array.Resize(ref roles, temp);
-            List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName);
+            List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName).FindAll(r => r is ManyToManyRelationshipMetadata);
 
 
             EntityReferenceCollection entities = new EntityReferenceCollection();
@@ -730,7 +730,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             Array.Resize(ref roles, temp);
 
 
-            List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName);
+            List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName).FindAll(r => r is ManyToManyRelationshipMetadata);
 
 
             EntityReferenceCollection entities = new EntityReferenceCollection();
