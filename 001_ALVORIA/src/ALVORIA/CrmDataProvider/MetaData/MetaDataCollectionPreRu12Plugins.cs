@@ -321,6 +321,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 this.byEntityTypeCode = new Dictionary<int, EntityMetadata>();
                 this.byEntityTypeCodeCustomizeable = new Dictionary<int, EntityMetadata>();
                 this.byEntityNamesCustomizeable = new SortedDictionary<string, EntityMetadata>();
+                this.entityLoadStatus = eLoadStatus.ePartialLoaded;
 
                 if (this.desiredLoadStatus == ALVORIA.CrmDataProvider.MetaData.MetaDataCollectionPreRu12Plugins.eLoadStatus.eFullLoaded)
                 {
@@ -400,6 +401,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     this.byEntityTypeCode = new Dictionary<int, EntityMetadata>();
                     this.byEntityTypeCodeCustomizeable = new Dictionary<int, EntityMetadata>();
                     this.byEntityNamesCustomizeable = new SortedDictionary<string, EntityMetadata>();
+                    this.entityLoadStatus = eLoadStatus.ePartialLoaded;
 
                     // With a partial target the maps are simply emptied and refilled lazily by the
                     // accessors.
