@@ -43,10 +43,11 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
                 {
                     pc = new PrinterConfiguration(uri);
                     // ALVORIA-privatecloud will not have a password encrypted to work-around
-                    string pass = pc.PassWord;
+                    // PassWord is stored URL-encoded (also by UpdateToken), so it is decoded first.
+                    string pass = System.Net.WebUtility.UrlDecode(pc.PassWord);
                     // A value that does not decrypt is used as it stands, so plain-text passwords
                     // also work.
-                    try{pass = DataConversion.DecryptStringAES(pc.PassWord);}  catch{}
+                    try{pass = DataConversion.DecryptStringAES(pass);}  catch{}
                     AdalGraph adal = AdalGraph.Load(pass);
                     adal.RefreshToken();
                     pc.UpdateToken(adal.SaveConnection(null));
