@@ -120,6 +120,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                         m_AttributesById[attribute.MetadataId.Value] = attribute;
                         m_AttributesByName[attribute.LogicalName.ToLower()] = attribute;
                     }
+                    MetaData = m_AttributesById.Values.ToArray();
                     RaiseUpdated();
                 }
                 // Stored only after the whole response is applied, so a failure earlier keeps the

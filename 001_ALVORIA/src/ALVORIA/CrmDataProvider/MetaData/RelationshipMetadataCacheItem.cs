@@ -127,6 +127,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 							_meta[lItem.MetadataId.GetValueOrDefault()] = lItem;
 						}
 					}
+					MetaData = new List<T>(_meta.Values).ToArray();
 					RaiseUpdated();
 				}
 
