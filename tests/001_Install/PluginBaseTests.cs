@@ -72,6 +72,17 @@ namespace Suite.Tests.Install
         }
 
         [Fact]
+        public void Plugin_TextSettingNotStored_GivesTheDefaultItAskedFor()
+        {
+            var host = new Host();
+            string signature = null;
+
+            new DefaultWorker<object>(host, w => { signature = w.PluginManager.DefaultSettings.GetValue<string>("Signature", "Kind regards"); });
+
+            Assert.Equal("Kind regards", signature);
+        }
+
+        [Fact]
         public void Plugin_FailingHandler_IsReportedAsAPluginErrorWithTheOriginalInside()
         {
             var host = new Host();
