@@ -372,7 +372,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                 {
                     XmlNode xnLang = xDoc.CreateElement(dx.ars(-1282708993));
                     xaN = xDoc.CreateAttribute(dx.ars(-1282708865));
-                    xaN.Value = row.Cells[0].Value.ToString();
+                    xaN.Value = row.Cells[1].Value.ToString();
                     xnLang.Attributes.Append(xaN);
                     xaN = xDoc.CreateAttribute(dx.ars(-1282561686));
                     xaN.Value = row.Cells[2].Value.ToString();
