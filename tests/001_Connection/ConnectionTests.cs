@@ -101,6 +101,21 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void DP3_FetchPaging_ALaterPageThatFails_FailsTheFetch()
+        {
+            using (var org = new CrmOrg())
+            {
+                ICrmCommunication crm = org.Connect().CrmCommunicator;
+                foreach (string name in new[] { "e", "c", "a", "d", "b" })
+                    crm.Create(new Entity("account") { ["name"] = name });
+
+                int calls = 0;
+                Assert.ThrowsAny<Exception>(() => FetchAll.HandleFetchPaging(new FetchExpression("<fetch count='2'><entity name='account'><attribute name='name'/><order attribute='name'/></entity></fetch>"),
+                    query => ++calls == 1 ? crm.RetrieveMultiple(query) : throw new TimeoutException("page " + calls)));
+            }
+        }
+
+        [Fact]
         public void DP3_FetchPaging_StartsAtThePageTheQueryNames()
         {
             using (var org = new CrmOrg())
