@@ -27,7 +27,8 @@ namespace CrmDataProvider.CRMWebService
 		/// <summary>
 		/// Default Constructor.
 		/// </summary>
-		public SalesLiterature()
+		public SalesLiterature() : 
+				base(EntityLogicalName)
 		{
 		}
 		

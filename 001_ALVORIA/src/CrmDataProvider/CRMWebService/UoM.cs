@@ -13,7 +13,8 @@ namespace CrmDataProvider.CRMWebService
 		/// <summary>
 		/// Default Constructor.
 		/// </summary>
-		public UoM()
+		public UoM() : 
+				base(EntityLogicalName)
 		{
 		}
 
