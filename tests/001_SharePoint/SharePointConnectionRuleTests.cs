@@ -39,5 +39,15 @@ namespace Suite.Tests.SharePoint
             Assert.False(SharePointConnection.SharepointLocationLengthValid(deep + "letter.pdf", out modified, 10, 128, Guid.Empty));
             Assert.Equal(deep + "letter.pdf", modified);
         }
+
+        [Fact]
+        public void Names_ThatFitTheMaximumAreKept_WhenATailIsPreserved()
+        {
+            string name = "https://sp.example/sites/dev/Docs/" + new string('h', 30) + new string('t', 10) + ".docx";
+            string modified;
+
+            Assert.True(SharePointConnection.SharepointLocationLengthValid(name, out modified, 10, 50, Guid.Empty, 10));
+            Assert.Equal(name, modified);
+        }
     }
 }
