@@ -74,7 +74,7 @@ namespace NORVIRA
             {
               return false;
             }
-          url = string.Format(url, inFileName);
+          url = string.Format(url, inFileName?.Replace("'", "''"));
 
           if (Debugger.DebuggingIsActive && debugger != null)
             debugger.Information("Calling Sharepoint with URL:" + url);
@@ -230,7 +230,7 @@ namespace NORVIRA
             {
               return false;
             }
-          url = string.Format(url, inFileName);
+          url = string.Format(url, inFileName?.Replace("'", "''"));
 
           if (Debugger.DebuggingIsActive && debugger != null)
             debugger.Information("Calling Sharepoint with URL:" + url);
