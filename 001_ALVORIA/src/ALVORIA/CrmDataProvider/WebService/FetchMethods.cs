@@ -2267,13 +2267,17 @@ namespace ALVORIA.CrmDataProvider.WebService
 										}
 									}
 								}
+								else
+								{
+									allEqual = true;
+								}
 							}
 							catch
 							{
 								allEqual = true;
 							}
-							nodeExists = !allEqual;
-							if (nodeExists)
+							nodeExists = nodeExists || !allEqual;
+							if (!allEqual)
 							{
 								nodeExistsNode = n1;
 							}
