@@ -49,6 +49,24 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void DP1_IsolatedConnection_ConnectsWithTheCallersParameters_NotTheSavedProfile()
+        {
+            using (var saved = new CrmOrg())
+            using (var other = new CrmOrg())
+            {
+                var parameters = new ALVORIA.CrmDataProvider.Helper.InitParameters(saved.Profile, false);
+                parameters.ToolingConnectionString = "DataFile=" + other.DataFile + ";Username=CONTOSO\\ann";
+                parameters.OrganisationName = other.Name;
+
+                ManagedConnection mc = ManagedConnection.GetIsolatedManagedConnection(false, false, parameters);
+                mc.CrmCommunicator.Create(new Entity("account") { ["name"] = "Contoso" });
+
+                Assert.Single(other.Records("account"));
+                Assert.Empty(saved.Records("account"));
+            }
+        }
+
+        [Fact]
         public void DP3_RecordCreatedThroughTheCommunicator_ComesBackThroughFetchXml()
         {
             using (var org = new CrmOrg())
@@ -79,6 +97,21 @@ namespace Suite.Tests.Connection
                     query => crm.RetrieveMultiple(query), suppressCookie);
 
                 Assert.Equal(new[] { "a", "b", "c", "d", "e" }, all.Entities.Select(e => e.GetAttributeValue<string>("name")));
+            }
+        }
+
+        [Fact]
+        public void DP3_FetchPaging_ALaterPageThatFails_FailsTheFetch()
+        {
+            using (var org = new CrmOrg())
+            {
+                ICrmCommunication crm = org.Connect().CrmCommunicator;
+                foreach (string name in new[] { "e", "c", "a", "d", "b" })
+                    crm.Create(new Entity("account") { ["name"] = name });
+
+                int calls = 0;
+                Assert.ThrowsAny<Exception>(() => FetchAll.HandleFetchPaging(new FetchExpression("<fetch count='2'><entity name='account'><attribute name='name'/><order attribute='name'/></entity></fetch>"),
+                    query => ++calls == 1 ? crm.RetrieveMultiple(query) : throw new TimeoutException("page " + calls)));
             }
         }
 

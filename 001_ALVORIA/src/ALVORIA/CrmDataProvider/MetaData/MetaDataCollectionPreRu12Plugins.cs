@@ -306,9 +306,8 @@ namespace ALVORIA.CrmDataProvider.MetaData
             {
                 oldDoNotUpdate = this.DoNotUpdate;
 
-                // DoNotUpdate is forced on for the duration of the reload and restored afterwards;
-                // if LoadFromServer throws, the restore below is skipped and DoNotUpdate stays
-                // true unless the exception propagates past a caller that resets it.
+                // DoNotUpdate is forced on for the duration of the reload and restored afterwards,
+                // including when LoadFromServer throws.
                 this.DoNotUpdate = true;
 
                 this.TryRetrieveFromSettingsCache = inTryRetrieveFromSettingsCache;
@@ -322,6 +321,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 this.byEntityTypeCode = new Dictionary<int, EntityMetadata>();
                 this.byEntityTypeCodeCustomizeable = new Dictionary<int, EntityMetadata>();
                 this.byEntityNamesCustomizeable = new SortedDictionary<string, EntityMetadata>();
+                this.entityLoadStatus = eLoadStatus.ePartialLoaded;
 
                 if (this.desiredLoadStatus == ALVORIA.CrmDataProvider.MetaData.MetaDataCollectionPreRu12Plugins.eLoadStatus.eFullLoaded)
                 {
@@ -363,6 +363,8 @@ namespace ALVORIA.CrmDataProvider.MetaData
             }
             finally
             {
+                this.DoNotUpdate = oldDoNotUpdate;
+
                 if (Debugger.DebuggingIsActive && debugger != null)
                     debugger.StopMemberDebugging();
             }
@@ -399,6 +401,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     this.byEntityTypeCode = new Dictionary<int, EntityMetadata>();
                     this.byEntityTypeCodeCustomizeable = new Dictionary<int, EntityMetadata>();
                     this.byEntityNamesCustomizeable = new SortedDictionary<string, EntityMetadata>();
+                    this.entityLoadStatus = eLoadStatus.ePartialLoaded;
 
                     // With a partial target the maps are simply emptied and refilled lazily by the
                     // accessors.

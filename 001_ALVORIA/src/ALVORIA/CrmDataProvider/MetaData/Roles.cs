@@ -680,7 +680,8 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     temp++;
                 }
             }
-            List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName);
+            Array.Resize(ref roles, temp);
+            List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName).FindAll(r => r is ManyToManyRelationshipMetadata);
 
 
             EntityReferenceCollection entities = new EntityReferenceCollection();
@@ -726,9 +727,10 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     temp++;
                 }
             }
+            Array.Resize(ref roles, temp);
 
 
-            List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName);
+            List<RelationshipMetadataBase> relations = MetaDataManager.Instance.GetMetaData(inCrmConnection).GetRelations(SystemUser.EntityLogicalName, Role.EntityLogicalName).FindAll(r => r is ManyToManyRelationshipMetadata);
 
 
             EntityReferenceCollection entities = new EntityReferenceCollection();
