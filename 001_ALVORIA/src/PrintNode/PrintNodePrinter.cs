@@ -74,6 +74,8 @@ namespace PrintNode
     {
       List<PrinterCapability> ret = new List<PrinterCapability>();
       var c = _this.PrintNodePrinterObject;
+      if (c?.Capabilities == null)
+        return ret;
 
       #region 1: Color
       if (c.Capabilities.Color)
@@ -141,21 +143,21 @@ namespace PrintNode
           ps = new List<System.Drawing.Printing.PaperSize>()
           {
             new System.Drawing.Printing.PaperSize("A4",1169,1654)
-            { PaperName="A4", RawKind= (int)System.Drawing.Printing.PaperKind.A3},
+            { PaperName="A4", RawKind= (int)System.Drawing.Printing.PaperKind.A4},
             new System.Drawing.Printing.PaperSize("A5",827, 1169)
-            { PaperName="A5", RawKind= (int)System.Drawing.Printing.PaperKind.A4},
+            { PaperName="A5", RawKind= (int)System.Drawing.Printing.PaperKind.A5},
             new System.Drawing.Printing.PaperSize("A6",583,827)
-            { PaperName="A6", RawKind= (int)System.Drawing.Printing.PaperKind.A5},
+            { PaperName="A6", RawKind= (int)System.Drawing.Printing.PaperKind.A6},
             new System.Drawing.Printing.PaperSize("Legal",850,1400)
-            { PaperName="Legal", RawKind= (int)System.Drawing.Printing.PaperKind.Letter},
+            { PaperName="Legal", RawKind= (int)System.Drawing.Printing.PaperKind.Legal},
             new System.Drawing.Printing.PaperSize("Letter",1100,1700)
-            { PaperName="Letter", RawKind= (int)System.Drawing.Printing.PaperKind.Tabloid},
+            { PaperName="Letter", RawKind= (int)System.Drawing.Printing.PaperKind.Letter},
             new System.Drawing.Printing.PaperSize("Folio",850,1400)
-            { PaperName="Folio", RawKind= (int)System.Drawing.Printing.PaperKind.Legal},
+            { PaperName="Folio", RawKind= (int)System.Drawing.Printing.PaperKind.Folio},
             new System.Drawing.Printing.PaperSize("FanFold",550,850)
-            { PaperName="FanFold", RawKind= (int)System.Drawing.Printing.PaperKind.Statement},
+            { PaperName="FanFold", RawKind= (int)System.Drawing.Printing.PaperKind.USStandardFanfold},
             new System.Drawing.Printing.PaperSize("Tabloid",725, 1050)
-            { PaperName="Tabloid", RawKind = (int)System.Drawing.Printing.PaperKind.Executive},
+            { PaperName="Tabloid", RawKind = (int)System.Drawing.Printing.PaperKind.Tabloid},
           };
  
         ret.Add(AttachCapabilites<System.Drawing.Printing.PrinterSettings.PaperSizeCollection>("PAPER", "SELECT", ps, dps, "==", "ORDER_PSIZE"));
