@@ -116,7 +116,7 @@ internal sealed class CommandLine
     private static bool ReadPositional(string arg, ref string value)
     {
         // Any argument whose first character is not '/' or '-' counts as positional.
-        if ((('/' != arg[0]) && ('-' != arg[0])))
+        if ((arg.Length > 0) && (('/' != arg[0]) && ('-' != arg[0])))
         {
             value = arg;
             return true;
