@@ -105,7 +105,7 @@ internal static class JavaScriptUtils
                                         // The buffer is created with at least six slots because
                                         // writer.Write(buffer, 0, 6) later outputs its first six
                                         // characters as the escape.
-                                        if (buffer == null)
+                                        if ((buffer == null) || (buffer.Length < 6))
                                             buffer = new char[6];
                                         FormatHelper.axk(current, buffer);
                                         escaped = ResourceLookup.ars(-1282607920);
