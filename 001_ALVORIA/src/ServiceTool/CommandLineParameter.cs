@@ -277,7 +277,7 @@ namespace ServiceTool
                 {
                     return new Tuple<bool, string>(false, KeyName + " has no value, it is a manditory flag");
                 }
-                else if (SupportedValues?.Count > 0 && SupportedValues.Where((vk) => vk.Equals(RawValue, (SupportedValuesCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))).Count() < 1)
+                else if (string.IsNullOrEmpty(RawValue) == false && SupportedValues?.Count > 0 && SupportedValues.Where((vk) => vk.Equals(RawValue, (SupportedValuesCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))).Count() < 1)
                 {
                     return new Tuple<bool, string>(false, "Invalid value "+ KeyName +" Must be a value from the supported values.");
                 }
