@@ -70,15 +70,15 @@ namespace ServiceTool
 
                 foreach (CommandLineParameter param in execObj.Parameters)
                 {
-                    if (param.Mandatory == true && parameters.ContainsKey(param.KeyName.ToLower()) == false)
+                    if (param.Mandatory == true && parameters.ContainsKey(param.KeyName) == false)
                     {
                         throw new ArgumentException("Required parmeter is manditory but is missing: " + param.KeyName);
                     }
 
-                    if (parameters.ContainsKey(param.KeyName.ToLower()) == true)
+                    if (parameters.ContainsKey(param.KeyName) == true)
                     {
                         param.FlagSet = true;
-                        param.RawValue = parameters[param.KeyName.ToLower()];
+                        param.RawValue = parameters[param.KeyName];
                     }
                     else
                     {
