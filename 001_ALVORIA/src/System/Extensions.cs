@@ -83,7 +83,7 @@ namespace System
 			if (!String.IsNullOrWhiteSpace(uri.Query))
 			{
 				foreach (String[] pair in uri.Query.Remove(0, 1).Split('&').Select(x => x.Split('=')))
-					rv.Add(pair[0], WebUtility.UrlDecode(pair[1]));
+					rv.Add(pair[0], pair.Length > 1 ? WebUtility.UrlDecode(pair[1]) : String.Empty);
 				return rv;
 			}
 			return rv;
@@ -331,9 +331,9 @@ namespace System
 
 			foreach (String _s in utf8String.Split('\\'))
 			{
-				if (_s.StartsWith("u"))
+				Int32 i;
+				if (_s.StartsWith("u") && _s.Length >= 5 && Int32.TryParse(_s.Substring(1, 4), System.Globalization.NumberStyles.AllowHexSpecifier, System.Globalization.CultureInfo.InvariantCulture, out i))
 				{
-					Int32 i = Convert.ToInt32(_s.Substring(1, 4), 16);
 					decodedString += ((Char)i).ToString();
 					decodedString += _s.Substring(5);
 				}
