@@ -92,7 +92,7 @@ namespace System
                     if (Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("Result is success.  Proceeding to process as Sharepoint relative");
 
-                    relativeUrl = "/" + source2.ToString().Substring(compareTo.ToString().Length).Trim(new char[] { '/' });
+                    relativeUrl = "/" + source2.ToString().Substring(source2.Scheme.Length + compareTo.ToString().Length - compareTo.Scheme.Length).Trim(new char[] { '/' });
                     if (Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("Got relative url:" + relativeUrl);
                 }
