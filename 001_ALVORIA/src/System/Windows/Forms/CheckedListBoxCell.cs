@@ -132,7 +132,7 @@ namespace System.Windows.Forms
 
             //Clears the area of the cell where the check box is going to be drawn
             base.Paint(graphics, clipBounds, cellBounds, rowIndex, cellState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts);
-            graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.White), cellBounds.X - 1, cellBounds.Y - 1, cellBounds.X + 1 + cellBounds.Width, cellBounds.Y + 1 + cellBounds.Height);
+            graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.White), cellBounds.X - 1, cellBounds.Y - 1, 1 + cellBounds.Width, 1 + cellBounds.Height);
             System.Drawing.Brush brush = null;
 
             // The list box back colour is updated on every paint, so it follows the row parity
@@ -156,6 +156,7 @@ namespace System.Windows.Forms
             // off.
             this.ListBox.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height));
             graphics.DrawImage(bitmap, cellBounds.Location);
+            bitmap.Dispose();
             
 
             //Draw the cell border with the datagridview gridline color
