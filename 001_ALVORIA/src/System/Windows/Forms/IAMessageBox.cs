@@ -57,8 +57,9 @@ namespace System.Windows.Forms
         }
 
         /// <summary>
-        /// From this overload on, only text, caption and buttons reach MessageBox; the owner, icon,
-        /// default button, options and help arguments are not passed on.
+        /// From this overload on, only text, caption and buttons reach MessageBox, except that the two
+        /// overloads ending in a default button also pass icon and default button; the owner, options
+        /// and help arguments, and elsewhere icon and default button, are not passed on.
         /// </summary>
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons)
         {
@@ -87,7 +88,7 @@ namespace System.Windows.Forms
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(text, caption, buttons);
+                return MessageBox.Show(text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
@@ -95,7 +96,7 @@ namespace System.Windows.Forms
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(text, caption, buttons);
+                return MessageBox.Show(text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
