@@ -77,13 +77,14 @@ namespace System.Windows.Forms
         /// <param name="disposing"></param>
         protected override void Dispose(bool disposing)
         {
-            // The handlers are detached here; base.Dispose is not called from this override.
+            // The handlers are detached here, then base.Dispose releases the control resources.
             if (disposing)
             {
                 this.TextChanged -= new System.EventHandler(OnTextOrFocusChanged);
                 this.LostFocus -= new System.EventHandler(OnTextOrFocusChanged);
                 this.FontChanged -= new System.EventHandler(OnFontChanged);
             }
+            base.Dispose(disposing);
         }
         #endregion
 
@@ -119,6 +120,8 @@ namespace System.Windows.Forms
             args.Graphics.DrawString(
                 string.IsNullOrEmpty(this.WaterMarkText) ? this.Text : this.WaterMarkText,
                 font, brush, new PointF(0.0F, 0.0F));
+            font.Dispose();
+            brush.Dispose();
 
             //let others handle as well
             base.OnPaint(args);
