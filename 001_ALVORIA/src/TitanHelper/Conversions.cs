@@ -101,11 +101,11 @@ namespace TitanHelper
                 System.Text.StringBuilder s = new System.Text.StringBuilder(262144);
                 int n = 0;
                 // Encoding.Unicode is little-endian UTF-16, so each even index holds the low byte
-                // of a code unit and odd bytes are skipped. 'é' gives bytes 0xE9 0x00 and is
+                // of a code unit and the following odd index its high byte. 'é' gives bytes 0xE9 0x00 and is
                 // written as "&#00233;".
                 for (int i = 0; i < asciibytes.Length; i++)
                 {
-                    var ch = asciibytes[i];
+                    var ch = asciibytes[i] | (i + 1 < asciibytes.Length ? asciibytes[i + 1] << 8 : 0);
                     if (n % 2 == 0)
                     {
                         if (ch < 127)
@@ -138,7 +138,7 @@ namespace TitanHelper
             // The current culture formats 0.2 as "0.2" or "0,2", so the character at index 1 is
             // its decimal separator.
             if (System.Convert.ToDouble(0.2).ToString().Substring(1, 1) == ".")
-                Value = Value.Replace(".", string.Empty).Replace('.', ',');
+                Value = Value.Replace(',', '.');
 
             // Parses with the current culture; format errors propagate to the caller.
             return Convert.ToDouble(Value);
