@@ -258,7 +258,10 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                                         dLine = DebugLine.New(Debugger.eMsgType.Exception, this.IndentLevel, instanceID, this.MethodName, this.callingAssemblyName, ParentTag);
                                         dLine.Message = dbgMsg;
                                         DebugMsg(dLine);
-                                        item = propDetail.GetValue(item, null);
+                                        if (item2 == null)
+                                        {
+                                            item = propDetail.GetValue(item, null);
+                                        }
                                     }
                                     if (traceText == null && item2 == null)
                                     {
