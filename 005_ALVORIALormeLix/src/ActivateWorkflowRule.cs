@@ -111,9 +111,9 @@ namespace ALVORIA.LormeLix
                                     }
                                     else
                                     {
-                                        // Both parts are negated, so "-05:30" gives -5 * 60 + -30
-                                        // = -330 minutes rather than -270.
-                                        timezonebias = -Convert.ToInt32(offsetMinutesText.Split(':')[0]) * 60 + -Convert.ToInt32(offsetMinutesText.Split(':')[1]);
+                                        // The hour part already carries the sign and the minutes are subtracted,
+                                        // so "-05:30" gives -5 * 60 - 30 = -330 minutes rather than -270.
+                                        timezonebias = Convert.ToInt32(offsetMinutesText.Split(':')[0]) * 60 - Convert.ToInt32(offsetMinutesText.Split(':')[1]);
                                     }
                                 }
                             }
