@@ -346,7 +346,7 @@ public sealed partial class ExportViewForm : Form {
         row["Etiqueta campos permitidos por integracion"] = lookupLabels.Trim(',');
         row["Campo recuperado cliente"] = callField;
         row["IDAttribute"] = GetPrimaryIdAttributeName();
-        row["Name Attribute"] = GetFirstAttributeValue();
+        row["Name Attribute"] = GetPrimaryNameAttributeName();
         row["AccionesLlamadasEntrada"] = GetSecondAttributeValue();
         row["AccionesLlamadasInternas"] = bringToFront;
         // The numeric type code of the entity is stored so the entity can be identified without
