@@ -307,9 +307,9 @@ public sealed class SyncProgressForm : Form {
             if (this.changeSet.entitiesToAdd.Count > 0) {
                 #region Retrieve list of ids
                 if (File.Exists(filePathOfId)) {
-                    // The code below actually runs when the user answers Yes. A Yes reloads the
-                    // saved ids and the resume marker; a No collects fresh ids.
-                    if (MessageBox.Show("You are re-running the deletion. The list of Ids from the previous run will be used. Do you want to use new Ids?", "Telephone Integration configuration", MessageBoxButtons.YesNo) == DialogResult.Yes) {
+                    // The code below runs when the user answers No. A No reloads the
+                    // saved ids and the resume marker; a Yes collects fresh ids.
+                    if (MessageBox.Show("You are re-running the deletion. The list of Ids from the previous run will be used. Do you want to use new Ids?", "Telephone Integration configuration", MessageBoxButtons.YesNo) == DialogResult.No) {
                         try {
                             string id = string.Empty;
                             if (regKey != null) {
@@ -408,8 +408,8 @@ public sealed class SyncProgressForm : Form {
                     ManagedConnection.Instance.DebugMsg(string.Concat("Got existing entities of type ", deleteEntityType.Key));
 
                     // When the test box is unchecked, the type is processed without asking. When
-                    // it is checked, answering Yes to "Are you sure?" skips the type.
-                    if (!this.cbxOnlyTestDeletion.Checked || MessageBox.Show(string.Concat("Deleting ", deleteEntityType.Key, ". Are you sure?"), "Telephone Integration configuration", MessageBoxButtons.YesNo) != DialogResult.Yes) {
+                    // it is checked, answering No to "Are you sure?" skips the type.
+                    if (!this.cbxOnlyTestDeletion.Checked || MessageBox.Show(string.Concat("Deleting ", deleteEntityType.Key, ". Are you sure?"), "Telephone Integration configuration", MessageBoxButtons.YesNo) == DialogResult.Yes) {
 
                         this.lblMessage.Text = string.Concat("Constructing queries for ", deleteEntityType.Key);
                         this.progressBar1.Maximum = deleteEntityType.Value.Count;
@@ -524,7 +524,7 @@ public sealed class SyncProgressForm : Form {
                 System.Windows.Forms.Application.DoEvents();
 
 
-                if (!this.cbxOnlyTestDeletion.Checked || MessageBox.Show(string.Concat("Deleting ", deleteEntityType.Key, ". Are you sure?"), "Telephone Integration configuration", MessageBoxButtons.YesNo) != DialogResult.Yes) {
+                if (!this.cbxOnlyTestDeletion.Checked || MessageBox.Show(string.Concat("Deleting ", deleteEntityType.Key, ". Are you sure?"), "Telephone Integration configuration", MessageBoxButtons.YesNo) == DialogResult.Yes) {
 
                     // Selects the configuration records whose source entity is the removed type
                     // and whose destined attribute is one of the attributes listed for it.
@@ -559,12 +559,12 @@ public sealed class SyncProgressForm : Form {
                         }
 
                         // The time window is active only when From and To differ. The comparison
-                        // uses time of day only, so a window that crosses midnight (From later
-                        // than To) is never satisfied and the loop waits forever. Each wait lasts
+                        // uses time of day only, and a window with From later than To spans
+                        // midnight. Each wait lasts
                         // 5 minutes, and the UI is blocked between DoEvents calls.
                         if (this.dtpFromTime.Value.TimeOfDay != this.dtpToTime.Value.TimeOfDay) {
                             string oldText = this.lblMessage.Text;
-                            while (DateTime.Now.TimeOfDay < this.dtpFromTime.Value.TimeOfDay || DateTime.Now.TimeOfDay > this.dtpToTime.Value.TimeOfDay) {
+                            while (this.IsOutsideTimeWindow()) {
 
                                 System.Windows.Forms.Application.DoEvents();
 
@@ -610,6 +610,16 @@ public sealed class SyncProgressForm : Form {
         finally {
             this.Cursor = Cursors.Default;
         }
+    }
+
+    private bool IsOutsideTimeWindow() {
+        TimeSpan now = DateTime.Now.TimeOfDay;
+        TimeSpan from = this.dtpFromTime.Value.TimeOfDay;
+        TimeSpan to = this.dtpToTime.Value.TimeOfDay;
+        if (from <= to) {
+            return now < from || now > to;
+        }
+        return now < from && now > to;
     }
 
     /// <summary>
