@@ -120,11 +120,14 @@ public sealed class XmlEditorForm : System.Windows.Forms.Form
 	}
 
 	/// <summary>
-	/// Serialises the cached DataSet back into OrganisationName. The text typed in the editor is
-	/// not part of what gets written.
+	/// Takes the text typed in the editor into XmlContent, which the caller reads, and serialises
+	/// the cached DataSet back into OrganisationName.
 	/// </summary>
 	private int SaveXml()
 	{
+		// The timer copies the typed text 2 s after the last change; text typed since then is
+		// copied now, so it is not lost when the dialog closes.
+		this.timer1_Tick(this, EventArgs.Empty);
 		try
 		{
 
