@@ -24,9 +24,9 @@ namespace ALVORIA.Plugins.Common
 		private static KeyValuePair<string, strConditions> checkingSearchConditionXML = new KeyValuePair<string, strConditions>(Languages.l.br(-843744126), new strConditions { op = Languages.l.br(-843744112), value = Languages.l.br(-843744112), found = false });
 
 		/// <summary>
-		/// Both customized entries are static, so every dictionary built by GetConditions shares
-		/// these same strConditions objects; a found flag or returnXML set in one run stays visible
-		/// to later callers in the same process.
+		/// Both customized entries are static templates; GetConditions copies their op and value
+		/// into a new strConditions for every dictionary it builds, so found and returnXML start
+		/// clear on each run.
 		/// </summary>
 		private static KeyValuePair<string, strConditions> checkingSearchConditionFromWParameter = new KeyValuePair<string, strConditions>(Languages.l.br(-843744091), new strConditions { op = Languages.l.br(-843744075), value = Languages.l.br(-843744071), found = false });
 
@@ -48,7 +48,7 @@ namespace ALVORIA.Plugins.Common
 		    var dicConditions = new Dictionary<string, strConditions>
 		    {
 		        {Languages.l.br(-843744051), new strConditions {op = Languages.l.br(-843744075), value = inNameValue, found = false}},
-		        {checkingSearchConditionXML.Key, checkingSearchConditionXML.Value}
+		        {checkingSearchConditionXML.Key, new strConditions {op = checkingSearchConditionXML.Value.op, value = checkingSearchConditionXML.Value.value, found = false}}
 		    };
 
 		    //
@@ -58,7 +58,7 @@ namespace ALVORIA.Plugins.Common
 			{
 			    // Only added when includeDebugCondition is true; Add throws if its key equals one
 			    // of the two keys already present.
-			    dicConditions.Add(checkingSearchConditionFromWParameter.Key, checkingSearchConditionFromWParameter.Value);
+			    dicConditions.Add(checkingSearchConditionFromWParameter.Key, new strConditions { op = checkingSearchConditionFromWParameter.Value.op, value = checkingSearchConditionFromWParameter.Value.value, found = false });
 			}
 
 
