@@ -181,11 +181,11 @@ namespace ALVORIA.Plugins
 					inIntermediateDebugger.Information(Languages.l.br(-843744604));
 
 
-				if (inIntermediateDebugger != null)
 				{
 
 
-					inIntermediateDebugger.Information(Languages.l.br(-843744573) + collection_Group.Entities.Count.ToString());
+					if (inIntermediateDebugger != null)
+						inIntermediateDebugger.Information(Languages.l.br(-843744573) + collection_Group.Entities.Count.ToString());
 					// Zero or several matching rows leave logging off.
 					if (collection_Group.Entities.Count == 1)
 					{
@@ -199,7 +199,8 @@ namespace ALVORIA.Plugins
 						}
 						catch
 						{
-							inIntermediateDebugger.Information(Languages.l.br(-843744536));
+							if (inIntermediateDebugger != null)
+								inIntermediateDebugger.Information(Languages.l.br(-843744536));
 							ActiveLogging = false;
 						}
 
@@ -216,9 +217,9 @@ namespace ALVORIA.Plugins
 					//
 					// Never start debugging if it is not active				
 					Debugger.DebuggingIsActive = false;
-					// Runs even when inIntermediateDebugger is null, which throws here and lands
-					// in the catch, returning true.
-					inIntermediateDebugger.StopMemberDebugging(null);
+					// Only stops member debugging when a debugger is supplied.
+					if (inIntermediateDebugger != null)
+						inIntermediateDebugger.StopMemberDebugging(null);
 
 
 				}
@@ -336,9 +337,11 @@ namespace ALVORIA.Plugins
                 ms.Position = 0;
                 using (System.IO.Compression.GZipStream zip = new System.IO.Compression.GZipStream(ms, System.IO.Compression.CompressionMode.Decompress))
                 {
-                    // A single Read is relied on to fill the buffer; any bytes not returned stay
-                    // zero in the result.
-                    zip.Read(buffer, 0, buffer.Length);
+                    // Read repeatedly until the buffer is full or the stream ends.
+                    int offset = 0;
+                    int read;
+                    while (offset < buffer.Length && (read = zip.Read(buffer, offset, buffer.Length - offset)) > 0)
+                        offset += read;
                 }
 
 
