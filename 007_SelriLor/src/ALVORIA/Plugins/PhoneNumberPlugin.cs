@@ -391,8 +391,8 @@ namespace ALVORIA.Plugins
 										FilterExpression lStartWithsFilter = new FilterExpression(LogicalOperator.Or);
 										foreach (string lStartWith in lStartWiths)
 										{
-											// Entity names are compared lowered, with Equal.
-											lStartWithsFilter.AddCondition("irvsd_entitynaimenovaniie", ConditionOperator.Equal, lStartWith.ToLower());
+											// Entity names are compared lowered, with BeginsWith.
+											lStartWithsFilter.AddCondition("irvsd_entitynaimenovaniie", ConditionOperator.BeginsWith, lStartWith.ToLower());
 										}
 										lQuery.Criteria.AddFilter(lStartWithsFilter);
 										lMFETCH = true;
@@ -403,7 +403,7 @@ namespace ALVORIA.Plugins
 										FilterExpression lEndWithsFilter = new FilterExpression(LogicalOperator.Or);
 										foreach (string lEndWith in lEndWiths)
 										{
-											lEndWithsFilter.AddCondition("irvsd_entitynaimenovaniie", ConditionOperator.NotEqual, lEndWith.ToLower());
+											lEndWithsFilter.AddCondition("irvsd_entitynaimenovaniie", ConditionOperator.EndsWith, lEndWith.ToLower());
 										}
 										lQuery.Criteria.AddFilter(lEndWithsFilter);
 										lMFETCH = true;
@@ -462,7 +462,7 @@ namespace ALVORIA.Plugins
 											// lCountOfDeleteRows is a flag (0 or 1), not a number
 											// of rows.
 											if (lExecuteFetchResponse.FetchXmlResult == "<fetch aggregate=\"true\"><entity name=\"irvsd_telefonnyie_nomera\"><attribute name=\"irvsd_telefonnogo_nomeraid\" alias=\"count\" aggregate=\"count\" /></entity></fetch>"
-												|| !lExecuteFetchResponse.FetchXmlResult.Contains("<aggregateResult"))
+												|| !lExecuteFetchResponse.FetchXmlResult.Contains("<result>"))
 											{
 												lCountOfDeleteRows = 0;
 											}
