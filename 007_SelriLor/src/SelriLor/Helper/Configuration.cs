@@ -640,14 +640,14 @@ namespace SelriLor.Helper
 
                     if (this.InitParameters != null)
                     {
-                        // Only the profile is written here, never OrganisationName, which Load
-                        // still reads.
+                        // The profile and OrganisationName are written here, both of which Load
+                        // reads.
                         registryKey.SetValue("Active Profile", m_InitParameters.ActiveProfile);                        
+                        registryKey.SetValue("OrganisationName", m_InitParameters.OrganisationName ?? string.Empty);
                     }                    
 
-                    // A null LogFilePath makes SetValue throw, and the values after it are not
-                    // written.
-                    registryKey.SetValue("LogFilePath", this.LogFilePath);
+                    // A null LogFilePath is stored as an empty string.
+                    registryKey.SetValue("LogFilePath", this.LogFilePath ?? string.Empty);
                     // Flags are stored as text such as "True" so that bool.TryParse in Load can
                     // read them back.
                     registryKey.SetValue("StopOnError", this.StopOnError.ToString());
