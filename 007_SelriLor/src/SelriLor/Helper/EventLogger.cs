@@ -108,12 +108,12 @@ namespace SelriLor.Helper
             byte[] theEventTypeData = Encoding.ASCII.GetBytes(string.Empty);
 
             string theBaseKeyPath = "SYSTEM\\CurrentControlSet\\services\\eventlog\\" + EventLogName;
-            // Opened read-only; if the key has to be created, this variable stays null and the
-            // next read throws.
+            // Opened read-only; if the key is missing, it is created and this variable holds the
+            // new key.
             RegistryKey theEventSourcePath = Registry.LocalMachine.OpenSubKey(theBaseKeyPath + "\\" + this.EventSource);
             if (theEventSourcePath == null)
             {
-                Registry.LocalMachine.CreateSubKey(theBaseKeyPath + "\\" + this.EventSource);
+                theEventSourcePath = Registry.LocalMachine.CreateSubKey(theBaseKeyPath + "\\" + this.EventSource);
             }
 
             if (theEventSourcePath.GetValue("EventMessageFile") == null)
