@@ -264,12 +264,12 @@ namespace SelriLor.Helper
                                    lastKeyInfo = rkApp.GetValue("ProcessNextAfterFetch" + Debug.Instance.InitParameters.OrganisationName,"").ToString();
                                 }
 
-                                // The resume value is read as "table|count": the table to resume
+                                // The resume value is read as "table : Progress : count": the table to resume
                                 // at and how many of its items were already saved.
                                 if (!string.IsNullOrEmpty(lastKeyInfo))
                                 {
-                                    lastKey = lastKeyInfo.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries)[0];
-                                    maxProgSnapShot = int.Parse(lastKeyInfo.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries)[1]);
+                                    lastKey = lastKeyInfo.Split(new[] { " : Progress : " }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                    maxProgSnapShot = int.Parse(lastKeyInfo.Split(new[] { " : Progress : " }, StringSplitOptions.RemoveEmptyEntries)[1]);
                                 }
  
                                 try
@@ -374,6 +374,9 @@ namespace SelriLor.Helper
                                 }
                             }
                         }
+
+                        // A cancelled fetch stores no partial id list for a later pickup.
+                        if (SelriVik.EvaluateCancel(parent, true)) { return; }
 
                         //Fetching was complete, so now we store
                         try
@@ -580,10 +583,9 @@ namespace SelriLor.Helper
                         }
 
                     }
-                    // The run counts as finished only if it was not stopped by fc. A cancel
-                    // returns before this line, so the dump file and the resume key are kept for
-                    // the next run.
-                    if (!parent.fc)
+                    // The run counts as finished only if it was not stopped by fc or a cancel,
+                    // so the dump file and the resume key are kept for the next run.
+                    if (!parent.fc && !SelriVik.EvaluateCancel(parent, true))
                     {
                         UpdateProcessFinished = true;
                     }
