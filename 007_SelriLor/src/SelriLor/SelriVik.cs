@@ -249,7 +249,7 @@ namespace SelriLor
                 {
                     parent.serviceTimer.Dispose();
                     parent.serviceTimer = null;
-                    parent.Configuration.EventLogger.WriteLine(parent.ServiceInstanceName + Properties.Resources.msg_TimerAbortShutDown, EventLogEntryType.Information);
+                    parent.eventLogger.WriteLine(parent.ServiceInstanceName + Properties.Resources.msg_TimerAbortShutDown, EventLogEntryType.Information);
                 }
                 return true;
             }
@@ -452,7 +452,12 @@ namespace SelriLor
                             ClearServiceQueue();
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        // Logged and the pass ends; the entry stays queued for the next tick.
+                        service.eventLogger.WriteLine(service.ServiceInstanceName + Properties.Resources.msg_ErrorInTimer + Environment.NewLine + ex.Message + Environment.NewLine + ex.StackTrace, EventLogEntryType.Error);
+                        ServiceStatus = SelriLor.Helper.Configuration.eServiceState.idle;
+                    }
                 }
 
                 if (Debugger.DebuggingIsActive && id != null)
@@ -469,9 +474,9 @@ namespace SelriLor
                     message += Properties.Resources.src_InnerError + ex.InnerException.Message + Environment.NewLine;
                 }
                 message += ex.StackTrace;
-                // Relies on Configuration being set; if the failure happens before it is built,
-                // this line itself throws from the timer callback.
-                service.Configuration.EventLogger.WriteLine(service.ServiceInstanceName + message, EventLogEntryType.Error);
+                // Uses the service's own logger, which is available even before Configuration is
+                // built.
+                service.eventLogger.WriteLine(service.ServiceInstanceName + message, EventLogEntryType.Error);
                 if (Debugger.DebuggingIsActive && id != null)
                 {
                     id.Error(ex);
@@ -735,7 +740,7 @@ namespace SelriLor
                 {
                     id.Information(Properties.Resources.msg_DebugFinalized);
                 }
-                return;
+                throw;
             }
             finally
             {
@@ -813,7 +818,7 @@ namespace SelriLor
             {
                 foreach (string strSubKey in GetServiceApplicationRegistryKey().GetSubKeyNames())
                 {
-                    GetServiceApplicationRegistryKey().DeleteSubKey(strSubKey); // for the registry keys
+                    GetServiceApplicationRegistryKey().DeleteSubKeyTree(strSubKey); // for the registry keys
                 }
             }
         }
