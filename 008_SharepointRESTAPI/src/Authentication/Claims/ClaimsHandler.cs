@@ -95,6 +95,7 @@ namespace SharepointRESTAPI.Authentication.Claims
             SpPassword = inSPPassword;
             AdfsAuthUrl = inAuthADFS;
             AdfsHomeRealmUrl = inHomeRealmADFS;
+            RelyingPartyTrustIdentifiersSP = inRelyingPartyTrustIdentifiersSP;
         }
 
         public CookieContainer GetCookies()
