@@ -170,21 +170,6 @@ namespace SharepointRESTAPI
                 }
                 httpWebRequest.KeepAlive = false;
 
-                if (RequestContent != null)
-                {
-                    // A seekable stream read to its end (or to its last byte) is rewound so the
-                    // same content can be sent again on a repeated call.
-                    if (RequestContent.CanSeek && RequestContent.Position >= RequestContent.Length - 1)
-                    {
-                        RequestContent.Seek(0, SeekOrigin.Begin);
-                    }
-                    // Length is read after any rewind; a non-seekable stream throws here because
-                    // it has no Length.
-                    httpWebRequest.ContentLength = RequestContent.Length;
-                    using (var stream = httpWebRequest.GetRequestStream())
-                        RequestContent.CopyTo(stream);
-                }
-
                 // Subclass hook runs before the method rewrite below, so a MERGE or DELETE it sets
                 // is still translated.
                 OnExecuteWebRequest(webRequest);
@@ -284,6 +269,21 @@ namespace SharepointRESTAPI
                 if (RequestCredentials != null)
                 {
                     httpWebRequest.Credentials = RequestCredentials;
+                }
+
+                if (RequestContent != null && !webRequest.Method.Equals(WebRequestMethods.Http.Get, StringComparison.OrdinalIgnoreCase))
+                {
+                    // A seekable stream read to its end (or to its last byte) is rewound so the
+                    // same content can be sent again on a repeated call.
+                    if (RequestContent.CanSeek && RequestContent.Position >= RequestContent.Length - 1)
+                    {
+                        RequestContent.Seek(0, SeekOrigin.Begin);
+                    }
+                    // Length is read after any rewind; a non-seekable stream throws here because
+                    // it has no Length.
+                    httpWebRequest.ContentLength = RequestContent.Length;
+                    using (var stream = httpWebRequest.GetRequestStream())
+                        RequestContent.CopyTo(stream);
                 }
 
                 if (hDbg != null)
