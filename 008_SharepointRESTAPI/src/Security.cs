@@ -97,7 +97,7 @@ internal static class Base64UrlCodec
         // from whole bytes, so it is rejected.
         switch (s.Length % 4)
         {
-            case 2: s += base64EqualsPadding; goto case 0;
+            case 2: s += base64EqualsPadding + base64EqualsPadding; goto case 0;
             // A remainder of 3 means two bytes in the last group, which needs one '=' to fill it
             // out.
             case 3: s += "="; goto case 0;
