@@ -232,15 +232,14 @@ namespace SharepointRESTAPI.Sharepoint.EndPoints
         public string FieldName { get => EnumValue.ToString(); }
 
         /// <summary>
-        /// The value is run through XmlConvert.EncodeName, so characters not allowed in XML names
-        /// come out escaped; null becomes an empty value.
+        /// The value is written as it is; null becomes an empty value.
         /// </summary>
         public string ToFilterExpression(Type inValueType)
         {
             return string.Format(filterItemTemplate,
                 FieldName,
                 Operator == eFilterOperator.Equal ? "eq" : Operator.ToString(),
-                XmlConvert.EncodeName(this.Value?.ToString() ?? string.Empty),
+                this.Value?.ToString() ?? string.Empty,
                 inValueType == typeof(string) ? "'" : string.Empty);
         }
     }
