@@ -22,8 +22,7 @@ namespace SharepointRESTAPI
             this.Password = (string)inData[nameof(OnPremiseSettingKey.pwd)];
             this.ADFS = (string)inData[nameof(OnPremiseSettingKey.ADFS)];
             this.HomeRealm = (string)inData[nameof(OnPremiseSettingKey.HR)];
-            // SupressLogonDomainSuffix is saved but not read back here, so after a reload it keeps
-            // its default of true.
+            this.SupressLogonDomainSuffix = (bool)inData[nameof(OnPremiseSettingKey.supressLogonDomainSuffix)];
             this._authenticator = new SPRClaimsBasedAuthenticate(this.InitialSharepointUri, this.UserName, this.Password, (bool)inData[nameof(OnPremiseSettingKey.formsAuth)], this.ADFS, this.HomeRealm);
         }
 
