@@ -177,7 +177,7 @@ namespace QuameRel {
             var annotationEntity = new Entity("annotation");
             annotationEntity.Attributes.Add("objectid", new EntityReference("alvoria_belmetixtemp", belmetixTempId));
             annotationEntity.Attributes.Add("filename", previewNamePart + ".png");
-            annotationEntity.Attributes.Add("filesize", File.ReadAllBytes(thumbnailPath));
+            annotationEntity.Attributes.Add("filesize", File.ReadAllBytes(thumbnailPath).Length);
             annotationEntity.Attributes.Add("mimetype", "image/png");
             annotationEntity.Attributes.Add("subject", previewNamePart);
             annotationEntity.Attributes.Add("documentbody", Convert.ToBase64String(File.ReadAllBytes(thumbnailPath)));
@@ -886,7 +886,7 @@ namespace QuameRel {
                 ExistingTemplates().
                 Entities.
                   SingleOrDefault(d => d.GetAttributeValue<String>("alvoria_name") + d.GetAttributeValue<String>("alvoria_entitytype") + d.GetAttributeValue<String>("alvoria_group") == name + entitytype + group
-                  || d.Id == templateGuidFromName);
+                  || (templateNameHasGuid && d.Id == templateGuidFromName));
               if (templateEntityExisting == null) {
                 var message = string.Format("Template not found on target system! name:{0} type:{1} group:{2} templateGuid:{3} ", name, entitytype, group, templateGuidFromName);
                 if (Debugger.DebuggingIsActive)
@@ -982,9 +982,9 @@ namespace QuameRel {
                   // is appended to it.
                   templateEntity["alvoria_name"] = newFilename + template.Extension;
                 }
-                // CreateNewEvent is raised without a null check, so a caller that chooses
-                // CreateNew must subscribe to it.
-                CreateNewEvent(this, new CreateNewExistingArgs(templateEntity["alvoria_name"].ToString()));
+                // CreateNewEvent is raised only when a handler is subscribed to it.
+                if (CreateNewEvent != null)
+                  CreateNewEvent(this, new CreateNewExistingArgs(templateEntity["alvoria_name"].ToString()));
                 count = 0;
               }
             }
