@@ -147,42 +147,42 @@ namespace TemplateImportExport
                 string org = "";
                 ConnectionType cType = ConnectionType.crmHosted;
 
-                // Each lookup dereferences FirstOrDefault directly, so a file lacking a Registry,
-                // ConnectionDialog or Parameters element, or any of the five parameter children,
-                // throws and lands in the catch below.
-                if (xmlNodes.Where(d => d.Name == "Registry").FirstOrDefault().Value != null)
+                // Each lookup is null-conditional, so a file lacking a Registry, ConnectionDialog
+                // or Parameters element, or any of the five parameter children, keeps the default
+                // for that value.
+                if (xmlNodes.Where(d => d.Name == "Registry").FirstOrDefault()?.Value != null)
                 {
                     registry = xmlNodes.Where(d => d.Name == "Registry").FirstOrDefault().Value;
                 }
 
-                if (xmlNodes.Where(d => d.Name == "ConnectionDialog").FirstOrDefault().Value != null)
+                if (xmlNodes.Where(d => d.Name == "ConnectionDialog").FirstOrDefault()?.Value != null)
                 {
                     // Convert.ToBoolean accepts only "True" or "False" in any case; other text
                     // throws.
                     tooling = Convert.ToBoolean(xmlNodes.Where(d => d.Name == "ConnectionDialog").FirstOrDefault().Value);
                 }
 
-                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "Server").FirstOrDefault().Value != null)
+                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault()?.Descendants().Where(d => d.Name == "Server").FirstOrDefault()?.Value != null)
                 {
                     server = xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "Server").FirstOrDefault().Value;
                 }
 
-                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "Username").FirstOrDefault().Value != null)
+                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault()?.Descendants().Where(d => d.Name == "Username").FirstOrDefault()?.Value != null)
                 {
                     user = xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "Username").FirstOrDefault().Value;
                 }
 
-                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "Password").FirstOrDefault().Value != null)
+                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault()?.Descendants().Where(d => d.Name == "Password").FirstOrDefault()?.Value != null)
                 {
                     password = xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "Password").FirstOrDefault().Value;
                 }
 
-                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "Organization").FirstOrDefault().Value != null)
+                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault()?.Descendants().Where(d => d.Name == "Organization").FirstOrDefault()?.Value != null)
                 {
                     org = xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "Organization").FirstOrDefault().Value;
                 }
 
-                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault().Descendants().Where(d => d.Name == "ConnectionType").FirstOrDefault().Value != null)
+                if (xmlNodes.Where(d => d.Name == "Parameters").FirstOrDefault()?.Descendants().Where(d => d.Name == "ConnectionType").FirstOrDefault()?.Value != null)
                 {
                     // An unparsable ConnectionType makes TryParse set cType to crmStandard (0),
                     // not keep the crmHosted default.
