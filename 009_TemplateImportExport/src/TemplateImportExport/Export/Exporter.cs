@@ -246,7 +246,7 @@ namespace TemplateImportExport.Export
                 {
                     // The prefix marks each summary line with id, name and entity type. For
                     // example "<guid>_Offer|account|Error: " is followed by the reason.
-                    var entRef = string.Format("{0}_{1}|{2}|Error: ", ent.Id, ent.Attributes["alvoria_name"], ent.Attributes["alvoria_entitytype"]);
+                    var entRef = string.Format("{0}_{1}|{2}|Error: ", ent.Id, ent.GetAttributeValue<object>("alvoria_name"), ent.GetAttributeValue<object>("alvoria_entitytype"));
 
                     if (wasCanceled == true)
                     {
@@ -313,6 +313,8 @@ namespace TemplateImportExport.Export
                         {
                             debugger.Error("Export Error", ex);
                         }
+                        Logger.WriteLine(entRef + ex.Message, EventLogEntryType.Error);
+                        continue;
                     }
 
                     if (retGetFile.EntityCollection.Entities.Count == 0)
@@ -419,7 +421,10 @@ namespace TemplateImportExport.Export
                         }
                         catch (Exception ex)
                         {
-                            debugger.Error(ex);
+                            if (debuggingIsActiveAndValid)
+                            {
+                                debugger.Error(ex);
+                            }
                         }
 
 
@@ -436,7 +441,11 @@ namespace TemplateImportExport.Export
                         }
                         catch (Exception ex)
                         {
-                            debugger.Error(ex);
+                            Logger.WriteLine(entRef + ex.Message, EventLogEntryType.Error);
+                            if (debuggingIsActiveAndValid)
+                            {
+                                debugger.Error(ex);
+                            }
                         }
                     }
 
@@ -684,7 +693,10 @@ namespace TemplateImportExport.Export
                             // Archive failures end here and are not rethrown. After a "Template
                             // Export failed!" event, the "finished" log and event below are still
                             // raised.
-                            debugger.Error(ex);
+                            if (debuggingIsActiveAndValid)
+                            {
+                                debugger.Error(ex);
+                            }
                             sb.AppendLine("Template export failed");
                             sb.AppendLine("ErrorMessage: " + ex.Message);
                             sb.AppendLine("StackTrace: " + ex.StackTrace);
@@ -919,7 +931,7 @@ namespace TemplateImportExport.Export
                                             // number of records actually found.
                                             ExportProgressEvent(this, new ExportTemplateEventArgs("Exporting Template " + templateIndex.ToString() + "/" + templates.Count.ToString()));
                                         }
-                                        FileStream fs = new FileStream(fileDirName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
+                                        FileStream fs = new FileStream(fileDirName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
                                         byte[] data = Convert.FromBase64String(docAnnotation["documentbody"].ToString());
                                         fs.Write(data, 0, data.Length);
                                         fs.Close();
