@@ -16,8 +16,8 @@ namespace TemplateImportExport.Helper
             string writeStatement = DateTime.Now.ToString() + ": " + content + Environment.NewLine;
             try
             {
-                // Write is null with no subscriber, so this call then throws.
-                Write.Invoke(null, new WriteLogEventArgs(writeStatement));
+                // Write is null with no subscriber, so this call is then skipped.
+                Write?.Invoke(null, new WriteLogEventArgs(writeStatement));
             }
             catch (Exception ex)
             {
