@@ -297,9 +297,9 @@ namespace TemplateImportExport.Import
                 }
                 foreach (var item in Manager.TemplatesWithErrors)
                 {
-                    // Dictionary.Add throws ArgumentException if two templates report the same
-                    // key.
-                    tRes.TemplatesWithErrors.Add(item.Key, item.Value);
+                    // If two templates report the same key, the later entry replaces the earlier
+                    // one.
+                    tRes.TemplatesWithErrors[item.Key] = item.Value;
                 }
             }
 
