@@ -381,8 +381,8 @@ namespace QuameRel
                         Entity annotationEntity = new Entity("annotation");
                         annotationEntity.Attributes.Add("objectid", new EntityReference("alvoria_belmetixtemp", previewEntityId));
                         annotationEntity.Attributes.Add("filename", previewImageEntityName + ".png");
-                        // The filesize attribute receives the byte array, not a number.
-                        annotationEntity.Attributes.Add("filesize", File.ReadAllBytes(previewimagepath));
+                        // The filesize attribute receives the length of the image in bytes.
+                        annotationEntity.Attributes.Add("filesize", File.ReadAllBytes(previewimagepath).Length);
                         annotationEntity.Attributes.Add("mimetype", "image/png");
                         annotationEntity.Attributes.Add("subject", previewImageEntityName);
                         annotationEntity.Attributes.Add("documentbody", Convert.ToBase64String((File.ReadAllBytes(previewimagepath))));
@@ -797,10 +797,12 @@ namespace QuameRel
                 if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("PerformImport StackTrace: " + ex.StackTrace);
 
 
-                // On an outer failure ImportFinished is raised twice: once here with false and
-                // once more after the catch.
+                // On an outer failure ImportFinished is raised once here with false, and the
+                // method returns.
+                this.GlobalSuccess = false;
                 if (this.ImportFinished != null)
                     this.ImportFinished(this, new TemplateImportFinishedEventArgs(false, null));
+                return;
             }
 
             if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("TemplateImportManager.PerformImport finished");
@@ -1469,6 +1471,13 @@ namespace QuameRel
                 this.LastException = webEx;
                 if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("Template Entity could not be created error: " + webEx.Message);
                 errorMessage = webEx.Message;
+                return false;
+            }
+            catch (Exception ex)
+            {
+                this.LastException = ex;
+                if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("Template Entity could not be created error: " + ex.Message);
+                errorMessage = ex.Message;
                 return false;
             }
             finally
