@@ -16,12 +16,13 @@ namespace Suite.Tests.Rest
             public HttpStatusCode Status;
             public string Body;
             public HttpRequestMessage Request;
+            public string Content = "1";
 
             protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 Request = request;
                 Body = request.Content == null ? null : await request.Content.ReadAsStringAsync();
-                return new HttpResponseMessage(Status) { Content = new StringContent("1") };
+                return new HttpResponseMessage(Status) { Content = new StringContent(Content) };
             }
         }
 
@@ -56,6 +57,23 @@ namespace Suite.Tests.Rest
         public void Print_AnOkReplyThatIsNotCreatedCountsAsFailure()
         {
             Assert.False(PrintThrough(new Reply { Status = HttpStatusCode.OK }));
+        }
+
+        [Fact]
+        public void Printers_APrinterWhoseReplyHasNoCapabilitiesGetsAnEmptyCapabilityList()
+        {
+            var saved = PrintNodeService._httpClient;
+            PrintNodeService._httpClient = new HttpClient(new Reply { Status = HttpStatusCode.OK, Content = "[{\"id\":7,\"name\":\"Label\",\"capabilities\":null}]" });
+            try
+            {
+                var printer = new PrintNodeService("key").Printers[0];
+                Assert.Equal("Label", printer.DisplayName);
+                Assert.Empty(printer.Capabilities);
+            }
+            finally
+            {
+                PrintNodeService._httpClient = saved;
+            }
         }
     }
 }
