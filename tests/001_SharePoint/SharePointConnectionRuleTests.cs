@@ -16,6 +16,12 @@ namespace Suite.Tests.SharePoint
             Assert.Equal("http://sp.example/sites/a", SharePointConnection.StripDefaultPortsFromUrl("http://sp.example:80/sites/a"));
             Assert.Equal("https://sp.example:8443/sites/a", SharePointConnection.StripDefaultPortsFromUrl("https://sp.example:8443/sites/a"));
 
+            string relative;
+            Assert.True("http://sp.example/sites/a".StartsWithUrl("https://sp.example/sites/a", out relative));
+            Assert.Equal("/", relative);
+            Assert.True("https://sp.example/sites/a".StartsWithUrl("http://sp.example/sites/a", out relative));
+            Assert.Equal("/", relative);
+
             SharePointConnection.EvaluateRedirects("https://redirect.example|https://b.example;;https://redirect.example/sites/x|https://c.example/y;broken");
             Assert.Equal("https://c.example/y/Docs/a.txt", SharePointConnection.ApplyRedirects("https://redirect.example/sites/x/Docs/a.txt"));
             Assert.Equal("https://b.example/sites/z", SharePointConnection.ApplyRedirects("HTTPS://redirect.example/sites/z"));
