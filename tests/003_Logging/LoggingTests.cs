@@ -3,8 +3,10 @@ namespace Suite.Tests.Logging
     using System;
     using System.IO;
     using System.Linq;
+    using System.ServiceModel;
     using ALVORIA.CrmDataProvider.BrimeZa;
     using ALVORIA.CrmDataProvider.PerfectCoding;
+    using Microsoft.Xrm.Sdk;
     using Xunit;
 
     public class LoggingTests
@@ -27,6 +29,10 @@ namespace Suite.Tests.Logging
             {
                 IDebugger debug = Debugger.UserDebugger.StartMemberDebugging();
                 debug.Information("line from the member debugger");
+                var fault = new OrganizationServiceFault { Message = "outer fault", TraceText = "outer trace" };
+                fault.InnerFault = new OrganizationServiceFault { Message = "middle fault", TraceText = "middle trace" };
+                fault.InnerFault.InnerFault = new OrganizationServiceFault { Message = "inner fault", TraceText = "inner trace" };
+                debug.Error(new FaultException<OrganizationServiceFault>(fault));
                 debug.StopMemberDebugging();
             }
             finally
@@ -37,6 +43,9 @@ namespace Suite.Tests.Logging
             string log = Directory.GetFiles(Path.Combine(folder, "log"), "debug_*.log").Select(File.ReadAllText).Single();
             string line = log.Split('\n').Single(l => l.Contains("line from the member debugger"));
             Assert.Contains("WrittenMember", line);
+            // Every fault of the inner-fault chain is written, each once.
+            foreach (string text in new[] { "Message: outer fault", "TraceText: outer trace", "Message: middle fault", "TraceText: middle trace", "Message: inner fault", "TraceText: inner trace" })
+                Assert.Single(log.Split('\n'), l => l.Contains(text));
         }
 
         [Fact]
