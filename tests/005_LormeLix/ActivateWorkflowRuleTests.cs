@@ -28,10 +28,10 @@ namespace Suite.Tests.LormeLix
                 store.Create(new Entity("contact") { ["lastname"] = "C" + i });
         }
 
-        private void UserZone(int bias, string displayName)
+        private void UserZone(int bias, string displayName, string zoneId = "Europe/Berlin")
         {
             store.Create(new Entity("usersettings") { ["systemuserid"] = store.UserId, ["timezonecode"] = 110, ["timezonebias"] = bias, ["timezonedaylightbias"] = -60 });
-            store.Create(new Entity("timezonedefinition") { ["timezonecode"] = 110, ["standardname"] = "Europe/Berlin", ["userinterfacename"] = displayName });
+            store.Create(new Entity("timezonedefinition") { ["timezonecode"] = 110, ["standardname"] = zoneId, ["userinterfacename"] = displayName });
         }
 
         /// <summary>Runs the plug-in on an update setting <paramref name="status"/>; returns the target as the platform would save it.</summary>
@@ -93,6 +93,17 @@ namespace Suite.Tests.LormeLix
             Entity saved = Update(1, new DateTime(2024, 10, 15, 8, 0, 0, DateTimeKind.Utc), Monthly, Contacts);
 
             Assert.Equal(new DateTime(2024, 11, 15, 9, 0, 0), (DateTime)saved["alvoria_nextexecutiondate"]);
+        }
+
+        [Fact]
+        public void ZeroBias_ZoneWestOfGreenwich_DailyRunJustBeforeSummerTimeStartsKeepsLocalTime()
+        {
+            UserZone(0, "(GMT-05:00) Eastern Time (US & Canada)", "America/New_York");
+
+            // 00:30 EST (05:30 UTC) on 9 March 2024; the next run, 00:30 on 10 March, is still before the 02:00 change.
+            Entity saved = Update(1, new DateTime(2024, 3, 9, 5, 30, 0, DateTimeKind.Utc), Daily, Contacts);
+
+            Assert.Equal(new DateTime(2024, 3, 10, 5, 30, 0), (DateTime)saved["alvoria_nextexecutiondate"]);
         }
 
         [Fact]
