@@ -57,9 +57,9 @@ namespace System.Windows.Forms
         }
 
         /// <summary>
-        /// From this overload on, only text, caption and buttons reach MessageBox, except that the two
-        /// overloads ending in a default button also pass icon and default button; the owner, options
-        /// and help arguments, and elsewhere icon and default button, are not passed on.
+        /// From this overload on, only text, caption and buttons reach MessageBox, and icon and
+        /// default button where a default button is given; the owner, options and help arguments,
+        /// and an icon without a default button, are not passed on.
         /// </summary>
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons)
         {
@@ -104,7 +104,7 @@ namespace System.Windows.Forms
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, MessageBoxOptions options)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(text, caption, buttons);
+                return MessageBox.Show(text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
@@ -112,7 +112,7 @@ namespace System.Windows.Forms
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, MessageBoxOptions options)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(text, caption, buttons);
+                return MessageBox.Show(text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
@@ -120,7 +120,7 @@ namespace System.Windows.Forms
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, MessageBoxOptions options, bool displayHelpButton)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(text, caption, buttons);
+                return MessageBox.Show(text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
@@ -128,7 +128,7 @@ namespace System.Windows.Forms
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, MessageBoxOptions options, string helpFilePath)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(text, caption, buttons);
+                return MessageBox.Show(text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
@@ -136,7 +136,7 @@ namespace System.Windows.Forms
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, MessageBoxOptions options, string helpFilePath)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(text, caption, buttons);
+                return MessageBox.Show(text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
@@ -144,19 +144,19 @@ namespace System.Windows.Forms
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, MessageBoxOptions options, string helpFilePath, HelpNavigator navigator)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(text, caption, buttons);
+                return MessageBox.Show(text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
 
         /// <summary>
-        /// Only this overload and the owner-only ones keep the owner window; icon, options, help
-        /// navigator and param are not passed on.
+        /// Only this overload and the owner-only ones keep the owner window; options, help navigator
+        /// and param are not passed on.
         /// </summary>
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, MessageBoxOptions options, HelpNavigator navigator, object param)
         {
             if (!InstallManager.RunSilent)
-                return MessageBox.Show(owner, text, caption, buttons);
+                return MessageBox.Show(owner, text, caption, buttons, icon, defaultButton);
             else
                 return DialogResult.None;
         }
