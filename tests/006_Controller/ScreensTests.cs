@@ -177,7 +177,13 @@ namespace Suite.Tests.Controller
                 var sync = Application.OpenForms.OfType<SyncProgressForm>().Single();
                 var counted = Find<ListView>(sync, "resultContainer").Items[0];
                 Assert.Equal(new[] { "Removed: account", "3", "3" }, counted.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
-                Find<Button>(sync, "btnStart").PerformClick();
+                // With the test box ticked, No to "Deleting account. Are you sure?" keeps the rows.
+                Find<CheckBox>(sync, "cbxOnlyTestDeletion").Checked = true;
+                Dialogs.WhileAnswering(() => Click(sync, "StartDeletion"), new System.Collections.Generic.KeyValuePair<Func<Form, bool>, Action<Form>>(f => f.GetType().Name == "MessageBoxForm", no => no.DialogResult = DialogResult.No));
+                Assert.Equal(new[] { "telephone1", "fax" }, JObject.Parse(File.ReadAllText(dataFile))["records"]["elsarix_applicationdatamanner"].Select(r => (string)r["elsarix_destinedattribute"]));
+                Find<CheckBox>(sync, "cbxOnlyTestDeletion").Checked = false;
+                // Start is hidden once a run began: its handler runs again.
+                Click(sync, "StartDeletion");
             }
 
             var saved = new DataSet();
