@@ -100,27 +100,19 @@ namespace Suite.Tests.Controller
         }
 
         /// <summary>
-        /// From the message loop of the XmlEditorForm once it is open: types the XML into its view,
-        /// and saves once the editor has taken the text in (2 s after the last change).
+        /// From the message loop of the XmlEditorForm once it is open: types the XML into its view
+        /// and saves at once, before the editor's 2 s refresh has taken the text in.
         /// </summary>
         private static void TypeAndSave(string xml)
         {
             var timer = new Timer { Interval = 300 };
-            string before = null;
             timer.Tick += (s, e) =>
             {
                 var editor = Application.OpenForms.OfType<XmlEditorForm>().FirstOrDefault();
                 if (editor == null) return;
-                if (before == null)
-                {
-                    before = editor.XmlContent;
-                    Field<XmlView>(editor, "xmlViewControl1").Text = xml;
-                }
-                else if (editor.XmlContent != before)
-                {
-                    timer.Stop();
-                    Field<Button>(editor, "btn_save").PerformClick();
-                }
+                timer.Stop();
+                Field<XmlView>(editor, "xmlViewControl1").Text = xml;
+                Field<Button>(editor, "btn_save").PerformClick();
             };
             timer.Start();
         }
