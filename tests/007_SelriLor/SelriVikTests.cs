@@ -63,7 +63,7 @@ namespace Suite.Tests.SelriLor
 
         /// <summary>Queues the job as the setup screen does (Configuration.Save under the service's root), starts the
         /// service, lets its first tick run and stops it.</summary>
-        private void RunQueued(bool deleteExistingInfo, Dictionary<string, List<string>> toRemove)
+        private void RunQueued(bool deleteExistingInfo, Dictionary<string, List<string>> toRemove, bool pickup = false)
         {
             DPRegistryController.Product = eProduct.TitanTFM;
             DPRegistryController.ProductType = eProductType.TitanServerModule;
@@ -71,7 +71,7 @@ namespace Suite.Tests.SelriLor
             {
                 InitParameters = new InitParameters(profile), LogFilePath = root, DeleteExistingInfo = deleteExistingInfo,
                 ConfigToAdd = new Dictionary<string, List<string>> { { "contact", new List<string> { "telephone1", "mobilephone" } } },
-                ConfigToRemove = toRemove
+                ConfigToRemove = toRemove, PickupOnExistingData = pickup
             }.Save();
             Assert.NotEmpty(SelriVik.ActiveService);
 
@@ -119,6 +119,30 @@ namespace Suite.Tests.SelriLor
             RunQueued(false, new Dictionary<string, List<string>> { { "Account", new List<string> { "telephone1" } } });
 
             Assert.Equal(new[] { contact + "=030 99", lead + "=kept" }.OrderBy(s => s), Rows());
+        }
+
+        /// <summary>A run stopped after the first of three cached contacts is picked up: the ids come from the dump file
+        /// and the resume value as the service wrote them, so only the other two are saved, and both are cleared at the end.</summary>
+        [Fact]
+        public void Pickup_ResumesAnInterruptedRun_FromTheCachedIdsAfterTheSavedCount()
+        {
+            var ids = new[] { "030 1", "030 2", "030 3" }.Select((phone, i) => store.Create(new Entity("contact") { ["lastname"] = "C" + i, ["telephone1"] = phone })).ToList();
+            store.Create(new Entity("contact") { ["lastname"] = "Added later", ["telephone1"] = "030 4" });
+            string app = DPRegistryController.ApplicationRegistryRootByProduct(eProduct.TitanTFM, eProductType.TitanServerModule);
+            string dump = Path.Combine(root, "Data", "Data.bin");
+            Directory.CreateDirectory(Path.GetDirectoryName(dump));
+            Serialization.Serialize(dump, new Dictionary<string, List<Guid>> { { "contact", ids } });
+            using (var key = Registry.LocalMachine.CreateSubKey(app))
+            {
+                key.SetValue("InstallationPath", root);
+                key.SetValue("ProcessNextAfterFetchphones", "contact : Progress : 1");
+            }
+
+            RunQueued(false, new Dictionary<string, List<string>>(), pickup: true);
+
+            Assert.Equal(new[] { ids[1] + "=030 2", ids[2] + "=030 3" }.OrderBy(s => s), Rows());
+            Assert.False(File.Exists(dump));
+            Assert.Equal("", Registry.LocalMachine.OpenSubKey(app).GetValue("ProcessNextAfterFetchphones"));
         }
 
         /// <summary>The setup screen's page takes the job's batch size (250, as the screen sets it) and reads as unchanged.</summary>
