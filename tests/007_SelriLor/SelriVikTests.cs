@@ -63,7 +63,7 @@ namespace Suite.Tests.SelriLor
 
         /// <summary>Queues the job as the setup screen does (Configuration.Save under the service's root), starts the
         /// service, lets its first tick run and stops it.</summary>
-        private void RunQueued(bool deleteExistingInfo, Dictionary<string, List<string>> toRemove, bool pickup = false)
+        private void RunQueued(bool deleteExistingInfo, Dictionary<string, List<string>> toRemove, bool pickup = false, Func<bool> until = null)
         {
             DPRegistryController.Product = eProduct.TitanTFM;
             DPRegistryController.ProductType = eProductType.TitanServerModule;
@@ -77,7 +77,7 @@ namespace Suite.Tests.SelriLor
 
             var service = new SelriVik();
             Call(service, "OnStart", new object[] { new string[0] });
-            for (int i = 0; i < 120 && !string.IsNullOrEmpty(SelriVik.ActiveService); i++)
+            for (int i = 0; i < 120 && !string.IsNullOrEmpty(SelriVik.ActiveService) && !(until?.Invoke() ?? false); i++)
                 Thread.Sleep(500);
             Call(service, "OnStop");
         }
@@ -119,6 +119,26 @@ namespace Suite.Tests.SelriLor
             RunQueued(false, new Dictionary<string, List<string>> { { "Account", new List<string> { "telephone1" } } });
 
             Assert.Equal(new[] { contact + "=030 99", lead + "=kept" }.OrderBy(s => s), Rows());
+        }
+
+        /// <summary>A run that fails (the organization cannot be reached), errors not thrown on: the error is logged, the
+        /// service is idle again and the job stays queued for the next tick.</summary>
+        [Fact]
+        public void FailedRun_IsLogged_AndTheJobStaysQueued()
+        {
+            using (var key = Registry.CurrentUser.OpenSubKey(profile, true))
+                key.SetValue("ToolingConnectionString", "DataFile=" + Path.Combine(root, "missing", "crm.json") + ";Username=svc");
+            bool throwOnException = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException;
+            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = false;
+            try
+            {
+                RunQueued(true, new Dictionary<string, List<string>>(),
+                    until: () => new EventLogger("SelriLor").Events.Any(e => e.EntryType == System.Diagnostics.EventLogEntryType.Error && e.Message.Contains("Error in timer")));
+            }
+            finally { ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = throwOnException; }
+
+            Assert.NotEmpty(SelriVik.ActiveService);
+            Assert.Equal(Configuration.eServiceState.idle, SelriVik.ServiceStatus);
         }
 
         /// <summary>A run stopped after the first of three cached contacts is picked up: the ids come from the dump file
