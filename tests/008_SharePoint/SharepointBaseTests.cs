@@ -193,6 +193,10 @@ namespace Suite.Tests.SharePoint
             var found = sp.Lists(new[] { filter }).Single();
             Assert.Equal("Shared Documents", found.SchemaName);
             Assert.Equal(server.SiteUrl.GetLeftPart(UriPartial.Authority) + "/sites/dev/Shared Documents", found.FriendlyListUri);
+
+            // A number is sent as it is, not as an XML name ("_x0031_01").
+            var byTemplate = new SharepointRESTAPI.Sharepoint.EndPoints.Requests.ListFilterItem(SharepointRESTAPI.Sharepoint.EndPoints.Requests.ListsEndpoint.eColumn.BaseTemplate, 101);
+            Assert.Contains("$filter=BaseTemplate eq 101", new SharepointRESTAPI.Sharepoint.EndPoints.Requests.ListsEndpoint(sp).Query(new[] { byTemplate }, SharepointRESTAPI.Sharepoint.EndPoints.FilterItemBase.eFilterConcatinator.or));
         }
     }
 }
