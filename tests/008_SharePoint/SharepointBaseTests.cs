@@ -135,6 +135,17 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void Settings_SavedAndReloaded_KeepTheDomainSuffix()
+        {
+            SharepointOnPremise sp = (SharepointOnPremise)Connect();
+            sp.SupressLogonDomainSuffix = false;
+
+            SharepointOnPremise reloaded = new SharepointOnPremise((Dictionary<string, object>)sp.Save());
+
+            Assert.Equal("i:0#.w|corp.example.com\\bob", reloaded.FormatLoginName("bob@corp.example.com"));
+        }
+
+        [Fact]
         public void Quota_IsReachedAtTheGivenShareOfTheSiteStorage()
         {
             SharepointBase sp = Connect();
