@@ -1209,7 +1209,7 @@ namespace QuameRel
                                     ExistingTemplates().Entities.SingleOrDefault(
                                         d =>
                                         d.GetAttributeValue<string>("alvoria_name") + d.GetAttributeValue<string>("alvoria_entitytype") + d.GetAttributeValue<string>("alvoria_group") == (name + entitytype + group)
-                                        || d.Id == templateGuidFromName);
+                                        || (templateNameHasGuid && d.Id == templateGuidFromName));
 
                                 if (existingTemplate == null)
                                 {
