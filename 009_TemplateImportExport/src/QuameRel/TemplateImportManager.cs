@@ -594,8 +594,7 @@ namespace QuameRel {
 
           if (!success) {
             // Dictionary.Add throws when the same full path appears twice. That exception reaches
-            // the outer catch, which raises ImportFinished(false) and then raises ImportFinished a
-            // second time below.
+            // the outer catch, which raises ImportFinished(false) once and returns.
             TemplatesWithErrors.Add(template.FullName, errorMessage);
           }
         }
@@ -608,9 +607,11 @@ namespace QuameRel {
         if (Debugger.DebuggingIsActive) {
           ManagedConnection.Instance.DebugMsg("PerformImport StackTrace: " + ex.StackTrace);
         }
+        GlobalSuccess = false;
         if (ImportFinished != null) {
           ImportFinished(this, new TemplateImportFinishedEventArgs(false, null));
         }
+        return;
       }
 
       if (Debugger.DebuggingIsActive) {
@@ -936,8 +937,8 @@ namespace QuameRel {
                 new EntityReference("systemuser", iManagedConn.CrmCommunicator.GetCurrentCrmUser().UserId));
             }
             // When no existing record was found, templateEntityExisting is null and this line
-            // throws NullReferenceException. That exception is not a SoapException, so it reaches
-            // the caller.
+            // throws NullReferenceException, which the catch below reports as a failure for the
+            // file.
             annotation.Attributes.Add("objectid",
                 new EntityReference(templateEntityExisting.LogicalName, templateEntityExisting.Id));
 
@@ -1098,8 +1099,14 @@ namespace QuameRel {
 
       }
       catch (SoapException ex) {
-        // Only SoapException is caught here. Other exceptions, such as Dynamics SDK faults, go to
-        // the caller. PerformImport records those as a failure for the file.
+        LastException = ex;
+        if (Debugger.DebuggingIsActive) {
+          ManagedConnection.Instance.DebugMsg("Template Entity could not be created error: " + ex.Message);
+        }
+        errorMessage = ex.Message;
+        return false;
+      }
+      catch (Exception ex) {
         LastException = ex;
         if (Debugger.DebuggingIsActive) {
           ManagedConnection.Instance.DebugMsg("Template Entity could not be created error: " + ex.Message);
