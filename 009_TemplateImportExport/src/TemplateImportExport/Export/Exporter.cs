@@ -821,7 +821,7 @@ namespace TemplateImportExport.Export
 
                         foreach (Entity ent in ret.EntityCollection.Entities)
                         {
-                            var entRef = string.Format("{0}_{1}|{2}|Error: ", ent.Id, ent.Attributes["alvoria_name"], ent.Attributes["alvoria_entitytype"]);
+                            var entRef = string.Format("{0}_{1}|{2}|Error: ", ent.Id, ent.GetAttributeValue<object>("alvoria_name"), ent.GetAttributeValue<object>("alvoria_entitytype"));
 
                             QueryExpression queryGetFile = new QueryExpression("annotation");
                             queryGetFile.ColumnSet = new ColumnSet("annotationid", "documentbody", "filename");
@@ -840,7 +840,12 @@ namespace TemplateImportExport.Export
                             }
                             catch (Exception ex)
                             {
-                                debugger.Error(ex);
+                                if (debuggingIsActiveAndValid)
+                                {
+                                    debugger.Error(ex);
+                                }
+                                Logger.WriteLine(entRef + ex.Message, EventLogEntryType.Error);
+                                continue;
                             }
 
                             if (retGetFile.EntityCollection.Entities.Count == 0)
