@@ -162,6 +162,27 @@ namespace Suite.Tests.Templates
         }
 
         [Fact]
+        public void PresetYes_OverwritesAShortNamedTemplate_AfterAFileNamedWithARecordId()
+        {
+            using (var org = new TemplateOrg())
+            {
+                Guid letter = org.AddTemplate("Letter.docx", "account", "1", TemplateOrg.Docx("account", "old letter"));
+                Guid offer = org.AddTemplate("Offer.docm", "account", "1", TemplateOrg.Docx("account", "old offer"));
+                string folder = Path.Combine(org.Root, "import");
+                // The importer takes the .docx files before the .docm files.
+                TemplateOrg.WriteDocx(Path.Combine(folder, "1"), letter.ToString("D") + "_Letter.docx", "account", "new letter");
+                string file = TemplateOrg.WriteDocx(Path.Combine(folder, "1"), "Offer.docm", "account", "new offer");
+
+                var result = Import(org, folder, MemoryBoxResult.Yes);
+
+                Assert.Empty(result.TemplatesWithErrors);
+                Assert.True(result.GlobalSuccess);
+                Assert.Equal(new[] { "Letter.docx", "Offer.docm" }, Names(org));
+                Assert.Equal(File.ReadAllBytes(file), org.Document("Offer.docm"));
+            }
+        }
+
+        [Fact]
         public void FileNamedWithARecordId_IsCreatedUnderThatId_WithoutThePrefix()
         {
             using (var org = new TemplateOrg())
