@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using ServiceTool;
 using Xunit;
 
@@ -36,6 +37,11 @@ namespace Suite.Tests.Templates
             {
                 Guid offer = org.AddTemplate("Offer.docx", "account", "1", TemplateOrg.Docx("account", "offer"));
                 Guid letter = org.AddTemplate("Letter.docx", "account", "Sales/Letters", TemplateOrg.Docx("account", "letter"));
+                // A template whose entity type is empty is skipped, the others are still exported.
+                org.AddTemplate("Draft.docx", "account", "1", TemplateOrg.Docx("account", "draft"));
+                var data = JObject.Parse(File.ReadAllText(org.DataFile));
+                ((JArray)data["records"][TemplateOrg.TemplateEntity]).Cast<JObject>().Single(t => (string)t["alvoria_name"] == "Draft.docx").Remove("alvoria_entitytype");
+                File.WriteAllText(org.DataFile, data.ToString());
                 string folder = Path.Combine(org.Root, "export");
                 string zip = Path.Combine(org.Root, "zips", "templates.zip");
 
