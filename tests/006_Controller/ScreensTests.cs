@@ -100,27 +100,19 @@ namespace Suite.Tests.Controller
         }
 
         /// <summary>
-        /// From the message loop of the XmlEditorForm once it is open: types the XML into its view,
-        /// and saves once the editor has taken the text in (2 s after the last change).
+        /// From the message loop of the XmlEditorForm once it is open: types the XML into its view
+        /// and saves at once, before the editor's 2 s refresh has taken the text in.
         /// </summary>
         private static void TypeAndSave(string xml)
         {
             var timer = new Timer { Interval = 300 };
-            string before = null;
             timer.Tick += (s, e) =>
             {
                 var editor = Application.OpenForms.OfType<XmlEditorForm>().FirstOrDefault();
                 if (editor == null) return;
-                if (before == null)
-                {
-                    before = editor.XmlContent;
-                    Field<XmlView>(editor, "xmlViewControl1").Text = xml;
-                }
-                else if (editor.XmlContent != before)
-                {
-                    timer.Stop();
-                    Field<Button>(editor, "btn_save").PerformClick();
-                }
+                timer.Stop();
+                Field<XmlView>(editor, "xmlViewControl1").Text = xml;
+                Field<Button>(editor, "btn_save").PerformClick();
             };
             timer.Start();
         }
@@ -177,7 +169,13 @@ namespace Suite.Tests.Controller
                 var sync = Application.OpenForms.OfType<SyncProgressForm>().Single();
                 var counted = Find<ListView>(sync, "resultContainer").Items[0];
                 Assert.Equal(new[] { "Removed: account", "3", "3" }, counted.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
-                Find<Button>(sync, "btnStart").PerformClick();
+                // With the test box ticked, No to "Deleting account. Are you sure?" keeps the rows.
+                Find<CheckBox>(sync, "cbxOnlyTestDeletion").Checked = true;
+                Dialogs.WhileAnswering(() => Click(sync, "StartDeletion"), new System.Collections.Generic.KeyValuePair<Func<Form, bool>, Action<Form>>(f => f.GetType().Name == "MessageBoxForm", no => no.DialogResult = DialogResult.No));
+                Assert.Equal(new[] { "telephone1", "fax" }, JObject.Parse(File.ReadAllText(dataFile))["records"]["elsarix_applicationdatamanner"].Select(r => (string)r["elsarix_destinedattribute"]));
+                Find<CheckBox>(sync, "cbxOnlyTestDeletion").Checked = false;
+                // Start is hidden once a run began: its handler runs again.
+                Click(sync, "StartDeletion");
             }
 
             var saved = new DataSet();

@@ -135,6 +135,17 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void Settings_SavedAndReloaded_KeepTheDomainSuffix()
+        {
+            SharepointOnPremise sp = (SharepointOnPremise)Connect();
+            sp.SupressLogonDomainSuffix = false;
+
+            SharepointOnPremise reloaded = new SharepointOnPremise((Dictionary<string, object>)sp.Save());
+
+            Assert.Equal("i:0#.w|corp.example.com\\bob", reloaded.FormatLoginName("bob@corp.example.com"));
+        }
+
+        [Fact]
         public void Quota_IsReachedAtTheGivenShareOfTheSiteStorage()
         {
             SharepointBase sp = Connect();
@@ -193,6 +204,10 @@ namespace Suite.Tests.SharePoint
             var found = sp.Lists(new[] { filter }).Single();
             Assert.Equal("Shared Documents", found.SchemaName);
             Assert.Equal(server.SiteUrl.GetLeftPart(UriPartial.Authority) + "/sites/dev/Shared Documents", found.FriendlyListUri);
+
+            // A number is sent as it is, not as an XML name ("_x0031_01").
+            var byTemplate = new SharepointRESTAPI.Sharepoint.EndPoints.Requests.ListFilterItem(SharepointRESTAPI.Sharepoint.EndPoints.Requests.ListsEndpoint.eColumn.BaseTemplate, 101);
+            Assert.Contains("$filter=BaseTemplate eq 101", new SharepointRESTAPI.Sharepoint.EndPoints.Requests.ListsEndpoint(sp).Query(new[] { byTemplate }, SharepointRESTAPI.Sharepoint.EndPoints.FilterItemBase.eFilterConcatinator.or));
         }
     }
 }

@@ -177,7 +177,7 @@ namespace QuameRel {
             var annotationEntity = new Entity("annotation");
             annotationEntity.Attributes.Add("objectid", new EntityReference("alvoria_belmetixtemp", belmetixTempId));
             annotationEntity.Attributes.Add("filename", previewNamePart + ".png");
-            annotationEntity.Attributes.Add("filesize", File.ReadAllBytes(thumbnailPath));
+            annotationEntity.Attributes.Add("filesize", File.ReadAllBytes(thumbnailPath).Length);
             annotationEntity.Attributes.Add("mimetype", "image/png");
             annotationEntity.Attributes.Add("subject", previewNamePart);
             annotationEntity.Attributes.Add("documentbody", Convert.ToBase64String(File.ReadAllBytes(thumbnailPath)));
@@ -594,8 +594,7 @@ namespace QuameRel {
 
           if (!success) {
             // Dictionary.Add throws when the same full path appears twice. That exception reaches
-            // the outer catch, which raises ImportFinished(false) and then raises ImportFinished a
-            // second time below.
+            // the outer catch, which raises ImportFinished(false) once and returns.
             TemplatesWithErrors.Add(template.FullName, errorMessage);
           }
         }
@@ -608,9 +607,11 @@ namespace QuameRel {
         if (Debugger.DebuggingIsActive) {
           ManagedConnection.Instance.DebugMsg("PerformImport StackTrace: " + ex.StackTrace);
         }
+        GlobalSuccess = false;
         if (ImportFinished != null) {
           ImportFinished(this, new TemplateImportFinishedEventArgs(false, null));
         }
+        return;
       }
 
       if (Debugger.DebuggingIsActive) {
@@ -886,7 +887,7 @@ namespace QuameRel {
                 ExistingTemplates().
                 Entities.
                   SingleOrDefault(d => d.GetAttributeValue<String>("alvoria_name") + d.GetAttributeValue<String>("alvoria_entitytype") + d.GetAttributeValue<String>("alvoria_group") == name + entitytype + group
-                  || d.Id == templateGuidFromName);
+                  || (templateNameHasGuid && d.Id == templateGuidFromName));
               if (templateEntityExisting == null) {
                 var message = string.Format("Template not found on target system! name:{0} type:{1} group:{2} templateGuid:{3} ", name, entitytype, group, templateGuidFromName);
                 if (Debugger.DebuggingIsActive)
@@ -936,8 +937,8 @@ namespace QuameRel {
                 new EntityReference("systemuser", iManagedConn.CrmCommunicator.GetCurrentCrmUser().UserId));
             }
             // When no existing record was found, templateEntityExisting is null and this line
-            // throws NullReferenceException. That exception is not a SoapException, so it reaches
-            // the caller.
+            // throws NullReferenceException, which the catch below reports as a failure for the
+            // file.
             annotation.Attributes.Add("objectid",
                 new EntityReference(templateEntityExisting.LogicalName, templateEntityExisting.Id));
 
@@ -982,9 +983,9 @@ namespace QuameRel {
                   // is appended to it.
                   templateEntity["alvoria_name"] = newFilename + template.Extension;
                 }
-                // CreateNewEvent is raised without a null check, so a caller that chooses
-                // CreateNew must subscribe to it.
-                CreateNewEvent(this, new CreateNewExistingArgs(templateEntity["alvoria_name"].ToString()));
+                // CreateNewEvent is raised only when a handler is subscribed to it.
+                if (CreateNewEvent != null)
+                  CreateNewEvent(this, new CreateNewExistingArgs(templateEntity["alvoria_name"].ToString()));
                 count = 0;
               }
             }
@@ -1098,8 +1099,14 @@ namespace QuameRel {
 
       }
       catch (SoapException ex) {
-        // Only SoapException is caught here. Other exceptions, such as Dynamics SDK faults, go to
-        // the caller. PerformImport records those as a failure for the file.
+        LastException = ex;
+        if (Debugger.DebuggingIsActive) {
+          ManagedConnection.Instance.DebugMsg("Template Entity could not be created error: " + ex.Message);
+        }
+        errorMessage = ex.Message;
+        return false;
+      }
+      catch (Exception ex) {
         LastException = ex;
         if (Debugger.DebuggingIsActive) {
           ManagedConnection.Instance.DebugMsg("Template Entity could not be created error: " + ex.Message);
