@@ -108,9 +108,8 @@ namespace ALVORIA.CrmDataProvider.Printing
 		{
 			get
 			{
-				foreach (CapabilityItem capabilitValue in capabilitValues)
+				foreach (CapabilityItem capabilityItem in capabilitValues)
 				{
-					CapabilityItem capabilityItem = capabilitValue;
 					if (capabilityItem.IsDefault)
 					{
 						return capabilityItem;
@@ -200,25 +199,20 @@ namespace ALVORIA.CrmDataProvider.Printing
 							{
 								if (obj != null)
 								{
-									string str = "Returning " + obj;
-									empty = str;
+									empty = "Returning " + obj;
 								}
 								else
 								{
-									string str1 = "Returning NULL";
-									empty = str1;
+									empty = "Returning NULL";
 								}
 							}
 						}
-						object obj1 = obj;
-						flag = (bool)obj1;
-						return flag;
+						return (bool)obj;
 					}
 					else
 					{
-						foreach (CapabilityItem capabilitValue in capabilitValues)
+						foreach (CapabilityItem capabilityItem in capabilitValues)
 						{
-							CapabilityItem capabilityItem = capabilitValue;
 							if (capabilityItem.DataValue != settingsName)
 							{
 								continue;
@@ -239,8 +233,7 @@ namespace ALVORIA.CrmDataProvider.Printing
 									empty = "Returning NULL";
 								}
 							}
-							flag = (bool)obj;
-							return flag;
+							return (bool)obj;
 						}
 					}
 					if (Debugger.DebuggingIsActive && debugger != null)
@@ -256,19 +249,15 @@ namespace ALVORIA.CrmDataProvider.Printing
 						{
 							if (obj != null)
 							{
-								string str2 = "Returning " + obj;
-								empty = str2;
+								empty = "Returning " + obj;
 							}
 							else
 							{
-								string str3 = "Returning NULL";
-								empty = str3;
+								empty = "Returning NULL";
 							}
 						}
 					}
-					object obj2 = obj;
-					flag = (bool)obj2;
-					return flag;
+					return (bool)obj;
 				}
 				else
 				{
@@ -283,19 +272,15 @@ namespace ALVORIA.CrmDataProvider.Printing
 						{
 							if (obj != null)
 							{
-								string str4 = "Returning " + obj;
-								empty = str4;
+								empty = "Returning " + obj;
 							}
 							else
 							{
-								string str5 = "Returning NULL";
-								empty = str5;
+								empty = "Returning NULL";
 							}
 						}
 					}
-					object obj3 = obj;
-					flag = (bool)obj3;
-					return flag;
+					return (bool)obj;
 				}
 			}
 			catch (Exception exception)
@@ -321,13 +306,11 @@ namespace ALVORIA.CrmDataProvider.Printing
 					{
 						if (obj != null)
 						{
-							string str6 = "Returning " + obj;
-							empty = str6;
+							empty = "Returning " + obj;
 						}
 						else
 						{
-							string str7 = "Returning NULL";
-							empty = str7;
+							empty = "Returning NULL";
 						}
 					}
 				}
@@ -362,13 +345,11 @@ namespace ALVORIA.CrmDataProvider.Printing
 					// An empty preference with no default choice gives no ticket fragment at all.
 					if (DefaultItem == null)
 					{
-						str = null;
-						return str;
+						return null;
 					}
 					else if (TicketProvider != null)
 					{
-						str = TicketProvider.ToTicket(DefaultItem.LinkedCDDOption);
-						return str;
+						return TicketProvider.ToTicket(DefaultItem.LinkedCDDOption);
 					}
 				}
 				// Supports(null) is false, so an empty preference without a ticket provider also
@@ -377,16 +358,14 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (DefaultItem == null)
 					{
-						str = null;
-						return str;
+						return null;
 					}
 					else if (TicketProvider != null)
 					{
 						// An unsupported preference falls back to the default choice, but only
 						// when a ticket provider exists; otherwise the steps below run with the
 						// unsupported value.
-						str1 = TicketProvider.ToTicket(DefaultItem.LinkedCDDOption);
-						return str1;
+						return TicketProvider.ToTicket(DefaultItem.LinkedCDDOption);
 					}
 				}
 				// A preference equal to the default yields null rather than a fragment, so the
@@ -535,13 +514,11 @@ namespace ALVORIA.CrmDataProvider.Printing
 					{
 						if (obj != null)
 						{
-							string str2 = "Returning " + obj;
-							empty = str2;
+							empty = "Returning " + obj;
 						}
 						else
 						{
-							string str3 = "Returning NULL";
-							empty = str3;
+							empty = "Returning NULL";
 						}
 					}
 				}
@@ -568,13 +545,11 @@ namespace ALVORIA.CrmDataProvider.Printing
 					{
 						if (obj != null)
 						{
-							string str4 = "Returning " + obj;
-							empty = str4;
+							empty = "Returning " + obj;
 						}
 						else
 						{
-							string str5 = "Returning NULL";
-							empty = str5;
+							empty = "Returning NULL";
 						}
 					}
 				}
@@ -604,9 +579,8 @@ namespace ALVORIA.CrmDataProvider.Printing
 			{
 				return new CapabilityItem(inValue, inValue, false);
 			}
-			foreach (CapabilityItem capabilitValue in capabilitValues)
+			foreach (CapabilityItem capabilityItem in capabilitValues)
 			{
-				CapabilityItem capabilityItem = capabilitValue;
 				if (capabilityItem.DataValue != inValue)
 				{
 					continue;
