@@ -33,9 +33,9 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 		{
 			string str = string.Empty;
 			string[] strArray = mask.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
-			foreach (string str2 in strArray)
+			foreach (string octet in strArray)
 			{
-				str = str + Convert.ToString(int.Parse(str2), 2);
+				str = str + Convert.ToString(int.Parse(octet), 2);
 			}
 			char[] chArray = str.ToCharArray();
 			int num = 0;
@@ -66,11 +66,11 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 						string[] strArray = value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 						for (int i = 0; i < strArray.Length; i++)
 						{
-							string str3 = strArray[i];
+							string entry = strArray[i];
 							// Each entry is an address, a one-character separator and a dotted
 							// mask.
-							string ipNumber = str3.Substring(0, str3.IndexOf(ResourceLookup.ars(-1282629733)));
-							string mask = str3.Substring(str3.IndexOf(ResourceLookup.ars(-1282629733)) + 1);
+							string ipNumber = entry.Substring(0, entry.IndexOf(ResourceLookup.ars(-1282629733)));
+							string mask = entry.Substring(entry.IndexOf(ResourceLookup.ars(-1282629733)) + 1);
 							Add(ipNumber, CountMaskBits(mask));
 						}
 					}
@@ -123,15 +123,15 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 		public void Add(uint ip, uint umask)
 		{
 			// A mask that is not a run of leading ones is not a key here, so the entry is ignored.
-			object obj2 = this.maskLevels[umask];
-			if (obj2 != null)
+			object maskLevel = this.maskLevels[umask];
+			if (maskLevel != null)
 			{
 				// Host bits are cleared, so the stored value is the network address.
 				ip &= umask;
-				((SubnetFilter) this.filters[((int) obj2) - 1]).AddMasked(ip);
-				if (!this.usedLevels.Contains(((int) obj2) - 1))
+				((SubnetFilter) this.filters[((int) maskLevel) - 1]).AddMasked(ip);
+				if (!this.usedLevels.Contains(((int) maskLevel) - 1))
 				{
-					this.usedLevels.Add(((int) obj2) - 1);
+					this.usedLevels.Add(((int) maskLevel) - 1);
 					this.usedLevels.Sort();
 				}
 			}
@@ -166,33 +166,33 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 			}
 			else
 			{
-				uint num4 = toIP - fromIP;
-				int num5 = 1;
-				uint num3 = 0x80000000;
+				uint span = toIP - fromIP;
+				int maskLevel = 1;
+				uint blockSize = 0x80000000;
 				// A span under 256 starts at /24 with a block of 256. The loop halves the block
 				// until it fits the span; for example, span 255 gives 128, a /25.
-				if (num4 < 0x100)
+				if (span < 0x100)
 				{
-					num5 = 0x18;
-					num3 = 0x100;
+					maskLevel = 0x18;
+					blockSize = 0x100;
 				}
-				while (num3 > num4)
+				while (blockSize > span)
 				{
-					num3 = num3 >> 1;
-					num5++;
+					blockSize = blockSize >> 1;
+					maskLevel++;
 				}
-				uint key = (uint) this.maskLevels.GetKey(this.maskLevels.IndexOfValue(num5));
-				uint num6 = fromIP & key;
+				uint blockMask = (uint) this.maskLevels.GetKey(this.maskLevels.IndexOfValue(maskLevel));
+				uint blockStart = fromIP & blockMask;
 				// The start is rounded up to the next block boundary. Any addresses before that
 				// boundary are covered recursively.
-				if (num6 < fromIP)
+				if (blockStart < fromIP)
 				{
-					num6 += num3;
+					blockStart += blockSize;
 				}
-				if (num6 > fromIP)
+				if (blockStart > fromIP)
 				{
-					this.AddRange(fromIP, num6 - ((uint) 1));
-					fromIP = num6;
+					this.AddRange(fromIP, blockStart - ((uint) 1));
+					fromIP = blockStart;
 				}
 				if (fromIP == toIP)
 				{
@@ -201,10 +201,10 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 				else
 				{
 					// The block is added only if it ends inside the range; the remainder recurses.
-					if ((num6 + (num3 - ((uint) 1))) <= toIP)
+					if ((blockStart + (blockSize - ((uint) 1))) <= toIP)
 					{
-						this.Add(num6, key);
-						fromIP = num6 + num3;
+						this.Add(blockStart, blockMask);
+						fromIP = blockStart + blockSize;
 					}
 					if (fromIP == toIP)
 					{

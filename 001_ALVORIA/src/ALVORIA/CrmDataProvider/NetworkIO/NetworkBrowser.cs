@@ -24,25 +24,25 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 		public static extern int NetServerEnum(string ServerNane, int dwLevel, ref IntPtr pBuf, int dwPrefMaxLen, out int dwEntriesRead, out int dwTotalEntries, int dwServerType, string domain, out int dwResumeHandle);
 		public static Dictionary<string, IPAddress> NetworkComputers()
 		{
-			int num;
+			int index;
 			Dictionary<string, IPAddress> computers = new Dictionary<string, IPAddress>();
-			int num2 = 1;
-			int num3 = 2;
+			int workstationType = 1;
+			int serverType = 2;
 			IntPtr ptr = IntPtr.Zero;
 			int dwEntriesRead = 0;
 			int dwTotalEntries = 0;
-			int num6 = 0;
-			int num7 = Marshal.SizeOf(typeof(_SERVER_INFO_100));
+			int resumeHandle = 0;
+			int entrySize = Marshal.SizeOf(typeof(_SERVER_INFO_100));
 			try
 			{
 				// Level 100 matches _SERVER_INFO_100, and -1 asks for every entry in one buffer. A
 				// non-zero result leaves the dictionary empty.
-				if (NetServerEnum(null, 100, ref ptr, -1, out dwEntriesRead, out dwTotalEntries, num2 | num3, null, out num6) == 0)
+				if (NetServerEnum(null, 100, ref ptr, -1, out dwEntriesRead, out dwTotalEntries, workstationType | serverType, null, out resumeHandle) == 0)
 				{
-					for (num = 0; num < dwEntriesRead; num++)
+					for (index = 0; index < dwEntriesRead; index++)
 					{
-						// Entries lie back to back, num7 bytes apart.
-						_SERVER_INFO_100 structure = (_SERVER_INFO_100) Marshal.PtrToStructure(new IntPtr(ptr.ToInt64() + (num * num7)), typeof(_SERVER_INFO_100));
+						// Entries lie back to back, entrySize bytes apart.
+						_SERVER_INFO_100 structure = (_SERVER_INFO_100) Marshal.PtrToStructure(new IntPtr(ptr.ToInt64() + (index * entrySize)), typeof(_SERVER_INFO_100));
 						// A duplicate name makes Add throw, and any exception returns null instead
 						// of a partial list.
 						computers.Add(structure.ServerName, NetworkTools.GetIPOfName(structure.ServerName));

@@ -339,7 +339,7 @@ namespace ALVORIA.CrmDataProvider.Printing
 			object obj = null;
 			try
 			{
-				string str1 = null;
+				string ticket = null;
 				if (string.IsNullOrEmpty(inUserPreference))
 				{
 					// An empty preference with no default choice gives no ticket fragment at all.
@@ -379,34 +379,34 @@ namespace ALVORIA.CrmDataProvider.Printing
 						CapabilityItem capabilityItem = Enumerable.FirstOrDefault<CapabilityItem>(capabilitValues, (CapabilityItem a) => a.DataValue == inUserPreference);
 						if (capabilityItem != null && TicketProvider != null)
 						{
-							str1 = TicketProvider.ToTicket(capabilityItem.LinkedCDDOption);
+							ticket = TicketProvider.ToTicket(capabilityItem.LinkedCDDOption);
 						}
 					}
 					// Falls back to hand-built JSON only when the provider is missing or gave back
 					// an empty or blank fragment.
-					if (string.IsNullOrWhiteSpace(str1))
+					if (string.IsNullOrWhiteSpace(ticket))
 					{
-						if (string.IsNullOrWhiteSpace(str1))
+						if (string.IsNullOrWhiteSpace(ticket))
 						{
 							if (DataType == "option")
 							{
 								// Example: Name "color" and preference "STANDARD_MONOCHROME" give
 								// "color":{"name":"STANDARD_MONOCHROME"}. The values are not
 								// escaped, so a quote in either would break the JSON.
-								str1 = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", inUserPreference, "\"}" });
+								ticket = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", inUserPreference, "\"}" });
 							}
 							else if (DataType == "boolean")
 							{
-								str1 = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", Name, "\",\"value\":\"", inUserPreference, "\"}" });
+								ticket = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", Name, "\",\"value\":\"", inUserPreference, "\"}" });
 							}
 						}
 						if (Debugger.DebuggingIsActive && debugger != null)
 						{
-							debugger.Information("Returning " + str1);
+							debugger.Information("Returning " + ticket);
 						}
 					}
 				}
-				obj = str1;
+				obj = ticket;
 				if (Debugger.DebuggingIsActive)
 				{
 					if (debugger != null)
@@ -477,7 +477,7 @@ namespace ALVORIA.CrmDataProvider.Printing
 			object obj = null;
 			try
 			{
-				string str1 = null;
+				string json = null;
 				if (string.IsNullOrEmpty(inUserPreference))
 				{
 					inUserPreference = DefaultValue;
@@ -490,24 +490,24 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (DataType == "option")
 					{
-						str1 = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", inUserPreference, "\"}" });
+						json = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", inUserPreference, "\"}" });
 						if (Debugger.DebuggingIsActive && debugger != null)
 						{
-							debugger.Information("Returning " + str1);
+							debugger.Information("Returning " + json);
 						}
 					}
 					else if (DataType == "boolean")
 					{
 						// Unlike ToTicket, the boolean fragment here has no "name" member, only
 						// "value".
-						str1 = string.Concat(new string[] { "\"", Name, "\":{\"value\":\"", inUserPreference, "\"}" });
+						json = string.Concat(new string[] { "\"", Name, "\":{\"value\":\"", inUserPreference, "\"}" });
 						if (Debugger.DebuggingIsActive && debugger != null)
 						{
-							debugger.Information("Returning " + str1);
+							debugger.Information("Returning " + json);
 						}
 					}
 				}
-				obj = str1;
+				obj = json;
 				if (Debugger.DebuggingIsActive)
 				{
 					if (debugger != null)
