@@ -70,17 +70,17 @@ namespace ALVORIA.CrmDataProvider.Helper
                 profileUsageDictionary = new Dictionary<string, List<Tuple<eProduct, eProductType, bool>>>(StringComparer.OrdinalIgnoreCase);
 
                 Microsoft.Win32.RegistryKey registry = null;
-                Microsoft.Win32.RegistryKey reg1;
+                Microsoft.Win32.RegistryKey profilesKey;
 
                 foreach (var registry_ in KnownRepositories)
                 {
                     registry = registry_;
-                    reg1 = registry.OpenSubKey(regRoot, false);
+                    profilesKey = registry.OpenSubKey(regRoot, false);
 
-                    if (reg1 == null)
+                    if (profilesKey == null)
                         continue;
 
-                    var profileNames = reg1.GetSubKeyNames();
+                    var profileNames = profilesKey.GetSubKeyNames();
 
                     foreach (var pName in profileNames)
                     {
@@ -105,19 +105,19 @@ namespace ALVORIA.CrmDataProvider.Helper
                         if (!Enum.TryParse(name, out product))
                             continue;
 
-                        _registerProfileProducts(reg1, profileName, product, productType, false);
+                        _registerProfileProducts(profilesKey, profileName, product, productType, false);
 
                         if (SupportsServices.Contains(product))
                         {
-                            Microsoft.Win32.RegistryKey reg3 = registry.OpenSubKey(System.IO.Path.Combine(RegKeys.regProductsService, profileName, RegKeys.serviceProfile), false);
+                            Microsoft.Win32.RegistryKey serviceProfilesKey = registry.OpenSubKey(System.IO.Path.Combine(RegKeys.regProductsService, profileName, RegKeys.serviceProfile), false);
 
-                            if (reg3 != null)
+                            if (serviceProfilesKey != null)
                             {
-                                var serviceProfiles = reg3.GetSubKeyNames();
+                                var serviceProfiles = serviceProfilesKey.GetSubKeyNames();
 
                                 foreach (var serviceProfile in serviceProfiles)
                                 {
-                                    _registerProfileProducts(reg3, serviceProfile, product, productType, true);
+                                    _registerProfileProducts(serviceProfilesKey, serviceProfile, product, productType, true);
                                 }
                             }
                         }

@@ -164,9 +164,9 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                     // Level 2 is the impersonation level. WindowsIdentity needs an impersonation
                     // token to call Impersonate. Both handles are closed once impersonation has
                     // started.
-                    bool ret1 = SecuUtil32.DuplicateToken(userHandle, 2, ref dupeTokenHandle);
+                    bool duplicated = SecuUtil32.DuplicateToken(userHandle, 2, ref dupeTokenHandle);
                     // if this call fails close token handle to prevent handle leak.
-                    if (false == ret1)
+                    if (false == duplicated)
                     {
                         SecuUtil32.CloseHandle(userHandle);
                         throw new System.ApplicationException("Couldn't create dup token", null);
@@ -278,9 +278,9 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 
                 if (false == returnValue1)
                 {
-                    int ret1 = Marshal.GetLastWin32Error();
+                    int errorCode = Marshal.GetLastWin32Error();
                     string line0 = "LogonUser failed with error code : {0}";
-                    string format = string.Format(line0, ret1);
+                    string format = string.Format(line0, errorCode);
                     ManagedConnection.Instance.DebugMsg(format + Environment.NewLine
                                                                             + new System.Diagnostics.StackTrace().ToString());
                     return null;

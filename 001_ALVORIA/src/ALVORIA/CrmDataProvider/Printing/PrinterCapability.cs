@@ -172,14 +172,14 @@ namespace ALVORIA.CrmDataProvider.Printing
 		[MethodName("Supports")]
 		public bool Supports(string settingsName)
 		{
-			bool flag;
+			bool supported;
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				debugger = Debugger.UserDebugger.StartMemberDebugging("Supports", null);
 			}
-			string empty = string.Empty;
-			object obj = null;
+			string returnDebugText = string.Empty;
+			object returnValue = null;
 			try
 			{
 				if (settingsName != null)
@@ -192,22 +192,22 @@ namespace ALVORIA.CrmDataProvider.Printing
 						{
 							debugger.Information("Setting data type is " + DataType + " and setiing to test is " + settingsName + ", returning always true...");
 						}
-						obj = true;
+						returnValue = true;
 						if (Debugger.DebuggingIsActive)
 						{
 							if (debugger != null)
 							{
-								if (obj != null)
+								if (returnValue != null)
 								{
-									empty = "Returning " + obj;
+									returnDebugText = "Returning " + returnValue;
 								}
 								else
 								{
-									empty = "Returning NULL";
+									returnDebugText = "Returning NULL";
 								}
 							}
 						}
-						return (bool)obj;
+						return (bool)returnValue;
 					}
 					else
 					{
@@ -221,19 +221,19 @@ namespace ALVORIA.CrmDataProvider.Printing
 							{
 								debugger.Information(string.Concat(new string[] { "Setting data type is ", DataType, " and setiing to test is ", capabilityItem.DisplayValue, " and setiing to test is ", capabilityItem.DataValue, ", returning always true..." }));
 							}
-							obj = true;
+							returnValue = true;
 							if (Debugger.DebuggingIsActive && debugger != null)
 							{
-								if (obj != null)
+								if (returnValue != null)
 								{
-									empty = string.Concat("Returning ", obj);
+									returnDebugText = string.Concat("Returning ", returnValue);
 								}
 								else
 								{
-									empty = "Returning NULL";
+									returnDebugText = "Returning NULL";
 								}
 							}
-							return (bool)obj;
+							return (bool)returnValue;
 						}
 					}
 					if (Debugger.DebuggingIsActive && debugger != null)
@@ -242,22 +242,22 @@ namespace ALVORIA.CrmDataProvider.Printing
 					}
 					// No choice matched, so the value is rejected; the log text above says true,
 					// but false is returned.
-					obj = false;
+					returnValue = false;
 					if (Debugger.DebuggingIsActive)
 					{
 						if (debugger != null)
 						{
-							if (obj != null)
+							if (returnValue != null)
 							{
-								empty = "Returning " + obj;
+								returnDebugText = "Returning " + returnValue;
 							}
 							else
 							{
-								empty = "Returning NULL";
+								returnDebugText = "Returning NULL";
 							}
 						}
 					}
-					return (bool)obj;
+					return (bool)returnValue;
 				}
 				else
 				{
@@ -265,22 +265,22 @@ namespace ALVORIA.CrmDataProvider.Printing
 					{
 						debugger.Information("The setting to check is null, returning false");
 					}
-					obj = false;
+					returnValue = false;
 					if (Debugger.DebuggingIsActive)
 					{
 						if (debugger != null)
 						{
-							if (obj != null)
+							if (returnValue != null)
 							{
-								empty = "Returning " + obj;
+								returnDebugText = "Returning " + returnValue;
 							}
 							else
 							{
-								empty = "Returning NULL";
+								returnDebugText = "Returning NULL";
 							}
 						}
 					}
-					return (bool)obj;
+					return (bool)returnValue;
 				}
 			}
 			catch (Exception exception)
@@ -304,39 +304,39 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							empty = "Returning " + obj;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							empty = "Returning NULL";
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				flag = false;
+				supported = false;
 			}
 			finally
 			{
 				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					debugger.StopMemberDebugging(empty);
+					debugger.StopMemberDebugging(returnDebugText);
 				}
 			}
-			return flag;
+			return supported;
 		}
 
 		[MethodName("ToJson")]
 		public string ToTicket(string inUserPreference)
 		{
-			string str;
+			string result;
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				debugger = Debugger.UserDebugger.StartMemberDebugging("ToJson", null);
 			}
-			string empty = string.Empty;
-			object obj = null;
+			string returnDebugText = string.Empty;
+			object returnValue = null;
 			try
 			{
 				string ticket = null;
@@ -406,22 +406,22 @@ namespace ALVORIA.CrmDataProvider.Printing
 						}
 					}
 				}
-				obj = ticket;
+				returnValue = ticket;
 				if (Debugger.DebuggingIsActive)
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							empty = "Returning " + obj;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							empty = "Returning NULL";
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				str = (string)obj;
+				result = (string)returnValue;
 			}
 			catch (Exception exception)
 			{
@@ -442,39 +442,39 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							empty = "Returning " + obj;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							empty = "Returning NULL";
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				str = null;
+				result = null;
 			}
 			finally
 			{
 				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					debugger.StopMemberDebugging(empty);
+					debugger.StopMemberDebugging(returnDebugText);
 				}
 			}
-			return str;
+			return result;
 		}
 
 		[MethodName("ToJson")]
 		public string ToJson(string inUserPreference)
 		{
-			string str;
+			string result;
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				debugger = Debugger.UserDebugger.StartMemberDebugging("ToJson", null);
 			}
-			string empty = string.Empty;
-			object obj = null;
+			string returnDebugText = string.Empty;
+			object returnValue = null;
 			try
 			{
 				string json = null;
@@ -507,22 +507,22 @@ namespace ALVORIA.CrmDataProvider.Printing
 						}
 					}
 				}
-				obj = json;
+				returnValue = json;
 				if (Debugger.DebuggingIsActive)
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							empty = "Returning " + obj;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							empty = "Returning NULL";
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				str = (string)obj;
+				result = (string)returnValue;
 			}
 			catch (Exception exception)
 			{
@@ -543,26 +543,26 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							empty = "Returning " + obj;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							empty = "Returning NULL";
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				str = null;
+				result = null;
 			}
 			finally
 			{
 				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					debugger.StopMemberDebugging(empty);
+					debugger.StopMemberDebugging(returnDebugText);
 				}
 			}
-			return str;
+			return result;
 		}
 
 		/// <summary>
