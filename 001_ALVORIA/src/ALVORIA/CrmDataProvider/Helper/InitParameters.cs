@@ -810,8 +810,7 @@ namespace ALVORIA.CrmDataProvider.Helper
             {
                 ADAL.Server2Server.AdalCore core = ADAL.Server2Server.AdalCore.LoadConnection(inSource, CustomCredentialsHandler);
                 core.RefreshToken();
-                string reserialized = core.SaveConnection(null);
-                return reserialized;
+                return core.SaveConnection(null);
             }
             return inSource;
         }
@@ -1308,8 +1307,7 @@ namespace ALVORIA.CrmDataProvider.Helper
                     if (Server2ServerEnabled == true && string.IsNullOrEmpty(Server2ServerConnection) == false)
                     {
                         string typeSource = null;
-                        string typeName = ADAL.Server2Server.AdalCore.ConnectionType(Server2ServerConnection, out typeSource).Name;
-                        return typeName;
+                        return ADAL.Server2Server.AdalCore.ConnectionType(Server2ServerConnection, out typeSource).Name;
                     }
                 }
                 catch { }

@@ -12,8 +12,7 @@ namespace ALVORIA.CrmDataProvider.Helper
 
             System.Web.Script.Serialization.JavaScriptSerializer jss = new System.Web.Script.Serialization.JavaScriptSerializer();
             jss.RegisterConverters(new System.Web.Script.Serialization.JavaScriptConverter[] { new DynamicJsonConverter() });
-            dynamic obj = jss.Deserialize(inJSON, typeof(System.Object));
-            return obj;
+            return jss.Deserialize(inJSON, typeof(System.Object));
         }
     }
 

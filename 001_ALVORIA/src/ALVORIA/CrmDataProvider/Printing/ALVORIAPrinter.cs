@@ -22,8 +22,7 @@ namespace ALVORIA.CrmDataProvider.Printing
         {
             get
             {
-                var temp = _capabilities;
-                return temp;
+                return _capabilities;
             }
 
             set
@@ -40,8 +39,7 @@ namespace ALVORIA.CrmDataProvider.Printing
         [JsonProperty("defaultDisplayName")]
         public string DisplayName {
             get {
-                var temp = _displayName;
-                return temp;
+                return _displayName;
             }
             set {
                 _displayName = value;
@@ -55,8 +53,7 @@ namespace ALVORIA.CrmDataProvider.Printing
         public string UniqueName
         {
             get {
-                var temp = _uniqueName;
-                return temp;
+                return _uniqueName;
             }
 
             set {
@@ -78,8 +75,7 @@ namespace ALVORIA.CrmDataProvider.Printing
         {
             get
             {
-                var temp = _id;
-                return temp;
+                return _id;
             }
 
 
@@ -105,8 +101,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                         // there are no capabilities.
                         if (cap.Name == inName)
                         {
-                            PrinterCapability tempCap2 = cap;
-                            return tempCap2;
+                            return cap;
 
                         }
                     }

@@ -399,8 +399,7 @@ namespace ALVORIA.CrmDataProvider.Printing
         {
             var serializer = new DataContractJsonSerializer(typeof(T));
             var strm = new MemoryStream(Encoding.Unicode.GetBytes(url));
-            T returnvalue = (T)serializer.ReadObject(strm);
-            return returnvalue;
+            return (T)serializer.ReadObject(strm);
         }
         /// <summary>
         /// Volatile together with the lock below gives double-checked lazy creation of a single
@@ -479,8 +478,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                         {
                             // A second token lookup is made for each printer rather than reusing
                             // the earlier one.
-                            var pr = new GoogleCloudPrinter(TokenManager.Instance.GetAccessToken(inUserName), printer.name, printer.id, printer);
-                            return pr;
+                            return new GoogleCloudPrinter(TokenManager.Instance.GetAccessToken(inUserName), printer.name, printer.id, printer);
                         }
                     }
             }

@@ -1601,8 +1601,7 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                             {
                                 // Unlike GetAttributes, the string case converts through ToString,
                                 // so non-string columns are returned as text.
-                                T tempResult = (T)(object) SimpleSettingsCollection.Entities[0].Attributes[inAttributeName].ToString();
-                                return tempResult;
+                                return (T)(object) SimpleSettingsCollection.Entities[0].Attributes[inAttributeName].ToString();
                             }
                             else
                             {
