@@ -104,7 +104,7 @@ namespace ALVORIA.CrmDataProvider.Graphics
 
             // Results go into a separate array so every neighbour is read from the unmodified
             // source, not from already sharpened pixels.
-            Color[,] kernel = new Color[image.Width, image.Height];
+            Color[,] sharpenedPixels = new Color[image.Width, image.Height];
 
             // Locking as 24bpp gives three bytes per pixel in B, G, R order whatever the source
             // format; all offsets below rely on that.
@@ -115,9 +115,9 @@ namespace ALVORIA.CrmDataProvider.Graphics
 
             // Stride includes row padding to a multiple of 4 bytes, e.g. width 10 gives 30 pixel
             // bytes and stride 32.
-            var buffer2 = srcData.Stride * height;
-            var pixelBuffer = new byte[buffer2];
-            Marshal.Copy(srcData.Scan0, pixelBuffer, 0, buffer2);
+            var byteCount = srcData.Stride * height;
+            var pixelBuffer = new byte[byteCount];
+            Marshal.Copy(srcData.Scan0, pixelBuffer, 0, byteCount);
 
             for (int x = 0; x < width; ++x)
             {
@@ -149,7 +149,7 @@ namespace ALVORIA.CrmDataProvider.Graphics
                         int green = Math.Min(Math.Max((int)((factor * gt) + bias), 0), 255);
                         int blue = Math.Min(Math.Max((int)((factor * bt) + bias), 0), 255);
 
-                        kernel[x, y] = Color.FromArgb(red, green, blue);
+                        sharpenedPixels[x, y] = Color.FromArgb(red, green, blue);
                     }
                 }
             }
@@ -159,13 +159,13 @@ namespace ALVORIA.CrmDataProvider.Graphics
                 for (int j = 0; j < height; j++)
                 {
                     int pixel = j * srcData.Stride + 3 * i;
-                    pixelBuffer[pixel + 2] = kernel[i, j].R;
-                    pixelBuffer[pixel + 1] = kernel[i, j].G;
-                    pixelBuffer[pixel] = kernel[i, j].B;
+                    pixelBuffer[pixel + 2] = sharpenedPixels[i, j].R;
+                    pixelBuffer[pixel + 1] = sharpenedPixels[i, j].G;
+                    pixelBuffer[pixel] = sharpenedPixels[i, j].B;
                 }
             }
 
-            Marshal.Copy(pixelBuffer, 0, srcData.Scan0, buffer2);
+            Marshal.Copy(pixelBuffer, 0, srcData.Scan0, byteCount);
 
             // Unlock the bits.
             processed.UnlockBits(srcData);
