@@ -183,23 +183,17 @@ namespace ALVORIA.CrmDataProvider.Graphics
         /// </returns>
         public static Image Resize(Image Source, int factor)
         {
-            Image Input = Source;
-
             // factor multiplies both sides, e.g. 50×30 with factor 2 gives 100×60; zero or
             // negative gives a size the Bitmap constructor rejects.
             int width = (Source.Width * factor);
-            int height = Input.Height * factor;
+            int height = Source.Height * factor;
 
-            return new Bitmap(Input, width, height);
+            return new Bitmap(Source, width, height);
         }
 
         public static Image WeightedGrayscale(Image inOriginal)
         {
-            Image erg = inOriginal;
-
-            erg = GrayScaleConvert(erg, null);
-
-            return erg;
+            return GrayScaleConvert(inOriginal, null);
         }
 
         /// <summary>
