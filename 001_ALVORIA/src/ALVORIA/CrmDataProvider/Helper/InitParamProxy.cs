@@ -40,20 +40,20 @@ namespace ALVORIA.CrmDataProvider.Helper
             {
                 var k = key.OpenSubKey(subkey, false);
 
-                // The prefix makes k2 non-empty even when the value is missing. A missing subkey
+                // The prefix makes usageKey non-empty even when the value is missing. A missing subkey
                 // throws here and is swallowed, so that product is just left out.
-                var k2 = computerName + @"\" + k.GetValue(RegKeys.profileKeyName)?.ToString();
+                var usageKey = computerName + @"\" + k.GetValue(RegKeys.profileKeyName)?.ToString();
 
-                if (!string.IsNullOrWhiteSpace(k2))
+                if (!string.IsNullOrWhiteSpace(usageKey))
                 {
-                    if (!profileUsageDictionary.ContainsKey(k2))
-                        profileUsageDictionary.Add(k2, new List<Tuple<eProduct, eProductType, bool>>());
+                    if (!profileUsageDictionary.ContainsKey(usageKey))
+                        profileUsageDictionary.Add(usageKey, new List<Tuple<eProduct, eProductType, bool>>());
 
                     // Each product is recorded once per profile, and the first registration wins.
                     // A service registration for the same product is therefore dropped if the
                     // client one came first.
-                    if (profileUsageDictionary[k2].FirstOrDefault(x => x.Item1 == product) == null)
-                        profileUsageDictionary[k2].Add(new Tuple<eProduct, eProductType, bool>(product, productType, isService));
+                    if (profileUsageDictionary[usageKey].FirstOrDefault(x => x.Item1 == product) == null)
+                        profileUsageDictionary[usageKey].Add(new Tuple<eProduct, eProductType, bool>(product, productType, isService));
                 }
             }
             catch (Exception)
