@@ -27,8 +27,8 @@ namespace ALVORIA.CrmDataProvider.Printing
         /// </summary>
         public CapabilityItem(string inDataValue, string inDisplayValue, bool inIsDefault)
         {
-            set____dataValue(inDataValue);
-            set____displayValue(inDisplayValue);
+            SetDataValue(inDataValue);
+            SetDisplayValue(inDisplayValue);
             SetDefaultFlag(inIsDefault);
         }
 
@@ -40,7 +40,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                 return ____dataValue;
             }
         }
-        private void set____dataValue(string a)
+        private void SetDataValue(string a)
         {
             ____dataValue = a;
         }
@@ -53,7 +53,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                 return ____displayValue;
             }
         }
-        private void set____displayValue(string a)
+        private void SetDisplayValue(string a)
         {
             ____displayValue = a;
         }
