@@ -1361,18 +1361,17 @@ namespace ALVORIA.CrmDataProvider.Helper
         {
             get
             {
-                int c = -1;
+                int port = -1;
                 try
                 {
                     if (CrmServerName.LastIndexOf(":") > -1)
                     {
-                        int num = Int32.Parse(CrmServerName.Substring(CrmServerName.LastIndexOf(":") + 1));
-                        c = num;
+                        port = Int32.Parse(CrmServerName.Substring(CrmServerName.LastIndexOf(":") + 1));
                     }
                 }
                 catch
                 { }
-                return c;
+                return port;
             }
         }
 

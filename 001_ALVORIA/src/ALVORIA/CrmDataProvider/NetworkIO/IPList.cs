@@ -31,23 +31,23 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 
 		private int CountMaskBits(string mask)
 		{
-			string str = string.Empty;
-			string[] strArray = mask.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
-			foreach (string octet in strArray)
+			string binary = string.Empty;
+			string[] octets = mask.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+			foreach (string octet in octets)
 			{
-				str = str + Convert.ToString(int.Parse(octet), 2);
+				binary = binary + Convert.ToString(int.Parse(octet), 2);
 			}
-			char[] chArray = str.ToCharArray();
-			int num = 0;
+			char[] chArray = binary.ToCharArray();
+			int bitCount = 0;
 			foreach (char ch in chArray)
 			{
 				if (ch != '1')
 				{
 					break;
 				}
-				num++;
+				bitCount++;
 			}
-			return num;
+			return bitCount;
 		}
 
 		public bool ReadCRM_IFD_IPList()
@@ -63,10 +63,10 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 					string value = key.GetValue(name, null).ToString();
 					if (!string.IsNullOrEmpty(value))
 					{
-						string[] strArray = value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-						for (int i = 0; i < strArray.Length; i++)
+						string[] entries = value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+						for (int i = 0; i < entries.Length; i++)
 						{
-							string entry = strArray[i];
+							string entry = entries[i];
 							// Each entry is an address, a one-character separator and a dotted
 							// mask.
 							string ipNumber = entry.Substring(0, entry.IndexOf(ResourceLookup.ars(-1282629733)));
@@ -85,16 +85,16 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 
 		private uint ParseIp(string value)
 		{
-			uint num = 0;
-			string[] strArray = value.Split(new char[] { '.' });
-			if (strArray.Length == 4)
+			uint ip = 0;
+			string[] octets = value.Split(new char[] { '.' });
+			if (octets.Length == 4)
 			{
-				num = ((uint) Convert.ToInt32(strArray[0])) << 0x18;
-				num += ((uint) Convert.ToInt32(strArray[1])) << 0x10;
-				num += ((uint) Convert.ToInt32(strArray[2])) << 8;
-				num += (uint) Convert.ToInt32(strArray[3]);
+				ip = ((uint) Convert.ToInt32(octets[0])) << 0x18;
+				ip += ((uint) Convert.ToInt32(octets[1])) << 0x10;
+				ip += ((uint) Convert.ToInt32(octets[2])) << 8;
+				ip += (uint) Convert.ToInt32(octets[3]);
 			}
-			return num;
+			return ip;
 		}
 
 		public void Add(string ipNumber)
@@ -225,14 +225,14 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 
 		public bool CheckNumber(uint ip)
 		{
-			bool flag = false;
+			bool matched = false;
 			// Levels are tried in ascending order until one matches. With no levels in use, the
 			// result is false.
-			for (int i = 0; !flag && (i < this.usedLevels.Count); i++)
+			for (int i = 0; !matched && (i < this.usedLevels.Count); i++)
 			{
-				flag = ((SubnetFilter) this.filters[(int) this.usedLevels[i]]).ContainsMasked(ip);
+				matched = ((SubnetFilter) this.filters[(int) this.usedLevels[i]]).ContainsMasked(ip);
 			}
-			return flag;
+			return matched;
 		}
 
 		public void Clear()
