@@ -191,7 +191,7 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 				}
 				if (blockStart > fromIP)
 				{
-					this.AddRange(fromIP, blockStart - ((uint) 1));
+					this.AddRange(fromIP, blockStart - 1);
 					fromIP = blockStart;
 				}
 				if (fromIP == toIP)
@@ -201,7 +201,7 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 				else
 				{
 					// The block is added only if it ends inside the range; the remainder recurses.
-					if ((blockStart + (blockSize - ((uint) 1))) <= toIP)
+					if ((blockStart + (blockSize - 1)) <= toIP)
 					{
 						this.Add(blockStart, blockMask);
 						fromIP = blockStart + blockSize;
@@ -250,7 +250,7 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
 			foreach (int index in this.usedLevels)
 			{
 				// The number written is the prefix length, which is index plus one.
-				builder.Append(ResourceLookup.ars(-1282923542)).Append((int) (index + 1)).Append(ResourceLookup.ars(-1282670101));
+				builder.Append(ResourceLookup.ars(-1282923542)).Append(index + 1).Append(ResourceLookup.ars(-1282670101));
 				builder.Append(((SubnetFilter) this.filters[index]).ToString());
 			}
 			return builder.ToString();
