@@ -53,16 +53,16 @@ using Extensions = global::System.Extensions;
         internal string sourceFetch;
         internal string originalFetch;
         internal static string LinkPlaceholderName = dx.ars(-1282976447);
-        internal static go AnnotationLinkRule;
-        internal static List<go> AnnotationLinkRules;
-        internal static List<go> DefaultSplitRules;
-        internal static List<go> ActiveSplitRules;
+        internal static SplitRule AnnotationLinkRule;
+        internal static List<SplitRule> AnnotationLinkRules;
+        internal static List<SplitRule> DefaultSplitRules;
+        internal static List<SplitRule> ActiveSplitRules;
         private bool isMerged;
         private bool virtualNode;
         private List<Guid> keyList;
-        private hi settings;
+        private QuerySettings settings;
 
-        internal QueryPart(QueryPart parentPart, hi querySettings)
+        internal QueryPart(QueryPart parentPart, QuerySettings querySettings)
         {
             VirtualNode = true;
             SetChildren(new List<QueryPart>());
@@ -75,7 +75,7 @@ using Extensions = global::System.Extensions;
         /// The out parameter reports which part ended up owning the tree after splitting.
         /// CreateRoot uses it to find the top.
         /// </summary>
-        internal QueryPart(QueryPart parentPart, string fetchXml, out QueryPart owner, hi querySettings)
+        internal QueryPart(QueryPart parentPart, string fetchXml, out QueryPart owner, QuerySettings querySettings)
             : this(parentPart, querySettings)
         {
             owner = this;
@@ -85,9 +85,9 @@ using Extensions = global::System.Extensions;
 
             // The split rules are static and chosen by the latest DeepFetch call, so they affect
             // every part built afterwards.
-            foreach (go rule in ActiveSplitRules)
+            foreach (SplitRule rule in ActiveSplitRules)
             {
-                if (rule.azy(fetchDocument.Root, true))
+                if (rule.HasMatch(fetchDocument.Root, true))
                 {
                     SplitLinks(this, out owner);
                 }
@@ -351,28 +351,28 @@ using Extensions = global::System.Extensions;
 
         static QueryPart()
         {
-            AnnotationLinkRule = new go();
-            AnnotationLinkRule.azx(dx.ars(-1282981394));
-            AnnotationLinkRule.azy(dx.ars(-1282458947));
-            AnnotationLinkRule.azz(dx.ars(-1282466399));
-            AnnotationLinkRule.azx(0);
+            AnnotationLinkRule = new SplitRule();
+            AnnotationLinkRule.SetElementName(dx.ars(-1282981394));
+            AnnotationLinkRule.SetAttributeName(dx.ars(-1282458947));
+            AnnotationLinkRule.SetAttributeValue(dx.ars(-1282466399));
+            AnnotationLinkRule.SetLimit(0);
 
-            AnnotationLinkRules = new List<go>()
+            AnnotationLinkRules = new List<SplitRule>()
             {
                 AnnotationLinkRule
             };
 
-            go firstRule = new go();
-            firstRule.azx(dx.ars(-1282981394));
-            firstRule.azx(10);
+            SplitRule firstRule = new SplitRule();
+            firstRule.SetElementName(dx.ars(-1282981394));
+            firstRule.SetLimit(10);
 
-            go secondRule = new go();
-            secondRule.azx(dx.ars(-1282671825));
-            secondRule.azy(dx.ars(-1282976422));
-            secondRule.azz(dx.ars(-1282649315));
-            secondRule.azx(10);
+            SplitRule secondRule = new SplitRule();
+            secondRule.SetElementName(dx.ars(-1282671825));
+            secondRule.SetAttributeName(dx.ars(-1282976422));
+            secondRule.SetAttributeValue(dx.ars(-1282649315));
+            secondRule.SetLimit(10);
 
-            DefaultSplitRules = new List<go>()
+            DefaultSplitRules = new List<SplitRule>()
             {
                 firstRule,
                 secondRule,
@@ -512,16 +512,16 @@ using Extensions = global::System.Extensions;
 
             try
             {
-                hi querySettings = new hi();
-                querySettings.bdi = inFetchXmlStatement;
-                querySettings.bdj = inServiceProxy;
-                querySettings.bdk = inResolveEntityImages;
-                querySettings.bdl = inImpersonateAsUser;
-                querySettings.bdm = inTraceFetchRuntime;
-                querySettings.bdn = inEnableFetchSplitting;
-                querySettings.bdo = inEnableFetchOptimizing;
-                querySettings.bdp = inRetryOnConnectionError;
-                querySettings.bdq = inDebug;
+                QuerySettings querySettings = new QuerySettings();
+                querySettings.FetchXmlStatement = inFetchXmlStatement;
+                querySettings.ServiceProxy = inServiceProxy;
+                querySettings.ResolveEntityImages = inResolveEntityImages;
+                querySettings.ImpersonateAsUser = inImpersonateAsUser;
+                querySettings.TraceFetchRuntime = inTraceFetchRuntime;
+                querySettings.EnableFetchSplitting = inEnableFetchSplitting;
+                querySettings.EnableFetchOptimizing = inEnableFetchOptimizing;
+                querySettings.RetryOnConnectionError = inRetryOnConnectionError;
+                querySettings.Debug = inDebug;
 
                 QueryPart root = null;
 
@@ -687,7 +687,7 @@ using Extensions = global::System.Extensions;
                 XDocument document = XDocument.Parse(inFetchXml);
                 // True only when the rule matches more than once. Input that is not valid XML
                 // returns false instead of throwing.
-                return AnnotationLinkRule.azx(document.Descendants(), false) > 1;
+                return AnnotationLinkRule.CountMatches(document.Descendants(), false) > 1;
             }
             catch
             {
@@ -696,11 +696,11 @@ using Extensions = global::System.Extensions;
             return false;
         }
 
-        internal hi GetSettings()
+        internal QuerySettings GetSettings()
         {
             return settings;
         }
-        internal void SetSettings(hi value)
+        internal void SetSettings(QuerySettings value)
         {
             settings = value;
         }
@@ -770,7 +770,7 @@ using Extensions = global::System.Extensions;
         private string BuildFetchXml(List<Guid> keys, bool useSourceDocument)
         {
             // Debug start.
-            var debug = GetSettings().bdq;
+            var debug = GetSettings().Debug;
             if (Debugger.DebuggingIsActive)
             {
                 if (debug == null)
@@ -813,7 +813,7 @@ using Extensions = global::System.Extensions;
                         debug.Information(dx.ars(-1282954280));
                     }
 
-                    if (GetSettings().bdk)
+                    if (GetSettings().ResolveEntityImages)
                     {
                         if (Debugger.DebuggingIsActive && debug != null)
                         {
@@ -918,7 +918,7 @@ using Extensions = global::System.Extensions;
 
                     newDoc.Add(fetch);
 
-                    if (GetSettings().bdk)
+                    if (GetSettings().ResolveEntityImages)
                     {
                         if (Debugger.DebuggingIsActive && debug != null)
                         {
@@ -942,7 +942,7 @@ using Extensions = global::System.Extensions;
 
             return null;
         }
-        internal static QueryPart CreateRoot(string fetchXml, hi querySettings)
+        internal static QueryPart CreateRoot(string fetchXml, QuerySettings querySettings)
         {
             QueryPart q = null;
             QueryPart result = new QueryPart(null, fetchXml, out q, querySettings);
@@ -973,11 +973,11 @@ using Extensions = global::System.Extensions;
                 linkEntities = new List<XElement>(linkEntities[0].Elements());
             }
 
-            foreach (go c in QueryPart.ActiveSplitRules)
+            foreach (SplitRule c in QueryPart.ActiveSplitRules)
             {
                 foreach (XElement xe in linkEntities)
                 {
-                    if (c.azy(xe, true))
+                    if (c.HasMatch(xe, true))
                     {
                         XElement ref_nextNode = xe.Parent;
                         xe.Remove();
@@ -1028,22 +1028,22 @@ using Extensions = global::System.Extensions;
             List<XElement> xes = null;
             foreach (var c in ActiveSplitRules)
             {
-                if (!c.azy(fetchDocument.Root, false))
+                if (!c.HasMatch(fetchDocument.Root, false))
                 {
                     continue;
                 }
 
-                var cutList = new List<XElement>(fetchDocument.Root.Elements(XName.Get(c.azx(), string.Empty)));
+                var cutList = new List<XElement>(fetchDocument.Root.Elements(XName.Get(c.GetElementName(), string.Empty)));
                 xes = cutList;
 
                 if (xes.Count == 0)
                 {
-                    var xes2List = new List<XElement>(fetchDocument.Root.Elements().FirstOrDefault().Elements(XName.Get(c.azx(), string.Empty)));
+                    var xes2List = new List<XElement>(fetchDocument.Root.Elements().FirstOrDefault().Elements(XName.Get(c.GetElementName(), string.Empty)));
                     xes = xes2List;
                 }
 
                 List<XElement> toCut = new List<XElement>(
-                    xes.Where(element => c.azy(element, false))
+                    xes.Where(element => c.HasMatch(element, false))
                     );
 
                 xes = toCut;
@@ -1097,12 +1097,12 @@ using Extensions = global::System.Extensions;
 
                 foreach (var xe in xes)
                 {
-                    int lc = c.nxb(xe, true);
+                    int lc = c.CountMatches(xe, true);
                     // Chunking rule: a new chunk starts when this element's count would push the
-                    // running total past c.nxa(). For example, with a limit of 10 and each element
+                    // running total past c.GetLimit(). For example, with a limit of 10 and each element
                     // counting 4, the first two elements share a chunk (8), and the third starts a
                     // new one (8 + 4 = 12 > 10).
-                    if (count + lc > c.nxa())
+                    if (count + lc > c.GetLimit())
                     {
                         QueryPart qp;
                         // The running document is full. It becomes a new child part under retVal,
@@ -1142,7 +1142,7 @@ using Extensions = global::System.Extensions;
         internal XDocument Fetch(List<Guid> keys, IPTMOrganizationProxy serviceProxy)
         {
             // Debug start.
-            var debug = GetSettings().bdq;
+            var debug = GetSettings().Debug;
             if (Debugger.DebuggingIsActive)
             {
                 if (debug == null)
@@ -1178,7 +1178,7 @@ using Extensions = global::System.Extensions;
                 debug.Information(dx.ars(-1282954573) + fetchResult);
             }
 
-            if (GetSettings().bdk)
+            if (GetSettings().ResolveEntityImages)
                 fetchResult = FetchMethods.PostProcessImageLinks(response.FetchXmlResult, request.FetchXml, serviceProxy, null);
 
             // Multi-select post-processing is best effort. On failure, the unprocessed result is
@@ -1217,7 +1217,7 @@ using Extensions = global::System.Extensions;
 
         public string Execute(IPTMOrganizationProxy inServiceProxy, bool inAlwaysMergeResults = false)
         {
-            var debug = GetSettings().bdq;
+            var debug = GetSettings().Debug;
             if (Debugger.DebuggingIsActive)
             {
                 if (debug == null)
@@ -1343,7 +1343,7 @@ using Extensions = global::System.Extensions;
         )
         {
             // Debug start.
-            var debug = GetSettings().bdq;
+            var debug = GetSettings().Debug;
             if (Debugger.DebuggingIsActive)
             {
                 if (debug == null)
