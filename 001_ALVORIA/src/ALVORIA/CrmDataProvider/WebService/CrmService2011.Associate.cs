@@ -414,7 +414,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     {
                         if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Associate() with tries=1 threw exception:" + ex2.Message);
                         if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + ex2.Message);
-                        //Issue 35: object lock
+                        // object lock
                         try
                         {
                             // Reconnection is serialized with channelConstructorLock. Only the
@@ -593,7 +593,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     {
                         if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + ex2.Message);
                         if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + ex2.Message);
-                        //Issue 35: object lock
+                        // object lock
                         try
                         {
                             lock (channelConstructorLock)
@@ -780,7 +780,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + ex2.Message);
                         trace.Information("ex2.Message:" + ex2.Message);
                     }
-                    //Issue 35: object lock
+                    // object lock
                     try
                     {
                         // The locked attempt saves its response, but the batch is still executed
