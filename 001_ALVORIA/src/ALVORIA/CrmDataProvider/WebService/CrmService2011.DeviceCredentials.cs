@@ -47,7 +47,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 _debugger = Debugger.UserDebugger.StartMemberDebugging(MethodInfo.GetCurrentMethod().Name,
                     null);
             AuthenticationCredentials creds;
-            IServiceManagement<IDiscoveryService> serviceManagement2 = null;
+            IServiceManagement<IDiscoveryService> discoveryManagement = null;
             serviceManagement = null;
             if (Debugger.DebuggingIsActive && _debugger != null)
                 _debugger.Information("serviceManagement = (IServiceManagement<IDiscoveryService>)null;");
@@ -60,9 +60,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                 try
                 {
                     stopwatch.Start();
-                    serviceManagement2 =
+                    discoveryManagement =
                         ServiceConfigurationFactory.CreateManagement<IDiscoveryService>(new Uri(discoveryUri));
-                    serviceManagement = serviceManagement2;
+                    serviceManagement = discoveryManagement;
                     stopwatch.Stop();
                     if (Debugger.DebuggingIsActive && _debugger != null)
                         _debugger.Information(MethodInfo.GetCurrentMethod().Name + " ran in " + stopwatch.ElapsedMilliseconds);
@@ -101,13 +101,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 if (Debugger.DebuggingIsActive && _debugger != null)
                     _debugger.Information("Start determining authentication provider type");
-                // serviceManagement2 stays null only when CreateManagement threw and the error was
+                // discoveryManagement stays null only when CreateManagement threw and the error was
                 // not rethrown. The fallback to ActiveDirectory then sends the flow to the Active
                 // Directory branch.
-                if (serviceManagement2 != null)
+                if (discoveryManagement != null)
                 {
                     initParams.EndpointType =
-                        serviceManagement2
+                        discoveryManagement
                             .AuthenticationType;
                 }
                 else
@@ -138,12 +138,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                     {
                         if (Debugger.DebuggingIsActive && _debugger != null)
                             _debugger.Information("Autenticating user " + initParams.UserPrincipalName);
-                        AuthenticationCredentials authenticationCredentials3 =
-                            serviceManagement2.Authenticate(creds);
+                        AuthenticationCredentials upnToken =
+                            discoveryManagement.Authenticate(creds);
                         if (Debugger.DebuggingIsActive && _debugger != null)
-                            _debugger.Information("HomeRealm: " + authenticationCredentials3.HomeRealm.ToString());
-                        DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(serviceManagement2, authenticationCredentials3.SecurityTokenResponse);
-                        OrganizationTokenResponse = authenticationCredentials3.SecurityTokenResponse;
+                            _debugger.Information("HomeRealm: " + upnToken.HomeRealm.ToString());
+                        DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(discoveryManagement, upnToken.SecurityTokenResponse);
+                        OrganizationTokenResponse = upnToken.SecurityTokenResponse;
                         if (Debugger.DebuggingIsActive && _debugger != null)
                             _debugger.Information("CheckAccountValidity(discoverProxy);");
                         CheckAccountValidity(discoverProxy);
@@ -151,13 +151,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                             _debugger.Information("return discoverProxy;");
                         return discoverProxy;
                     }
-                    catch (SecurityAccessDeniedException ex4)
+                    catch (SecurityAccessDeniedException ex)
                     {
                         if (Debugger.DebuggingIsActive && _debugger != null)
-                            _debugger.Error("SecurityAccessDeniedException: sometimes this occurs due to failed authentication", ex4);
+                            _debugger.Error("SecurityAccessDeniedException: sometimes this occurs due to failed authentication", ex);
                         // Only this exact server message counts as a recoverable login failure.
                         // Any other access-denied error is rethrown to the outer handler.
-                        if (ex4.Message.Contains("Login Failed - invalid username/email or password"))
+                        if (ex.Message.Contains("Login Failed - invalid username/email or password"))
                         {
                             if (Debugger.DebuggingIsActive && _debugger != null)
                                 _debugger.Error("Profile ActiveDirectory for tenant (orgfriendlyname) was not found");
@@ -166,17 +166,17 @@ namespace ALVORIA.CrmDataProvider.WebService
                             _ = initParams.LoginCredentials;
                         }
                         else
-                            throw ex4;
+                            throw ex;
                     }
-                    catch (Exception ex3)
+                    catch (Exception ex)
                     {
                         if (Debugger.DebuggingIsActive && _debugger != null)
-                            _debugger.Error("Exception in UPN", ex3);
-                        FaultException fEx = ex3 as FaultException;
+                            _debugger.Error("Exception in UPN", ex);
+                        FaultException fEx = ex as FaultException;
                         // A SOAP fault can arrive directly or wrapped once as the inner exception,
                         // and both forms are checked. Deeper nesting is not unwrapped.
-                        if (ex3.InnerException != null && ex3.InnerException is FaultException)
-                            fEx = ex3.InnerException as FaultException;
+                        if (ex.InnerException != null && ex.InnerException is FaultException)
+                            fEx = ex.InnerException as FaultException;
                         if (fEx != null)
                         {
                             if (Debugger.DebuggingIsActive && _debugger != null)
@@ -212,7 +212,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         // The recursion has no depth limit. Every new failure can
                                         // prompt again until the user cancels, and cancelling
                                         // rethrows the fault.
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out discoveryManagement);
                                         initParams.UpdateToProfile(initParams.ActiveProfile,initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -230,7 +230,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.UserPassword = loginDetails.Password;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out discoveryManagement);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -255,7 +255,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             _debugger.Information("creds for UAG ADFS connection");
                         creds = new AuthenticationCredentials
                         {
-                            AppliesTo = new Uri(serviceManagement2.PolicyConfiguration.SecureTokenServiceIdentifier),
+                            AppliesTo = new Uri(discoveryManagement.PolicyConfiguration.SecureTokenServiceIdentifier),
                             HomeRealm = new Uri("https://" + initParams.UAGADFSUrl + "/adfs/ls/"),
                             ClientCredentials = new System.ServiceModel.Description.ClientCredentials()
                         };
@@ -291,20 +291,20 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                     if (Debugger.DebuggingIsActive && _debugger != null)
                         _debugger.Information("Starting AuthenticationCredentials token = null;");
-                    AuthenticationCredentials authenticationCredentials4 = null;
+                    AuthenticationCredentials token = null;
                     try
                     {
-                        authenticationCredentials4 = serviceManagement2.Authenticate(creds);
+                        token = discoveryManagement.Authenticate(creds);
                         if (Debugger.DebuggingIsActive && _debugger != null)
-                            _debugger.Information("token = " + authenticationCredentials4);
+                            _debugger.Information("token = " + token);
                     }
-                    catch (Exception ex3)
+                    catch (Exception ex)
                     {
                         if (Debugger.DebuggingIsActive && _debugger != null)
-                            _debugger.Error("Exception in UPN", ex3);
-                        FaultException fEx = ex3 as FaultException;
-                        if (ex3.InnerException != null && ex3.InnerException is FaultException)
-                            fEx = ex3.InnerException as FaultException;
+                            _debugger.Error("Exception in UPN", ex);
+                        FaultException fEx = ex as FaultException;
+                        if (ex.InnerException != null && ex.InnerException is FaultException)
+                            fEx = ex.InnerException as FaultException;
                         if (fEx != null)
                         {
                             if (Debugger.DebuggingIsActive && _debugger != null)
@@ -324,7 +324,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         if (!String.IsNullOrEmpty(loginDetails.Domain))
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out discoveryManagement);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -347,7 +347,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                             initParams.UserDomain = loginDetails.Domain;
                                         initParams.UserPassword = loginDetails.Password;
                                         initParams.ResetLoginCredentials();
-                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement2);
+                                        DiscoveryServiceProxy discoverProxy = GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out discoveryManagement);
                                         initParams.UpdateToProfile(initParams.ActiveProfile, initParams.ProfileName);
                                         return discoverProxy;
                                     }
@@ -363,18 +363,18 @@ namespace ALVORIA.CrmDataProvider.WebService
                         // The gateway flow is two steps. The token from the federation service is
                         // exchanged for the server's own token, and the discovery proxy is built
                         // from that second token. If the first Authenticate call failed and was
-                        // swallowed, authenticationCredentials4 is null here and a FaultException is raised.
-                        if (authenticationCredentials4 == null)
+                        // swallowed, token is null here and a FaultException is raised.
+                        if (token == null)
                             throw new FaultException("Failed to retrieve token");
-                        AuthenticationCredentials authenticationCredentials5 =
-                            serviceManagement2.Authenticate(new AuthenticationCredentials
+                        AuthenticationCredentials serverToken =
+                            discoveryManagement.Authenticate(new AuthenticationCredentials
                             {
                                 SecurityTokenResponse =
-                                    authenticationCredentials4.SecurityTokenResponse
+                                    token.SecurityTokenResponse
                             });
                         Microsoft.Xrm.Sdk.Client.SecurityTokenResponse securityTokenResponse = null;
-                        securityTokenResponse = authenticationCredentials5.SecurityTokenResponse;
-                        DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(serviceManagement2, securityTokenResponse);
+                        securityTokenResponse = serverToken.SecurityTokenResponse;
+                        DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(discoveryManagement, securityTokenResponse);
                         OrganizationTokenResponse = securityTokenResponse;
                         if (Debugger.DebuggingIsActive && _debugger != null)
                             _debugger.Information("CheckAccountValidity(discoverProxy);");
@@ -385,10 +385,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
                     // If the token request failed without recovery, a FaultException is raised
                     // here; no proxy without a token is returned.
-                    if (authenticationCredentials4 != null)
+                    if (token != null)
                     {
-                        OrganizationTokenResponse = authenticationCredentials4.SecurityTokenResponse;
-                        return new DiscoveryServiceProxy(serviceManagement2, authenticationCredentials4.SecurityTokenResponse);
+                        OrganizationTokenResponse = token.SecurityTokenResponse;
+                        return new DiscoveryServiceProxy(discoveryManagement, token.SecurityTokenResponse);
                     }
                     throw new FaultException("Failed to retrieve token");
                 }
@@ -397,10 +397,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                 try
                 {
                     // On the Active Directory path the proxy is built straight from the login
-                    // credentials, with no token request. If serviceManagement2 is null because
+                    // credentials, with no token request. If discoveryManagement is null because
                     // CreateManagement failed with ShowErrorDialog set, the endpoint type
                     // defaulted to ActiveDirectory above and this is the branch that runs.
-                    DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(serviceManagement2, initParams.LoginCredentials);
+                    DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(discoveryManagement, initParams.LoginCredentials);
                     _requestCounter = 0;
                     return discoverProxy;
                 }
@@ -416,7 +416,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         if (Debugger.DebuggingIsActive && _debugger != null)
                             _debugger.Information("AD authfailure - apply user default credentials - count: " + _requestCounter);
                         // The retry passes the caller's out parameter rather than the local
-                        // serviceManagement2. This overwrites what was assigned earlier in this
+                        // discoveryManagement. This overwrites what was assigned earlier in this
                         // call.
                         return GetDiscoveryProxyDeviceCred(discoveryUri, initParams, out serviceManagement);
                     }
