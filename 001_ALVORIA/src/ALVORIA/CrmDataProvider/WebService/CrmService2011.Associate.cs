@@ -410,10 +410,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex2)
+                    catch (Exception retryEx)
                     {
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Associate() with tries=1 threw exception:" + ex2.Message);
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + ex2.Message);
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Associate() with tries=1 threw exception:" + retryEx.Message);
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + retryEx.Message);
                         // object lock
                         try
                         {
@@ -452,11 +452,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 this.CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
-                        catch (Exception ex3)
+                        catch (Exception reconnectEx)
                         {
                             // The last attempt runs after SwapManager has seen the failure. If it
-                            // fails too, ex3 is rethrown, not the newer error.
-                            SwapManager.AnalyzeSwapRequest(ex3);
+                            // fails too, reconnectEx is rethrown, not the newer error.
+                            SwapManager.AnalyzeSwapRequest(reconnectEx);
 
                             try
                             {
@@ -472,7 +472,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                throw ex3;
+                                throw reconnectEx;
                             }
                         }
                     }
@@ -488,8 +488,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                 {
                     trace.Error(ex);
 
-                    for (Exception ex2 = ex.InnerException; ex2 != null; ex2 = ex2.InnerException)
-                        trace.InnerError(ex2);
+                    for (Exception innerEx = ex.InnerException; innerEx != null; innerEx = innerEx.InnerException)
+                        trace.InnerError(innerEx);
 
                     trace.LastException = ex;
                 }
@@ -589,10 +589,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex2)
+                    catch (Exception retryEx)
                     {
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + ex2.Message);
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + ex2.Message);
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + retryEx.Message);
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + retryEx.Message);
                         // object lock
                         try
                         {
@@ -627,9 +627,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 this.CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
-                        catch (Exception ex3)
+                        catch (Exception reconnectEx)
                         {
-                            SwapManager.AnalyzeSwapRequest(ex3);
+                            SwapManager.AnalyzeSwapRequest(reconnectEx);
 
                             try
                             {
@@ -645,7 +645,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                throw ex3;
+                                throw reconnectEx;
                             }
                         }
                     }
@@ -660,8 +660,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
                 {
                     trace.Error(ex);
-                    for (Exception ex2 = ex.InnerException; ex2 != null; ex2 = ex2.InnerException)
-                        trace.InnerError(ex2);
+                    for (Exception innerEx = ex.InnerException; innerEx != null; innerEx = innerEx.InnerException)
+                        trace.InnerError(innerEx);
                     trace.LastException = ex;
                 }
                 // When ThrowOnException is off, errors are swallowed after they are traced.
@@ -773,12 +773,12 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     return response;
                 }
-                catch (Exception ex2)
+                catch (Exception retryEx)
                 {
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
                     {
-                        trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + ex2.Message);
-                        trace.Information("ex2.Message:" + ex2.Message);
+                        trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + retryEx.Message);
+                        trace.Information("ex2.Message:" + retryEx.Message);
                     }
                     // object lock
                     try
@@ -817,9 +817,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex3)
+                    catch (Exception reconnectEx)
                     {
-                        SwapManager.AnalyzeSwapRequest(ex3);
+                        SwapManager.AnalyzeSwapRequest(reconnectEx);
 
                         try
                         {
@@ -833,12 +833,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 this.CreateProxyInstance().CallerId = _currentUserId;
                             }
 
-                            // Only this final attempt's failure reaches the caller, as ex3.
+                            // Only this final attempt's failure reaches the caller, as reconnectEx.
                             return response;
                         }
                         catch
                         {
-                            throw ex3;
+                            throw reconnectEx;
                         }
                     }
                 }

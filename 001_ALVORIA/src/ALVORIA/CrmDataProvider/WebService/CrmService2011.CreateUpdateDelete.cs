@@ -133,12 +133,12 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     if (this._initParams.ImpersonateCaller) { this.CreateProxyInstance().CallerId = _currentUserId; }
                 }
-                catch (Exception ex2)
+                catch (Exception retryEx)
                 {
                     if (Debugger.DebuggingIsActive && null != debugger)
                     {
-                        debugger.Information(@"CrmService2011: Execute: Retry Failed: Ex: " + ex2.Message);
-                        debugger.Information(@"CrmService2011: Retrying AGAIN: Ex: " + ex2.Message);
+                        debugger.Information(@"CrmService2011: Execute: Retry Failed: Ex: " + retryEx.Message);
+                        debugger.Information(@"CrmService2011: Retrying AGAIN: Ex: " + retryEx.Message);
                     }
                     try
                     {
@@ -173,7 +173,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         }
                         // This attempt runs outside the lock, so it may overlap with another
                         // thread that is rebuilding the channel. If it throws, control goes to the
-                        // ex3 handler.
+                        // reconnectEx handler.
                         if (_initParams.ImpersonateCaller)
                         {
                             CreateProxyInstance().CallerId = CrmUser.UserId;
@@ -186,13 +186,13 @@ namespace ALVORIA.CrmDataProvider.WebService
                             CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex3)
+                    catch (Exception reconnectEx)
                     {
                         // After four failed attempts the failure is handed to SwapManager for
-                        // analysis, then one last attempt is made. If that last attempt fails, ex3
+                        // analysis, then one last attempt is made. If that last attempt fails, reconnectEx
                         // (the failure from the attempt after re-initialization) is thrown, not
                         // the newest exception.
-                        SwapManager.AnalyzeSwapRequest(ex3);
+                        SwapManager.AnalyzeSwapRequest(reconnectEx);
                         try
                         {
                             if (_initParams.ImpersonateCaller)
@@ -208,7 +208,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         }
                         catch
                         {
-                            throw ex3;
+                            throw reconnectEx;
                         }
                     }
                 }
@@ -330,9 +330,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception retryEx)
                 {
-                    lastException = ex2;
+                    lastException = retryEx;
                     if (Debugger.DebuggingIsActive && null != debugger)
                     {
                         debugger.Information(@"Retry Delete Failed: Ex: " + lastException.Message);
@@ -387,11 +387,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex3)
+                    catch (Exception reconnectEx)
                     {
                         // After four failed attempts the failure is analyzed by SwapManager, then
-                        // one last delete is tried. If that fails, ex3 is thrown.
-                        SwapManager.AnalyzeSwapRequest(ex3);
+                        // one last delete is tried. If that fails, reconnectEx is thrown.
+                        SwapManager.AnalyzeSwapRequest(reconnectEx);
                         {
                             try
                             {
@@ -413,7 +413,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                throw ex3;
+                                throw reconnectEx;
                             }
                         }
                     }
@@ -532,12 +532,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                         this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception retryEx)
                 {
                     if (Debugger.DebuggingIsActive && null != debugger)
                     {
-                        debugger.Information(@"CrmService2011: Retry Create Failed: Ex: " + ex2.Message);
-                        debugger.Information(@"CrmService2011: Retrying AGAIN: Ex: " + ex2.Message);
+                        debugger.Information(@"CrmService2011: Retry Create Failed: Ex: " + retryEx.Message);
+                        debugger.Information(@"CrmService2011: Retrying AGAIN: Ex: " + retryEx.Message);
                     }
                     try
                     {
@@ -587,11 +587,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex3)
+                    catch (Exception reconnectEx)
                     {
                         // After four failed attempts the failure is analyzed by SwapManager, then
-                        // one last create is tried. If that fails, ex3 is thrown.
-                        SwapManager.AnalyzeSwapRequest(ex3);
+                        // one last create is tried. If that fails, reconnectEx is thrown.
+                        SwapManager.AnalyzeSwapRequest(reconnectEx);
                         {
                             try
                             {
@@ -613,7 +613,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                throw ex3;
+                                throw reconnectEx;
                             }
                         }
                     }
@@ -761,9 +761,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception retryEx)
                 {
-                    lastException = ex2;
+                    lastException = retryEx;
                     if (Debugger.DebuggingIsActive && null != debugger)
                     {
                         debugger.Information(@"Retry Update Failed. Ex: " + lastException.Message);
@@ -839,11 +839,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = org_CallerId;
                         }
                     }
-                    catch (Exception ex3)
+                    catch (Exception reconnectEx)
                     {
                         // After four failed attempts the failure is analyzed by SwapManager, then
-                        // one last update is tried. If that fails, ex3 is thrown.
-                        SwapManager.AnalyzeSwapRequest(ex3);
+                        // one last update is tried. If that fails, reconnectEx is thrown.
+                        SwapManager.AnalyzeSwapRequest(reconnectEx);
                         {
                             try
                             {
@@ -876,7 +876,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                throw ex3;
+                                throw reconnectEx;
                             }
                         }
                     }
@@ -1009,9 +1009,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         this.CreateProxyInstance().CallerId = _currentUserId;
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception retryEx)
                 {
-                     lastException = ex2;
+                     lastException = retryEx;
                     if (Debugger.DebuggingIsActive && null != debugger)
                     {
                         debugger.Information(@"CrmService2011: Retry Update Failed: Ex: " + lastException.Message);
@@ -1065,11 +1065,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex3)
+                    catch (Exception reconnectEx)
                     {
                         // After four failed attempts the failure is analyzed by SwapManager, then
-                        // one last update is tried. If that fails, ex3 is thrown.
-                        SwapManager.AnalyzeSwapRequest(ex3);
+                        // one last update is tried. If that fails, reconnectEx is thrown.
+                        SwapManager.AnalyzeSwapRequest(reconnectEx);
                         {
                             try
                             {
@@ -1091,7 +1091,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                throw ex3;
+                                throw reconnectEx;
                             }
                         }
                     }

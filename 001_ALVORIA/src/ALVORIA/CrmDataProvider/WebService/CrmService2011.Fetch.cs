@@ -42,7 +42,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 			if (ManagedConnection.Instance.Product != 0)
 				return -1;
 			string fetchXml, response;
-			DataSet ds1;
+			DataSet dataSet;
 			int retVal;
 			// The selected attribute comes from the managed connection's parameters but the
 			// not-null condition uses _initParams's field name, so the two must name the same field.
@@ -64,13 +64,13 @@ namespace ALVORIA.CrmDataProvider.WebService
 				// An empty response means no result, reported as -1 instead of 0.
 				if (response == string.Empty)
 					return -1;
-				ds1 = new DataSet();
+				dataSet = new DataSet();
 
 				var sr = new StringReader(response);
-				ds1.ReadXml(sr);
+				dataSet.ReadXml(sr);
 				// Throws when the response has no "Result" table; the catch below turns that into
 				// -1.
-				retVal = ds1.Tables["Result"].Rows.Count;
+				retVal = dataSet.Tables["Result"].Rows.Count;
 			}
 			catch
 			{
@@ -86,7 +86,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 		private int FetchGetUserSetting(string field)
 		{
 			string fetchXml, response;
-			DataSet ds1;
+			DataSet dataSet;
 			int retVal;
 			// Escaping keeps quotes or angle brackets in the field name from breaking the
 			// single-quoted XML attributes.
@@ -107,11 +107,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 				response = Fetch(fetchXml);
 				if (response == string.Empty)
 					return -1;
-				ds1 = new DataSet();
+				dataSet = new DataSet();
 
 				var sr = new StringReader(response);
-				ds1.ReadXml(sr);
-				retVal = ds1.Tables["Result"].Rows.Count;
+				dataSet.ReadXml(sr);
+				retVal = dataSet.Tables["Result"].Rows.Count;
 			}
 			catch
 			{
@@ -127,7 +127,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 		private int FetchGetUserSettingCount(string field)
 		{
 			string fetchXml, response;
-			DataSet ds1;
+			DataSet dataSet;
 			int retVal;
 			string fieldName = System.Security.SecurityElement.Escape(field);
 			fetchXml = @"
@@ -146,15 +146,15 @@ namespace ALVORIA.CrmDataProvider.WebService
 				response = Fetch(fetchXml);
 				if (response == string.Empty)
 					return -1;
-				ds1 = new DataSet();
+				dataSet = new DataSet();
 
 				var sr = new StringReader(response);
-				ds1.ReadXml(sr);
+				dataSet.ReadXml(sr);
 				// Checking the table before reading Rows keeps a valid empty answer from reaching
 				// the catch and coming back as -1.
-				if (ds1.Tables["Result"] == null && ds1.Tables["resultset"] != null)
+				if (dataSet.Tables["Result"] == null && dataSet.Tables["resultset"] != null)
 					return 0;
-				retVal = ds1.Tables["Result"].Rows.Count;
+				retVal = dataSet.Tables["Result"].Rows.Count;
 			}
 			catch
 			{
@@ -604,9 +604,9 @@ namespace ALVORIA.CrmDataProvider.WebService
 								inRetryOnConnectionError: ManagedConnection.Instance.RetryOnConnectionError, inDebug: dbg,
 								ExternalFileHandler: ExternalFileHandler);
 						}
-						catch (Exception ex2)
+						catch (Exception reconnectEx)
 						{
-							SwapManager.AnalyzeSwapRequest(ex2);
+							SwapManager.AnalyzeSwapRequest(reconnectEx);
 							try
 							{
 								// While this retry runs, the channel's CallerId is set to the
@@ -626,7 +626,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 							}
 							catch
 							{
-								throw ex2;
+								throw reconnectEx;
 							}
 						}
 
@@ -654,21 +654,21 @@ namespace ALVORIA.CrmDataProvider.WebService
 						}
 						fetchResBody = fetchRes.Item1;
 					}
-					catch (Exception ex3)
+					catch (Exception recoveryEx)
 					{
 						if (Debugger.DebuggingIsActive && dbg != null)
 						{
-							dbg.Error(ex3);
-							System.Exception innerEx = ex3.InnerException;
+							dbg.Error(recoveryEx);
+							System.Exception innerEx = recoveryEx.InnerException;
 							while (innerEx != null)
 							{
 								dbg.InnerError(innerEx);
 								innerEx = innerEx.InnerException;
 							}
 
-							dbg.LastException = ex3;
+							dbg.LastException = recoveryEx;
 						}
-						if (Debugger.ThrowOnException) throw ex3;
+						if (Debugger.ThrowOnException) throw recoveryEx;
 						if (Debugger.DebuggingIsActive && dbg != null)
 						{
 							if (fetchRes != null)

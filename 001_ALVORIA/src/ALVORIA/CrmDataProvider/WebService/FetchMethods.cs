@@ -790,7 +790,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 										}
 									}
 
-									XmlDocument result2 = null;
+									XmlDocument mergeBase = null;
 									if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger != null)
 									{
 										debugger.Information("Fetch: Fetch merging... \"result2 = null\"");
@@ -817,11 +817,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 											if (curCount > maxCount)
 											{
-												if (result2 != null)
+												if (mergeBase != null)
 												{
-													others.Add(result2);
+													others.Add(mergeBase);
 												}
-												result2  = doc;
+												mergeBase = doc;
 												maxCount = curCount;
 											}
 											else
@@ -855,16 +855,16 @@ namespace ALVORIA.CrmDataProvider.WebService
 											{
 												debugger.Information("Fetch: Fetch merging: \"result2 == null\" xid: ");
 											}
-											if (result2 == null)
+											if (mergeBase == null)
 											{
-												result2 = rest;
+												mergeBase = rest;
 											}
 											else
 											{
 												// Rows sharing the same id value, compared without
 												// regard to case, are merged node by node into the
 												// base row.
-												foreach (XmlNode oNode in result2.ChildNodes[0].ChildNodes)
+												foreach (XmlNode oNode in mergeBase.ChildNodes[0].ChildNodes)
 												{
 													// FindNodeFlat returns null when a row lacks the id
 													// column. Every base row must therefore contain xid,
@@ -893,7 +893,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 													var lid   = FindNodeFlat(xid, lNode.ChildNodes).InnerText;
 													var found = false;
 
-													foreach (XmlNode oNode in result2.ChildNodes[0].ChildNodes)
+													foreach (XmlNode oNode in mergeBase.ChildNodes[0].ChildNodes)
 													{
 														var oid = FindNodeFlat(xid, oNode.ChildNodes);
 
@@ -906,14 +906,14 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 													if (!found)
 													{
-														var imported = result2.ImportNode(lNode, true);
-														result2.ChildNodes[0].AppendChild(imported);
+														var imported = mergeBase.ImportNode(lNode, true);
+														mergeBase.ChildNodes[0].AppendChild(imported);
 													}
 												}
 											}
 										}
 
-										var mergeResult = result2.OuterXml;
+										var mergeResult = mergeBase.OuterXml;
 
 										try
 										{
@@ -931,10 +931,10 @@ namespace ALVORIA.CrmDataProvider.WebService
 											{
 												debugger.Information("Fetch: Fetch merging: \"result2 == null\" xid: " + item);
 											}
-											if (result2 == null)
+											if (mergeBase == null)
 											{
-												result2 = new XmlDocument();
-												result2.LoadXml(item);
+												mergeBase = new XmlDocument();
+												mergeBase.LoadXml(item);
 											}
 											else
 											{
@@ -946,15 +946,15 @@ namespace ALVORIA.CrmDataProvider.WebService
 												// all parts return rows in the same order and that
 												// each later part has at least as many rows as the
 												// first.
-												int result2Iterator = 0;
-												foreach (var result2Child in result2.ChildNodes[0].ChildNodes)
+												int rowIndex = 0;
+												foreach (var baseRow in mergeBase.ChildNodes[0].ChildNodes)
 												{
-													Merge((XmlNode)result2Child, modrslt.ChildNodes[0].ChildNodes[result2Iterator]);
-													result2Iterator++;
+													Merge((XmlNode)baseRow, modrslt.ChildNodes[0].ChildNodes[rowIndex]);
+													rowIndex++;
 												}
 											}
 										}
-										var mergeResult = result2.OuterXml;
+										var mergeResult = mergeBase.OuterXml;
 
 										try
 										{
