@@ -210,7 +210,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                             // Only nodes named like the key and still holding the literal
                             // "<image>" placeholder are filled in.
-                            foreach (XmlNode node2 in XmlHelper.FindNodesByNameAndValue(keyUsed, "<image>", node.ChildNodes, true))
+                            foreach (XmlNode placeholderNode in XmlHelper.FindNodesByNameAndValue(keyUsed, "<image>", node.ChildNodes, true))
                             {
                                 if (base64 != null)
                                 {
@@ -224,16 +224,16 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         // is always lowercase.
                                         XmlNode imageFileNameNode = xDoc.CreateElement(keyUsed.ToLower().Replace("_binaryfile", "_filename"));
                                         imageFileNameNode.InnerText = base64;
-                                        node2.ParentNode.AppendChild(imageFileNameNode);
+                                        placeholderNode.ParentNode.AppendChild(imageFileNameNode);
                                     }
                                     else
                                     {
-                                        node2.InnerText = base64;
+                                        placeholderNode.InnerText = base64;
                                     }
                                 }
                                 else
                                 {
-                                    node2.ParentNode.RemoveChild(node2);
+                                    placeholderNode.ParentNode.RemoveChild(placeholderNode);
                                 }
                             }
                         }

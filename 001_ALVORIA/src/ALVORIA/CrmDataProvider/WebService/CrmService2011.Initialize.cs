@@ -256,11 +256,11 @@ namespace ALVORIA.CrmDataProvider.WebService
         System.Diagnostics.Trace.WriteLine("CrmService2011 - OnChannelFaulted - Faulted - FORCE REAUTH" + System.Environment.NewLine +
           "OrgInitialCallerId" + orgInitialCallerIdGUID.ToString("D"));
       }
-      catch (Exception ex1)
+      catch (Exception ex)
       {
         System.Diagnostics.Trace.WriteLine("CrmService2011 - OnChannelFaulted ERROR !!! on error reactivation" +
-          ex1.Message + System.Environment.NewLine +
-          ex1.StackTrace);
+          ex.Message + System.Environment.NewLine +
+          ex.StackTrace);
       }
 
     }

@@ -462,29 +462,29 @@ namespace ALVORIA.CrmDataProvider.WebService
             cols.AddColumn("layoutxml");
             cols.AddColumn("returnedtypecode");
 
-            ConditionExpression condition1 = new ConditionExpression();
-            condition1.AttributeName = "querytype";
-            condition1.Operator = ConditionOperator.Equal;
+            ConditionExpression queryTypeCondition = new ConditionExpression();
+            queryTypeCondition.AttributeName = "querytype";
+            queryTypeCondition.Operator = ConditionOperator.Equal;
             // Only rows whose querytype equals 16 are returned. The filter combines this condition
             // with the entity condition using And.
-            condition1.Values.Add(16);
+            queryTypeCondition.Values.Add(16);
 
-            ConditionExpression condition2 = new ConditionExpression();
-            condition2.AttributeName = "returnedtypecode";
-            condition2.Operator = ConditionOperator.Equal;
+            ConditionExpression entityCondition = new ConditionExpression();
+            entityCondition.AttributeName = "returnedtypecode";
+            entityCondition.Operator = ConditionOperator.Equal;
             // returnedtypecode is compared with the entity name exactly as passed in; unlike
             // RetrieveEntityMetadata, no lower-casing is applied here.
-            condition2.Values.Add(inEntity);
+            entityCondition.Values.Add(inEntity);
 
-            FilterExpression filter1 = new FilterExpression();
-            filter1.FilterOperator = LogicalOperator.And;
-            filter1.Conditions.Add(condition1);
-            filter1.Conditions.Add(condition2);
+            FilterExpression filter = new FilterExpression();
+            filter.FilterOperator = LogicalOperator.And;
+            filter.Conditions.Add(queryTypeCondition);
+            filter.Conditions.Add(entityCondition);
 
             QueryExpression apiQuery = new QueryExpression();
             apiQuery.EntityName = "userquery";
             apiQuery.ColumnSet = cols;
-            apiQuery.Criteria = filter1;
+            apiQuery.Criteria = filter;
             // The query goes through the shared ManagedConnection communicator, not through this
             // instance, so it picks up that communicator's retry and impersonation behaviour.
             EntityCollection queryRet = ManagedConnection.Instance.CrmCommunicator.RetrieveMultiple(apiQuery);

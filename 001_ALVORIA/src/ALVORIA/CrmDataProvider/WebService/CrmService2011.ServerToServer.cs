@@ -50,12 +50,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                         orgResponse.Details.Count);
                     result = orgResponse.Details;
                 }
-                catch (Exception ex1)
+                catch (Exception requestEx)
                 {
                     if (Debugger.DebuggingIsActive && debugger != null)
                         debugger.Error("static private void  _DISCOVERORGANIZATIONS:" +
-                        ex1.Message);
-                    Trace.WriteLine("static private void  _DISCOVERORGANIZATIONS:" + ex1.Message);
+                        requestEx.Message);
+                    Trace.WriteLine("static private void  _DISCOVERORGANIZATIONS:" + requestEx.Message);
                     try
                     {
                         if (Debugger.DebuggingIsActive && debugger != null)
@@ -75,18 +75,18 @@ namespace ALVORIA.CrmDataProvider.WebService
                         result = ((RetrieveOrganizationsResponse)service.Execute(orgRequest)).Details;
 
                     }
-                    catch (Exception ex2)
+                    catch (Exception retryEx)
                     {
                         if (Debugger.DebuggingIsActive && debugger != null)
                             debugger.Error("static private void  _DISCOVERORGANIZATIONS:" +
-                            ex2.Message);
-                        Trace.WriteLine("static private void  _DISCOVERORGANIZATIONS:" + ex2.Message);
-                        if (ex2.InnerException != null)
+                            retryEx.Message);
+                        Trace.WriteLine("static private void  _DISCOVERORGANIZATIONS:" + retryEx.Message);
+                        if (retryEx.InnerException != null)
                         {
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Error("static private void  inner exception:" +
-                                ex2.InnerException.Message);
-                            Trace.WriteLine("static private void  inner exception:" + ex2.InnerException.Message);
+                                retryEx.InnerException.Message);
+                            Trace.WriteLine("static private void  inner exception:" + retryEx.InnerException.Message);
                         }
                         // Rethrows the second failure; the outer catch either rethrows it when
                         // Debugger.ThrowOnException is set or swallows it and returns null, so
@@ -252,10 +252,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                         // catch.
                         discoveryTokenResponse = discoServiceManagement.Authenticate(AuthCredentials);
                     }
-                    catch (Exception e1)
+                    catch (Exception authenticateEx)
                     {
                         if (Debugger.DebuggingIsActive && debugger != null)
-                            debugger.Error("public void  ConnectCRMServerToServer \t Execute Rest Exception", e1);
+                            debugger.Error("public void  ConnectCRMServerToServer \t Execute Rest Exception", authenticateEx);
                     }
 
                     if (!String.IsNullOrWhiteSpace(_initParams.UAGADFSUrl))
@@ -269,7 +269,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         });
                         SecurityTokenResponse securityTokenResponse = null;
                         securityTokenResponse = res.SecurityTokenResponse;
-                        DiscoveryServiceProxy dProxy2 = new DiscoveryServiceProxy(discoServiceManagement,
+                        DiscoveryServiceProxy discoveryProxy = new DiscoveryServiceProxy(discoServiceManagement,
                             securityTokenResponse);
                         OrganizationTokenResponse = securityTokenResponse;
 

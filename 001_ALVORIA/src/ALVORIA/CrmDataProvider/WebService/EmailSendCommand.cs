@@ -207,18 +207,18 @@ namespace ALVORIA.CrmDataProvider.WebService
                 // The current user id goes into both fetch strings below. Those strings are used
                 // only as Like patterns on "addressused".
                 Guid userGuid = this.m_oConnection.CrmCommunicator.GetCurrentCrmUser().UserId;
-                string strXmlPart1 = "<fetch version=\"1.0\" output-format=\"xml-platform\" mapping=\"logical\" distinct=\"false\" count=\"1\"><entity name=\"activityparty\">" +
+                string partyPattern = "<fetch version=\"1.0\" output-format=\"xml-platform\" mapping=\"logical\" distinct=\"false\" count=\"1\"><entity name=\"activityparty\">" +
                                         "<attribute name=\"addressused\" /><filter type=\"and\"><condition attribute=\"partyid\" operator=\"eq\" value=\"" + userGuid.ToString("B");
                 userGuid = this.m_oConnection.CrmCommunicator.GetCurrentCrmUser().UserId;
 
-                string strXmlPart2 = "<fetch version=\"1.0\" top=\"1\" mapping=\"logical\"><entity name=\"systemuserlist\">" +
+                string userListPattern = "<fetch version=\"1.0\" top=\"1\" mapping=\"logical\"><entity name=\"systemuserlist\">" +
                                                     "<attribute name=\"systemuserid\" /><filter type=\"and\"><condition attribute=\"systemuserid\" operator=\"eq\" value=\"" + userGuid.ToString("B");
 
                 query = new QueryExpression("activityparty");
                 query.ColumnSet = new ColumnSet(new string[] { "partyid" });
                 // The first lookup must return at least one row, and its partyid text must pass
                 // the check below. Only then is the second lookup run.
-                query.Criteria.AddCondition("addressused", ConditionOperator.Like, strXmlPart2);
+                query.Criteria.AddCondition("addressused", ConditionOperator.Like, userListPattern);
                 var users = this.m_oConnection.CrmCommunicator.RetrieveMultiple(query);
 
                 if (users.Entities.Count == 0)
@@ -242,7 +242,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                         query = new QueryExpression("activityparty");
                         query.ColumnSet = new ColumnSet(new string[] { "partyid" });
-                        query.Criteria.AddCondition("addressused", ConditionOperator.Like, strXmlPart1);
+                        query.Criteria.AddCondition("addressused", ConditionOperator.Like, partyPattern);
 
                         var parties = this.m_oConnection.CrmCommunicator.RetrieveMultiple(query);
 
@@ -581,7 +581,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         // here, so it cannot stop the draft.
                         GetDefaultSignature();
                     }
-                    catch (Exception ex1)
+                    catch (Exception ex)
                     {
 
                     }
@@ -668,14 +668,14 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 dbg.Information("Suche Anlagen");
                         }
 
-                        QueryExpression query2 = new QueryExpression("activitymimeattachment");
-                        query2.ColumnSet = new ColumnSet(true);
+                        QueryExpression attachmentQuery = new QueryExpression("activitymimeattachment");
+                        attachmentQuery.ColumnSet = new ColumnSet(true);
                         // Attachments are looked up by the source email's id, not the new one.
-                        query2.Criteria.AddCondition("activityid", ConditionOperator.Equal, (object)srcEmail.Id);
+                        attachmentQuery.Criteria.AddCondition("activityid", ConditionOperator.Equal, (object)srcEmail.Id);
                         EntityCollection attachments = (EntityCollection)null;
                         try
                         {
-                            attachments = this.m_oConnection.CrmCommunicator.RetrieveMultiple(query2);
+                            attachments = this.m_oConnection.CrmCommunicator.RetrieveMultiple(attachmentQuery);
                         }
                         catch (Exception exc)
                         {

@@ -51,8 +51,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                     pageInfo.LoadXml(pageCookie);
                     // The page number comes from the cookie, not from the request, so the next
                     // request is built from what the server last returned.
-                    var page2 = int.Parse(pageInfo.FirstChild.Attributes["page"].Value);
-                    return new Tuple<bool, int, string>(true, page2, pageInfo.OuterXml);
+                    var pageNumber = int.Parse(pageInfo.FirstChild.Attributes["page"].Value);
+                    return new Tuple<bool, int, string>(true, pageNumber, pageInfo.OuterXml);
                 }
 
             }

@@ -193,10 +193,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                         }
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
-                        if (inDebug != null) inDebug.Error( dx.ars(-1282979635), ex2);
-                        Uploaderrors.Add(ex2);
+                        if (inDebug != null) inDebug.Error( dx.ars(-1282979635), ex);
+                        Uploaderrors.Add(ex);
                     }
                 }
 

@@ -138,11 +138,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 						var response = ((RetrieveVersionResponse)inServiceProxy.Execute(new Microsoft.Crm.Sdk.Messages.RetrieveVersionRequest()))?.Version ?? "8";
 						version      = new Version(response);
 					}
-					catch (Exception ex2)
+					catch (Exception versionEx)
 					{
 						if (inDebug != null)
 						{
-							inDebug.Error("SoapRetryDebug", ex2);
+							inDebug.Error("SoapRetryDebug", versionEx);
 						}
 					}
 				}
@@ -190,11 +190,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 					var response = ((RetrieveVersionResponse)((IPTMOrganizationProxy)inServiceProxy).Execute(new Microsoft.Crm.Sdk.Messages.RetrieveVersionRequest()))?.Version ?? "8";
 					version      = new Version(response);
 				}
-				catch (Exception ex2)
+				catch (Exception versionEx)
 				{
 					if (inDebug != null)
 					{
-						inDebug.Error("SoapRetryDebug", ex2);
+						inDebug.Error("SoapRetryDebug", versionEx);
 					}
 				}
 			}
@@ -236,11 +236,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 					String response = ((RetrieveVersionResponse)((IPTMOrganizationProxy)inServiceProxy).Execute(new Microsoft.Crm.Sdk.Messages.RetrieveVersionRequest()))?.Version ?? "8";
 					version         = new Version(response);
 				}
-				catch (Exception ex2)
+				catch (Exception versionEx)
 				{
 					if (inDebug != null)
 					{
-						inDebug.Error("SoapRetryDebug", ex2);
+						inDebug.Error("SoapRetryDebug", versionEx);
 					}
 				}
 			}
@@ -1064,9 +1064,9 @@ namespace ALVORIA.CrmDataProvider.WebService
 								debugger.Information("TryExec: SoapEx: Retry success..");
 							}
 						}
-						catch (Exception e2)
+						catch (Exception retryEx)
 						{
-							throw e2;
+							throw retryEx;
 						}
 					}
 					finally
@@ -2237,20 +2237,20 @@ namespace ALVORIA.CrmDataProvider.WebService
 				Dictionary<XmlNode, XmlNode> foundNodes = new Dictionary<XmlNode, XmlNode>();
 				bool nodeExists                   = false;
 				XmlNode nodeExistsNode            = null;
-				foreach (XmlNode n1 in src.ChildNodes)
+				foreach (XmlNode srcChild in src.ChildNodes)
 				{
-					if (n1.Name == currNode.Name)
+					if (srcChild.Name == currNode.Name)
 					{
 						// Nodes sind gleich; es werden jetzt die Attribute untersucht
 						// wir müssen sicherstellen, dass alle Attribute sich decken
 						var allEqual = false;
-						if (n1.Attributes != null && currNode.Attributes != null)
+						if (srcChild.Attributes != null && currNode.Attributes != null)
 						{
 							try
 							{
-								if (n1.Attributes.Count == currNode.Attributes.Count)
+								if (srcChild.Attributes.Count == currNode.Attributes.Count)
 								{
-									foreach (XmlAttribute attr in n1.Attributes)
+									foreach (XmlAttribute attr in srcChild.Attributes)
 									{
 										if (attr.Value != currNode.Attributes[attr.Name].Value)
 										{
@@ -2260,7 +2260,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 									}
 									foreach (XmlAttribute attr in currNode.Attributes)
 									{
-										if (attr.Value != n1.Attributes[attr.Name].Value)
+										if (attr.Value != srcChild.Attributes[attr.Name].Value)
 										{
 											allEqual = true;
 											break;
@@ -2279,13 +2279,13 @@ namespace ALVORIA.CrmDataProvider.WebService
 							nodeExists = nodeExists || !allEqual;
 							if (!allEqual)
 							{
-								nodeExistsNode = n1;
+								nodeExistsNode = srcChild;
 							}
 						}
 						else
 						{
 							nodeExists = true;
-							nodeExistsNode = n1;
+							nodeExistsNode = srcChild;
 						}
 					}
 				}
@@ -2359,24 +2359,24 @@ namespace ALVORIA.CrmDataProvider.WebService
 			List<XmlNode> ret = new List<XmlNode>();
 			foreach (XmlNode node in nodes)
 			{
-				var n1 = node.Name;
-				var n2 = inNodeName;
+				var nodeName = node.Name;
+				var searchName = inNodeName;
 				if (!caseSensitive)
 				{
-					n1 = n1.ToLower();
-					n2 = n2.ToLower();
+					nodeName = nodeName.ToLower();
+					searchName = searchName.ToLower();
 				}
 
-				if (n1 == n2)
+				if (nodeName == searchName)
 				{
-					var v1 = node.InnerXml;
-					var v2 = inValue;
+					var nodeValue = node.InnerXml;
+					var searchValue = inValue;
 					if (!caseSensitive)
 					{
-						v1 = v1.ToLower();
-						v2 = v2.ToLower();
+						nodeValue = nodeValue.ToLower();
+						searchValue = searchValue.ToLower();
 					}
-					if (v1 == v2)
+					if (nodeValue == searchValue)
 					{
 						ret.Add(node);
 					}
