@@ -15,7 +15,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         public AutoRefreshSecurityToken(TProxy proxy)
         {
-            if ((object)proxy == null)
+            if (proxy == null)
             {
                 throw new ArgumentNullException("proxy");
             }

@@ -53,8 +53,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 _debugger.Information("serviceManagement = (IServiceManagement<IDiscoveryService>)null;");
             try
             {
-                AuthenticationCredentials authenticationCredentials = null;
-                creds = authenticationCredentials;
+                creds = null;
                 if (Debugger.DebuggingIsActive && _debugger != null)
                     _debugger.Information("creds = (AuthenticationCredentials)null;");
                 try
@@ -124,8 +123,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 if (Debugger.DebuggingIsActive && _debugger != null)
                     _debugger.Information(("Creating new AuthenticationCredentials"));
-                AuthenticationCredentials authenticationCredentials2 = new AuthenticationCredentials();
-                creds = authenticationCredentials2;
+                creds = new AuthenticationCredentials();
                 // The UPN attempt is skipped for Office 365 connections. When it fails with the
                 // invalid-login message, it falls through to the endpoint-specific flow below with
                 // the UPN cleared and AuthFailureCount increased.
@@ -372,8 +370,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 SecurityTokenResponse =
                                     token.SecurityTokenResponse
                             });
-                        Microsoft.Xrm.Sdk.Client.SecurityTokenResponse securityTokenResponse = null;
-                        securityTokenResponse = serverToken.SecurityTokenResponse;
+                        Microsoft.Xrm.Sdk.Client.SecurityTokenResponse securityTokenResponse = serverToken.SecurityTokenResponse;
                         DiscoveryServiceProxy discoverProxy = new DiscoveryServiceProxy(discoveryManagement, securityTokenResponse);
                         OrganizationTokenResponse = securityTokenResponse;
                         if (Debugger.DebuggingIsActive && _debugger != null)
@@ -467,9 +464,7 @@ namespace ALVORIA.CrmDataProvider.WebService
         private OrganizationResponse ExecuteRequest(OrganizationRequest request)
         {
             IPTMOrganizationProxy orgProxy = CreateProxyInstance();
-            OrganizationRequest localRequest = request;
-            OrganizationResponse response = orgProxy.Execute(localRequest);
-            return response;
+            return orgProxy.Execute(request);
         }
 
         private sealed partial class WrappedBinding : System.ServiceModel.Channels.Binding

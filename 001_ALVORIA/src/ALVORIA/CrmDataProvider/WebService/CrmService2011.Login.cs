@@ -681,8 +681,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             else
             {
-                var output7 = this.linkedOrganization.BaseCurrencyId.Id;
-                this.SetTransactionCurrency(output7);
+                this.SetTransactionCurrency(this.linkedOrganization.BaseCurrencyId.Id);
             }
         }
 

@@ -267,8 +267,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                         {
                             SecurityTokenResponse = discoveryTokenResponse.SecurityTokenResponse
                         });
-                        SecurityTokenResponse securityTokenResponse = null;
-                        securityTokenResponse = res.SecurityTokenResponse;
+                        SecurityTokenResponse securityTokenResponse = res.SecurityTokenResponse;
                         DiscoveryServiceProxy discoveryProxy = new DiscoveryServiceProxy(discoServiceManagement,
                             securityTokenResponse);
                         OrganizationTokenResponse = securityTokenResponse;

@@ -671,8 +671,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                         QueryExpression attachmentQuery = new QueryExpression("activitymimeattachment");
                         attachmentQuery.ColumnSet = new ColumnSet(true);
                         // Attachments are looked up by the source email's id, not the new one.
-                        attachmentQuery.Criteria.AddCondition("activityid", ConditionOperator.Equal, (object)srcEmail.Id);
-                        EntityCollection attachments = (EntityCollection)null;
+                        attachmentQuery.Criteria.AddCondition("activityid", ConditionOperator.Equal, srcEmail.Id);
+                        EntityCollection attachments = null;
                         try
                         {
                             attachments = this.m_oConnection.CrmCommunicator.RetrieveMultiple(attachmentQuery);

@@ -1203,8 +1203,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 						((ALVORIA.CrmDataProvider.PerfectCoding.IDebugger)ALVORIA.CrmDataProvider.PerfectCoding.Debugger.StaticDebugger).Information("FetchFiles.-PostProcessFetch- runtime. " + Environment.NewLine + fetchRuntime);
 					}
 
-					var resultTuple = new Tuple<String, String>(result, fetchRuntime);
-					return resultTuple;
+					return new Tuple<String, String>(result, fetchRuntime);
 				}
 				catch (Exception ex)
 				{
@@ -2000,7 +1999,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 				}
 				else if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && inDebug != null && inDebug is ALVORIA.CrmDataProvider.PerfectCoding.IDebugger)
 				{
-					((ALVORIA.CrmDataProvider.PerfectCoding.IDebugger)inDebug)?.Information((((object)appliedAttribute)?.GetType().ToString() ?? "no metadat availbable") + " for " + inAttributeName + " of " + inParenEntity + " could be processed.");
+					inDebug?.Information((appliedAttribute?.GetType().ToString() ?? "no metadat availbable") + " for " + inAttributeName + " of " + inParenEntity + " could be processed.");
 				}
 				return returnVal;
 			}
@@ -2322,8 +2321,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 			{
 				if (node.Name == nodeName)
 				{
-					XmlNode res = node;
-					return res;
+					return node;
 				}
 			}
 			return null;
@@ -2476,8 +2474,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 				{
 					if (val == attributeValue && node.Name == nodeName)
 					{
-						XmlNode res = node;
-						return res;
+						return node;
 					}
 				}
 				else
@@ -2497,8 +2494,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 					if (valL == attributeValueL && node.Name == nodeName)
 					{
-						XmlNode res = node;
-						return res;
+						return node;
 					}
 				}
 			}
