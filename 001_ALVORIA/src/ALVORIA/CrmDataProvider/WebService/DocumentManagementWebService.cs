@@ -1600,7 +1600,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 List<OneToManyRelationshipMetadata> filteredRelationships = new List<OneToManyRelationshipMetadata>();
 
-                List<OneToManyRelationshipMetadata> filteredRelationships2 = new List<OneToManyRelationshipMetadata>();
+                List<OneToManyRelationshipMetadata> customRelationships = new List<OneToManyRelationshipMetadata>();
 
 
                 if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
@@ -1629,7 +1629,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     }
 
                     // Relationships are split by origin: system relationships go into
-                    // filteredRelationships, custom ones into filteredRelationships2. A single
+                    // filteredRelationships, custom ones into customRelationships. A single
                     // system relationship wins over custom ones.
                     if (toEntityMetadatanew.ObjectTypeCode != destinationEntityTypeCode)
                     {
@@ -1643,7 +1643,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                     else
                     {
                         criticalEx.AppendLine("rrr2");
-                        filteredRelationships2.Add(relationship);
+                        customRelationships.Add(relationship);
                     }
 
                 }
@@ -1730,9 +1730,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                 }
                 else
                 {
-                    if (filteredRelationships2.Count == 1)
+                    if (customRelationships.Count == 1)
                     {
-                       referenceAttribute = filteredRelationships2[0].ReferencingAttribute;
+                       referenceAttribute = customRelationships[0].ReferencingAttribute;
                     }
                 }
                 if (PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
