@@ -39,7 +39,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 		{
 			// Only product value 0 runs the query; any other product returns -1 at once, the same
 			// value used for failure.
-			if (ManagedConnection.Instance.Product != 0)
+			if (ManagedConnection.Instance.Product != Titan.Settings.eProduct.None)
 				return -1;
 			string fetchXml, response;
 			DataSet dataSet;
