@@ -138,11 +138,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 						var response = ((RetrieveVersionResponse)inServiceProxy.Execute(new Microsoft.Crm.Sdk.Messages.RetrieveVersionRequest()))?.Version ?? "8";
 						version      = new Version(response);
 					}
-					catch (Exception ex2)
+					catch (Exception versionEx)
 					{
 						if (inDebug != null)
 						{
-							inDebug.Error("SoapRetryDebug", ex2);
+							inDebug.Error("SoapRetryDebug", versionEx);
 						}
 					}
 				}
@@ -190,11 +190,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 					var response = ((RetrieveVersionResponse)((IPTMOrganizationProxy)inServiceProxy).Execute(new Microsoft.Crm.Sdk.Messages.RetrieveVersionRequest()))?.Version ?? "8";
 					version      = new Version(response);
 				}
-				catch (Exception ex2)
+				catch (Exception versionEx)
 				{
 					if (inDebug != null)
 					{
-						inDebug.Error("SoapRetryDebug", ex2);
+						inDebug.Error("SoapRetryDebug", versionEx);
 					}
 				}
 			}
@@ -236,11 +236,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 					String response = ((RetrieveVersionResponse)((IPTMOrganizationProxy)inServiceProxy).Execute(new Microsoft.Crm.Sdk.Messages.RetrieveVersionRequest()))?.Version ?? "8";
 					version         = new Version(response);
 				}
-				catch (Exception ex2)
+				catch (Exception versionEx)
 				{
 					if (inDebug != null)
 					{
-						inDebug.Error("SoapRetryDebug", ex2);
+						inDebug.Error("SoapRetryDebug", versionEx);
 					}
 				}
 			}
@@ -790,7 +790,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 										}
 									}
 
-									XmlDocument result2 = null;
+									XmlDocument mergeBase = null;
 									if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger != null)
 									{
 										debugger.Information("Fetch: Fetch merging... \"result2 = null\"");
@@ -817,11 +817,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 											if (curCount > maxCount)
 											{
-												if (result2 != null)
+												if (mergeBase != null)
 												{
-													others.Add(result2);
+													others.Add(mergeBase);
 												}
-												result2  = doc;
+												mergeBase = doc;
 												maxCount = curCount;
 											}
 											else
@@ -855,16 +855,16 @@ namespace ALVORIA.CrmDataProvider.WebService
 											{
 												debugger.Information("Fetch: Fetch merging: \"result2 == null\" xid: ");
 											}
-											if (result2 == null)
+											if (mergeBase == null)
 											{
-												result2 = rest;
+												mergeBase = rest;
 											}
 											else
 											{
 												// Rows sharing the same id value, compared without
 												// regard to case, are merged node by node into the
 												// base row.
-												foreach (XmlNode oNode in result2.ChildNodes[0].ChildNodes)
+												foreach (XmlNode oNode in mergeBase.ChildNodes[0].ChildNodes)
 												{
 													// FindNodeFlat returns null when a row lacks the id
 													// column. Every base row must therefore contain xid,
@@ -893,7 +893,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 													var lid   = FindNodeFlat(xid, lNode.ChildNodes).InnerText;
 													var found = false;
 
-													foreach (XmlNode oNode in result2.ChildNodes[0].ChildNodes)
+													foreach (XmlNode oNode in mergeBase.ChildNodes[0].ChildNodes)
 													{
 														var oid = FindNodeFlat(xid, oNode.ChildNodes);
 
@@ -906,14 +906,14 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 													if (!found)
 													{
-														var imported = result2.ImportNode(lNode, true);
-														result2.ChildNodes[0].AppendChild(imported);
+														var imported = mergeBase.ImportNode(lNode, true);
+														mergeBase.ChildNodes[0].AppendChild(imported);
 													}
 												}
 											}
 										}
 
-										var mergeResult = result2.OuterXml;
+										var mergeResult = mergeBase.OuterXml;
 
 										try
 										{
@@ -931,10 +931,10 @@ namespace ALVORIA.CrmDataProvider.WebService
 											{
 												debugger.Information("Fetch: Fetch merging: \"result2 == null\" xid: " + item);
 											}
-											if (result2 == null)
+											if (mergeBase == null)
 											{
-												result2 = new XmlDocument();
-												result2.LoadXml(item);
+												mergeBase = new XmlDocument();
+												mergeBase.LoadXml(item);
 											}
 											else
 											{
@@ -946,15 +946,15 @@ namespace ALVORIA.CrmDataProvider.WebService
 												// all parts return rows in the same order and that
 												// each later part has at least as many rows as the
 												// first.
-												int result2Iterator = 0;
-												foreach (var result2Child in result2.ChildNodes[0].ChildNodes)
+												int rowIndex = 0;
+												foreach (var baseRow in mergeBase.ChildNodes[0].ChildNodes)
 												{
-													Merge((XmlNode)result2Child, modrslt.ChildNodes[0].ChildNodes[result2Iterator]);
-													result2Iterator++;
+													Merge((XmlNode)baseRow, modrslt.ChildNodes[0].ChildNodes[rowIndex]);
+													rowIndex++;
 												}
 											}
 										}
-										var mergeResult = result2.OuterXml;
+										var mergeResult = mergeBase.OuterXml;
 
 										try
 										{
@@ -1064,9 +1064,9 @@ namespace ALVORIA.CrmDataProvider.WebService
 								debugger.Information("TryExec: SoapEx: Retry success..");
 							}
 						}
-						catch (Exception e2)
+						catch (Exception retryEx)
 						{
-							throw e2;
+							throw retryEx;
 						}
 					}
 					finally
@@ -1203,8 +1203,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 						((ALVORIA.CrmDataProvider.PerfectCoding.IDebugger)ALVORIA.CrmDataProvider.PerfectCoding.Debugger.StaticDebugger).Information("FetchFiles.-PostProcessFetch- runtime. " + Environment.NewLine + fetchRuntime);
 					}
 
-					var resultTuple = new Tuple<String, String>(result, fetchRuntime);
-					return resultTuple;
+					return new Tuple<String, String>(result, fetchRuntime);
 				}
 				catch (Exception ex)
 				{
@@ -2000,7 +1999,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 				}
 				else if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && inDebug != null && inDebug is ALVORIA.CrmDataProvider.PerfectCoding.IDebugger)
 				{
-					((ALVORIA.CrmDataProvider.PerfectCoding.IDebugger)inDebug)?.Information((((object)appliedAttribute)?.GetType().ToString() ?? "no metadat availbable") + " for " + inAttributeName + " of " + inParenEntity + " could be processed.");
+					inDebug?.Information((appliedAttribute?.GetType().ToString() ?? "no metadat availbable") + " for " + inAttributeName + " of " + inParenEntity + " could be processed.");
 				}
 				return returnVal;
 			}
@@ -2237,20 +2236,20 @@ namespace ALVORIA.CrmDataProvider.WebService
 				Dictionary<XmlNode, XmlNode> foundNodes = new Dictionary<XmlNode, XmlNode>();
 				bool nodeExists                   = false;
 				XmlNode nodeExistsNode            = null;
-				foreach (XmlNode n1 in src.ChildNodes)
+				foreach (XmlNode srcChild in src.ChildNodes)
 				{
-					if (n1.Name == currNode.Name)
+					if (srcChild.Name == currNode.Name)
 					{
 						// Nodes sind gleich; es werden jetzt die Attribute untersucht
 						// wir müssen sicherstellen, dass alle Attribute sich decken
 						var allEqual = false;
-						if (n1.Attributes != null && currNode.Attributes != null)
+						if (srcChild.Attributes != null && currNode.Attributes != null)
 						{
 							try
 							{
-								if (n1.Attributes.Count == currNode.Attributes.Count)
+								if (srcChild.Attributes.Count == currNode.Attributes.Count)
 								{
-									foreach (XmlAttribute attr in n1.Attributes)
+									foreach (XmlAttribute attr in srcChild.Attributes)
 									{
 										if (attr.Value != currNode.Attributes[attr.Name].Value)
 										{
@@ -2260,7 +2259,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 									}
 									foreach (XmlAttribute attr in currNode.Attributes)
 									{
-										if (attr.Value != n1.Attributes[attr.Name].Value)
+										if (attr.Value != srcChild.Attributes[attr.Name].Value)
 										{
 											allEqual = true;
 											break;
@@ -2279,13 +2278,13 @@ namespace ALVORIA.CrmDataProvider.WebService
 							nodeExists = nodeExists || !allEqual;
 							if (!allEqual)
 							{
-								nodeExistsNode = n1;
+								nodeExistsNode = srcChild;
 							}
 						}
 						else
 						{
 							nodeExists = true;
-							nodeExistsNode = n1;
+							nodeExistsNode = srcChild;
 						}
 					}
 				}
@@ -2322,8 +2321,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 			{
 				if (node.Name == nodeName)
 				{
-					XmlNode res = node;
-					return res;
+					return node;
 				}
 			}
 			return null;
@@ -2359,24 +2357,24 @@ namespace ALVORIA.CrmDataProvider.WebService
 			List<XmlNode> ret = new List<XmlNode>();
 			foreach (XmlNode node in nodes)
 			{
-				var n1 = node.Name;
-				var n2 = inNodeName;
+				var nodeName = node.Name;
+				var searchName = inNodeName;
 				if (!caseSensitive)
 				{
-					n1 = n1.ToLower();
-					n2 = n2.ToLower();
+					nodeName = nodeName.ToLower();
+					searchName = searchName.ToLower();
 				}
 
-				if (n1 == n2)
+				if (nodeName == searchName)
 				{
-					var v1 = node.InnerXml;
-					var v2 = inValue;
+					var nodeValue = node.InnerXml;
+					var searchValue = inValue;
 					if (!caseSensitive)
 					{
-						v1 = v1.ToLower();
-						v2 = v2.ToLower();
+						nodeValue = nodeValue.ToLower();
+						searchValue = searchValue.ToLower();
 					}
-					if (v1 == v2)
+					if (nodeValue == searchValue)
 					{
 						ret.Add(node);
 					}
@@ -2476,8 +2474,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 				{
 					if (val == attributeValue && node.Name == nodeName)
 					{
-						XmlNode res = node;
-						return res;
+						return node;
 					}
 				}
 				else
@@ -2497,8 +2494,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
 					if (valL == attributeValueL && node.Name == nodeName)
 					{
-						XmlNode res = node;
-						return res;
+						return node;
 					}
 				}
 			}

@@ -210,7 +210,7 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                             // Only nodes named like the key and still holding the literal
                             // "<image>" placeholder are filled in.
-                            foreach (XmlNode node2 in XmlHelper.FindNodesByNameAndValue(keyUsed, "<image>", node.ChildNodes, true))
+                            foreach (XmlNode placeholderNode in XmlHelper.FindNodesByNameAndValue(keyUsed, "<image>", node.ChildNodes, true))
                             {
                                 if (base64 != null)
                                 {
@@ -224,16 +224,16 @@ namespace ALVORIA.CrmDataProvider.WebService
                                         // is always lowercase.
                                         XmlNode imageFileNameNode = xDoc.CreateElement(keyUsed.ToLower().Replace("_binaryfile", "_filename"));
                                         imageFileNameNode.InnerText = base64;
-                                        node2.ParentNode.AppendChild(imageFileNameNode);
+                                        placeholderNode.ParentNode.AppendChild(imageFileNameNode);
                                     }
                                     else
                                     {
-                                        node2.InnerText = base64;
+                                        placeholderNode.InnerText = base64;
                                     }
                                 }
                                 else
                                 {
-                                    node2.ParentNode.RemoveChild(node2);
+                                    placeholderNode.ParentNode.RemoveChild(placeholderNode);
                                 }
                             }
                         }
@@ -410,11 +410,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex2)
+                    catch (Exception retryEx)
                     {
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Associate() with tries=1 threw exception:" + ex2.Message);
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + ex2.Message);
-                        //Issue 35: object lock
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Associate() with tries=1 threw exception:" + retryEx.Message);
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + retryEx.Message);
+                        // object lock
                         try
                         {
                             // Reconnection is serialized with channelConstructorLock. Only the
@@ -452,11 +452,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 this.CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
-                        catch (Exception ex3)
+                        catch (Exception reconnectEx)
                         {
                             // The last attempt runs after SwapManager has seen the failure. If it
-                            // fails too, ex3 is rethrown, not the newer error.
-                            SwapManager.AnalyzeSwapRequest(ex3);
+                            // fails too, reconnectEx is rethrown, not the newer error.
+                            SwapManager.AnalyzeSwapRequest(reconnectEx);
 
                             try
                             {
@@ -472,7 +472,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                throw ex3;
+                                throw reconnectEx;
                             }
                         }
                     }
@@ -488,8 +488,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                 {
                     trace.Error(ex);
 
-                    for (Exception ex2 = ex.InnerException; ex2 != null; ex2 = ex2.InnerException)
-                        trace.InnerError(ex2);
+                    for (Exception innerEx = ex.InnerException; innerEx != null; innerEx = innerEx.InnerException)
+                        trace.InnerError(innerEx);
 
                     trace.LastException = ex;
                 }
@@ -589,11 +589,11 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex2)
+                    catch (Exception retryEx)
                     {
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + ex2.Message);
-                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + ex2.Message);
-                        //Issue 35: object lock
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + retryEx.Message);
+                        if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null) trace.Information("ex2.Message:" + retryEx.Message);
+                        // object lock
                         try
                         {
                             lock (channelConstructorLock)
@@ -627,9 +627,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 this.CreateProxyInstance().CallerId = _currentUserId;
                             }
                         }
-                        catch (Exception ex3)
+                        catch (Exception reconnectEx)
                         {
-                            SwapManager.AnalyzeSwapRequest(ex3);
+                            SwapManager.AnalyzeSwapRequest(reconnectEx);
 
                             try
                             {
@@ -645,7 +645,7 @@ namespace ALVORIA.CrmDataProvider.WebService
                             }
                             catch
                             {
-                                throw ex3;
+                                throw reconnectEx;
                             }
                         }
                     }
@@ -660,8 +660,8 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
                 {
                     trace.Error(ex);
-                    for (Exception ex2 = ex.InnerException; ex2 != null; ex2 = ex2.InnerException)
-                        trace.InnerError(ex2);
+                    for (Exception innerEx = ex.InnerException; innerEx != null; innerEx = innerEx.InnerException)
+                        trace.InnerError(innerEx);
                     trace.LastException = ex;
                 }
                 // When ThrowOnException is off, errors are swallowed after they are traced.
@@ -773,14 +773,14 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     return response;
                 }
-                catch (Exception ex2)
+                catch (Exception retryEx)
                 {
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && trace != null)
                     {
-                        trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + ex2.Message);
-                        trace.Information("ex2.Message:" + ex2.Message);
+                        trace.Information("this.CreateProxyInstance().Execute() with tries=1 threw exception:" + retryEx.Message);
+                        trace.Information("ex2.Message:" + retryEx.Message);
                     }
-                    //Issue 35: object lock
+                    // object lock
                     try
                     {
                         // The locked attempt saves its response, but the batch is still executed
@@ -817,9 +817,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                             this.CreateProxyInstance().CallerId = _currentUserId;
                         }
                     }
-                    catch (Exception ex3)
+                    catch (Exception reconnectEx)
                     {
-                        SwapManager.AnalyzeSwapRequest(ex3);
+                        SwapManager.AnalyzeSwapRequest(reconnectEx);
 
                         try
                         {
@@ -833,12 +833,12 @@ namespace ALVORIA.CrmDataProvider.WebService
                                 this.CreateProxyInstance().CallerId = _currentUserId;
                             }
 
-                            // Only this final attempt's failure reaches the caller, as ex3.
+                            // Only this final attempt's failure reaches the caller, as reconnectEx.
                             return response;
                         }
                         catch
                         {
-                            throw ex3;
+                            throw reconnectEx;
                         }
                     }
                 }
