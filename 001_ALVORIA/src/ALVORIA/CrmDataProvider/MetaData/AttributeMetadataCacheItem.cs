@@ -22,7 +22,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
         private EntityMetadataCacheItem m_Parent;
 
         public AttributeMetadataCacheItem(ConnectionAbstractor inConnection, EntityMetadataCacheItem inParent)
-            :base(inConnection, inParent.iem)
+            :base(inConnection, inParent.ParentCollection)
         {
             Parent = inParent; 
         }

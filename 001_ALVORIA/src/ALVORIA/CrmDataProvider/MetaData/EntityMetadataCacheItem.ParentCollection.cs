@@ -14,7 +14,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
         /// The collection that owns this item, handed on to the attribute, privilege and
         /// relationship items of the entity.
         /// </summary>
-        internal MetaDataCollection iem
+        internal MetaDataCollection ParentCollection
         {
             get { return this._parent; }
         }

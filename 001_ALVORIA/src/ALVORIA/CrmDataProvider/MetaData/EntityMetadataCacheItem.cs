@@ -74,7 +74,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
             {
                 // Refreshes only when the parent collection keeps data current, or when nothing is
                 // held yet.
-                if (((MetaDataCollectionRU12)this.iem).KeepUpdated || this.MetaData == null)
+                if (((MetaDataCollectionRU12)this.ParentCollection).KeepUpdated || this.MetaData == null)
                 {
                     EntityQueryExpression query = new EntityQueryExpression();
                     query.Criteria = new MetadataFilterExpression();
@@ -156,7 +156,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     // while the parent keeps data updated.
                     this.attributes.UpdateMetadata();
                 }
-                else if (((MetaDataCollectionRU12)this.iem).KeepUpdated)
+                else if (((MetaDataCollectionRU12)this.ParentCollection).KeepUpdated)
                 {
                     this.attributes.UpdateMetadata();
                 }
@@ -200,7 +200,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     // requires some relation kind.
                     this.privileges.UpdateMetadata(eRelationType.OneToMany);
                 }
-                else if (((MetaDataCollectionRU12)this.iem).KeepUpdated)
+                else if (((MetaDataCollectionRU12)this.ParentCollection).KeepUpdated)
                 {
                     this.privileges.UpdateMetadata(eRelationType.OneToMany);
                 }
@@ -219,7 +219,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     // knows which direction to fetch.
                     this.relationshipsOneToMany.UpdateMetadata(eRelationType.OneToMany);
                 }
-                else if (((MetaDataCollectionRU12)this.iem).KeepUpdated)
+                else if (((MetaDataCollectionRU12)this.ParentCollection).KeepUpdated)
                 {
                     this.relationshipsOneToMany.UpdateMetadata(eRelationType.OneToMany);
                 }
@@ -236,7 +236,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     this.relationshipsManyToOne = new RelationshipMetadataCacheItem<OneToManyRelationshipMetadata>(this._connection, this);
                     this.relationshipsManyToOne.UpdateMetadata(eRelationType.ManyToOne);
                 }
-                else if (((MetaDataCollectionRU12)this.iem).KeepUpdated)
+                else if (((MetaDataCollectionRU12)this.ParentCollection).KeepUpdated)
                 {
                     this.relationshipsManyToOne.UpdateMetadata(eRelationType.ManyToOne);
                 }
@@ -253,7 +253,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
                     this.relationshipsManyToMany = new RelationshipMetadataCacheItem<ManyToManyRelationshipMetadata>(this._connection, this);
                     this.relationshipsManyToMany.UpdateMetadata(eRelationType.ManyToMany);
                 }
-                else if (((MetaDataCollectionRU12)this.iem).KeepUpdated)
+                else if (((MetaDataCollectionRU12)this.ParentCollection).KeepUpdated)
                 {
                     this.relationshipsManyToMany.UpdateMetadata(eRelationType.ManyToMany);
                 }

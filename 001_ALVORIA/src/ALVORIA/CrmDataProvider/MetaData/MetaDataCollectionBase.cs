@@ -529,7 +529,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			if (this is MetaDataCollectionRU12)
 			{
 				sb.AppendLine("\tEntity load status: " + (this as MetaDataCollectionRU12).EntityLoadStatus);
-				sb.AppendLine("\tID source: " + (this as MetaDataCollectionRU12).ids);
+				sb.AppendLine("\tID source: " + (this as MetaDataCollectionRU12).IdSource);
 			}
 			return sb.ToString();
 		}

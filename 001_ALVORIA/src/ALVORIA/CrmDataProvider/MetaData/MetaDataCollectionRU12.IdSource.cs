@@ -5,7 +5,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 		/// <summary>
 		/// Where the metadata ids of this collection come from: the connection it reads through.
 		/// </summary>
-		internal string ids
+		internal string IdSource
 		{
 			get { return this.crmConnection == null ? "<none>" : this.crmConnection.ToString(); }
 		}

@@ -35,7 +35,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 		/// Inits instance
 		/// </summary>
 		public PrivilegeMetadataCacheItem(ConnectionAbstractor inConnection, EntityMetadataCacheItem inParent) :
-			base(inConnection, inParent.iem)
+			base(inConnection, inParent.ParentCollection)
 		{
 			Parent = inParent;
 		}

@@ -32,7 +32,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 		/// Inits instance
 		/// </summary>
 		public RelationshipMetadataCacheItem(ConnectionAbstractor inConnection, EntityMetadataCacheItem inParent) :
-			base(inConnection, inParent.iem)
+			base(inConnection, inParent.ParentCollection)
 		{
 			_parent = inParent;
 		}

@@ -17,7 +17,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
     /// </summary>
     public class StaticTimeZoneCache
     {
-        private static volatile StaticTimeZoneCache _vp = null;
+        private static volatile StaticTimeZoneCache _instance = null;
         private static Object _cacheLock = new Object();
 
         private static Dictionary<Int32, TimeZoneInfoCacheItem> _cache = new Dictionary<Int32, TimeZoneInfoCacheItem>();
@@ -29,17 +29,17 @@ namespace ALVORIA.CrmDataProvider.MetaData
                 // The volatile field lets this check skip the lock once the instance exists; the
                 // second check inside the lock stops two threads that both saw null from each
                 // creating one.
-                if (_vp == null)
+                if (_instance == null)
                 {
                     lock (_cacheLock)
                     {
-                        if (_vp == null)
+                        if (_instance == null)
                         {
-                            _vp = new StaticTimeZoneCache();
+                            _instance = new StaticTimeZoneCache();
                         }
                     }
                 }
-                return _vp;
+                return _instance;
             }
         }
 
