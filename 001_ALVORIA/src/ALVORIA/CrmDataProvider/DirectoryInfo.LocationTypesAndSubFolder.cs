@@ -506,8 +506,7 @@ namespace ALVORIA.CrmDataProvider
                         }
                         // Success here returns immediately and skips the retry loop; an exception
                         // falls through to it.
-                        bool retResult = SPConnection.CreateSharepointSubFolder(serverRelativeURl, inSubFolderName, out outActualSubFolderName, 15);
-                        return retResult;
+                        return SPConnection.CreateSharepointSubFolder(serverRelativeURl, inSubFolderName, out outActualSubFolderName, 15);
 
                     }
                 }

@@ -1765,8 +1765,7 @@ namespace ALVORIA.CrmDataProvider
 			{
 				try
 				{
-					Translation.Translation enTranslator = Translation.Translation.LoadLanguage(this.Language, this.LanguageFileLocation);
-					return enTranslator;
+					return Translation.Translation.LoadLanguage(this.Language, this.LanguageFileLocation);
 				}
 				catch { }
 				return null;
@@ -1777,8 +1776,7 @@ namespace ALVORIA.CrmDataProvider
 		{
 			try
 			{
-				Translation.Translation enTranslator = Translation.Translation.LoadLanguage(inLanguage, this.LanguageFileLocation);
-				return enTranslator;
+				return Translation.Translation.LoadLanguage(inLanguage, this.LanguageFileLocation);
 			}
 			catch { }
 			return null;
@@ -1788,8 +1786,7 @@ namespace ALVORIA.CrmDataProvider
 		{
 			try
 			{
-				Translation.Translation enTranslator = Translation.Translation.LoadLanguage(inLanguage, inLanguageFileLocation);
-				return enTranslator;
+				return Translation.Translation.LoadLanguage(inLanguage, inLanguageFileLocation);
 			}
 			catch { }
 			return null;

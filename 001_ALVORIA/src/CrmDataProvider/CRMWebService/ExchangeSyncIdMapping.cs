@@ -35,9 +35,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                string _ft;
-                _ft = this.GetAttributeValue<string>(dx.ars(-1282470863));
-                return _ft;
+                return this.GetAttributeValue<string>(dx.ars(-1282470863));
 			}
 			set
 			{
@@ -52,9 +50,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                Guid? _kn;
-                _kn = this.GetAttributeValue<Guid?>(dx.ars(-1282532676));
-                return _kn;
+                return this.GetAttributeValue<Guid?>(dx.ars(-1282532676));
 			}
 			set
 			{
@@ -88,9 +84,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                int? _lr;
-                _lr = this.GetAttributeValue<int?>(dx.ars(-1282533000));
-                return _lr;
+                return this.GetAttributeValue<int?>(dx.ars(-1282533000));
 			}
 			set
 			{
@@ -105,9 +99,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                bool? _lt;
-                _lt = this.GetAttributeValue<bool?>(dx.ars(-1282533080));
-                return _lt;
+                return this.GetAttributeValue<bool?>(dx.ars(-1282533080));
 			}
 			set
 			{
@@ -122,9 +114,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                bool? _lv;
-                _lv = this.GetAttributeValue<bool?>(dx.ars(-1282533092));
-                return _lv;
+                return this.GetAttributeValue<bool?>(dx.ars(-1282533092));
 			}
 			set
 			{
@@ -139,9 +129,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                string _lx;
-                _lx = this.GetAttributeValue<string>(dx.ars(-1282532920));
-                return _lx;
+                return this.GetAttributeValue<string>(dx.ars(-1282532920));
 			}
 			set
 			{
@@ -156,9 +144,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                int? _lz;
-                _lz = this.GetAttributeValue<int?>(dx.ars(-1282532944));
-                return _lz;
+                return this.GetAttributeValue<int?>(dx.ars(-1282532944));
 			}
 			set
 			{
@@ -173,9 +159,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                Guid? _mb;
-                _mb = this.GetAttributeValue<Guid?>(dx.ars(-1282470003));
-                return _mb;
+                return this.GetAttributeValue<Guid?>(dx.ars(-1282470003));
 			}
 			set
 			{
@@ -190,9 +174,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                int? _md;
-                _md = this.GetAttributeValue<int?>(dx.ars(-1282470289));
-                return _md;
+                return this.GetAttributeValue<int?>(dx.ars(-1282470289));
 			}
 			set
 			{
@@ -207,9 +189,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                EntityReference _mf;
-                _mf = this.GetAttributeValue<EntityReference>(dx.ars(-1282459479));
-                return _mf;
+                return this.GetAttributeValue<EntityReference>(dx.ars(-1282459479));
 			}
 			set
 			{
@@ -224,9 +204,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                EntityReference _mh;
-                _mh = this.GetAttributeValue<EntityReference>(dx.ars(-1282457747));
-                return _mh;
+                return this.GetAttributeValue<EntityReference>(dx.ars(-1282457747));
 			}
 		}
 		
@@ -235,9 +213,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                EntityReference _mj;
-                _mj = this.GetAttributeValue<EntityReference>(dx.ars(-1282457782));
-                return _mj;
+                return this.GetAttributeValue<EntityReference>(dx.ars(-1282457782));
 			}
 		}
 		
@@ -246,9 +222,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                EntityReference _ml;
-                _ml = this.GetAttributeValue<EntityReference>(dx.ars(-1282457765));
-                return _ml;
+                return this.GetAttributeValue<EntityReference>(dx.ars(-1282457765));
 			}
 		}
 		
@@ -257,9 +231,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                int? _mn;
-                _mn = this.GetAttributeValue<int?>(dx.ars(-1282533280));
-                return _mn;
+                return this.GetAttributeValue<int?>(dx.ars(-1282533280));
 			}
 			set
 			{
@@ -274,9 +246,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                int? _mp;
-                _mp = this.GetAttributeValue<int?>(dx.ars(-1282533252));
-                return _mp;
+                return this.GetAttributeValue<int?>(dx.ars(-1282533252));
 			}
 			set
 			{
@@ -291,9 +261,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                int? _mr;
-                _mr = this.GetAttributeValue<int?>(dx.ars(-1282533336));
-                return _mr;
+                return this.GetAttributeValue<int?>(dx.ars(-1282533336));
 			}
 			set
 			{
@@ -308,9 +276,7 @@ namespace CrmDataProvider.CRMWebService
 		{
 			get
 			{
-                long? _mt;
-                _mt = this.GetAttributeValue<long?>(dx.ars(-1282461175));
-                return _mt;
+                return this.GetAttributeValue<long?>(dx.ars(-1282461175));
 			}
 		}
 		

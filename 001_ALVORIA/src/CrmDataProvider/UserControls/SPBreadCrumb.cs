@@ -478,8 +478,7 @@ namespace CrmDataProvider.UserControls
         /// <returns>Returns the entire host-> site collection.</returns>
         public string GetServerNamesAndSiteCollecctions()
         {
-            string serverNamesAndSites = this.ServerName;
-            return serverNamesAndSites;
+            return this.ServerName;
         }
         /// <summary>
         /// Gets the site collection for the server
@@ -490,8 +489,7 @@ namespace CrmDataProvider.UserControls
             // The placeholder is reported as an empty site collection.
             if (this.siteCollectionTextBox.Text == "<<None>>")
                 return string.Empty;
-            string text = this.siteCollectionTextBox.Text;
-            return text;
+            return this.siteCollectionTextBox.Text;
         }
         /// <summary>
         /// Gets the sites below the site collection.

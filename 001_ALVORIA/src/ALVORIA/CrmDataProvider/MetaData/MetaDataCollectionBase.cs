@@ -1385,8 +1385,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 					if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("File contents");
 					sr.Close();
 					if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("Time Stamp on Disk is [" + dataFromFile);
-					string returnValue = dataFromFile;
-					return returnValue;
+					return dataFromFile;
 				}
 			}
 			catch { }

@@ -146,8 +146,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         /// </summary>
         public MsCrmLiveSolution CreateSolution(bool inIsManaged)
         {
-            MsCrmLiveSolution solution = CreateSolution(dx.ars(-1282719372), inIsManaged);
-            return solution;
+            return CreateSolution(dx.ars(-1282719372), inIsManaged);
         }
 
         public MsCrmLiveSolution CreateSolution(string inVersion, bool inIsManaged)
@@ -434,8 +433,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         {
             System.Xml.XmlNode node = steps.GetMsCrmCustomizationsXML().GetXmlDocument().CreateNode(System.Xml.XmlNodeType.Element, dx.ars(-1282719519), null);
             steps.GetXmlNode().AppendChild(node);
-            SDKMessageStep step = new SDKMessageStep(node, steps, pluginTypeName, primaryEntity, messageName);
-            return step;
+            return new SDKMessageStep(node, steps, pluginTypeName, primaryEntity, messageName);
         }
 
         internal System.Xml.XmlNode GetNode()
@@ -537,8 +535,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             {
                 // Throws if the node text is not a parsable Guid. The constructor always fills
                 // this node or throws, so it is set once construction succeeds.
-                System.Guid id = new System.Guid(this.sdkMessageIdNode.InnerText);
-                return id;
+                return new System.Guid(this.sdkMessageIdNode.InnerText);
             }
         }
 

@@ -69,8 +69,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 					SetLabel(languageCode, label);
 				}
 			}
-			var res = SetLabel(currentLanguage, label);
-			return res;
+			return SetLabel(currentLanguage, label);
 		}
 
 		/// <summary>
@@ -92,8 +91,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		public LocalizedLabel SetToolTipTitle(string label) {
 			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml().
 				parent().Parent.CustomizationXML.GetParent().Language);
-			var res = SetToolTipTitle(currentLanguage, label);
-			return res;
+			return SetToolTipTitle(currentLanguage, label);
 		}
 
 		/// <summary>
@@ -114,8 +112,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		public LocalizedLabel SetToolTipDescription(string label) {
 			int currentLanguage = int.Parse(parent.GetParentCAG().GetRibbonDiffXml().
 				parent().Parent.CustomizationXML.GetParent().Language);
-			var res = SetToolTipDescription(currentLanguage, label);
-			return res;
+			return SetToolTipDescription(currentLanguage, label);
 		}
 
 		/// <summary>
@@ -137,8 +134,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses {
 		/// This overload applies no restriction on when the button is enabled or shown.
 		/// </summary>
 		internal static Button Create(string id, Controls parent) {
-			var res = Create(id, parent, RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
-			return res;
+			return Create(id, parent, RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
 		}
 
 		/// <summary>

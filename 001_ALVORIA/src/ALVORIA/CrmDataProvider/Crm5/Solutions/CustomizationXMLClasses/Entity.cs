@@ -332,8 +332,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 {
                     if (form.FormID == inFormGuid)
                     { 
-                        EntityForm goodForm = form;
-                        return goodForm;
+                        return form;
                     }
                 }
             }

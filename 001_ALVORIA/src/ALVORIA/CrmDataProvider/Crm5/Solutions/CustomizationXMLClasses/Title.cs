@@ -112,8 +112,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 		public static Title New(Titles inParent)
 		{
 			XmlElement xmlElement = inParent.iNavBarItem.___NavBarItemNode().OwnerDocument.CreateElement("label");
-			Title title = new Title(xmlElement, inParent);
-			return title;
+			return new Title(xmlElement, inParent);
 		}
 
 		internal XmlNode iRoot()

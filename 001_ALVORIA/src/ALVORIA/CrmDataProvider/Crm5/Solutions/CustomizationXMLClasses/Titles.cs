@@ -25,8 +25,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 		internal static Titles AddTitlesToNavBarItem(NavBarItem inNavBarItem)
 		{
 			XmlElement xmlElement = inNavBarItem.___NavBarItemNode().OwnerDocument.CreateElement("LabelCollection");
-			Titles titles = new Titles(xmlElement, inNavBarItem);
-			return titles;
+			return new Titles(xmlElement, inNavBarItem);
 		}
 
 		internal XmlNode iRoot()

@@ -43,8 +43,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             {
                 try
                 {
-                    var result = this.root.Attributes["Entity"].Value;
-                    return result;
+                    return this.root.Attributes["Entity"].Value;
                 }
                 catch
                 { }
@@ -85,8 +84,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             {
                 try
                 {
-                    var result = this.root.Attributes["Id"].Value;
-                    return result;
+                    return this.root.Attributes["Id"].Value;
                 }
                 catch
                 { }
@@ -178,8 +176,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             {
                 try
                 {
-                    var result = this.root.Attributes["Title"].Value;
-                    return result;
+                    return this.root.Attributes["Title"].Value;
                 }
                 catch
                 { }

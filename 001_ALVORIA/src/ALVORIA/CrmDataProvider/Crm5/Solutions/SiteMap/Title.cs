@@ -34,8 +34,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             {
                 try
                 {
-                    var result = this.root.Attributes["LCID"].Value;
-                    return result;
+                    return this.root.Attributes["LCID"].Value;
                 }
                 catch
                 { }
@@ -78,8 +77,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
             {
                 try
                 {
-                    var result = this.root.Attributes["Title"].Value;
-                    return result;
+                    return this.root.Attributes["Title"].Value;
                 }
                 catch
                 { }
