@@ -67,14 +67,14 @@ namespace CrmDataProvider.UserControls
         private void cboTextChanged(object sender, EventArgs e)
         {
             // Strings compare by value here, so re-setting the same text raises nothing.
-            if (textChangedObject != (string)Text)
+            if (textChangedObject != Text)
             {
                 if (controlChangedEvent != null)
                     controlChangedEvent(this, textChangedObject, Text);
 
                 // Both caches are refreshed so that the SelectedIndexChanged fired by the same
                 // edit sees no difference and does not notify a second time.
-                textChangedObject = (string)Text;
+                textChangedObject = Text;
                 selectIndexChangedObject = this.SelectedItem;
             }
         }
@@ -90,7 +90,7 @@ namespace CrmDataProvider.UserControls
                 // Listeners see the old value before the cache moves on. The text cache is synced
                 // so a following TextChanged stays silent.
                 selectIndexChangedObject = this.SelectedItem;
-                textChangedObject = (string)Text;
+                textChangedObject = Text;
             }
         }
     }

@@ -529,7 +529,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 						vbinDebugger.Information("Generating Retrieve Request and Submitting to CRM/OrgSvc...");
 
 					RetrieveMetadataChangesRequest request = null;
-					request = this.CreateAttributeRequest(mfE, true, (string)null);
+					request = this.CreateAttributeRequest(mfE, true, null);
 
 					RetrieveMetadataChangesResponse response = (RetrieveMetadataChangesResponse)this.crmConnection.Execute(request);
 					outTimeStamp = response.ServerVersionStamp;
@@ -776,7 +776,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 		private void CrmCacheAttributeFileAdd(EntityMetadata[] inEM)
 		{
-			this.CrmCacheAttributeFileAdd(inEM, (string)null, false);
+			this.CrmCacheAttributeFileAdd(inEM, null, false);
 		}
 
 		private void CrmCacheAttributeFileAdd(EntityMetadata[] inEM, string inOptionsTimeStamp)
@@ -1011,7 +1011,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 							foreach (Guid deletedRSId in inCrmMDResponse.DeletedMetadata[DeletedMetadataFilters.Relationship])
 							{
 								CurrentEntityMetadata = null;
-								CurrentMetaData = this.FindRelationshipMetadataByMetadatId(deletedRSId, out CurrentEntityMetadata, (string)null);
+								CurrentMetaData = this.FindRelationshipMetadataByMetadatId(deletedRSId, out CurrentEntityMetadata, null);
 								if (CurrentMetaData != null)
 								{
 									// a relationship is held by both related entities
@@ -1453,7 +1453,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			MetadataFilterExpression entityFilter = new MetadataFilterExpression();
 			entityFilter.Conditions.Add(new MetadataConditionExpression("logicalname", MetadataConditionOperator.In, inSortedSchemaNames.ToArray()));
 
-			return this.CreateAttributeRequestAndRunItThreaded(this.CreateAttributeRequest(entityFilter, !inEntitiesOnly, (string)null), false);
+			return this.CreateAttributeRequestAndRunItThreaded(this.CreateAttributeRequest(entityFilter, !inEntitiesOnly, null), false);
 		}
 
 		/// <summary>
@@ -2896,7 +2896,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			MetadataFilterExpression vinCriteriaFilter = new MetadataFilterExpression();
 			vinCriteriaFilter.Conditions.Add(new MetadataConditionExpression("logicalname", MetadataConditionOperator.NotIn, DefaultExcludedEntities.ToArray()));
 
-			return CreateAttributeRequest(vinCriteriaFilter, inInclOptionSets, (string)null, (DeletedMetadataFilters?)null);
+			return CreateAttributeRequest(vinCriteriaFilter, inInclOptionSets, null, null);
 		}
 
 		private RetrieveMetadataChangesRequest CreateAttributeRequest(MetadataFilterExpression inFilter, bool inInclOptionSets, string inClientVersionStamp)

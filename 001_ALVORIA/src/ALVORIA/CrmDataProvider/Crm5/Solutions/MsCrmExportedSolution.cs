@@ -82,8 +82,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 }
                 // A null result, for a non-zip path, a missing file or a failed extraction, skips
                 // BuildMetaData. Solution, Customization and Version then stay null.
-                this.packageDirectory = this.ExtractPackage(inExportedPackage, (string)null);
-                if (this.packageDirectory != (string)null)
+                this.packageDirectory = this.ExtractPackage(inExportedPackage, null);
+                if (this.packageDirectory != null)
                 {
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
@@ -153,7 +153,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             {
                 // The language is read lazily from solution.xml once the XML is loaded. The
                 // packing methods overwrite it.
-                if (this.language == (string)null && this.Solution != null)
+                if (this.language == null && this.Solution != null)
                 {
                     this.language = this.Solution.LanguageCode;
                 }
@@ -200,7 +200,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             {
                 string zipFilePath = Path.GetDirectoryName(inPackagePath);
                 string strRealArchiveFileName = inAlternativePackageExtractionFolderName;
-                if (inAlternativePackageExtractionFolderName == (string)null)
+                if (inAlternativePackageExtractionFolderName == null)
                 {
                     strRealArchiveFileName = Path.GetFileNameWithoutExtension(inPackagePath);
                 }
@@ -757,7 +757,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                     loadImportDetailFromAsyncOperation = this.connection.CrmVersion.Major == 9;
                 }
 
-                if (sFile != (string)null)
+                if (sFile != null)
                 {
                     FileStream fs = new FileStream(sFile, FileMode.Open, FileAccess.Read);
                     // The buffer is sized from the file length. The cast to Int32 limits packages
@@ -1702,7 +1702,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         }
         public static MsCrmExportedSolution LoadExportedSolutionFromZip(string inPath, ManagedConnection inConnection)
         {
-            return MsCrmExportedSolution.LoadExportedSolutionFromZip(inPath, (string)null, inConnection);
+            return MsCrmExportedSolution.LoadExportedSolutionFromZip(inPath, null, inConnection);
         }
 
         [ALVORIA.CrmDataProvider.PerfectCoding.MethodName("LoadExportedSolutionFromZip(string inPath, string uniqueName, ManagedConnection inConnection)")]

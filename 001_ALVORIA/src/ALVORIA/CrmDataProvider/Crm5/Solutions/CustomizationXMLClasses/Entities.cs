@@ -487,7 +487,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                     // "B" formatting gives the braced form, e.g.
                     // {1b2c3d4e-0000-0000-0000-000000000001}. This must match the text of the
                     // formid elements, because the search below compares values as text.
-                    formId = ((global::CrmDataProvider.CRMWebService.SystemForm)(object)ret[0]).FormId.Value.ToString("B");
+                    formId = ((global::CrmDataProvider.CRMWebService.SystemForm)ret[0]).FormId.Value.ToString("B");
                 }
                 else
                 {
