@@ -316,15 +316,15 @@ namespace CrmDataProvider.UserControls
                 // "Server" placeholder.
                 if (string.IsNullOrEmpty(this.protocolButton.Text) || string.IsNullOrEmpty(this.serverComboBox.Text) || this.serverComboBox.Text == ServerPlaceholder)
                     return null;
-                string empty1 = string.Empty;
+                string siteCollectionPart = string.Empty;
                 // "<<None>>" is the site collection box's placeholder, so it counts as no site
                 // collection.
                 if (!string.IsNullOrEmpty(this.siteCollectionTextBox.Text) && this.siteCollectionTextBox.Text != "<<None>>")
-                    empty1 = "/" + this.siteCollectionTextBox.Text;
-                string empty2 = string.Empty;
+                    siteCollectionPart = "/" + this.siteCollectionTextBox.Text;
+                string webAppPart = string.Empty;
                 if (!string.IsNullOrEmpty(this.webAppTextBox.Text) && this.webAppTextBox.Text != "!")
-                    empty2 = ":" + this.webAppTextBox.Text;
-                return this.protocolButton.Text + this.serverComboBox.Text + empty2 + empty1;
+                    webAppPart = ":" + this.webAppTextBox.Text;
+                return this.protocolButton.Text + this.serverComboBox.Text + webAppPart + siteCollectionPart;
             }
         }
         /// <summary>
@@ -707,10 +707,10 @@ namespace CrmDataProvider.UserControls
             });
             // 27 pixels are left for the drop-down arrow. The width never goes below
             // MiniumServerTextWidth.
-            int num1 = 27 + (int)this.graphics.MeasureString(this.serverComboBox.Text, this.serverComboBox.Font).Width;
-            if (num1 < this.MiniumServerTextWidth)
-                num1 = this.MiniumServerTextWidth;
-            this.serverComboBox.Width = num1;
+            int width = 27 + (int)this.graphics.MeasureString(this.serverComboBox.Text, this.serverComboBox.Font).Width;
+            if (width < this.MiniumServerTextWidth)
+                width = this.MiniumServerTextWidth;
+            this.serverComboBox.Width = width;
             // Real input replaces the light-grey placeholder colour.
             this.serverComboBox.ForeColor = this.ForeColor;
         }
@@ -790,10 +790,10 @@ namespace CrmDataProvider.UserControls
             {
               '/'
             });
-            int num1 = 27 + (int)this.graphics.MeasureString(this.siteCollectionTextBox.Text, this.siteCollectionTextBox.Font).Width;
-            if (num1 < this.MiniumServerTextWidth)
-                num1 = this.MiniumServerTextWidth;
-            this.siteCollectionTextBox.Width = num1;
+            int width = 27 + (int)this.graphics.MeasureString(this.siteCollectionTextBox.Text, this.siteCollectionTextBox.Font).Width;
+            if (width < this.MiniumServerTextWidth)
+                width = this.MiniumServerTextWidth;
+            this.siteCollectionTextBox.Width = width;
             this.siteCollectionTextBox.ForeColor = this.ForeColor;
         }
 

@@ -1857,7 +1857,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 			var onPostLoadCrmMetaDataContacted = OnPostLoadStateChange != null;
 
-			long tb1 = 0;
+			long memoryBefore = 0;
 
 			try
 			{
@@ -1922,7 +1922,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				// Forcing a collection before measuring gives a cleaner baseline for
 				// MetadataMemorySize. The end figure in finally is taken without a collection, so
 				// the size is an approximation.
-				tb1 = GC.GetTotalMemory(true);
+				memoryBefore = GC.GetTotalMemory(true);
 
 				if (onPostLoadCrmMetaDataContacted)
 				{
@@ -2833,8 +2833,8 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			}
 			finally
 			{
-				long a1 = GC.GetTotalMemory(false);
-				MetadataMemorySize = a1 - tb1;
+				long memoryAfter = GC.GetTotalMemory(false);
+				MetadataMemorySize = memoryAfter - memoryBefore;
 
 				if (abortInfoObject != null)
 				{

@@ -154,8 +154,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 				}
 				if (layoutDefaultColumns != value)
 				{
-					int num = value;
-					int num1;
+					int rowsToAdd = value;
+					int rowIndex;
 
 					XmlNode xmlNode;
 
@@ -165,7 +165,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 						// The auto-fit row is set apart before the rebuild and added again
 						// afterwards by AutoFit, so one slot is reserved for it. For example,
 						// target 6 with auto-fit and 2 filled rows gives 3 padding rows.
-						num--;
+						rowsToAdd--;
 					}
 					List<XmlNode> xmlNodes = new List<XmlNode>();
 					if (layout != null)
@@ -177,17 +177,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 								continue;
 							}
 							xmlNodes.Add(childNode);
-							num--;
+							rowsToAdd--;
 						}
 					}
 					// Removing everything also drops attributes on the rows element, not only its
 					// rows.
 					layout.RemoveAll();
-					foreach (XmlNode xmlNode1 in xmlNodes)
+					foreach (XmlNode filledRow in xmlNodes)
 					{
-						layout.AppendChild(xmlNode1);
+						layout.AppendChild(filledRow);
 					}
-					for (num1 = 0; num1 < num; num1++)
+					for (rowIndex = 0; rowIndex < rowsToAdd; rowIndex++)
 					{
 						xmlNode = tabSection.OwnerDocument.CreateElement("row");
 						layout.AppendChild(xmlNode);

@@ -35,10 +35,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
         {
             XmlNode newNode =
                 inConfig.GetConfig().CreateNode(XmlNodeType.Element, "PrivilegeType", null);
-            Privilege new1 = new Privilege(newNode, inConfig);
+            Privilege privilege = new Privilege(newNode, inConfig);
             // Repeats the config assignment that the constructor has already made.
-            new1.SetConfig(inConfig);
-            return new1;
+            privilege.SetConfig(inConfig);
+            return privilege;
         }
 
         // ***** Attributes *****
