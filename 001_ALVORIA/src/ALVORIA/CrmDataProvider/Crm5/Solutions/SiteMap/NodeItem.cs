@@ -50,7 +50,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
 
         /// <summary>
         /// Creates a detached element named after the enum value, for example "SubArea", in the
-        /// document from fcs(). The element has no parent until a caller inserts it, so Delete
+        /// document from GetConfig(). The element has no parent until a caller inserts it, so Delete
         /// fails on it until then.
         /// </summary>
         public static NodeItem New(SiteMap.eItemType type, SiteMap inConfig)

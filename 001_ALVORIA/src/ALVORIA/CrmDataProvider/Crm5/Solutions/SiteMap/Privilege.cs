@@ -28,7 +28,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
         }
 
         /// <summary>
-        /// Creates a detached PrivilegeType element in the document returned by fcs(). The caller
+        /// Creates a detached PrivilegeType element in the document returned by GetConfig(). The caller
         /// must insert it into the tree itself.
         /// </summary>
         public static Privilege New(SiteMap inConfig)
