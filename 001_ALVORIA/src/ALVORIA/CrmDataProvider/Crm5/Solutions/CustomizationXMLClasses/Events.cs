@@ -99,10 +99,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                         {
                             foreach (XmlNode node in eventsNode.ChildNodes)
                             {
-                                Event lib = new Event(node, this);
+                                Event loadedEvent = new Event(node, this);
 
 
-                                mEvents.Add(lib);
+                                mEvents.Add(loadedEvent);
                             }
                         }
                     }

@@ -85,17 +85,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 node.Attributes.Append(attrib);
 
                 attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("small_16_x_16_web_resource");
-                string lib = "alvoria_flyout_icon_16_16.png";
+                string iconName = "alvoria_flyout_icon_16_16.png";
                 // The default icon name is only a proposal; the solution's image callback returns
                 // the resource name that is actually written.
-                lib = parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.OnRequestImageWrapper(uniqueName, lib, MsCrmCustomizationsXML.eImgSize.alvoria_icon16x16);
-                attrib.Value = lib;
+                iconName = parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.OnRequestImageWrapper(uniqueName, iconName, MsCrmCustomizationsXML.eImgSize.alvoria_icon16x16);
+                attrib.Value = iconName;
                 node.Attributes.Append(attrib);
 
                 attrib = parent.GetControlsNode().OwnerDocument.CreateAttribute("large_32_x_32_web_resource");
-                lib = "alvoria_flyout_icon_32_32.png";
-                lib = parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.OnRequestImageWrapper(uniqueName, lib, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
-                attrib.Value = lib;
+                iconName = "alvoria_flyout_icon_32_32.png";
+                iconName = parent.GetParentCAG().GetRibbonDiffXml().parent().Parent.CustomizationXML.OnRequestImageWrapper(uniqueName, iconName, MsCrmCustomizationsXML.eImgSize.alvoria_icon32x32);
+                attrib.Value = iconName;
                 node.Attributes.Append(attrib);
 
                 // Labels are attached after the node is appended, so the new control is already
