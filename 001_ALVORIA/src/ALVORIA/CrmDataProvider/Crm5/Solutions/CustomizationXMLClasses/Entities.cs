@@ -58,30 +58,30 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             this.entitiesByObjectTypeCode.Remove(target.ObjectTypeCode);
             //delete in solution xml
             XmlDocument solutionXmlDocument = this.CustomizationXML.GetParent().Solution.Document;
-            XmlNode __xmlNode18 = XmlHelper.FindNode("RootComponents", solutionXmlDocument.ChildNodes);
-            if (__xmlNode18 != null)
+            XmlNode rootComponentsNode = XmlHelper.FindNode("RootComponents", solutionXmlDocument.ChildNodes);
+            if (rootComponentsNode != null)
             {
                 // The RootComponent is matched by its type attribute equal to the entity name plus
                 // "DisplayName". Its parent node is removed, not the element itself.
                 XmlNode rootComponent = XmlHelper.FindNodeByNameAndAttribute(
                     "RootComponent", target.Name + "DisplayName",
-                    "type", __xmlNode18.ChildNodes, false);
+                    "type", rootComponentsNode.ChildNodes, false);
                 if (rootComponent != null)
                 {
-                    __xmlNode18.RemoveChild(rootComponent.ParentNode);
+                    rootComponentsNode.RemoveChild(rootComponent.ParentNode);
                 }
             }
-            XmlNode __xmlNode19 = XmlHelper.FindNode("EntityMaps", solutionXmlDocument.ChildNodes);
-            if (__xmlNode19 != null)
+            XmlNode entityMapsNode = XmlHelper.FindNode("EntityMaps", solutionXmlDocument.ChildNodes);
+            if (entityMapsNode != null)
             {
                 // In contrast to the RootComponent lookup, the EntityMap is matched on the bare
                 // entity name.
                 XmlNode rootComponent = XmlHelper.FindNodeByNameAndAttribute(
                     "EntityMap", target.Name,
-                    "logicalName", __xmlNode19.ChildNodes, false);
+                    "logicalName", entityMapsNode.ChildNodes, false);
                 if (rootComponent != null)
                 {
-                    __xmlNode19.RemoveChild(rootComponent);
+                    entityMapsNode.RemoveChild(rootComponent);
                 }
             }
 
@@ -226,12 +226,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             System.Xml.XmlNode __entityNode2 = this.__XmlNode.OwnerDocument.CreateElement("Name");
             EntityMetadata entityMetadata = MetaData.MetaDataManager.Instance.GetMetaData(ManagedConnection.Instance)[entity.ToLower()];
             {
-                XmlAttribute __xmlAttribute03 = this.__XmlNode.OwnerDocument.CreateAttribute("LocalizedName");
-                __xmlAttribute03.Value = entityMetadata.DisplayName.UserLocalizedLabel.Label;
-                __entityNode2.Attributes.Append(__xmlAttribute03);
-                XmlAttribute __xmlAttribute4 = this.__XmlNode.OwnerDocument.CreateAttribute("OriginalName");
-                __xmlAttribute4.Value = entityMetadata.SchemaName;
-                __entityNode2.Attributes.Append(__xmlAttribute4);
+                XmlAttribute localizedNameAttribute = this.__XmlNode.OwnerDocument.CreateAttribute("LocalizedName");
+                localizedNameAttribute.Value = entityMetadata.DisplayName.UserLocalizedLabel.Label;
+                __entityNode2.Attributes.Append(localizedNameAttribute);
+                XmlAttribute originalNameAttribute = this.__XmlNode.OwnerDocument.CreateAttribute("OriginalName");
+                originalNameAttribute.Value = entityMetadata.SchemaName;
+                __entityNode2.Attributes.Append(originalNameAttribute);
                 __entityNode2.InnerText = entityMetadata.SchemaName;
                 __entityNode1.AppendChild(__entityNode2);
                 XmlNode enttityNode = this.__XmlNode.OwnerDocument.CreateElement("ObjectTypeCode");
@@ -252,29 +252,29 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             System.Xml.XmlNode node = null;
             EntityMetadata entityMetadata = MetaData.MetaDataManager.Instance.GetMetaData(ManagedConnection.Instance)[entity.ToLower()];
             node = this.__XmlNode.OwnerDocument.CreateElement("EntityInfo");
-            System.Xml.XmlNode node1 = null;
-            node1 = this.__XmlNode.OwnerDocument.CreateElement("entity");
-            node.AppendChild(node1);
-            node1 = this.__XmlNode.OwnerDocument.CreateElement("grids");
-            System.Xml.XmlNode node2;
-            System.Xml.XmlNode node3 = this.__XmlNode.OwnerDocument.CreateElement("grid");
-            XmlAttribute __xmlAttribute7 = this.__XmlNode.OwnerDocument.CreateAttribute("name");
-            __xmlAttribute7.Value = "resultset";
-            node3.Attributes.Append(__xmlAttribute7);
-            node1.AppendChild(node3);
-            node.AppendChild(node1);
-            node1 = this.__XmlNode.OwnerDocument.CreateElement("sections");
-            node.AppendChild(node1);
-            node1 = this.__XmlNode.OwnerDocument.CreateElement("bodysection");
-            node.AppendChild(node1);
-            node2 = this.__XmlNode.OwnerDocument.CreateElement("filters");
-            node1.AppendChild(node2);
-            node2 = this.__XmlNode.OwnerDocument.CreateElement("relatedEntities");
-            node1.AppendChild(node2);
-            node2 = this.__XmlNode.OwnerDocument.CreateElement("subgrids");
-            node1.AppendChild(node2);
-            node1 = this.__XmlNode.OwnerDocument.CreateElement("hiddenControls");
-            node.AppendChild(node1);
+            System.Xml.XmlNode entityInfoChild = null;
+            entityInfoChild = this.__XmlNode.OwnerDocument.CreateElement("entity");
+            node.AppendChild(entityInfoChild);
+            entityInfoChild = this.__XmlNode.OwnerDocument.CreateElement("grids");
+            System.Xml.XmlNode bodySectionChild;
+            System.Xml.XmlNode gridNode = this.__XmlNode.OwnerDocument.CreateElement("grid");
+            XmlAttribute gridNameAttribute = this.__XmlNode.OwnerDocument.CreateAttribute("name");
+            gridNameAttribute.Value = "resultset";
+            gridNode.Attributes.Append(gridNameAttribute);
+            entityInfoChild.AppendChild(gridNode);
+            node.AppendChild(entityInfoChild);
+            entityInfoChild = this.__XmlNode.OwnerDocument.CreateElement("sections");
+            node.AppendChild(entityInfoChild);
+            entityInfoChild = this.__XmlNode.OwnerDocument.CreateElement("bodysection");
+            node.AppendChild(entityInfoChild);
+            bodySectionChild = this.__XmlNode.OwnerDocument.CreateElement("filters");
+            entityInfoChild.AppendChild(bodySectionChild);
+            bodySectionChild = this.__XmlNode.OwnerDocument.CreateElement("relatedEntities");
+            entityInfoChild.AppendChild(bodySectionChild);
+            bodySectionChild = this.__XmlNode.OwnerDocument.CreateElement("subgrids");
+            entityInfoChild.AppendChild(bodySectionChild);
+            entityInfoChild = this.__XmlNode.OwnerDocument.CreateElement("hiddenControls");
+            node.AppendChild(entityInfoChild);
             entityXmlNode.AppendChild(node);
         }
 
@@ -437,11 +437,11 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// </summary>
         internal XmlNode AppendFormXml(System.Xml.XmlNode entityNode, string entityName, System.Guid? formGuid, bool isDefault, bool setTabStops)
         {
-            System.Xml.XmlNode __xmlNode39, formNode;
+            System.Xml.XmlNode formsNode, formNode;
 
             formNode = null;
             System.Xml.XmlNode formXmlNode = XmlHelper.FindNode("FormXml", entityNode.ChildNodes);
-            __xmlNode39 = null;
+            formsNode = null;
             if (formXmlNode == null)
             {
                 formXmlNode = this.__XmlNode.OwnerDocument.CreateElement("FormXml");
@@ -449,16 +449,16 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             }
             else
             {
-                __xmlNode39 = XmlHelper.FindNodeFlat("forms", formXmlNode.ChildNodes);
+                formsNode = XmlHelper.FindNodeFlat("forms", formXmlNode.ChildNodes);
             }
 
-            if (__xmlNode39 == null)
+            if (formsNode == null)
             {
-                __xmlNode39 = this.__XmlNode.OwnerDocument.CreateElement("forms");
-                XmlAttribute __xmlAttribute64 = this.__XmlNode.OwnerDocument.CreateAttribute("type");
-                __xmlAttribute64.Value = "systemform";
-                __xmlNode39.Attributes.Append(__xmlAttribute64);
-                formXmlNode.AppendChild(__xmlNode39);
+                formsNode = this.__XmlNode.OwnerDocument.CreateElement("forms");
+                XmlAttribute formsTypeAttribute = this.__XmlNode.OwnerDocument.CreateAttribute("type");
+                formsTypeAttribute.Value = "systemform";
+                formsNode.Attributes.Append(formsTypeAttribute);
+                formXmlNode.AppendChild(formsNode);
             }
 
             string formId = null;
@@ -501,31 +501,31 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             XmlNode systemFormNode = null;
             // A systemform entry matches when any of its children holds the form id as its value.
             // In that case the whole systemform node is kept, not the matching child.
-            foreach (XmlNode __xmlNode25 in __xmlNode39.ChildNodes)
+            foreach (XmlNode candidateSystemForm in formsNode.ChildNodes)
             {
-                systemFormNode = XmlHelper.FindNodeByValue(formId, __xmlNode25.ChildNodes);
-                if (systemFormNode != null) { systemFormNode = __xmlNode25; break; }
+                systemFormNode = XmlHelper.FindNodeByValue(formId, candidateSystemForm.ChildNodes);
+                if (systemFormNode != null) { systemFormNode = candidateSystemForm; break; }
             }
             // A new entry is built as formid, form with showImage=false, IsCustomizable and
             // CanBeDeleted, in that order.
             if (systemFormNode == null)
             {
                 System.Xml.XmlNode systemFormNode2 = this.__XmlNode.OwnerDocument.CreateElement("systemform");
-                __xmlNode39.AppendChild(systemFormNode2);
+                formsNode.AppendChild(systemFormNode2);
                 systemFormNode = systemFormNode2;
-                System.Xml.XmlNode __xmlNode5 = this.__XmlNode.OwnerDocument.CreateElement("formid");
-                __xmlNode5.InnerText = formId;
-                systemFormNode2.AppendChild(__xmlNode5);
+                System.Xml.XmlNode formIdNode = this.__XmlNode.OwnerDocument.CreateElement("formid");
+                formIdNode.InnerText = formId;
+                systemFormNode2.AppendChild(formIdNode);
                 
                 formNode = this.__XmlNode.OwnerDocument.CreateElement("form");
-                XmlAttribute __xmlAttribute11 = this.__XmlNode.OwnerDocument.CreateAttribute("showImage");
-                __xmlAttribute11.Value = "false";
-                formNode.Attributes.Append(__xmlAttribute11);
+                XmlAttribute showImageAttribute = this.__XmlNode.OwnerDocument.CreateAttribute("showImage");
+                showImageAttribute.Value = "false";
+                formNode.Attributes.Append(showImageAttribute);
                 systemFormNode2.AppendChild(formNode);
-                System.Xml.XmlNode __xmlNode13 = this.__XmlNode.OwnerDocument.CreateElement("IsCustomizable");
-                systemFormNode2.AppendChild(__xmlNode13);
-                System.Xml.XmlNode __xmlNode14 = this.__XmlNode.OwnerDocument.CreateElement("CanBeDeleted");
-                systemFormNode2.AppendChild(__xmlNode14);
+                System.Xml.XmlNode isCustomizableNode = this.__XmlNode.OwnerDocument.CreateElement("IsCustomizable");
+                systemFormNode2.AppendChild(isCustomizableNode);
+                System.Xml.XmlNode canBeDeletedNode = this.__XmlNode.OwnerDocument.CreateElement("CanBeDeleted");
+                systemFormNode2.AppendChild(canBeDeletedNode);
             }
             else
             {
@@ -537,17 +537,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 // are idempotent for these flags.
                 if (XmlHelper.FindNodeFlat("IsDefault", formNode.ChildNodes) == null)
                 {
-                    System.Xml.XmlNode __xmlNode16 = this.__XmlNode.OwnerDocument.CreateElement("IsDefault");
-                    formNode.AppendChild(__xmlNode16);
+                    System.Xml.XmlNode isDefaultNode = this.__XmlNode.OwnerDocument.CreateElement("IsDefault");
+                    formNode.AppendChild(isDefaultNode);
                 }
             }
             if (setTabStops && XmlHelper.FindNodeFlat("tabStops", formNode.ChildNodes) == null)
             {
-                System.Xml.XmlNode __xmlNode17 = this.__XmlNode.OwnerDocument.CreateElement("tabStops");
-                XmlAttribute __xmlAttribute78 = this.__XmlNode.OwnerDocument.CreateAttribute("type");
-                __xmlAttribute78.Value = "default";
-                __xmlNode17.Attributes.Append(__xmlAttribute78);
-                formNode.AppendChild(__xmlNode17);
+                System.Xml.XmlNode tabStopsNode = this.__XmlNode.OwnerDocument.CreateElement("tabStops");
+                XmlAttribute tabStopsTypeAttribute = this.__XmlNode.OwnerDocument.CreateAttribute("type");
+                tabStopsTypeAttribute.Value = "default";
+                tabStopsNode.Attributes.Append(tabStopsTypeAttribute);
+                formNode.AppendChild(tabStopsNode);
             }
 
             return systemFormNode;
