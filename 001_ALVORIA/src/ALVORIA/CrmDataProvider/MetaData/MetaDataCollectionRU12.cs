@@ -807,7 +807,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				EMcoll = new EntityMetadataCollection();
 				EMcoll.AddRange(inEM);
 
-				this.CrmCacheAttributeFileAdd((RetrieveMetadataChangesResponse)null, EMcoll, inOptionsTimeStamp, inReloadEntityOnTimeStampConflict, false);
+				this.CrmCacheAttributeFileAdd(null, EMcoll, inOptionsTimeStamp, inReloadEntityOnTimeStampConflict, false);
 			}
 			else
 			{
@@ -850,7 +850,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				}
 				else
 				{
-					this.CrmCacheAttributeFileAdd((RetrieveMetadataChangesResponse)null, respAttribute.EntityMetadata, respAttribute.ServerVersionStamp, inReloadEntityOnTimeStampConflict, false);
+					this.CrmCacheAttributeFileAdd(null, respAttribute.EntityMetadata, respAttribute.ServerVersionStamp, inReloadEntityOnTimeStampConflict, false);
 				}
 
 			}
@@ -2901,7 +2901,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 		private RetrieveMetadataChangesRequest CreateAttributeRequest(MetadataFilterExpression inFilter, bool inInclOptionSets, string inClientVersionStamp)
 		{
-			return CreateAttributeRequest(inFilter, inInclOptionSets, inClientVersionStamp, (DeletedMetadataFilters?)null);
+			return CreateAttributeRequest(inFilter, inInclOptionSets, inClientVersionStamp, null);
 		}
 
 		private RetrieveMetadataChangesRequest CreateAttributeRequest(MetadataFilterExpression inFilter, bool inInclOptionSets, string inClientVersionStamp, DeletedMetadataFilters? filterDeletedMetadataLoaded)

@@ -186,7 +186,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 {
                     ManagedConnection.Instance.DebugMsg("not a zip");
                 }
-                return (String)null;
+                return null;
             }
             if (!System.IO.File.Exists(inPackagePath))
             {
@@ -194,7 +194,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 {
                     ManagedConnection.Instance.DebugMsg("File does not exist");
                 }
-                return (String)null;
+                return null;
             }
             try
             {
@@ -310,7 +310,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             {
                 ManagedConnection.Instance.DebugMsg("end: packageDirectory == null");
             }
-            return (String)null;
+            return null;
         }
         private bool Repack(string path)
         {
@@ -330,7 +330,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             }
             string retVal;
             string sExitValues = string.Empty;
-            retVal = (String)null;
+            retVal = null;
             try
             {
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
@@ -374,7 +374,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                         {
                             dbg.Information("not a zip");
                         }
-                        return (String)null;
+                        return null;
                     }
 
                     // Every ".zip" in the path is replaced, folder names included. C:\pkg\Sol.zip
@@ -517,7 +517,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 {
                     ManagedConnection.Instance.DebugMsg("not a zip");
                 }
-                return (String)null;
+                return null;
             }
 
             try
@@ -1123,7 +1123,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             MsCrmLiveSolution retVal;
             string sExitValues = string.Empty;
 
-            retVal = (MsCrmLiveSolution)null;
+            retVal = null;
             try
             {
                 // With SupressAsync the package is repacked and imported synchronously, with
@@ -1501,7 +1501,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                         this.connection);
                 }
             }
-            return (MsCrmLiveSolution)null;
+            return null;
         }
         private bool ModifySolution(bool addRibbonDiffXmlDepenencies)
         {
@@ -1716,7 +1716,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             MsCrmExportedSolution retVal;
             string sExitValues = string.Empty;
 
-            retVal = (MsCrmExportedSolution)null;
+            retVal = null;
             try
             {
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
@@ -1729,7 +1729,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                     {
                         dbg.Information("Invalid file to import");
                     }
-                    return (MsCrmExportedSolution)null;
+                    return null;
                 }
 
                 // PostProcessSolutionPath can point to a different file. It also supplies the
@@ -1755,7 +1755,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                     {
                         dbg.Information("packageFile not found");
                     }
-                    return (MsCrmExportedSolution)null;
+                    return null;
                 }
 
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
