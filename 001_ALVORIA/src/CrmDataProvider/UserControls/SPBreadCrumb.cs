@@ -194,31 +194,31 @@ namespace CrmDataProvider.UserControls
             get => GetServerNamesAndSites() + "/" + GetLibrary();
             set
             {
-                string[] strArray1 = value.ToLower().Split(new char[1]
+                string[] pathSegments = value.ToLower().Split(new char[1]
                 {
                   '/'
                 }, StringSplitOptions.RemoveEmptyEntries);
                 // A value without both a scheme and a host is ignored, and the current path stays
                 // as it is.
-                if (strArray1.Length < 2)
+                if (pathSegments.Length < 2)
                     return;
                 this.isSettingPath = true;
                 try
                 {
-                    if (strArray1[0] == "http:")
+                    if (pathSegments[0] == "http:")
                         this.protocolButton.Text = "http://";
                     else
                         this.protocolButton.Text = "https://";
                     this.webAppTextBox.Text = "";
                     // Text after the first ':' goes into the port box. "srv:8080" gives server
                     // "srv" and port "8080".
-                    if (strArray1[1].IndexOf(":") > 0)
+                    if (pathSegments[1].IndexOf(":") > 0)
                     {
-                        this.serverComboBox.Text = strArray1[1].Substring(0, strArray1[1].IndexOf(":"));
-                        this.webAppTextBox.Text = strArray1[1].Substring(strArray1[1].IndexOf(":") + 1);
+                        this.serverComboBox.Text = pathSegments[1].Substring(0, pathSegments[1].IndexOf(":"));
+                        this.webAppTextBox.Text = pathSegments[1].Substring(pathSegments[1].IndexOf(":") + 1);
                     }
                     else
-                        this.serverComboBox.Text = strArray1[1];
+                        this.serverComboBox.Text = pathSegments[1];
                     // The server must be verified before sub-sites load, because LoadSubSites uses
                     // the clientContext and rootWeb set here.
                     this.VerifyServerName();
@@ -227,11 +227,11 @@ namespace CrmDataProvider.UserControls
                     // button. Menu texts start with '/', which is why they are trimmed before
                     // comparing. A segment with no match is skipped, and later segments are
                     // matched against the same button.
-                    for (int index = 2; index < strArray1.Length; ++index)
+                    for (int index = 2; index < pathSegments.Length; ++index)
                     {
                         foreach (ToolStripMenuItem item in ((ToolStripSplitButton)this.siteStack.Peek()).DropDownItems)
                         {
-                            if (item.Text.Trim('/').ToLower() == strArray1[index])
+                            if (item.Text.Trim('/').ToLower() == pathSegments[index])
                             {
                                 // Clicking the item pushes a new breadcrumb button, so the next
                                 // Peek sees that item's children.
@@ -553,26 +553,26 @@ namespace CrmDataProvider.UserControls
         [MethodName("VerifyServerName")]
         private void VerifyServerName()
         {
-            IDebugger debugp1 = null;
+            IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
-                debugp1 = Debugger.UserDebugger.StartMemberDebugging("NORTEVIA.DataProvider.SPBreadCrumb.Sub(Sub).VerifyServerName", null);
+                debugger = Debugger.UserDebugger.StartMemberDebugging("NORTEVIA.DataProvider.SPBreadCrumb.Sub(Sub).VerifyServerName", null);
             try
             {
                 if (ServerName == null)
                     return;
-                if (Debugger.DebuggingIsActive && debugp1 != null)
-                    debugp1.Information("Method: SPBreadCrumb try server name 1");
+                if (Debugger.DebuggingIsActive && debugger != null)
+                    debugger.Information("Method: SPBreadCrumb try server name 1");
                 this.clientContext = new ClientContext(ServerName);
-                if (Debugger.DebuggingIsActive && debugp1 != null)
-                    debugp1.Information("Method: ClientContext successful ServerName: " + ServerName);
+                if (Debugger.DebuggingIsActive && debugger != null)
+                    debugger.Information("Method: ClientContext successful ServerName: " + ServerName);
                 string userName = SharePointUser;
                 string password = SharePointPassword;
                 // A host ending in ".onmicrosoft.com" uses the online claims helper. The
                 // Credentials are not set on this path.
                 if (!string.IsNullOrEmpty(this.serverComboBox.Text) && this.serverComboBox.Text.ToLower().EndsWith(".onmicrosoft.com"))
                 {
-                    if (Debugger.DebuggingIsActive && debugp1 != null)
-                        debugp1.Information("Method: Setup Online Authentication");
+                    if (Debugger.DebuggingIsActive && debugger != null)
+                        debugger.Information("Method: Setup Online Authentication");
                     this.sharePointConnection = new SharePointConnection(ServerName, userName, password, string.Empty, null, null, null, null,
                         _AdvancedSPConfig, true, null, false, true, false, false, null);
                     MsOnlineClaimsHelper clientInformation = new MsOnlineClaimsHelper(ServerName, userName, password, sharePointConnection);
@@ -584,8 +584,8 @@ namespace CrmDataProvider.UserControls
                     // below are still applied as well.
                     if (!string.IsNullOrEmpty(ADFSLocation))
                     {
-                        if (Debugger.DebuggingIsActive && debugp1 != null)
-                            debugp1.Information("Method: Setup ADFS Authentication");
+                        if (Debugger.DebuggingIsActive && debugger != null)
+                            debugger.Information("Method: Setup ADFS Authentication");
                         this.sharePointConnection = new SharePointConnection(ServerName, userName, password, string.Empty, HomeRealmDiscovery,
                             ADFSLocation, null, null, _AdvancedSPConfig, true, null, false, true, false, false, null);
                         MsOnlineClaimsHelper clientInformation = new MsOnlineClaimsHelper(ServerName, userName, password, this.sharePointConnection);
@@ -595,38 +595,38 @@ namespace CrmDataProvider.UserControls
                 }
                 rootWeb = clientContext.Web;
                 clientContext.Load(rootWeb);
-                if (Debugger.DebuggingIsActive && debugp1 != null)
-                    debugp1.Information("Method: Context Making Call to server.");
+                if (Debugger.DebuggingIsActive && debugger != null)
+                    debugger.Information("Method: Context Making Call to server.");
                 // The first round-trip is what actually proves the server exists and the logon
                 // works. Old breadcrumbs are removed only after it succeeds.
                 clientContext.ExecuteQuery();
                 this.protocolButton.Image = this.imageList.Images["Synchroniser.png"];
                 while (this.siteStack.Count > 0)
                     this.toolStrip.Items.Remove((ToolStripItem)this.siteStack.Pop());
-                if (Debugger.DebuggingIsActive && debugp1 != null)
-                    debugp1.Information("Method: End Sub");
+                if (Debugger.DebuggingIsActive && debugger != null)
+                    debugger.Information("Method: End Sub");
             }
             catch (Exception ex)
             {
-                if (Debugger.DebuggingIsActive && debugp1 != null)
+                if (Debugger.DebuggingIsActive && debugger != null)
                 {
-                    debugp1.Error(ex);
+                    debugger.Error(ex);
                     for (Exception innerException = ex.InnerException; innerException != null; innerException = innerException.InnerException)
-                        debugp1.InnerError(innerException);
-                    debugp1.LastException = ex;
+                        debugger.InnerError(innerException);
+                    debugger.LastException = ex;
                 }
                 // Unless ThrowOnException is set, a failed check is swallowed here.
                 // ConnectToServer then sees no error, and the protocol icon is not set to the
                 // error image.
                 if (Debugger.ThrowOnException)
                     throw;
-                if (Debugger.DebuggingIsActive && debugp1 != null)
-                    debugp1.Information("Method: End Sub");
+                if (Debugger.DebuggingIsActive && debugger != null)
+                    debugger.Information("Method: End Sub");
             }
             finally
             {
-                if (Debugger.DebuggingIsActive && debugp1 != null)
-                    debugp1.StopMemberDebugging();
+                if (Debugger.DebuggingIsActive && debugger != null)
+                    debugger.StopMemberDebugging();
             }
         }
 
