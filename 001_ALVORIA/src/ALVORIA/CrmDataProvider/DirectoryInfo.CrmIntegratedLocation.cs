@@ -62,13 +62,13 @@ namespace ALVORIA.CrmDataProvider
                 {
                     folderLocationId = recordId;
 
-                    RetrieveAbsoluteAndSiteCollectionUrlRequest req2 = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
-                    req2.Target = new EntityReference(Definitions.crj, folderLocationId);
+                    RetrieveAbsoluteAndSiteCollectionUrlRequest urlRequest = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
+                    urlRequest.Target = new EntityReference(Definitions.crj, folderLocationId);
 
                     if (Debugger.DebuggingIsActive && debugger != null)
                         debugger.Information(Definitions.xak);
 
-                    RetrieveAbsoluteAndSiteCollectionUrlResponse rsp = (RetrieveAbsoluteAndSiteCollectionUrlResponse)Connection.CrmCommunicator.Execute(req2);
+                    RetrieveAbsoluteAndSiteCollectionUrlResponse rsp = (RetrieveAbsoluteAndSiteCollectionUrlResponse)Connection.CrmCommunicator.Execute(urlRequest);
 
                     if (Debugger.DebuggingIsActive && debugger != null)
                         debugger.Information(Definitions.xaq);
@@ -259,7 +259,7 @@ namespace ALVORIA.CrmDataProvider
                             // non-empty Definitions.fbq setting replaces the base.
                             var srvUrlO365 = Connection.InitParameters.AccessibleCrmServerNameWithOrganisation + Definitions.bet + recordId.ToString() + Definitions.sl + objectTypeCode;
 
-                            XmlDocument conXml0 = new XmlDocument();
+                            XmlDocument resultXml = new XmlDocument();
 
                             try
                             {
@@ -294,14 +294,14 @@ namespace ALVORIA.CrmDataProvider
                                     resultstring = IEHelper.AuthenticatedIE.LoadUrlInInternetExplorerInteractive(srvUrlO365, debugger, true, Connection.InitParameters, false).ToString();
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Information(Definitions.fdv + resultstring);
-                                    conXml0.LoadXml(resultstring);
+                                    resultXml.LoadXml(resultstring);
                                 }
                                 catch (Exception)
                                 {
                                     resultstring = IEHelper.AuthenticatedIE.LoadUrlInInternetExplorerInteractive(srvUrlO365, debugger, true, Connection.InitParameters, false).ToString();
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Information(Definitions.fdv + resultstring);
-                                    conXml0.LoadXml(resultstring);
+                                    resultXml.LoadXml(resultstring);
                                 }
                             }
                             else
@@ -312,13 +312,13 @@ namespace ALVORIA.CrmDataProvider
                                 throw new Exception(Definitions.fen);
                             }
 
-                            XmlNamespaceManager nsmgrX = new XmlNamespaceManager(conXml0.NameTable);
+                            XmlNamespaceManager nsmgrX = new XmlNamespaceManager(resultXml.NameTable);
                             nsmgrX.AddNamespace(Definitions.fwa, Definitions.fwb);
                             nsmgrX.AddNamespace(Definitions.eoe, Definitions.fwc);
 
                             // The namespace manager registers two prefixes for the XPath
                             // Definitions.fem. A missing node throws NullReferenceException.
-                            tmpWeb = conXml0.SelectSingleNode(Definitions.fem, nsmgrX).InnerText;
+                            tmpWeb = resultXml.SelectSingleNode(Definitions.fem, nsmgrX).InnerText;
                         }
                     }
                     else
@@ -904,23 +904,23 @@ namespace ALVORIA.CrmDataProvider
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Error(Definitions.emv);
                                     Guid tmpId = entColWebGroup.EntityCollection[0].Id;
-                                    string tmpUrl2 = entColWebGroup.EntityCollection[0].Attributes["alvoria_relativeurl"].ToString();
+                                    string foundRelativeUrl = entColWebGroup.EntityCollection[0].Attributes["alvoria_relativeurl"].ToString();
 
                                     foreach (Entity item in entColWebGroup.EntityCollection.Entities)
                                     {
                                         if (Debugger.DebuggingIsActive && debugger != null)
-                                            debugger.Error(Definitions.enr + tmpId + Definitions.bet + tmpUrl2);
+                                            debugger.Error(Definitions.enr + tmpId + Definitions.bet + foundRelativeUrl);
                                         if (item.Contains(Definitions.cuv))
                                         {
                                             if (Debugger.DebuggingIsActive && debugger != null)
                                                 debugger.Error(Definitions.emq + item[Definitions.cuv] + Definitions.emw);
                                             tmpId = item.Id;
-                                            tmpUrl2 = item.Attributes["alvoria_relativeurl"].ToString();
+                                            foundRelativeUrl = item.Attributes["alvoria_relativeurl"].ToString();
                                             break;
                                         }
                                     }
                                     folderLocationId = tmpId;
-                                    relativeUrl = tmpUrl2;
+                                    relativeUrl = foundRelativeUrl;
 
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Error(Definitions.emt + folderLocationId + Definitions.bet + relativeUrl);
@@ -932,13 +932,13 @@ namespace ALVORIA.CrmDataProvider
                                 }
                             }
 
-                            RetrieveAbsoluteAndSiteCollectionUrlRequest req2 = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
-                            req2.Target = new EntityReference(Definitions.crj, folderLocationId);
+                            RetrieveAbsoluteAndSiteCollectionUrlRequest urlRequest = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
+                            urlRequest.Target = new EntityReference(Definitions.crj, folderLocationId);
 
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information(Definitions.xak);
 
-                            RetrieveAbsoluteAndSiteCollectionUrlResponse rsp = (RetrieveAbsoluteAndSiteCollectionUrlResponse)Connection.CrmCommunicator.Execute(req2);
+                            RetrieveAbsoluteAndSiteCollectionUrlResponse rsp = (RetrieveAbsoluteAndSiteCollectionUrlResponse)Connection.CrmCommunicator.Execute(urlRequest);
 
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information(Definitions.xaq);
@@ -1098,24 +1098,24 @@ namespace ALVORIA.CrmDataProvider
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Error(Definitions.emv);
                                     Guid tmpId = entColD365.EntityCollection.Entities[0].Id;
-                                    string tmpUrl2 = entColD365.EntityCollection.Entities[0].Attributes["alvoria_relativeurl"].ToString();
+                                    string foundRelativeUrl = entColD365.EntityCollection.Entities[0].Attributes["alvoria_relativeurl"].ToString();
 
                                     foreach (var item in entColD365.EntityCollection.Entities)
                                     {
                                         if (Debugger.DebuggingIsActive && debugger != null)
-                                            debugger.Error(Definitions.enr + tmpId + Definitions.bet + tmpUrl2);
+                                            debugger.Error(Definitions.enr + tmpId + Definitions.bet + foundRelativeUrl);
                                         if (item.Contains(Definitions.cuv))
                                         {
                                             if (Debugger.DebuggingIsActive && debugger != null)
                                                 debugger.Error(Definitions.emq + item[Definitions.cuv] + Definitions.emw);
                                             tmpId = item.Id;
-                                            tmpUrl2 = item.Attributes["alvoria_relativeurl"].ToString();
+                                            foundRelativeUrl = item.Attributes["alvoria_relativeurl"].ToString();
                                             break;
                                         }
                                     }
 
                                     folderLocationId = tmpId;
-                                    relativeUrl = tmpUrl2;
+                                    relativeUrl = foundRelativeUrl;
 
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Error(Definitions.emt + folderLocationId + Definitions.bet + relativeUrl);
@@ -1127,13 +1127,13 @@ namespace ALVORIA.CrmDataProvider
                                 }
                             }
 
-                            RetrieveAbsoluteAndSiteCollectionUrlRequest req2 = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
-                            req2.Target = new EntityReference(Definitions.crj, folderLocationId);
+                            RetrieveAbsoluteAndSiteCollectionUrlRequest urlRequest = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
+                            urlRequest.Target = new EntityReference(Definitions.crj, folderLocationId);
 
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information(Definitions.xak);
 
-                            RetrieveAbsoluteAndSiteCollectionUrlResponse rsp = (RetrieveAbsoluteAndSiteCollectionUrlResponse)Connection.CrmCommunicator.Execute(req2);
+                            RetrieveAbsoluteAndSiteCollectionUrlResponse rsp = (RetrieveAbsoluteAndSiteCollectionUrlResponse)Connection.CrmCommunicator.Execute(urlRequest);
 
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information(Definitions.xaq);
@@ -1215,24 +1215,24 @@ namespace ALVORIA.CrmDataProvider
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Error(Definitions.emv);
                             Guid tmpId = entColLocations.EntityCollection[0].Id;
-                            string tmpUrl2 = entColLocations.EntityCollection[0].Attributes["alvoria_relativeurl"].ToString();
+                            string foundRelativeUrl = entColLocations.EntityCollection[0].Attributes["alvoria_relativeurl"].ToString();
 
                             foreach (Entity item in entColLocations.EntityCollection.Entities)
                             {
                                 if (Debugger.DebuggingIsActive && debugger != null)
-                                    debugger.Error(Definitions.enr + tmpId + Definitions.bet + tmpUrl2);
+                                    debugger.Error(Definitions.enr + tmpId + Definitions.bet + foundRelativeUrl);
                                 if (item.Contains(Definitions.cuv))
                                 {
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Error(Definitions.emq + item[Definitions.cuv] + Definitions.emw);
                                     tmpId = item.Id;
-                                    tmpUrl2 = item.Attributes["alvoria_relativeurl"].ToString();
+                                    foundRelativeUrl = item.Attributes["alvoria_relativeurl"].ToString();
                                     break;
                                 }
                             }
 
                             folderLocationId = tmpId;
-                            relativeUrl = tmpUrl2;
+                            relativeUrl = foundRelativeUrl;
 
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Error(Definitions.emt + folderLocationId + Definitions.bet + relativeUrl);
@@ -1253,13 +1253,13 @@ namespace ALVORIA.CrmDataProvider
                             folderLocationId = location.Id;
                             relativeUrl = location.Attributes["alvoria_relativeurl"].ToString();
 
-                            RetrieveAbsoluteAndSiteCollectionUrlRequest req2 = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
-                            req2.Target = new EntityReference(Definitions.crj, folderLocationId);
+                            RetrieveAbsoluteAndSiteCollectionUrlRequest urlRequest = new RetrieveAbsoluteAndSiteCollectionUrlRequest();
+                            urlRequest.Target = new EntityReference(Definitions.crj, folderLocationId);
 
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information(Definitions.xak);
 
-                            RetrieveAbsoluteAndSiteCollectionUrlResponse rsp = (RetrieveAbsoluteAndSiteCollectionUrlResponse)Connection.CrmCommunicator.Execute(req2);
+                            RetrieveAbsoluteAndSiteCollectionUrlResponse rsp = (RetrieveAbsoluteAndSiteCollectionUrlResponse)Connection.CrmCommunicator.Execute(urlRequest);
 
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information(Definitions.xaq);
