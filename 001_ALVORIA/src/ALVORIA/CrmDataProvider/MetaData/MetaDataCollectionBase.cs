@@ -529,7 +529,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			if (this is MetaDataCollectionRU12)
 			{
 				sb.AppendLine("\tEntity load status: " + (this as MetaDataCollectionRU12).EntityLoadStatus);
-				sb.AppendLine("\tID source: " + (this as MetaDataCollectionRU12).ids);
+				sb.AppendLine("\tID source: " + (this as MetaDataCollectionRU12).IdSource);
 			}
 			return sb.ToString();
 		}
@@ -1385,8 +1385,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 					if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("File contents");
 					sr.Close();
 					if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("Time Stamp on Disk is [" + dataFromFile);
-					string returnValue = dataFromFile;
-					return returnValue;
+					return dataFromFile;
 				}
 			}
 			catch { }

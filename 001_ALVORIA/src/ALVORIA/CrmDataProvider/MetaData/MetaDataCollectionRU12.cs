@@ -529,7 +529,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 						vbinDebugger.Information("Generating Retrieve Request and Submitting to CRM/OrgSvc...");
 
 					RetrieveMetadataChangesRequest request = null;
-					request = this.CreateAttributeRequest(mfE, true, (string)null);
+					request = this.CreateAttributeRequest(mfE, true, null);
 
 					RetrieveMetadataChangesResponse response = (RetrieveMetadataChangesResponse)this.crmConnection.Execute(request);
 					outTimeStamp = response.ServerVersionStamp;
@@ -776,7 +776,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 		private void CrmCacheAttributeFileAdd(EntityMetadata[] inEM)
 		{
-			this.CrmCacheAttributeFileAdd(inEM, (string)null, false);
+			this.CrmCacheAttributeFileAdd(inEM, null, false);
 		}
 
 		private void CrmCacheAttributeFileAdd(EntityMetadata[] inEM, string inOptionsTimeStamp)
@@ -807,7 +807,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				EMcoll = new EntityMetadataCollection();
 				EMcoll.AddRange(inEM);
 
-				this.CrmCacheAttributeFileAdd((RetrieveMetadataChangesResponse)null, EMcoll, inOptionsTimeStamp, inReloadEntityOnTimeStampConflict, false);
+				this.CrmCacheAttributeFileAdd(null, EMcoll, inOptionsTimeStamp, inReloadEntityOnTimeStampConflict, false);
 			}
 			else
 			{
@@ -850,7 +850,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				}
 				else
 				{
-					this.CrmCacheAttributeFileAdd((RetrieveMetadataChangesResponse)null, respAttribute.EntityMetadata, respAttribute.ServerVersionStamp, inReloadEntityOnTimeStampConflict, false);
+					this.CrmCacheAttributeFileAdd(null, respAttribute.EntityMetadata, respAttribute.ServerVersionStamp, inReloadEntityOnTimeStampConflict, false);
 				}
 
 			}
@@ -1011,7 +1011,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 							foreach (Guid deletedRSId in inCrmMDResponse.DeletedMetadata[DeletedMetadataFilters.Relationship])
 							{
 								CurrentEntityMetadata = null;
-								CurrentMetaData = this.FindRelationshipMetadataByMetadatId(deletedRSId, out CurrentEntityMetadata, (string)null);
+								CurrentMetaData = this.FindRelationshipMetadataByMetadatId(deletedRSId, out CurrentEntityMetadata, null);
 								if (CurrentMetaData != null)
 								{
 									// a relationship is held by both related entities
@@ -1453,7 +1453,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			MetadataFilterExpression entityFilter = new MetadataFilterExpression();
 			entityFilter.Conditions.Add(new MetadataConditionExpression("logicalname", MetadataConditionOperator.In, inSortedSchemaNames.ToArray()));
 
-			return this.CreateAttributeRequestAndRunItThreaded(this.CreateAttributeRequest(entityFilter, !inEntitiesOnly, (string)null), false);
+			return this.CreateAttributeRequestAndRunItThreaded(this.CreateAttributeRequest(entityFilter, !inEntitiesOnly, null), false);
 		}
 
 		/// <summary>
@@ -1857,7 +1857,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 			var onPostLoadCrmMetaDataContacted = OnPostLoadStateChange != null;
 
-			long tb1 = 0;
+			long memoryBefore = 0;
 
 			try
 			{
@@ -1922,7 +1922,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				// Forcing a collection before measuring gives a cleaner baseline for
 				// MetadataMemorySize. The end figure in finally is taken without a collection, so
 				// the size is an approximation.
-				tb1 = GC.GetTotalMemory(true);
+				memoryBefore = GC.GetTotalMemory(true);
 
 				if (onPostLoadCrmMetaDataContacted)
 				{
@@ -2833,8 +2833,8 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			}
 			finally
 			{
-				long a1 = GC.GetTotalMemory(false);
-				MetadataMemorySize = a1 - tb1;
+				long memoryAfter = GC.GetTotalMemory(false);
+				MetadataMemorySize = memoryAfter - memoryBefore;
 
 				if (abortInfoObject != null)
 				{
@@ -2896,12 +2896,12 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			MetadataFilterExpression vinCriteriaFilter = new MetadataFilterExpression();
 			vinCriteriaFilter.Conditions.Add(new MetadataConditionExpression("logicalname", MetadataConditionOperator.NotIn, DefaultExcludedEntities.ToArray()));
 
-			return CreateAttributeRequest(vinCriteriaFilter, inInclOptionSets, (string)null, (DeletedMetadataFilters?)null);
+			return CreateAttributeRequest(vinCriteriaFilter, inInclOptionSets, null, null);
 		}
 
 		private RetrieveMetadataChangesRequest CreateAttributeRequest(MetadataFilterExpression inFilter, bool inInclOptionSets, string inClientVersionStamp)
 		{
-			return CreateAttributeRequest(inFilter, inInclOptionSets, inClientVersionStamp, (DeletedMetadataFilters?)null);
+			return CreateAttributeRequest(inFilter, inInclOptionSets, inClientVersionStamp, null);
 		}
 
 		private RetrieveMetadataChangesRequest CreateAttributeRequest(MetadataFilterExpression inFilter, bool inInclOptionSets, string inClientVersionStamp, DeletedMetadataFilters? filterDeletedMetadataLoaded)

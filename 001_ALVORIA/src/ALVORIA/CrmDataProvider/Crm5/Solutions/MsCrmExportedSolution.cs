@@ -82,8 +82,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 }
                 // A null result, for a non-zip path, a missing file or a failed extraction, skips
                 // BuildMetaData. Solution, Customization and Version then stay null.
-                this.packageDirectory = this.ExtractPackage(inExportedPackage, (string)null);
-                if (this.packageDirectory != (string)null)
+                this.packageDirectory = this.ExtractPackage(inExportedPackage, null);
+                if (this.packageDirectory != null)
                 {
                     if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
                     {
@@ -153,7 +153,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             {
                 // The language is read lazily from solution.xml once the XML is loaded. The
                 // packing methods overwrite it.
-                if (this.language == (string)null && this.Solution != null)
+                if (this.language == null && this.Solution != null)
                 {
                     this.language = this.Solution.LanguageCode;
                 }
@@ -186,7 +186,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 {
                     ManagedConnection.Instance.DebugMsg("not a zip");
                 }
-                return (String)null;
+                return null;
             }
             if (!System.IO.File.Exists(inPackagePath))
             {
@@ -194,13 +194,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 {
                     ManagedConnection.Instance.DebugMsg("File does not exist");
                 }
-                return (String)null;
+                return null;
             }
             try
             {
                 string zipFilePath = Path.GetDirectoryName(inPackagePath);
                 string strRealArchiveFileName = inAlternativePackageExtractionFolderName;
-                if (inAlternativePackageExtractionFolderName == (string)null)
+                if (inAlternativePackageExtractionFolderName == null)
                 {
                     strRealArchiveFileName = Path.GetFileNameWithoutExtension(inPackagePath);
                 }
@@ -310,7 +310,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             {
                 ManagedConnection.Instance.DebugMsg("end: packageDirectory == null");
             }
-            return (String)null;
+            return null;
         }
         private bool Repack(string path)
         {
@@ -330,7 +330,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             }
             string retVal;
             string sExitValues = string.Empty;
-            retVal = (String)null;
+            retVal = null;
             try
             {
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
@@ -374,7 +374,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                         {
                             dbg.Information("not a zip");
                         }
-                        return (String)null;
+                        return null;
                     }
 
                     // Every ".zip" in the path is replaced, folder names included. C:\pkg\Sol.zip
@@ -517,7 +517,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 {
                     ManagedConnection.Instance.DebugMsg("not a zip");
                 }
-                return (String)null;
+                return null;
             }
 
             try
@@ -757,7 +757,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                     loadImportDetailFromAsyncOperation = this.connection.CrmVersion.Major == 9;
                 }
 
-                if (sFile != (string)null)
+                if (sFile != null)
                 {
                     FileStream fs = new FileStream(sFile, FileMode.Open, FileAccess.Read);
                     // The buffer is sized from the file length. The cast to Int32 limits packages
@@ -1123,7 +1123,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             MsCrmLiveSolution retVal;
             string sExitValues = string.Empty;
 
-            retVal = (MsCrmLiveSolution)null;
+            retVal = null;
             try
             {
                 // With SupressAsync the package is repacked and imported synchronously, with
@@ -1501,7 +1501,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                         this.connection);
                 }
             }
-            return (MsCrmLiveSolution)null;
+            return null;
         }
         private bool ModifySolution(bool addRibbonDiffXmlDepenencies)
         {
@@ -1702,7 +1702,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         }
         public static MsCrmExportedSolution LoadExportedSolutionFromZip(string inPath, ManagedConnection inConnection)
         {
-            return MsCrmExportedSolution.LoadExportedSolutionFromZip(inPath, (string)null, inConnection);
+            return MsCrmExportedSolution.LoadExportedSolutionFromZip(inPath, null, inConnection);
         }
 
         [ALVORIA.CrmDataProvider.PerfectCoding.MethodName("LoadExportedSolutionFromZip(string inPath, string uniqueName, ManagedConnection inConnection)")]
@@ -1716,7 +1716,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             MsCrmExportedSolution retVal;
             string sExitValues = string.Empty;
 
-            retVal = (MsCrmExportedSolution)null;
+            retVal = null;
             try
             {
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)
@@ -1729,7 +1729,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                     {
                         dbg.Information("Invalid file to import");
                     }
-                    return (MsCrmExportedSolution)null;
+                    return null;
                 }
 
                 // PostProcessSolutionPath can point to a different file. It also supplies the
@@ -1755,7 +1755,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                     {
                         dbg.Information("packageFile not found");
                     }
-                    return (MsCrmExportedSolution)null;
+                    return null;
                 }
 
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && dbg != null)

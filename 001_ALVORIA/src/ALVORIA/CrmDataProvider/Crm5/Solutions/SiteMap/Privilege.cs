@@ -28,17 +28,17 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.SiteMap
         }
 
         /// <summary>
-        /// Creates a detached PrivilegeType element in the document returned by fcs(). The caller
+        /// Creates a detached PrivilegeType element in the document returned by GetConfig(). The caller
         /// must insert it into the tree itself.
         /// </summary>
         public static Privilege New(SiteMap inConfig)
         {
             XmlNode newNode =
                 inConfig.GetConfig().CreateNode(XmlNodeType.Element, "PrivilegeType", null);
-            Privilege new1 = new Privilege(newNode, inConfig);
+            Privilege privilege = new Privilege(newNode, inConfig);
             // Repeats the config assignment that the constructor has already made.
-            new1.SetConfig(inConfig);
-            return new1;
+            privilege.SetConfig(inConfig);
+            return privilege;
         }
 
         // ***** Attributes *****
