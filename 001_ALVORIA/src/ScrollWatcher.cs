@@ -5,15 +5,15 @@ using System.Windows.Forms;
 /// Watches a control's window for vertical scroll messages and reports them as ScrollEventArgs,
 /// for controls such as ListView that raise no scroll event of their own.
 /// </summary>
-internal class ma : NativeWindow
+internal class ScrollWatcher : NativeWindow
 {
-    public delegate void mb(object sender, ScrollEventArgs e);
+    public delegate void ScrollHandler(object sender, ScrollEventArgs e);
 
     private const int WM_VSCROLL = 0x115;
     private readonly Control control;
-    private mb handler;
+    private ScrollHandler handler;
 
-    public ma(Control inControl)
+    public ScrollWatcher(Control inControl)
     {
         control = inControl;
         if (control.IsHandleCreated)
@@ -25,7 +25,7 @@ internal class ma : NativeWindow
     /// <summary>
     /// Adds a listener of the scroll events.
     /// </summary>
-    public void bpy(mb inHandler)
+    public void AddScrollHandler(ScrollHandler inHandler)
     {
         handler += inHandler;
     }

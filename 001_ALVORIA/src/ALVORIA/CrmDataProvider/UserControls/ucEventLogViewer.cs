@@ -22,7 +22,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
 		/// </summary>
 		private int pageSize = 250;
 		private bool showXofY = true;
-		private ma endlessScroller;
+		private ScrollWatcher endlessScroller;
 		private int pagesLoaded;
 		private string eventLogName;
 		private EventLogger eventLogger;
@@ -45,9 +45,9 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
 			// The scroller wraps elv and reports its scroll events to elv_Scroll, since ListView
 			// raises no scroll event of its own.
-			ma scroller = new ma(elv);
+			ScrollWatcher scroller = new ScrollWatcher(elv);
 			endlessScroller = scroller;
-			scroller.bpy(new ma.mb(elv_Scroll));
+			scroller.AddScrollHandler(new ScrollWatcher.ScrollHandler(elv_Scroll));
 			// The first page is loaded only if a logger already exists; otherwise LoadPage returns
 			// at once and the list stays empty until EventLogName or EventLogger is set.
 			LoadPage();
