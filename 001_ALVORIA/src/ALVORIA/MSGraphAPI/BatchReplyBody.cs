@@ -6,9 +6,9 @@ namespace ALVORIA.MSGraphAPI
     /// <summary>
     /// Reads the record of a batch reply body: a request for one user answers with that user.
     /// </summary>
-    internal static class dc
+    internal static class BatchReplyBody
     {
-        internal static T api<T>(IEnumerable<T> inContent) where T : class
+        internal static T FirstRecord<T>(IEnumerable<T> inContent) where T : class
         {
             return inContent?.FirstOrDefault();
         }

@@ -1077,10 +1077,10 @@ namespace ALVORIA.MSGraphAPI
                                 // Responses without content are skipped silently. The content is
                                 // converted a second time when added, so the checked object and
                                 // the stored object are separate instances.
-                                User u = r.body?.ResponseContent != null ? dc.api<User>(r.body.ResponseContent) : null;
+                                User u = r.body?.ResponseContent != null ? BatchReplyBody.FirstRecord<User>(r.body.ResponseContent) : null;
                                 if (u != null)
                                 {
-                                    users.Users.Add(dc.api<User>(r.body.ResponseContent));
+                                    users.Users.Add(BatchReplyBody.FirstRecord<User>(r.body.ResponseContent));
                                 }
                             }
                         }
