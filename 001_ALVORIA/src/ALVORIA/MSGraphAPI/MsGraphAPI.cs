@@ -665,7 +665,7 @@ namespace ALVORIA.MSGraphAPI
         }
 
         /// <summary>
-        /// True when the user holds at least one license matching an ntd() pattern. The UPN must
+        /// True when the user holds at least one license matching a TeamMemberSkus() pattern. The UPN must
         /// contain '@' and must not contain the external marker, or ArgumentException is thrown.
         /// With fireAndForget, a failed license lookup returns false instead of throwing.
         /// </summary>
@@ -1175,8 +1175,8 @@ namespace ALVORIA.MSGraphAPI
             return hrm;
         }
         /// <summary>
-        /// Returns users holding a license registered in ntd() (marked team members), users whose
-        /// every SKU is in the ahn() set, and, when inCreateUserOverview is set, every other user
+        /// Returns users holding a license registered in TeamMemberSkus() (marked team members), users whose
+        /// every SKU is in the SingleAssignmentIgnoreSkus() set, and, when inCreateUserOverview is set, every other user
         /// with license data, marked as not a team member. Duplicate user ids in src make the
         /// dictionary Add throw.
         /// </summary>
@@ -1406,7 +1406,7 @@ namespace ALVORIA.MSGraphAPI
                 thcounter = int.MaxValue;
                 int per_papp_counter = 0;
                 // Each user gets exactly one classification, checked in this order. External UPN
-                // comes first, then a team-member SKU, then "every assigned SKU is in the ahn()
+                // comes first, then a team-member SKU, then "every assigned SKU is in the SingleAssignmentIgnoreSkus()
                 // set", then any SKU not known to the tenant, then a per-app role user with no CRM
                 // license. Everything else is CRM-licensed or orphaned. The first match wins, so
                 // reordering the checks changes the license counts.
@@ -1419,7 +1419,7 @@ namespace ALVORIA.MSGraphAPI
                     // are visible through src too.
                     tmUser = users[tuName];
                     List<AssignedLicense> als = (src_user.assignedLicenses ?? new List<AssignedLicense>());
-                    // Number of assigned SKU ids that appear in the ntg() list. Zero means no CRM
+                    // Number of assigned SKU ids that appear in the KnownCrmSkus() list. Zero means no CRM
                     // license as this list defines it.
                     int crmLicenseCount = LicenseSettings().KnownCrmSkus().Intersect(als.Select(al => al.skuId)).Count();
                     StringBuilder tmsb = new StringBuilder();
@@ -1475,7 +1475,7 @@ namespace ALVORIA.MSGraphAPI
                             tmsb.Append(dx.ars(-1282936242) + src_user?.id + dx.ars(-1282933068) + licenseData.skuId);
                             continue;
                         }
-                        // Except yields the assigned SKU ids missing from the ahn() set, so a
+                        // Except yields the assigned SKU ids missing from the SingleAssignmentIgnoreSkus() set, so a
                         // count of zero means every assigned SKU is in that set. A user with no
                         // licenses at all also passes this test whenever the set is non-empty.
                         if (LicenseSettings().SingleAssignmentIgnoreSkus().Keys.Count > 0 && als.Select(l => l.skuId).Except(LicenseSettings().SingleAssignmentIgnoreSkus().Keys).Count() == 0)
@@ -1498,7 +1498,7 @@ namespace ALVORIA.MSGraphAPI
                             ret.Add(tmUser);
                             continue;
                         }
-                        // Assumes per-app only for users with a per-app role, no ntg() license and
+                        // Assumes per-app only for users with a per-app role, no KnownCrmSkus() license and
                         // no SKU that enforces the per-app role. Users beyond the counter limit
                         // are marked orphaned instead.
                         if (perAppRoleUpns.Contains(src_user.userPrincipalName) && crmLicenseCount == 0 && string.IsNullOrWhiteSpace(crmRelevantSkus.FirstOrDefault()))
@@ -1622,8 +1622,8 @@ namespace ALVORIA.MSGraphAPI
             }
         }
         /// <summary>
-        /// Reports consumed units for the first SKU matching a registered ntd() pattern and the
-        /// first SKU matching the ntf() pattern. Each count stays 0 unless that SKU's capability
+        /// Reports consumed units for the first SKU matching a registered TeamMemberSkus() pattern and the
+        /// first SKU matching the StackSku() pattern. Each count stays 0 unless that SKU's capability
         /// status equals SkuCapabilityEnabled, compared case-insensitively. A missing status counts
         /// as not enabled.
         /// </summary>
@@ -1900,7 +1900,7 @@ namespace ALVORIA.MSGraphAPI
             }
         }
         /// <summary>
-        /// SKU id matched against the ntd() keys used as Like patterns. The first match is enough.
+        /// SKU id matched against the TeamMemberSkus() keys used as Like patterns. The first match is enough.
         /// </summary>
         private bool skuIsRegistered(AssignedLicense inL)
         {
@@ -1918,7 +1918,7 @@ namespace ALVORIA.MSGraphAPI
             return LicenseSettings().TeamMemberSkus().Keys.Where(g => inL.skuId.Like(g)).FirstOrDefault() != null;
         }
         /// <summary>
-        /// Exact, case-sensitive lookup of the dictionary key in nti(). No pattern matching here,
+        /// Exact, case-sensitive lookup of the dictionary key in AccumulativePowAppPerAppSkus(). No pattern matching here,
         /// unlike the other overloads.
         /// </summary>
         private bool skuIsRegistered(KeyValuePair<string, SubscribedSku> inK)
@@ -1926,7 +1926,7 @@ namespace ALVORIA.MSGraphAPI
             return LicenseSettings().AccumulativePowAppPerAppSkus().Contains(inK.Key);
         }
         /// <summary>
-        /// Matches a SKU part number, not a SKU id, against the nte() patterns.
+        /// Matches a SKU part number, not a SKU id, against the CrmSkuNameFilter() patterns.
         /// </summary>
         private bool skuIsEnforcingPappRole(string inSkuId)
         {
@@ -1941,7 +1941,7 @@ namespace ALVORIA.MSGraphAPI
             return LicenseSettings().TeamMemberSkus()?.Keys.Where(k => inSku.skuId.Like(k)).FirstOrDefault() != null;
         }
         /// <summary>
-        /// Matches against the single ntf() pattern.
+        /// Matches against the single StackSku() pattern.
         /// </summary>
         private bool skuIsNamedInStack(SubscribedSku inSku)
         {
