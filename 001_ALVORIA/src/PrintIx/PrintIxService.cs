@@ -56,10 +56,10 @@ namespace PrintIx
 
         PrintixAuth GetAuth()
         {
-            // An existing auth gets onc before it is reused; a new one is built only the first
+            // An existing auth gets DropExpiredToken before it is reused; a new one is built only the first
             // time.
             if (auth != null)
-                auth.onc();
+                auth.DropExpiredToken();
             if (auth == null)
             {
                 auth = new PrintixAuth(this, this.printixClientID_Get(), this.printixClientSecret_Get());

@@ -8,7 +8,7 @@ using System.Runtime.Serialization.Json;
 namespace PrintIx
 {
     /// <summary>
-    /// The client credentials token of a PrintIxService: fetched on first use, dropped by onc once
+    /// The client credentials token of a PrintIxService: fetched on first use, dropped by DropExpiredToken once
     /// it has expired, so the next AccessToken fetches a new one.
     /// </summary>
     public class PrintixAuth
@@ -31,7 +31,7 @@ namespace PrintIx
         /// <summary>
         /// Drops the token when it has expired.
         /// </summary>
-        public void onc()
+        public void DropExpiredToken()
         {
             if (token != null && DateTime.UtcNow >= expires)
                 token = null;
