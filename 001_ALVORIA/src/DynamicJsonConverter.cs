@@ -79,13 +79,13 @@ internal sealed partial class DynamicJsonConverter : JavaScriptConverter
         public override string ToString()
         {
             var stringBuilder = new StringBuilder("{");
-            ais(stringBuilder);
+            AppendMembers(stringBuilder);
             return stringBuilder.ToString();
         }
 
         /// <summary>
         /// A missing key reads as null instead of failing the binding, so absent JSON members do
-        /// not throw. A found value passes through ais before it is returned.
+        /// not throw. A found value passes through WrapValue before it is returned.
         /// </summary>
         public override bool TryGetMember(GetMemberBinder binder, out object result)
         {
@@ -94,7 +94,7 @@ internal sealed partial class DynamicJsonConverter : JavaScriptConverter
                 result = null;
                 return true;
             }
-            result = ais(result);
+            result = WrapValue(result);
             return true;
         }
 
@@ -112,31 +112,31 @@ internal sealed partial class DynamicJsonConverter : JavaScriptConverter
                     result = null;
                     return true;
                 }
-                result = ais(result);
+                result = WrapValue(result);
                 return true;
             }
             return base.TryGetIndex(binder, indexes, out result);
         }
 
-        private void ais(StringBuilder sb)
+        private void AppendMembers(StringBuilder sb)
         {
             var first = true;
             foreach (var pair in dictionary)
             {
                 sb.Append(first ? "\"" : ",\"").Append(pair.Key).Append("\":");
                 first = false;
-                if (pair.Value is IDictionary<string, object> inner) { sb.Append('{'); new DynamicJsonObject(inner).ais(sb); }
+                if (pair.Value is IDictionary<string, object> inner) { sb.Append('{'); new DynamicJsonObject(inner).AppendMembers(sb); }
                 else sb.Append(new JavaScriptSerializer().Serialize(pair.Value));
             }
             sb.Append('}');
         }
 
-        private static object ais(object result)
+        private static object WrapValue(object result)
         {
             if (result is IDictionary<string, object> inner)
                 return new DynamicJsonObject(inner);
             if (result is System.Collections.ArrayList list)
-                return list.ToArray().Select(ais).ToList();
+                return list.ToArray().Select(WrapValue).ToList();
             return result;
         }
 
