@@ -1,12 +1,12 @@
 /// <summary>
 /// Argument 0 is loaded first, so the value to convert must be the method's first argument. Types
-/// for which MethodLookup.bog holds get Unbox, which leaves a managed pointer into the boxed value
+/// for which MethodLookup.IsStructType holds get Unbox, which leaves a managed pointer into the boxed value
 /// rather than a copy; all other types get Castclass.
 /// </summary>
 internal static class IlEmitExtensions {
     public static void EmitUnboxOrCast(this System.Reflection.Emit.ILGenerator il, System.Type type) {
         il.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
-        if (MethodLookup.bog(type)) {
+        if (MethodLookup.IsStructType(type)) {
             il.Emit(System.Reflection.Emit.OpCodes.Unbox, type);
             return;
         }
@@ -14,7 +14,7 @@ internal static class IlEmitExtensions {
     }
 
     public static void EmitBoxOrCast(this System.Reflection.Emit.ILGenerator il, System.Type type) {
-        if (MethodLookup.bog(type)) {
+        if (MethodLookup.IsStructType(type)) {
             il.Emit(System.Reflection.Emit.OpCodes.Box, type);
             return;
         }
@@ -26,7 +26,7 @@ internal static class IlEmitExtensions {
     /// it directly.
     /// </summary>
     public static void EmitUnboxAnyOrCast(this System.Reflection.Emit.ILGenerator il, System.Type type) {
-        if (MethodLookup.bog(type)) {
+        if (MethodLookup.IsStructType(type)) {
             il.Emit(System.Reflection.Emit.OpCodes.Unbox_Any, type);
             return;
         }
@@ -86,8 +86,8 @@ internal sealed class NodeCollection : DynamicNode, System.Collections.Generic.I
     public void AddNode(string name, DynamicNode value) {
         System.Collections.Generic.List<fv> list = this._properties;
         fv property = new fv();
-        property.axj(new ll(name, false));
-        property.axj(value);
+        property.SetName(new ll(name, false));
+        property.SetValue(value);
         list.Add(property);
         value.SetParent(this);
     }
@@ -194,7 +194,7 @@ internal sealed partial class ProxyTypeBuilder {
         // Non-generic lookups need an exact parameter-type match. When nothing matches,
         // EmitTargetCall throws MissingMethodException before any call is emitted.
         if (method.IsGenericMethod)
-            return MethodLookup.bnx(this._targetType, method.Name, paramTypes);
+            return MethodLookup.FindMethod(this._targetType, method.Name, paramTypes);
         return this._targetType.GetMethod(method.Name, paramTypes);
     }
 
@@ -371,11 +371,11 @@ internal sealed class SingletonAlive<T> : cs<T> where T : class {
     }
 }
 /// <summary>
-/// Keys come from eo.auh(). Adding a second item with the same key throws ArgumentException.
+/// Keys come from eo.Key(). Adding a second item with the same key throws ArgumentException.
 /// </summary>
 internal sealed class ItemKeyedCollection : System.Collections.ObjectModel.KeyedCollection<string, eo> {
     protected override string GetKeyForItem(eo item) {
-        return item.auh();
+        return item.Key();
     }
 }
 internal sealed class SubnetFilter {
@@ -438,22 +438,22 @@ internal sealed class SubnetFilter {
 }
 internal abstract partial class SerializerErrorHandler {
     private Newtonsoft.Json.Serialization.ErrorContext _currentErrorContext;
-    private gn<string, object> _mappings;
+    private ReferenceTable<string, object> _mappings;
     private bool _isSerializing;
     internal readonly Newtonsoft.Json.JsonSerializer serializer;
     internal readonly Newtonsoft.Json.Serialization.ITraceWriter traceWriter;
 
     protected SerializerErrorHandler(Newtonsoft.Json.JsonSerializer serializer) {
-        ArgumentGuard.aoc((object)serializer, "serializer");
+        ArgumentGuard.ArgumentNotNull((object)serializer, "serializer");
         this.serializer = serializer;
         this.traceWriter = serializer.TraceWriter;
         // True only when the exact runtime type is jz; subclasses of jz count as not serializing.
         this._isSerializing = this.GetType() == typeof(jz);
     }
 
-    internal gn<string, object> GetMappings() {
+    internal ReferenceTable<string, object> GetMappings() {
         if (this._mappings == null)
-            this._mappings = new gn<string, object>((System.Collections.Generic.IEqualityComparer<string>)System.Collections.Generic.EqualityComparer<string>.Default, (System.Collections.Generic.IEqualityComparer<object>)new io(), ResourceLookup.ars(-1282633318), ResourceLookup.ars(-1282633656));
+            this._mappings = new ReferenceTable<string, object>((System.Collections.Generic.IEqualityComparer<string>)System.Collections.Generic.EqualityComparer<string>.Default, (System.Collections.Generic.IEqualityComparer<object>)new io(), ResourceLookup.ars(-1282633318), ResourceLookup.ars(-1282633656));
         return this._mappings;
     }
 
@@ -479,10 +479,10 @@ internal abstract partial class SerializerErrorHandler {
     protected bool HandleError(object currentObject, Newtonsoft.Json.Serialization.JsonContract contract, object keyValue, Newtonsoft.Json.IJsonLineInfo lineInfo, string path, System.Exception ex) {
         Newtonsoft.Json.Serialization.ErrorContext errorContext = this.GetErrorContext(currentObject, keyValue, path, ex);
         if (this.traceWriter != null) {
-            // The ecb flag makes each error context trace at most once, even if HandleError is
+            // The Traced flag makes each error context trace at most once, even if HandleError is
             // reached again for the same exception.
-            if (this.traceWriter.LevelFilter >= System.Diagnostics.TraceLevel.Error && !errorContext.ecb()) {
-                errorContext.ecb(true);
+            if (this.traceWriter.LevelFilter >= System.Diagnostics.TraceLevel.Error && !errorContext.Traced) {
+                errorContext.Traced = true;
                 string message = this._isSerializing ? ResourceLookup.ars(-1282631831) : "Dorvalix.Core.BusinessLogicLayer.AzureCommand | Dorvalix.Core.BusinessLogicLayer, Version=10.4.0.0, Culture=neutral, PublicKeyToken=null";
                 if (contract != null)
                     message = message + " | " + contract.UnderlyingType;
@@ -495,11 +495,11 @@ internal abstract partial class SerializerErrorHandler {
             }
         }
         if (contract != null)
-            contract.edz(currentObject, this.serializer.Context, errorContext);
+            contract.InvokeOnError(currentObject, this.serializer.Context, errorContext);
         // The serializer-level event runs only if the contract callback left the error unhandled.
         // The return value tells the caller whether to rethrow.
         if (!errorContext.Handled)
-            this.serializer.dod(new Newtonsoft.Json.Serialization.ErrorEventArgs(currentObject, errorContext));
+            this.serializer.OnError(new Newtonsoft.Json.Serialization.ErrorEventArgs(currentObject, errorContext));
         return errorContext.Handled;
     }
 }
@@ -508,8 +508,8 @@ internal sealed class SharepointMenuItem : System.Windows.Forms.ToolStripMenuIte
     /// Both icons are read once, at type initialization. A missing key in the image list yields a
     /// null image rather than an exception.
     /// </summary>
-    private static System.Drawing.Image _emptyFolderImage = ALVORIA.CrmDataProvider.UserControls.ucSharepointNew.okd().Images["emptyFolder_Grid_16.png"];
-    private static System.Drawing.Image _serverImage = ALVORIA.CrmDataProvider.UserControls.ucSharepointNew.okd().Images["sharepointServer_Grid_16.png"];
+    private static System.Drawing.Image _emptyFolderImage = ALVORIA.CrmDataProvider.UserControls.ucSharepointNew.ImageList.Images["emptyFolder_Grid_16.png"];
+    private static System.Drawing.Image _serverImage = ALVORIA.CrmDataProvider.UserControls.ucSharepointNew.ImageList.Images["sharepointServer_Grid_16.png"];
     private ALVORIA.CrmDataProvider.UserControls.CtrlSharepointAbstractor _abstractor;
     private ALVORIA.CrmDataProvider.UserControls.ucSharepointNew _sharepointControl;
     private SiteBrowserMenu _helper;

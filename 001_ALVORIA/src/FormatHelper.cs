@@ -41,7 +41,7 @@ internal static class FormatHelper
 	/// </summary>
 	public static string FormatWith(this string format, IFormatProvider provider, object[] args)
 	{
-		ArgumentGuard.aoc(format, ResourceLookup.ars(-1282631005));
+		ArgumentGuard.ArgumentNotNull(format, ResourceLookup.ars(-1282631005));
 		return string.Format(provider, format, args);
 	}
 
@@ -100,10 +100,10 @@ internal static class FormatHelper
 	{
 		buffer[0] = '\\';
 		buffer[1] = 'u';
-		buffer[2] = HexDigits.bmi((int)(c >> 12 & 15));
-		buffer[3] = HexDigits.bmi((int)(c >> 8 & 15));
-		buffer[4] = HexDigits.bmi((int)(c >> 4 & 15));
-		buffer[5] = HexDigits.bmi((int)(c & 15));
+		buffer[2] = HexDigits.IntToHex((int)(c >> 12 & 15));
+		buffer[3] = HexDigits.IntToHex((int)(c >> 8 & 15));
+		buffer[4] = HexDigits.IntToHex((int)(c >> 4 & 15));
+		buffer[5] = HexDigits.IntToHex((int)(c & 15));
 	}
 
 	/// <summary>

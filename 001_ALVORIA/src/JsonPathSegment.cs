@@ -85,12 +85,12 @@ internal struct JsonPathSegment
             message += ResourceLookup.ars(-1282668594);
         }
 
-        message += FormatHelper.axk(ResourceLookup.ars(-1282627613), CultureInfo.InvariantCulture, path);
+        message += FormatHelper.FormatWith(ResourceLookup.ars(-1282627613), CultureInfo.InvariantCulture, path);
 
         // Line details are added only when the reader has them.
         if (lineInfo != null && lineInfo.HasLineInfo())
         {
-            message += FormatHelper.axk(ResourceLookup.ars(-1282627600), CultureInfo.InvariantCulture, lineInfo.LineNumber, lineInfo.LinePosition);
+            message += FormatHelper.FormatWith(ResourceLookup.ars(-1282627600), CultureInfo.InvariantCulture, lineInfo.LineNumber, lineInfo.LinePosition);
         }
 
         message += ResourceLookup.ars(-1282627813);

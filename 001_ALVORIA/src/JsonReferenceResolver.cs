@@ -22,16 +22,16 @@ internal sealed class JsonReferenceResolver : IReferenceResolver
         {
             if (!(context is ReferenceContextProvider))
                 throw new JsonException(ResourceLookup.ars(-1282632765));
-            handler = ((ReferenceContextProvider)context).bqk();
+            handler = ((ReferenceContextProvider)context).GetInternalSerializer();
         }
-        return handler.bgh();
+        return handler.GetMappings();
     }
 
     public object ResolveReference(object context, string reference)
     {
         ReferenceTable<string, object> table = GetReferenceTable(context);
         object value;
-        table.azr(reference, out value);
+        table.TryGetByFirst(reference, out value);
         return value;
     }
 
@@ -42,11 +42,11 @@ internal sealed class JsonReferenceResolver : IReferenceResolver
 
         // New references are "1", "2" and so on, formatted with the invariant culture. The counter
         // belongs to the resolver rather than the table, so numbering continues across contexts.
-        if (!table.azs(value, out reference))
+        if (!table.TryGetBySecond(value, out reference))
         {
             ++referenceCount;
             reference = referenceCount.ToString(CultureInfo.InvariantCulture);
-            table.azq(reference, value);
+            table.Set(reference, value);
         }
         return reference;
     }
@@ -54,13 +54,13 @@ internal sealed class JsonReferenceResolver : IReferenceResolver
     public void AddReference(object context, string reference, object value)
     {
         ReferenceTable<string, object> table = GetReferenceTable(context);
-        table.azq(reference, value);
+        table.Set(reference, value);
     }
 
     public bool IsReferenced(object context, object value)
     {
         ReferenceTable<string, object> table = GetReferenceTable(context);
         string reference;
-        return table.azs(value, out reference);
+        return table.TryGetBySecond(value, out reference);
     }
 }

@@ -56,8 +56,8 @@ internal static class PngUnfilter
                     int prevLine = -1;
                     for (int pass = 0; pass < 7; ++pass)
                     {
-                        int passRows = InterlacePass.bpa(imageHeader, pass);
-                        int passColumns = InterlacePass.bpb(imageHeader, pass);
+                        int passRows = InterlacePass.GetRowCount(imageHeader, pass);
+                        int passColumns = InterlacePass.GetColumnCount(imageHeader, pass);
                         // Each pass is its own subimage, so the first row of a pass has no row
                         // above it.
                         prevLine = -1;
@@ -71,7 +71,7 @@ internal static class PngUnfilter
                                 int lineStart = position;
                                 for (int column = 0; column < passColumns; ++column)
                                 {
-                                    PNGPoint point = InterlacePass.bpa(imageHeader, pass, row, column);
+                                    PNGPoint point = InterlacePass.GetPixelPoint(imageHeader, pass, row, column);
                                     for (int sample = 0; sample < sampleLength; ++sample)
                                     {
                                         int curPixel = column * sampleLength + sample;

@@ -223,15 +223,15 @@ internal static class ProxyFactory
     {
         System.Type result;
 
-        result = ProxyFactory.typeCache.nvq(interfaceType, targetType);
+        result = ProxyFactory.typeCache.GetType(interfaceType, targetType);
         if (result == null)
             lock (syncRoot)
             {
-                result = typeCache.nvq(interfaceType, targetType);
+                result = typeCache.GetType(interfaceType, targetType);
                 if (result == null)
                 {
                     result = BuildProxyType(interfaceType, targetType);
-                    ProxyFactory.typeCache.aso(interfaceType, targetType, result);
+                    ProxyFactory.typeCache.SetType(interfaceType, targetType, result);
                 };
             }
         return result;
@@ -262,9 +262,9 @@ internal static class ProxyFactory
         module = ProxyFactory.GetModuleBuilder();
         // The type is sealed, derives from ValueHolder and implements interfaceType. Its name is
         // formatted with the invariant culture.
-        typeBuilder = module.DefineType(FormatHelper.axk(ResourceLookup.ars(-1282607773), System.Globalization.CultureInfo.InvariantCulture, ((object)interfaceType.Name), ((object)targetType.Name)), System.Reflection.TypeAttributes.Sealed, baseType, new System.Type[] { interfaceType });
+        typeBuilder = module.DefineType(FormatHelper.FormatWith(ResourceLookup.ars(-1282607773), System.Globalization.CultureInfo.InvariantCulture, ((object)interfaceType.Name), ((object)targetType.Name)), System.Reflection.TypeAttributes.Sealed, baseType, new System.Type[] { interfaceType });
         builder = new ProxyTypeBuilder(targetType, typeBuilder);
-        foreach (System.Reflection.MethodInfo method in MethodLookup.nzc(interfaceType))
+        foreach (System.Reflection.MethodInfo method in MethodLookup.EnumerateAllMethods(interfaceType))
             builder.EmitProxyMethod(method);
         return typeBuilder.CreateType();
     }

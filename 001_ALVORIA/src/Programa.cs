@@ -107,7 +107,7 @@ internal static class JavaScriptUtils
                                         // characters as the escape.
                                         if ((buffer == null) || (buffer.Length < 6))
                                             buffer = new char[6];
-                                        FormatHelper.axk(current, buffer);
+                                        FormatHelper.WriteUnicodeEscape(current, buffer);
                                         escaped = ResourceLookup.ars(-1282607920);
                                     }
                                 }
@@ -179,9 +179,9 @@ internal static class JavaScriptUtils
         int? capacity;
         bool[] escapeFlags;
 
-        capacity = FormatHelper.nws(text);
-        // Falls back to a capacity of 16 when FormatHelper.nws gives no value.
-        using (System.IO.StringWriter writer = FormatHelper.axk(capacity.HasValue ? capacity.GetValueOrDefault() : 16))
+        capacity = FormatHelper.GetLengthOrNull(text);
+        // Falls back to a capacity of 16 when FormatHelper.GetLengthOrNull gives no value.
+        using (System.IO.StringWriter writer = FormatHelper.CreateStringWriter(capacity.HasValue ? capacity.GetValueOrDefault() : 16))
         {
             buffer = null;
             // Any quote character other than '"' uses the single-quote table.
