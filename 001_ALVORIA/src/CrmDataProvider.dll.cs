@@ -444,7 +444,7 @@ internal abstract partial class SerializerErrorHandler {
     internal readonly Newtonsoft.Json.Serialization.ITraceWriter traceWriter;
 
     protected SerializerErrorHandler(Newtonsoft.Json.JsonSerializer serializer) {
-        ArgumentGuard.ArgumentNotNull((object)serializer, "serializer");
+        ArgumentGuard.ArgumentNotNull(serializer, "serializer");
         this.serializer = serializer;
         this.traceWriter = serializer.TraceWriter;
         // True only when the exact runtime type is jz; subclasses of jz count as not serializing.

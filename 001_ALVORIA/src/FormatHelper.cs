@@ -9,11 +9,10 @@ internal static class FormatHelper
 {
 	public static string FormatWith(this string format, IFormatProvider provider, object arg0)
 	{
-		string text = format;
-		IFormatProvider formatProvider = provider;
-		object[] array = new object[1];
-		array.SetValue(arg0, 0);
-		return text.FormatWith(formatProvider, array);
+		return format.FormatWith(provider, new object[]
+		{
+			arg0
+		});
 	}
 
 	public static string FormatWith(this string format, IFormatProvider provider, object arg0, object arg1)
@@ -100,10 +99,10 @@ internal static class FormatHelper
 	{
 		buffer[0] = '\\';
 		buffer[1] = 'u';
-		buffer[2] = HexDigits.IntToHex((int)(c >> 12 & 15));
-		buffer[3] = HexDigits.IntToHex((int)(c >> 8 & 15));
-		buffer[4] = HexDigits.IntToHex((int)(c >> 4 & 15));
-		buffer[5] = HexDigits.IntToHex((int)(c & 15));
+		buffer[2] = HexDigits.IntToHex(c >> 12 & 15);
+		buffer[3] = HexDigits.IntToHex(c >> 8 & 15);
+		buffer[4] = HexDigits.IntToHex(c >> 4 & 15);
+		buffer[5] = HexDigits.IntToHex(c & 15);
 	}
 
 	/// <summary>

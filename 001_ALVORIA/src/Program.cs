@@ -262,7 +262,7 @@ internal static class ProxyFactory
         module = ProxyFactory.GetModuleBuilder();
         // The type is sealed, derives from ValueHolder and implements interfaceType. Its name is
         // formatted with the invariant culture.
-        typeBuilder = module.DefineType(FormatHelper.FormatWith(ResourceLookup.ars(-1282607773), System.Globalization.CultureInfo.InvariantCulture, ((object)interfaceType.Name), ((object)targetType.Name)), System.Reflection.TypeAttributes.Sealed, baseType, new System.Type[] { interfaceType });
+        typeBuilder = module.DefineType(FormatHelper.FormatWith(ResourceLookup.ars(-1282607773), System.Globalization.CultureInfo.InvariantCulture, interfaceType.Name, targetType.Name), System.Reflection.TypeAttributes.Sealed, baseType, new System.Type[] { interfaceType });
         builder = new ProxyTypeBuilder(targetType, typeBuilder);
         foreach (System.Reflection.MethodInfo method in MethodLookup.EnumerateAllMethods(interfaceType))
             builder.EmitProxyMethod(method);

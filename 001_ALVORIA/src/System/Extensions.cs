@@ -391,7 +391,7 @@ namespace System
 			if (a.ToString() == "Microsoft.Xrm.Sdk.EntityReference") { return ((EntityReference)a).Name; }
 			if (a.ToString() == "Microsoft.Xrm.Sdk.OptionSetValue") { return ((OptionSetValue)a).Value.ToString(); }
 			if (a.ToString() == "Microsoft.Xrm.Sdk.Money") { return ((Money)a).Value.ToString(); }
-			if (a.ToString() == "Microsoft.Xrm.Sdk.AliasedValue") { return ((object)((AliasedValue)a).Value).ToString(); }
+			if (a.ToString() == "Microsoft.Xrm.Sdk.AliasedValue") { return ((AliasedValue)a).Value.ToString(); }
 			return a.ToString();
 		}
 	}

@@ -810,7 +810,7 @@ namespace ALVORIA.BlobManagement
                     int size = 4 * 1024 * 1024; // 4 MB upload limit on blobs.
                     // Holds the bytes still to read, capped at one block. It reaches 0 once the
                     // stream is exhausted, which ends the loop.
-                    int upLimit = (int)((requestBody.Length - requestBody.Position) < size ? ((long)requestBody.Length - requestBody.Position) : size);//(remaining content bytes to read) : (size of writing buffer)
+                    int upLimit = (int)((requestBody.Length - requestBody.Position) < size ? (requestBody.Length - requestBody.Position) : size);//(remaining content bytes to read) : (size of writing buffer)
 
                     while (upLimit > 0)
                     {
@@ -838,7 +838,7 @@ namespace ALVORIA.BlobManagement
                         // The remaining length is recomputed from the stream position that Read
                         // has advanced. The loop therefore depends on each Read filling the whole
                         // buffer.
-                        upLimit = (int)(((long)requestBody.Length - requestBody.Position) < size ? ((long)requestBody.Length - requestBody.Position) : size);
+                        upLimit = (int)((requestBody.Length - requestBody.Position) < size ? (requestBody.Length - requestBody.Position) : size);
                     }
 
 

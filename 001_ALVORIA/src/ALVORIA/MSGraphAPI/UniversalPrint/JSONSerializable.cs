@@ -30,7 +30,7 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
         public MemoryStream ToStream()
         {
             MemoryStream memoryStream = new MemoryStream();
-            _jss.WriteObject((Stream)memoryStream, (object)this);
+            _jss.WriteObject(memoryStream, this);
             // Rewinds so the caller can read the JSON from its start.
             if (memoryStream.CanSeek)
             {
