@@ -48,30 +48,27 @@ internal sealed class SiteBrowserMenu : ToolStripSplitButton, IToolStripHost
 		SiteRootMenu rootMenu = new SiteRootMenu(this.GetContext());
 		rootMenu.AddItemClickHandler(new EventHandler(this.OnItemClick));
 		{
-			int count = rootMenu.DropDownItems.Count;
-			int count2 = toolStripSplitButton.DropDownItems.Count;
+			int folderCount = rootMenu.DropDownItems.Count;
+			int siteCount = toolStripSplitButton.DropDownItems.Count;
 			try
 			{
-				WebMenuItem[] dropDownItems2 = new WebMenuItem[toolStripSplitButton.DropDownItems.Count];
-				ToolStripItemCollection dropDownItems3 = toolStripSplitButton.DropDownItems;
-				dropDownItems = dropDownItems2;
-				dropDownItems3.CopyTo(dropDownItems, 0);
+				WebMenuItem[] siteItems = new WebMenuItem[toolStripSplitButton.DropDownItems.Count];
+				dropDownItems = siteItems;
+				toolStripSplitButton.DropDownItems.CopyTo(dropDownItems, 0);
 				// One site or fewer, or no root folders: site items go straight into this
 				// drop-down instead of a nested submenu.
-				if (count2 <= 1 || count == 0)
+				if (siteCount <= 1 || folderCount == 0)
 				{
-					ToolStripItemCollection dropDownItems4 = this.DropDownItems;
-					dropDownItems = dropDownItems2;
-					dropDownItems4.AddRange(dropDownItems);
+					dropDownItems = siteItems;
+					this.DropDownItems.AddRange(dropDownItems);
 				}
 				else
 				{
-					ToolStripMenuItem value = new ToolStripMenuItem(toolStripSplitButton.Text, toolStripSplitButton.Image);
-					toolStripSplitButton.Tag = value;
-					ToolStripItemCollection dropDownItems5 = value.DropDownItems;
-					dropDownItems = dropDownItems2;
-					dropDownItems5.AddRange(dropDownItems);
-					this.DropDownItems.Add(value);
+					ToolStripMenuItem siteMenu = new ToolStripMenuItem(toolStripSplitButton.Text, toolStripSplitButton.Image);
+					toolStripSplitButton.Tag = siteMenu;
+					dropDownItems = siteItems;
+					siteMenu.DropDownItems.AddRange(dropDownItems);
+					this.DropDownItems.Add(siteMenu);
 				}
 			}
 			catch
@@ -79,26 +76,23 @@ internal sealed class SiteBrowserMenu : ToolStripSplitButton, IToolStripHost
 			}
 			try
 			{
-				FolderMenuItem[] dropDownItems6 = new FolderMenuItem[rootMenu.DropDownItems.Count];
-				ToolStripItemCollection dropDownItems7 = rootMenu.DropDownItems;
-				dropDownItems = dropDownItems6;
-				dropDownItems7.CopyTo(dropDownItems, 0);
+				FolderMenuItem[] folderItems = new FolderMenuItem[rootMenu.DropDownItems.Count];
+				dropDownItems = folderItems;
+				rootMenu.DropDownItems.CopyTo(dropDownItems, 0);
 				// Mirrors the site rule: folders are nested only when there are several and at
 				// least one site.
-				if (count <= 1 || count2 == 0)
+				if (folderCount <= 1 || siteCount == 0)
 				{
-					ToolStripItemCollection dropDownItems8 = this.DropDownItems;
-					dropDownItems = dropDownItems6;
-					dropDownItems8.AddRange(dropDownItems);
+					dropDownItems = folderItems;
+					this.DropDownItems.AddRange(dropDownItems);
 				}
 				else
 				{
-					ToolStripMenuItem value2 = new ToolStripMenuItem(rootMenu.Text, rootMenu.Image);
-					rootMenu.Tag = value2;
-					ToolStripItemCollection dropDownItems9 = value2.DropDownItems;
-					dropDownItems = dropDownItems6;
-					dropDownItems9.AddRange(dropDownItems);
-					this.DropDownItems.Add(value2);
+					ToolStripMenuItem folderMenu = new ToolStripMenuItem(rootMenu.Text, rootMenu.Image);
+					rootMenu.Tag = folderMenu;
+					dropDownItems = folderItems;
+					folderMenu.DropDownItems.AddRange(dropDownItems);
+					this.DropDownItems.Add(folderMenu);
 				}
 			}
 			catch
