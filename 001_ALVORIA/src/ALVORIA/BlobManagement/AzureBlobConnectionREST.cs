@@ -391,30 +391,30 @@ namespace ALVORIA.BlobManagement
         /// </summary>
         public string GetCanonicalizedHeaders(HttpWebRequest request)
         {
-            List<string> list = new List<string>();
+            List<string> headerNames = new List<string>();
             StringBuilder builder = new StringBuilder();
-            foreach (string str in request.Headers.Keys)
+            foreach (string headerName in request.Headers.Keys)
             {
                 // The prefix test is case-insensitive because header names may arrive in any case.
-                if (str.ToLowerInvariant().StartsWith("x-ms-", StringComparison.Ordinal))
+                if (headerName.ToLowerInvariant().StartsWith("x-ms-", StringComparison.Ordinal))
                 {
-                    list.Add(str.ToLowerInvariant());
+                    headerNames.Add(headerName.ToLowerInvariant());
                 }
             }
-            list.Sort();
-            foreach (string str2 in list)
+            headerNames.Sort();
+            foreach (string headerName in headerNames)
             {
-                StringBuilder builder2 = new StringBuilder(str2);
-                string str3 = ":";
-                foreach (string str4 in this.GetHeaderValues(request.Headers, str2))
+                StringBuilder headerLine = new StringBuilder(headerName);
+                string separator = ":";
+                foreach (string headerValue in this.GetHeaderValues(request.Headers, headerName))
                 {
-                    builder2.Append(str3);
+                    headerLine.Append(separator);
                     // Removes folded line breaks so that a header value always occupies a single
                     // line.
-                    builder2.Append(str4.Replace("\r\n ", string.Empty));
-                    str3 = ",";
+                    headerLine.Append(headerValue.Replace("\r\n ", string.Empty));
+                    separator = ",";
                 }
-                builder.Append(builder2);
+                builder.Append(headerLine);
                 builder.Append('\n');
             }
             return builder.ToString();
@@ -427,37 +427,37 @@ namespace ALVORIA.BlobManagement
         public string GetCanonicalizedResource(Uri address, string accountName)
         {
             StringBuilder builder = new StringBuilder();
-            StringBuilder builder2 = new StringBuilder("/");
-            builder2.Append(accountName);
-            builder2.Append(address.AbsolutePath);
-            builder.Append(builder2);
+            StringBuilder resourcePath = new StringBuilder("/");
+            resourcePath.Append(accountName);
+            resourcePath.Append(address.AbsolutePath);
+            builder.Append(resourcePath);
             NameValueCollection values = new NameValueCollection();
             // For table storage only the path is kept and the query parameters are left out.
             if (!IsTableStorage)
             {
-                NameValueCollection values2 = System.Web.HttpUtility.ParseQueryString(address.Query);
-                foreach (string str in values2.Keys)
+                NameValueCollection query = System.Web.HttpUtility.ParseQueryString(address.Query);
+                foreach (string key in query.Keys)
                 {
-                    List<string> list2 = new List<string>(values2.GetValues(str));
-                    list2.Sort();
-                    StringBuilder builder3 = new StringBuilder();
-                    foreach (object obj2 in list2)
+                    List<string> keyValues = new List<string>(query.GetValues(key));
+                    keyValues.Sort();
+                    StringBuilder joinedValues = new StringBuilder();
+                    foreach (object keyValue in keyValues)
                     {
-                        builder3.Append(obj2 + (","));
+                        joinedValues.Append(keyValue + (","));
                     }
-                    values.Add(str?.ToLowerInvariant(), builder3.ToString().Trim(','));
+                    values.Add(key?.ToLowerInvariant(), joinedValues.ToString().Trim(','));
                 }
             }
-            List<string> l = new List<string>(values.AllKeys);
-            l.Sort();
-            foreach (string str3 in l)
+            List<string> keys = new List<string>(values.AllKeys);
+            keys.Sort();
+            foreach (string key in keys)
             {
-                StringBuilder builder4 = new StringBuilder();
-                builder4.Append(str3);
-                builder4.Append(':');
-                builder4.Append(values[str3]);
+                StringBuilder line = new StringBuilder();
+                line.Append(key);
+                line.Append(':');
+                line.Append(values[key]);
                 builder.Append('\n');
-                builder.Append(builder4);
+                builder.Append(line);
             }
             return builder.ToString();
         }
