@@ -14,28 +14,28 @@ namespace AMPlugin
         {
             add
             {
-                RefreshOrganizationService handler, handler2;
-                handler = __refreshOrganizationService;
+                RefreshOrganizationService current, expected;
+                current = __refreshOrganizationService;
                 // Lock-free update: the combined delegate is stored only if no other thread
                 // changed the field in the meantime, otherwise the loop retries with the newer
                 // value.
                 do
                 {
-                    handler2 = handler;
-                    var handler3 = (RefreshOrganizationService)System.Delegate.Combine(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref __refreshOrganizationService, handler3, handler2);
-                } while (handler != handler2);
+                    expected = current;
+                    var updated = (RefreshOrganizationService)System.Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref __refreshOrganizationService, updated, expected);
+                } while (current != expected);
             }
             remove
             {
-                RefreshOrganizationService handler, handler2;
-                handler = __refreshOrganizationService;
+                RefreshOrganizationService current, expected;
+                current = __refreshOrganizationService;
                 do
                 {
-                    handler2 = handler;
-                    var handler3 = (RefreshOrganizationService)System.Delegate.Remove(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref __refreshOrganizationService, handler3, handler2);
-                } while (handler != handler2);
+                    expected = current;
+                    var updated = (RefreshOrganizationService)System.Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref __refreshOrganizationService, updated, expected);
+                } while (current != expected);
             }
         }
 

@@ -687,8 +687,8 @@ namespace ALVORIA.MSGraphAPI
                 // Only a null list from a failed fire-and-forget lookup returns false. A
                 // successful empty list goes on to the SKU check and also returns false.
                 if (fireAndForget && als == null) return false;
-                var als2 = als.Where(l => skuIsRegistered(l));
-                if (als2.Count() == 0)
+                var registeredLicenses = als.Where(l => skuIsRegistered(l));
+                if (registeredLicenses.Count() == 0)
                 {
                     if (Debugger.DebuggingIsActive)
                     {
@@ -1061,11 +1061,11 @@ namespace ALVORIA.MSGraphAPI
                                 id = r.id,
                                 error = (JSONGenericError)r.body.Content
                             }).Distinct().ToArray();
-                            MemoryStream oms2 = new MemoryStream();
+                            MemoryStream errorStream = new MemoryStream();
 
-                            (new DataContractJsonSerializer(batchErrors.GetType())).WriteObject(oms2, batchErrors);
-                            oms2.Seek(0, SeekOrigin.Begin);
-                            using (StreamReader sr = new StreamReader(oms2))
+                            (new DataContractJsonSerializer(batchErrors.GetType())).WriteObject(errorStream, batchErrors);
+                            errorStream.Seek(0, SeekOrigin.Begin);
+                            using (StreamReader sr = new StreamReader(errorStream))
                             {
                                 throw new Exception(sr.ReadToEnd());
                             }
@@ -1783,16 +1783,16 @@ namespace ALVORIA.MSGraphAPI
             {
                 try
                 {
-                    MemoryStream ms2 = null;
+                    MemoryStream bodyCopy = null;
                     if (ms != null)
                     {
                         // Each attempt gets its own copy of the body at the caller's position. The
                         // inner overload reads the stream into request content, and a fresh copy
                         // keeps the caller's stream unchanged between attempts.
-                        ms2 = new MemoryStream(ms.ToArray());
-                        ms2.Position = ms.Position;
+                        bodyCopy = new MemoryStream(ms.ToArray());
+                        bodyCopy.Position = ms.Position;
                     }
-                    var tp = ExternalDebugger(inMethod(), inExternalDebuggerGuid, ms2, inFun, inDebug, preRequestAction);
+                    var tp = ExternalDebugger(inMethod(), inExternalDebuggerGuid, bodyCopy, inFun, inDebug, preRequestAction);
                     if (!tp.Item1)
                     {
                         // A failure with a null body keeps the previous error text. If every
