@@ -518,15 +518,14 @@ namespace ALVORIA.BlobManagement
         /// </summary>
         public static T Retry<T>(RetryDelegate<T> retryDelegate, int numberOfRetries, int msPause)
         {
-            T local;
+            T result;
             int attempt = 0;
             while (true)
             {
                 try
                 {
                     attempt++;
-                    T local2 = retryDelegate();
-                    local = local2;
+                    result = retryDelegate();
                     break;
                 }
                 catch (Exception)
@@ -541,7 +540,7 @@ namespace ALVORIA.BlobManagement
                     }
                 }
             }
-            return local;
+            return result;
         }
 
         public static bool Retry(RetryDelegate retryDelegate)
@@ -555,7 +554,7 @@ namespace ALVORIA.BlobManagement
         /// </summary>
         public static bool Retry(RetryDelegate retryDelegate, int numberOfRetries, int msPause)
         {
-            bool local;
+            bool result;
             int attempt = 0;
             while (true)
             {
@@ -563,8 +562,7 @@ namespace ALVORIA.BlobManagement
                 {
                     attempt++;
                     retryDelegate();
-                    bool flag = true;
-                    local = flag;
+                    result = true;
                     break;
                 }
                 catch (Exception)
@@ -579,7 +577,7 @@ namespace ALVORIA.BlobManagement
                     }
                 }
             }
-            return local;
+            return result;
         }
 
         public delegate void RetryDelegate();
