@@ -130,16 +130,16 @@ internal static class CollectionExtensions
 	/// </summary>
 	public static int FindIndex<T>(this IEnumerable<T> source, Func<T, bool> func)
 	{
-		int num = 0;
+		int index = 0;
 		using (IEnumerator<T> enumerator = source.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				if (func(enumerator.Current))
 				{
-					return num;
+					return index;
 				}
-				num++;
+				index++;
 			}
 		}
 		return -1;
@@ -147,16 +147,16 @@ internal static class CollectionExtensions
 
 	public static int IndexOf<TSource>(this IEnumerable<TSource> source, TSource item, IEqualityComparer<TSource> comparer)
 	{
-		int num = 0;
+		int index = 0;
 		using (IEnumerator<TSource> enumerator = source.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				if (comparer.Equals(enumerator.Current, item))
 				{
-					return num;
+					return index;
 				}
-				num++;
+				index++;
 			}
 		}
 		return -1;
@@ -168,23 +168,23 @@ internal static class CollectionExtensions
 	/// </summary>
 	private static IList<int> GetDimensions(IList values)
 	{
-		IList<int> list = new List<int>();
-		IList list2 = values;
+		IList<int> dimensions = new List<int>();
+		IList currentList = values;
 		for (; ; )
 		{
-			list.Add(list2.Count);
-			if (list2.Count == 0)
+			dimensions.Add(currentList.Count);
+			if (currentList.Count == 0)
 			{
 				break;
 			}
-			object obj = list2[0];
-			if (!(obj is IList))
+			object first = currentList[0];
+			if (!(first is IList))
 			{
 				break;
 			}
-			list2 = (IList)obj;
+			currentList = (IList)first;
 		}
-		return list;
+		return dimensions;
 	}
 
 	/// <summary>
@@ -192,26 +192,26 @@ internal static class CollectionExtensions
 	/// </summary>
 	private static void CopyToArray(IList list, Array array, int[] indices)
 	{
-		int num = indices.Length;
-		if (num == array.Rank)
+		int dimension = indices.Length;
+		if (dimension == array.Rank)
 		{
 			array.SetValue(CollectionExtensions.GetElement(list, indices), indices);
 			return;
 		}
-		int length = array.GetLength(num);
+		int length = array.GetLength(dimension);
 		if (((IList)CollectionExtensions.GetElement(list, indices)).Count != length)
 		{
 			throw new Exception("Irregular JSON array. Cannot deserialize into multidimensional array.");
 		}
-		int[] array2 = new int[num + 1];
-		for (int i = 0; i < num; i++)
+		int[] newIndices = new int[dimension + 1];
+		for (int i = 0; i < dimension; i++)
 		{
-			array2[i] = indices[i];
+			newIndices[i] = indices[i];
 		}
-		for (int j = 0; j < array.GetLength(num); j++)
+		for (int j = 0; j < array.GetLength(dimension); j++)
 		{
-			array2[num] = j;
-			CollectionExtensions.CopyToArray(list, array, array2);
+			newIndices[dimension] = j;
+			CollectionExtensions.CopyToArray(list, array, newIndices);
 		}
 	}
 
@@ -220,28 +220,28 @@ internal static class CollectionExtensions
 	/// </summary>
 	private static object GetElement(IList list, int[] indices)
 	{
-		IList list2 = list;
+		IList currentList = list;
 		for (int i = 0; i < indices.Length; i++)
 		{
 			int index = indices[i];
 			if (i == indices.Length - 1)
 			{
-				return list2[index];
+				return currentList[index];
 			}
-			list2 = (IList)list2[index];
+			currentList = (IList)currentList[index];
 		}
-		return list2;
+		return currentList;
 	}
 
 	public static Array ToMultiDimensionalArray(IList list, Type type, int arrayRank)
 	{
-		List<int> list2 = CollectionExtensions.GetDimensions(list).ToList<int>();
+		List<int> dimensions = CollectionExtensions.GetDimensions(list).ToList<int>();
 		// Missing dimensions are padded with 0, e.g. an empty list at rank 2 gives a 0x0 array.
-		while (list2.Count < arrayRank)
+		while (dimensions.Count < arrayRank)
 		{
-			list2.Add(0);
+			dimensions.Add(0);
 		}
-		Array array = Array.CreateInstance(type, list2.ToArray<int>());
+		Array array = Array.CreateInstance(type, dimensions.ToArray<int>());
 		CollectionExtensions.CopyToArray(list, array, new int[0]);
 		return array;
 	}
