@@ -167,16 +167,16 @@ internal static class ProxyFactory
     {
         if (ProxyFactory.moduleBuilder == null)
         {
-            object obj;
-            bool flag;
+            object lockObject;
+            bool lockTaken;
 
-            obj = ProxyFactory.syncRoot;
-            flag = false;
+            lockObject = ProxyFactory.syncRoot;
+            lockTaken = false;
             try
             {
-                // The ref overload sets flag only when the lock is taken, so finally never exits a
+                // The ref overload sets lockTaken only when the lock is taken, so finally never exits a
                 // monitor it does not hold.
-                System.Threading.Monitor.Enter(obj, ref flag);
+                System.Threading.Monitor.Enter(lockObject, ref lockTaken);
                 if (ProxyFactory.moduleBuilder == null)
                 {
                     System.Reflection.AssemblyName an;
@@ -190,8 +190,8 @@ internal static class ProxyFactory
             }
             finally
             {
-                if (flag)
-                    System.Threading.Monitor.Exit(obj);
+                if (lockTaken)
+                    System.Threading.Monitor.Exit(lockObject);
             }
         };
     }

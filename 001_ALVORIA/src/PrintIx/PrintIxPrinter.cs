@@ -213,7 +213,7 @@ namespace PrintIx
                     "C3Envelope"
                 };
 
-                string str = "DEFAULTPAGESIZEENUM";
+                string defaultSizeName = "DEFAULTPAGESIZEENUM";
 
                 try
                 {
@@ -221,13 +221,13 @@ namespace PrintIx
                     // Describes the default paper as kind, raw kind, height, width and name
                     // separated by semicolons; it stays DEFAULTPAGESIZEENUM when the default paper
                     // cannot be read.
-                    str = originalDefaultSize.Kind + ";" + originalDefaultSize.RawKind + ";" + originalDefaultSize.Height + ";" + originalDefaultSize.Width + ";" + originalDefaultSize.PaperName;
+                    defaultSizeName = originalDefaultSize.Kind + ";" + originalDefaultSize.RawKind + ";" + originalDefaultSize.Height + ";" + originalDefaultSize.Width + ";" + originalDefaultSize.PaperName;
                 }
                 catch
                 { }
 
                 if (DebuggingIsActive && debug is not null)
-                    debug.Information("Will read Printersizes close to DEFINITION ----> PrinterDefaultSizesName=" + str);
+                    debug.Information("Will read Printersizes close to DEFINITION ----> PrinterDefaultSizesName=" + defaultSizeName);
                 // Only local paper sizes whose names appear in the list above are offered.
                 var AvailablePages =
                     from PaperSize knownpageSize in paperSources.PaperSizes
@@ -248,7 +248,7 @@ namespace PrintIx
                             new PaperSize("Executive", 725, 1050){ PaperName = "Executive", RawKind = (int)System.Drawing.Printing.PaperKind.Executive }
                         };
                 }
-                capabilities.Add(AttachCapabilites<PrinterSettings.PaperSizeCollection>("documentPaperSizes", "SPECIAL", AvailablePages, str, string.Empty, "This is an read blocking error and need attention"));
+                capabilities.Add(AttachCapabilites<PrinterSettings.PaperSizeCollection>("documentPaperSizes", "SPECIAL", AvailablePages, defaultSizeName, string.Empty, "This is an read blocking error and need attention"));
             }
             catch
             {

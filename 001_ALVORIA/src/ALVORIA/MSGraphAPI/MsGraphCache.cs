@@ -297,21 +297,21 @@ namespace ALVORIA.MSGraphAPI
                 return null;
             }
             AzureFunctions.JSONGraphCacheResponse json = null;
-            var str = string.Empty;
+            var lastError = string.Empty;
             try
             {
                 this.cacheCreationInProgress = true;
                 this.debug?.Information("CreateCache.Enter");
-                // str receives the last exception stack from the build. When it is empty, a null
+                // lastError receives the last exception stack from the build. When it is empty, a null
                 // json means the result will arrive asynchronously.
-                json = AzureAsyncTeamMemberCacheInterop.BuildCache(this.GraphTenantId, this.FireAndForget, out str);
+                json = AzureAsyncTeamMemberCacheInterop.BuildCache(this.GraphTenantId, this.FireAndForget, out lastError);
                 return json;
             }
             finally
             {
-                if (!string.IsNullOrWhiteSpace(str))
+                if (!string.IsNullOrWhiteSpace(lastError))
                 {
-                    this.debug?.Information("CreateCache.Exit.ExceptionLastStack: " + str);
+                    this.debug?.Information("CreateCache.Exit.ExceptionLastStack: " + lastError);
                 }
                 else if (json == null)
                 {
