@@ -156,8 +156,8 @@ internal static class FormatHelper
 			else
 			{
 				// The capital before a lowercase letter and the rest of the string go to
-				// CamelCaseWriter.aph.
-				CamelCaseWriter.aph(stringBuilder, value, i);
+				// CamelCaseWriter.AppendRest.
+				CamelCaseWriter.AppendRest(stringBuilder, value, i);
 				break;
 			}
 		}

@@ -52,7 +52,7 @@ internal sealed class WeakKeyComparer<T> : IEqualityComparer<object> where T : c
     {
         if (refObject is WeakHandle<T> weakRef)
         {
-            var result = weakRef.aon();
+            var result = weakRef.Target();
             // Set to true only when the handle's target is not alive.
             isAlive = !weakRef.IsAlive;
             return result;
