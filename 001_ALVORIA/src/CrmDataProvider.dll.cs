@@ -398,7 +398,7 @@ internal sealed class SubnetFilter {
     /// A lookup therefore writes to shared state. An empty filter returns false without sorting.
     /// </summary>
     public bool ContainsMasked(uint address) {
-        bool flag = false;
+        bool found = false;
         if (this._entries.Count > 0) {
             if (!this._sorted) {
                 this._entries.Sort();
@@ -408,9 +408,9 @@ internal sealed class SubnetFilter {
             // Duplicate entries are kept. BinarySearch still returns a non-negative index when
             // several copies exist.
             if (this._entries.BinarySearch(address) >= 0)
-                flag = true;
+                found = true;
         }
-        return flag;
+        return found;
     }
 
     public void Clear() {

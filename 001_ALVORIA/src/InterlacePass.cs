@@ -13,33 +13,33 @@ internal static class InterlacePass
     /// </summary>
     public static int GetRowCount(ImageHeader header, int pass)
     {
-        int[] numArray = rowOffsets[pass + 1];
+        int[] offsets = rowOffsets[pass + 1];
 
-        int height = header.Height % 8;
-        if (height == 0)
-            return numArray.Length * (header.Height / 8);
-        int num = 0;
-        for (int index = 0; index < numArray.Length; ++index)
+        int remainder = header.Height % 8;
+        if (remainder == 0)
+            return offsets.Length * (header.Height / 8);
+        int count = 0;
+        for (int index = 0; index < offsets.Length; ++index)
         {
-            if (numArray[index] < height)
-                ++num;
+            if (offsets[index] < remainder)
+                ++count;
         }
-        return numArray.Length * (header.Height / 8) + num;
+        return offsets.Length * (header.Height / 8) + count;
     }
 
     public static int GetColumnCount(ImageHeader header, int pass)
     {
-        int[] numArray = columnOffsets[pass + 1];
+        int[] offsets = columnOffsets[pass + 1];
         int remainder = header.Width % 8;
         if (remainder == 0)
-            return numArray.Length * (header.Width / 8);
+            return offsets.Length * (header.Width / 8);
         int count = 0;
-        for (int index = 0; index < numArray.Length; ++index)
+        for (int index = 0; index < offsets.Length; ++index)
         {
-            if (numArray[index] < remainder)
+            if (offsets[index] < remainder)
                 ++count;
         }
-        return numArray.Length * (header.Width / 8) + count;
+        return offsets.Length * (header.Width / 8) + count;
     }
 
     /// <summary>

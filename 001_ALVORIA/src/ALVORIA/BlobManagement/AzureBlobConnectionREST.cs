@@ -465,13 +465,13 @@ namespace ALVORIA.BlobManagement
         public List<string> GetHeaderValues(NameValueCollection headers, string headerName)
         {
             List<string> list = new List<string>();
-            string[] strArray = headers.GetValues(headerName);
-            if (strArray != null)
+            string[] values = headers.GetValues(headerName);
+            if (values != null)
             {
-                foreach (string str in strArray)
+                foreach (string value in values)
                 {
                     // TrimStart(null) removes all leading white space.
-                    list.Add(str.TrimStart(null));
+                    list.Add(value.TrimStart(null));
                 }
             }
             return list;
