@@ -61,13 +61,13 @@ namespace System
                 // Both arguments must be absolute URLs; a relative or malformed value makes the
                 // Uri constructor throw, and the exception leaves this method after the finally
                 // block.
-                var source2 = new Uri(source);
+                var sourceUri = new Uri(source);
                 var compareTo = new Uri(inMatchUrl);
 
                 if (Debugger.DebuggingIsActive && dbg != null)
-                    dbg.Information("source2:" + source2.ToString() + " or Matching Url:" + inMatchUrl.ToString() + "..");
+                    dbg.Information("source2:" + sourceUri.ToString() + " or Matching Url:" + inMatchUrl.ToString() + "..");
 
-                var result = Uri.Compare(source2, compareTo, UriComponents.Port | UriComponents.Path | UriComponents.NormalizedHost, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase);
+                var result = Uri.Compare(sourceUri, compareTo, UriComponents.Port | UriComponents.Path | UriComponents.NormalizedHost, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase);
 
                 if (Debugger.DebuggingIsActive && dbg != null)
                     dbg.Information("1st result=" + result);
@@ -79,7 +79,7 @@ namespace System
                         dbg.Information("Comparing again, ignoring the difference between http and https.");
 
                     // This text test covers the scheme too, so http and https still differ here.
-                    if (source2.ToString().ToLowerInvariant().StartsWith(compareTo.ToString().ToLowerInvariant()))
+                    if (sourceUri.ToString().ToLowerInvariant().StartsWith(compareTo.ToString().ToLowerInvariant()))
                     {
                         if (Debugger.DebuggingIsActive && dbg != null)
                             dbg.Information("Success, ignoring that the URLs may differ in the 'http' vs 'https' syntax");
@@ -92,7 +92,7 @@ namespace System
                     if (Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("Result is success.  Proceeding to process as Sharepoint relative");
 
-                    relativeUrl = "/" + source2.ToString().Substring(source2.Scheme.Length + compareTo.ToString().Length - compareTo.Scheme.Length).Trim(new char[] { '/' });
+                    relativeUrl = "/" + sourceUri.ToString().Substring(sourceUri.Scheme.Length + compareTo.ToString().Length - compareTo.Scheme.Length).Trim(new char[] { '/' });
                     if (Debugger.DebuggingIsActive && dbg != null)
                         dbg.Information("Got relative url:" + relativeUrl);
                 }
