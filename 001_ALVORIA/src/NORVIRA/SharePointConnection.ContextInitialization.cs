@@ -35,7 +35,7 @@ namespace NORVIRA
 
             // ADFS is assumed if either stored setting is filled or the url points to SharePoint
             // Online.
-            bool isAdfs = !string.IsNullOrEmpty(mki) || !string.IsNullOrEmpty(mkj);
+            bool isAdfs = !string.IsNullOrEmpty(homeRealmAdfs) || !string.IsNullOrEmpty(authAdfs);
 
             if (inAdfsUrl != null)
             {
@@ -87,7 +87,7 @@ namespace NORVIRA
 
                 // Only scheme, host and port are passed on, so the cookie controller is set up for
                 // the whole server and not for a single site.
-                _ADFSCookieController.Initialize(null, inAdfsUrl.GetLeftPart(UriPartial.Authority), mkj, mki, null, null, user, inPassword, inExecutionContext, inCookieDomainWhitelist, inUrlsWaitingForLogin, false);
+                _ADFSCookieController.Initialize(null, inAdfsUrl.GetLeftPart(UriPartial.Authority), authAdfs, homeRealmAdfs, null, null, user, inPassword, inExecutionContext, inCookieDomainWhitelist, inUrlsWaitingForLogin, false);
                 return;
             }
             else

@@ -50,7 +50,7 @@ namespace NORVIRA
                 {
                     if (Debugger.DebuggingIsActive && msg != null) msg.Information("Creating connection");
 
-                    mlg(SharePointUser, SharePointPassword, SharePointDomain,
+                    InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain,
                         new Uri(inFullFileName), _persitantInitParameters.inGuid,
                         _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null,
                         _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs,
@@ -263,7 +263,7 @@ namespace NORVIRA
 
                     if (Debugger.DebuggingIsActive && msg != null) msg.Information("Creating connection");
 
-                    mlg(SharePointUser, SharePointPassword, SharePointDomain,
+                    InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain,
                         new Uri(inFullFileName), _persitantInitParameters.inGuid,
                         _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null,
                         _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs,

@@ -34,7 +34,7 @@ namespace NORVIRA
                     }
                     // The context is created once and reused on later calls; the address passed
                     // here decides which site it binds to.
-                    this.mlg(SharePointUser, SharePointPassword,
+                    this.InitializeConnection(SharePointUser, SharePointPassword,
                         SharePointDomain,
                         new Uri(inFullFileName),
                         _persitantInitParameters.inGuid,

@@ -60,7 +60,7 @@ namespace NORVIRA
 					// The context is created lazily from the stored init parameters, using this
 					// document's URL, so the first call on an uninitialised connection also
 					// authenticates.
-					mlg(SharePointUser, SharePointPassword, SharePointDomain, new Uri(inFullFileName), _persitantInitParameters.inGuid, _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null, _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs, _persitantInitParameters.inRelyingPartyTrustIdentifiersCrm, _persitantInitParameters.inRelyingPartyTrustIdentifiersSP, _persitantInitParameters.inAlternativeSPConfiguration, _persitantInitParameters.inURLExceptionList, true, null, false, true, _persitantInitParameters.inEnableFormsAuthentication, _persitantInitParameters.inAdalEnabled, _persitantInitParameters.inAdalConnection);
+					InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain, new Uri(inFullFileName), _persitantInitParameters.inGuid, _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null, _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs, _persitantInitParameters.inRelyingPartyTrustIdentifiersCrm, _persitantInitParameters.inRelyingPartyTrustIdentifiersSP, _persitantInitParameters.inAlternativeSPConfiguration, _persitantInitParameters.inURLExceptionList, true, null, false, true, _persitantInitParameters.inEnableFormsAuthentication, _persitantInitParameters.inAdalEnabled, _persitantInitParameters.inAdalConnection);
 				}
 				Dictionary<string, string> result = new Dictionary<string, string>();
 				Dictionary<string, object> attributesForBulkAssign = new Dictionary<string, object>();

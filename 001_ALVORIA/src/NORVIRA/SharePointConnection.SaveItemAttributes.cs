@@ -52,7 +52,7 @@ namespace NORVIRA
 					if (Debugger.DebuggingIsActive && __debbuger != null)
 						__debbuger.Information(@"Connecting to SharePoint list.");
 
-					mlg(
+					InitializeConnection(
 						SharePointUser,
 						SharePointPassword,
 						SharePointDomain,

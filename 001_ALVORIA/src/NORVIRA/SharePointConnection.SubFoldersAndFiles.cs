@@ -16,7 +16,7 @@ namespace NORVIRA
         /// signals the wait handles. Signalling comes last, so a thread waiting on workerStartEvent or workerCompleteEvent reads
         /// the final LastUploadError and not a stale one.
         /// </summary>
-        private void mlg(object sender, UploadDataCompletedEventArgs e) {
+        private void OnUploadDataCompleted(object sender, UploadDataCompletedEventArgs e) {
 			// The flag is cleared before anything else, so any failure further down leaves the
 			// upload marked as unsuccessful.
 			this.workerActive = false;
@@ -392,7 +392,7 @@ namespace NORVIRA
 					if (Debugger.DebuggingIsActive && debugger != null)
 						debugger.Information("Initializing clientContext.");
 
-					this.mlg(
+					this.InitializeConnection(
 								this.SharePointUser,
 								this.SharePointPassword,
 								this.SharePointDomain,
@@ -510,7 +510,7 @@ namespace NORVIRA
 					if (Debugger.DebuggingIsActive && debugger != null)
 						debugger.Information("Initializing clientContext.");
 
-					this.mlg(
+					this.InitializeConnection(
 						this.SharePointUser,
 						this.SharePointPassword,
 						this.SharePointDomain,

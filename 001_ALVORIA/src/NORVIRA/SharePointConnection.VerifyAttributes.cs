@@ -34,7 +34,7 @@ namespace NORVIRA
     {
         #region Private Members
 
-        private void mlg(string inUsername, string inPassword, string inDomain, Uri inServerURL, Guid? inGuid, string inServerNameWithSites, string inRelativeSite = "", string inFilename = "", string inHomeRealmAdfs = null, string inAuthAdfs = null, List<string> inRelyingPartyTrustIdentifiersCrm = null, List<string> inRelyingPartyTrustIdentifiersSP = null, string inAlternativeSPConfiguration = null, string inURLExceptionList = null, bool inTrustAllCRMOrigins = true, string inAdalUserTenant = null, bool inADSecurityContext = false, bool inReUseAdalContext = false, bool inEnableFormsAuthentication = false, bool inAdalEnabled = false, string inAdalConnection = null)
+        private void InitializeConnection(string inUsername, string inPassword, string inDomain, Uri inServerURL, Guid? inGuid, string inServerNameWithSites, string inRelativeSite = "", string inFilename = "", string inHomeRealmAdfs = null, string inAuthAdfs = null, List<string> inRelyingPartyTrustIdentifiersCrm = null, List<string> inRelyingPartyTrustIdentifiersSP = null, string inAlternativeSPConfiguration = null, string inURLExceptionList = null, bool inTrustAllCRMOrigins = true, string inAdalUserTenant = null, bool inADSecurityContext = false, bool inReUseAdalContext = false, bool inEnableFormsAuthentication = false, bool inAdalEnabled = false, string inAdalConnection = null)
         {
             // When a Guid is given, the per-plugin debugger is used; otherwise the user debugger
             // is used.
@@ -132,8 +132,8 @@ namespace NORVIRA
             };
             if (Debugger.DebuggingIsActive && inDebugger != null) inDebugger.Information("SharePointInitializationData created");
 
-            mki = inHomeRealmAdfs;
-            mkj = inAuthAdfs;
+            homeRealmAdfs = inHomeRealmAdfs;
+            authAdfs = inAuthAdfs;
             SharePointUser = inUsername;
             SharePointDomain = inDomain;
             // The credentials are kept on the instance so that VerifyOrCreateAttributes can
@@ -149,7 +149,7 @@ namespace NORVIRA
             // full server URL.
             if (AdalDesktopConnection == null)
             {
-                // The alternative configuration is handed to EvaluateRedirects before the overloaded mlg runs.
+                // The alternative configuration is handed to EvaluateRedirects before InitializeAdfsCookie runs.
                 EvaluateRedirects(inAlternativeSPConfiguration);
 
                 if (Debugger.DebuggingIsActive && inDebugger != null) inDebugger.Information("AdalDesktopConnection is NOT available, manual constructor activation...");
@@ -323,7 +323,7 @@ namespace NORVIRA
                 if (this.clientContext == null)
                 {
                     if (Debugger.DebuggingIsActive && _debugger != null) _debugger.Information("clientContext is null, invoking higher level method...");
-                    this.mlg(
+                    this.InitializeConnection(
                         inUsername: this.SharePointUser,
                         inPassword: this.SharePointPassword,
                         inDomain: this.SharePointDomain,

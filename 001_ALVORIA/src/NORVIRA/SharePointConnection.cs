@@ -322,7 +322,7 @@ namespace NORVIRA
                             // The connection is set up again with the stored constructor
                             // parameters, but with the redirected source URL and a fixed set of
                             // flags in place of the originals.
-                            this.mlg(SharePointUser, SharePointPassword, SharePointDomain, new Uri(localSource), _persitantInitParameters.inGuid, _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null, _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs, _persitantInitParameters.inRelyingPartyTrustIdentifiersCrm, _persitantInitParameters.inRelyingPartyTrustIdentifiersSP, _persitantInitParameters.inAlternativeSPConfiguration, _persitantInitParameters.inURLExceptionList, true, null, false, true, _persitantInitParameters.inEnableFormsAuthentication, _persitantInitParameters.inAdalEnabled, _persitantInitParameters.inAdalConnection);
+                            this.InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain, new Uri(localSource), _persitantInitParameters.inGuid, _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null, _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs, _persitantInitParameters.inRelyingPartyTrustIdentifiersCrm, _persitantInitParameters.inRelyingPartyTrustIdentifiersSP, _persitantInitParameters.inAlternativeSPConfiguration, _persitantInitParameters.inURLExceptionList, true, null, false, true, _persitantInitParameters.inEnableFormsAuthentication, _persitantInitParameters.inAdalEnabled, _persitantInitParameters.inAdalConnection);
                             clientWeb = clientContext.Web;
 
                             clientContext.Load(clientWeb);
@@ -572,7 +572,7 @@ namespace NORVIRA
         private AutoResetEvent workerStartEvent;
         private AutoResetEvent workerCompleteEvent;
         private bool workerActive;
-        private string mki, mkj; // home realm and authentication address of the ADFS sign-in
+        private string homeRealmAdfs, authAdfs; // home realm and authentication address of the ADFS sign-in
         private static string mla, mlb, mlc; // relying party trust identifiers (Crm, SP) and credential key handed on by HookToNORVIRA
 
         /// <summary>
@@ -666,7 +666,7 @@ namespace NORVIRA
                 inAdalEnabled = inAdalEnabled,
                 inAdalConnection = inAdalConnection
             };
-            this.mlg(inSharePointUser, inSharePointPassword, inSharePointDomain, inSharepointServerContainingURL, inGuid, inServerNameWithSites, inRelativeUrl, inFilename, inHomeRealmAdfs, inAuthAdfs, inRelyingPartyTrustIdentifiersCrm, inRelyingPartyTrustIdentifiersSP, inAlternativeSPConfiguration, inURLExceptionList, inCreateDocumentLocation, inExternalContextUrl, inDisableContextApi, inPreloadLists, inEnableFormsAuthentication, inAdalEnabled, inAdalConnection);
+            this.InitializeConnection(inSharePointUser, inSharePointPassword, inSharePointDomain, inSharepointServerContainingURL, inGuid, inServerNameWithSites, inRelativeUrl, inFilename, inHomeRealmAdfs, inAuthAdfs, inRelyingPartyTrustIdentifiersCrm, inRelyingPartyTrustIdentifiersSP, inAlternativeSPConfiguration, inURLExceptionList, inCreateDocumentLocation, inExternalContextUrl, inDisableContextApi, inPreloadLists, inEnableFormsAuthentication, inAdalEnabled, inAdalConnection);
         }
 
 

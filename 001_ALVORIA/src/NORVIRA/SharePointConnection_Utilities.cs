@@ -73,7 +73,7 @@ namespace NORVIRA
                             debugger.Information("No client context available, logging in");
 
                         //call the login method
-                        mlg(SharePointUser, SharePointPassword, SharePointDomain, new Uri(server), _persitantInitParameters.inGuid
+                        InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain, new Uri(server), _persitantInitParameters.inGuid
                                          , _persitantInitParameters.inServerNameWithSites
                                         , _persitantInitParameters.inRelativeUrl
                                         , null
@@ -772,7 +772,7 @@ namespace NORVIRA
             lClient.UseDefaultCredentials = false;
             lClient.Credentials = lCreds;
 
-            lClient.UploadDataCompleted += mlg;
+            lClient.UploadDataCompleted += OnUploadDataCompleted;
 
             // The bytes are sent with an HTTP PUT to the decoded url, and the call returns before
             // the upload finishes.
