@@ -807,7 +807,8 @@ namespace NORVIRA
                 }
                 catch (Exception) { }
 
-                // The trust identifiers passed as strings come from mla, mlb and mlc. The parsed
+                // The trust identifiers passed as strings come from relyingPartyTrustIdentifiersCrm,
+                // relyingPartyTrustIdentifiersSP and relyingPartyTrustCredentialKey. The parsed
                 // settings go only in the List parameters.
                 SharePointConnection utm = HookToNORVIRA(
                      inTmpSC: inTmpSC,
@@ -819,9 +820,9 @@ namespace NORVIRA
                      inSPUser: inSPUser,
                      inSPPwd: inSPPwd,
                      inSPDomain: inSPDomain,
-                     inRelyingPartyTrustIdentifiersCrm: mla,
-                     inRelyingPartyTrustIdentifiersSP: mlb,
-                     inRelyingPartyTrustCredentialKey: mlc,
+                     inRelyingPartyTrustIdentifiersCrm: relyingPartyTrustIdentifiersCrm,
+                     inRelyingPartyTrustIdentifiersSP: relyingPartyTrustIdentifiersSP,
+                     inRelyingPartyTrustCredentialKey: relyingPartyTrustCredentialKey,
                      inRelyingPartyTrustIdentifiersCrmList: tmpSPADFSRelyingPartyIdentifiersCrm,
                      inRelyingPartyTrustIdentifiersSPList: tmpSPADFSRelyingPartyIdentifiersSP,
                      inAlternativeSPConfiguration: inAlternativeSPConfiguration,
@@ -838,7 +839,8 @@ namespace NORVIRA
 
         /// <summary>
         /// This overload takes the sign-in URLs directly instead of reading them from settings. The
-        /// trust string values still come from mla, mlb and mlc.
+        /// trust string values still come from relyingPartyTrustIdentifiersCrm,
+        /// relyingPartyTrustIdentifiersSP and relyingPartyTrustCredentialKey.
         /// </summary>
         public static SharePointConnection HookToNORVIRA(
                             SharePointConnection inTmpSC
@@ -873,9 +875,9 @@ namespace NORVIRA
                          inSPUser: inSPUser,
                          inSPPwd: inSPPwd,
                          inSPDomain: inSPDomain,
-                         inRelyingPartyTrustIdentifiersCrm: mla,
-                         inRelyingPartyTrustIdentifiersSP: mlb,
-                         inRelyingPartyTrustCredentialKey: mlc,
+                         inRelyingPartyTrustIdentifiersCrm: relyingPartyTrustIdentifiersCrm,
+                         inRelyingPartyTrustIdentifiersSP: relyingPartyTrustIdentifiersSP,
+                         inRelyingPartyTrustCredentialKey: relyingPartyTrustCredentialKey,
                          inRelyingPartyTrustIdentifiersCrmList: inRelyingPartyTrustIdentifiersCrm,
                          inRelyingPartyTrustIdentifiersSPList: inRelyingPartyTrustIdentifiersSP,
                          inAlternativeSPConfiguration: inAlternativeSPConfiguration,
@@ -950,9 +952,9 @@ namespace NORVIRA
                      inServerNameWithSites: inServerNameWithSites,
                      inRelativeUrl: inRelativeUrl,
                      inFilename: inFilename,
-                     inRelyingPartyTrustIdentifiersCrm: mla,
-                     inRelyingPartyTrustIdentifiersSP: mlb,
-                     inRelyingPartyTrustCredentialKey: mlc,
+                     inRelyingPartyTrustIdentifiersCrm: relyingPartyTrustIdentifiersCrm,
+                     inRelyingPartyTrustIdentifiersSP: relyingPartyTrustIdentifiersSP,
+                     inRelyingPartyTrustCredentialKey: relyingPartyTrustCredentialKey,
                      inRelyingPartyTrustIdentifiersCrmList: tmpSPADFSRelyingPartyIdentifiersCrm,
                      inRelyingPartyTrustIdentifiersSPList: tmpSPADFSRelyingPartyIdentifiersSP,
                      inAlternativeSPConfiguration: inAlternativeSPConfiguration,

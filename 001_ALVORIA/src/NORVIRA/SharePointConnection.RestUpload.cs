@@ -155,8 +155,8 @@ namespace NORVIRA
                 {
                     // The final folder is read again from the site so the returned model is the
                     // full folder description. The content type from this call goes into the field
-                    // mla, not into the out parameter.
-                    var response = ListItemExistsREST(site, folderCreationPath, inCredentials, out mla, null, false, inOptions).Item2;
+                    // relyingPartyTrustIdentifiersCrm, not into the out parameter.
+                    var response = ListItemExistsREST(site, folderCreationPath, inCredentials, out relyingPartyTrustIdentifiersCrm, null, false, inOptions).Item2;
                     response.SetFields(errorResponse);
 
                     return new Tuple<bool, RootObject>(true, response);

@@ -573,7 +573,7 @@ namespace NORVIRA
         private AutoResetEvent workerCompleteEvent;
         private bool workerActive;
         private string homeRealmAdfs, authAdfs; // home realm and authentication address of the ADFS sign-in
-        private static string mla, mlb, mlc; // relying party trust identifiers (Crm, SP) and credential key handed on by HookToNORVIRA
+        private static string relyingPartyTrustIdentifiersCrm, relyingPartyTrustIdentifiersSP, relyingPartyTrustCredentialKey; // relying party trust identifiers (Crm, SP) and credential key handed on by HookToNORVIRA
 
         /// <summary>
         /// For optimized library usage you can use this constructor to create the object once 
