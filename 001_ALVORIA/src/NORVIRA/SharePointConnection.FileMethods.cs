@@ -169,12 +169,12 @@ namespace NORVIRA
                             clientContext.Load(spFileUpdated);
                             clientContext.ExecuteQuery();
 
-                            ListItem item2 = spFile.ListItemAllFields;
-                            clientContext.Load(item2);
+                            ListItem updatedItem = spFile.ListItemAllFields;
+                            clientContext.Load(updatedItem);
                             clientContext.ExecuteQuery();
 
-                            msg.Information(@"Author is (after): " + (item2["Owner"] as FieldUserValue)?.Email + " - " + ((FieldLookupValue)(item2["Owner"] as FieldUserValue))?.LookupValue);
-                            msg.Information(@"Editor is (after): " + (item2["Author"] as FieldUserValue)?.Email + " - " + ((FieldLookupValue)(item2["Author"] as FieldUserValue))?.LookupValue);
+                            msg.Information(@"Author is (after): " + (updatedItem["Owner"] as FieldUserValue)?.Email + " - " + ((FieldLookupValue)(updatedItem["Owner"] as FieldUserValue))?.LookupValue);
+                            msg.Information(@"Editor is (after): " + (updatedItem["Author"] as FieldUserValue)?.Email + " - " + ((FieldLookupValue)(updatedItem["Author"] as FieldUserValue))?.LookupValue);
                         }
                         catch (Exception e)
                         {
@@ -485,9 +485,9 @@ namespace NORVIRA
 
                 // A URL outside the configured server ends here. The outer catch turns it into a
                 // null result unless Debugger.ThrowOnException is set.
-                Exception ex1 = new Exception(@"The Sharepoint Url that you are trying to download the file from: " + inCompleteUrl + @" does not match the you definitions inside the configurations for the plugin: " + SharepointServerURL + @".");
-                SPException.ThrowSpecialized<SPServerContextMismatchException>(ex1);
-                throw ex1;
+                Exception mismatchException = new Exception(@"The Sharepoint Url that you are trying to download the file from: " + inCompleteUrl + @" does not match the you definitions inside the configurations for the plugin: " + SharepointServerURL + @".");
+                SPException.ThrowSpecialized<SPServerContextMismatchException>(mismatchException);
+                throw mismatchException;
             }
             catch (Exception ex)
             {

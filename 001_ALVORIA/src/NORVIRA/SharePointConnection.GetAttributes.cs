@@ -67,16 +67,16 @@ namespace NORVIRA
                     // Default ports are stripped so the address shares its prefix with
                     // clientContext.Url; otherwise the Substring would cut at the wrong place.
                     inFullFileName = StripDefaultPortsFromUrl(inFullFileName);
-                    var array = inFullFileName.Substring(clientContext.Url.Length)
+                    var pathSegments = inFullFileName.Substring(clientContext.Url.Length)
                         .Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                     if (Debugger.DebuggingIsActive && debugger != null) debugger.Information("inFullFileName:" + inFullFileName);
                     // The first segment is taken as the list title. If the path has no segment
                     // this throws, and the catch below logs it, leaving fields null.
-                    var text = array[0];
-                    if (Debugger.DebuggingIsActive && debugger != null) debugger.Information("listTitle" + text);
-                    fields = clientWeb.Lists.GetByTitle(text).Fields;
+                    var listTitle = pathSegments[0];
+                    if (Debugger.DebuggingIsActive && debugger != null) debugger.Information("listTitle" + listTitle);
+                    fields = clientWeb.Lists.GetByTitle(listTitle).Fields;
                     clientContext.Load(fields);
-                    var flag = true;
+                    var fieldsQueued = true;
                     try
                     {
                         // Loading fields is deferred, so a wrong title only shows up here when the
@@ -89,26 +89,26 @@ namespace NORVIRA
                             debugger.Information("Document?...");
                         // Page and image addresses use a folder name that differs from the list
                         // title, so these two cases are retried under fixed titles.
-                        if (text.Like("pages"))
+                        if (listTitle.Like("pages"))
                         {
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information("Pages-List");
                             fields = clientWeb.Lists.GetByTitle("Site Pages").Fields;
                             clientContext.Load(fields);
                         }
-                        else if (text.Like("images"))
+                        else if (listTitle.Like("images"))
                         {
                             if (Debugger.DebuggingIsActive && debugger != null)
                                 debugger.Information("Images-List");
                             fields = clientWeb.Lists.GetByTitle("Site Images").Fields;
                             clientContext.Load(fields);
                         } else
-                            flag = false;
+                            fieldsQueued = false;
                     }
 
                     try
                     {
-                        if (flag)
+                        if (fieldsQueued)
                         {
                             clientContext.ExecuteQuery();
                         }
@@ -116,14 +116,14 @@ namespace NORVIRA
                         {
                             // Throwing here sends the unmatched case into the same folder-path
                             // search as a failed retry.
-                            throw new ArgumentException("Unable to get Field List using GetByTitle(\"" + text +
+                            throw new ArgumentException("Unable to get Field List using GetByTitle(\"" + listTitle +
                                                         "\"), trying to get Field List via RootFolder.ServerRelativeUrl");
                         }
                     }
                     catch
                     {
                         if (Debugger.DebuggingIsActive && debugger != null)
-                            debugger.Information("Unable to get Field List using GetByTitle(\"" + text +
+                            debugger.Information("Unable to get Field List using GetByTitle(\"" + listTitle +
                                                  "\"), trying to get Field List via RootFolder.ServerRelativeUrl");
                         var lists = clientWeb.Lists;
                         clientContext.Load(lists);
@@ -148,44 +148,44 @@ namespace NORVIRA
 
                             try
                             {
-                                var text2 = list.RootFolder.ServerRelativeUrl.ToLowerInvariant();
+                                var rootFolderUrl = list.RootFolder.ServerRelativeUrl.ToLowerInvariant();
                                 if (Debugger.DebuggingIsActive && debugger != null)
-                                    debugger.Information("Server:" + text2 + " Client:" +
+                                    debugger.Information("Server:" + rootFolderUrl + " Client:" +
                                                          clientContext.Web.ServerRelativeUrl);
                                 // The web's server-relative prefix is removed so the root folder
                                 // compares against the path segments below the site, e.g.
                                 // "/site/shared documents" becomes "/shared documents".
-                                if (text2.StartsWith(clientContext.Web.ServerRelativeUrl.ToLowerInvariant()))
+                                if (rootFolderUrl.StartsWith(clientContext.Web.ServerRelativeUrl.ToLowerInvariant()))
                                 {
                                     if (Debugger.DebuggingIsActive && debugger != null)
                                         debugger.Information("Stripping Web ServerRelativeURL:");
-                                    text2 = text2.Substring(clientContext.Web.ServerRelativeUrl.Length);
-                                    if (Debugger.DebuggingIsActive && debugger != null) debugger.Information("Stripped:" + text2);
+                                    rootFolderUrl = rootFolderUrl.Substring(clientContext.Web.ServerRelativeUrl.Length);
+                                    if (Debugger.DebuggingIsActive && debugger != null) debugger.Information("Stripped:" + rootFolderUrl);
                                 }
 
                                 // This is a quick check on the first segment before the full
                                 // segment-by-segment comparison below.
-                                if (text2.Trim('/').StartsWith(text.ToLowerInvariant() + "/") ||
-                                    text2.Trim('/').Eq(text))
+                                if (rootFolderUrl.Trim('/').StartsWith(listTitle.ToLowerInvariant() + "/") ||
+                                    rootFolderUrl.Trim('/').Eq(listTitle))
                                 {
-                                    var flag2 = true;
-                                    var num = 0;
+                                    var segmentsMatch = true;
+                                    var segmentIndex = 0;
                                     // Every root-folder segment must match the address segment at
                                     // the same position, ignoring case. This lets a list whose
                                     // folder is nested more than one level deep still match.
-                                    foreach (var text3 in text2.Trim('/').Split('/'))
+                                    foreach (var folderSegment in rootFolderUrl.Trim('/').Split('/'))
                                     {
-                                        flag2 = num < array.Length &&
-                                                array[num].Equals(text3, StringComparison.OrdinalIgnoreCase);
-                                        if (!flag2)
+                                        segmentsMatch = segmentIndex < pathSegments.Length &&
+                                                pathSegments[segmentIndex].Equals(folderSegment, StringComparison.OrdinalIgnoreCase);
+                                        if (!segmentsMatch)
                                         {
                                             break;
                                         }
 
-                                        num++;
+                                        segmentIndex++;
                                     }
 
-                                    if (!flag2)
+                                    if (!segmentsMatch)
                                     {
                                         continue;
                                     }
@@ -206,12 +206,12 @@ namespace NORVIRA
                         }
                     }
                 }
-                catch (Exception value)
+                catch (Exception ex)
                 {
                     if (Debugger.DebuggingIsActive && debugger != null)
                     {
                         debugger.Error("Page was not found as delivered... Try appending '.aspx'-Extension.",
-                            value);
+                            ex);
                     }
                 }
 

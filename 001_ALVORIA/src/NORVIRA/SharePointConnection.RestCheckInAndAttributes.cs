@@ -100,9 +100,9 @@ namespace NORVIRA
                 // Any body other than the literal text "null" counts as checked out.
                 return response != "null" ? true : false;
                 }
-              catch (WebException ex2)
+              catch (WebException webEx)
                 {
-                  var webResponse = ex2.Response;
+                  var webResponse = webEx.Response;
                   try
                     {
                       var httpResponse = (HttpWebResponse)webResponse;
@@ -151,11 +151,11 @@ namespace NORVIRA
                 }
               }
             }
-          catch (Exception ex5)
+          catch (Exception ex)
             {
               if (Debugger.DebuggingIsActive && debugger != null)
               {
-                debugger.Error("Exception", ex5);
+                debugger.Error("Exception", ex);
               }
             }
           }
@@ -256,9 +256,9 @@ namespace NORVIRA
                 // Only a body that is exactly "OK" counts as success.
                 return response == "OK";
                 }
-              catch (WebException ex2)
+              catch (WebException webEx)
                 {
-                  var webResponse = ex2.Response;
+                  var webResponse = webEx.Response;
                   try
                     {
                       var httpResponse = (HttpWebResponse)webResponse;
@@ -307,11 +307,11 @@ namespace NORVIRA
                 }
               }
             }
-          catch (Exception ex5)
+          catch (Exception ex)
             {
               if (Debugger.DebuggingIsActive && debugger != null)
               {
-                debugger.Error("Exception", ex5);
+                debugger.Error("Exception", ex);
               }
             }
           }

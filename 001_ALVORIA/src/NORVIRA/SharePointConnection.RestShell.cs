@@ -157,17 +157,17 @@ namespace NORVIRA
                             ((IDisposable)response).Dispose();
                     }
                 }
-                catch (WebException ex2)
+                catch (WebException webEx)
                 {
-                    WebResponse response2 = ex2.Response;
+                    WebResponse errorResponse = webEx.Response;
                     try
                     {
-                        HttpWebResponse httpWebResponse2 = (HttpWebResponse)response2;
+                        HttpWebResponse httpErrorResponse = (HttpWebResponse)errorResponse;
                         if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                         {
-                            debugger.Information("SharePointConnection.ExecuteRESTUrlShell: HTTP-Error: " + httpWebResponse2.StatusCode);
+                            debugger.Information("SharePointConnection.ExecuteRESTUrlShell: HTTP-Error: " + httpErrorResponse.StatusCode);
                         }
-                        responseStream = response2.GetResponseStream();
+                        responseStream = errorResponse.GetResponseStream();
                         try
                         {
                             streamReader = new StreamReader(responseStream);
@@ -193,8 +193,8 @@ namespace NORVIRA
                     }
                     finally
                     {
-                        if (response2 != null)
-                            ((IDisposable)response2).Dispose();
+                        if (errorResponse != null)
+                            ((IDisposable)errorResponse).Dispose();
                     }
                     res = null;
                 }
@@ -240,26 +240,26 @@ namespace NORVIRA
             }
             try
             {              
-                string text = "/DRAVARIOSharePoint/_api/web/Lists/GetByTitle('{1}')/RootFolder/?$select=ServerRelativeUrl";
-                text = string.Format(text, inSPServer, inLibraryName, inFolderName);
+                string restUrl = "/DRAVARIOSharePoint/_api/web/Lists/GetByTitle('{1}')/RootFolder/?$select=ServerRelativeUrl";
+                restUrl = string.Format(restUrl, inSPServer, inLibraryName, inFolderName);
 
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
-                    debugger.Information("SharePointConnection.FolderExistsREST: SPUrl=" + text);
+                    debugger.Information("SharePointConnection.FolderExistsREST: SPUrl=" + restUrl);
                 }
 
 
-                string text2 = this.ExecuteRESTUrlShell(inSPServer, text, inCredentials, SupportedRESTCommands.GET, null);
+                string responseText = this.ExecuteRESTUrlShell(inSPServer, restUrl, inCredentials, SupportedRESTCommands.GET, null);
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
-                    debugger.Information("SharePointConnection.FolderExistsREST: Result=" + text2);
+                    debugger.Information("SharePointConnection.FolderExistsREST: Result=" + responseText);
                 }
 
 
                 // Encoding.GetBytes throws ArgumentNullException when the call returned null, so
                 // an HTTP error surfaces as an exception here rather than as false.
                 RootObject rootObject =
-                    (RootObject)new DataContractJsonSerializer(typeof(RootObject)).ReadObject(new MemoryStream(Encoding.UTF8.GetBytes(text2)));
+                    (RootObject)new DataContractJsonSerializer(typeof(RootObject)).ReadObject(new MemoryStream(Encoding.UTF8.GetBytes(responseText)));
 
                 // The answer is true when the deserialized d.results list has at least one entry.
                 return rootObject.d.results.Count > 0;
@@ -365,23 +365,23 @@ namespace NORVIRA
                 {
                     debugger.Information("GetFolderUrl: called");
                 }
-                string text = inSPServer.TrimEnd(new char[]
+                string urlFormat = inSPServer.TrimEnd(new char[]
                 {
                     '/',
                 }) + "/Folders/Add(url='{0}')";
                 string serverRelativeUrl2 = inFolderName;
 
 
-                string text2 = string.Format(text, "/" + serverRelativeUrl2.TrimStart(new char[]
+                string restUrl = string.Format(urlFormat, "/" + serverRelativeUrl2.TrimStart(new char[]
                 {
                     '/',
                 }));
 
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
-                    debugger.Information("GetFolderUrl: SPUrl=" + text2);
+                    debugger.Information("GetFolderUrl: SPUrl=" + restUrl);
                 }
-                string result = this.ExecuteRESTUrlShell(inSPServer, text2, inCredentials, SupportedRESTCommands.GET, null);
+                string result = this.ExecuteRESTUrlShell(inSPServer, restUrl, inCredentials, SupportedRESTCommands.GET, null);
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("GetFolderUrl: Result=" + result);
@@ -432,21 +432,21 @@ namespace NORVIRA
                     debugger.Information("GetFolderUrl: called");
                 }
 
-                string text = inSPServer.TrimEnd(new char[]
+                string urlFormat = inSPServer.TrimEnd(new char[]
                 {
                     '/',
                 }) + "/_api/web/GetFolderByServerRelativeUrl('{0}')";
                 string sFolderPath = serverRelativeUrl;
 
-                string text2 = string.Format(text, "/" + sFolderPath.TrimStart(new char[]
+                string restUrl = string.Format(urlFormat, "/" + sFolderPath.TrimStart(new char[]
                 {
                     '/',
                 }));
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
-                    debugger.Information("GetFolderUrl: SPUrl=" + text2);
+                    debugger.Information("GetFolderUrl: SPUrl=" + restUrl);
                 }
-                string result = this.ExecuteRESTUrlShell(inSPServer, text2, inCredentials, SupportedRESTCommands.GET, null);
+                string result = this.ExecuteRESTUrlShell(inSPServer, restUrl, inCredentials, SupportedRESTCommands.GET, null);
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("GetFolderUrl: Result=" + result);
@@ -490,29 +490,29 @@ namespace NORVIRA
             {
                 #region Create Folder
 
-                string text = "/DRAVARIOSharePoint/_api/Web/Folders";
+                string restUrl = "/DRAVARIOSharePoint/_api/Web/Folders";
                 // A trailing "/" is always added. Example: "lib/a" is posted as ServerRelativeUrl
                 // "lib/a/". The name is inserted as written, without escaping.
                 string inRESTData = "{ '__metadata': { 'type': 'SP.Folder' }, 'ServerRelativeUrl': '" + inFullFolderName + "/' }";
                 MemoryStream inData = new MemoryStream(Encoding.UTF8.GetBytes(inRESTData));
                 // The URL has no placeholders, so Format leaves it unchanged and the server and
                 // library arguments have no effect.
-                text = string.Format(text, inSPServer, inLibraryName);
+                restUrl = string.Format(restUrl, inSPServer, inLibraryName);
 
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
-                    debugger.Information("SharePointConnection.FolderExistsREST: SPUrl=" + text);
+                    debugger.Information("SharePointConnection.FolderExistsREST: SPUrl=" + restUrl);
                 }
 
-                string text2 = this.ExecuteRESTUrlShell(inSPServer, text, inCredentials, SupportedRESTCommands.POST, inData);
+                string responseText = this.ExecuteRESTUrlShell(inSPServer, restUrl, inCredentials, SupportedRESTCommands.POST, inData);
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
-                    debugger.Information("SharePointConnection.FolderExistsREST: Result=" + text2);
+                    debugger.Information("SharePointConnection.FolderExistsREST: Result=" + responseText);
                 }
                 // A null response, such as from an HTTP error, makes GetBytes throw, so a failed
                 // create ends in an exception rather than false.
                 RootObject rootObject =
-                    (RootObject)new DataContractJsonSerializer(typeof(RootObject)).ReadObject(new MemoryStream(Encoding.UTF8.GetBytes(text2)));
+                    (RootObject)new DataContractJsonSerializer(typeof(RootObject)).ReadObject(new MemoryStream(Encoding.UTF8.GetBytes(responseText)));
                 return !string.IsNullOrEmpty(rootObject.d.ServerRelativeUrl);
 
                 #endregion

@@ -149,14 +149,14 @@ namespace NORVIRA
                                 }
                                 catch (WebException we)
                                 {
-                                    using (WebResponse response2 = we.Response)
+                                    using (WebResponse webResponse = we.Response)
                                     {
-                                        var errorResponse = (HttpWebResponse)response2;
+                                        var errorResponse = (HttpWebResponse)webResponse;
                                         if (Debugger.DebuggingIsActive && debugger != null)
                                         {
                                             debugger.Information("HTTP Error Code: " + errorResponse.StatusCode);
                                         }
-                                        using (Stream data = response2.GetResponseStream())
+                                        using (Stream data = webResponse.GetResponseStream())
                                         using (var reader = new StreamReader(data))
                                         {
                                             string errorResponseText = reader.ReadToEnd();
@@ -355,16 +355,16 @@ namespace NORVIRA
                                 }
                                 catch (WebException we)
                                 {
-                                    using (WebResponse response2 = we.Response)
+                                    using (WebResponse webResponse = we.Response)
                                     {
-                                        var errorResponse = (HttpWebResponse)response2;
+                                        var errorResponse = (HttpWebResponse)webResponse;
 
                                         if (Debugger.DebuggingIsActive && debugger != null)
                                         {
                                             debugger.Information("HTTP Error Code: " + errorResponse.StatusCode);
                                         }
 
-                                        using (Stream data = response2.GetResponseStream())
+                                        using (Stream data = webResponse.GetResponseStream())
                                         using (var reader = new StreamReader(data))
                                         {
                                             string errorResponseText = reader.ReadToEnd();

@@ -242,16 +242,16 @@ namespace NORVIRA
 				if (bulkAssign && attributesForBulkAssign.Count > 0) result.Add(dx.ars(-1283050235), SaveAttributes(inFullFileName, attributesForBulkAssign, inGuid, false));
 				return result;
 			}
-			catch (Exception ex1)
+			catch (Exception ex)
 			{
 				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					debugger.Error(ex1);
-					for (Exception innerEx = ex1.InnerException; innerEx != null; innerEx = innerEx.InnerException)
+					debugger.Error(ex);
+					for (Exception innerEx = ex.InnerException; innerEx != null; innerEx = innerEx.InnerException)
 					{
 						debugger.InnerError(innerEx);
 					}
-					debugger.LastException = ex1;
+					debugger.LastException = ex;
 				}
 				if (Debugger.ThrowOnException) throw;
 				if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(dx.ars(-1282656023));

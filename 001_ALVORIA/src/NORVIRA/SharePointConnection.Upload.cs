@@ -1025,7 +1025,7 @@ namespace NORVIRA
                                             {
                                                 if (Debugger.DebuggingIsActive && Debug != null)
                                                     Debug.Error("Seite macht nicht was sie soll:", mainEx);
-                                                int i2 = 0;
+                                                int binaryDirectTry = 0;
                                                 do
                                                 {
                                                     try
@@ -1034,7 +1034,7 @@ namespace NORVIRA
                                                             f_fileStream.Seek(0, SeekOrigin.Begin);
 
                                                         Microsoft.SharePoint.Client.File.SaveBinaryDirect(context, result, f_fileStream, true);
-                                                        i2 = inRetryCount;
+                                                        binaryDirectTry = inRetryCount;
                                                     }
 
                                                     catch (Exception subEx)
@@ -1042,14 +1042,14 @@ namespace NORVIRA
                                                         Thread.Sleep(new Random().Next(1000, 3000));
                                                         if (Debugger.DebuggingIsActive && Debug != null)
                                                             Debug.Error("Seite macht nicht was sie soll:", subEx);
-                                                        if (i2 + 1 >= inRetryCount)
+                                                        if (binaryDirectTry + 1 >= inRetryCount)
                                                         {
-                                                            throw new Exception("Ein Dokument konnte nicht unter folgendem Dateipfad erstellt werden: " + result + ". Irgendetwas stimmt nicht - Wiederholungen: " + i2 + ".", mainEx);
+                                                            throw new Exception("Ein Dokument konnte nicht unter folgendem Dateipfad erstellt werden: " + result + ". Irgendetwas stimmt nicht - Wiederholungen: " + binaryDirectTry + ".", mainEx);
                                                         }
                                                     }
-                                                    i2++;
+                                                    binaryDirectTry++;
                                                 }
-                                                while (i2 < inRetryCount);
+                                                while (binaryDirectTry < inRetryCount);
                                             }
                                             else
                                             {
