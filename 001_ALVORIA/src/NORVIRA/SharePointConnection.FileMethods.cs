@@ -173,8 +173,8 @@ namespace NORVIRA
                             clientContext.Load(updatedItem);
                             clientContext.ExecuteQuery();
 
-                            msg.Information(@"Author is (after): " + (updatedItem["Owner"] as FieldUserValue)?.Email + " - " + ((FieldLookupValue)(updatedItem["Owner"] as FieldUserValue))?.LookupValue);
-                            msg.Information(@"Editor is (after): " + (updatedItem["Author"] as FieldUserValue)?.Email + " - " + ((FieldLookupValue)(updatedItem["Author"] as FieldUserValue))?.LookupValue);
+                            msg.Information(@"Author is (after): " + (updatedItem["Owner"] as FieldUserValue)?.Email + " - " + (updatedItem["Owner"] as FieldUserValue)?.LookupValue);
+                            msg.Information(@"Editor is (after): " + (updatedItem["Author"] as FieldUserValue)?.Email + " - " + (updatedItem["Author"] as FieldUserValue)?.LookupValue);
                         }
                         catch (Exception e)
                         {

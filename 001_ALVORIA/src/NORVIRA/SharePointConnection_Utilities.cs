@@ -47,9 +47,9 @@ namespace NORVIRA
             if (Debugger.DebuggingIsActive)
             {
                 if (contextInstanceId == Guid.Empty)
-                    debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(VerifySharepointFolderExists), (string)null);
+                    debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(VerifySharepointFolderExists), null);
                 else
-                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(VerifySharepointFolderExists), (string)null);
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(VerifySharepointFolderExists), null);
             }
 
             //try catch to execute the method 
@@ -662,9 +662,9 @@ namespace NORVIRA
             if (Debugger.DebuggingIsActive)
             {
                 if (contextInstanceId == Guid.Empty)
-                    debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(FileExistsSharePoint), (string)null);
+                    debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(FileExistsSharePoint), null);
                 else
-                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(FileExistsSharePoint), (string)null);
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(FileExistsSharePoint), null);
             }
 
             try
