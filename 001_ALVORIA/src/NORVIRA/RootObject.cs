@@ -32,8 +32,7 @@ namespace NORVIRA
 		{
 			// The text is read as UTF-8; malformed JSON makes ReadObject throw rather than return
 			// null.
-			RootObject ro = (RootObject)json_serialize.ReadObject(new MemoryStream(UTF8Encoding.UTF8.GetBytes(inJson)));
-			return ro;
+			return (RootObject)json_serialize.ReadObject(new MemoryStream(UTF8Encoding.UTF8.GetBytes(inJson)));
 		}
 
 		private FieldsObject responseFieldObject;

@@ -50,8 +50,7 @@ namespace NORVIRA
                                 _inFullurl = "/" + _inFullurl.Substring(_clientContext.Length).TrimStart('/');
                             }
                             _inFullurl = _inFullurl.Replace("%20", " ");
-                            var x = DownLoadFileFromSharepoint(clientContext.Url, _inFullurl, clientContext, null, null, throwIfLocked);
-                            return x;
+                            return DownLoadFileFromSharepoint(clientContext.Url, _inFullurl, clientContext, null, null, throwIfLocked);
                         }
                         catch (SPJSONFileLockedException)
                         {
@@ -538,8 +537,7 @@ namespace NORVIRA
                     // that the download method does.
                     if (this.clientContext != null && AdalDesktopConnection != null)
                     {
-                        var x = this.FileExistsSharePoint(clientContext, inFullurl);
-                        return x;
+                        return this.FileExistsSharePoint(clientContext, inFullurl);
                     }
                     inFullurl = StripDefaultPortsFromUrl(inFullurl, this.contextInstanceId);
                     inFullurl = HttpUtility.UrlKeyValueDecode(inFullurl.Replace(" ", "%20"));

@@ -804,9 +804,7 @@ namespace NORVIRA
     public Tuple<bool, RootObject> VerifySharepointFolderExistsREST(string inFullUrlFolderonly, ICredentials inCredentials, out string contentType, Dictionary<string, string> inAttributeDefinition = null, bool inCollectFieldInformation = false, RESTOptions inOptions = null)
       {
       // "/_api/web/" is appended to the folder URL before the shared file-or-folder check runs.
-      var result = VerifyFileOrFolderExistsREST(ExtensionsRest.ConcatPath(inFullUrlFolderonly, '/', @"/_api/web/"), inCredentials, out contentType, inAttributeDefinition, inCollectFieldInformation, inOptions);
-
-      return result;
+      return VerifyFileOrFolderExistsREST(ExtensionsRest.ConcatPath(inFullUrlFolderonly, '/', @"/_api/web/"), inCredentials, out contentType, inAttributeDefinition, inCollectFieldInformation, inOptions);
       }
 
     /// <summary>

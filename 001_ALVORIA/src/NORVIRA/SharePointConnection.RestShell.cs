@@ -369,10 +369,9 @@ namespace NORVIRA
                 {
                     '/',
                 }) + "/Folders/Add(url='{0}')";
-                string serverRelativeUrl2 = inFolderName;
 
 
-                string restUrl = string.Format(urlFormat, "/" + serverRelativeUrl2.TrimStart(new char[]
+                string restUrl = string.Format(urlFormat, "/" + inFolderName.TrimStart(new char[]
                 {
                     '/',
                 }));
@@ -436,9 +435,8 @@ namespace NORVIRA
                 {
                     '/',
                 }) + "/_api/web/GetFolderByServerRelativeUrl('{0}')";
-                string sFolderPath = serverRelativeUrl;
 
-                string restUrl = string.Format(urlFormat, "/" + sFolderPath.TrimStart(new char[]
+                string restUrl = string.Format(urlFormat, "/" + serverRelativeUrl.TrimStart(new char[]
                 {
                     '/',
                 }));

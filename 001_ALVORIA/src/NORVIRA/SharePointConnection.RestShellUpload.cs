@@ -810,7 +810,7 @@ namespace NORVIRA
                 // The trust identifiers passed as strings come from relyingPartyTrustIdentifiersCrm,
                 // relyingPartyTrustIdentifiersSP and relyingPartyTrustCredentialKey. The parsed
                 // settings go only in the List parameters.
-                SharePointConnection utm = HookToNORVIRA(
+                return HookToNORVIRA(
                      inTmpSC: inTmpSC,
                      inADFSEndpointUrl: adfsFedPassiveSignInUrl,
                      inP3WADFSLoginUrl: tempValue,
@@ -833,7 +833,6 @@ namespace NORVIRA
                      inLogoutFromOtherSessions: false,
                      inAdalEnabled: inAdalEnabled,
                      inAdalConnection: inAdalConnection);
-                return utm;
             }
         }
 
