@@ -250,8 +250,8 @@ namespace NORVIRA
 
                             MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(webResponseString));
                             var serializer = new DataContractJsonSerializer(typeof(RootObject));
-                            var rr2 = (RootObject)serializer.ReadObject(ms);
-                            var webUrl = rr2.d.GetContextWebInformation.WebFullUrl;
+                            var contextInfo = (RootObject)serializer.ReadObject(ms);
+                            var webUrl = contextInfo.d.GetContextWebInformation.WebFullUrl;
 
                             string lockRequest = null;
 
@@ -265,9 +265,9 @@ namespace NORVIRA
                                 // 1008 and the locking user's email, which may be null.
                                 if (lockRequest != null && lockRequest != @"{""d"":{""itemWithLock"":null}}")
                                 {
-                                    var o = (LockingUser)new DataContractJsonSerializer(typeof(LockingUser)).ReadObject(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(lockRequest)));
-                                    SPJSONFileLockedException ex = new SPJSONFileLockedException("Die folgende Datei ist gegenwärtig von einer anderen Person gesperrt: " + inFullurl + ", Nutzer: " + o?.d?.Email) { ErrorCode = 1008, FileName = inFullurl };
-                                    ex.User = o?.d?.Email;
+                                    var lockingUser = (LockingUser)new DataContractJsonSerializer(typeof(LockingUser)).ReadObject(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(lockRequest)));
+                                    SPJSONFileLockedException ex = new SPJSONFileLockedException("Die folgende Datei ist gegenwärtig von einer anderen Person gesperrt: " + inFullurl + ", Nutzer: " + lockingUser?.d?.Email) { ErrorCode = 1008, FileName = inFullurl };
+                                    ex.User = lockingUser?.d?.Email;
                                     throw ex;
                                 }
 
@@ -345,8 +345,8 @@ namespace NORVIRA
 
                             MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(webResponseString));
                             var serializer = new DataContractJsonSerializer(typeof(RootObject));
-                            var rr2 = (RootObject)serializer.ReadObject(ms);
-                            var webUrl = rr2.d.GetContextWebInformation.WebFullUrl;
+                            var contextInfo = (RootObject)serializer.ReadObject(ms);
+                            var webUrl = contextInfo.d.GetContextWebInformation.WebFullUrl;
 
                             string lockRequest = null;
 

@@ -296,14 +296,14 @@ namespace NORVIRA
                     clientContext.ExecuteQuery();
                     finalResult = true;
                 }
-                catch (Exception e1)
+                catch (Exception checkinException)
                 {
                     if (Debugger.DebuggingIsActive && msg != null)
-                        msg.Error("Could not checkin: " + inFullFileName, e1);
+                        msg.Error("Could not checkin: " + inFullFileName, checkinException);
 
                     // Anything thrown here reaches the outer catch. The caller therefore gets
                     // false unless Debugger.ThrowOnException is set.
-                    SPException.ThrowSpecialized<SPCheckinException>("Could not checkin: " + inFullFileName + ", but the file was updated", e1);
+                    SPException.ThrowSpecialized<SPCheckinException>("Could not checkin: " + inFullFileName + ", but the file was updated", checkinException);
                     finalResult = false;
                 }
 
@@ -381,8 +381,8 @@ namespace NORVIRA
                 {
                     if (Debugger.DebuggingIsActive && msg != null) msg.Information(@"inServerRelativeFileUrl: " + inServerRelativeFileUrl);
 
-                    var inServerRelativeFileUrl2 = inServerRelativeFileUrl;
-                    if (Debugger.DebuggingIsActive && msg != null) msg.Information(@"inServerRelativeFileUrl2: " + inServerRelativeFileUrl2);
+                    var serverRelativeFileUrl = inServerRelativeFileUrl;
+                    if (Debugger.DebuggingIsActive && msg != null) msg.Information(@"inServerRelativeFileUrl2: " + serverRelativeFileUrl);
 
                     // If the path does not already start with the web's server-relative URL, the
                     // web URL is prefixed. The check ignores case and leading or trailing slashes.
@@ -390,12 +390,12 @@ namespace NORVIRA
                     // "/sites/a/docs/f.txt", and Replace collapses the "//" a join can produce.
                     // This needs clientContext to exist with the web's ServerRelativeUrl
                     // available.
-                    if (!inServerRelativeFileUrl2.ToLowerInvariant().Trim('/').StartsWith(clientContext.Web.ServerRelativeUrl.ToLowerInvariant().Trim('/')))
+                    if (!serverRelativeFileUrl.ToLowerInvariant().Trim('/').StartsWith(clientContext.Web.ServerRelativeUrl.ToLowerInvariant().Trim('/')))
                     {
-                        inServerRelativeFileUrl2 = (clientContext.Web.ServerRelativeUrl + inServerRelativeFileUrl2).Replace("//", "/");
+                        serverRelativeFileUrl = (clientContext.Web.ServerRelativeUrl + serverRelativeFileUrl).Replace("//", "/");
                     }
 
-                    Microsoft.SharePoint.Client.File foundSpFile = clientContext.Web.GetFileByServerRelativeUrl(inServerRelativeFileUrl2);
+                    Microsoft.SharePoint.Client.File foundSpFile = clientContext.Web.GetFileByServerRelativeUrl(serverRelativeFileUrl);
                     clientContext.Load(foundSpFile);
                     clientContext.ExecuteQuery();
 
@@ -406,7 +406,7 @@ namespace NORVIRA
                     finalResult = foundSpFile.Exists;
 
                     spFile = foundSpFile;
-                    actualPathUsed = inServerRelativeFileUrl2;
+                    actualPathUsed = serverRelativeFileUrl;
                 }
                 catch { }
 

@@ -671,9 +671,9 @@ namespace NORVIRA
                                         jsonPost.Append(update.Value);
                                         jsonPost.Append("\"}");
                                         MemoryStream MemoryStream = new MemoryStream(Encoding.UTF8.GetBytes(jsonPost.ToString()));
-                                        string FieldJSON1 = ExecuteRESTUrl(SharePointRootUrl, oDataPath, Credentials, SupportedRESTCommands.POST, MemoryStream, true, RESTOptions);
-                                    if (Debugger.DebuggingIsActive && debugger != null) debugger.Information("created...:" + FieldJSON1);
-                                    RootObject rootObject1 = (RootObject)FieldJSON1;
+                                        string createdFieldJson = ExecuteRESTUrl(SharePointRootUrl, oDataPath, Credentials, SupportedRESTCommands.POST, MemoryStream, true, RESTOptions);
+                                    if (Debugger.DebuggingIsActive && debugger != null) debugger.Information("created...:" + createdFieldJson);
+                                    RootObject createdField = (RootObject)createdFieldJson;
                                 }
 
                             }

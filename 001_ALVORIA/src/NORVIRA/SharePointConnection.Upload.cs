@@ -112,9 +112,9 @@ namespace NORVIRA
                         }
                         catch { }
 
-                        var filename2 = ALVORIAUrlPathEncode(fileLocationRelativeURL.Replace("\\", "/"), true, true);
+                        var encodedFolderUrl = ALVORIAUrlPathEncode(fileLocationRelativeURL.Replace("\\", "/"), true, true);
                         if (Debugger.DebuggingIsActive && Debug != null)
-                            Debug.Information("Encoded fileLocationRelativeURL: " + filename2);
+                            Debug.Information("Encoded fileLocationRelativeURL: " + encodedFolderUrl);
 
                         var rclientCredentialsHelper = (MsOnlineClaimsHelper)null;
 
@@ -483,11 +483,11 @@ namespace NORVIRA
                             Debug.Information("adapting inRelativeFolderAndFileName = " + inRelativeFolderAndFileName);
 
                         string orgFileName;
-                        var fileName2 = this.CalculateAllowedFileNameInSharePoint(fileName, fileLocationRelativeURL, inSPServer, out orgFileName, out result, Debug);
+                        var allowedFileName = this.CalculateAllowedFileNameInSharePoint(fileName, fileLocationRelativeURL, inSPServer, out orgFileName, out result, Debug);
 
-                        if (!inRelativeFolderAndFileName.EndsWith(fileName2, StringComparison.OrdinalIgnoreCase))
+                        if (!inRelativeFolderAndFileName.EndsWith(allowedFileName, StringComparison.OrdinalIgnoreCase))
                             inRelativeFolderAndFileName = inRelativeFolderAndFileName.Substring(0,
-                                inRelativeFolderAndFileName.LastIndexOf('/')).TrimEnd('/') + "/" + fileName2.TrimStart('/');
+                                inRelativeFolderAndFileName.LastIndexOf('/')).TrimEnd('/') + "/" + allowedFileName.TrimStart('/');
 
                         if (Debugger.DebuggingIsActive && Debug != null)
                             Debug.Information("overwrite = " + overwrite.ToString() + "; inRelativeFolderAndFileName = " + result);
@@ -497,53 +497,53 @@ namespace NORVIRA
                         // This prefixes the web's server-relative URL unless the folder already
                         // starts with it. That avoids a doubled site path when callers pass either
                         // form.
-                        var serverRelPath = context.Web.ServerRelativeUrl + "/" + fileLocationRelativeURL + "/" + fileName2;
+                        var serverRelPath = context.Web.ServerRelativeUrl + "/" + fileLocationRelativeURL + "/" + allowedFileName;
 
                         //Pruefung erforderlich, weil erwartet wird, dass auch die Servername im Dokumentenpfad enthalten ist.
                         //Weil bereits kommt Dokument ohne Servername als $DependentAppSettings$Server/Dokumente/...
                         //Diese beide Variante soll mit der Webkontext angeglichen werden.
                         if (fileLocationRelativeURL.ToLowerInvariant().Trim('/').StartsWith(context.Web.ServerRelativeUrl.ToLowerInvariant().Trim('/')))
-                            serverRelPath = "/" + fileLocationRelativeURL.Trim('/') + "/" + fileName2;
+                            serverRelPath = "/" + fileLocationRelativeURL.Trim('/') + "/" + allowedFileName;
                         serverRelPath = serverRelPath.Replace("\\", "/").Replace("\\", "/");
 
                         if (Debugger.DebuggingIsActive && Debug != null)
                             Debug.Information("serverRelPath: " + serverRelPath);
 
                         string new_sharepointFileFolderPath = serverRelPath;
-                        string new_fileName2 = serverRelPath;
+                        string lengthCheckedPath = serverRelPath;
 
                         string pathToStrip = string.Empty;
 
                         try
                         {
-                            if (result.IndexOf(new_fileName2) > 0)
+                            if (result.IndexOf(lengthCheckedPath) > 0)
                             {
-                                pathToStrip = result.Substring(0, result.IndexOf(new_fileName2));
-                                new_fileName2 = pathToStrip + new_fileName2;
+                                pathToStrip = result.Substring(0, result.IndexOf(lengthCheckedPath));
+                                lengthCheckedPath = pathToStrip + lengthCheckedPath;
 
-                                if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("restored new_fileName2: " + new_fileName2);
+                                if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("restored new_fileName2: " + lengthCheckedPath);
                             }
 
                             if (Debugger.DebuggingIsActive && Debug != null)
                                 Debug.Information("Before SharepointLocationLengthValid : new_sharepointFileFolderPath = " + new_sharepointFileFolderPath);
 
-                            if (!SharepointLocationLengthValid(new_fileName2, out new_fileName2, inMinLength: inMinFileNameLength,
+                            if (!SharepointLocationLengthValid(lengthCheckedPath, out lengthCheckedPath, inMinLength: inMinFileNameLength,
                                 inMaxLength: inMaxFileNameLength, debuggerGuid: contextInstanceId, preserverFilenameTrailingCharacterCount: 0))
                             {
-                                var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
+                                var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + lengthCheckedPath + "!");
                                 SPException.ThrowSpecialized<SP414Exception>(genException);
                                 throw genException;
                             }
 
                             // This removes the prefix added above, so serverRelPath is
                             // server-relative again before FileExistsSharePoint uses it.
-                            if (pathToStrip != string.Empty && new_fileName2.IndexOf(pathToStrip) > -1)
+                            if (pathToStrip != string.Empty && lengthCheckedPath.IndexOf(pathToStrip) > -1)
                             {
-                                new_fileName2 = new_fileName2.Substring(pathToStrip.Length);
-                                if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("stripped new_fileName2: " + new_fileName2);
+                                lengthCheckedPath = lengthCheckedPath.Substring(pathToStrip.Length);
+                                if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("stripped new_fileName2: " + lengthCheckedPath);
                             }
 
-                            serverRelPath = new_fileName2;
+                            serverRelPath = lengthCheckedPath;
                         }
                         catch (Exception ex)
                         {
@@ -585,7 +585,7 @@ namespace NORVIRA
                                     if (!SharepointLocationLengthValid(serverRelPath, out new_serverRelPath, inMinLength: inMinFileNameLength,
                                         inMaxLength: inMaxFileNameLength, debuggerGuid: contextInstanceId, preserverFilenameTrailingCharacterCount: removal.Length))
                                     {
-                                        var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
+                                        var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + lengthCheckedPath + "!");
                                         SPException.ThrowSpecialized<SP414Exception>(genException);
                                         throw genException;
                                     }
@@ -602,38 +602,38 @@ namespace NORVIRA
                                 if (Debugger.DebuggingIsActive && Debug != null)
                                     Debug.Information("Arbeite mit neuem Dateinamen: serverRelPath = " + serverRelPath);
 
-                                new_fileName2 = serverRelPath;
+                                lengthCheckedPath = serverRelPath;
 
                                 try
                                 {
                                     // This only re-adds the prefix when result still contains the
                                     // candidate name, which mirrors the first restore. pathToStrip
                                     // stays empty if no prefix was found there.
-                                    if (result.IndexOf(new_fileName2) > 0)
+                                    if (result.IndexOf(lengthCheckedPath) > 0)
                                     {
-                                        new_fileName2 = pathToStrip + new_fileName2;
+                                        lengthCheckedPath = pathToStrip + lengthCheckedPath;
 
-                                        if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("restored new_fileName2: " + new_fileName2);
+                                        if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("restored new_fileName2: " + lengthCheckedPath);
                                     }
 
                                     if (Debugger.DebuggingIsActive && Debug != null)
                                         Debug.Information("Before SharepointLocationLengthValid : new_sharepointFileFolderPath = " + new_sharepointFileFolderPath);
 
-                                    if (!SharepointLocationLengthValid(new_fileName2, out new_fileName2, inMinLength: inMinFileNameLength,
+                                    if (!SharepointLocationLengthValid(lengthCheckedPath, out lengthCheckedPath, inMinLength: inMinFileNameLength,
                                         inMaxLength: inMaxFileNameLength, debuggerGuid: contextInstanceId, preserverFilenameTrailingCharacterCount: 4))
                                     {
-                                        var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + new_fileName2 + "!");
+                                        var genException = new Exception("Der Dateiname ist ungültig. Prüfen aller Kriterien: Mindestlänge, Maximale Gesamtlänge, Unerlaubte Zeichen insgesamt und regex-Prüfung von Pfad und Datei: Dateiname:  " + lengthCheckedPath + "!");
                                         SPException.ThrowSpecialized<SP414Exception>(genException);
                                         throw genException;
                                     }
 
-                                    if (pathToStrip != string.Empty && new_fileName2.IndexOf(pathToStrip) > -1)
+                                    if (pathToStrip != string.Empty && lengthCheckedPath.IndexOf(pathToStrip) > -1)
                                     {
-                                        new_fileName2 = new_fileName2.Substring(pathToStrip.Length);
-                                        if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("stripped new_fileName2: " + new_fileName2);
+                                        lengthCheckedPath = lengthCheckedPath.Substring(pathToStrip.Length);
+                                        if (Debugger.DebuggingIsActive && Debug != null) Debug.Information("stripped new_fileName2: " + lengthCheckedPath);
                                     }
 
-                                    serverRelPath = new_fileName2;
+                                    serverRelPath = lengthCheckedPath;
                                 }
                                 catch (Exception ex)
                                 {
