@@ -12,34 +12,34 @@ public static class RESTFunctions {
 /// </summary>
 /// <param name="debuggerguid">GUID of the plugin debugger to use; empty uses the user debugger</param>
 public static void EnsureRequest(HttpWebRequest inRequest, string inSPSiteUrl, ICredentials inCredentials, ADFSCookieController _cookieController, Guid debuggerguid, RESTOptions inOptions = null) {
-IDebugger d = null;
+IDebugger debugger = null;
 if (Debugger.DebuggingIsActive) {
 // Guid.Empty selects the user debugger; any other GUID selects that plugin's debugger.
 if (debuggerguid == Guid.Empty) {
-d = Debugger.UserDebugger.StartMemberDebugging("Server.EnsurePostReset", null);
+debugger = Debugger.UserDebugger.StartMemberDebugging("Server.EnsurePostReset", null);
 } else {
-d = Debugger.PluginDebugger(debuggerguid).StartMemberDebugging("Server.EnsurePostReset", null);
+debugger = Debugger.PluginDebugger(debuggerguid).StartMemberDebugging("Server.EnsurePostReset", null);
 }
 }
 try {
-RESTOptions xoptions = inOptions;
+RESTOptions options = inOptions;
 // Null options fall back to the shared defaults for the header choice below.
-if (xoptions == null) {
-xoptions = SharePointConnection.RESTDefaultOptions;
+if (options == null) {
+options = SharePointConnection.RESTDefaultOptions;
 }
 /// 08/09/2016 If using Forms Authentication, the UA is required
-if (xoptions.EnableFormsBased) {
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("Adding UA request header");
+if (options.EnableFormsBased) {
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("Adding UA request header");
 }
 inRequest.UserAgent = "NONISV|Contoso|GovernanceEnforcer/1.0";
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("[DONE] Adding UA request header");
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("[DONE] Adding UA request header");
 }
 } else {
 /// 25/09/2016 If not using user agent, but sharepoint sends a 403 the header is already added. We need to remove it.
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("Not adding UA request header");
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("Not adding UA request header");
 }
 // A request sent again after a 403 may still carry the header from the forms path, so it is
 // removed here.
@@ -51,8 +51,8 @@ inRequest.UserAgent = null;
 if ((inRequest.Method == "POST") || (inRequest.Method == "PUT")) {
 // Need to add Digest if is not already added
 string sdigest = SharePointConnection.GetFormDigest(inSPSiteUrl, inCredentials, _cookieController, debuggerguid, inOptions);
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("POST/PUT - Digest is: " + (sdigest == null ? "null" : "set"));
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("POST/PUT - Digest is: " + (sdigest == null ? "null" : "set"));
 }
 // A write without a digest would be rejected, so it fails here before sending.
 if (sdigest == null) {
@@ -69,14 +69,14 @@ inRequest.Headers["X-RequestDigest"] = sdigest;
 /// http://stackoverflow.com/questions/27855238/using-cookie-container-with-httpwebrequest
 EnsureAuthentication(inRequest, inCredentials, _cookieController, debuggerguid);
 } catch (Exception ex) {
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Error("Error in EnsurePostSet: ", ex);
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Error("Error in EnsurePostSet: ", ex);
 }
 throw ex;
 } finally {
 // Stops member debugging on both success and failure.
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.StopMemberDebugging();
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.StopMemberDebugging();
 }
 }
 }
@@ -85,50 +85,50 @@ d.StopMemberDebugging();
 /// ones.
 /// </summary>
 public static void EnsureAuthentication(HttpWebRequest inRequest, ICredentials inCredentials, ADFSCookieController _cookieController, Guid debuggerguid) {
-IDebugger d = null;
+IDebugger debugger = null;
 if (Debugger.DebuggingIsActive) {
 if (debuggerguid == Guid.Empty) {
-d = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.EnsureAuthentication", null);
+debugger = Debugger.UserDebugger.StartMemberDebugging("SharePointConnection.EnsureAuthentication", null);
 } else {
-d = Debugger.PluginDebugger(debuggerguid).StartMemberDebugging("SharePointConnection.EnsureAuthentication", null);
+debugger = Debugger.PluginDebugger(debuggerguid).StartMemberDebugging("SharePointConnection.EnsureAuthentication", null);
 }
 }
 try {
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("Ensuring Authentication");
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("Ensuring Authentication");
 }
 /// 21/09/2016 If using ADFS we need to retrieve cookies via this process
 if ((_cookieController != null) && (_cookieController.IsCookieEnabledScenario)) {
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("Cookie Controller Found");
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("Cookie Controller Found");
 }
 inRequest.CookieContainer = _cookieController.GetCookies(ADFSCookieController.eCookieType.SharePoint);
 } else {
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("Cookie Controller Not Found");
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("Cookie Controller Not Found");
 }
 if (inCredentials != null) {
 // Turned off so the passed credentials are the ones sent.
 inRequest.UseDefaultCredentials = false;
 inRequest.Credentials = inCredentials;
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("Credentials are passed as parameter");
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("Credentials are passed as parameter");
 }
 } else {
 inRequest.UseDefaultCredentials = true;
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Information("Credentials are default");
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Information("Credentials are default");
 }
 }
 }
 } catch (Exception ex) {
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.Error("Error in EnsurePostSet: ", ex);
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.Error("Error in EnsurePostSet: ", ex);
 }
 throw ex;
 } finally {
-if (Debugger.DebuggingIsActive && (d != null)) {
-d.StopMemberDebugging();
+if (Debugger.DebuggingIsActive && (debugger != null)) {
+debugger.StopMemberDebugging();
 }
 }
 }

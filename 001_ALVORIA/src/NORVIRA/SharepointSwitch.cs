@@ -580,18 +580,18 @@ namespace NORVIRA
 				inSettings.GetValue(dx.ars(-1283046751));
 
 
-				var crmrptis = inSettings.GetValue(dx.ars(-1282714701));
-				var rtis = inSettings.GetValue(dx.ars(-1282714723));
+				var crmTrustIdentifiersSetting = inSettings.GetValue(dx.ars(-1282714701));
+				var spTrustIdentifiersSetting = inSettings.GetValue(dx.ars(-1282714723));
 
 				List<String> relyingPartyTrustIdentifiersCrm = null;
 				List<String> relyingPartyTrustIdentifiers = null;
 
 				// Every character of the separator string splits the list. A missing setting makes
 				// Split throw, and the list is then left null.
-				try { relyingPartyTrustIdentifiersCrm = new List<String>(crmrptis.Split(dx.ars(-1282714731).ToArray())); }
+				try { relyingPartyTrustIdentifiersCrm = new List<String>(crmTrustIdentifiersSetting.Split(dx.ars(-1282714731).ToArray())); }
 				catch (Exception) { }
 
-				try { relyingPartyTrustIdentifiers = new List<String>(rtis.Split(dx.ars(-1282714731).ToArray())); }
+				try { relyingPartyTrustIdentifiers = new List<String>(spTrustIdentifiersSetting.Split(dx.ars(-1282714731).ToArray())); }
 				catch (Exception) { }
 								 
 				return
@@ -658,16 +658,16 @@ namespace NORVIRA
 			{
 				var homeRealmADFS = inSettings.GetValue(dx.ars(-1282856007));
 				var authADFS = inSettings.GetValue(dx.ars(-1282856051));
-				var crmrptis = inSettings.GetValue(dx.ars(-1282714701));
-				var rtis = inSettings.GetValue(dx.ars(-1282714723));
+				var crmTrustIdentifiersSetting = inSettings.GetValue(dx.ars(-1282714701));
+				var spTrustIdentifiersSetting = inSettings.GetValue(dx.ars(-1282714723));
 
 				List<String> relyingPartyTrustIdentifiersCrm = null;
 				List<String> relyingPartyTrustIdentifiers = null;
 
-				try { relyingPartyTrustIdentifiersCrm = new List<String>(crmrptis.Split(dx.ars(-1282714731).ToArray())); }
+				try { relyingPartyTrustIdentifiersCrm = new List<String>(crmTrustIdentifiersSetting.Split(dx.ars(-1282714731).ToArray())); }
 				catch (Exception) { }
 
-				try { relyingPartyTrustIdentifiers = new List<String>(rtis.Split(dx.ars(-1282714731).ToArray())); }
+				try { relyingPartyTrustIdentifiers = new List<String>(spTrustIdentifiersSetting.Split(dx.ars(-1282714731).ToArray())); }
 				catch (Exception) { }
 
 				return
