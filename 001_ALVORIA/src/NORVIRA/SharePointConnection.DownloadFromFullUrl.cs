@@ -266,7 +266,7 @@ namespace NORVIRA
                                 if (lockRequest != null && lockRequest != @"{""d"":{""itemWithLock"":null}}")
                                 {
                                     var lockingUser = (LockingUser)new DataContractJsonSerializer(typeof(LockingUser)).ReadObject(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(lockRequest)));
-                                    SPJSONFileLockedException ex = new SPJSONFileLockedException("Die folgende Datei ist gegenwärtig von einer anderen Person gesperrt: " + inFullurl + ", Nutzer: " + lockingUser?.d?.Email) { ErrorCode = 1008, FileName = inFullurl };
+                                    SPJSONFileLockedException ex = new SPJSONFileLockedException("Die folgende Datei ist gegenwärtig von einer anderen Person gesperrt: " + inFullurl + ", Nutzer: " + lockingUser?.d?.Email) { ErrorCode = (int)SPException.eSPException.FileIsLocked, FileName = inFullurl };
                                     ex.User = lockingUser?.d?.Email;
                                     throw ex;
                                 }

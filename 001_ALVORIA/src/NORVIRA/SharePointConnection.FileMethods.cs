@@ -598,7 +598,7 @@ namespace NORVIRA
                                         // a null result.
                                         throw new SPJSONFileLockedException(@"The file: " + inRelativeFolderAndFileName + @" is locked by user: " + user?.Email)
                                         {
-                                            ErrorCode = 1008,
+                                            ErrorCode = (int)SPException.eSPException.FileIsLocked,
                                             FileName = inRelativeFolderAndFileName,
                                             User = user?.LoginName
                                         };
