@@ -16,70 +16,70 @@ namespace NORVIRA
         /// The fields hold no logic of their own; every rule lives in the property names and types,
         /// which must match the JSON.
         /// </summary>
-        Metadata meta;
-        DescriptionResource dr;
-        TitleResource tr;
-        bool autoidx;
-        bool blDel;
-        string defVal;
-        string dsc;
-        string drc;
-        string ename;
-        bool enuv;
-        bool fltbl;
-        bool frmbtyp;
+        Metadata metadata;
+        DescriptionResource descriptionResource;
+        TitleResource titleResource;
+        bool autoIndexed;
+        bool canBeDeleted;
+        string defaultValue;
+        string description;
+        string direction;
+        string entityPropertyName;
+        bool enforceUniqueValues;
+        bool filterable;
+        bool fromBaseType;
         string group;
-        bool hdn;
+        bool hidden;
         string id;
-        bool idx;
-        string iname;
-        string jslink;
-        bool ronly;
-        bool rqd;
-        string sxml;
-        string scp;
-        bool sled;
-        bool srtble;
-        string sname;
-        string ttl;
+        bool indexed;
+        string internalName;
+        string jsLink;
+        bool readOnlyField;
+        bool required;
+        string schemaXml;
+        string scope;
+        bool isSealed;
+        bool sortable;
+        string staticName;
+        string title;
         /// <summary>
         /// Non-nullable, so a response without this member reads as 0, which cannot be told apart
         /// from a real 0.
         /// </summary>
-        int ftyK;
-        string tasstr;
-        string typName;
-        string typShortd;
-        object vfmla;
-        object vmssg;
-        bool? alhyp;
-        bool? apdonly;
-        int? nol;
-        bool? restm;
-        bool? rtxt;
-        bool? wikil;
-        int? maxlgth;
-        int? dtcalt;
-        int? dispfmt;
-        int? frnddfmt;
-        bool? allmval;
-        bool? isrelat;
-        string lkpfld;
-        string lkplst;
-        string lkpwid;
-        string primfldid;
-        int? rltdltb;
-        bool? albdisply;
-        bool? presce;
-        int? slcgrpid;
-        int? slmode;
-        bool? enablelkp;
-        bool? fillinchce;
-        object mappgs;
-        Choices ch;
-        int? edtfmt;
-        Nullable<double> maxVal;
-        Nullable<double> minVal;
+        int fieldTypeKind;
+        string typeAsString;
+        string typeDisplayName;
+        string typeShortDescription;
+        object validationFormula;
+        object validationMessage;
+        bool? allowHyperlink;
+        bool? appendOnly;
+        int? numberOfLines;
+        bool? restrictedMode;
+        bool? richText;
+        bool? wikiLinking;
+        int? maxLength;
+        int? dateTimeCalendarType;
+        int? displayFormat;
+        int? friendlyDisplayFormat;
+        bool? allowMultipleValues;
+        bool? isRelationship;
+        string lookupField;
+        string lookupList;
+        string lookupWebId;
+        string primaryFieldId;
+        int? relationshipDeleteBehavior;
+        bool? allowDisplay;
+        bool? presence;
+        int? selectionGroup;
+        int? selectionMode;
+        bool? enableLookup;
+        bool? fillInChoice;
+        object mappings;
+        Choices choices;
+        int? editFormat;
+        Nullable<double> maximumValue;
+        Nullable<double> minimumValue;
 
         /// <summary>
         /// Named with the leading underscores so it binds to the JSON member of the same name; a
@@ -89,12 +89,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.meta;
+                return this.metadata;
             }
 
             set
             {
-                this.meta = value;
+                this.metadata = value;
             }
         }
 
@@ -102,12 +102,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.dr;
+                return this.descriptionResource;
             }
 
             set
             {
-                this.dr = value;
+                this.descriptionResource = value;
             }
         }
 
@@ -115,12 +115,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.tr;
+                return this.titleResource;
             }
 
             set
             {
-                this.tr = value;
+                this.titleResource = value;
             }
         }
 
@@ -132,12 +132,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.autoidx;
+                return this.autoIndexed;
             }
 
             set
             {
-                this.autoidx = value;
+                this.autoIndexed = value;
             }
         }
 
@@ -145,12 +145,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.blDel;
+                return this.canBeDeleted;
             }
 
             set
             {
-                this.blDel = value;
+                this.canBeDeleted = value;
             }
         }
 
@@ -158,12 +158,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.defVal;
+                return this.defaultValue;
             }
 
             set
             {
-                this.defVal = value;
+                this.defaultValue = value;
             }
         }
 
@@ -171,12 +171,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.dsc;
+                return this.description;
             }
 
             set
             {
-                this.dsc = value;
+                this.description = value;
             }
         }
 
@@ -184,12 +184,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.drc;
+                return this.direction;
             }
 
             set
             {
-                this.drc = value;
+                this.direction = value;
             }
         }
 
@@ -197,12 +197,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.enuv;
+                return this.enforceUniqueValues;
             }
 
             set
             {
-                this.enuv = value;
+                this.enforceUniqueValues = value;
             }
         }
 
@@ -210,12 +210,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.ename;
+                return this.entityPropertyName;
             }
 
             set
             {
-                this.ename = value;
+                this.entityPropertyName = value;
             }
         }
 
@@ -223,12 +223,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.fltbl;
+                return this.filterable;
             }
 
             set
             {
-                this.fltbl = value;
+                this.filterable = value;
             }
         }
 
@@ -236,12 +236,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.frmbtyp;
+                return this.fromBaseType;
             }
 
             set
             {
-                this.frmbtyp = value;
+                this.fromBaseType = value;
             }
         }
 
@@ -262,12 +262,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.hdn;
+                return this.hidden;
             }
 
             set
             {
-                this.hdn = value;
+                this.hidden = value;
             }
         }
 
@@ -288,12 +288,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.idx;
+                return this.indexed;
             }
 
             set
             {
-                this.idx = value;
+                this.indexed = value;
             }
         }
 
@@ -301,12 +301,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.iname;
+                return this.internalName;
             }
 
             set
             {
-                this.iname = value;
+                this.internalName = value;
             }
         }
 
@@ -314,12 +314,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.jslink;
+                return this.jsLink;
             }
 
             set
             {
-                this.jslink = value;
+                this.jsLink = value;
             }
         }
 
@@ -327,12 +327,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.ronly;
+                return this.readOnlyField;
             }
 
             set
             {
-                this.ronly = value;
+                this.readOnlyField = value;
             }
         }
 
@@ -340,12 +340,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.rqd;
+                return this.required;
             }
 
             set
             {
-                this.rqd = value;
+                this.required = value;
             }
         }
 
@@ -353,12 +353,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.sxml;
+                return this.schemaXml;
             }
 
             set
             {
-                this.sxml = value;
+                this.schemaXml = value;
             }
         }
 
@@ -366,12 +366,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.scp;
+                return this.scope;
             }
 
             set
             {
-                this.scp = value;
+                this.scope = value;
             }
         }
 
@@ -379,12 +379,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.sled;
+                return this.isSealed;
             }
 
             set
             {
-                this.sled = value;
+                this.isSealed = value;
             }
         }
 
@@ -392,12 +392,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.srtble;
+                return this.sortable;
             }
 
             set
             {
-                this.srtble = value;
+                this.sortable = value;
             }
         }
 
@@ -405,12 +405,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.sname;
+                return this.staticName;
             }
 
             set
             {
-                this.sname = value;
+                this.staticName = value;
             }
         }
 
@@ -418,12 +418,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.ttl;
+                return this.title;
             }
 
             set
             {
-                this.ttl = value;
+                this.title = value;
             }
         }
 
@@ -431,12 +431,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.ftyK;
+                return this.fieldTypeKind;
             }
 
             set
             {
-                this.ftyK = value;
+                this.fieldTypeKind = value;
             }
         }
 
@@ -444,12 +444,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.tasstr;
+                return this.typeAsString;
             }
 
             set
             {
-                this.tasstr = value;
+                this.typeAsString = value;
             }
         }
 
@@ -457,12 +457,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.typName;
+                return this.typeDisplayName;
             }
 
             set
             {
-                this.typName = value;
+                this.typeDisplayName = value;
             }
         }
 
@@ -470,12 +470,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.typShortd;
+                return this.typeShortDescription;
             }
 
             set
             {
-                this.typShortd = value;
+                this.typeShortDescription = value;
             }
         }
 
@@ -487,12 +487,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.vfmla;
+                return this.validationFormula;
             }
 
             set
             {
-                this.vfmla = value;
+                this.validationFormula = value;
             }
         }
 
@@ -500,12 +500,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.vmssg;
+                return this.validationMessage;
             }
 
             set
             {
-                this.vmssg = value;
+                this.validationMessage = value;
             }
         }
 
@@ -517,12 +517,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.alhyp;
+                return this.allowHyperlink;
             }
 
             set
             {
-                this.alhyp = value;
+                this.allowHyperlink = value;
             }
         }
 
@@ -530,12 +530,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.apdonly;
+                return this.appendOnly;
             }
 
             set
             {
-                this.apdonly = value;
+                this.appendOnly = value;
             }
         }
 
@@ -543,12 +543,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.nol;
+                return this.numberOfLines;
             }
 
             set
             {
-                this.nol = value;
+                this.numberOfLines = value;
             }
         }
 
@@ -556,12 +556,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.restm;
+                return this.restrictedMode;
             }
 
             set
             {
-                this.restm = value;
+                this.restrictedMode = value;
             }
         }
 
@@ -569,12 +569,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.rtxt;
+                return this.richText;
             }
 
             set
             {
-                this.rtxt = value;
+                this.richText = value;
             }
         }
 
@@ -582,12 +582,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.wikil;
+                return this.wikiLinking;
             }
 
             set
             {
-                this.wikil = value;
+                this.wikiLinking = value;
             }
         }
 
@@ -595,12 +595,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.maxlgth;
+                return this.maxLength;
             }
 
             set
             {
-                this.maxlgth = value;
+                this.maxLength = value;
             }
         }
 
@@ -608,12 +608,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.dtcalt;
+                return this.dateTimeCalendarType;
             }
 
             set
             {
-                this.dtcalt = value;
+                this.dateTimeCalendarType = value;
             }
         }
 
@@ -621,12 +621,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.dispfmt;
+                return this.displayFormat;
             }
 
             set
             {
-                this.dispfmt = value;
+                this.displayFormat = value;
             }
         }
 
@@ -634,12 +634,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.frnddfmt;
+                return this.friendlyDisplayFormat;
             }
 
             set
             {
-                this.frnddfmt = value;
+                this.friendlyDisplayFormat = value;
             }
         }
 
@@ -647,12 +647,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.allmval;
+                return this.allowMultipleValues;
             }
 
             set
             {
-                this.allmval = value;
+                this.allowMultipleValues = value;
             }
         }
 
@@ -660,12 +660,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.isrelat;
+                return this.isRelationship;
             }
 
             set
             {
-                this.isrelat = value;
+                this.isRelationship = value;
             }
         }
 
@@ -673,12 +673,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.lkpfld;
+                return this.lookupField;
             }
 
             set
             {
-                this.lkpfld = value;
+                this.lookupField = value;
             }
         }
 
@@ -686,12 +686,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.lkplst;
+                return this.lookupList;
             }
 
             set
             {
-                this.lkplst = value;
+                this.lookupList = value;
             }
         }
 
@@ -699,12 +699,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.lkpwid;
+                return this.lookupWebId;
             }
 
             set
             {
-                this.lkpwid = value;
+                this.lookupWebId = value;
             }
         }
 
@@ -712,12 +712,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.primfldid;
+                return this.primaryFieldId;
             }
 
             set
             {
-                this.primfldid = value;
+                this.primaryFieldId = value;
             }
         }
 
@@ -725,12 +725,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.rltdltb;
+                return this.relationshipDeleteBehavior;
             }
 
             set
             {
-                this.rltdltb = value;
+                this.relationshipDeleteBehavior = value;
             }
         }
 
@@ -738,12 +738,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.albdisply;
+                return this.allowDisplay;
             }
 
             set
             {
-                this.albdisply = value;
+                this.allowDisplay = value;
             }
         }
 
@@ -751,12 +751,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.presce;
+                return this.presence;
             }
 
             set
             {
-                this.presce = value;
+                this.presence = value;
             }
         }
 
@@ -764,12 +764,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.slcgrpid;
+                return this.selectionGroup;
             }
 
             set
             {
-                this.slcgrpid = value;
+                this.selectionGroup = value;
             }
         }
 
@@ -777,12 +777,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.slmode;
+                return this.selectionMode;
             }
 
             set
             {
-                this.slmode = value;
+                this.selectionMode = value;
             }
         }
 
@@ -790,12 +790,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.enablelkp;
+                return this.enableLookup;
             }
 
             set
             {
-                this.enablelkp = value;
+                this.enableLookup = value;
             }
         }
 
@@ -803,12 +803,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.fillinchce;
+                return this.fillInChoice;
             }
 
             set
             {
-                this.fillinchce = value;
+                this.fillInChoice = value;
             }
         }
 
@@ -816,12 +816,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.edtfmt;
+                return this.editFormat;
             }
 
             set
             {
-                this.edtfmt = value;
+                this.editFormat = value;
             }
         }
 
@@ -833,12 +833,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.maxVal;
+                return this.maximumValue;
             }
 
             set
             {
-                this.maxVal = value;
+                this.maximumValue = value;
             }
         }
 
@@ -846,12 +846,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.minVal;
+                return this.minimumValue;
             }
 
             set
             {
-                this.minVal = value;
+                this.minimumValue = value;
             }
         }
 
@@ -862,12 +862,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.mappgs;
+                return this.mappings;
             }
 
             set
             {
-                this.mappgs = value;
+                this.mappings = value;
             }
         }
 
@@ -879,12 +879,12 @@ namespace NORVIRA
         {
             get
             {
-                return this.ch;
+                return this.choices;
             }
 
             set
             {
-                this.ch = value;
+                this.choices = value;
             }
         }
 
@@ -896,54 +896,54 @@ namespace NORVIRA
     /// </summary>
     public class FieldValuesAsHtml
     {
-        Deferred5 dfd;
+        Deferred5 deferred;
 
         public Deferred5 __deferred
         {
             get
             {
-                return this.dfd;
+                return this.deferred;
             }
 
             set
             {
-                this.dfd = value;
+                this.deferred = value;
             }
         }
     }
 
     public class FieldValuesAsText
     {
-        Deferred6 dfd;
+        Deferred6 deferred;
 
         public Deferred6 __deferred
         {
             get
             {
-                return this.dfd;
+                return this.deferred;
             }
 
             set
             {
-                this.dfd = value;
+                this.deferred = value;
             }
         }
     }
 
     public class FieldValuesForEdit
     {
-        Deferred7 dfd;
+        Deferred7 deferred;
 
         public Deferred7 __deferred
         {
             get
             {
-                return this.dfd;
+                return this.deferred;
             }
 
             set
             {
-                this.dfd = value;
+                this.deferred = value;
             }
         }
     }
@@ -955,7 +955,7 @@ namespace NORVIRA
     /// </summary>
     public class FieldsObject
     {
-        DFields ds;
+        DFields data;
         /// <summary>
         /// One serializer instance is built once per process and shared by every conversion, since
         /// building a DataContractJsonSerializer reflects over the whole type graph. That graph
@@ -963,18 +963,18 @@ namespace NORVIRA
         /// stay serializable by it, or the type initializer fails and every later use of
         /// FieldsObject throws TypeInitializationException.
         /// </summary>
-        static DataContractJsonSerializer s = new DataContractJsonSerializer(typeof(FieldsObject));
+        static DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(FieldsObject));
         
         public DFields d
         {
             get
             {
-                return this.ds;
+                return this.data;
             }
 
             set
             {
-                this.ds = value;
+                this.data = value;
             }
         }
 
@@ -990,24 +990,24 @@ namespace NORVIRA
             // malformed or empty JSON throws a SerializationException from ReadObject. The cast
             // back to FieldsObject is sound only because the shared serializer was built for
             // exactly this type.
-            return (FieldsObject)s.ReadObject(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(inJson)));
+            return (FieldsObject)serializer.ReadObject(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(inJson)));
         }
     }
 
     public class File
     {
-        Deferred8 dfd;
+        Deferred8 deferred;
 
         public Deferred8 __deferred
         {
             get
             {
-                return this.dfd;
+                return this.deferred;
             }
 
             set
             {
-                this.dfd = value;
+                this.deferred = value;
             }
         }
     }
