@@ -24,15 +24,15 @@ namespace NORVIRA
 		/// <returns>Success</returns>
 		public bool CreateList(string inFullListName, ListTemplateType inListTemplate = ListTemplateType.DocumentLibrary, Guid? inGuid = null)
 		{
-			IDebugger __debbuger = null;
+			IDebugger debugger = null;
 			ListCreationInformation _listCreate;
 
 			if (Debugger.DebuggingIsActive)
 			{
 				if (!inGuid.HasValue || (Guid)inGuid == Guid.Empty)
-					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
+					debugger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger((Guid)inGuid).StartMemberDebugging();
+					debugger = Debugger.PluginDebugger((Guid)inGuid).StartMemberDebugging();
 			}
 
 			try
@@ -40,17 +40,17 @@ namespace NORVIRA
 				// Redirects are applied before anything else, so the connection and the list name
 				// both use the redirected URL.
 				inFullListName = ApplyRedirects(inFullListName);
-				if (Debugger.DebuggingIsActive && __debbuger != null)
+				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					__debbuger.Information(@"inFullListName : " + inFullListName);
-					__debbuger.Information(@"inGuid : " + inGuid);
+					debugger.Information(@"inFullListName : " + inFullListName);
+					debugger.Information(@"inGuid : " + inGuid);
 				}
 
 				// A connection is opened lazily, using the list URL as the site address.
 				if (clientContext == null)
 				{
-					if (Debugger.DebuggingIsActive && __debbuger != null)
-						__debbuger.Information(@"Connecting to SharePoint list.");
+					if (Debugger.DebuggingIsActive && debugger != null)
+						debugger.Information(@"Connecting to SharePoint list.");
 
 					InitializeConnection(
 						SharePointUser,
@@ -79,8 +79,8 @@ namespace NORVIRA
 
 				if (clientWeb == null)
 				{
-					if (Debugger.DebuggingIsActive && __debbuger != null)
-						__debbuger.Information(@"Loading Client Web");
+					if (Debugger.DebuggingIsActive && debugger != null)
+						debugger.Information(@"Loading Client Web");
 					clientWeb = clientContext.Web;
 					clientContext.Load(clientWeb);
 					clientContext.ExecuteQuery();
@@ -93,7 +93,7 @@ namespace NORVIRA
 				string NewListName = inFullListName.Substring(inFullListName.LastIndexOf(@"/")).Trim('/');
 				if (Debugger.DebuggingIsActive)
 				{
-					if (__debbuger != null) __debbuger.Information(@"Checking list " + NewListName + "...");
+					if (debugger != null) debugger.Information(@"Checking list " + NewListName + "...");
 				}
 
 				// The list is looked up by title taken from the last URL segment, not by its URL,
@@ -108,7 +108,7 @@ namespace NORVIRA
 					clientContext.ExecuteQuery();
 					if (Debugger.DebuggingIsActive)
 					{
-						if (__debbuger != null) __debbuger.Information(@"list " + NewListName + " exists");
+						if (debugger != null) debugger.Information(@"list " + NewListName + " exists");
 					}
 					// An existing list returns true without checking that its template matches the
 					// requested one.
@@ -118,7 +118,7 @@ namespace NORVIRA
 				{
 					if (Debugger.DebuggingIsActive)
 					{
-						if (__debbuger != null) __debbuger.Information(@"list " + NewListName + " doesn't exist");
+						if (debugger != null) debugger.Information(@"list " + NewListName + " doesn't exist");
 					}
 				}
 
@@ -131,24 +131,24 @@ namespace NORVIRA
 			}
 			catch (Exception exc)
 			{
-				if (Debugger.DebuggingIsActive && __debbuger != null)
+				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					__debbuger.Error(exc);
+					debugger.Error(exc);
 					for (Exception _innerEx = exc.InnerException; _innerEx != null; _innerEx = _innerEx.InnerException)
-						__debbuger.InnerError(_innerEx);
+						debugger.InnerError(_innerEx);
 
-					__debbuger.LastException = exc;
+					debugger.LastException = exc;
 				}
 				if (Debugger.ThrowOnException)
 					throw;
 
-				if (Debugger.DebuggingIsActive && __debbuger != null)
-					__debbuger.Information(@"An unknown eror occured while performing list test");
+				if (Debugger.DebuggingIsActive && debugger != null)
+					debugger.Information(@"An unknown eror occured while performing list test");
 			}
 			finally
 			{
-				if (Debugger.DebuggingIsActive && __debbuger != null)
-					__debbuger.StopMemberDebugging();
+				if (Debugger.DebuggingIsActive && debugger != null)
+					debugger.StopMemberDebugging();
 			}
 
 			// Reached only when an error was swallowed because ThrowOnException is off.
@@ -176,23 +176,23 @@ namespace NORVIRA
 		/// <returns>Result message</returns>
 		private string SaveAttributes(string inFullFileName, Dictionary<string, object> inAlAttributes, Guid? inGuid, bool inCreateIfAbsent)
 		{
-			IDebugger __debbuger = null;
+			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				if (!inGuid.HasValue || (Guid)inGuid == Guid.Empty)
-					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
+					debugger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger((Guid)inGuid).StartMemberDebugging();
+					debugger = Debugger.PluginDebugger((Guid)inGuid).StartMemberDebugging();
 			}
 			try
 			{
 				inFullFileName = ApplyRedirects(inFullFileName);
-				if (Debugger.DebuggingIsActive && __debbuger != null)
+				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					__debbuger.Information(@"inCreateIfAbsent : " + inCreateIfAbsent.ToString());
-					__debbuger.Information(@"inFullFileName : " + inFullFileName);
+					debugger.Information(@"inCreateIfAbsent : " + inCreateIfAbsent.ToString());
+					debugger.Information(@"inFullFileName : " + inFullFileName);
 					foreach (var _attribute in inAlAttributes)
-						__debbuger.Information(_attribute.Key + @" : " + _attribute.Value);
+						debugger.Information(_attribute.Key + @" : " + _attribute.Value);
 				}
 
 
@@ -207,10 +207,10 @@ namespace NORVIRA
 
                 if (Debugger.DebuggingIsActive)
                 {
-                    if (__debbuger != null) __debbuger.Information(@"Getting " + _serverRelativeUrl + @"...");
+                    if (debugger != null) debugger.Information(@"Getting " + _serverRelativeUrl + @"...");
                 }
 
-                _serverRelativeUrl = MRemoveWebUrlAndItsDomainFromPath(clientContext, _serverRelativeUrl, __debbuger);
+                _serverRelativeUrl = MRemoveWebUrlAndItsDomainFromPath(clientContext, _serverRelativeUrl, debugger);
 
                 // Encoded spaces are turned back into spaces before the lookup; other escape
                 // sequences are left as they are.
@@ -228,7 +228,7 @@ namespace NORVIRA
                 {
                     if (Debugger.DebuggingIsActive)
                     {
-                        if (__debbuger != null) __debbuger.Information(@"Updating field values");
+                        if (debugger != null) debugger.Information(@"Updating field values");
                     }
 
                     foreach (var _colVal in inAlAttributes)
@@ -311,7 +311,7 @@ namespace NORVIRA
                                 throw;
                             if (Debugger.DebuggingIsActive)
                             {
-                                if (__debbuger != null) __debbuger.Error(@"Can't resolve attribute: " + _colVal.Key, _eAttr);
+                                if (debugger != null) debugger.Error(@"Can't resolve attribute: " + _colVal.Key, _eAttr);
                             }
                         }
                     }
@@ -337,7 +337,7 @@ namespace NORVIRA
                 {
                     if (Debugger.DebuggingIsActive)
                     {
-                        if (__debbuger != null) __debbuger.Error(@"ERROR, Couldn't update the item.", _ex);
+                        if (debugger != null) debugger.Error(@"ERROR, Couldn't update the item.", _ex);
                     }
 
                     // The retry runs only for a batch of two or more; with a single attribute
@@ -353,7 +353,7 @@ namespace NORVIRA
 
                         if (Debugger.DebuggingIsActive)
                         {
-                            if (__debbuger != null) __debbuger.Information(@"Retrying to update the attributes one by one.");
+                            if (debugger != null) debugger.Information(@"Retrying to update the attributes one by one.");
                         }
 
                         try
@@ -366,16 +366,16 @@ namespace NORVIRA
                         {
                             if (Debugger.DebuggingIsActive)
                             {
-                                if (__debbuger != null) __debbuger.Error(@"Failed updating second attempt.", _ex);
+                                if (debugger != null) debugger.Error(@"Failed updating second attempt.", _ex);
                             }
                         }
                     }
 
                     if (Debugger.DebuggingIsActive)
                     {
-                        if (__debbuger != null) __debbuger.Information(@"The following fields were unchanged:");
+                        if (debugger != null) debugger.Information(@"The following fields were unchanged:");
                         foreach (var _fv in _listItem.FieldValues)
-                            if (__debbuger != null) __debbuger.Information(@"Field, Value: " + _fv.Value);
+                            if (debugger != null) debugger.Information(@"Field, Value: " + _fv.Value);
                     }
 
                     // The inner exception's message is appended directly, with no separator.
@@ -388,21 +388,21 @@ namespace NORVIRA
             }
             catch (Exception _exc)
 			{
-				if (Debugger.DebuggingIsActive && __debbuger != null)
+				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					__debbuger.Error(_exc);
+					debugger.Error(_exc);
 					for (Exception _innerEx = _exc.InnerException; _innerEx != null; _innerEx = _innerEx.InnerException)
-						__debbuger.InnerError(_innerEx);
+						debugger.InnerError(_innerEx);
 
-					__debbuger.LastException = _exc;
+					debugger.LastException = _exc;
 				}
 				if (Debugger.ThrowOnException)
 					throw;
 			}
 			finally
 			{
-				if (Debugger.DebuggingIsActive && __debbuger != null)
-					__debbuger.StopMemberDebugging();
+				if (Debugger.DebuggingIsActive && debugger != null)
+					debugger.StopMemberDebugging();
 			}
 			// Null signals a swallowed error, as opposed to the message strings returned above.
 			return null;
@@ -418,23 +418,23 @@ namespace NORVIRA
 		/// <returns>An altered file xml</returns>
 		public Dictionary<string, string> SaveAttributes(string inFullFileName, string inXml, Guid? inGuid = null, bool inCreateIfAbsent = false)
 		{
-			IDebugger __debbuger = null;
+			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				if (!inGuid.HasValue || (Guid)inGuid == Guid.Empty)
-					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
+					debugger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger((Guid)inGuid).StartMemberDebugging();
+					debugger = Debugger.PluginDebugger((Guid)inGuid).StartMemberDebugging();
 			}
 			try
 			{
 				inFullFileName = ApplyRedirects(inFullFileName);
-				if (Debugger.DebuggingIsActive && __debbuger != null)
+				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					__debbuger.Information(@"inFullFileName : " + inFullFileName);
-					__debbuger.Information(@"inXml : " + inXml);
-					__debbuger.Information(@"inGuid : " + inGuid);
-					__debbuger.Information(@"inCreateIfAbsent : " + inCreateIfAbsent);
+					debugger.Information(@"inFullFileName : " + inFullFileName);
+					debugger.Information(@"inXml : " + inXml);
+					debugger.Information(@"inGuid : " + inGuid);
+					debugger.Information(@"inCreateIfAbsent : " + inCreateIfAbsent);
 				}
 
 				Dictionary<string, string> _returnVal = new Dictionary<string, string>();
@@ -442,8 +442,8 @@ namespace NORVIRA
 				// failure does.
 				if (string.IsNullOrEmpty(inXml))
 				{
-					if (Debugger.DebuggingIsActive && __debbuger != null)
-						__debbuger.Information(@"inXml parameter is null (Not updating any attribute).");
+					if (Debugger.DebuggingIsActive && debugger != null)
+						debugger.Information(@"inXml parameter is null (Not updating any attribute).");
 					return _returnVal;
 				}
 
@@ -453,8 +453,8 @@ namespace NORVIRA
 				try { _doc.LoadXml(inXml); }
 				catch
 				{
-					if (Debugger.DebuggingIsActive && __debbuger != null)
-						__debbuger.Information(@"Xml could't loaded for update parameter.");
+					if (Debugger.DebuggingIsActive && debugger != null)
+						debugger.Information(@"Xml could't loaded for update parameter.");
 
 					return new Dictionary<string, string>();
 				}
@@ -475,24 +475,24 @@ namespace NORVIRA
 			}
 			catch (Exception _exc)
 			{
-				if (Debugger.DebuggingIsActive && __debbuger != null)
+				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					__debbuger.Error(_exc);
+					debugger.Error(_exc);
 					for (Exception _innerEx = _exc.InnerException; _innerEx != null; _innerEx = _innerEx.InnerException)
-						__debbuger.InnerError(_innerEx);
+						debugger.InnerError(_innerEx);
 
-					__debbuger.LastException = _exc;
+					debugger.LastException = _exc;
 				}
 				if (Debugger.ThrowOnException)
 					throw;
 
-				if (Debugger.DebuggingIsActive && __debbuger != null)
-					__debbuger.Information(@"An unknown eror occured while performing list test");
+				if (Debugger.DebuggingIsActive && debugger != null)
+					debugger.Information(@"An unknown eror occured while performing list test");
 			}
 			finally
 			{
-				if (Debugger.DebuggingIsActive && __debbuger != null)
-					__debbuger.StopMemberDebugging();
+				if (Debugger.DebuggingIsActive && debugger != null)
+					debugger.StopMemberDebugging();
 			}
 
 			return new Dictionary<string, string>();
@@ -505,13 +505,13 @@ namespace NORVIRA
 		/// </summary>
 		public void OnClientContextExecutingWebRequest(object sender, WebRequestEventArgs e)
 		{
-			IDebugger __debbuger = null;
+			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				if (contextInstanceId == Guid.Empty)
-					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
+					debugger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
+					debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
 			}			
 			
 			if (AdalDesktopConnection != null)
@@ -527,13 +527,13 @@ namespace NORVIRA
 
 			else if (_ADFSCookieController != null)
 			{
-				if (Debugger.DebuggingIsActive && __debbuger != null)
-					__debbuger.Information(@"Request to be submitted with ADFS cookies.. " + _ADFSCookieController);
+				if (Debugger.DebuggingIsActive && debugger != null)
+					debugger.Information(@"Request to be submitted with ADFS cookies.. " + _ADFSCookieController);
 				
 				e.WebRequestExecutor.WebRequest.CookieContainer = _ADFSCookieController.GetCookies(eCookieType.SharePoint);
 			}
-			else if (Debugger.DebuggingIsActive && __debbuger != null)
-				__debbuger.Information(@"Request to be submitted with Win 2012 service principle credentials used as NetworkCredential.");
+			else if (Debugger.DebuggingIsActive && debugger != null)
+				debugger.Information(@"Request to be submitted with Win 2012 service principle credentials used as NetworkCredential.");
 
 			if (SPProxy != null)
 				e.WebRequestExecutor.WebRequest.Proxy = SPProxy;
@@ -541,19 +541,19 @@ namespace NORVIRA
 		}
 		public void OnClientContextExecutingWebRequestFormsSupport(object sender, WebRequestEventArgs e)
 		{
-			IDebugger __debbuger = null;
+			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				if (contextInstanceId == Guid.Empty)
-					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
+					debugger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
+					debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
 			}
 			// This header asks the server to accept forms-based authentication for the request.
 			e.WebRequestExecutor.RequestHeaders.Add(@"X-FORMS_BASED_AUTH_ACCEPTED", @"f");
 			
-			if (Debugger.DebuggingIsActive && __debbuger != null)
-				__debbuger.Information(@"Request to be submitted with FormsSupport over ClientContext.");
+			if (Debugger.DebuggingIsActive && debugger != null)
+				debugger.Information(@"Request to be submitted with FormsSupport over ClientContext.");
 
 			if (SPProxy != null)
 				e.WebRequestExecutor.WebRequest.Proxy = SPProxy;
@@ -565,21 +565,21 @@ namespace NORVIRA
 		/// </summary>
 		private bool ToggleTokenHandlingMode(ClientContext inClientContext, bool inUpgradeToFedAuthIfNTLMUnauthorized)
 		{
-			IDebugger __debbuger = null;
+			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				if (contextInstanceId == Guid.Empty)
-					__debbuger = Debugger.UserDebugger.StartMemberDebugging();
+					debugger = Debugger.UserDebugger.StartMemberDebugging();
 				else
-					__debbuger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
+					debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging();
 			}
 			bool _isSecondAuthAttempt = false;
 
 			if (_ADFSCookieController != null)
 				_isSecondAuthAttempt = _ADFSCookieController.IsCookieEnabledScenario;
 
-			if (Debugger.DebuggingIsActive && __debbuger != null)
-				__debbuger.Information(@"Is cookie enabled = " + _isSecondAuthAttempt.ToString());
+			if (Debugger.DebuggingIsActive && debugger != null)
+				debugger.Information(@"Is cookie enabled = " + _isSecondAuthAttempt.ToString());
 
 			if (_ADFSCookieController != null && _isSecondAuthAttempt)
 			{
@@ -594,8 +594,8 @@ namespace NORVIRA
 					try { inClientContext.ExecutingWebRequest -= OnClientContextExecutingWebRequest; }
 					catch { }
 
-					if (Debugger.DebuggingIsActive && __debbuger != null)
-						__debbuger.Information(@"Enabling ADFS cookie authentication");
+					if (Debugger.DebuggingIsActive && debugger != null)
+						debugger.Information(@"Enabling ADFS cookie authentication");
 					
 					inClientContext.ExecutingWebRequest += OnClientContextExecutingWebRequest;
 
@@ -604,20 +604,20 @@ namespace NORVIRA
 			}
 			else
 			{
-				if (Debugger.DebuggingIsActive && __debbuger != null)
-					__debbuger.Information(@"Using client credentials.. cookie auth is disabled.");
+				if (Debugger.DebuggingIsActive && debugger != null)
+					debugger.Information(@"Using client credentials.. cookie auth is disabled.");
 
 				if (inUpgradeToFedAuthIfNTLMUnauthorized)
 				{
-					if (Debugger.DebuggingIsActive && __debbuger != null)
-						__debbuger.Information(@"Forms authentication forced by configuration.");
+					if (Debugger.DebuggingIsActive && debugger != null)
+						debugger.Information(@"Forms authentication forced by configuration.");
 
 					// In this branch inClientContext is not replaced by clientContext, so the
 					// caller must pass a non-null context.
 					try { inClientContext.ExecutingWebRequest -= OnClientContextExecutingWebRequestFormsSupport; }
 					catch { }
-					if (Debugger.DebuggingIsActive && __debbuger != null)
-						__debbuger.Information(@"Adding new feature wants to use OnClientContextExecutingWebRequestFormsSupport.");
+					if (Debugger.DebuggingIsActive && debugger != null)
+						debugger.Information(@"Adding new feature wants to use OnClientContextExecutingWebRequestFormsSupport.");
 
 					inClientContext.ExecutingWebRequest += OnClientContextExecutingWebRequestFormsSupport;
 					return true;
