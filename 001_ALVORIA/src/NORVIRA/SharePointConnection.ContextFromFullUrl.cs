@@ -331,10 +331,10 @@ namespace NORVIRA
                         debug.Information("Service Call Succeeded, Attempting Stream Read");
 
                     //if successfully completed, then:
-                    string str = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                    string responseText = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     if (Debugger.DebuggingIsActive && debug != null)
                     {
-                        debug.Information("Response: " + str);
+                        debug.Information("Response: " + responseText);
                     }
 
                     //create json serializer
@@ -343,7 +343,7 @@ namespace NORVIRA
                     if (Debugger.DebuggingIsActive && debug != null)
                         debug.Information("JSON Object Deserializing");
 
-                    info = (RootObject)jsonSerializer.ReadObject(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(str)));
+                    info = (RootObject)jsonSerializer.ReadObject(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(responseText)));
 
                     if (Debugger.DebuggingIsActive && debug != null)
                         debug.Information("JSON Object value: " + info.d.GetContextWebInformation.WebFullUrl);

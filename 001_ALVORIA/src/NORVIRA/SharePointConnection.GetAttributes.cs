@@ -289,16 +289,16 @@ namespace NORVIRA
                     }, null);
             }
 
-            var array = new object[]
+            var tryParseArguments = new object[]
             {
                 value,
                 @default
             };
             // If T has no TryParse with a matching signature, methodInfo is null and this throws.
             // A value that is not a string also makes Invoke throw.
-            if ((bool) methodInfo.Invoke(null, array))
+            if ((bool) methodInfo.Invoke(null, tryParseArguments))
             {
-                result = array[1];
+                result = tryParseArguments[1];
                 return true;
             }
 
