@@ -47,9 +47,9 @@ namespace NORVIRA
             if (Debugger.DebuggingIsActive)
             {
                 if (contextInstanceId == Guid.Empty)
-                    debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(VerifySharepointFolderExists), (string)null);
+                    debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(VerifySharepointFolderExists), null);
                 else
-                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(VerifySharepointFolderExists), (string)null);
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(VerifySharepointFolderExists), null);
             }
 
             //try catch to execute the method 
@@ -73,7 +73,7 @@ namespace NORVIRA
                             debugger.Information("No client context available, logging in");
 
                         //call the login method
-                        mlg(SharePointUser, SharePointPassword, SharePointDomain, new Uri(server), _persitantInitParameters.inGuid
+                        InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain, new Uri(server), _persitantInitParameters.inGuid
                                          , _persitantInitParameters.inServerNameWithSites
                                         , _persitantInitParameters.inRelativeUrl
                                         , null
@@ -662,9 +662,9 @@ namespace NORVIRA
             if (Debugger.DebuggingIsActive)
             {
                 if (contextInstanceId == Guid.Empty)
-                    debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(FileExistsSharePoint), (string)null);
+                    debugger = Debugger.UserDebugger.StartMemberDebugging(nameof(FileExistsSharePoint), null);
                 else
-                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(FileExistsSharePoint), (string)null);
+                    debugger = Debugger.PluginDebugger(contextInstanceId).StartMemberDebugging(nameof(FileExistsSharePoint), null);
             }
 
             try
@@ -772,7 +772,7 @@ namespace NORVIRA
             lClient.UseDefaultCredentials = false;
             lClient.Credentials = lCreds;
 
-            lClient.UploadDataCompleted += mlg;
+            lClient.UploadDataCompleted += OnUploadDataCompleted;
 
             // The bytes are sent with an HTTP PUT to the decoded url, and the call returns before
             // the upload finishes.

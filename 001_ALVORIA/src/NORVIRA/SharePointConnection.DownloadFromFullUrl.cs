@@ -50,8 +50,7 @@ namespace NORVIRA
                                 _inFullurl = "/" + _inFullurl.Substring(_clientContext.Length).TrimStart('/');
                             }
                             _inFullurl = _inFullurl.Replace("%20", " ");
-                            var x = DownLoadFileFromSharepoint(clientContext.Url, _inFullurl, clientContext, null, null, throwIfLocked);
-                            return x;
+                            return DownLoadFileFromSharepoint(clientContext.Url, _inFullurl, clientContext, null, null, throwIfLocked);
                         }
                         catch (SPJSONFileLockedException)
                         {
@@ -251,8 +250,8 @@ namespace NORVIRA
 
                             MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(webResponseString));
                             var serializer = new DataContractJsonSerializer(typeof(RootObject));
-                            var rr2 = (RootObject)serializer.ReadObject(ms);
-                            var webUrl = rr2.d.GetContextWebInformation.WebFullUrl;
+                            var contextInfo = (RootObject)serializer.ReadObject(ms);
+                            var webUrl = contextInfo.d.GetContextWebInformation.WebFullUrl;
 
                             string lockRequest = null;
 
@@ -266,9 +265,9 @@ namespace NORVIRA
                                 // 1008 and the locking user's email, which may be null.
                                 if (lockRequest != null && lockRequest != @"{""d"":{""itemWithLock"":null}}")
                                 {
-                                    var o = (LockingUser)new DataContractJsonSerializer(typeof(LockingUser)).ReadObject(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(lockRequest)));
-                                    SPJSONFileLockedException ex = new SPJSONFileLockedException("Die folgende Datei ist gegenwärtig von einer anderen Person gesperrt: " + inFullurl + ", Nutzer: " + o?.d?.Email) { ErrorCode = 1008, FileName = inFullurl };
-                                    ex.User = o?.d?.Email;
+                                    var lockingUser = (LockingUser)new DataContractJsonSerializer(typeof(LockingUser)).ReadObject(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(lockRequest)));
+                                    SPJSONFileLockedException ex = new SPJSONFileLockedException("Die folgende Datei ist gegenwärtig von einer anderen Person gesperrt: " + inFullurl + ", Nutzer: " + lockingUser?.d?.Email) { ErrorCode = (int)SPException.eSPException.FileIsLocked, FileName = inFullurl };
+                                    ex.User = lockingUser?.d?.Email;
                                     throw ex;
                                 }
 
@@ -346,8 +345,8 @@ namespace NORVIRA
 
                             MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(webResponseString));
                             var serializer = new DataContractJsonSerializer(typeof(RootObject));
-                            var rr2 = (RootObject)serializer.ReadObject(ms);
-                            var webUrl = rr2.d.GetContextWebInformation.WebFullUrl;
+                            var contextInfo = (RootObject)serializer.ReadObject(ms);
+                            var webUrl = contextInfo.d.GetContextWebInformation.WebFullUrl;
 
                             string lockRequest = null;
 
@@ -538,8 +537,7 @@ namespace NORVIRA
                     // that the download method does.
                     if (this.clientContext != null && AdalDesktopConnection != null)
                     {
-                        var x = this.FileExistsSharePoint(clientContext, inFullurl);
-                        return x;
+                        return this.FileExistsSharePoint(clientContext, inFullurl);
                     }
                     inFullurl = StripDefaultPortsFromUrl(inFullurl, this.contextInstanceId);
                     inFullurl = HttpUtility.UrlKeyValueDecode(inFullurl.Replace(" ", "%20"));

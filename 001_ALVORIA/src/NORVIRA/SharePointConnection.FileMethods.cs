@@ -50,7 +50,7 @@ namespace NORVIRA
                 {
                     if (Debugger.DebuggingIsActive && msg != null) msg.Information("Creating connection");
 
-                    mlg(SharePointUser, SharePointPassword, SharePointDomain,
+                    InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain,
                         new Uri(inFullFileName), _persitantInitParameters.inGuid,
                         _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null,
                         _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs,
@@ -169,12 +169,12 @@ namespace NORVIRA
                             clientContext.Load(spFileUpdated);
                             clientContext.ExecuteQuery();
 
-                            ListItem item2 = spFile.ListItemAllFields;
-                            clientContext.Load(item2);
+                            ListItem updatedItem = spFile.ListItemAllFields;
+                            clientContext.Load(updatedItem);
                             clientContext.ExecuteQuery();
 
-                            msg.Information(@"Author is (after): " + (item2["Owner"] as FieldUserValue)?.Email + " - " + ((FieldLookupValue)(item2["Owner"] as FieldUserValue))?.LookupValue);
-                            msg.Information(@"Editor is (after): " + (item2["Author"] as FieldUserValue)?.Email + " - " + ((FieldLookupValue)(item2["Author"] as FieldUserValue))?.LookupValue);
+                            msg.Information(@"Author is (after): " + (updatedItem["Owner"] as FieldUserValue)?.Email + " - " + (updatedItem["Owner"] as FieldUserValue)?.LookupValue);
+                            msg.Information(@"Editor is (after): " + (updatedItem["Author"] as FieldUserValue)?.Email + " - " + (updatedItem["Author"] as FieldUserValue)?.LookupValue);
                         }
                         catch (Exception e)
                         {
@@ -263,7 +263,7 @@ namespace NORVIRA
 
                     if (Debugger.DebuggingIsActive && msg != null) msg.Information("Creating connection");
 
-                    mlg(SharePointUser, SharePointPassword, SharePointDomain,
+                    InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain,
                         new Uri(inFullFileName), _persitantInitParameters.inGuid,
                         _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null,
                         _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs,
@@ -296,14 +296,14 @@ namespace NORVIRA
                     clientContext.ExecuteQuery();
                     finalResult = true;
                 }
-                catch (Exception e1)
+                catch (Exception checkinException)
                 {
                     if (Debugger.DebuggingIsActive && msg != null)
-                        msg.Error("Could not checkin: " + inFullFileName, e1);
+                        msg.Error("Could not checkin: " + inFullFileName, checkinException);
 
                     // Anything thrown here reaches the outer catch. The caller therefore gets
                     // false unless Debugger.ThrowOnException is set.
-                    SPException.ThrowSpecialized<SPCheckinException>("Could not checkin: " + inFullFileName + ", but the file was updated", e1);
+                    SPException.ThrowSpecialized<SPCheckinException>("Could not checkin: " + inFullFileName + ", but the file was updated", checkinException);
                     finalResult = false;
                 }
 
@@ -381,8 +381,8 @@ namespace NORVIRA
                 {
                     if (Debugger.DebuggingIsActive && msg != null) msg.Information(@"inServerRelativeFileUrl: " + inServerRelativeFileUrl);
 
-                    var inServerRelativeFileUrl2 = inServerRelativeFileUrl;
-                    if (Debugger.DebuggingIsActive && msg != null) msg.Information(@"inServerRelativeFileUrl2: " + inServerRelativeFileUrl2);
+                    var serverRelativeFileUrl = inServerRelativeFileUrl;
+                    if (Debugger.DebuggingIsActive && msg != null) msg.Information(@"inServerRelativeFileUrl2: " + serverRelativeFileUrl);
 
                     // If the path does not already start with the web's server-relative URL, the
                     // web URL is prefixed. The check ignores case and leading or trailing slashes.
@@ -390,12 +390,12 @@ namespace NORVIRA
                     // "/sites/a/docs/f.txt", and Replace collapses the "//" a join can produce.
                     // This needs clientContext to exist with the web's ServerRelativeUrl
                     // available.
-                    if (!inServerRelativeFileUrl2.ToLowerInvariant().Trim('/').StartsWith(clientContext.Web.ServerRelativeUrl.ToLowerInvariant().Trim('/')))
+                    if (!serverRelativeFileUrl.ToLowerInvariant().Trim('/').StartsWith(clientContext.Web.ServerRelativeUrl.ToLowerInvariant().Trim('/')))
                     {
-                        inServerRelativeFileUrl2 = (clientContext.Web.ServerRelativeUrl + inServerRelativeFileUrl2).Replace("//", "/");
+                        serverRelativeFileUrl = (clientContext.Web.ServerRelativeUrl + serverRelativeFileUrl).Replace("//", "/");
                     }
 
-                    Microsoft.SharePoint.Client.File foundSpFile = clientContext.Web.GetFileByServerRelativeUrl(inServerRelativeFileUrl2);
+                    Microsoft.SharePoint.Client.File foundSpFile = clientContext.Web.GetFileByServerRelativeUrl(serverRelativeFileUrl);
                     clientContext.Load(foundSpFile);
                     clientContext.ExecuteQuery();
 
@@ -406,7 +406,7 @@ namespace NORVIRA
                     finalResult = foundSpFile.Exists;
 
                     spFile = foundSpFile;
-                    actualPathUsed = inServerRelativeFileUrl2;
+                    actualPathUsed = serverRelativeFileUrl;
                 }
                 catch { }
 
@@ -485,9 +485,9 @@ namespace NORVIRA
 
                 // A URL outside the configured server ends here. The outer catch turns it into a
                 // null result unless Debugger.ThrowOnException is set.
-                Exception ex1 = new Exception(@"The Sharepoint Url that you are trying to download the file from: " + inCompleteUrl + @" does not match the you definitions inside the configurations for the plugin: " + SharepointServerURL + @".");
-                SPException.ThrowSpecialized<SPServerContextMismatchException>(ex1);
-                throw ex1;
+                Exception mismatchException = new Exception(@"The Sharepoint Url that you are trying to download the file from: " + inCompleteUrl + @" does not match the you definitions inside the configurations for the plugin: " + SharepointServerURL + @".");
+                SPException.ThrowSpecialized<SPServerContextMismatchException>(mismatchException);
+                throw mismatchException;
             }
             catch (Exception ex)
             {
@@ -598,7 +598,7 @@ namespace NORVIRA
                                         // a null result.
                                         throw new SPJSONFileLockedException(@"The file: " + inRelativeFolderAndFileName + @" is locked by user: " + user?.Email)
                                         {
-                                            ErrorCode = 1008,
+                                            ErrorCode = (int)SPException.eSPException.FileIsLocked,
                                             FileName = inRelativeFolderAndFileName,
                                             User = user?.LoginName
                                         };

@@ -60,7 +60,7 @@ namespace NORVIRA
 					// The context is created lazily from the stored init parameters, using this
 					// document's URL, so the first call on an uninitialised connection also
 					// authenticates.
-					mlg(SharePointUser, SharePointPassword, SharePointDomain, new Uri(inFullFileName), _persitantInitParameters.inGuid, _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null, _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs, _persitantInitParameters.inRelyingPartyTrustIdentifiersCrm, _persitantInitParameters.inRelyingPartyTrustIdentifiersSP, _persitantInitParameters.inAlternativeSPConfiguration, _persitantInitParameters.inURLExceptionList, true, null, false, true, _persitantInitParameters.inEnableFormsAuthentication, _persitantInitParameters.inAdalEnabled, _persitantInitParameters.inAdalConnection);
+					InitializeConnection(SharePointUser, SharePointPassword, SharePointDomain, new Uri(inFullFileName), _persitantInitParameters.inGuid, _persitantInitParameters.inServerNameWithSites, _persitantInitParameters.inRelativeUrl, null, _persitantInitParameters.inHomeRealmAdfs, _persitantInitParameters.inAuthAdfs, _persitantInitParameters.inRelyingPartyTrustIdentifiersCrm, _persitantInitParameters.inRelyingPartyTrustIdentifiersSP, _persitantInitParameters.inAlternativeSPConfiguration, _persitantInitParameters.inURLExceptionList, true, null, false, true, _persitantInitParameters.inEnableFormsAuthentication, _persitantInitParameters.inAdalEnabled, _persitantInitParameters.inAdalConnection);
 				}
 				Dictionary<string, string> result = new Dictionary<string, string>();
 				Dictionary<string, object> attributesForBulkAssign = new Dictionary<string, object>();
@@ -242,16 +242,16 @@ namespace NORVIRA
 				if (bulkAssign && attributesForBulkAssign.Count > 0) result.Add(dx.ars(-1283050235), SaveAttributes(inFullFileName, attributesForBulkAssign, inGuid, false));
 				return result;
 			}
-			catch (Exception ex1)
+			catch (Exception ex)
 			{
 				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					debugger.Error(ex1);
-					for (Exception innerEx = ex1.InnerException; innerEx != null; innerEx = innerEx.InnerException)
+					debugger.Error(ex);
+					for (Exception innerEx = ex.InnerException; innerEx != null; innerEx = innerEx.InnerException)
 					{
 						debugger.InnerError(innerEx);
 					}
-					debugger.LastException = ex1;
+					debugger.LastException = ex;
 				}
 				if (Debugger.ThrowOnException) throw;
 				if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(dx.ars(-1282656023));

@@ -100,9 +100,9 @@ namespace NORVIRA
                 // Any body other than the literal text "null" counts as checked out.
                 return response != "null" ? true : false;
                 }
-              catch (WebException ex2)
+              catch (WebException webEx)
                 {
-                  var webResponse = ex2.Response;
+                  var webResponse = webEx.Response;
                   try
                     {
                       var httpResponse = (HttpWebResponse)webResponse;
@@ -151,11 +151,11 @@ namespace NORVIRA
                 }
               }
             }
-          catch (Exception ex5)
+          catch (Exception ex)
             {
               if (Debugger.DebuggingIsActive && debugger != null)
               {
-                debugger.Error("Exception", ex5);
+                debugger.Error("Exception", ex);
               }
             }
           }
@@ -256,9 +256,9 @@ namespace NORVIRA
                 // Only a body that is exactly "OK" counts as success.
                 return response == "OK";
                 }
-              catch (WebException ex2)
+              catch (WebException webEx)
                 {
-                  var webResponse = ex2.Response;
+                  var webResponse = webEx.Response;
                   try
                     {
                       var httpResponse = (HttpWebResponse)webResponse;
@@ -307,11 +307,11 @@ namespace NORVIRA
                 }
               }
             }
-          catch (Exception ex5)
+          catch (Exception ex)
             {
               if (Debugger.DebuggingIsActive && debugger != null)
               {
-                debugger.Error("Exception", ex5);
+                debugger.Error("Exception", ex);
               }
             }
           }
@@ -804,9 +804,7 @@ namespace NORVIRA
     public Tuple<bool, RootObject> VerifySharepointFolderExistsREST(string inFullUrlFolderonly, ICredentials inCredentials, out string contentType, Dictionary<string, string> inAttributeDefinition = null, bool inCollectFieldInformation = false, RESTOptions inOptions = null)
       {
       // "/_api/web/" is appended to the folder URL before the shared file-or-folder check runs.
-      var result = VerifyFileOrFolderExistsREST(ExtensionsRest.ConcatPath(inFullUrlFolderonly, '/', @"/_api/web/"), inCredentials, out contentType, inAttributeDefinition, inCollectFieldInformation, inOptions);
-
-      return result;
+      return VerifyFileOrFolderExistsREST(ExtensionsRest.ConcatPath(inFullUrlFolderonly, '/', @"/_api/web/"), inCredentials, out contentType, inAttributeDefinition, inCollectFieldInformation, inOptions);
       }
 
     /// <summary>
