@@ -66,7 +66,7 @@ public sealed class AppSession
 
         // The three branches differ only in the profile name and the two flags after it. Those
         // flags are true only when the tool was started without command-line arguments.
-        if (ConfigurationForm.my() == true)
+        if (ConfigurationForm.IsLaunchedByInstaller() == true)
         {
             _CrmManagedConnection = cdp.ManagedConnection.GetManagedConnectionForConfig(cdp.Titan.Settings.eProduct.CTI4CRM, cdp.Titan.Settings.eProductType.SharedService, true, true, ConfigurationForm.GetActiveProfileName(), false, false, false);
         }
@@ -169,8 +169,8 @@ public sealed class AppSession
         {
 
             cdp.Helper.SplashScreen.ShowSplashScreen(typeof(StartupSplash));
-            ((StartupSplash)cdp.Helper.SplashScreen.ActiveSplashScreen).fy(message);
-            ((StartupSplash)cdp.Helper.SplashScreen.ActiveSplashScreen).fz("FENBEVIK-config");
+            ((StartupSplash)cdp.Helper.SplashScreen.ActiveSplashScreen).ShowStatus(message);
+            ((StartupSplash)cdp.Helper.SplashScreen.ActiveSplashScreen).SetTitle("FENBEVIK-config");
         }
         catch { }
     }

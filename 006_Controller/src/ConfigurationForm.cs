@@ -36,7 +36,7 @@ public class ConfigurationForm : Form
     /// True when the form was launched by the install framework, which connects with the active
     /// profile and without dialogs.
     /// </summary>
-    public static bool my()
+    public static bool IsLaunchedByInstaller()
     {
         return startupArguments.Length > 0 && startupArguments[0] == LaunchedWithArguments;
     }
@@ -47,7 +47,7 @@ public class ConfigurationForm : Form
     /// </summary>
     public static string GetActiveProfileName()
     {
-        return my() && startupArguments.Length > 1 ? startupArguments[1] : null;
+        return IsLaunchedByInstaller() && startupArguments.Length > 1 ? startupArguments[1] : null;
     }
 
     public static string[] GetStartupArguments()

@@ -1,17 +1,17 @@
 using ALVORIA.CrmDataProvider.Helper;
 
 /// <summary>
-/// The splash window the session shows while it connects: fy shows a status message, fz names
+/// The splash window the session shows while it connects: ShowStatus shows a status message, SetTitle names
 /// the tool in the title.
 /// </summary>
 public class StartupSplash : DefaultSplashScreen
 {
-    public void fy(string message)
+    public void ShowStatus(string message)
     {
         UpdateText(message);
     }
 
-    public void fz(string title)
+    public void SetTitle(string title)
     {
         Text = title;
     }
