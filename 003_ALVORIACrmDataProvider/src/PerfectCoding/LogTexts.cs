@@ -3,7 +3,7 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
     /// <summary>
     /// Characters that log lines are put together with.
     /// </summary>
-    public static class c
+    public static class LogCharacters
     {
         public const string AtSign = "@";
         public const string Backslash = "\\";

@@ -140,15 +140,15 @@ namespace ALVORIA.CrmDataProvider.Printing
                 // into domain. An "@" anywhere overrides this below, with the part before "@"
                 // taken as domain and the part after as user. A name without either separator gets
                 // an empty domain.
-                user = (inUser.Contains(c.Backslash) ? inUser.Split(c.Backslash.ToCharArray())[0] : inUser);
-                domain = (inUser.Contains(c.Backslash) ? inUser.Split(c.Backslash.ToCharArray())[1] : string.Empty);
-                if (inUser.Contains(c.AtSign))
+                user = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[0] : inUser);
+                domain = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[1] : string.Empty);
+                if (inUser.Contains(LogCharacters.AtSign))
                 {
-                    string[] ar = inUser.Split(c.AtSign.ToCharArray());
+                    string[] ar = inUser.Split(LogCharacters.AtSign.ToCharArray());
                     user = ar[1]; domain = ar[0];
                 }
 
-                if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(m.RequestedUser + user + c.Backslash + domain);
+                if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(m.RequestedUser + user + LogCharacters.Backslash + domain);
                 if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(m.CurrentUser + string.Format("Domain={0}, Name={1}, Machine={2}", Environment.UserDomainName, Environment.UserName, Environment.MachineName));
 
                 WindowsImpersonationContext impersonatedUser = null;
@@ -175,7 +175,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                 // pushed.
                 if (impersonatedUser == null)
                 {
-                    if (OnImpersonationFailed != null) OnImpersonationFailed(user + c.SquareBracketOpen + domain + c.SquareBracketClose);
+                    if (OnImpersonationFailed != null) OnImpersonationFailed(user + LogCharacters.SquareBracketOpen + domain + LogCharacters.SquareBracketClose);
                     returnValue = false;
                 }
 
@@ -292,7 +292,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                     // The DNS suffix of the local host name, e.g. "pc1.corp.local" gives
                     // "corp.local". Its result is not used in the comparison below, and any
                     // failure is ignored.
-                    currentName = Dns.GetHostEntry("LocalHost").HostName.Split(c.Dot.ToCharArray(), 2)[1].ToLower();
+                    currentName = Dns.GetHostEntry("LocalHost").HostName.Split(LogCharacters.Dot.ToCharArray(), 2)[1].ToLower();
                 }
                 catch { }
 
@@ -302,24 +302,24 @@ namespace ALVORIA.CrmDataProvider.Printing
                     // as user and the part after as domain, and "@" puts the domain first. With no
                     // separator, the current Windows domain is assumed, so only the user names are
                     // compared.
-                    if (inUserName.Contains(c.Backslash))
+                    if (inUserName.Contains(LogCharacters.Backslash))
                     {
-                        string[] ar = inUserName.Split(c.Backslash.ToCharArray());
+                        string[] ar = inUserName.Split(LogCharacters.Backslash.ToCharArray());
                         userName = ar[0]; domainName = ar[1];
                     }
-                    else if (inUserName.Contains(c.AtSign))
+                    else if (inUserName.Contains(LogCharacters.AtSign))
                     {
-                        string[] ar = inUserName.Split(c.AtSign.ToCharArray());
+                        string[] ar = inUserName.Split(LogCharacters.AtSign.ToCharArray());
                         userName = ar[1]; domainName = ar[0];
                     }
                     else { userName = inUserName; domainName = Environment.UserDomainName; }
 
                     //if the domain contains a divider, cut off after the last divider
-                    if (domainName.Contains(c.Dot))
+                    if (domainName.Contains(LogCharacters.Dot))
                     {
                         // Example: "corp.local" becomes "corp", and "a.b.c" becomes "a.b". This
                         // lets a dotted domain match the short name in Environment.UserDomainName.
-                        domainName = domainName.Substring(0, domainName.LastIndexOf(c.Dot));
+                        domainName = domainName.Substring(0, domainName.LastIndexOf(LogCharacters.Dot));
                     }
 
                     // Both domain and user must match, ignoring case. Any exception, such as a
