@@ -54,7 +54,7 @@ namespace SelriLor
 
         internal Timer serviceTimer;
         internal bool ShutDown = false;
-        internal bool fc = false;
+        internal bool ForceCancel = false;
         public const string _SERVICE_NAME = Properties.Resources.ModuleName;
 
         SelriLor.Helper.Configuration _Configuration;
@@ -676,12 +676,12 @@ namespace SelriLor
                     if (EvaluateCancel(parent)) return;
 
                     ServiceWorkState = SelriLor.Helper.Configuration.eWorkState.adding;
-                    ProcessCrmData ud = new ProcessCrmData(parent.Configuration.ConfigToAdd, parent.Configuration);
+                    ProcessCrmData updater = new ProcessCrmData(parent.Configuration.ConfigToAdd, parent.Configuration);
 
                     if (EvaluateCancel(parent)) return;
 
                     parent.eventLogger.WriteLine(parent.ServiceInstanceName + Properties.Resources.msg_UploadProcessStart, EventLogEntryType.Information);
-                    ud.UpdateRecords(parent);
+                    updater.UpdateRecords(parent);
                     ServiceWorkState = SelriLor.Helper.Configuration.eWorkState.finished;
                 }
                 // Runs also after a cancel, but not after a stop request, so an interrupted run

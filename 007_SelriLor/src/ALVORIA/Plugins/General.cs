@@ -44,12 +44,12 @@ namespace ALVORIA.Plugins
 
             //Insert a row into the ALVORIA_log entity
 
-            int intcounter1 = 0;
-            int intcounter2 = 0;
+            int chunkIndex = 0;
+            int chunkStart = 0;
 
 
             inPluginName += nameSuffix;
-            while (intcounter2 < inDebugmessage.Length)
+            while (chunkStart < inDebugmessage.Length)
             {
 
 
@@ -65,18 +65,18 @@ namespace ALVORIA.Plugins
                 {
                     // Only the first chunk keeps the bare name when inlogfilecounter is 0; later
                     // chunks get the counter and chunk index appended to keep names distinct.
-                    if (intcounter1 == 0)
+                    if (chunkIndex == 0)
                         ALVORIA_log.Attributes.Add(Languages.l.br(-843744051), inPluginName);
                     else
-                        ALVORIA_log.Attributes.Add(Languages.l.br(-843744051), inPluginName + Languages.l.br(-843744890) + inlogfilecounter.ToString() + Languages.l.br(-843744882) + intcounter1.ToString());
+                        ALVORIA_log.Attributes.Add(Languages.l.br(-843744051), inPluginName + Languages.l.br(-843744890) + inlogfilecounter.ToString() + Languages.l.br(-843744882) + chunkIndex.ToString());
 
                 }
                 else
                 {
-                    if (intcounter1 == 0)
+                    if (chunkIndex == 0)
                         ALVORIA_log.Attributes.Add(Languages.l.br(-843744051), inPluginName + Languages.l.br(-843744890) + inlogfilecounter.ToString());
                     else
-                        ALVORIA_log.Attributes.Add(Languages.l.br(-843744051), inPluginName + Languages.l.br(-843744890) + inlogfilecounter.ToString() + Languages.l.br(-843744882) + intcounter1.ToString());
+                        ALVORIA_log.Attributes.Add(Languages.l.br(-843744051), inPluginName + Languages.l.br(-843744890) + inlogfilecounter.ToString() + Languages.l.br(-843744882) + chunkIndex.ToString());
                 }
                 //
                 ALVORIA_log.Attributes.Add(Languages.l.br(-843744874), inticks);
@@ -88,13 +88,13 @@ namespace ALVORIA.Plugins
 
 
 				//Split the message into peices if longer than 100 000 characters
-				if (inDebugmessage.Length > intcounter2 + 100000)
+				if (inDebugmessage.Length > chunkStart + 100000)
 				{
-				    ALVORIA_log.Attributes.Add(Languages.l.br(-843744799), inDebugmessage.ToString(intcounter2, 100000));
+				    ALVORIA_log.Attributes.Add(Languages.l.br(-843744799), inDebugmessage.ToString(chunkStart, 100000));
                 }
 				else
 				{
-				    ALVORIA_log.Attributes.Add(Languages.l.br(-843744799), inDebugmessage.ToString(intcounter2, inDebugmessage.Length - intcounter2));
+				    ALVORIA_log.Attributes.Add(Languages.l.br(-843744799), inDebugmessage.ToString(chunkStart, inDebugmessage.Length - chunkStart));
                 }
 
 
@@ -104,8 +104,8 @@ namespace ALVORIA.Plugins
 
 
 				//Advance the counter for the attributename
-				intcounter2 = intcounter2 + 100000;
-				intcounter1 += 1;
+				chunkStart = chunkStart + 100000;
+				chunkIndex += 1;
 
 			}
 

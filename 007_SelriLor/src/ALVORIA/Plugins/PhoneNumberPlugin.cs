@@ -721,12 +721,12 @@ namespace ALVORIA.Plugins
 				lNameAttribute.Value = "irvsd_telefonnogo_nomeraid";
 				var lAliasAttribute = lFetchXmlDocument.CreateAttribute("alias");
 				lAliasAttribute.Value = "count";
-				var lAggregateAttribute2 = lFetchXmlDocument.CreateAttribute("aggregate");
-				lAggregateAttribute2.Value = "count";
+				var lCountAggregateAttribute = lFetchXmlDocument.CreateAttribute("aggregate");
+				lCountAggregateAttribute.Value = "count";
 				var newElement = lFetchXmlDocument.CreateElement("attribute");
 				newElement.Attributes.Append(lNameAttribute);
 				newElement.Attributes.Append(lAliasAttribute);
-				newElement.Attributes.Append(lAggregateAttribute2);
+				newElement.Attributes.Append(lCountAggregateAttribute);
 				((XmlElement)lFetchXmlDocument.GetElementsByTagName("fetch")[0]).GetElementsByTagName("entity")[0].AppendChild(newElement);
 			}
 			catch (Exception ex)

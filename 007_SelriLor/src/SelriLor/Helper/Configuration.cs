@@ -844,10 +844,10 @@ namespace SelriLor.Helper
                     theParseSuccess = false;
                     bool.TryParse(theRegistryKey.GetValue("PickupOnExistingData", false.ToString()).ToString(), out theParseSuccess);
                     this.PickupOnExistingData = theParseSuccess;
-                    int theParseBatchSize1 = 250;
+                    int theBatchSizeWithDefault = 250;
                     // Read again with a default of 250; this value replaces the earlier read.
-                    int.TryParse(theRegistryKey.GetValue("Batch Size", 250.ToString()).ToString(), out theParseBatchSize1);
-                    this.BatchSize = theParseBatchSize1;
+                    int.TryParse(theRegistryKey.GetValue("Batch Size", 250.ToString()).ToString(), out theBatchSizeWithDefault);
+                    this.BatchSize = theBatchSizeWithDefault;
 
                     // One "now" value is shared, so a missing start and end get the same time.
                     long theTicks = DateTime.Now.Ticks;
@@ -879,10 +879,10 @@ namespace SelriLor.Helper
                         if (b != null)
                         {
                             MemoryStream stream = new MemoryStream(b);
-                            Dictionary<string, List<string>> theConfig2 = null;
+                            Dictionary<string, List<string>> theConfigToAdd = null;
                             // Corrupt data is ignored and the previous dictionary is kept.
-                            Serialization.Deserialize(stream, ref theConfig2);
-                            this.ConfigToAdd = theConfig2;
+                            Serialization.Deserialize(stream, ref theConfigToAdd);
+                            this.ConfigToAdd = theConfigToAdd;
                         }
                     }
                     catch
@@ -891,14 +891,14 @@ namespace SelriLor.Helper
                     try // If we have a problem with translating it like this we dont want to stop the import, just no configuration
                     {
 
-                        byte[] b2 = (byte[])theRegistryKey.GetValue("ConfigToRemove", null);
-                        if (b2 != null)
+                        byte[] b = (byte[])theRegistryKey.GetValue("ConfigToRemove", null);
+                        if (b != null)
                         {
 
-                            MemoryStream stream2 = new MemoryStream(b2);
-                            Dictionary<string, List<string>> theConfiguration3 = null;
-                            Serialization.Deserialize(stream2, ref theConfiguration3);
-                            this.ConfigToRemove = theConfiguration3;
+                            MemoryStream stream = new MemoryStream(b);
+                            Dictionary<string, List<string>> theConfigToRemove = null;
+                            Serialization.Deserialize(stream, ref theConfigToRemove);
+                            this.ConfigToRemove = theConfigToRemove;
                         }
                     }
                     catch
@@ -1006,9 +1006,9 @@ namespace SelriLor.Helper
                     theParseSuccess = true;
                     bool.TryParse(theRegistryKey.GetValue("StopOnError", true.ToString()).ToString(), out theParseSuccess);
                     this.StopOnError = theParseSuccess;
-                    int theParseBatchSize1 = 250;
-                    int.TryParse(theRegistryKey.GetValue("Batch Size", 250.ToString()).ToString(), out theParseBatchSize1);
-                    this.BatchSize = theParseBatchSize1;
+                    int theBatchSizeWithDefault = 250;
+                    int.TryParse(theRegistryKey.GetValue("Batch Size", 250.ToString()).ToString(), out theBatchSizeWithDefault);
+                    this.BatchSize = theBatchSizeWithDefault;
 
                     long theTicks = DateTime.Now.Ticks;
                     try

@@ -35,7 +35,7 @@ namespace SelriLor.Helper
 
         int changesRequired;
         Configuration config;
-        Dictionary<string, List<string>> changeSet1;
+        Dictionary<string, List<string>> _changeSet;
         StringBuilder sb = new StringBuilder();
         int _progBarUpdate;
         static bool _UpdateFinished;
@@ -58,7 +58,7 @@ namespace SelriLor.Helper
 
         public Configuration Config { get => config; set => config = value; }
 
-        public Dictionary<string, List<string>> changeSet { get => changeSet1; set => changeSet1 = value; }
+        public Dictionary<string, List<string>> changeSet { get => _changeSet; set => _changeSet = value; }
         #endregion
 
         #region Private Methods
@@ -196,7 +196,7 @@ namespace SelriLor.Helper
         /// <summary>
         /// The main run. It first builds or reloads the table-to-id map, then saves it in batches.
         /// The dump file and the resume registry value are removed only after a run that finished
-        /// without the fc flag.
+        /// without the ForceCancel flag.
         /// </summary>
         public void UpdateRecords(SelriVik parent)
         {
@@ -236,9 +236,9 @@ namespace SelriLor.Helper
                     {
                         Debug.Instance.DebugMsg("Dump file found @" + dumpFile);
 
-                        if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var rk1 && rk1 != null)
+                        if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var preparingKey && preparingKey != null)
                         {
-                            rk1.SetValue("Progress", "Preparing");
+                            preparingKey.SetValue("Progress", "Preparing");
 
                             SelriVik.SetProgressSummmary("Progress", "Preparing");
                         }
@@ -251,9 +251,9 @@ namespace SelriLor.Helper
                             try
                             {
 
-                                if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var rk2 && rk2 != null)
+                                if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var pickupKey && pickupKey != null)
                                 {
-                                    rk2.SetValue("Progress", "We are attempting pickup on previous save data");
+                                    pickupKey.SetValue("Progress", "We are attempting pickup on previous save data");
                                     SelriVik.SetProgressSummmary("Progress", "We are attempting pickup on previous save data");
                                 }
 
@@ -285,9 +285,9 @@ namespace SelriLor.Helper
                                     Debug.Instance.DebugMsg("Unable to pickup on data error received @" + ex.Message);
                                 }
 
-                                if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var rk3 && rk3 != null)
+                                if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var pickupDoneKey && pickupDoneKey != null)
                                 {
-                                    rk3.SetValue("Progress", "Pickup completed - or process was aborted with error");
+                                    pickupDoneKey.SetValue("Progress", "Pickup completed - or process was aborted with error");
                                     SelriVik.SetProgressSummmary("Progress", "Pickup completed - or process was aborted with error");
                                 }
                             }
@@ -334,9 +334,9 @@ namespace SelriLor.Helper
 
                             query.Criteria.AddFilter(filter);
 
-                            if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var progSubKey1 && progSubKey1 != null)
+                            if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var tableProgressKey && tableProgressKey != null)
                             {
-                                progSubKey1.SetValue("Progress", "Processing Table " + itm.Key);
+                                tableProgressKey.SetValue("Progress", "Processing Table " + itm.Key);
                                 SelriVik.SetProgressSummmary("Progress", "Processing Table " + itm.Key);
                             }
 
@@ -393,9 +393,9 @@ namespace SelriLor.Helper
                             Debug.Instance.DebugMsg("Error serializing" + ex.Message);
                         }
 
-                        if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var progSubKey2 && progSubKey2 != null)
+                        if (Registry.LocalMachine.CreateSubKey(System.IO.Path.Combine(ALVORIA.CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, "ProgressDetail", parent.Configuration.ManagedConnection.InitParameters.AccessibleCrmServerNameWithOrganisation)) is var subSetsKey && subSetsKey != null)
                         {
-                            progSubKey2.SetValue("Progress", "Recreate SubSets");
+                            subSetsKey.SetValue("Progress", "Recreate SubSets");
 
                             SelriVik.SetProgressSummmary("Progress", "Recreate SubSets");
                         }
@@ -535,9 +535,9 @@ namespace SelriLor.Helper
                                     }
                                     #endregion
 
-                                    // When fc is set, this table and all remaining tables are left
+                                    // When ForceCancel is set, this table and all remaining tables are left
                                     // unsaved, and the run is not marked finished.
-                                    if (parent.fc==true){
+                                    if (parent.ForceCancel==true){
                                         break;
                                     }
 
@@ -548,7 +548,7 @@ namespace SelriLor.Helper
                             }
                         }
                         if (SelriVik.EvaluateCancel(parent, true)) { return; }
-                        if (parent.fc == true)
+                        if (parent.ForceCancel == true)
                         {
                             break;
                         }
@@ -583,9 +583,9 @@ namespace SelriLor.Helper
                         }
 
                     }
-                    // The run counts as finished only if it was not stopped by fc or a cancel,
+                    // The run counts as finished only if it was not stopped by ForceCancel or a cancel,
                     // so the dump file and the resume key are kept for the next run.
-                    if (!parent.fc && !SelriVik.EvaluateCancel(parent, true))
+                    if (!parent.ForceCancel && !SelriVik.EvaluateCancel(parent, true))
                     {
                         UpdateProcessFinished = true;
                     }

@@ -71,10 +71,10 @@ namespace SelriLor.Management
 						l.br(-843753164)
 					});
 					RichMessageBox.ShowDialog(list, l.br(-843752797), (string)null, (string)null, false, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-					InitParameters initParameters2 = LoginFormCRM5.ShowConnectionDialog(false, initParameters, true);
-					if (initParameters2 != null)
+					InitParameters dialogParameters = LoginFormCRM5.ShowConnectionDialog(false, initParameters, true);
+					if (dialogParameters != null)
 					{
-						initParameters = initParameters2;
+						initParameters = dialogParameters;
 					}
 					if (initParameters != null)
 					{
@@ -87,10 +87,10 @@ namespace SelriLor.Management
 					inAutoStart = false;
 				}
 				configuration = new SelriLor.Helper.Configuration(registryKey);
-				string text2 = Path.Combine(DPRegistryController.ApplicationInstallationPath, l.br(-843752760));
-				if (!Directory.Exists(text2))
+				string logFolder = Path.Combine(DPRegistryController.ApplicationInstallationPath, l.br(-843752760));
+				if (!Directory.Exists(logFolder))
 				{
-					Directory.CreateDirectory(text2);
+					Directory.CreateDirectory(logFolder);
 				}
 				configuration.UniqueServiceName = endPointID;
 				configuration.InitParameters = new InitParameters(initParameters.ActiveProfile);
@@ -103,7 +103,7 @@ namespace SelriLor.Management
 				// StartTime and EndTime both take the current time when the dialog is built.
 				configuration.StartTime = DateTime.Now;
 				configuration.EndTime = DateTime.Now;
-				configuration.LogFilePath = text2;
+				configuration.LogFilePath = logFolder;
 				configuration.PickupOnExistingData = true;
 				configuration.StopOnError = true;
 				configuration.ConfigToAdd = toAdd;
@@ -126,18 +126,18 @@ namespace SelriLor.Management
 			}
 			if (inAutoStart)
 			{
-				List<object> list2 = new List<object>();
-				string text3 = l.br(-843752730) + Environment.NewLine + 
+				List<object> autoStartNotice = new List<object>();
+				string autoStartText = l.br(-843752730) + Environment.NewLine + 
 					l.br(-843752908) + Environment.NewLine +
 					l.br(-843752552) + Environment.NewLine + 
 					Environment.NewLine;
-				list2.Add(text3);
-				list2.Add(new string[]
+				autoStartNotice.Add(autoStartText);
+				autoStartNotice.Add(new string[]
 				{
 					l.br(-843753206),
 					l.br(-843752455)
 				});
-				RichMessageBox.ShowDialog(list2, l.br(-843752602), DPRegistryController.ApplicationRegistryRoot, l.br(-843754338), true, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				RichMessageBox.ShowDialog(autoStartNotice, l.br(-843752602), DPRegistryController.ApplicationRegistryRoot, l.br(-843754338), true, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				this.ServiceControl.SaveConfig();
 				// AutoStart is set here only after the notice and save, so it is true only when
 				// inAutoStart survived the credential loop.

@@ -145,27 +145,27 @@ namespace ALVORIA.Plugins.Common
 				// Only conditions whose attribute name is a key in the dictionary are examined;
 				// the lookup uses the dictionary's comparer, which is case-sensitive unless the
 				// caller built it otherwise.
-				foreach (Microsoft.Xrm.Sdk.Query.ConditionExpression item1 in inConditions.Where(inXON => inDicConditions.ContainsKey(inXON.AttributeName)))
+				foreach (Microsoft.Xrm.Sdk.Query.ConditionExpression condition in inConditions.Where(inXON => inDicConditions.ContainsKey(inXON.AttributeName)))
 				{
 
 
-					inWP.Debugger?.Information(Languages.l.br(-843744175) + item1.AttributeName + Languages.l.br(-843744132)  + item1.Operator + Languages.l.br(-843744132) + item1.Values.Count.ToString());
+					inWP.Debugger?.Information(Languages.l.br(-843744175) + condition.AttributeName + Languages.l.br(-843744132)  + condition.Operator + Languages.l.br(-843744132) + condition.Values.Count.ToString());
 
 
 
 					//
 					// Look thru condition
-                    foreach (string item2 in item1.Values.Where(inVO => inVO is string))
+                    foreach (string conditionValue in condition.Values.Where(inVO => inVO is string))
                     {
 
                         // strConditions is a class, so setting found or returnXML here changes the
                         // entry held in the caller's dictionary, with no write-back needed.
-                        strConditions cons = inDicConditions[item1.AttributeName];
+                        strConditions cons = inDicConditions[condition.AttributeName];
 
 
 						//
 						// Check if condition is the same
-                        if (cons.op.Equals(item1.Operator.ToString(), StringComparison.OrdinalIgnoreCase) && cons.value.Equals(item2, StringComparison.OrdinalIgnoreCase))
+                        if (cons.op.Equals(condition.Operator.ToString(), StringComparison.OrdinalIgnoreCase) && cons.value.Equals(conditionValue, StringComparison.OrdinalIgnoreCase))
                             cons.found = true;
 
 						//
@@ -174,7 +174,7 @@ namespace ALVORIA.Plugins.Common
 						{
                             // For the XML-marker entry any string value is accepted and the last
                             // one seen wins, since later values overwrite returnXML.
-                            cons.returnXML = item2.ToString();
+                            cons.returnXML = conditionValue.ToString();
                             cons.found = true;
                         }
 
@@ -324,38 +324,38 @@ namespace ALVORIA.Plugins.Common
 				//
 				// Look thru output
 				//
-				foreach (var item1 in inWP.PluginManager.Context.OutputParameters)
+				foreach (var outputParameter in inWP.PluginManager.Context.OutputParameters)
 				{
 
 
-					inWP.Debugger?.Information(Languages.l.br(-843743582) + item1.Key.ToString());
-					inWP.Debugger?.Information(Languages.l.br(-843743560) + item1.Value.ToString());
+					inWP.Debugger?.Information(Languages.l.br(-843743582) + outputParameter.Key.ToString());
+					inWP.Debugger?.Information(Languages.l.br(-843743560) + outputParameter.Value.ToString());
 					// The cast assumes every output parameter is an EntityCollection; the first
 					// one that isn't ends the whole output section through the catch below.
-					Microsoft.Xrm.Sdk.EntityCollection values = (Microsoft.Xrm.Sdk.EntityCollection)item1.Value;
+					Microsoft.Xrm.Sdk.EntityCollection values = (Microsoft.Xrm.Sdk.EntityCollection)outputParameter.Value;
 					inWP.Debugger?.Information(Languages.l.br(-843743524) + values.EntityName.ToString());
 					inWP.Debugger?.Information(Languages.l.br(-843743510) + values.TotalRecordCount.ToString());
 
 
-					foreach (Microsoft.Xrm.Sdk.Entity item2 in values.Entities)
+					foreach (Microsoft.Xrm.Sdk.Entity record in values.Entities)
 					{
 
 
-						inWP.Debugger?.Information(Languages.l.br(-843743742) + item2.LogicalName);
+						inWP.Debugger?.Information(Languages.l.br(-843743742) + record.LogicalName);
 
 
-						foreach (var e in item2.Attributes)
+						foreach (var e in record.Attributes)
 						{
 
 
 							// A null attribute value throws here and, lacking an inner catch, ends
 							// the output section.
-							string vvv = e.Value.ToString();
+							string valueText = e.Value.ToString();
 							// Long values are cut to inDebugMaxLength characters, e.g. 200 keeps
 							// the first 200 of a 1,000-character value.
-							if (vvv.Length > inDebugMaxLength)
-								vvv = vvv.Substring(0, inDebugMaxLength);
-							inWP.Debugger?.Information(Languages.l.br(-843743728) + e.Key + Languages.l.br(-843744132) + vvv);
+							if (valueText.Length > inDebugMaxLength)
+								valueText = valueText.Substring(0, inDebugMaxLength);
+							inWP.Debugger?.Information(Languages.l.br(-843743728) + e.Key + Languages.l.br(-843744132) + valueText);
 
 
 						}
