@@ -353,9 +353,9 @@ namespace SharepointRESTAPI
                 {
                     ErrorMessage = we.Message;
                     // The error response is disposed after its body has been read.
-                    using (var asd = we.Response)
+                    using (var errorResponse = we.Response)
                     {
-                        if (asd is HttpWebResponse webResponse)
+                        if (errorResponse is HttpWebResponse webResponse)
                         {
                             using (Stream stream = webResponse.GetResponseStream())
                             {

@@ -38,7 +38,7 @@ namespace SharepointRESTAPI.Sharepoint.EndPoints
 
 
         #region Properties
-        protected SharepointBase _sharepointBase { get => _sharepointBase1; set => _sharepointBase1 = value; }
+        protected SharepointBase _sharepointBase { get => sharepointBaseValue; set => sharepointBaseValue = value; }
         protected string SelectExpression
         {
             get
@@ -188,7 +188,7 @@ namespace SharepointRESTAPI.Sharepoint.EndPoints
             return new KeyValuePair<System.Enum, object>(inKey, inValue);
         }
 
-        private SharepointBase _sharepointBase1;
+        private SharepointBase sharepointBaseValue;
         #endregion
     }
 
