@@ -410,9 +410,9 @@ namespace QuameRel {
         // built the same way, from the file name, the WordMailMerge property and the parent folder
         // name.
         existingTemplates = ExistingTemplates();
-          foreach (var template1 in existingTemplates.Entities) {
-          templateList.Add(template1.GetAttributeValue<String>("alvoria_name") + template1.GetAttributeValue<String>("alvoria_entitytype") + template1.GetAttributeValue<String>("alvoria_group"));
-          list_template_guids.Add(template1.Id);
+          foreach (var existingTemplate in existingTemplates.Entities) {
+          templateList.Add(existingTemplate.GetAttributeValue<String>("alvoria_name") + existingTemplate.GetAttributeValue<String>("alvoria_entitytype") + existingTemplate.GetAttributeValue<String>("alvoria_group"));
+          list_template_guids.Add(existingTemplate.Id);
         }
           foreach (ZlpFileInfo template in files) {
           currentRecord++;
@@ -629,11 +629,11 @@ namespace QuameRel {
     public bool ImportDirectory(ZlpDirectoryInfo directory) {
       var globalSuccess = true;
       try {
-        var files2 = directory.GetFiles("*", SearchOption.AllDirectories);
+        var files = directory.GetFiles("*", SearchOption.AllDirectories);
         if (Debugger.DebuggingIsActive) {
-          ManagedConnection.Instance.DebugMsg(string.Format("Import {0} Templates", files2.Length));
+          ManagedConnection.Instance.DebugMsg(string.Format("Import {0} Templates", files.Length));
         }
-        foreach (ZlpFileInfo template in files2) {
+        foreach (ZlpFileInfo template in files) {
           currentRecord++;
 
           var success = false;

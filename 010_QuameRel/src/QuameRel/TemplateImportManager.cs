@@ -1175,7 +1175,7 @@ namespace QuameRel
                     {
                         if (memoryBox_result == TemplateImportExport.TemplateImportManager.MemoryBoxResult.Yes)
                         {
-                            var settingValue1 = Titan.Settings.SimpleSettings.RetrieveSingleSettingsKey(Titan.Settings.eProduct.AutoMerge, "doNotOverwriteOwnerOnImport", iManagedConn);
+                            var doNotOverwriteOwner = Titan.Settings.SimpleSettings.RetrieveSingleSettingsKey(Titan.Settings.eProduct.AutoMerge, "doNotOverwriteOwnerOnImport", iManagedConn);
 
                             if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("TemplateImportManager.Import update template in crm");
 
@@ -1262,7 +1262,7 @@ namespace QuameRel
                             annotationEntity.Attributes.Add("filename", name);
                             annotationEntity.Attributes.Add("mimetype", "application/msword");
                             annotationEntity.Attributes.Add("documentbody", filestring);
-                            if (String.IsNullOrEmpty(settingValue1) || settingValue1.ToLower() == "false")
+                            if (String.IsNullOrEmpty(doNotOverwriteOwner) || doNotOverwriteOwner.ToLower() == "false")
                                 annotationEntity.Attributes.Add("ownerid", (new EntityReference("systemuser", this.iManagedConn.CrmCommunicator.GetCurrentCrmUser().UserId)));
                             annotationEntity.Attributes.Add("objectid", new EntityReference(existingTemplate.LogicalName, existingTemplate.Id));
 
@@ -1296,7 +1296,7 @@ namespace QuameRel
 
                         else if (memoryBox_result == TemplateImportExport.TemplateImportManager.MemoryBoxResult.CreateNew)
                         {
-                            var settingValue1 = Titan.Settings.SimpleSettings.RetrieveSingleSettingsKey(Titan.Settings.eProduct.AutoMerge, "doNotOverwriteOwnerOnImport", iManagedConn);
+                            var doNotOverwriteOwner = Titan.Settings.SimpleSettings.RetrieveSingleSettingsKey(Titan.Settings.eProduct.AutoMerge, "doNotOverwriteOwnerOnImport", iManagedConn);
 
                             //Check non-existing number-extensions for duplicate handling
                             int i = 1;
@@ -1373,7 +1373,7 @@ namespace QuameRel
                             annotationEntity.Attributes.Add("mimetype", "application/msword");
                             annotationEntity.Attributes.Add("documentbody", filestring);
 
-                            if (String.IsNullOrWhiteSpace(settingValue1) || settingValue1.ToLower() == "false")
+                            if (String.IsNullOrWhiteSpace(doNotOverwriteOwner) || doNotOverwriteOwner.ToLower() == "false")
                                 annotationEntity.Attributes.Add("ownerid", (new EntityReference("systemuser", this.iManagedConn.CrmCommunicator.GetCurrentCrmUser().UserId)));
 
                             annotationEntity.Attributes.Add("objectid", new EntityReference(crmentity.LogicalName, createResponse.id));
@@ -1401,7 +1401,7 @@ namespace QuameRel
                 }
                 else
                 {
-                    var settingValue1 = Titan.Settings.SimpleSettings.RetrieveSingleSettingsKey(Titan.Settings.eProduct.AutoMerge, "doNotOverwriteOwnerOnImport", iManagedConn);
+                    var doNotOverwriteOwner = Titan.Settings.SimpleSettings.RetrieveSingleSettingsKey(Titan.Settings.eProduct.AutoMerge, "doNotOverwriteOwnerOnImport", iManagedConn);
 
                     if (Debugger.DebuggingIsActive) ManagedConnection.Instance.DebugMsg("TemplateImportManager.Import create template in crm");
 
@@ -1431,7 +1431,7 @@ namespace QuameRel
                     annotationEntity.Attributes.Add("mimetype", "application/msword");
                     annotationEntity.Attributes.Add("documentbody", filestring);
 
-                    if (String.IsNullOrWhiteSpace(settingValue1) || settingValue1.ToLower() == "false")
+                    if (String.IsNullOrWhiteSpace(doNotOverwriteOwner) || doNotOverwriteOwner.ToLower() == "false")
                         annotationEntity.Attributes.Add("ownerid", (new EntityReference("systemuser", this.iManagedConn.CrmCommunicator.GetCurrentCrmUser().UserId)));
                     annotationEntity.Attributes.Add("objectid", new EntityReference(crmentity.LogicalName, createResponse.id));
 
