@@ -240,11 +240,11 @@ namespace ALVORIA.LormeLix
                         string xmlPagingCookie = null;
 
                         string fetch = (string)GetAttributeByName("alvoria_fetch", entity, preImageEntity);
-                        string fetch2 = (string)GetAttributeByName("alvoria_fetch2", entity, preImageEntity);
+                        string previousFetch = (string)GetAttributeByName("alvoria_fetch2", entity, preImageEntity);
 
                         // A changed query starts again at page 1; the previous query is kept in a
                         // second field so the change can be noticed.
-                        if (fetch != fetch2)
+                        if (fetch != previousFetch)
                         {
                             pageNumber = 1;
                         }

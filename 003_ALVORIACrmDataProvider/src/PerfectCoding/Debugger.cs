@@ -224,7 +224,7 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                     if (propDetail != null)
                     {
                         var item = propDetail.GetValue(inException, null);
-                        object item2 = null;
+                        object faultMessage = null;
                         object traceText = null;
 
                         if (item != null)
@@ -242,11 +242,11 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                                     dLine = DebugLine.New(Debugger.eMsgType.Exception, this.IndentLevel, instanceID, this.MethodName, this.callingAssemblyName, ParentTag);
                                     dLine.Message = "InnerFault: " + item.GetType().ToString();
                                     DebugMsg(dLine);
-                                    item2 = propMsg.GetValue(item, null);
+                                    faultMessage = propMsg.GetValue(item, null);
                                     traceText = propTraceText.GetValue(item, null);
-                                    if (item2 != null)
+                                    if (faultMessage != null)
                                     {
-                                        dbgMsg = "Message: " + item2.ToString();
+                                        dbgMsg = "Message: " + faultMessage.ToString();
                                         dLine = DebugLine.New(Debugger.eMsgType.Exception, this.IndentLevel, instanceID, this.MethodName, this.callingAssemblyName, ParentTag);
                                         dLine.Message = dbgMsg;
                                         DebugMsg(dLine);
@@ -258,12 +258,12 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                                         dLine = DebugLine.New(Debugger.eMsgType.Exception, this.IndentLevel, instanceID, this.MethodName, this.callingAssemblyName, ParentTag);
                                         dLine.Message = dbgMsg;
                                         DebugMsg(dLine);
-                                        if (item2 == null)
+                                        if (faultMessage == null)
                                         {
                                             item = propDetail.GetValue(item, null);
                                         }
                                     }
-                                    if (traceText == null && item2 == null)
+                                    if (traceText == null && faultMessage == null)
                                     {
                                         item = null;
                                     }
@@ -558,22 +558,22 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                                 // per-user files named below, such as
                                 // "debug_<user>_20240101_10-00-00-000.log".
                                 string fileNameStart = new FileInfo(fileName).Name.Replace(".log", "_");
-                                DirectoryInfo di2 = new FileInfo(fileName).Directory;
-                                if (di2.Name.ToLower() != "log")
+                                DirectoryInfo logFolder = new FileInfo(fileName).Directory;
+                                if (logFolder.Name.ToLower() != "log")
                                 {
-                                    di2 = new DirectoryInfo(Path.Combine(di2.FullName, "log"));
-                                    if (!di2.Exists)
+                                    logFolder = new DirectoryInfo(Path.Combine(logFolder.FullName, "log"));
+                                    if (!logFolder.Exists)
                                     {
-                                        di2.Create();
+                                        logFolder.Create();
                                     }
                                 }
                                 // GetFiles is looked up through reflection with the (string,
                                 // SearchOption) overload. If that overload is not found, the
                                 // cleanup is skipped and no exception is thrown.
-                                MethodInfo method = di2.GetType().GetMethod("GetFiles", new Type[] { typeof(string), typeof(SearchOption) });
+                                MethodInfo method = logFolder.GetType().GetMethod("GetFiles", new Type[] { typeof(string), typeof(SearchOption) });
                                 if (method != null)
                                 {
-                                    foreach (var log in (FileInfo[])method.Invoke(di2, new object[] { "*.log", SearchOption.TopDirectoryOnly }))
+                                    foreach (var log in (FileInfo[])method.Invoke(logFolder, new object[] { "*.log", SearchOption.TopDirectoryOnly }))
                                     {
                                         {
                                             // Files whose name contains this marker are never
@@ -631,9 +631,9 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                                     DateTime start = DateTime.Now;
                                     TimeSpan runtime;
                                     FileInfo fi = new FileInfo(Debugger.LogFiles.Logs[key].LogFileName);
-                                    FileInfo fi2 = new FileInfo(fileName);
+                                    FileInfo configuredFile = new FileInfo(fileName);
                                     string newFileName = "";
-                                    newFileName = Path.Combine(fi.DirectoryName, fi2.Name.Replace(".log", "_" + parent.UserIdentity + "_" + DateTime.Now.ToString("yyyyMMdd_HH-mm-ss-fff") + ".log"));
+                                    newFileName = Path.Combine(fi.DirectoryName, configuredFile.Name.Replace(".log", "_" + parent.UserIdentity + "_" + DateTime.Now.ToString("yyyyMMdd_HH-mm-ss-fff") + ".log"));
                                     Debugger.LogFiles.Logs[key].LogFileName = newFileName;
                                     Debugger.LogFiles.Logs[key].LogFileSize = 0;
                                     // The old file is deleted only when zipping reports success,
@@ -684,23 +684,23 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                                 {
                                     fs = new FileStream(fileName, FileMode.Append);
                                 }
-                                catch (IOException io2)
+                                catch (IOException openError)
                                 {
                                     // For this one HResult, the line goes to a new time-stamped
                                     // file in the same folder, but the registry entry keeps the
                                     // old name. Any other IO error is wrapped and thrown, and the
                                     // surrounding catch then swallows it.
-                                    if (io2.HResult == -2147024864)
+                                    if (openError.HResult == -2147024864)
                                     {
                                         FileInfo fi = new FileInfo(Debugger.LogFiles.Logs[key].LogFileName);
-                                        FileInfo fi2 = new FileInfo(fileName);
+                                        FileInfo configuredFile = new FileInfo(fileName);
                                         string newFileName = "";
-                                        newFileName = Path.Combine(fi.DirectoryName, fi2.Name.Replace(".log", "_" + parent.UserIdentity + "_" + DateTime.Now.ToString("yyyyMMdd_HH-mm-ss-fff") + ".log"));
+                                        newFileName = Path.Combine(fi.DirectoryName, configuredFile.Name.Replace(".log", "_" + parent.UserIdentity + "_" + DateTime.Now.ToString("yyyyMMdd_HH-mm-ss-fff") + ".log"));
                                         fs = new FileStream(newFileName, FileMode.Append);
                                     }
                                     else
                                     {
-                                        throw new Exception("Error while opening File", io2);
+                                        throw new Exception("Error while opening File", openError);
                                     }
                                 }
                             }
