@@ -1,4 +1,4 @@
-// Prepares an SV1 run (mono's csharp script, run in the service's output folder; see README):
+// Prepares a run of the service (mono's csharp script, run in the service's output folder; see README):
 // a saved profile pointing at the data file $SV1_DIR/crm.json, and a job queued by the service's own
 // Configuration.Save under its registry root: the phone fields of contacts, old rows removed first.
 using System.Collections.Generic;

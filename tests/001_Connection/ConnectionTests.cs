@@ -16,7 +16,7 @@ using Entity = Microsoft.Xrm.Sdk.Entity;
 namespace Suite.Tests.Connection
 {
     /// <summary>
-    /// DP1, DP3, DP5 through the program's own path: a saved profile -> InitParameters ->
+    /// Through the program's own path: a saved profile -> InitParameters ->
     /// ManagedConnection -> CrmService2011 -> the tooling client over the stand-in's data file.
     /// </summary>
     [Collection("Connection")]

@@ -17,7 +17,7 @@ using static Suite.Tests.Dialogs;
 namespace Suite.Tests.Connection
 {
     /// <summary>
-    /// DP2 under Xvfb: the login dialog, the profile manager and the organization selector, each
+    /// Under Xvfb: the login dialog, the profile manager and the organization selector, each
     /// driven through its own handlers while it is shown modally.
     /// </summary>
     [Collection("Connection")]

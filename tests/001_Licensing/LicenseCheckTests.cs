@@ -10,7 +10,7 @@ using Xunit;
 namespace Suite.Tests.Licensing
 {
     /// <summary>
-    /// DP6: ManagedConnection.CheckLicense -> LicenseHelperDotNet -> LicenseValidation over the
+    /// ManagedConnection.CheckLicense -> LicenseHelperDotNet -> LicenseValidation over the
     /// in-memory CRM. No key is made: an empty key is the trial counted from the install folder's
     /// date (the folder named in the product's machine key), and any key given is refused.
     /// </summary>

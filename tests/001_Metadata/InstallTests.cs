@@ -21,7 +21,7 @@ namespace Suite.Tests.Metadata
     using Xunit;
     using static Suite.Tests.Private;
 
-    /// <summary>DP7: the 001 install-status window installs and uninstalls a product's handler against the in-memory CRM.</summary>
+    /// <summary>The 001 install-status window installs and uninstalls a product's handler against the in-memory CRM.</summary>
     /// <remarks>Runs after every other class (collections run by name): once the window has closed, HTTP requests of this
     /// process can stall under Mono for a minute and more, and the SharePoint tests then time out.</remarks>
     [Collection("Window of the product's setup")]

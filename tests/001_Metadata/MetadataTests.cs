@@ -9,7 +9,7 @@ namespace Suite.Tests.Metadata
     using Microsoft.Xrm.Sdk.Query;
     using Xunit;
 
-    /// <summary>DP4: metadata, roles and privileges over a saved profile to the in-memory CRM.</summary>
+    /// <summary>Metadata, roles and privileges over a saved profile to the in-memory CRM.</summary>
     public class MetadataTests
     {
         private static readonly Guid UserId = new Guid("11111111-0000-0000-0000-000000000001");

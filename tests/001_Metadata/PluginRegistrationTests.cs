@@ -6,7 +6,7 @@ namespace Suite.Tests.Metadata
     using ALVORIA.CrmDataProvider.Plugins;
     using Xunit;
 
-    /// <summary>DP7: a plug-in assembly registered with a step and an image, then unregistered.</summary>
+    /// <summary>A plug-in assembly registered with a step and an image, then unregistered.</summary>
     public class PluginRegistrationTests
     {
         private static readonly Guid UpdateFilter = Guid.NewGuid();

@@ -8,7 +8,7 @@ namespace Suite.Tests.Metadata
     using CrmDataProvider.CRMWebService;
     using Xunit;
 
-    /// <summary>DP7: a solution zip loaded, imported, published, exported and deleted through the solution classes.</summary>
+    /// <summary>A solution zip loaded, imported, published, exported and deleted through the solution classes.</summary>
     public class SolutionTests
     {
         private const string User = "{\"records\":{\"systemuser\":[{\"domainname\":\"CONTOSO\\\\admin\"}]}}";

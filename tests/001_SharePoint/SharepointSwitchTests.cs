@@ -11,7 +11,7 @@ namespace Suite.Tests.SharePoint
     using Xunit;
 
     /// <summary>
-    /// DP8 through 001's SharepointSwitch (HookToNORVIRA, REST path) against the SharePoint
+    /// Through 001's SharepointSwitch (HookToNORVIRA, REST path) against the SharePoint
     /// stand-in on a free loopback port, backed by a temporary folder with one library.
     /// </summary>
     public sealed class SharepointSwitchTests : SharePointSite

@@ -18,7 +18,7 @@ using static Suite.Tests.Dialogs;
 namespace Suite.Tests.LicenseManager
 {
     /// <summary>
-    /// LM1-LM5: the License Manager's own forms, created headless under Xvfb, driven through the
+    /// The License Manager's own forms, created headless under Xvfb, driven through the
     /// handlers their buttons and timer call, over the in-memory CRM reached by a saved profile.
     /// </summary>
     public class LicenseManagerTests

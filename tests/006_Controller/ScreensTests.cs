@@ -14,7 +14,7 @@ using static Suite.Tests.Private;
 namespace Suite.Tests.Controller
 {
     /// <summary>
-    /// CT2: the configuration tool launched by the install framework for an organization of the
+    /// The configuration tool launched by the install framework for an organization of the
     /// in-memory CRM; its screens save the ticked fields, the edited filter XML, and apply a change set.
     /// </summary>
     public class ScreensTests : IDisposable

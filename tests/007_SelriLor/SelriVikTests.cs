@@ -19,7 +19,7 @@ namespace Suite.Tests.SelriLor
     using Xunit;
     using static Suite.Tests.Private;
 
-    /// <summary>SV1: the service's timer tick works off the queued job over the in-memory CRM.</summary>
+    /// <summary>The service's timer tick works off the queued job over the in-memory CRM.</summary>
     public class SelriVikTests : IDisposable
     {
         private const string Numbers = "irvsd_telefonnyie_nomera";

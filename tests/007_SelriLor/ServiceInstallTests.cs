@@ -4,7 +4,7 @@ namespace Suite.Tests.SelriLor
     using PelveTix;
     using Xunit;
 
-    /// <summary>SV2: install and uninstall as the setup screen calls them, through the service executable's start.</summary>
+    /// <summary>Install and uninstall as the setup screen calls them, through the service executable's start.</summary>
     public class ServiceInstallTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Suite.Tests.Templates
 {
     /// <summary>
-    /// TC1-TC3: the console's start, ConsoleAppBase.Main, with the arguments a user types.
+    /// The console's start, ConsoleAppBase.Main, with the arguments a user types.
     /// </summary>
     [Collection("Templates")]
     public class TemplateConsoleTests
