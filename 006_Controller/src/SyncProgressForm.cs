@@ -626,7 +626,7 @@ public sealed class SyncProgressForm : Form {
     /// Every batch result reaches this method, and it throws. When a batch returns a result,
     /// StartDeletion leaves through that exception.
     /// </summary>
-    private void UpdateData(EntityCollection returnedEntities, ref int currentPosition, int p, PhoneNumberPlugin plu) {
+    private void UpdateData(EntityCollection returnedEntities, ref int currentPosition, int totalCount, PhoneNumberPlugin phonePlugin) {
         throw new NotSupportedException();
     }
     #endregion Methods

@@ -88,7 +88,7 @@ namespace ALVORIA.LicenseManager.Forms
             pnlLoading.BringToFront();
 
             // cannot load the ListMenuControl without handle (e.g. invokerequired)
-            IntPtr handle2 = this.cmMenu.Handle;
+            IntPtr menuHandle = this.cmMenu.Handle;
 
             // Loading is deferred to a one-second timer so the form can be shown and pump messages
             // before the blocking connection and licence checks start.
