@@ -70,7 +70,7 @@ namespace SelriLor.Management
 						l.br(-843753206),
 						l.br(-843753164)
 					});
-					RichMessageBox.ShowDialog(list, l.br(-843752797), (string)null, (string)null, false, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+					RichMessageBox.ShowDialog(list, l.br(-843752797), null, null, false, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					InitParameters dialogParameters = LoginFormCRM5.ShowConnectionDialog(false, initParameters, true);
 					if (dialogParameters != null)
 					{

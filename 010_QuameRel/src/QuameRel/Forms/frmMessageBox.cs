@@ -19,7 +19,7 @@ namespace QuameRel.Forms {
         }
 
         public static DialogResult Show(string title, string description, frmMessageBox.MessageType type, string detail) {
-            return frmMessageBox.Show(title, description, type, detail, (Control)null);
+            return frmMessageBox.Show(title, description, type, detail, null);
         }
 
         public static DialogResult Show(string title, string description, frmMessageBox.MessageType type, string detail, Control additionalControl) {
@@ -44,7 +44,7 @@ namespace QuameRel.Forms {
         /// instead.
         /// </summary>
         public static DialogResult ShowError(string title, string description, Exception exeptionDetail, bool showStackTrace) {
-            string detail = (string)null;
+            string detail = null;
             string stackTrace = "No Stack Trace";
             if (exeptionDetail != null) {
                 detail = exeptionDetail.Message;
@@ -54,7 +54,7 @@ namespace QuameRel.Forms {
                     detail = detail + Environment.NewLine + stackTrace;
                 }
             }
-            return frmMessageBox.Show(title, description, frmMessageBox.MessageType.Error, detail, (Control)null, MessageBoxButtons.OK, MessageBoxDefaultButton.Button1, FormStartPosition.CenterParent);
+            return frmMessageBox.Show(title, description, frmMessageBox.MessageType.Error, detail, null, MessageBoxButtons.OK, MessageBoxDefaultButton.Button1, FormStartPosition.CenterParent);
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace QuameRel.Forms {
         }
 
         public static DialogResult Show(Exception exc) {
-            return frmMessageBox.Show(exc, (string)null);
+            return frmMessageBox.Show(exc, null);
         }
 
         public static DialogResult Show(Exception exc, string extendedtitle) {
@@ -85,7 +85,7 @@ namespace QuameRel.Forms {
         public static DialogResult Show(Exception exc, string extendedtitle, bool ShowInnerEx, bool ShowStack) {
             string title = Helper.MsgBoxError;
             string stackTrace = "No Stack Trace";
-            string detail = (string)null;
+            string detail = null;
             if (!string.IsNullOrEmpty(extendedtitle))
                 title = title + " - " + extendedtitle;
             if (ShowInnerEx) {
@@ -102,7 +102,7 @@ namespace QuameRel.Forms {
                 // newline before the stack text.
                 detail = detail + Environment.NewLine + stackTrace;
             }
-            return frmMessageBox.Show(title, exc.Message, frmMessageBox.MessageType.Error, detail, (Control)null, MessageBoxButtons.OK, MessageBoxDefaultButton.Button1);
+            return frmMessageBox.Show(title, exc.Message, frmMessageBox.MessageType.Error, detail, null, MessageBoxButtons.OK, MessageBoxDefaultButton.Button1);
         }
 
         /// <summary>
@@ -118,12 +118,12 @@ namespace QuameRel.Forms {
             try {
                 // A missing value defaults to false, so the dialog shows. A stored string such as
                 // "True" converts, but text Convert.ToBoolean cannot parse lands in the catch.
-                if (Convert.ToBoolean(registryKey.GetValue(strValue, (object)false)))
+                if (Convert.ToBoolean(registryKey.GetValue(strValue, false)))
                     return dr;
             } catch {
                 // An unreadable stored value is overwritten with true and the dialog is skipped,
                 // so it is never shown again for that key.
-                registryKey.SetValue(strValue, (object)true);
+                registryKey.SetValue(strValue, true);
                 return dr;
             }
             using (frmMessageForm frmMessageForm = new frmMessageForm(title, description, type, detail, additionalControl, msgButtons, MessageBoxDefaultButton.Button1)) {
@@ -132,7 +132,7 @@ namespace QuameRel.Forms {
                 CheckBox checkBox = (CheckBox)frmMessageForm.AdditionalControl;
                 // Writes the checkbox state after every showing, so unticking it later turns the
                 // dialog back on.
-                registryKey.SetValue(strValue, (object)checkBox.Checked);
+                registryKey.SetValue(strValue, checkBox.Checked);
                 return frmMessageForm.DialogResult;
             }
         }
@@ -141,7 +141,7 @@ namespace QuameRel.Forms {
         /// Returns null for None and for any value not in the switch, meaning no icon.
         /// </summary>
         public static System.Drawing.Image GetImage(frmMessageBox.MessageType type) {
-            System.Drawing.Image image = (System.Drawing.Image)null;
+            System.Drawing.Image image = null;
             switch (type) {
                 case frmMessageBox.MessageType.Error:
                     image = (System.Drawing.Image)Resources.ResourceManager.GetObject("Icon_PlainSeries_DeleteCross_Normal_48x48");
