@@ -63,7 +63,6 @@ public sealed class InstallStatus : DefaultInstallStatus
     {
         // Resolves to the Tools subfolder of the install path, for example <install
         // path>\Tools\ALVORIALicenseManager.exe. Whether the file exists is not checked.
-        string path = System.IO.Path.Combine(cdp.DPController.DPRegistryController.ApplicationInstallationPath, "Tools", "ALVORIALicenseManager.exe");
-        return path;
+        return System.IO.Path.Combine(cdp.DPController.DPRegistryController.ApplicationInstallationPath, "Tools", "ALVORIALicenseManager.exe");
     }
 }

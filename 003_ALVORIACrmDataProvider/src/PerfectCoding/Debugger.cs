@@ -626,7 +626,7 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                                 // time-stamped file name and its size is reset to zero before the
                                 // old file is zipped. The current line therefore always goes into
                                 // the new file.
-                                if (Debugger.LogFiles.Logs[key].LogFileSize > (1024 * 1024 * 10))
+                                if (Debugger.LogFiles.Logs[key].LogFileSize > Debugger.MAX_LOGFILE_SIZE)
                                 {
                                     DateTime start = DateTime.Now;
                                     TimeSpan runtime;

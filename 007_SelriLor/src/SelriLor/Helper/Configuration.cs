@@ -604,7 +604,7 @@ namespace SelriLor.Helper
                 // Names longer than 256 characters are cut to the first 256 when building a new
                 // key path.
                 if (theValidatedRegistryEntryName.Length > MaximumInstanceLength)
-                    theValidatedRegistryEntryName = theValidatedRegistryEntryName.Substring(0, 256);
+                    theValidatedRegistryEntryName = theValidatedRegistryEntryName.Substring(0, MaximumInstanceLength);
                                                 
                 // Check if we have a registry root
                 if (this.RegistryRoot == null)
