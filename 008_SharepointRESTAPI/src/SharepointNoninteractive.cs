@@ -25,9 +25,9 @@ internal static class JsonResponseParser<T> where T : class
     /// Static fields on a generic class are separate for each closed T, so each T builds its
     /// serializers once.
     /// </summary>
-    static System.Runtime.Serialization.Json.DataContractJsonSerializer NullResponseJSON_DSRCJJ = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(SharepointRESTAPI.JSON.Sharepoint.JSONNullResponse));
+    static System.Runtime.Serialization.Json.DataContractJsonSerializer NullResponseSerializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(SharepointRESTAPI.JSON.Sharepoint.JSONNullResponse));
 
-    static System.Runtime.Serialization.Json.DataContractJsonSerializer GenericSwitchJSON_DSRCJJ = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(T));
+    static System.Runtime.Serialization.Json.DataContractJsonSerializer ResponseSerializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(T));
 
     public static T Parse(string jsonResponse)
     {
@@ -37,7 +37,7 @@ internal static class JsonResponseParser<T> where T : class
         {
 
             // A null reply fails here, because its shape does not match T.
-            result = (T)GenericSwitchJSON_DSRCJJ.ReadObject(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(jsonResponse)));
+            result = (T)ResponseSerializer.ReadObject(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(jsonResponse)));
         }
         
         catch
@@ -45,7 +45,7 @@ internal static class JsonResponseParser<T> where T : class
             try
             {
                     
-                var nullvalue = ((SharepointRESTAPI.JSON.Sharepoint.JSONNullResponse)NullResponseJSON_DSRCJJ.ReadObject(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(jsonResponse))));
+                var nullvalue = ((SharepointRESTAPI.JSON.Sharepoint.JSONNullResponse)NullResponseSerializer.ReadObject(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(jsonResponse))));
                         
 
                 // If the reply parses as something other than an odata.null reply, or that flag is
