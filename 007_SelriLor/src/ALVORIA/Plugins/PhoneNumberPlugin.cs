@@ -1116,17 +1116,17 @@ namespace ALVORIA.Plugins
 					// ThrowOnException; otherwise an empty list is returned.
 					throw new Exception("settings parameter is empty");
 				}
-				XmlDocument lST = new XmlDocument();
+				XmlDocument lSettingsDocument = new XmlDocument();
 				try
 				{
-					lST.LoadXml(lSettings);
+					lSettingsDocument.LoadXml(lSettings);
 				}
 				catch (Exception ex)
 				{
 					throw new Exception($"Error loading settings: {ex.Message}");
 				}
 				inWP.Debugger?.Information("Get SearchPhoneFields");
-				XmlNode lNode = General.FindNode(inEntityName.ToLower(), lST.ChildNodes);
+				XmlNode lNode = General.FindNode(inEntityName.ToLower(), lSettingsDocument.ChildNodes);
 				if (lNode != null)
 				{
 					inWP.Debugger?.Information("Parse");

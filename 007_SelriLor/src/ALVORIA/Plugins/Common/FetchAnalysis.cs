@@ -244,7 +244,7 @@ namespace ALVORIA.Plugins.Common
 						// This is a service round trip per FetchExpression parameter; a response
 						// of another type leaves fetchindData null and the parameter is skipped
 						// below.
-						FetchXmlToQueryExpressionResponse translatefetchQueryResponse = serv.Execute((Microsoft.Xrm.Sdk.OrganizationRequest)translateFetchQueryRequest) as FetchXmlToQueryExpressionResponse;
+						FetchXmlToQueryExpressionResponse translatefetchQueryResponse = serv.Execute(translateFetchQueryRequest) as FetchXmlToQueryExpressionResponse;
 						fetchindData = translatefetchQueryResponse?.Query;
 
 					}
