@@ -629,11 +629,11 @@ namespace QuameRel {
     public bool ImportDirectory(ZlpDirectoryInfo directory) {
       var globalSuccess = true;
       try {
-        var files = directory.GetFiles("*", SearchOption.AllDirectories);
+        var directoryFiles = directory.GetFiles("*", SearchOption.AllDirectories);
         if (Debugger.DebuggingIsActive) {
-          ManagedConnection.Instance.DebugMsg(string.Format("Import {0} Templates", files.Length));
+          ManagedConnection.Instance.DebugMsg(string.Format("Import {0} Templates", directoryFiles.Length));
         }
-        foreach (ZlpFileInfo template in files) {
+        foreach (ZlpFileInfo template in directoryFiles) {
           currentRecord++;
 
           var success = false;
