@@ -23,7 +23,7 @@ namespace Suite.Tests.Connection
     public class ConnectionTests
     {
         [Fact]
-        public void DP1_SavedProfile_Connects_AndWhoAmIAnswersTheProfileUser()
+        public void SavedProfile_Connects_AndWhoAmIAnswersTheProfileUser()
         {
             using (var org = new CrmOrg())
             {
@@ -38,7 +38,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP1_ProfileWhoseDataFileCannotBeOpened_FailsTheConnection()
+        public void ProfileWhoseDataFileCannotBeOpened_FailsTheConnection()
         {
             using (var org = new CrmOrg())
             {
@@ -49,7 +49,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP1_IsolatedConnection_ConnectsWithTheCallersParameters_NotTheSavedProfile()
+        public void IsolatedConnection_ConnectsWithTheCallersParameters_NotTheSavedProfile()
         {
             using (var saved = new CrmOrg())
             using (var other = new CrmOrg())
@@ -67,7 +67,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP3_RecordCreatedThroughTheCommunicator_ComesBackThroughFetchXml()
+        public void RecordCreatedThroughTheCommunicator_ComesBackThroughFetchXml()
         {
             using (var org = new CrmOrg())
             {
@@ -85,7 +85,7 @@ namespace Suite.Tests.Connection
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void DP3_FetchPaging_JoinsEveryPageInOrder_WithOrWithoutThePagingCookie(bool suppressCookie)
+        public void FetchPaging_JoinsEveryPageInOrder_WithOrWithoutThePagingCookie(bool suppressCookie)
         {
             using (var org = new CrmOrg())
             {
@@ -101,7 +101,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP3_FetchPaging_ALaterPageThatFails_FailsTheFetch()
+        public void FetchPaging_ALaterPageThatFails_FailsTheFetch()
         {
             using (var org = new CrmOrg())
             {
@@ -116,7 +116,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP3_FetchPaging_StartsAtThePageTheQueryNames()
+        public void FetchPaging_StartsAtThePageTheQueryNames()
         {
             using (var org = new CrmOrg())
             {
@@ -132,7 +132,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP5_SimpleSettings_ReadsTheProductKey_AndUpsertWritesANewOne()
+        public void SimpleSettings_ReadsTheProductKey_AndUpsertWritesANewOne()
         {
             using (var org = new CrmOrg())
             {
@@ -149,7 +149,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP5_SettingsEntity_CreatedForAProductWithoutOne_KeepsItsValuesInCrm()
+        public void SettingsEntity_CreatedForAProductWithoutOne_KeepsItsValuesInCrm()
         {
             using (var org = new CrmOrg())
             {
@@ -166,7 +166,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP5_Translation_UsesTheCrmUsersLanguage_AndFallsBackToTheDefaultText()
+        public void Translation_UsesTheCrmUsersLanguage_AndFallsBackToTheDefaultText()
         {
             using (var org = new CrmOrg(uiLanguageId: 1031))
             {

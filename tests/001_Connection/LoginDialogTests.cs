@@ -30,7 +30,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP2_LoginDialog_ConnectsWithTheSavedProfile_AndSavesTheChangedOneAsANewProfile()
+        public void LoginDialog_ConnectsWithTheSavedProfile_AndSavesTheChangedOneAsANewProfile()
         {
             using (var org = new CrmOrg())
             {
@@ -79,7 +79,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP2_LoginDialog_UnchangedPresetProfile_IsReturnedWithoutSavingAnother()
+        public void LoginDialog_UnchangedPresetProfile_IsReturnedWithoutSavingAnother()
         {
             using (var org = new CrmOrg())
             {
@@ -103,7 +103,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP2_LoginDialog_ChangedProfile_IsUpdatedInPlaceWhenTheUserChoosesUpdate()
+        public void LoginDialog_ChangedProfile_IsUpdatedInPlaceWhenTheUserChoosesUpdate()
         {
             using (var org = new CrmOrg())
             {
@@ -124,7 +124,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP2_LoginDialog_CancelledBeforeAProfileIsChosen_ReturnsNothing()
+        public void LoginDialog_CancelledBeforeAProfileIsChosen_ReturnsNothing()
         {
             InitParameters chosen = WhileAnswering(() => LoginFormCRM5.ShowConnectionDialog(false),
                 // Posted, so that the timer answers the confirmation the click opens.
@@ -135,7 +135,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP2_LoginDialog_MissingUserName_GetsItsOwnMessage_AndDiscoveryStaysOff()
+        public void LoginDialog_MissingUserName_GetsItsOwnMessage_AndDiscoveryStaysOff()
         {
             using (var login = new LoginFormCRM5(null, false))
             {
@@ -158,7 +158,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP2_ManageProfiles_RenamesAndDeletesTheSelectedProfile()
+        public void ManageProfiles_RenamesAndDeletesTheSelectedProfile()
         {
             using (var org = new CrmOrg())
             using (var form = new ManageProfilesForm())
@@ -198,7 +198,7 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
-        public void DP2_SelectOrganization_OkTakesTheChosenOrganization()
+        public void SelectOrganization_OkTakesTheChosenOrganization()
         {
             var orgs = new List<OrganizationDetail> { new OrganizationDetail { UniqueName = "sales", FriendlyName = "Sales" }, new OrganizationDetail { UniqueName = "service", FriendlyName = "Service" } };
             bool debugging = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive;
