@@ -128,16 +128,16 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             return false;
         }
         // Backing fields of the events below; the install steps raise the events through them.
-        private InstallManager.RequestConfigLauncherForOrganization hkc;
-        private OrganizationBrowser.OrganizationEvent hkd;
-        private InstallManager.LaunchConfigFailedForOrganization hke;
-        private InstallManager.ChangeSitemap hkf;
-        private InstallManager.ContinueRequestSiteMapFailed hkg;
-        private InstallManager.ContinueRequest hkh;
-        private InstallManager.RequestControlInfoUpgrade hki;
-        private InstallManager.OnRequestIISSiteInstallation hkj;
-        private InstallManager.IISSiteRequestApplicatioPort hkk;
-        private InstallManager.VoidDelegate hkl;
+        private InstallManager.RequestConfigLauncherForOrganization onConfigurationNotFoundForOrganization;
+        private OrganizationBrowser.OrganizationEvent afterLaunchConfigForOrganization;
+        private InstallManager.LaunchConfigFailedForOrganization onLaunchConfigFailedForOrganization;
+        private InstallManager.ChangeSitemap onRemoveSiteMap;
+        private InstallManager.ContinueRequestSiteMapFailed onContinueRemoveSiteMapFailedRequest;
+        private InstallManager.ContinueRequest onContinueCustomUpgradeActionRequest;
+        private InstallManager.RequestControlInfoUpgrade onApplicationUpgradeStart;
+        private InstallManager.OnRequestIISSiteInstallation onContinueUpgradeIISSiteInstallation;
+        private InstallManager.IISSiteRequestApplicatioPort onIISSiteUpgradeRequestApplicationPort;
+        private InstallManager.VoidDelegate onUpgradeFinished;
         /// <summary>
         /// Each add and remove below follows the same lock-free pattern. It reads the current
         /// delegate, builds the combined or reduced one, and publishes it with CompareExchange only
@@ -148,7 +148,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.RequestConfigLauncherForOrganization requestConfigLauncherForOrganization = this.hkc;
+                InstallManager.RequestConfigLauncherForOrganization requestConfigLauncherForOrganization = this.onConfigurationNotFoundForOrganization;
                 InstallManager.RequestConfigLauncherForOrganization requestConfigLauncherForOrganization2;
                 do
                 {
@@ -156,7 +156,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     InstallManager.RequestConfigLauncherForOrganization value2 = (InstallManager.RequestConfigLauncherForOrganization)Delegate.Combine(requestConfigLauncherForOrganization2, value);
                     // CompareExchange returns the value it found. If that is not the snapshot,
                     // another thread changed the field, and the loop runs again.
-                    requestConfigLauncherForOrganization = Interlocked.CompareExchange<InstallManager.RequestConfigLauncherForOrganization>(ref this.hkc, value2, requestConfigLauncherForOrganization2);
+                    requestConfigLauncherForOrganization = Interlocked.CompareExchange<InstallManager.RequestConfigLauncherForOrganization>(ref this.onConfigurationNotFoundForOrganization, value2, requestConfigLauncherForOrganization2);
                 }
                 while (requestConfigLauncherForOrganization != requestConfigLauncherForOrganization2);
             }
@@ -164,7 +164,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             // handler method is enough to unsubscribe it.
             remove
             {
-                InstallManager.RequestConfigLauncherForOrganization requestConfigLauncherForOrganization = this.hkc;
+                InstallManager.RequestConfigLauncherForOrganization requestConfigLauncherForOrganization = this.onConfigurationNotFoundForOrganization;
                 InstallManager.RequestConfigLauncherForOrganization requestConfigLauncherForOrganization2;
                 do
                 {
@@ -172,7 +172,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     InstallManager.RequestConfigLauncherForOrganization value2 = (InstallManager.RequestConfigLauncherForOrganization)Delegate.Remove(requestConfigLauncherForOrganization2, value);
                     // Removing a handler that was never added leaves the list unchanged, and the
                     // loop still ends after one pass.
-                    requestConfigLauncherForOrganization = Interlocked.CompareExchange<InstallManager.RequestConfigLauncherForOrganization>(ref this.hkc, value2, requestConfigLauncherForOrganization2);
+                    requestConfigLauncherForOrganization = Interlocked.CompareExchange<InstallManager.RequestConfigLauncherForOrganization>(ref this.onConfigurationNotFoundForOrganization, value2, requestConfigLauncherForOrganization2);
                 }
                 while (requestConfigLauncherForOrganization != requestConfigLauncherForOrganization2);
             }
@@ -182,25 +182,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                OrganizationBrowser.OrganizationEvent organizationEvent = this.hkd;
+                OrganizationBrowser.OrganizationEvent organizationEvent = this.afterLaunchConfigForOrganization;
                 OrganizationBrowser.OrganizationEvent organizationEvent2;
                 do
                 {
                     organizationEvent2 = organizationEvent;
                     OrganizationBrowser.OrganizationEvent value2 = (OrganizationBrowser.OrganizationEvent)Delegate.Combine(organizationEvent2, value);
-                    organizationEvent = Interlocked.CompareExchange<OrganizationBrowser.OrganizationEvent>(ref this.hkd, value2, organizationEvent2);
+                    organizationEvent = Interlocked.CompareExchange<OrganizationBrowser.OrganizationEvent>(ref this.afterLaunchConfigForOrganization, value2, organizationEvent2);
                 }
                 while (organizationEvent != organizationEvent2);
             }
             remove
             {
-                OrganizationBrowser.OrganizationEvent organizationEvent = this.hkd;
+                OrganizationBrowser.OrganizationEvent organizationEvent = this.afterLaunchConfigForOrganization;
                 OrganizationBrowser.OrganizationEvent organizationEvent2;
                 do
                 {
                     organizationEvent2 = organizationEvent;
                     OrganizationBrowser.OrganizationEvent value2 = (OrganizationBrowser.OrganizationEvent)Delegate.Remove(organizationEvent2, value);
-                    organizationEvent = Interlocked.CompareExchange<OrganizationBrowser.OrganizationEvent>(ref this.hkd, value2, organizationEvent2);
+                    organizationEvent = Interlocked.CompareExchange<OrganizationBrowser.OrganizationEvent>(ref this.afterLaunchConfigForOrganization, value2, organizationEvent2);
                 }
                 while (organizationEvent != organizationEvent2);
             }
@@ -210,25 +210,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.LaunchConfigFailedForOrganization launchConfigFailedForOrganization = this.hke;
+                InstallManager.LaunchConfigFailedForOrganization launchConfigFailedForOrganization = this.onLaunchConfigFailedForOrganization;
                 InstallManager.LaunchConfigFailedForOrganization launchConfigFailedForOrganization2;
                 do
                 {
                     launchConfigFailedForOrganization2 = launchConfigFailedForOrganization;
                     InstallManager.LaunchConfigFailedForOrganization value2 = (InstallManager.LaunchConfigFailedForOrganization)Delegate.Combine(launchConfigFailedForOrganization2, value);
-                    launchConfigFailedForOrganization = Interlocked.CompareExchange<InstallManager.LaunchConfigFailedForOrganization>(ref this.hke, value2, launchConfigFailedForOrganization2);
+                    launchConfigFailedForOrganization = Interlocked.CompareExchange<InstallManager.LaunchConfigFailedForOrganization>(ref this.onLaunchConfigFailedForOrganization, value2, launchConfigFailedForOrganization2);
                 }
                 while (launchConfigFailedForOrganization != launchConfigFailedForOrganization2);
             }
             remove
             {
-                InstallManager.LaunchConfigFailedForOrganization launchConfigFailedForOrganization = this.hke;
+                InstallManager.LaunchConfigFailedForOrganization launchConfigFailedForOrganization = this.onLaunchConfigFailedForOrganization;
                 InstallManager.LaunchConfigFailedForOrganization launchConfigFailedForOrganization2;
                 do
                 {
                     launchConfigFailedForOrganization2 = launchConfigFailedForOrganization;
                     InstallManager.LaunchConfigFailedForOrganization value2 = (InstallManager.LaunchConfigFailedForOrganization)Delegate.Remove(launchConfigFailedForOrganization2, value);
-                    launchConfigFailedForOrganization = Interlocked.CompareExchange<InstallManager.LaunchConfigFailedForOrganization>(ref this.hke, value2, launchConfigFailedForOrganization2);
+                    launchConfigFailedForOrganization = Interlocked.CompareExchange<InstallManager.LaunchConfigFailedForOrganization>(ref this.onLaunchConfigFailedForOrganization, value2, launchConfigFailedForOrganization2);
                 }
                 while (launchConfigFailedForOrganization != launchConfigFailedForOrganization2);
             }
@@ -238,25 +238,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.ChangeSitemap changeSitemap = this.hkf;
+                InstallManager.ChangeSitemap changeSitemap = this.onRemoveSiteMap;
                 InstallManager.ChangeSitemap changeSitemap2;
                 do
                 {
                     changeSitemap2 = changeSitemap;
                     InstallManager.ChangeSitemap value2 = (InstallManager.ChangeSitemap)Delegate.Combine(changeSitemap2, value);
-                    changeSitemap = Interlocked.CompareExchange<InstallManager.ChangeSitemap>(ref this.hkf, value2, changeSitemap2);
+                    changeSitemap = Interlocked.CompareExchange<InstallManager.ChangeSitemap>(ref this.onRemoveSiteMap, value2, changeSitemap2);
                 }
                 while (changeSitemap != changeSitemap2);
             }
             remove
             {
-                InstallManager.ChangeSitemap changeSitemap = this.hkf;
+                InstallManager.ChangeSitemap changeSitemap = this.onRemoveSiteMap;
                 InstallManager.ChangeSitemap changeSitemap2;
                 do
                 {
                     changeSitemap2 = changeSitemap;
                     InstallManager.ChangeSitemap value2 = (InstallManager.ChangeSitemap)Delegate.Remove(changeSitemap2, value);
-                    changeSitemap = Interlocked.CompareExchange<InstallManager.ChangeSitemap>(ref this.hkf, value2, changeSitemap2);
+                    changeSitemap = Interlocked.CompareExchange<InstallManager.ChangeSitemap>(ref this.onRemoveSiteMap, value2, changeSitemap2);
                 }
                 while (changeSitemap != changeSitemap2);
             }
@@ -266,25 +266,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.ContinueRequestSiteMapFailed continueRequestSiteMapFailed = this.hkg;
+                InstallManager.ContinueRequestSiteMapFailed continueRequestSiteMapFailed = this.onContinueRemoveSiteMapFailedRequest;
                 InstallManager.ContinueRequestSiteMapFailed continueRequestSiteMapFailed2;
                 do
                 {
                     continueRequestSiteMapFailed2 = continueRequestSiteMapFailed;
                     InstallManager.ContinueRequestSiteMapFailed value2 = (InstallManager.ContinueRequestSiteMapFailed)Delegate.Combine(continueRequestSiteMapFailed2, value);
-                    continueRequestSiteMapFailed = Interlocked.CompareExchange<InstallManager.ContinueRequestSiteMapFailed>(ref this.hkg, value2, continueRequestSiteMapFailed2);
+                    continueRequestSiteMapFailed = Interlocked.CompareExchange<InstallManager.ContinueRequestSiteMapFailed>(ref this.onContinueRemoveSiteMapFailedRequest, value2, continueRequestSiteMapFailed2);
                 }
                 while (continueRequestSiteMapFailed != continueRequestSiteMapFailed2);
             }
             remove
             {
-                InstallManager.ContinueRequestSiteMapFailed continueRequestSiteMapFailed = this.hkg;
+                InstallManager.ContinueRequestSiteMapFailed continueRequestSiteMapFailed = this.onContinueRemoveSiteMapFailedRequest;
                 InstallManager.ContinueRequestSiteMapFailed continueRequestSiteMapFailed2;
                 do
                 {
                     continueRequestSiteMapFailed2 = continueRequestSiteMapFailed;
                     InstallManager.ContinueRequestSiteMapFailed value2 = (InstallManager.ContinueRequestSiteMapFailed)Delegate.Remove(continueRequestSiteMapFailed2, value);
-                    continueRequestSiteMapFailed = Interlocked.CompareExchange<InstallManager.ContinueRequestSiteMapFailed>(ref this.hkg, value2, continueRequestSiteMapFailed2);
+                    continueRequestSiteMapFailed = Interlocked.CompareExchange<InstallManager.ContinueRequestSiteMapFailed>(ref this.onContinueRemoveSiteMapFailedRequest, value2, continueRequestSiteMapFailed2);
                 }
                 while (continueRequestSiteMapFailed != continueRequestSiteMapFailed2);
             }
@@ -294,25 +294,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.ContinueRequest continueRequest = this.hkh;
+                InstallManager.ContinueRequest continueRequest = this.onContinueCustomUpgradeActionRequest;
                 InstallManager.ContinueRequest continueRequest2;
                 do
                 {
                     continueRequest2 = continueRequest;
                     InstallManager.ContinueRequest value2 = (InstallManager.ContinueRequest)Delegate.Combine(continueRequest2, value);
-                    continueRequest = Interlocked.CompareExchange<InstallManager.ContinueRequest>(ref this.hkh, value2, continueRequest2);
+                    continueRequest = Interlocked.CompareExchange<InstallManager.ContinueRequest>(ref this.onContinueCustomUpgradeActionRequest, value2, continueRequest2);
                 }
                 while (continueRequest != continueRequest2);
             }
             remove
             {
-                InstallManager.ContinueRequest continueRequest = this.hkh;
+                InstallManager.ContinueRequest continueRequest = this.onContinueCustomUpgradeActionRequest;
                 InstallManager.ContinueRequest continueRequest2;
                 do
                 {
                     continueRequest2 = continueRequest;
                     InstallManager.ContinueRequest value2 = (InstallManager.ContinueRequest)Delegate.Remove(continueRequest2, value);
-                    continueRequest = Interlocked.CompareExchange<InstallManager.ContinueRequest>(ref this.hkh, value2, continueRequest2);
+                    continueRequest = Interlocked.CompareExchange<InstallManager.ContinueRequest>(ref this.onContinueCustomUpgradeActionRequest, value2, continueRequest2);
                 }
                 while (continueRequest != continueRequest2);
             }
@@ -322,25 +322,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.RequestControlInfoUpgrade requestControlInfoUpgrade = this.hki;
+                InstallManager.RequestControlInfoUpgrade requestControlInfoUpgrade = this.onApplicationUpgradeStart;
                 InstallManager.RequestControlInfoUpgrade requestControlInfoUpgrade2;
                 do
                 {
                     requestControlInfoUpgrade2 = requestControlInfoUpgrade;
                     InstallManager.RequestControlInfoUpgrade value2 = (InstallManager.RequestControlInfoUpgrade)Delegate.Combine(requestControlInfoUpgrade2, value);
-                    requestControlInfoUpgrade = Interlocked.CompareExchange<InstallManager.RequestControlInfoUpgrade>(ref this.hki, value2, requestControlInfoUpgrade2);
+                    requestControlInfoUpgrade = Interlocked.CompareExchange<InstallManager.RequestControlInfoUpgrade>(ref this.onApplicationUpgradeStart, value2, requestControlInfoUpgrade2);
                 }
                 while (requestControlInfoUpgrade != requestControlInfoUpgrade2);
             }
             remove
             {
-                InstallManager.RequestControlInfoUpgrade requestControlInfoUpgrade = this.hki;
+                InstallManager.RequestControlInfoUpgrade requestControlInfoUpgrade = this.onApplicationUpgradeStart;
                 InstallManager.RequestControlInfoUpgrade requestControlInfoUpgrade2;
                 do
                 {
                     requestControlInfoUpgrade2 = requestControlInfoUpgrade;
                     InstallManager.RequestControlInfoUpgrade value2 = (InstallManager.RequestControlInfoUpgrade)Delegate.Remove(requestControlInfoUpgrade2, value);
-                    requestControlInfoUpgrade = Interlocked.CompareExchange<InstallManager.RequestControlInfoUpgrade>(ref this.hki, value2, requestControlInfoUpgrade2);
+                    requestControlInfoUpgrade = Interlocked.CompareExchange<InstallManager.RequestControlInfoUpgrade>(ref this.onApplicationUpgradeStart, value2, requestControlInfoUpgrade2);
                 }
                 while (requestControlInfoUpgrade != requestControlInfoUpgrade2);
             }
@@ -350,25 +350,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.OnRequestIISSiteInstallation onRequestIISSiteInstallation = this.hkj;
+                InstallManager.OnRequestIISSiteInstallation onRequestIISSiteInstallation = this.onContinueUpgradeIISSiteInstallation;
                 InstallManager.OnRequestIISSiteInstallation onRequestIISSiteInstallation2;
                 do
                 {
                     onRequestIISSiteInstallation2 = onRequestIISSiteInstallation;
                     InstallManager.OnRequestIISSiteInstallation value2 = (InstallManager.OnRequestIISSiteInstallation)Delegate.Combine(onRequestIISSiteInstallation2, value);
-                    onRequestIISSiteInstallation = Interlocked.CompareExchange<InstallManager.OnRequestIISSiteInstallation>(ref this.hkj, value2, onRequestIISSiteInstallation2);
+                    onRequestIISSiteInstallation = Interlocked.CompareExchange<InstallManager.OnRequestIISSiteInstallation>(ref this.onContinueUpgradeIISSiteInstallation, value2, onRequestIISSiteInstallation2);
                 }
                 while (onRequestIISSiteInstallation != onRequestIISSiteInstallation2);
             }
             remove
             {
-                InstallManager.OnRequestIISSiteInstallation onRequestIISSiteInstallation = this.hkj;
+                InstallManager.OnRequestIISSiteInstallation onRequestIISSiteInstallation = this.onContinueUpgradeIISSiteInstallation;
                 InstallManager.OnRequestIISSiteInstallation onRequestIISSiteInstallation2;
                 do
                 {
                     onRequestIISSiteInstallation2 = onRequestIISSiteInstallation;
                     InstallManager.OnRequestIISSiteInstallation value2 = (InstallManager.OnRequestIISSiteInstallation)Delegate.Remove(onRequestIISSiteInstallation2, value);
-                    onRequestIISSiteInstallation = Interlocked.CompareExchange<InstallManager.OnRequestIISSiteInstallation>(ref this.hkj, value2, onRequestIISSiteInstallation2);
+                    onRequestIISSiteInstallation = Interlocked.CompareExchange<InstallManager.OnRequestIISSiteInstallation>(ref this.onContinueUpgradeIISSiteInstallation, value2, onRequestIISSiteInstallation2);
                 }
                 while (onRequestIISSiteInstallation != onRequestIISSiteInstallation2);
             }
@@ -378,25 +378,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.IISSiteRequestApplicatioPort iissiteRequestApplicatioPort = this.hkk;
+                InstallManager.IISSiteRequestApplicatioPort iissiteRequestApplicatioPort = this.onIISSiteUpgradeRequestApplicationPort;
                 InstallManager.IISSiteRequestApplicatioPort iissiteRequestApplicatioPort2;
                 do
                 {
                     iissiteRequestApplicatioPort2 = iissiteRequestApplicatioPort;
                     InstallManager.IISSiteRequestApplicatioPort value2 = (InstallManager.IISSiteRequestApplicatioPort)Delegate.Combine(iissiteRequestApplicatioPort2, value);
-                    iissiteRequestApplicatioPort = Interlocked.CompareExchange<InstallManager.IISSiteRequestApplicatioPort>(ref this.hkk, value2, iissiteRequestApplicatioPort2);
+                    iissiteRequestApplicatioPort = Interlocked.CompareExchange<InstallManager.IISSiteRequestApplicatioPort>(ref this.onIISSiteUpgradeRequestApplicationPort, value2, iissiteRequestApplicatioPort2);
                 }
                 while (iissiteRequestApplicatioPort != iissiteRequestApplicatioPort2);
             }
             remove
             {
-                InstallManager.IISSiteRequestApplicatioPort iissiteRequestApplicatioPort = this.hkk;
+                InstallManager.IISSiteRequestApplicatioPort iissiteRequestApplicatioPort = this.onIISSiteUpgradeRequestApplicationPort;
                 InstallManager.IISSiteRequestApplicatioPort iissiteRequestApplicatioPort2;
                 do
                 {
                     iissiteRequestApplicatioPort2 = iissiteRequestApplicatioPort;
                     InstallManager.IISSiteRequestApplicatioPort value2 = (InstallManager.IISSiteRequestApplicatioPort)Delegate.Remove(iissiteRequestApplicatioPort2, value);
-                    iissiteRequestApplicatioPort = Interlocked.CompareExchange<InstallManager.IISSiteRequestApplicatioPort>(ref this.hkk, value2, iissiteRequestApplicatioPort2);
+                    iissiteRequestApplicatioPort = Interlocked.CompareExchange<InstallManager.IISSiteRequestApplicatioPort>(ref this.onIISSiteUpgradeRequestApplicationPort, value2, iissiteRequestApplicatioPort2);
                 }
                 while (iissiteRequestApplicatioPort != iissiteRequestApplicatioPort2);
             }
@@ -406,25 +406,25 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
         {
             add
             {
-                InstallManager.VoidDelegate voidDelegate = this.hkl;
+                InstallManager.VoidDelegate voidDelegate = this.onUpgradeFinished;
                 InstallManager.VoidDelegate voidDelegate2;
                 do
                 {
                     voidDelegate2 = voidDelegate;
                     InstallManager.VoidDelegate value2 = (InstallManager.VoidDelegate)Delegate.Combine(voidDelegate2, value);
-                    voidDelegate = Interlocked.CompareExchange<InstallManager.VoidDelegate>(ref this.hkl, value2, voidDelegate2);
+                    voidDelegate = Interlocked.CompareExchange<InstallManager.VoidDelegate>(ref this.onUpgradeFinished, value2, voidDelegate2);
                 }
                 while (voidDelegate != voidDelegate2);
             }
             remove
             {
-                InstallManager.VoidDelegate voidDelegate = this.hkl;
+                InstallManager.VoidDelegate voidDelegate = this.onUpgradeFinished;
                 InstallManager.VoidDelegate voidDelegate2;
                 do
                 {
                     voidDelegate2 = voidDelegate;
                     InstallManager.VoidDelegate value2 = (InstallManager.VoidDelegate)Delegate.Remove(voidDelegate2, value);
-                    voidDelegate = Interlocked.CompareExchange<InstallManager.VoidDelegate>(ref this.hkl, value2, voidDelegate2);
+                    voidDelegate = Interlocked.CompareExchange<InstallManager.VoidDelegate>(ref this.onUpgradeFinished, value2, voidDelegate2);
                 }
                 while (voidDelegate != voidDelegate2);
             }

@@ -494,12 +494,12 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 executableProcess = new Process();
                 // A null ConfigPath is turned into an empty string so that Path.Combine gets a
                 // string. The result then names the installation folder itself, which File.Exists
-                // reports as missing, so hkc is consulted.
+                // reports as missing, so onConfigurationNotFoundForOrganization is consulted.
                 if (defaultUninstallContainer.ConfigPath == null) defaultUninstallContainer.ConfigPath = String.Empty;
                 configFile = System.IO.Path.Combine(DPRegistryController.ApplicationInstallationPath, defaultUninstallContainer.ConfigPath);
                 if (!System.IO.File.Exists(configFile))
                 {
-                    hkc(inOrganization, configFile, out configFile);
+                    onConfigurationNotFoundForOrganization(inOrganization, configFile, out configFile);
                 }
                 if (System.IO.File.Exists(configFile))
                 {
@@ -517,11 +517,11 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     executableProcess.StartInfo.UseShellExecute = true;
                     executableProcess.Start();
                     executableProcess.WaitForExit();
-                    hkd(inOrganization);
+                    afterLaunchConfigForOrganization(inOrganization);
                 }
                 else
                 {
-                    hke(inOrganization, configFile);
+                    onLaunchConfigFailedForOrganization(inOrganization, configFile);
                 }
             }
 
@@ -529,7 +529,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             if (OnContinueRetrieveSitemap())
             {
                 Crm5.Solutions.SiteMap.SiteMap siteMap = Crm5.Solutions.SiteMap.SiteMap.RetrieveSitemap(inSettings.ParsedConnection);
-                hkf(siteMap);
+                onRemoveSiteMap(siteMap);
                 siteMap.SaveAndPublishToCRM(inSettings.ParsedConnection);
             }
 

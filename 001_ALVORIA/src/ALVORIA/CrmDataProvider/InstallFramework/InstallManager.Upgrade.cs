@@ -54,14 +54,14 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 }
             
 
-                infos = hki();
+                infos = onApplicationUpgradeStart();
                 
-                // A silent run does no upgrade work at all. It only calls hkl and reports success,
+                // A silent run does no upgrade work at all. It only calls onUpgradeFinished and reports success,
                 // before any connection or registry step.
                 if (RunSilent)
                 {
                     Debugger.StaticDebugger.Information("Error Popups are suppressed");
-                    hkl();
+                    onUpgradeFinished();
                     retVal = 0;
                     return retVal;
                 }
@@ -75,7 +75,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 if (IsBelmeTixAzureServer(infos.InstallProduct))
                 {
                     ManagedConnection.Instance.DebugMsg("Skipping upgrade steps for hosted server");
-                    hkl();
+                    onUpgradeFinished();
                     checkSkipUpgrade = true;
                 }
                 else if (infos.InstallProductType == eProductType.server)
@@ -332,9 +332,9 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                     foreach (var iisSiteInfo in infos.IISSites)
                     {
                         // Pages are handled only for sites flagged CreateWebPage that also pass
-                        // hkj. The && stops hkj from being called for sites without the flag.
+                        // onContinueUpgradeIISSiteInstallation. The && stops onContinueUpgradeIISSiteInstallation from being called for sites without the flag.
                         if ((iisSiteInfo.CreateWebPage == true)
-                            && hkj(iisSiteInfo))
+                            && onContinueUpgradeIISSiteInstallation(iisSiteInfo))
                         {
                             if (Debugger.DebuggingIsActive)
                             {
@@ -357,7 +357,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
                                 // A positive port means the product default page already exists.
                                 // Its port is recorded and the pages are left unchanged. Otherwise
-                                // a port is taken from hkk and the page is created on it.
+                                // a port is taken from onIISSiteUpgradeRequestApplicationPort and the page is created on it.
                                 if (iisPort > 0)
                                 {
                                     if (Debugger.DebuggingIsActive)
@@ -369,7 +369,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                                 }
                                 else
                                 {
-                                    iisPort = hkk();
+                                    iisPort = onIISSiteUpgradeRequestApplicationPort();
                                     iisSiteInfo.AppliedPort = iisPort;
 
                                     try
@@ -533,7 +533,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
                 ManagedConnection.Instance.DebugMsg("About to invoke cleanErrorPopup");
 
-                hkl();
+                onUpgradeFinished();
 
                 ManagedConnection.Instance.DebugMsg("5.0.19 MSIX: cleanErrorPopup done (move to silentinstall)");
 
