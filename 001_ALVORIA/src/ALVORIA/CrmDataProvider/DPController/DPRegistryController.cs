@@ -42,7 +42,7 @@ namespace ALVORIA.CrmDataProvider.DPController
         /// <summary>
         /// Set while installed products are probed.
         /// </summary>
-        public static bool fdi;
+        public static bool ProbingInstalledProducts;
 
         public static DPRegistryController Instance
         {
@@ -279,7 +279,7 @@ namespace ALVORIA.CrmDataProvider.DPController
         /// <summary>
         /// Makes the profile the machine's active one for the application.
         /// </summary>
-        public static void ofm(string inProfile)
+        public static void SetMachineActiveProfile(string inProfile)
         {
             WriteValue(Registry.LocalMachine, ApplicationRegistryRoot, RegKeys.profileKeyName, inProfile);
         }
@@ -287,7 +287,7 @@ namespace ALVORIA.CrmDataProvider.DPController
         /// <summary>
         /// Makes the profile the user's active one for the application.
         /// </summary>
-        public static void ofl(string inProfile)
+        public static void SetUserActiveProfile(string inProfile)
         {
             WriteValue(Registry.CurrentUser, ApplicationRegistryRoot, RegKeys.profileKeyName, inProfile);
         }
@@ -300,7 +300,7 @@ namespace ALVORIA.CrmDataProvider.DPController
             get { return ReadValue(Registry.CurrentUser, ApplicationRegistryRoot, c_SwapProfileValue); }
         }
 
-        public static void fdn(string inProfile)
+        public static void SetSwapProfile(string inProfile)
         {
             WriteValue(Registry.CurrentUser, ApplicationRegistryRoot, c_SwapProfileValue, inProfile);
         }

@@ -327,7 +327,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             bool flag = !string.IsNullOrEmpty(params1.ActiveProfile);
             // An alternative profile that already has an id is updated in place. Otherwise it is
-            // created under ProfilesRegistryRoot. In both cases it is then passed to fdn.
+            // created under ProfilesRegistryRoot. In both cases it is then passed to SetSwapProfile.
             if (flag)
             {
                 params1.UpdateToProfile(params1.ActiveProfile, vy.yoz(2437513));
@@ -336,7 +336,7 @@ namespace ALVORIA.CrmDataProvider.Forms
             {
                 params1.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, vy.yoz(2437513));
             }
-            DPRegistryController.fdn(params1.ActiveProfile);
+            DPRegistryController.SetSwapProfile(params1.ActiveProfile);
         }
 
         /// <summary>
@@ -748,9 +748,9 @@ namespace ALVORIA.CrmDataProvider.Forms
                             if (!inAllowContinueWithoutSavedProfile)
                             {
                                 if (!saveToCurrentUser)
-                                    DPRegistryController.ofm(singleProfile.ActiveProfile);
+                                    DPRegistryController.SetMachineActiveProfile(singleProfile.ActiveProfile);
                                 else
-                                    DPRegistryController.ofl(singleProfile.ActiveProfile);
+                                    DPRegistryController.SetUserActiveProfile(singleProfile.ActiveProfile);
                             }
 
                             if (Debugger.DebuggingIsActive && dbg != null)
@@ -831,9 +831,9 @@ namespace ALVORIA.CrmDataProvider.Forms
                             // ganz anderes Profil.
                             // Current Profile persistent machen
                             if (!saveToCurrentUser)
-                                DPRegistryController.ofm(singleProfile.ActiveProfile);
+                                DPRegistryController.SetMachineActiveProfile(singleProfile.ActiveProfile);
                             else
-                                DPRegistryController.ofl(singleProfile.ActiveProfile);
+                                DPRegistryController.SetUserActiveProfile(singleProfile.ActiveProfile);
 
                             if (Debugger.DebuggingIsActive && dbg != null)
                             {
@@ -1055,12 +1055,12 @@ namespace ALVORIA.CrmDataProvider.Forms
                         if (!saveToCurrentUser)
                         {
                             singleProfile.SaveAsNewProfileLocalMachine(DPRegistryController.ProfilesRegistryRoot, strCrmTarget, null);
-                            DPRegistryController.ofm(singleProfile.ActiveProfile);
+                            DPRegistryController.SetMachineActiveProfile(singleProfile.ActiveProfile);
                         }
                         else
                         {
                             singleProfile.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, strCrmTarget);
-                            DPRegistryController.ofl(singleProfile.ActiveProfile);
+                            DPRegistryController.SetUserActiveProfile(singleProfile.ActiveProfile);
                         }
                     }
 

@@ -119,11 +119,11 @@ namespace ALVORIA.CrmDataProvider.Titan
                         //define product informations for summery
                         ProductInfo pinfo = new ProductInfo();
 
-                        // fdi is switched on only around GetManagedConnection; any exception in
+                        // ProbingInstalledProducts is switched on only around GetManagedConnection; any exception in
                         // this block skips the combination silently.
-                        DPRegistryController.fdi = true;
+                        DPRegistryController.ProbingInstalledProducts = true;
                         ManagedConnection mc = ManagedConnection.GetManagedConnection((eProduct)column, (eProductType)type_idx);
-                        DPRegistryController.fdi = false;
+                        DPRegistryController.ProbingInstalledProducts = false;
 
                         pinfo.product = (eProduct)column;
                         pinfo.productDisplayName = ((eProductDisplayName)column).ToString();
