@@ -76,9 +76,9 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         private List<string> GetDisplayNames(List<Microsoft.Xrm.Sdk.Metadata.EntityMetadata> entities)
         {
-            Microsoft.Xrm.Sdk.Metadata.EntityMetadata metaData = default; // Issue 46 QD0057668
+            Microsoft.Xrm.Sdk.Metadata.EntityMetadata metaData = default;
             List<string> displayNames = new List<string>();
-            foreach (var item in entities) // Issue 46 QD0057668
+            foreach (var item in entities)
             {
                 // Entities without a user label cannot collide by label, so they are left out of
                 // the duplicate check.
@@ -88,7 +88,6 @@ namespace ALVORIA.CrmDataProvider.UserControls
                 displayNames.Add(metaData.DisplayName.UserLocalizedLabel.Label);
             }
 
-            // Issue 46 QD0057668
             return displayNames.GroupBy(s => s).Where(g => g.Count() > 1).Select(g => g.Key).ToList();
         }
 
@@ -105,14 +104,14 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         protected virtual void AddSelectedEntities(List<string> selectedItems)
         {
-            DataListItem entity = default; // QD0057668
+            DataListItem entity = default;
             if (selectedItems != null && selectedItems.Count > 0)
             {
                 foreach (DataListItem dli in _availableEntities)
                 {
                     entity = dli;
                     // Names with no matching available entity are ignored without notice.
-                    if (!selectedItems.Contains(entity.LogicalName)) continue; // QD0057668
+                    if (!selectedItems.Contains(entity.LogicalName)) continue;
 
                     _selectedEntities.Add(entity);
                 }
@@ -128,7 +127,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         protected void DeleteItemsFromEntities(List<string> selectedItems)
         {
-            DataListItem entity = default; // QD0057668
+            DataListItem entity = default;
             if (selectedItems != null && selectedItems.Count > 0)
             {
                 foreach (DataListItem dli in _selectedEntities)
@@ -136,7 +135,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                     entity = dli;
                     // Selected items are taken out of the drop-down list so an entity cannot be
                     // offered while it is already selected.
-                    if (!_availableEntities.Contains(entity)) continue; // QD0057668
+                    if (!_availableEntities.Contains(entity)) continue;
 
                     _availableEntities.Remove(entity);
                 }
@@ -247,7 +246,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
             }
         }
 
-        private bool IsValidEntity(Microsoft.Xrm.Sdk.Metadata.EntityMetadata entity) // QD0057668
+        private bool IsValidEntity(Microsoft.Xrm.Sdk.Metadata.EntityMetadata entity)
         {
             if (entity.DisplayName == null) return false;
 
@@ -260,9 +259,9 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         protected List<string> GetSelectedEntities()
         {
-            DataListItem item = default; // QD0057668
+            DataListItem item = default;
             List<string> retList = new List<string>();
-            foreach (DataListItem itemList in _selectedEntities) // QD0057668
+            foreach (DataListItem itemList in _selectedEntities)
             {
                 item = itemList;
                 retList.Add(item.LogicalName);
@@ -381,23 +380,23 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         private void SelEntDG_OnKeyDown(object sender, KeyEventArgs e)
         {
-            List<int> indices = default; // QD0057668
-            DataGridViewCell cell = default; // QD0057668
+            List<int> indices = default;
+            DataGridViewCell cell = default;
 
             if (e.KeyCode == Keys.Delete)
             {
                 // The key handler is only attached to the grid, but the sender is checked before
                 // its selected cells are read.
-                if (sender is DataGridView) // NDRIS-93 QD0058630
+                if (sender is DataGridView)
                 {
-                    var dgv = (sender as DataGridView); // NDRIS-93 QD0058630
+                    var dgv = (sender as DataGridView);
 
-                    var rowIdx = new List<int>(); // QD0057668
-                    indices = rowIdx; // QD0057668
-                    var enumerator = dgv.SelectedCells.GetEnumerator(); // QD0057668
-                    while (enumerator.MoveNext()) // QD0057668
+                    var rowIdx = new List<int>();
+                    indices = rowIdx;
+                    var enumerator = dgv.SelectedCells.GetEnumerator();
+                    while (enumerator.MoveNext())
                     {
-                        cell = (DataGridViewCell)enumerator.Current; // QD0057668
+                        cell = (DataGridViewCell)enumerator.Current;
                         indices.Add(cell.RowIndex);
                     }
 
