@@ -27,23 +27,23 @@ namespace ALVORIA.CrmDataProvider.Forms
 
       mOrgName = inOrgName;
       lab_inDirectory.Text = string.Format(lab_inDirectory.Text, mOrgName);
-      ping();
+      StartHostLookup();
     }
 
     #region ping host
 
     static int managePort = 8080;
 
-    private void ping() {
+    private void StartHostLookup() {
       // Captured on the UI thread so the worker can marshal every control update back through it.
       parentContext = SynchronizationContext.Current;
-      Thread thread = new Thread(pingNow);
+      Thread thread = new Thread(LookUpHosts);
       thread.SetApartmentState(ApartmentState.STA);
       thread.Start();
     }
 
 
-    private void pingNow() {
+    private void LookUpHosts() {
       ListViewItem lvItem;
       string orgName;
 
