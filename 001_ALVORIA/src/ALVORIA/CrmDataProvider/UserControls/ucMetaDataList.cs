@@ -76,7 +76,6 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         private List<string> GetDisplayNames(List<Microsoft.Xrm.Sdk.Metadata.EntityMetadata> entities)
         {
-            Microsoft.Xrm.Sdk.Metadata.EntityMetadata metaData = default;
             List<string> displayNames = new List<string>();
             foreach (var item in entities)
             {
@@ -84,8 +83,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                 // the duplicate check.
                 if (item.DisplayName?.UserLocalizedLabel == null) continue;
 
-                metaData = item;
-                displayNames.Add(metaData.DisplayName.UserLocalizedLabel.Label);
+                displayNames.Add(item.DisplayName.UserLocalizedLabel.Label);
             }
 
             return displayNames.GroupBy(s => s).Where(g => g.Count() > 1).Select(g => g.Key).ToList();
@@ -95,8 +93,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
         {
             if (displayNames.Contains(item.DisplayName.UserLocalizedLabel.Label))
             {
-                var displayName = $"{item.DisplayName.UserLocalizedLabel.Label} ({item.LogicalName})";
-                return displayName;
+                return $"{item.DisplayName.UserLocalizedLabel.Label} ({item.LogicalName})";
             }
             else
                 return item.DisplayName.UserLocalizedLabel.Label;
@@ -104,12 +101,10 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         protected virtual void AddSelectedEntities(List<string> selectedItems)
         {
-            DataListItem entity = default;
             if (selectedItems != null && selectedItems.Count > 0)
             {
-                foreach (DataListItem dli in _availableEntities)
+                foreach (DataListItem entity in _availableEntities)
                 {
-                    entity = dli;
                     // Names with no matching available entity are ignored without notice.
                     if (!selectedItems.Contains(entity.LogicalName)) continue;
 
@@ -127,12 +122,10 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         protected void DeleteItemsFromEntities(List<string> selectedItems)
         {
-            DataListItem entity = default;
             if (selectedItems != null && selectedItems.Count > 0)
             {
-                foreach (DataListItem dli in _selectedEntities)
+                foreach (DataListItem entity in _selectedEntities)
                 {
-                    entity = dli;
                     // Selected items are taken out of the drop-down list so an entity cannot be
                     // offered while it is already selected.
                     if (!_availableEntities.Contains(entity)) continue;
@@ -259,11 +252,9 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
         protected List<string> GetSelectedEntities()
         {
-            DataListItem item = default;
             List<string> retList = new List<string>();
-            foreach (DataListItem itemList in _selectedEntities)
+            foreach (DataListItem item in _selectedEntities)
             {
-                item = itemList;
                 retList.Add(item.LogicalName);
             }
             return retList;
@@ -391,8 +382,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                 {
                     var dgv = (sender as DataGridView);
 
-                    var rowIdx = new List<int>();
-                    indices = rowIdx;
+                    indices = new List<int>();
                     var enumerator = dgv.SelectedCells.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
