@@ -659,16 +659,16 @@ namespace ALVORIA.CrmDataProvider.Forms
                 lviOrganizations.Items.Add((ListViewItem)lvi);
         }
 
-        private object AddColumnHeader(object inDetail, object value2)
+        private object AddColumnHeader(object inDetail, object inWidth)
         {
             if (lviOrganizations.InvokeRequired)
             {
                 UIGetInfoDelegate d = new UIGetInfoDelegate(AddColumnHeader);
-                return this.Invoke(d, new object[] { inDetail, value2 });
+                return this.Invoke(d, new object[] { inDetail, inWidth });
             }
             else
                 if (!lviOrganizations.Columns.ContainsKey(inDetail.ToString()))
-                    return lviOrganizations.Columns.Add(inDetail.ToString(), (int)((System.Single)value2));
+                    return lviOrganizations.Columns.Add(inDetail.ToString(), (int)((System.Single)inWidth));
                 else
                     return lviOrganizations.Columns[inDetail.ToString()];
         }

@@ -268,16 +268,16 @@ namespace ALVORIA.CrmDataProvider.Forms
                 BeforeRenderControl(label);
             // Measured with the panel width as the wrap width, so the height covers the wrapped
             // lines.
-            int num = (int) _Graphic.MeasureString(text, label.Font, pnlContent.Width).Width;
-            int num2 = (int) _Graphic.MeasureString(text, label.Font, pnlContent.Width).Height;
-            ResizeWindow(new Size(num, num2));
+            int textWidth = (int) _Graphic.MeasureString(text, label.Font, pnlContent.Width).Width;
+            int textHeight = (int) _Graphic.MeasureString(text, label.Font, pnlContent.Width).Height;
+            ResizeWindow(new Size(textWidth, textHeight));
             // When the measured width is wider than the size limit, the height is scaled by how
             // many panel widths the text spans. For example, a width of 900 on a 300-wide panel
             // with a height of 15 gives 45.
-            if (num > _MaximumSize.Width)
-                num2 = (int) ((double) num / pnlContent.Width * num2);
+            if (textWidth > _MaximumSize.Width)
+                textHeight = (int) ((double) textWidth / pnlContent.Width * textHeight);
             label.AutoSize = false;
-            label.Height = num2;
+            label.Height = textHeight;
             label.Dock = DockStyle.Top;
             _Content.Add(label);
             pnlContent.Controls.Add(label);
@@ -300,13 +300,13 @@ namespace ALVORIA.CrmDataProvider.Forms
             linkLabel.BackColor = Color.Transparent;
             if (BeforeRenderControl != null)
                 BeforeRenderControl(linkLabel);
-            int num = (int) _Graphic.MeasureString(text, linkLabel.Font, pnlContent.Width).Width;
-            int num2 = (int) _Graphic.MeasureString(text, linkLabel.Font, pnlContent.Width).Height;
-            ResizeWindow(new Size(num, num2));
-            if (num > _MaximumSize.Width)
-                num2 = (int) ((double) num / pnlContent.Width * num2);
+            int textWidth = (int) _Graphic.MeasureString(text, linkLabel.Font, pnlContent.Width).Width;
+            int textHeight = (int) _Graphic.MeasureString(text, linkLabel.Font, pnlContent.Width).Height;
+            ResizeWindow(new Size(textWidth, textHeight));
+            if (textWidth > _MaximumSize.Width)
+                textHeight = (int) ((double) textWidth / pnlContent.Width * textHeight);
             linkLabel.AutoSize = false;
-            linkLabel.Height = num2;
+            linkLabel.Height = textHeight;
             linkLabel.Dock = DockStyle.Top;
             linkLabel.Tag = link;
             linkLabel.Text = text;
@@ -372,20 +372,20 @@ namespace ALVORIA.CrmDataProvider.Forms
         /// </summary>
         private void ResizeWindow(Size size)
         {
-            int num = size.Width - pnlContent.Width;
-            if (num > 0)
+            int extraWidth = size.Width - pnlContent.Width;
+            if (extraWidth > 0)
             {
-                int num2 = Width + num;
-                if (num2 <= MaximumSize.Width - 80)
-                    Width += num;
+                int newWidth = Width + extraWidth;
+                if (newWidth <= MaximumSize.Width - 80)
+                    Width += extraWidth;
                 else
                 {
                     Width = MaximumSize.Width;
                 }
             }
             // The height always grows by the full item height until the margin is reached.
-            int num3 = pnlContent.Height + size.Height;
-            if (num3 <= MaximumSize.Height - 73)
+            int newHeight = pnlContent.Height + size.Height;
+            if (newHeight <= MaximumSize.Height - 73)
                 Height += size.Height;
             else
             {

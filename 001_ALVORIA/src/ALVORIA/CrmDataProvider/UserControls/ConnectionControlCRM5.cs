@@ -1469,13 +1469,13 @@ public partial class ConnectionControlCRM5 : UserControl
                         string text = "No Dynamics 365 organisation could be retrieved from the given address." + Environment.NewLine;
                         text = text + "Verify your syntax and click 'refresh' to try again or press 'Yes' to discover your deployed instances." + Environment.NewLine + Environment.NewLine;
                         text += "Do you wish to display the list of deployed Dynamics 365 Online Servers?";
-                        string text2 = "Unable to Connect";
+                        string caption = "Unable to Connect";
                         if (ManagedConnection.Instance.Product != ALVORIA.CrmDataProvider.Titan.Settings.eProduct.Undefined)
                         {
-                            text2 = text2 + " - " + ManagedConnection.Instance.ProductDisplayName;
+                            caption = caption + " - " + ManagedConnection.Instance.ProductDisplayName;
                         }
 
-                        if (initParameters.ShowErrorDialog && MessageBox.Show(this, text, text2, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                        if (initParameters.ShowErrorDialog && MessageBox.Show(this, text, caption, MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
                             FrmListOnlineOrgs frmListOnlineOrgs = new FrmListOnlineOrgs(tbDiscoveryWebService.Text);
                             frmListOnlineOrgs.OnUpdateDataCenter += OnDataCenterSelected;
@@ -1485,14 +1485,14 @@ public partial class ConnectionControlCRM5 : UserControl
                     }
                     else if (CurrentInitParameters != null && CurrentInitParameters.Server2ServerEnabled && !(CurrentInitParameters.Server2ServerConnection ?? string.Empty).Like("x"))
                     {
-                        string text3 = null;
+                        string errorDetail = null;
                         if (ex != null)
                         {
-                            text3 = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
+                            errorDetail = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
                         }
 
                         CurrentInitParameters.SkipCrmOrganisationsMethod = true;
-                        MessageBox.Show(this, "Unable to connect to " + ManagedConnection.Instance.ProductDisplayName + " to retrieve organisations for " + ManagedConnection.Instance.Product + Environment.NewLine + Environment.NewLine + "No Dynamics 365 organisation could be retrieved from the given address." + text3, "Unable to Connect to " + ManagedConnection.Instance.Product);
+                        MessageBox.Show(this, "Unable to connect to " + ManagedConnection.Instance.ProductDisplayName + " to retrieve organisations for " + ManagedConnection.Instance.Product + Environment.NewLine + Environment.NewLine + "No Dynamics 365 organisation could be retrieved from the given address." + errorDetail, "Unable to Connect to " + ManagedConnection.Instance.Product);
                     }
 
                     if (ex != null)
@@ -1744,7 +1744,7 @@ public partial class ConnectionControlCRM5 : UserControl
                 initParameters = OnInitParametersAditionalInfoRequest(initParameters);
             }
 
-            bool flag2 = false;
+            bool useGlobalDiscovery = false;
             // An https address means a direct connection, so local discovery is forced.
             if (useDirectAddress)
             {
@@ -1756,7 +1756,7 @@ public partial class ConnectionControlCRM5 : UserControl
             // follows the new token so this does not count as a change.
             if (!initParameters.UseLocalDiscovery && Server2ServerActive && !rbMs365.Checked)
             {
-                flag2 = true;
+                useGlobalDiscovery = true;
                 if (organizationGlobalDetail != null)
                 {
                     initParameters.HttpsDiscovery = true;
@@ -1770,9 +1770,9 @@ public partial class ConnectionControlCRM5 : UserControl
                         initParameters.Server2ServerConnectionDisco = authenticatedS2SConnectionDisco;
                     }
 
-                    bool flag3 = PresetAdal == initParameters.Server2ServerConnection;
+                    bool presetTokenWasStored = PresetAdal == initParameters.Server2ServerConnection;
                     initParameters.Server2ServerConnection = GlobalDiscovery.GetAdalForOrganization(initParameters.Server2ServerConnectionDisco, organizationGlobalDetail);
-                    if (flag3)
+                    if (presetTokenWasStored)
                     {
                         PresetAdal = initParameters.Server2ServerConnection;
                     }
@@ -1784,7 +1784,7 @@ public partial class ConnectionControlCRM5 : UserControl
                 }
             }
 
-            if (!flag2)
+            if (!useGlobalDiscovery)
             {
                 initParameters.HttpsDiscovery = tbDiscoveryWebService.Text.Like("https://*");
                 initParameters.HttpsConnection = initParameters.HttpsDiscovery;
@@ -1858,7 +1858,7 @@ public partial class ConnectionControlCRM5 : UserControl
             }
 
             initParameters.orgDetail = organizationDetail;
-            if (!flag2)
+            if (!useGlobalDiscovery)
             {
                 string serviceUrl = string.Empty;
                 if (organizationDetail.Endpoints.Contains(EndpointType.OrganizationDataService))
@@ -1909,19 +1909,19 @@ public partial class ConnectionControlCRM5 : UserControl
             }
 
             Application.DoEvents();
-            CrmService2011 obj = new CrmService2011(initParameters, null);
+            CrmService2011 service = new CrmService2011(initParameters, null);
             // Listeners receive the service before the test call, so they can see it even when the
             // test fails.
-            OnConnectionProxyTested?.Invoke(obj);
+            OnConnectionProxyTested?.Invoke(service);
 
-            bool flag4 = obj.GetCurrentCrmUser().UserId != Guid.Empty;
-            if (flag4)
+            bool connected = service.GetCurrentCrmUser().UserId != Guid.Empty;
+            if (connected)
             {
                 try
                 {
                     if (initParameters.OrganizationID == Guid.Empty)
                     {
-                        initParameters.OrganizationID = obj.LinkedOrganization.Id;
+                        initParameters.OrganizationID = service.LinkedOrganization.Id;
                     }
                 }
                 catch (Exception)
@@ -1931,13 +1931,13 @@ public partial class ConnectionControlCRM5 : UserControl
             }
 
             // For direct addresses, the token of the working connection is kept in the parameters.
-            if (flag4 && useDirectAddress)
+            if (connected && useDirectAddress)
             {
-                initParameters.Server2ServerConnection = obj.Server2ServerConnection().SaveConnection(null);
+                initParameters.Server2ServerConnection = service.Server2ServerConnection().SaveConnection(null);
             }
 
             Cursor = Cursors.Default;
-            return flag4;
+            return connected;
         }
         catch (Exception ex)
         {
@@ -1973,17 +1973,17 @@ public partial class ConnectionControlCRM5 : UserControl
             // server products; any error is ignored.
             if (CurrentInitParameters.CrmConnectionType != Definitions.eCrmConnectionType.crmLive && CurrentInitParameters.IsIFDConnected && ManagedConnection.Instance.ProductType == ALVORIA.CrmDataProvider.Titan.Settings.eProductType.server && (ManagedConnection.Instance.Product == ALVORIA.CrmDataProvider.Titan.Settings.eProduct.ActivityTools || ManagedConnection.Instance.Product == ALVORIA.CrmDataProvider.Titan.Settings.eProduct.GroupCalendar || ManagedConnection.Instance.Product == ALVORIA.CrmDataProvider.Titan.Settings.eProduct.DocumentsCorePack) && ManagedConnection.globalOptions != null)
             {
-                List<object> list2 = new List<object>();
-                string text2 = "Information: Due to security constraints, " + Environment.NewLine + "this service will only provide delegated access to Dynamics 365 On-Premise Administrators." + Environment.NewLine + Environment.NewLine + "Service accounts can access all accessible OnPremise CRM organisations in-band." + Environment.NewLine + Environment.NewLine;
+                List<object> noticeContent = new List<object>();
+                string notice = "Information: Due to security constraints, " + Environment.NewLine + "this service will only provide delegated access to Dynamics 365 On-Premise Administrators." + Environment.NewLine + Environment.NewLine + "Service accounts can access all accessible OnPremise CRM organisations in-band." + Environment.NewLine + Environment.NewLine;
                 if (ManagedConnection.Instance.Product == ALVORIA.CrmDataProvider.Titan.Settings.eProduct.DocumentsCorePack)
                 {
-                    text2 = text2 + "Documents are processed with the permissions of the service account." + Environment.NewLine + "Templates must be accessible to the service account." + Environment.NewLine + "Delegated access is granted per Dynamics 365 user." + Environment.NewLine + "Please review these permissions before you continue." + Environment.NewLine + Environment.NewLine;
+                    notice = notice + "Documents are processed with the permissions of the service account." + Environment.NewLine + "Templates must be accessible to the service account." + Environment.NewLine + "Delegated access is granted per Dynamics 365 user." + Environment.NewLine + "Please review these permissions before you continue." + Environment.NewLine + Environment.NewLine;
                 }
 
-                text2 += "+ ";
-                list2.Add(text2);
-                list2.Add(new string[2] { "Delegated Access Mode*", "App Token Mode" });
-                RichMessageBox.ShowDialog(list2, "Service Task Orchestration", DPRegistryController.ApplicationRegistryRoot, "Delegated_Access_Mode_Acknowledgment", true, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                notice += "+ ";
+                noticeContent.Add(notice);
+                noticeContent.Add(new string[2] { "Delegated Access Mode*", "App Token Mode" });
+                RichMessageBox.ShowDialog(noticeContent, "Service Task Orchestration", DPRegistryController.ApplicationRegistryRoot, "Delegated_Access_Mode_Acknowledgment", true, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
         catch
