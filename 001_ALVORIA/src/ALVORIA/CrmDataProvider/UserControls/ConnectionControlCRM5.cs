@@ -431,7 +431,7 @@ public partial class ConnectionControlCRM5 : UserControl
             }
             else if (inIP.CrmConnectionType == Definitions.eCrmConnectionType.crmLive)
             {
-                bool flag = false;
+                bool appAccessSelected = false;
                 if (Server2ServerActive)
                 {
                     string connection = null;
@@ -443,11 +443,11 @@ public partial class ConnectionControlCRM5 : UserControl
                         selectingAppAccess = true;
                         rbMs365.Checked = true;
                         selectingAppAccess = false;
-                        flag = true;
-                        string text = AdalDesktopWebApp.TenantInfo(connection);
+                        appAccessSelected = true;
+                        string tenantInfo = AdalDesktopWebApp.TenantInfo(connection);
                         // Without tenant information, the whole stored connection string is shown
                         // as the user name and the tenant row is hidden.
-                        if (string.IsNullOrEmpty(text))
+                        if (string.IsNullOrEmpty(tenantInfo))
                         {
                             tbOAuthenticationInfo.Text = connection;
                             txtCrmOrganizationName.Text = string.Empty;
@@ -456,7 +456,7 @@ public partial class ConnectionControlCRM5 : UserControl
                         else
                         {
                             pnlClientInfo.Visible = true;
-                            txtCrmOrganizationName.Text = text;
+                            txtCrmOrganizationName.Text = tenantInfo;
                             tbOAuthenticationInfo.Text = AdalDesktopWebApp.GetCrmUserName(connection);
                         }
 
@@ -472,7 +472,7 @@ public partial class ConnectionControlCRM5 : UserControl
                     }
                 }
 
-                if (!flag)
+                if (!appAccessSelected)
                 {
                     rbMs365Hybrid.Checked = true;
                     ConnectionType_CheckedChanged(rbMs365Hybrid, new EventArgs());
@@ -627,29 +627,29 @@ public partial class ConnectionControlCRM5 : UserControl
     {
         get
         {
-            bool flag = false;
+            bool changed = false;
             // On a server product, unless the app domain is treated as a client, the organisation
             // choice is left out of the comparison.
             if (ManagedConnection.Instance.ProductType == ALVORIA.CrmDataProvider.Titan.Settings.eProductType.server && !InitParameters.TreatAppDomainAsClient)
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
             }
             else if (lvDiscoveredOrgs.SelectedItems != null && lvDiscoveredOrgs.SelectedItems.Count > 0)
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text || PresetOrganisation != ((OrganizationDetail)lvDiscoveredOrgs.SelectedItems[0].Tag).UniqueName;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text || PresetOrganisation != ((OrganizationDetail)lvDiscoveredOrgs.SelectedItems[0].Tag).UniqueName;
             }
             else
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
             }
 
             if (PresetIntegrated != chkWebServiceIntegratedSecurity.Checked)
             {
-                flag = true;
+                changed = true;
             }
             else if (PresetUserName != tbUserName.TextTrimmed() || PresetPwd != tbPassword.TextTrimmed() || PresetDomain != tbDomain.TextTrimmed())
             {
-                flag = true;
+                changed = true;
             }
 
             // Token comparisons apply only where the token is in use: the CRM token only when
@@ -657,15 +657,15 @@ public partial class ConnectionControlCRM5 : UserControl
             // used.
             if (CurrentInitParameters.Server2ServerEnabled != s2sCheckbox.Checked || (CurrentInitParameters.Server2ServerEnabled && PresetAdal != CurrentInitParameters.Server2ServerConnection) || loadedUseLocalDiscovery != CurrentInitParameters.UseLocalDiscovery || (!CurrentInitParameters.UseLocalDiscovery && PresetAdalDisco != CurrentInitParameters.Server2ServerConnectionDisco))
             {
-                flag = true;
+                changed = true;
             }
 
-            if (!flag && CurrentInitParameters.OverridenHasChanged.HasValue)
+            if (!changed && CurrentInitParameters.OverridenHasChanged.HasValue)
             {
-                flag = CurrentInitParameters.OverridenHasChanged.Value;
+                changed = CurrentInitParameters.OverridenHasChanged.Value;
             }
 
-            return flag;
+            return changed;
         }
     }
 
@@ -677,35 +677,35 @@ public partial class ConnectionControlCRM5 : UserControl
     {
         get
         {
-            bool flag = false;
+            bool changed = false;
             if (ManagedConnection.Instance.ProductType == ALVORIA.CrmDataProvider.Titan.Settings.eProductType.server && !InitParameters.TreatAppDomainAsClient)
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
             }
             else if (lvDiscoveredOrgs.SelectedItems != null && lvDiscoveredOrgs.SelectedItems.Count > 0)
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text || PresetOrganisation != ((OrganizationDetail)lvDiscoveredOrgs.SelectedItems[0].Tag).UniqueName;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text || PresetOrganisation != ((OrganizationDetail)lvDiscoveredOrgs.SelectedItems[0].Tag).UniqueName;
             }
             else
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
             }
 
             if (PresetIntegrated != chkWebServiceIntegratedSecurity.Checked)
             {
-                flag = true;
+                changed = true;
             }
             else if (PresetUserName != tbUserName.TextTrimmed() || PresetPwd != tbPassword.TextTrimmed() || PresetDomain != tbDomain.TextTrimmed())
             {
-                flag = true;
+                changed = true;
             }
 
             if (CurrentInitParameters.Server2ServerEnabled != s2sCheckbox.Checked)
             {
-                flag = true;
+                changed = true;
             }
 
-            return flag;
+            return changed;
         }
     }
 
@@ -1015,7 +1015,7 @@ public partial class ConnectionControlCRM5 : UserControl
         tbDiscoveryWebService.Text = (tbDiscoveryWebService.Text ?? string.Empty).Trim();
         // The organisation list is reset only if the address differs from its value on entering
         // the box.
-        bool num = serverUrlOnEnter != tbDiscoveryWebService.Text;
+        bool addressChanged = serverUrlOnEnter != tbDiscoveryWebService.Text;
         if (!tbDiscoveryWebService.Text.Like("http://*"))
         {
             if (!tbDiscoveryWebService.Text.Like("https://*"))
@@ -1049,7 +1049,7 @@ public partial class ConnectionControlCRM5 : UserControl
         }
 
         DetectServer();
-        if (num)
+        if (addressChanged)
         {
             ResetOrganisations();
         }
@@ -1466,16 +1466,16 @@ public partial class ConnectionControlCRM5 : UserControl
                     // detection of the address failed.
                     if (rbMs365Hybrid.Checked && pbDisco.Tag.ToString() == "Error")
                     {
-                        string text = "No Dynamics 365 organisation could be retrieved from the given address." + Environment.NewLine;
-                        text = text + "Verify your syntax and click 'refresh' to try again or press 'Yes' to discover your deployed instances." + Environment.NewLine + Environment.NewLine;
-                        text += "Do you wish to display the list of deployed Dynamics 365 Online Servers?";
+                        string message = "No Dynamics 365 organisation could be retrieved from the given address." + Environment.NewLine;
+                        message = message + "Verify your syntax and click 'refresh' to try again or press 'Yes' to discover your deployed instances." + Environment.NewLine + Environment.NewLine;
+                        message += "Do you wish to display the list of deployed Dynamics 365 Online Servers?";
                         string caption = "Unable to Connect";
                         if (ManagedConnection.Instance.Product != ALVORIA.CrmDataProvider.Titan.Settings.eProduct.Undefined)
                         {
                             caption = caption + " - " + ManagedConnection.Instance.ProductDisplayName;
                         }
 
-                        if (initParameters.ShowErrorDialog && MessageBox.Show(this, text, caption, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                        if (initParameters.ShowErrorDialog && MessageBox.Show(this, message, caption, MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
                             FrmListOnlineOrgs frmListOnlineOrgs = new FrmListOnlineOrgs(tbDiscoveryWebService.Text);
                             frmListOnlineOrgs.OnUpdateDataCenter += OnDataCenterSelected;
@@ -1499,8 +1499,8 @@ public partial class ConnectionControlCRM5 : UserControl
                     {
                         // The same error text is shown again when an exception was captured. In
                         // the branch above, this means the user can see two dialogs.
-                        int num = list?.Count ?? 0;
-                        if (num <= 0)
+                        int organisationCount = list?.Count ?? 0;
+                        if (organisationCount <= 0)
                         {
                             string message = null;
                             message = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
@@ -1633,7 +1633,7 @@ public partial class ConnectionControlCRM5 : UserControl
         }
 
         string missingInfo = "Please ensure to have entered all required information (Discovery Service URL,[Domain] and User Name)";
-        string text = "Server: {0} / User: {1}";
+        string credentialInfoFormat = "Server: {0} / User: {1}";
         if (!string.IsNullOrEmpty(tbDiscoveryWebService.Text) && (chkWebServiceIntegratedSecurity.Checked || (!chkWebServiceIntegratedSecurity.Checked && !string.IsNullOrEmpty(tbUserName.TextTrimmed()))))
         {
             string arg = string.Empty;
@@ -1646,7 +1646,7 @@ public partial class ConnectionControlCRM5 : UserControl
                 arg = tbDomain.TextTrimmed() + ((!string.IsNullOrEmpty(tbDomain.TextTrimmed())) ? "\\" : string.Empty) + tbUserName.TextTrimmed();
             }
 
-            lblCredentialInfo.Text = string.Format(text, tbDiscoveryWebService.Text, arg);
+            lblCredentialInfo.Text = string.Format(credentialInfoFormat, tbDiscoveryWebService.Text, arg);
             btnSTDLogin.Enabled = true;
             return;
         }
@@ -1670,20 +1670,20 @@ public partial class ConnectionControlCRM5 : UserControl
         {
             try
             {
-                string text = organizationDetail.Endpoints[EndpointType.WebApplication].TrimEnd('/');
-                if (tbDiscoveryWebService.Text.Equals(text, StringComparison.OrdinalIgnoreCase))
+                string webApplicationUrl = organizationDetail.Endpoints[EndpointType.WebApplication].TrimEnd('/');
+                if (tbDiscoveryWebService.Text.Equals(webApplicationUrl, StringComparison.OrdinalIgnoreCase))
                 {
                     return;
                 }
 
-                tbDiscoveryWebService.Text = text;
+                tbDiscoveryWebService.Text = webApplicationUrl;
                 if (CurrentInitParameters != null)
                 {
-                    CurrentInitParameters.CrmDiscoveryName = text;
-                    CurrentInitParameters.Server2ServerConnection = AdalCore.UpdateResourceInToken(CurrentInitParameters.Server2ServerConnection, text);
+                    CurrentInitParameters.CrmDiscoveryName = webApplicationUrl;
+                    CurrentInitParameters.Server2ServerConnection = AdalCore.UpdateResourceInToken(CurrentInitParameters.Server2ServerConnection, webApplicationUrl);
                 }
 
-                authenticatedS2SConnection = AdalCore.UpdateResourceInToken(authenticatedS2SConnection, text);
+                authenticatedS2SConnection = AdalCore.UpdateResourceInToken(authenticatedS2SConnection, webApplicationUrl);
             }
             catch
             {
@@ -2175,15 +2175,15 @@ public partial class ConnectionControlCRM5 : UserControl
     /// </summary>
     private void tbOAuthenticationInfo_TextChanged(object sender, EventArgs e)
     {
-        string text = tbOAuthenticationInfo.Text;
-        bool flag = false;
-        if (text != null)
+        string userName = tbOAuthenticationInfo.Text;
+        bool hasTwoDots = false;
+        if (userName != null)
         {
-            flag = text.Like("*.*.*");
+            hasTwoDots = userName.Like("*.*.*");
         }
 
         pnlClientInfo.Visible = false;
-        if (flag)
+        if (hasTwoDots)
         {
             if (!IsAppUserInfo(tbOAuthenticationInfo.Text))
             {
@@ -2279,14 +2279,14 @@ public partial class ConnectionControlCRM5 : UserControl
 
     private void txtCrmOrganizationName_TextChanged(object sender, EventArgs e)
     {
-        string text = tbOAuthenticationInfo.Text;
-        bool flag = false;
-        if (text != null)
+        string userName = tbOAuthenticationInfo.Text;
+        bool hasTwoDots = false;
+        if (userName != null)
         {
-            flag = text.Like("*.*.*");
+            hasTwoDots = userName.Like("*.*.*");
         }
 
-        if (flag && IsAppUserInfo(tbOAuthenticationInfo.Text))
+        if (hasTwoDots && IsAppUserInfo(tbOAuthenticationInfo.Text))
         {
             string organizationName = txtCrmOrganizationName.Text;
             bool isDomain = organizationName != null && organizationName.Like("*.*");
