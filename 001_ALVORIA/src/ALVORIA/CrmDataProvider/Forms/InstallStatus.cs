@@ -77,7 +77,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("InstallStatus::ctor", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("InstallStatus::ctor", null);
 
             try
             {
@@ -428,7 +428,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("LoadTimer_Tick", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("LoadTimer_Tick", null);
 
             try
             {
@@ -774,7 +774,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("InvokeInstall", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("InvokeInstall", null);
 
             try
             {
@@ -844,7 +844,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("InvokeUnInstall", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("InvokeUnInstall", null);
 
             try
             {
@@ -906,7 +906,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("btnInstallUninstall_Click", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("btnInstallUninstall_Click", null);
 
             try
             {
@@ -1413,7 +1413,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("Initialize", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("Initialize", null);
 
             try
             {

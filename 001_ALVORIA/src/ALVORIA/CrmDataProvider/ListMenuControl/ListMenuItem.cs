@@ -464,7 +464,7 @@ namespace ALVORIA.CrmDataProvider.ListMenuControl {
             set {
                 // The reference comparison keeps a re-assignment of the same image from resetting
                 // the grey cache or raising the added or removed events again.
-                if( (object)iconImage != (object)value ) {
+                if( iconImage != value ) {
                     iconImage = value;
                     // The grey copy is built lazily from the current icon, so it is cleared
                     // whenever the icon changes.

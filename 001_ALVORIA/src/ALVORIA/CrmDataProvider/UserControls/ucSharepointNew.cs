@@ -61,7 +61,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                     this.DropDownItems.Add(myListMenuOption);
                 }
             }
-            else if ((object)myUserControlHost.SharepointConnection.RestConnection() != null)
+            else if (myUserControlHost.SharepointConnection.RestConnection() != null)
             {
                 foreach (var myRESTSharepointList in myUserControlHost.SharepointConnection.RestConnection().Lists(null, default(FilterItemBase.eFilterConcatinator)))
                 {
