@@ -53,7 +53,7 @@ namespace ALVORIA.CrmDataProvider.Forms
 
         #region Private Member
         private IInstallStatusHandler handler = default(IInstallStatusHandler);
-        private eProduct su = eProduct.Undefined;
+        private eProduct displayedProduct = eProduct.Undefined;
         private bool hideConfigButton = false;
         private bool hideIFDButton = false;
         private ManagedConnection TempConn = null;
@@ -151,7 +151,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 if(Debugger.DebuggingIsActive && memberDb != null)
                     memberDb.Information("InstallStatus::ctor ::: after RegisterForEvents");
 
-                su = inDisplayedProduct;
+                displayedProduct = inDisplayedProduct;
 
                 if(Debugger.DebuggingIsActive && memberDb != null)
                     memberDb.Information("InstallStatus::ctor ::: before PreloadImageStrip");
@@ -258,7 +258,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                     // Connection messages are routed to the status label only while the connection
                     // is being built.
                     ManagedConnection.OnRaiseMessage += DebugMessage;
-                    TempConn = ManagedConnection.GetManagedConnection(su, eProductType.server, false, debuggingActived);
+                    TempConn = ManagedConnection.GetManagedConnection(displayedProduct, eProductType.server, false, debuggingActived);
 
                     Helper.InitParameters ip = TempConn.ShowConnectionDialog(false, TempConn.InitParameters, true);
                     TempConn.ResetConnection(ip);
@@ -731,11 +731,11 @@ namespace ALVORIA.CrmDataProvider.Forms
 
             }
 
-            var regEntryPath = DPRegistryController.ApplicationInstallationPathVolatile(su, eProductType.server);
+            var regEntryPath = DPRegistryController.ApplicationInstallationPathVolatile(displayedProduct, eProductType.server);
 
             string checkPath = null;
 
-            if (su == eProduct.AutoMerge)
+            if (displayedProduct == eProduct.AutoMerge)
             {
                 checkPath = DPRegistryController.ApplicationInstallationPathVolatile(eProduct.DocumentsCorePack, eProductType.server);
             }
@@ -747,7 +747,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 {
                     // If the key does not exist, the null-conditional call writes nothing and
                     // raises no error.
-                    Registry.LocalMachine.OpenSubKey(DPRegistryController.ApplicationRegistryRootVolatile(su, eProductType.server), true)
+                    Registry.LocalMachine.OpenSubKey(DPRegistryController.ApplicationRegistryRootVolatile(displayedProduct, eProductType.server), true)
                         ?.SetValue("RegistryInstallationPathVolatile", currentInsParameters);
 
                     if (!String.IsNullOrEmpty(checkPath)) // if it is initialized we have a automerge product and need to update the other reg value as well
@@ -1000,7 +1000,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                                 memberDb.Information("btnInstallUninstall_Click ... start uninstallation process ...");
 
                             // The default button is No, so pressing Enter cancels.
-                            if (MessageBox.Show(this, "Are you sure you want to Uninstall the " + su + " Installation for '" + ((OrganizationDetail)lviOrg.Tag).FriendlyName + "' ?", "Dialog Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
+                            if (MessageBox.Show(this, "Are you sure you want to Uninstall the " + displayedProduct + " Installation for '" + ((OrganizationDetail)lviOrg.Tag).FriendlyName + "' ?", "Dialog Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
                             {
                                 if (Debugger.DebuggingIsActive && memberDb != null)
                                     memberDb.Information("btnInstallUninstall_Click ... User aborted function");
@@ -1482,7 +1482,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                             memberDb.Information("Initialize ... no organizations found");
 
                         ManagedConnection.Instance.DebugMsg("No organizations found");
-                        MessageBox.Show("No organizations could be retrieved for the current connection.", su.ToString() + " - Installation Status", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("No organizations could be retrieved for the current connection.", displayedProduct.ToString() + " - Installation Status", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
 
@@ -1608,9 +1608,9 @@ namespace ALVORIA.CrmDataProvider.Forms
                         lvi.Text = c.FriendlyName;
                         lvi.SubItems.Add(c.UniqueName);
 
-                        string serviceProduct = su.ToString();
+                        string serviceProduct = displayedProduct.ToString();
 
-                        if (su == eProduct.AutoMerge)
+                        if (displayedProduct == eProduct.AutoMerge)
                             serviceProduct = eProduct.DocumentsCorePack.ToString();
 
                         // A missing settings entity is shown as "not installed".
