@@ -42,8 +42,7 @@ namespace ALVORIA.CrmDataProvider.UserControls
                 // executed, so this costs one server round trip per call.
                 Owner.TenantRootSite.clientContext.Load(_clientApiList, l => l.DefaultViewUrl);
                 Owner.TenantRootSite.clientContext.ExecuteQuery();
-                var url = _clientApiList.DefaultViewUrl;
-                return url;
+                return _clientApiList.DefaultViewUrl;
             }
             else
             {
