@@ -635,7 +635,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
             {
                 
                 Debugger.StaticDebugger.Error("Cannot perform upgrade",exc);
-                returnResult = -42;                 
+                returnResult = installFailed;                 
             }
             return returnResult;
         }
