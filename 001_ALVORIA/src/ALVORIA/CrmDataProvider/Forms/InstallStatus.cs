@@ -372,7 +372,7 @@ namespace ALVORIA.CrmDataProvider.Forms
 
         public static Helper.InitParameters DeserializeInitParameters(string inFromPath)
         {
-            Helper.InitParameters ip2;
+            Helper.InitParameters initParameters;
             // FileMode.Open throws when the file is missing. That exception is not caught here and
             // reaches the caller.
             FileStream fs = new FileStream(Path.Combine(inFromPath, AppProperties.CrmAccessReference), FileMode.Open);
@@ -382,8 +382,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 BinaryFormatter formatter = new BinaryFormatter();
                 formatter.Binder = new InitParametersBinder();
 
-                Helper.InitParameters ip = (Helper.InitParameters)formatter.Deserialize(fs);
-                ip2 = ip;
+                initParameters = (Helper.InitParameters)formatter.Deserialize(fs);
 
             }
             catch (SerializationException e)
@@ -391,14 +390,14 @@ namespace ALVORIA.CrmDataProvider.Forms
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("Failed to deserialize. Reason: " + e.Message + Environment.NewLine + e.StackTrace);
 
-                ip2 = null;
+                initParameters = null;
             }
             finally
             {
                 fs.Close();
             }
 
-            return ip2;
+            return initParameters;
         }
 
         /// <summary>

@@ -323,20 +323,20 @@ namespace ALVORIA.CrmDataProvider.Forms
             frmAlptrnv.ShowDialog();
         }
 
-        private void AlternativeProfileDialogClosed(InitParameters params1)
+        private void AlternativeProfileDialogClosed(InitParameters parameters)
         {
-            bool flag = !string.IsNullOrEmpty(params1.ActiveProfile);
+            bool hasProfile = !string.IsNullOrEmpty(parameters.ActiveProfile);
             // An alternative profile that already has an id is updated in place. Otherwise it is
             // created under ProfilesRegistryRoot. In both cases it is then passed to SetSwapProfile.
-            if (flag)
+            if (hasProfile)
             {
-                params1.UpdateToProfile(params1.ActiveProfile, vy.yoz(2437513));
+                parameters.UpdateToProfile(parameters.ActiveProfile, vy.yoz(2437513));
             }
             else
             {
-                params1.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, vy.yoz(2437513));
+                parameters.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, vy.yoz(2437513));
             }
-            DPRegistryController.SetSwapProfile(params1.ActiveProfile);
+            DPRegistryController.SetSwapProfile(parameters.ActiveProfile);
         }
 
         /// <summary>

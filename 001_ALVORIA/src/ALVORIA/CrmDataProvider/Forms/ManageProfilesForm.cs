@@ -166,12 +166,12 @@ namespace ALVORIA.CrmDataProvider.Forms
 				
 				if(profile_reg != null)
 				{
-					string 			val1 = null;
+					string 			newProfileName = null;
 
-					if(Forms.Controls.InputBox("New profile name", "", ref val1) == DialogResult.OK)
+					if(Forms.Controls.InputBox("New profile name", "", ref newProfileName) == DialogResult.OK)
 					{
 						// A blank or whitespace-only name is ignored without any message.
-						if(string.IsNullOrWhiteSpace(val1) == false)
+						if(string.IsNullOrWhiteSpace(newProfileName) == false)
 						{
 							try
 							{
@@ -185,8 +185,8 @@ namespace ALVORIA.CrmDataProvider.Forms
 						        // DataValue stays the same, so the profile keeps its registry
 						        // location. If the subkey is gone, sub_reg is null and the
 						        // exception is swallowed.
-						        sub_reg.SetValue(DPRegistryController.eRegKeys.Description.ToString(), val1);
-						        profile_item.DisplayName = val1;
+						        sub_reg.SetValue(DPRegistryController.eRegKeys.Description.ToString(), newProfileName);
+						        profile_item.DisplayName = newProfileName;
 						        this.profiles_listbox.SelectedItem = profile_item;
 
                 				// The reload rebuilds every item, so the selection and DisplayName

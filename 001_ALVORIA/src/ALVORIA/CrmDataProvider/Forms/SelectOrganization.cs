@@ -46,12 +46,12 @@ namespace ALVORIA.CrmDataProvider.Forms
                 if (Debugger.DebuggingIsActive && debugPad != null)
                 {
                     debugPad.Error(e);
-                    Exception e2 = e.InnerException;
+                    Exception innerException = e.InnerException;
                     // Logs every inner exception down the chain, not only the first.
-                    while (e2 != null)
+                    while (innerException != null)
                     {
-                        debugPad.InnerError(e2);
-                        e2 = e2.InnerException;
+                        debugPad.InnerError(innerException);
+                        innerException = innerException.InnerException;
                     }
                 }
                 debugPad.LastException = e;

@@ -81,10 +81,10 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 // return null.
                 if (OnPrepareInstallInfoContainer != null)
                 {
-                    InfoContainer.DefaultInstallContainer installContainer2 = OnPrepareInstallInfoContainer(installContainer);
+                    InfoContainer.DefaultInstallContainer preparedContainer = OnPrepareInstallInfoContainer(installContainer);
 
-                    if (installContainer2 != null)
-                        installContainer = installContainer2;
+                    if (preparedContainer != null)
+                        installContainer = preparedContainer;
                 }
 
                 if (installContainer.ShowProgressMessageBoxes)

@@ -1241,9 +1241,9 @@ public partial class ConnectionControlCRM5 : UserControl
 
                         pnlLogin.Enabled = true;
                     }
-                    catch (Exception ex3)
+                    catch (Exception discoveryException)
                     {
-                        debugger?.Error("GlobalDiscovery:", ex3);
+                        debugger?.Error("GlobalDiscovery:", discoveryException);
                         AdalCore.OnUserAuthenticated -= OnDiscoveryConnectionAuthenticated;
                     }
                     finally
@@ -1439,15 +1439,15 @@ public partial class ConnectionControlCRM5 : UserControl
                         list = ManagedConnection.Instance.CrmCommunicatorVolatile.CrmOrganisations(initParameters);
                         debugger?.Information("Organisations found: " + (list?.Count ?? 0));
                     }
-                    catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException ex4)
+                    catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException adalException)
                     {
-                        debugger?.Error("Error in CRM Organisations method", ex4);
-                        ex = ex4;
+                        debugger?.Error("Error in CRM Organisations method", adalException);
+                        ex = adalException;
                     }
-                    catch (Exception ex6)
+                    catch (Exception organisationsException)
                     {
-                        debugger?.Error("Error in CRM Organisations method", ex6);
-                        ex = ex6;
+                        debugger?.Error("Error in CRM Organisations method", organisationsException);
+                        ex = organisationsException;
                     }
                     finally
                     {
@@ -1513,18 +1513,18 @@ public partial class ConnectionControlCRM5 : UserControl
 
                 if (list != null)
                 {
-                    OrganizationDetail organizationDetail2 = list.Where(IsCurrentServer).FirstOrDefault();
+                    OrganizationDetail currentServerOrganization = list.Where(IsCurrentServer).FirstOrDefault();
                     // When one listed organisation already matches the address box and the stored
                     // organisation name (or there is no stored name), only that entry is listed. A
                     // different name clears the match, and then every organisation is listed.
-                    if (organizationDetail2 != null && organizationDetail2.UniqueName != (CurrentInitParameters?.OrganisationName ?? organizationDetail2.UniqueName))
+                    if (currentServerOrganization != null && currentServerOrganization.UniqueName != (CurrentInitParameters?.OrganisationName ?? currentServerOrganization.UniqueName))
                     {
-                        organizationDetail2 = null;
+                        currentServerOrganization = null;
                     }
 
                     foreach (OrganizationDetail item in list)
                     {
-                        if (organizationDetail2 != null && item != organizationDetail2)
+                        if (currentServerOrganization != null && item != currentServerOrganization)
                         {
                             continue;
                         }
@@ -1567,9 +1567,9 @@ public partial class ConnectionControlCRM5 : UserControl
                 {
                 }
             }
-            catch (Exception ex9)
+            catch (Exception discoveryException)
             {
-                LogTextBox.Text = "[" + DateTime.Now.ToLongTimeString() + "]: " + ex9.Message + Environment.NewLine + LogTextBox.Text;
+                LogTextBox.Text = "[" + DateTime.Now.ToLongTimeString() + "]: " + discoveryException.Message + Environment.NewLine + LogTextBox.Text;
                 MessageBox.Show(this, "Invalid URL. Please check syntax.", "Exception Handler", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
 
@@ -1722,10 +1722,10 @@ public partial class ConnectionControlCRM5 : UserControl
         OrganizationGlobalDetail organizationGlobalDetail = null;
         if (lvDiscoveredOrgs.SelectedItems.Count > 0)
         {
-            OrganizationGlobalDetail organizationGlobalDetail2 = lvDiscoveredOrgs.SelectedItems[0].Tag as OrganizationGlobalDetail;
-            if (organizationGlobalDetail2 != null)
+            OrganizationGlobalDetail selectedGlobalDetail = lvDiscoveredOrgs.SelectedItems[0].Tag as OrganizationGlobalDetail;
+            if (selectedGlobalDetail != null)
             {
-                organizationGlobalDetail = organizationGlobalDetail2;
+                organizationGlobalDetail = selectedGlobalDetail;
                 if (ManagedConnection.Instance.ProductType == ALVORIA.CrmDataProvider.Titan.Settings.eProductType.server && !organizationGlobalDetail.IsUserSysAdmin && MessageBox.Show("Please be aware that non system administrator accounts will not be able to connect to the SRM Server. You may only login as a SRM Client. \r\nDo you still want to proceed?", "Warning! SRM Connection", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No)
                 {
                     Cursor = Cursors.Default;
