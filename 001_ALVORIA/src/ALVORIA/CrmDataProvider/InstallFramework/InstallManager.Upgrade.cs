@@ -268,24 +268,24 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                             RegistryKey setupRegKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\MSCRM");
                             if (setupRegKey != null)
                             {
-                                var ttxx = setupRegKey.GetValue("CurrentVersion", string.Empty).ToString();
+                                var crmVersionText = setupRegKey.GetValue("CurrentVersion", string.Empty).ToString();
 
-                                if (!string.IsNullOrEmpty(ttxx))
+                                if (!string.IsNullOrEmpty(crmVersionText))
                                 {
-                                    var vers = new Version(ttxx);
+                                    var vers = new Version(crmVersionText);
                                     if (vers.Major >= 6)
                                     {
                                         checkIfCrmServerInstalled = true;
                                         if (Debugger.DebuggingIsActive)
                                         {
-                                            ManagedConnection.Instance.DebugMsg("CheckIfCrmServerInstalled: We have a major a higher than 5 = (" + ttxx + ") so suitable crmwebroot is allowed.");
+                                            ManagedConnection.Instance.DebugMsg("CheckIfCrmServerInstalled: We have a major a higher than 5 = (" + crmVersionText + ") so suitable crmwebroot is allowed.");
                                         }
                                     }
                                     else
                                     {
                                         if (Debugger.DebuggingIsActive)
                                         {
-                                            ManagedConnection.Instance.DebugMsg("WARNING: CrmWebRoot Check cannot be performed since version found is not 5 or greater = " + ttxx);
+                                            ManagedConnection.Instance.DebugMsg("WARNING: CrmWebRoot Check cannot be performed since version found is not 5 or greater = " + crmVersionText);
                                         }
                                     }
                                 }
