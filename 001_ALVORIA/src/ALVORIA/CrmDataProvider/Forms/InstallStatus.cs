@@ -1842,14 +1842,14 @@ namespace ALVORIA.CrmDataProvider.Forms
 
                     // The extension type must have a constructor that takes a ManagedConnection,
                     // and it receives the connection just switched to the selected organization.
-                    var obj = t.GetConstructor(new Type[] { typeof(ManagedConnection) }).Invoke(new object[] { TemporaryConnection });
+                    var extensionRoutines = t.GetConstructor(new Type[] { typeof(ManagedConnection) }).Invoke(new object[] { TemporaryConnection });
 
                     ManagedConnection.Instance.DebugMsg("Cleanup ...");
 
                     // The process runs only when a parameterless RunCommandLineProcess method
                     // exists.
                     if (mi != null)
-                        mi.Invoke(obj, null);
+                        mi.Invoke(extensionRoutines, null);
 
                     AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
