@@ -649,7 +649,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
         public int Backup(IBackupHandler backupHandler)
         {
-            return _doInstall(backupHandler);
+            return StartBackup(backupHandler);
         }
 
         #endregion Public Methods

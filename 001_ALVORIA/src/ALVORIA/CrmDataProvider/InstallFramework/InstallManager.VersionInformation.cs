@@ -278,7 +278,7 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
 
         #region private sub methods
 
-        private int _doInstall(IBackupHandler inInstallInformationProvider)
+        private int StartBackup(IBackupHandler inInstallInformationProvider)
         {
             DefaultBackupContainer backupContainer;
             bool writeDebugFile;
