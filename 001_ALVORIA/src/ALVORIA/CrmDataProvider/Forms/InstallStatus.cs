@@ -53,7 +53,7 @@ namespace ALVORIA.CrmDataProvider.Forms
 
         #region Private Member
         private IInstallStatusHandler handler = default(IInstallStatusHandler);
-        private eProduct su = eProduct.Undefined;
+        private eProduct displayedProduct = eProduct.Undefined;
         private bool hideConfigButton = false;
         private bool hideIFDButton = false;
         private ManagedConnection TempConn = null;
@@ -77,7 +77,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("InstallStatus::ctor", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("InstallStatus::ctor", null);
 
             try
             {
@@ -151,7 +151,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 if(Debugger.DebuggingIsActive && memberDb != null)
                     memberDb.Information("InstallStatus::ctor ::: after RegisterForEvents");
 
-                su = inDisplayedProduct;
+                displayedProduct = inDisplayedProduct;
 
                 if(Debugger.DebuggingIsActive && memberDb != null)
                     memberDb.Information("InstallStatus::ctor ::: before PreloadImageStrip");
@@ -258,7 +258,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                     // Connection messages are routed to the status label only while the connection
                     // is being built.
                     ManagedConnection.OnRaiseMessage += DebugMessage;
-                    TempConn = ManagedConnection.GetManagedConnection(su, eProductType.server, false, debuggingActived);
+                    TempConn = ManagedConnection.GetManagedConnection(displayedProduct, eProductType.server, false, debuggingActived);
 
                     Helper.InitParameters ip = TempConn.ShowConnectionDialog(false, TempConn.InitParameters, true);
                     TempConn.ResetConnection(ip);
@@ -372,7 +372,7 @@ namespace ALVORIA.CrmDataProvider.Forms
 
         public static Helper.InitParameters DeserializeInitParameters(string inFromPath)
         {
-            Helper.InitParameters ip2;
+            Helper.InitParameters initParameters;
             // FileMode.Open throws when the file is missing. That exception is not caught here and
             // reaches the caller.
             FileStream fs = new FileStream(Path.Combine(inFromPath, AppProperties.CrmAccessReference), FileMode.Open);
@@ -382,8 +382,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 BinaryFormatter formatter = new BinaryFormatter();
                 formatter.Binder = new InitParametersBinder();
 
-                Helper.InitParameters ip = (Helper.InitParameters)formatter.Deserialize(fs);
-                ip2 = ip;
+                initParameters = (Helper.InitParameters)formatter.Deserialize(fs);
 
             }
             catch (SerializationException e)
@@ -391,14 +390,14 @@ namespace ALVORIA.CrmDataProvider.Forms
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("Failed to deserialize. Reason: " + e.Message + Environment.NewLine + e.StackTrace);
 
-                ip2 = null;
+                initParameters = null;
             }
             finally
             {
                 fs.Close();
             }
 
-            return ip2;
+            return initParameters;
         }
 
         /// <summary>
@@ -428,7 +427,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("LoadTimer_Tick", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("LoadTimer_Tick", null);
 
             try
             {
@@ -659,16 +658,16 @@ namespace ALVORIA.CrmDataProvider.Forms
                 lviOrganizations.Items.Add((ListViewItem)lvi);
         }
 
-        private object AddColumnHeader(object inDetail, object value2)
+        private object AddColumnHeader(object inDetail, object inWidth)
         {
             if (lviOrganizations.InvokeRequired)
             {
                 UIGetInfoDelegate d = new UIGetInfoDelegate(AddColumnHeader);
-                return this.Invoke(d, new object[] { inDetail, value2 });
+                return this.Invoke(d, new object[] { inDetail, inWidth });
             }
             else
                 if (!lviOrganizations.Columns.ContainsKey(inDetail.ToString()))
-                    return lviOrganizations.Columns.Add(inDetail.ToString(), (int)((System.Single)value2));
+                    return lviOrganizations.Columns.Add(inDetail.ToString(), (int)((System.Single)inWidth));
                 else
                     return lviOrganizations.Columns[inDetail.ToString()];
         }
@@ -731,11 +730,11 @@ namespace ALVORIA.CrmDataProvider.Forms
 
             }
 
-            var regEntryPath = DPRegistryController.ApplicationInstallationPathVolatile(su, eProductType.server);
+            var regEntryPath = DPRegistryController.ApplicationInstallationPathVolatile(displayedProduct, eProductType.server);
 
             string checkPath = null;
 
-            if (su == eProduct.AutoMerge)
+            if (displayedProduct == eProduct.AutoMerge)
             {
                 checkPath = DPRegistryController.ApplicationInstallationPathVolatile(eProduct.DocumentsCorePack, eProductType.server);
             }
@@ -747,7 +746,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                 {
                     // If the key does not exist, the null-conditional call writes nothing and
                     // raises no error.
-                    Registry.LocalMachine.OpenSubKey(DPRegistryController.ApplicationRegistryRootVolatile(su, eProductType.server), true)
+                    Registry.LocalMachine.OpenSubKey(DPRegistryController.ApplicationRegistryRootVolatile(displayedProduct, eProductType.server), true)
                         ?.SetValue("RegistryInstallationPathVolatile", currentInsParameters);
 
                     if (!String.IsNullOrEmpty(checkPath)) // if it is initialized we have a automerge product and need to update the other reg value as well
@@ -774,7 +773,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("InvokeInstall", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("InvokeInstall", null);
 
             try
             {
@@ -844,7 +843,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("InvokeUnInstall", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("InvokeUnInstall", null);
 
             try
             {
@@ -906,7 +905,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("btnInstallUninstall_Click", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("btnInstallUninstall_Click", null);
 
             try
             {
@@ -1000,7 +999,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                                 memberDb.Information("btnInstallUninstall_Click ... start uninstallation process ...");
 
                             // The default button is No, so pressing Enter cancels.
-                            if (MessageBox.Show(this, "Are you sure you want to Uninstall the " + su + " Installation for '" + ((OrganizationDetail)lviOrg.Tag).FriendlyName + "' ?", "Dialog Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
+                            if (MessageBox.Show(this, "Are you sure you want to Uninstall the " + displayedProduct + " Installation for '" + ((OrganizationDetail)lviOrg.Tag).FriendlyName + "' ?", "Dialog Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
                             {
                                 if (Debugger.DebuggingIsActive && memberDb != null)
                                     memberDb.Information("btnInstallUninstall_Click ... User aborted function");
@@ -1413,7 +1412,7 @@ namespace ALVORIA.CrmDataProvider.Forms
         {
             IDebugger memberDb = null;
             if (Debugger.DebuggingIsActive)
-                memberDb = Debugger.UserDebugger.StartMemberDebugging("Initialize", (string)null);
+                memberDb = Debugger.UserDebugger.StartMemberDebugging("Initialize", null);
 
             try
             {
@@ -1482,7 +1481,7 @@ namespace ALVORIA.CrmDataProvider.Forms
                             memberDb.Information("Initialize ... no organizations found");
 
                         ManagedConnection.Instance.DebugMsg("No organizations found");
-                        MessageBox.Show("No organizations could be retrieved for the current connection.", su.ToString() + " - Installation Status", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("No organizations could be retrieved for the current connection.", displayedProduct.ToString() + " - Installation Status", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
 
@@ -1608,9 +1607,9 @@ namespace ALVORIA.CrmDataProvider.Forms
                         lvi.Text = c.FriendlyName;
                         lvi.SubItems.Add(c.UniqueName);
 
-                        string serviceProduct = su.ToString();
+                        string serviceProduct = displayedProduct.ToString();
 
-                        if (su == eProduct.AutoMerge)
+                        if (displayedProduct == eProduct.AutoMerge)
                             serviceProduct = eProduct.DocumentsCorePack.ToString();
 
                         // A missing settings entity is shown as "not installed".
@@ -1843,14 +1842,14 @@ namespace ALVORIA.CrmDataProvider.Forms
 
                     // The extension type must have a constructor that takes a ManagedConnection,
                     // and it receives the connection just switched to the selected organization.
-                    var obj = t.GetConstructor(new Type[] { typeof(ManagedConnection) }).Invoke(new object[] { TemporaryConnection });
+                    var extensionRoutines = t.GetConstructor(new Type[] { typeof(ManagedConnection) }).Invoke(new object[] { TemporaryConnection });
 
                     ManagedConnection.Instance.DebugMsg("Cleanup ...");
 
                     // The process runs only when a parameterless RunCommandLineProcess method
                     // exists.
                     if (mi != null)
-                        mi.Invoke(obj, null);
+                        mi.Invoke(extensionRoutines, null);
 
                     AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 

@@ -431,7 +431,7 @@ public partial class ConnectionControlCRM5 : UserControl
             }
             else if (inIP.CrmConnectionType == Definitions.eCrmConnectionType.crmLive)
             {
-                bool flag = false;
+                bool appAccessSelected = false;
                 if (Server2ServerActive)
                 {
                     string connection = null;
@@ -443,11 +443,11 @@ public partial class ConnectionControlCRM5 : UserControl
                         selectingAppAccess = true;
                         rbMs365.Checked = true;
                         selectingAppAccess = false;
-                        flag = true;
-                        string text = AdalDesktopWebApp.TenantInfo(connection);
+                        appAccessSelected = true;
+                        string tenantInfo = AdalDesktopWebApp.TenantInfo(connection);
                         // Without tenant information, the whole stored connection string is shown
                         // as the user name and the tenant row is hidden.
-                        if (string.IsNullOrEmpty(text))
+                        if (string.IsNullOrEmpty(tenantInfo))
                         {
                             tbOAuthenticationInfo.Text = connection;
                             txtCrmOrganizationName.Text = string.Empty;
@@ -456,7 +456,7 @@ public partial class ConnectionControlCRM5 : UserControl
                         else
                         {
                             pnlClientInfo.Visible = true;
-                            txtCrmOrganizationName.Text = text;
+                            txtCrmOrganizationName.Text = tenantInfo;
                             tbOAuthenticationInfo.Text = AdalDesktopWebApp.GetCrmUserName(connection);
                         }
 
@@ -472,7 +472,7 @@ public partial class ConnectionControlCRM5 : UserControl
                     }
                 }
 
-                if (!flag)
+                if (!appAccessSelected)
                 {
                     rbMs365Hybrid.Checked = true;
                     ConnectionType_CheckedChanged(rbMs365Hybrid, new EventArgs());
@@ -627,29 +627,29 @@ public partial class ConnectionControlCRM5 : UserControl
     {
         get
         {
-            bool flag = false;
+            bool changed = false;
             // On a server product, unless the app domain is treated as a client, the organisation
             // choice is left out of the comparison.
             if (ManagedConnection.Instance.ProductType == ALVORIA.CrmDataProvider.Titan.Settings.eProductType.server && !InitParameters.TreatAppDomainAsClient)
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
             }
             else if (lvDiscoveredOrgs.SelectedItems != null && lvDiscoveredOrgs.SelectedItems.Count > 0)
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text || PresetOrganisation != ((OrganizationDetail)lvDiscoveredOrgs.SelectedItems[0].Tag).UniqueName;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text || PresetOrganisation != ((OrganizationDetail)lvDiscoveredOrgs.SelectedItems[0].Tag).UniqueName;
             }
             else
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
             }
 
             if (PresetIntegrated != chkWebServiceIntegratedSecurity.Checked)
             {
-                flag = true;
+                changed = true;
             }
             else if (PresetUserName != tbUserName.TextTrimmed() || PresetPwd != tbPassword.TextTrimmed() || PresetDomain != tbDomain.TextTrimmed())
             {
-                flag = true;
+                changed = true;
             }
 
             // Token comparisons apply only where the token is in use: the CRM token only when
@@ -657,15 +657,15 @@ public partial class ConnectionControlCRM5 : UserControl
             // used.
             if (CurrentInitParameters.Server2ServerEnabled != s2sCheckbox.Checked || (CurrentInitParameters.Server2ServerEnabled && PresetAdal != CurrentInitParameters.Server2ServerConnection) || loadedUseLocalDiscovery != CurrentInitParameters.UseLocalDiscovery || (!CurrentInitParameters.UseLocalDiscovery && PresetAdalDisco != CurrentInitParameters.Server2ServerConnectionDisco))
             {
-                flag = true;
+                changed = true;
             }
 
-            if (!flag && CurrentInitParameters.OverridenHasChanged.HasValue)
+            if (!changed && CurrentInitParameters.OverridenHasChanged.HasValue)
             {
-                flag = CurrentInitParameters.OverridenHasChanged.Value;
+                changed = CurrentInitParameters.OverridenHasChanged.Value;
             }
 
-            return flag;
+            return changed;
         }
     }
 
@@ -677,35 +677,35 @@ public partial class ConnectionControlCRM5 : UserControl
     {
         get
         {
-            bool flag = false;
+            bool changed = false;
             if (ManagedConnection.Instance.ProductType == ALVORIA.CrmDataProvider.Titan.Settings.eProductType.server && !InitParameters.TreatAppDomainAsClient)
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
             }
             else if (lvDiscoveredOrgs.SelectedItems != null && lvDiscoveredOrgs.SelectedItems.Count > 0)
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text || PresetOrganisation != ((OrganizationDetail)lvDiscoveredOrgs.SelectedItems[0].Tag).UniqueName;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text || PresetOrganisation != ((OrganizationDetail)lvDiscoveredOrgs.SelectedItems[0].Tag).UniqueName;
             }
             else
             {
-                flag = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
+                changed = PresetServerName != tbDiscoveryWebService.Text || PresetCredentials != lblCredentialInfo.Text;
             }
 
             if (PresetIntegrated != chkWebServiceIntegratedSecurity.Checked)
             {
-                flag = true;
+                changed = true;
             }
             else if (PresetUserName != tbUserName.TextTrimmed() || PresetPwd != tbPassword.TextTrimmed() || PresetDomain != tbDomain.TextTrimmed())
             {
-                flag = true;
+                changed = true;
             }
 
             if (CurrentInitParameters.Server2ServerEnabled != s2sCheckbox.Checked)
             {
-                flag = true;
+                changed = true;
             }
 
-            return flag;
+            return changed;
         }
     }
 
@@ -1015,7 +1015,7 @@ public partial class ConnectionControlCRM5 : UserControl
         tbDiscoveryWebService.Text = (tbDiscoveryWebService.Text ?? string.Empty).Trim();
         // The organisation list is reset only if the address differs from its value on entering
         // the box.
-        bool num = serverUrlOnEnter != tbDiscoveryWebService.Text;
+        bool addressChanged = serverUrlOnEnter != tbDiscoveryWebService.Text;
         if (!tbDiscoveryWebService.Text.Like("http://*"))
         {
             if (!tbDiscoveryWebService.Text.Like("https://*"))
@@ -1049,7 +1049,7 @@ public partial class ConnectionControlCRM5 : UserControl
         }
 
         DetectServer();
-        if (num)
+        if (addressChanged)
         {
             ResetOrganisations();
         }
@@ -1241,9 +1241,9 @@ public partial class ConnectionControlCRM5 : UserControl
 
                         pnlLogin.Enabled = true;
                     }
-                    catch (Exception ex3)
+                    catch (Exception discoveryException)
                     {
-                        debugger?.Error("GlobalDiscovery:", ex3);
+                        debugger?.Error("GlobalDiscovery:", discoveryException);
                         AdalCore.OnUserAuthenticated -= OnDiscoveryConnectionAuthenticated;
                     }
                     finally
@@ -1439,15 +1439,15 @@ public partial class ConnectionControlCRM5 : UserControl
                         list = ManagedConnection.Instance.CrmCommunicatorVolatile.CrmOrganisations(initParameters);
                         debugger?.Information("Organisations found: " + (list?.Count ?? 0));
                     }
-                    catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException ex4)
+                    catch (Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException adalException)
                     {
-                        debugger?.Error("Error in CRM Organisations method", ex4);
-                        ex = ex4;
+                        debugger?.Error("Error in CRM Organisations method", adalException);
+                        ex = adalException;
                     }
-                    catch (Exception ex6)
+                    catch (Exception organisationsException)
                     {
-                        debugger?.Error("Error in CRM Organisations method", ex6);
-                        ex = ex6;
+                        debugger?.Error("Error in CRM Organisations method", organisationsException);
+                        ex = organisationsException;
                     }
                     finally
                     {
@@ -1466,16 +1466,16 @@ public partial class ConnectionControlCRM5 : UserControl
                     // detection of the address failed.
                     if (rbMs365Hybrid.Checked && pbDisco.Tag.ToString() == "Error")
                     {
-                        string text = "No Dynamics 365 organisation could be retrieved from the given address." + Environment.NewLine;
-                        text = text + "Verify your syntax and click 'refresh' to try again or press 'Yes' to discover your deployed instances." + Environment.NewLine + Environment.NewLine;
-                        text += "Do you wish to display the list of deployed Dynamics 365 Online Servers?";
-                        string text2 = "Unable to Connect";
+                        string message = "No Dynamics 365 organisation could be retrieved from the given address." + Environment.NewLine;
+                        message = message + "Verify your syntax and click 'refresh' to try again or press 'Yes' to discover your deployed instances." + Environment.NewLine + Environment.NewLine;
+                        message += "Do you wish to display the list of deployed Dynamics 365 Online Servers?";
+                        string caption = "Unable to Connect";
                         if (ManagedConnection.Instance.Product != ALVORIA.CrmDataProvider.Titan.Settings.eProduct.Undefined)
                         {
-                            text2 = text2 + " - " + ManagedConnection.Instance.ProductDisplayName;
+                            caption = caption + " - " + ManagedConnection.Instance.ProductDisplayName;
                         }
 
-                        if (initParameters.ShowErrorDialog && MessageBox.Show(this, text, text2, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                        if (initParameters.ShowErrorDialog && MessageBox.Show(this, message, caption, MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
                             FrmListOnlineOrgs frmListOnlineOrgs = new FrmListOnlineOrgs(tbDiscoveryWebService.Text);
                             frmListOnlineOrgs.OnUpdateDataCenter += OnDataCenterSelected;
@@ -1485,22 +1485,22 @@ public partial class ConnectionControlCRM5 : UserControl
                     }
                     else if (CurrentInitParameters != null && CurrentInitParameters.Server2ServerEnabled && !(CurrentInitParameters.Server2ServerConnection ?? string.Empty).Like("x"))
                     {
-                        string text3 = null;
+                        string errorDetail = null;
                         if (ex != null)
                         {
-                            text3 = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
+                            errorDetail = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
                         }
 
                         CurrentInitParameters.SkipCrmOrganisationsMethod = true;
-                        MessageBox.Show(this, "Unable to connect to " + ManagedConnection.Instance.ProductDisplayName + " to retrieve organisations for " + ManagedConnection.Instance.Product + Environment.NewLine + Environment.NewLine + "No Dynamics 365 organisation could be retrieved from the given address." + text3, "Unable to Connect to " + ManagedConnection.Instance.Product);
+                        MessageBox.Show(this, "Unable to connect to " + ManagedConnection.Instance.ProductDisplayName + " to retrieve organisations for " + ManagedConnection.Instance.Product + Environment.NewLine + Environment.NewLine + "No Dynamics 365 organisation could be retrieved from the given address." + errorDetail, "Unable to Connect to " + ManagedConnection.Instance.Product);
                     }
 
                     if (ex != null)
                     {
                         // The same error text is shown again when an exception was captured. In
                         // the branch above, this means the user can see two dialogs.
-                        int num = list?.Count ?? 0;
-                        if (num <= 0)
+                        int organisationCount = list?.Count ?? 0;
+                        if (organisationCount <= 0)
                         {
                             string message = null;
                             message = ((!(ex is ServiceCriticalException) || !(ex as ServiceCriticalException).ContainsExceptionOfType(typeof(Microsoft.IdentityModel.Clients.ActiveDirectory.AdalException))) ? (Environment.NewLine + Environment.NewLine + ex.Message) : (Environment.NewLine + Environment.NewLine + (ex as ServiceCriticalException).FlatMessage));
@@ -1513,18 +1513,18 @@ public partial class ConnectionControlCRM5 : UserControl
 
                 if (list != null)
                 {
-                    OrganizationDetail organizationDetail2 = list.Where(IsCurrentServer).FirstOrDefault();
+                    OrganizationDetail currentServerOrganization = list.Where(IsCurrentServer).FirstOrDefault();
                     // When one listed organisation already matches the address box and the stored
                     // organisation name (or there is no stored name), only that entry is listed. A
                     // different name clears the match, and then every organisation is listed.
-                    if (organizationDetail2 != null && organizationDetail2.UniqueName != (CurrentInitParameters?.OrganisationName ?? organizationDetail2.UniqueName))
+                    if (currentServerOrganization != null && currentServerOrganization.UniqueName != (CurrentInitParameters?.OrganisationName ?? currentServerOrganization.UniqueName))
                     {
-                        organizationDetail2 = null;
+                        currentServerOrganization = null;
                     }
 
                     foreach (OrganizationDetail item in list)
                     {
-                        if (organizationDetail2 != null && item != organizationDetail2)
+                        if (currentServerOrganization != null && item != currentServerOrganization)
                         {
                             continue;
                         }
@@ -1567,9 +1567,9 @@ public partial class ConnectionControlCRM5 : UserControl
                 {
                 }
             }
-            catch (Exception ex9)
+            catch (Exception discoveryException)
             {
-                LogTextBox.Text = "[" + DateTime.Now.ToLongTimeString() + "]: " + ex9.Message + Environment.NewLine + LogTextBox.Text;
+                LogTextBox.Text = "[" + DateTime.Now.ToLongTimeString() + "]: " + discoveryException.Message + Environment.NewLine + LogTextBox.Text;
                 MessageBox.Show(this, "Invalid URL. Please check syntax.", "Exception Handler", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
 
@@ -1633,7 +1633,7 @@ public partial class ConnectionControlCRM5 : UserControl
         }
 
         string missingInfo = "Please ensure to have entered all required information (Discovery Service URL,[Domain] and User Name)";
-        string text = "Server: {0} / User: {1}";
+        string credentialInfoFormat = "Server: {0} / User: {1}";
         if (!string.IsNullOrEmpty(tbDiscoveryWebService.Text) && (chkWebServiceIntegratedSecurity.Checked || (!chkWebServiceIntegratedSecurity.Checked && !string.IsNullOrEmpty(tbUserName.TextTrimmed()))))
         {
             string arg = string.Empty;
@@ -1646,7 +1646,7 @@ public partial class ConnectionControlCRM5 : UserControl
                 arg = tbDomain.TextTrimmed() + ((!string.IsNullOrEmpty(tbDomain.TextTrimmed())) ? "\\" : string.Empty) + tbUserName.TextTrimmed();
             }
 
-            lblCredentialInfo.Text = string.Format(text, tbDiscoveryWebService.Text, arg);
+            lblCredentialInfo.Text = string.Format(credentialInfoFormat, tbDiscoveryWebService.Text, arg);
             btnSTDLogin.Enabled = true;
             return;
         }
@@ -1670,20 +1670,20 @@ public partial class ConnectionControlCRM5 : UserControl
         {
             try
             {
-                string text = organizationDetail.Endpoints[EndpointType.WebApplication].TrimEnd('/');
-                if (tbDiscoveryWebService.Text.Equals(text, StringComparison.OrdinalIgnoreCase))
+                string webApplicationUrl = organizationDetail.Endpoints[EndpointType.WebApplication].TrimEnd('/');
+                if (tbDiscoveryWebService.Text.Equals(webApplicationUrl, StringComparison.OrdinalIgnoreCase))
                 {
                     return;
                 }
 
-                tbDiscoveryWebService.Text = text;
+                tbDiscoveryWebService.Text = webApplicationUrl;
                 if (CurrentInitParameters != null)
                 {
-                    CurrentInitParameters.CrmDiscoveryName = text;
-                    CurrentInitParameters.Server2ServerConnection = AdalCore.UpdateResourceInToken(CurrentInitParameters.Server2ServerConnection, text);
+                    CurrentInitParameters.CrmDiscoveryName = webApplicationUrl;
+                    CurrentInitParameters.Server2ServerConnection = AdalCore.UpdateResourceInToken(CurrentInitParameters.Server2ServerConnection, webApplicationUrl);
                 }
 
-                authenticatedS2SConnection = AdalCore.UpdateResourceInToken(authenticatedS2SConnection, text);
+                authenticatedS2SConnection = AdalCore.UpdateResourceInToken(authenticatedS2SConnection, webApplicationUrl);
             }
             catch
             {
@@ -1722,10 +1722,10 @@ public partial class ConnectionControlCRM5 : UserControl
         OrganizationGlobalDetail organizationGlobalDetail = null;
         if (lvDiscoveredOrgs.SelectedItems.Count > 0)
         {
-            OrganizationGlobalDetail organizationGlobalDetail2 = lvDiscoveredOrgs.SelectedItems[0].Tag as OrganizationGlobalDetail;
-            if (organizationGlobalDetail2 != null)
+            OrganizationGlobalDetail selectedGlobalDetail = lvDiscoveredOrgs.SelectedItems[0].Tag as OrganizationGlobalDetail;
+            if (selectedGlobalDetail != null)
             {
-                organizationGlobalDetail = organizationGlobalDetail2;
+                organizationGlobalDetail = selectedGlobalDetail;
                 if (ManagedConnection.Instance.ProductType == ALVORIA.CrmDataProvider.Titan.Settings.eProductType.server && !organizationGlobalDetail.IsUserSysAdmin && MessageBox.Show("Please be aware that non system administrator accounts will not be able to connect to the SRM Server. You may only login as a SRM Client. \r\nDo you still want to proceed?", "Warning! SRM Connection", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No)
                 {
                     Cursor = Cursors.Default;
@@ -1744,7 +1744,7 @@ public partial class ConnectionControlCRM5 : UserControl
                 initParameters = OnInitParametersAditionalInfoRequest(initParameters);
             }
 
-            bool flag2 = false;
+            bool useGlobalDiscovery = false;
             // An https address means a direct connection, so local discovery is forced.
             if (useDirectAddress)
             {
@@ -1756,7 +1756,7 @@ public partial class ConnectionControlCRM5 : UserControl
             // follows the new token so this does not count as a change.
             if (!initParameters.UseLocalDiscovery && Server2ServerActive && !rbMs365.Checked)
             {
-                flag2 = true;
+                useGlobalDiscovery = true;
                 if (organizationGlobalDetail != null)
                 {
                     initParameters.HttpsDiscovery = true;
@@ -1770,9 +1770,9 @@ public partial class ConnectionControlCRM5 : UserControl
                         initParameters.Server2ServerConnectionDisco = authenticatedS2SConnectionDisco;
                     }
 
-                    bool flag3 = PresetAdal == initParameters.Server2ServerConnection;
+                    bool presetTokenWasStored = PresetAdal == initParameters.Server2ServerConnection;
                     initParameters.Server2ServerConnection = GlobalDiscovery.GetAdalForOrganization(initParameters.Server2ServerConnectionDisco, organizationGlobalDetail);
-                    if (flag3)
+                    if (presetTokenWasStored)
                     {
                         PresetAdal = initParameters.Server2ServerConnection;
                     }
@@ -1784,7 +1784,7 @@ public partial class ConnectionControlCRM5 : UserControl
                 }
             }
 
-            if (!flag2)
+            if (!useGlobalDiscovery)
             {
                 initParameters.HttpsDiscovery = tbDiscoveryWebService.Text.Like("https://*");
                 initParameters.HttpsConnection = initParameters.HttpsDiscovery;
@@ -1858,7 +1858,7 @@ public partial class ConnectionControlCRM5 : UserControl
             }
 
             initParameters.orgDetail = organizationDetail;
-            if (!flag2)
+            if (!useGlobalDiscovery)
             {
                 string serviceUrl = string.Empty;
                 if (organizationDetail.Endpoints.Contains(EndpointType.OrganizationDataService))
@@ -1909,19 +1909,19 @@ public partial class ConnectionControlCRM5 : UserControl
             }
 
             Application.DoEvents();
-            CrmService2011 obj = new CrmService2011(initParameters, null);
+            CrmService2011 service = new CrmService2011(initParameters, null);
             // Listeners receive the service before the test call, so they can see it even when the
             // test fails.
-            OnConnectionProxyTested?.Invoke(obj);
+            OnConnectionProxyTested?.Invoke(service);
 
-            bool flag4 = obj.GetCurrentCrmUser().UserId != Guid.Empty;
-            if (flag4)
+            bool connected = service.GetCurrentCrmUser().UserId != Guid.Empty;
+            if (connected)
             {
                 try
                 {
                     if (initParameters.OrganizationID == Guid.Empty)
                     {
-                        initParameters.OrganizationID = obj.LinkedOrganization.Id;
+                        initParameters.OrganizationID = service.LinkedOrganization.Id;
                     }
                 }
                 catch (Exception)
@@ -1931,13 +1931,13 @@ public partial class ConnectionControlCRM5 : UserControl
             }
 
             // For direct addresses, the token of the working connection is kept in the parameters.
-            if (flag4 && useDirectAddress)
+            if (connected && useDirectAddress)
             {
-                initParameters.Server2ServerConnection = obj.Server2ServerConnection().SaveConnection(null);
+                initParameters.Server2ServerConnection = service.Server2ServerConnection().SaveConnection(null);
             }
 
             Cursor = Cursors.Default;
-            return flag4;
+            return connected;
         }
         catch (Exception ex)
         {
@@ -1973,17 +1973,17 @@ public partial class ConnectionControlCRM5 : UserControl
             // server products; any error is ignored.
             if (CurrentInitParameters.CrmConnectionType != Definitions.eCrmConnectionType.crmLive && CurrentInitParameters.IsIFDConnected && ManagedConnection.Instance.ProductType == ALVORIA.CrmDataProvider.Titan.Settings.eProductType.server && (ManagedConnection.Instance.Product == ALVORIA.CrmDataProvider.Titan.Settings.eProduct.ActivityTools || ManagedConnection.Instance.Product == ALVORIA.CrmDataProvider.Titan.Settings.eProduct.GroupCalendar || ManagedConnection.Instance.Product == ALVORIA.CrmDataProvider.Titan.Settings.eProduct.DocumentsCorePack) && ManagedConnection.globalOptions != null)
             {
-                List<object> list2 = new List<object>();
-                string text2 = "Information: Due to security constraints, " + Environment.NewLine + "this service will only provide delegated access to Dynamics 365 On-Premise Administrators." + Environment.NewLine + Environment.NewLine + "Service accounts can access all accessible OnPremise CRM organisations in-band." + Environment.NewLine + Environment.NewLine;
+                List<object> noticeContent = new List<object>();
+                string notice = "Information: Due to security constraints, " + Environment.NewLine + "this service will only provide delegated access to Dynamics 365 On-Premise Administrators." + Environment.NewLine + Environment.NewLine + "Service accounts can access all accessible OnPremise CRM organisations in-band." + Environment.NewLine + Environment.NewLine;
                 if (ManagedConnection.Instance.Product == ALVORIA.CrmDataProvider.Titan.Settings.eProduct.DocumentsCorePack)
                 {
-                    text2 = text2 + "Documents are processed with the permissions of the service account." + Environment.NewLine + "Templates must be accessible to the service account." + Environment.NewLine + "Delegated access is granted per Dynamics 365 user." + Environment.NewLine + "Please review these permissions before you continue." + Environment.NewLine + Environment.NewLine;
+                    notice = notice + "Documents are processed with the permissions of the service account." + Environment.NewLine + "Templates must be accessible to the service account." + Environment.NewLine + "Delegated access is granted per Dynamics 365 user." + Environment.NewLine + "Please review these permissions before you continue." + Environment.NewLine + Environment.NewLine;
                 }
 
-                text2 += "+ ";
-                list2.Add(text2);
-                list2.Add(new string[2] { "Delegated Access Mode*", "App Token Mode" });
-                RichMessageBox.ShowDialog(list2, "Service Task Orchestration", DPRegistryController.ApplicationRegistryRoot, "Delegated_Access_Mode_Acknowledgment", true, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                notice += "+ ";
+                noticeContent.Add(notice);
+                noticeContent.Add(new string[2] { "Delegated Access Mode*", "App Token Mode" });
+                RichMessageBox.ShowDialog(noticeContent, "Service Task Orchestration", DPRegistryController.ApplicationRegistryRoot, "Delegated_Access_Mode_Acknowledgment", true, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
         catch
@@ -2175,15 +2175,15 @@ public partial class ConnectionControlCRM5 : UserControl
     /// </summary>
     private void tbOAuthenticationInfo_TextChanged(object sender, EventArgs e)
     {
-        string text = tbOAuthenticationInfo.Text;
-        bool flag = false;
-        if (text != null)
+        string userName = tbOAuthenticationInfo.Text;
+        bool hasTwoDots = false;
+        if (userName != null)
         {
-            flag = text.Like("*.*.*");
+            hasTwoDots = userName.Like("*.*.*");
         }
 
         pnlClientInfo.Visible = false;
-        if (flag)
+        if (hasTwoDots)
         {
             if (!IsAppUserInfo(tbOAuthenticationInfo.Text))
             {
@@ -2279,14 +2279,14 @@ public partial class ConnectionControlCRM5 : UserControl
 
     private void txtCrmOrganizationName_TextChanged(object sender, EventArgs e)
     {
-        string text = tbOAuthenticationInfo.Text;
-        bool flag = false;
-        if (text != null)
+        string userName = tbOAuthenticationInfo.Text;
+        bool hasTwoDots = false;
+        if (userName != null)
         {
-            flag = text.Like("*.*.*");
+            hasTwoDots = userName.Like("*.*.*");
         }
 
-        if (flag && IsAppUserInfo(tbOAuthenticationInfo.Text))
+        if (hasTwoDots && IsAppUserInfo(tbOAuthenticationInfo.Text))
         {
             string organizationName = txtCrmOrganizationName.Text;
             bool isDomain = organizationName != null && organizationName.Like("*.*");
