@@ -16,9 +16,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
     public class MsCrmLiveSolution
     {
         #region private fields
-        Publisher fax = null;
-        ManagedConnection fay = null;
-        Solution faz = new Solution();
+        Publisher publisher = null;
+        ManagedConnection crmConnection = null;
+        Solution solution = new Solution();
         #endregion
         #region constructors
         //! \brief  Don't use directly. Don't implement as final, this ctor is used for mocking
@@ -30,15 +30,15 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             try
             {
                 if (Debugger.DebuggingIsActive && loDb != null) { loDb.Information("MsCrmLiveSolution: Ctor call 0001"); }
-                fay = inCrmConnection;
+                crmConnection = inCrmConnection;
 
-                // Looks up the publisher before storing the solution, so if the lookup fails, faz
-                // keeps its empty default Solution while fay is already set.
-                fax = MsCrmPublisher.RetrievePublisher(inExistingSolution.PublisherId.Id, inCrmConnection);
+                // Looks up the publisher before storing the solution, so if the lookup fails, solution
+                // keeps its empty default Solution while crmConnection is already set.
+                publisher = MsCrmPublisher.RetrievePublisher(inExistingSolution.PublisherId.Id, inCrmConnection);
                 if (Debugger.DebuggingIsActive && loDb != null) { loDb.Information("MsCrmLiveSolution: Ctor call 0002"); }
 
 
-                faz = inExistingSolution;
+                solution = inExistingSolution;
                 if (Debugger.DebuggingIsActive && loDb != null) { loDb.Information("MsCrmLiveSolution: Initialized from exsiting solution"); }
                 if (Debugger.DebuggingIsActive && loDb != null) { loDb.Information("MsCrmLiveSolution: Ctor: Ctor call done"); }
                 return;
@@ -66,35 +66,35 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         internal MsCrmLiveSolution(Publisher inPublisher, String inUniqueName, String inVersion, ManagedConnection inCrmConnection)
         {
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Ctor call"); }
-            fay = inCrmConnection;
-            fax = inPublisher;
+            crmConnection = inCrmConnection;
+            publisher = inPublisher;
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Initialized private fields"); }
             if (String.IsNullOrEmpty(inUniqueName))
             {
-                faz.UniqueName = fax.UniqueName + "_" + inVersion;
-                faz.UniqueName = faz.UniqueName.Replace('.', '_');
+                solution.UniqueName = publisher.UniqueName + "_" + inVersion;
+                solution.UniqueName = solution.UniqueName.Replace('.', '_');
             }
             else
             {
-                faz.UniqueName = inUniqueName;
+                solution.UniqueName = inUniqueName;
             }
             // Search matches both unique name and version, so an existing solution with the same
             // name but another version counts as new here.
-            List<Solution> loSolutions = Search(faz.UniqueName, inVersion, inCrmConnection);
+            List<Solution> loSolutions = Search(solution.UniqueName, inVersion, inCrmConnection);
             if (loSolutions.Count == 0)
             {
-                faz.Version = inVersion;
-                if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Solution " + faz.UniqueName + " is new"); }
-                faz.PublisherId = new EntityReference(Publisher.EntityLogicalName, fax.PublisherId.Value);
+                solution.Version = inVersion;
+                if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Solution " + solution.UniqueName + " is new"); }
+                solution.PublisherId = new EntityReference(Publisher.EntityLogicalName, publisher.PublisherId.Value);
                 // FriendlyName takes the given unique name as is, so it stays null or empty when
                 // the name was generated above.
-                faz.FriendlyName = inUniqueName;
-                faz.Description = "Generated solution from publisher " + fax.FriendlyName + " " + DateTime.Now.ToString();
+                solution.FriendlyName = inUniqueName;
+                solution.Description = "Generated solution from publisher " + publisher.FriendlyName + " " + DateTime.Now.ToString();
             }
             else if (loSolutions.Count == 1)
             {
                 if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Solution is an existing solution"); }
-                faz = loSolutions[0];
+                solution = loSolutions[0];
             }
             else
             {
@@ -586,12 +586,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         //! \brief  Returns the unique name of the solution
         public String UniqueName
         {
-            get { MsCrmLiveSolution MyMsCrmLiveSolution = this; return MyMsCrmLiveSolution.faz.UniqueName; }
+            get { MsCrmLiveSolution MyMsCrmLiveSolution = this; return MyMsCrmLiveSolution.solution.UniqueName; }
         }
         //! \brief  Returns the version of the solution
         public String Version
         {
-            get { MsCrmLiveSolution MyMsCrmLiveSolution = this; return MyMsCrmLiveSolution.faz.Version; }
+            get { MsCrmLiveSolution MyMsCrmLiveSolution = this; return MyMsCrmLiveSolution.solution.Version; }
         }
 
         //! \brief  Saves the solution to CRM (create / update)
@@ -603,19 +603,19 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("Solution: Save, check solution id"); }
                 // A null SolutionId means the record was never created in CRM, so it is created
                 // and the returned id stored; later Save calls update it.
-                if (faz.SolutionId == null)
+                if (solution.SolutionId == null)
                 {
                     if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("Solution: Add new solution"); }
-                    faz.SolutionId = fay.CrmCommunicator.Create(faz);
+                    solution.SolutionId = crmConnection.CrmCommunicator.Create(solution);
                 }
                 else
                 {
                     if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("Solution: Update solution"); }
                     // Managed solutions are never updated, yet Save still reports success;
                     // IsManaged.Value throws if it is not set, which then returns false.
-                    if (faz.IsManaged.Value == false)
+                    if (solution.IsManaged.Value == false)
                     {
-                        fay.CrmCommunicator.Update(faz);
+                        crmConnection.CrmCommunicator.Update(solution);
                     }
                 }
                 return true;
@@ -681,12 +681,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         //! \param  inTargetFolder [in]  Target folder
         public MsCrmExportedSolution Export(String inTargetFolder)
         {
-            if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Export solution " + faz.UniqueName); }
+            if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Export solution " + solution.UniqueName); }
             if (Save())
             {
                 // Saving first ensures a new solution exists in CRM before export; the export
                 // folder is further nested under the unique name.
-                return ExportSolution(System.IO.Path.Combine(inTargetFolder, UniqueName), faz.UniqueName, faz.Version, fay);
+                return ExportSolution(System.IO.Path.Combine(inTargetFolder, UniqueName), solution.UniqueName, solution.Version, crmConnection);
             }
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Export solution failed"); }
             return null;
@@ -709,7 +709,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Fetch entity " + inEntitySchemaName); }
             // Components can only be added to a solution that exists in CRM, so an unsaved
             // solution is created first.
-            if (faz.SolutionId == null)
+            if (solution.SolutionId == null)
             {
                 if (!Save())
                 {
@@ -724,7 +724,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Query CRM for entity with remove prefix"); }
             // The entity is looked up by logical name; an unknown name makes Execute throw, and
             // that is not caught here.
-            Guid loComponentId = ((RetrieveEntityResponse)fay.CrmCommunicator.Execute(loEntityRequest)).EntityMetadata.MetadataId.Value;
+            Guid loComponentId = ((RetrieveEntityResponse)crmConnection.CrmCommunicator.Execute(loEntityRequest)).EntityMetadata.MetadataId.Value;
 
 
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Entity found with id " + loComponentId); }
@@ -735,18 +735,18 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 AddRequiredComponents = false,
                 ComponentType = 1,
                 ComponentId = loComponentId,
-                SolutionUniqueName = faz.UniqueName
+                SolutionUniqueName = solution.UniqueName
             };          
 
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Inserting/Updating solutioncomponent"); }
-            fay.CrmCommunicator.Execute(request);
+            crmConnection.CrmCommunicator.Execute(request);
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Add done"); }
         }
         /// \brief  Includes the sitemap with the highest version number into the solution
         public void IncludeSitemap()
         {
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Include Sitemap"); }
-            if (faz.SolutionId == null)
+            if (solution.SolutionId == null)
             {
                 if (!Save())
                 {
@@ -757,7 +757,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             QueryExpression loQuery = new QueryExpression("sitemap");
             loQuery.ColumnSet = new ColumnSet(new string[] { "sitemapid", "versionnumber" });
 
-            EntityCollection loResults = fay.CrmCommunicator.RetrieveMultiple(loQuery);
+            EntityCollection loResults = crmConnection.CrmCommunicator.RetrieveMultiple(loQuery);
 
             Guid loSiteMapId = Guid.Empty;
             //
@@ -781,24 +781,24 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 AddRequiredComponents = false,
                 ComponentType = 62,
                 ComponentId = loSiteMapId,
-                SolutionUniqueName = faz.UniqueName
+                SolutionUniqueName = solution.UniqueName
             };
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Inserting/Updating solutioncomponent"); }
-            fay.CrmCommunicator.Execute(request);
+            crmConnection.CrmCommunicator.Execute(request);
             if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Include sitemap done"); }
         }
         //! \brief  Publishes a solution after updates into CRM
         //! \result Returns the state of publishment (true/false)
         public Boolean Publish()
         {
-            if (faz == null)
+            if (solution == null)
             {
                 return false;
             }
 
             // Only a solution already saved to CRM can be published, yet the request publishes all
             // customizations in the organization, not just this solution.
-            if (faz.SolutionId == null)
+            if (solution.SolutionId == null)
             {
                 return false;
             }
@@ -807,7 +807,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
             {
                 // Errors from publishing are swallowed and reported as false.
                 PublishAllXmlRequest lrqPublish = new PublishAllXmlRequest();
-                PublishAllXmlResponse lrpPublish = (PublishAllXmlResponse)fay.CrmCommunicator.Execute(lrqPublish);
+                PublishAllXmlResponse lrpPublish = (PublishAllXmlResponse)crmConnection.CrmCommunicator.Execute(lrqPublish);
                 return true;
             }
             catch
@@ -835,10 +835,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
         //! \result Returns the state of deletion (true/false)
         public Boolean Delete()
         {
-            // After deletion faz is null, so UniqueName, Version, Save and the Add methods would
+            // After deletion solution is null, so UniqueName, Version, Save and the Add methods would
             // throw on this instance; only Publish checks for that.
-            fay.CrmCommunicator.Delete(Solution.EntityLogicalName, faz.Id);
-            faz = null;
+            crmConnection.CrmCommunicator.Delete(Solution.EntityLogicalName, solution.Id);
+            solution = null;
             return true;
         }
         #endregion
