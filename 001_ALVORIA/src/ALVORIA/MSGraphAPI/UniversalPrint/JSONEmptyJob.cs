@@ -93,7 +93,7 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
 
 		// A sequence of page ranges to indicate pages to print.
 		[DataMember]
-		public List<PageRanxPrinter> pageRanges { get; set; }
+		public List<PrinterPageRange> pageRanges { get; set; }
 
 		// Cued print quality.
 		// See printQualityTypes.

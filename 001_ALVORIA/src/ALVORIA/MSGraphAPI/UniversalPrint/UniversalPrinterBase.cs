@@ -39,7 +39,7 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
             configuration.OdataType = "microsoft.graph.printerJobConfiguration";
 
             configuration.pageRanges =
-                new List<PageRanxPrinter>() {new PageRanxPrinter() {OdataType = "microsoft.graph.printerPageRange", start = 1, end = 1}};
+                new List<PrinterPageRange>() {new PrinterPageRange() {OdataType = "microsoft.graph.printerPageRange", start = 1, end = 1}};
             configuration.dpi = 600;
             configuration.copies = 1;
             configuration.pagesPerSheet = 1;
@@ -59,8 +59,8 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
                 // With details but no ranges, pages 1 to 999 are sent so that whole documents of
                 // up to 999 pages print.
                 if ((inJobDetails.pageRanges?.Count ?? 0) == 0 )
-                    inJobDetails.pageRanges =  new List<PageRanxPrinter>() {
-                        new PageRanxPrinter()
+                    inJobDetails.pageRanges =  new List<PrinterPageRange>() {
+                        new PrinterPageRange()
                         {
                             start = 1, 
                             end = 999

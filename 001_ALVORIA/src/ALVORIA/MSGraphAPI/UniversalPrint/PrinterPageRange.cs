@@ -7,7 +7,7 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
     /// inclusive.
     /// </summary>
     [DataContract]
-    public class PageRanxPrinter
+    public class PrinterPageRange
     {
         private string _odataType = "microsoft.graph.printerPageRange";
 
@@ -15,7 +15,7 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
 
         private int _end;
 
-        public PageRanxPrinter()
+        public PrinterPageRange()
         {
            
         }
