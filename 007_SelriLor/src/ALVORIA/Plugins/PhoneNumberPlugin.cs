@@ -721,12 +721,12 @@ namespace ALVORIA.Plugins
 				lNameAttribute.Value = "irvsd_telefonnogo_nomeraid";
 				var lAliasAttribute = lFetchXmlDocument.CreateAttribute("alias");
 				lAliasAttribute.Value = "count";
-				var lAggregateAttribute2 = lFetchXmlDocument.CreateAttribute("aggregate");
-				lAggregateAttribute2.Value = "count";
+				var lCountAggregateAttribute = lFetchXmlDocument.CreateAttribute("aggregate");
+				lCountAggregateAttribute.Value = "count";
 				var newElement = lFetchXmlDocument.CreateElement("attribute");
 				newElement.Attributes.Append(lNameAttribute);
 				newElement.Attributes.Append(lAliasAttribute);
-				newElement.Attributes.Append(lAggregateAttribute2);
+				newElement.Attributes.Append(lCountAggregateAttribute);
 				((XmlElement)lFetchXmlDocument.GetElementsByTagName("fetch")[0]).GetElementsByTagName("entity")[0].AppendChild(newElement);
 			}
 			catch (Exception ex)
@@ -1116,17 +1116,17 @@ namespace ALVORIA.Plugins
 					// ThrowOnException; otherwise an empty list is returned.
 					throw new Exception("settings parameter is empty");
 				}
-				XmlDocument lST = new XmlDocument();
+				XmlDocument lSettingsDocument = new XmlDocument();
 				try
 				{
-					lST.LoadXml(lSettings);
+					lSettingsDocument.LoadXml(lSettings);
 				}
 				catch (Exception ex)
 				{
 					throw new Exception($"Error loading settings: {ex.Message}");
 				}
 				inWP.Debugger?.Information("Get SearchPhoneFields");
-				XmlNode lNode = General.FindNode(inEntityName.ToLower(), lST.ChildNodes);
+				XmlNode lNode = General.FindNode(inEntityName.ToLower(), lSettingsDocument.ChildNodes);
 				if (lNode != null)
 				{
 					inWP.Debugger?.Information("Parse");

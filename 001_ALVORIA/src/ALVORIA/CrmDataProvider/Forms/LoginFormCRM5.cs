@@ -323,20 +323,20 @@ namespace ALVORIA.CrmDataProvider.Forms
             frmAlptrnv.ShowDialog();
         }
 
-        private void AlternativeProfileDialogClosed(InitParameters params1)
+        private void AlternativeProfileDialogClosed(InitParameters parameters)
         {
-            bool flag = !string.IsNullOrEmpty(params1.ActiveProfile);
+            bool hasProfile = !string.IsNullOrEmpty(parameters.ActiveProfile);
             // An alternative profile that already has an id is updated in place. Otherwise it is
-            // created under ProfilesRegistryRoot. In both cases it is then passed to fdn.
-            if (flag)
+            // created under ProfilesRegistryRoot. In both cases it is then passed to SetSwapProfile.
+            if (hasProfile)
             {
-                params1.UpdateToProfile(params1.ActiveProfile, vy.yoz(2437513));
+                parameters.UpdateToProfile(parameters.ActiveProfile, vy.yoz(2437513));
             }
             else
             {
-                params1.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, vy.yoz(2437513));
+                parameters.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, vy.yoz(2437513));
             }
-            DPRegistryController.fdn(params1.ActiveProfile);
+            DPRegistryController.SetSwapProfile(parameters.ActiveProfile);
         }
 
         /// <summary>
@@ -748,9 +748,9 @@ namespace ALVORIA.CrmDataProvider.Forms
                             if (!inAllowContinueWithoutSavedProfile)
                             {
                                 if (!saveToCurrentUser)
-                                    DPRegistryController.ofm(singleProfile.ActiveProfile);
+                                    DPRegistryController.SetMachineActiveProfile(singleProfile.ActiveProfile);
                                 else
-                                    DPRegistryController.ofl(singleProfile.ActiveProfile);
+                                    DPRegistryController.SetUserActiveProfile(singleProfile.ActiveProfile);
                             }
 
                             if (Debugger.DebuggingIsActive && dbg != null)
@@ -831,9 +831,9 @@ namespace ALVORIA.CrmDataProvider.Forms
                             // ganz anderes Profil.
                             // Current Profile persistent machen
                             if (!saveToCurrentUser)
-                                DPRegistryController.ofm(singleProfile.ActiveProfile);
+                                DPRegistryController.SetMachineActiveProfile(singleProfile.ActiveProfile);
                             else
-                                DPRegistryController.ofl(singleProfile.ActiveProfile);
+                                DPRegistryController.SetUserActiveProfile(singleProfile.ActiveProfile);
 
                             if (Debugger.DebuggingIsActive && dbg != null)
                             {
@@ -1055,12 +1055,12 @@ namespace ALVORIA.CrmDataProvider.Forms
                         if (!saveToCurrentUser)
                         {
                             singleProfile.SaveAsNewProfileLocalMachine(DPRegistryController.ProfilesRegistryRoot, strCrmTarget, null);
-                            DPRegistryController.ofm(singleProfile.ActiveProfile);
+                            DPRegistryController.SetMachineActiveProfile(singleProfile.ActiveProfile);
                         }
                         else
                         {
                             singleProfile.SaveAsNewProfile(DPRegistryController.ProfilesRegistryRoot, strCrmTarget);
-                            DPRegistryController.ofl(singleProfile.ActiveProfile);
+                            DPRegistryController.SetUserActiveProfile(singleProfile.ActiveProfile);
                         }
                     }
 

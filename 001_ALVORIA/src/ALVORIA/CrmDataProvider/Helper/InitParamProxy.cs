@@ -40,20 +40,20 @@ namespace ALVORIA.CrmDataProvider.Helper
             {
                 var k = key.OpenSubKey(subkey, false);
 
-                // The prefix makes k2 non-empty even when the value is missing. A missing subkey
+                // The prefix makes usageKey non-empty even when the value is missing. A missing subkey
                 // throws here and is swallowed, so that product is just left out.
-                var k2 = computerName + @"\" + k.GetValue(RegKeys.profileKeyName)?.ToString();
+                var usageKey = computerName + @"\" + k.GetValue(RegKeys.profileKeyName)?.ToString();
 
-                if (!string.IsNullOrWhiteSpace(k2))
+                if (!string.IsNullOrWhiteSpace(usageKey))
                 {
-                    if (!profileUsageDictionary.ContainsKey(k2))
-                        profileUsageDictionary.Add(k2, new List<Tuple<eProduct, eProductType, bool>>());
+                    if (!profileUsageDictionary.ContainsKey(usageKey))
+                        profileUsageDictionary.Add(usageKey, new List<Tuple<eProduct, eProductType, bool>>());
 
                     // Each product is recorded once per profile, and the first registration wins.
                     // A service registration for the same product is therefore dropped if the
                     // client one came first.
-                    if (profileUsageDictionary[k2].FirstOrDefault(x => x.Item1 == product) == null)
-                        profileUsageDictionary[k2].Add(new Tuple<eProduct, eProductType, bool>(product, productType, isService));
+                    if (profileUsageDictionary[usageKey].FirstOrDefault(x => x.Item1 == product) == null)
+                        profileUsageDictionary[usageKey].Add(new Tuple<eProduct, eProductType, bool>(product, productType, isService));
                 }
             }
             catch (Exception)
@@ -70,17 +70,17 @@ namespace ALVORIA.CrmDataProvider.Helper
                 profileUsageDictionary = new Dictionary<string, List<Tuple<eProduct, eProductType, bool>>>(StringComparer.OrdinalIgnoreCase);
 
                 Microsoft.Win32.RegistryKey registry = null;
-                Microsoft.Win32.RegistryKey reg1;
+                Microsoft.Win32.RegistryKey profilesKey;
 
                 foreach (var registry_ in KnownRepositories)
                 {
                     registry = registry_;
-                    reg1 = registry.OpenSubKey(regRoot, false);
+                    profilesKey = registry.OpenSubKey(regRoot, false);
 
-                    if (reg1 == null)
+                    if (profilesKey == null)
                         continue;
 
-                    var profileNames = reg1.GetSubKeyNames();
+                    var profileNames = profilesKey.GetSubKeyNames();
 
                     foreach (var pName in profileNames)
                     {
@@ -105,19 +105,19 @@ namespace ALVORIA.CrmDataProvider.Helper
                         if (!Enum.TryParse(name, out product))
                             continue;
 
-                        _registerProfileProducts(reg1, profileName, product, productType, false);
+                        _registerProfileProducts(profilesKey, profileName, product, productType, false);
 
                         if (SupportsServices.Contains(product))
                         {
-                            Microsoft.Win32.RegistryKey reg3 = registry.OpenSubKey(System.IO.Path.Combine(RegKeys.regProductsService, profileName, RegKeys.serviceProfile), false);
+                            Microsoft.Win32.RegistryKey serviceProfilesKey = registry.OpenSubKey(System.IO.Path.Combine(RegKeys.regProductsService, profileName, RegKeys.serviceProfile), false);
 
-                            if (reg3 != null)
+                            if (serviceProfilesKey != null)
                             {
-                                var serviceProfiles = reg3.GetSubKeyNames();
+                                var serviceProfiles = serviceProfilesKey.GetSubKeyNames();
 
                                 foreach (var serviceProfile in serviceProfiles)
                                 {
-                                    _registerProfileProducts(reg3, serviceProfile, product, productType, true);
+                                    _registerProfileProducts(serviceProfilesKey, serviceProfile, product, productType, true);
                                 }
                             }
                         }

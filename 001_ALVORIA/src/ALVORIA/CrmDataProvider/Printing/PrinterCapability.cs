@@ -108,9 +108,8 @@ namespace ALVORIA.CrmDataProvider.Printing
 		{
 			get
 			{
-				foreach (CapabilityItem capabilitValue in capabilitValues)
+				foreach (CapabilityItem capabilityItem in capabilitValues)
 				{
-					CapabilityItem capabilityItem = capabilitValue;
 					if (capabilityItem.IsDefault)
 					{
 						return capabilityItem;
@@ -173,14 +172,14 @@ namespace ALVORIA.CrmDataProvider.Printing
 		[MethodName("Supports")]
 		public bool Supports(string settingsName)
 		{
-			bool flag;
+			bool supported;
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				debugger = Debugger.UserDebugger.StartMemberDebugging("Supports", null);
 			}
-			string empty = string.Empty;
-			object obj = null;
+			string returnDebugText = string.Empty;
+			object returnValue = null;
 			try
 			{
 				if (settingsName != null)
@@ -193,32 +192,27 @@ namespace ALVORIA.CrmDataProvider.Printing
 						{
 							debugger.Information("Setting data type is " + DataType + " and setiing to test is " + settingsName + ", returning always true...");
 						}
-						obj = true;
+						returnValue = true;
 						if (Debugger.DebuggingIsActive)
 						{
 							if (debugger != null)
 							{
-								if (obj != null)
+								if (returnValue != null)
 								{
-									string str = "Returning " + obj;
-									empty = str;
+									returnDebugText = "Returning " + returnValue;
 								}
 								else
 								{
-									string str1 = "Returning NULL";
-									empty = str1;
+									returnDebugText = "Returning NULL";
 								}
 							}
 						}
-						object obj1 = obj;
-						flag = (bool)obj1;
-						return flag;
+						return (bool)returnValue;
 					}
 					else
 					{
-						foreach (CapabilityItem capabilitValue in capabilitValues)
+						foreach (CapabilityItem capabilityItem in capabilitValues)
 						{
-							CapabilityItem capabilityItem = capabilitValue;
 							if (capabilityItem.DataValue != settingsName)
 							{
 								continue;
@@ -227,20 +221,19 @@ namespace ALVORIA.CrmDataProvider.Printing
 							{
 								debugger.Information(string.Concat(new string[] { "Setting data type is ", DataType, " and setiing to test is ", capabilityItem.DisplayValue, " and setiing to test is ", capabilityItem.DataValue, ", returning always true..." }));
 							}
-							obj = true;
+							returnValue = true;
 							if (Debugger.DebuggingIsActive && debugger != null)
 							{
-								if (obj != null)
+								if (returnValue != null)
 								{
-									empty = string.Concat("Returning ", obj);
+									returnDebugText = string.Concat("Returning ", returnValue);
 								}
 								else
 								{
-									empty = "Returning NULL";
+									returnDebugText = "Returning NULL";
 								}
 							}
-							flag = (bool)obj;
-							return flag;
+							return (bool)returnValue;
 						}
 					}
 					if (Debugger.DebuggingIsActive && debugger != null)
@@ -249,26 +242,22 @@ namespace ALVORIA.CrmDataProvider.Printing
 					}
 					// No choice matched, so the value is rejected; the log text above says true,
 					// but false is returned.
-					obj = false;
+					returnValue = false;
 					if (Debugger.DebuggingIsActive)
 					{
 						if (debugger != null)
 						{
-							if (obj != null)
+							if (returnValue != null)
 							{
-								string str2 = "Returning " + obj;
-								empty = str2;
+								returnDebugText = "Returning " + returnValue;
 							}
 							else
 							{
-								string str3 = "Returning NULL";
-								empty = str3;
+								returnDebugText = "Returning NULL";
 							}
 						}
 					}
-					object obj2 = obj;
-					flag = (bool)obj2;
-					return flag;
+					return (bool)returnValue;
 				}
 				else
 				{
@@ -276,26 +265,22 @@ namespace ALVORIA.CrmDataProvider.Printing
 					{
 						debugger.Information("The setting to check is null, returning false");
 					}
-					obj = false;
+					returnValue = false;
 					if (Debugger.DebuggingIsActive)
 					{
 						if (debugger != null)
 						{
-							if (obj != null)
+							if (returnValue != null)
 							{
-								string str4 = "Returning " + obj;
-								empty = str4;
+								returnDebugText = "Returning " + returnValue;
 							}
 							else
 							{
-								string str5 = "Returning NULL";
-								empty = str5;
+								returnDebugText = "Returning NULL";
 							}
 						}
 					}
-					object obj3 = obj;
-					flag = (bool)obj3;
-					return flag;
+					return (bool)returnValue;
 				}
 			}
 			catch (Exception exception)
@@ -319,56 +304,52 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							string str6 = "Returning " + obj;
-							empty = str6;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							string str7 = "Returning NULL";
-							empty = str7;
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				flag = false;
+				supported = false;
 			}
 			finally
 			{
 				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					debugger.StopMemberDebugging(empty);
+					debugger.StopMemberDebugging(returnDebugText);
 				}
 			}
-			return flag;
+			return supported;
 		}
 
 		[MethodName("ToJson")]
 		public string ToTicket(string inUserPreference)
 		{
-			string str;
+			string result;
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				debugger = Debugger.UserDebugger.StartMemberDebugging("ToJson", null);
 			}
-			string empty = string.Empty;
-			object obj = null;
+			string returnDebugText = string.Empty;
+			object returnValue = null;
 			try
 			{
-				string str1 = null;
+				string ticket = null;
 				if (string.IsNullOrEmpty(inUserPreference))
 				{
 					// An empty preference with no default choice gives no ticket fragment at all.
 					if (DefaultItem == null)
 					{
-						str = null;
-						return str;
+						return null;
 					}
 					else if (TicketProvider != null)
 					{
-						str = TicketProvider.ToTicket(DefaultItem.LinkedCDDOption);
-						return str;
+						return TicketProvider.ToTicket(DefaultItem.LinkedCDDOption);
 					}
 				}
 				// Supports(null) is false, so an empty preference without a ticket provider also
@@ -377,16 +358,14 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (DefaultItem == null)
 					{
-						str = null;
-						return str;
+						return null;
 					}
 					else if (TicketProvider != null)
 					{
 						// An unsupported preference falls back to the default choice, but only
 						// when a ticket provider exists; otherwise the steps below run with the
 						// unsupported value.
-						str1 = TicketProvider.ToTicket(DefaultItem.LinkedCDDOption);
-						return str1;
+						return TicketProvider.ToTicket(DefaultItem.LinkedCDDOption);
 					}
 				}
 				// A preference equal to the default yields null rather than a fragment, so the
@@ -400,49 +379,49 @@ namespace ALVORIA.CrmDataProvider.Printing
 						CapabilityItem capabilityItem = Enumerable.FirstOrDefault<CapabilityItem>(capabilitValues, (CapabilityItem a) => a.DataValue == inUserPreference);
 						if (capabilityItem != null && TicketProvider != null)
 						{
-							str1 = TicketProvider.ToTicket(capabilityItem.LinkedCDDOption);
+							ticket = TicketProvider.ToTicket(capabilityItem.LinkedCDDOption);
 						}
 					}
 					// Falls back to hand-built JSON only when the provider is missing or gave back
 					// an empty or blank fragment.
-					if (string.IsNullOrWhiteSpace(str1))
+					if (string.IsNullOrWhiteSpace(ticket))
 					{
-						if (string.IsNullOrWhiteSpace(str1))
+						if (string.IsNullOrWhiteSpace(ticket))
 						{
 							if (DataType == "option")
 							{
 								// Example: Name "color" and preference "STANDARD_MONOCHROME" give
 								// "color":{"name":"STANDARD_MONOCHROME"}. The values are not
 								// escaped, so a quote in either would break the JSON.
-								str1 = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", inUserPreference, "\"}" });
+								ticket = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", inUserPreference, "\"}" });
 							}
 							else if (DataType == "boolean")
 							{
-								str1 = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", Name, "\",\"value\":\"", inUserPreference, "\"}" });
+								ticket = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", Name, "\",\"value\":\"", inUserPreference, "\"}" });
 							}
 						}
 						if (Debugger.DebuggingIsActive && debugger != null)
 						{
-							debugger.Information("Returning " + str1);
+							debugger.Information("Returning " + ticket);
 						}
 					}
 				}
-				obj = str1;
+				returnValue = ticket;
 				if (Debugger.DebuggingIsActive)
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							empty = "Returning " + obj;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							empty = "Returning NULL";
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				str = (string)obj;
+				result = (string)returnValue;
 			}
 			catch (Exception exception)
 			{
@@ -463,42 +442,42 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							empty = "Returning " + obj;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							empty = "Returning NULL";
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				str = null;
+				result = null;
 			}
 			finally
 			{
 				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					debugger.StopMemberDebugging(empty);
+					debugger.StopMemberDebugging(returnDebugText);
 				}
 			}
-			return str;
+			return result;
 		}
 
 		[MethodName("ToJson")]
 		public string ToJson(string inUserPreference)
 		{
-			string str;
+			string result;
 			IDebugger debugger = null;
 			if (Debugger.DebuggingIsActive)
 			{
 				debugger = Debugger.UserDebugger.StartMemberDebugging("ToJson", null);
 			}
-			string empty = string.Empty;
-			object obj = null;
+			string returnDebugText = string.Empty;
+			object returnValue = null;
 			try
 			{
-				string str1 = null;
+				string json = null;
 				if (string.IsNullOrEmpty(inUserPreference))
 				{
 					inUserPreference = DefaultValue;
@@ -511,41 +490,39 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (DataType == "option")
 					{
-						str1 = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", inUserPreference, "\"}" });
+						json = string.Concat(new string[] { "\"", Name, "\":{\"name\":\"", inUserPreference, "\"}" });
 						if (Debugger.DebuggingIsActive && debugger != null)
 						{
-							debugger.Information("Returning " + str1);
+							debugger.Information("Returning " + json);
 						}
 					}
 					else if (DataType == "boolean")
 					{
 						// Unlike ToTicket, the boolean fragment here has no "name" member, only
 						// "value".
-						str1 = string.Concat(new string[] { "\"", Name, "\":{\"value\":\"", inUserPreference, "\"}" });
+						json = string.Concat(new string[] { "\"", Name, "\":{\"value\":\"", inUserPreference, "\"}" });
 						if (Debugger.DebuggingIsActive && debugger != null)
 						{
-							debugger.Information("Returning " + str1);
+							debugger.Information("Returning " + json);
 						}
 					}
 				}
-				obj = str1;
+				returnValue = json;
 				if (Debugger.DebuggingIsActive)
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							string str2 = "Returning " + obj;
-							empty = str2;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							string str3 = "Returning NULL";
-							empty = str3;
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				str = (string)obj;
+				result = (string)returnValue;
 			}
 			catch (Exception exception)
 			{
@@ -566,28 +543,26 @@ namespace ALVORIA.CrmDataProvider.Printing
 				{
 					if (debugger != null)
 					{
-						if (obj != null)
+						if (returnValue != null)
 						{
-							string str4 = "Returning " + obj;
-							empty = str4;
+							returnDebugText = "Returning " + returnValue;
 						}
 						else
 						{
-							string str5 = "Returning NULL";
-							empty = str5;
+							returnDebugText = "Returning NULL";
 						}
 					}
 				}
-				str = null;
+				result = null;
 			}
 			finally
 			{
 				if (Debugger.DebuggingIsActive && debugger != null)
 				{
-					debugger.StopMemberDebugging(empty);
+					debugger.StopMemberDebugging(returnDebugText);
 				}
 			}
-			return str;
+			return result;
 		}
 
 		/// <summary>
@@ -604,9 +579,8 @@ namespace ALVORIA.CrmDataProvider.Printing
 			{
 				return new CapabilityItem(inValue, inValue, false);
 			}
-			foreach (CapabilityItem capabilitValue in capabilitValues)
+			foreach (CapabilityItem capabilityItem in capabilitValues)
 			{
-				CapabilityItem capabilityItem = capabilitValue;
 				if (capabilityItem.DataValue != inValue)
 				{
 					continue;
