@@ -2,6 +2,9 @@ namespace Suite.Tests.Printing
 {
     using System;
     using System.IO;
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Threading.Tasks;
     using ALVORIA.CrmDataProvider.Printing;
     using Xunit;
 
@@ -52,6 +55,30 @@ namespace Suite.Tests.Printing
 
             Assert.False(printed);
             Assert.False(Directory.Exists(spool));
+        }
+
+        [Fact]
+        public void ServerExecPost_PostsTheFormBodyToTheGivenAddress()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string address = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(address);
+                listener.Start();
+                Task<string> received = listener.GetContextAsync().ContinueWith(t =>
+                {
+                    string request = t.Result.Request.HttpMethod + " " + t.Result.Request.Url.AbsolutePath + " " + new StreamReader(t.Result.Request.InputStream).ReadToEnd();
+                    using (var writer = new StreamWriter(t.Result.Response.OutputStream))
+                        writer.Write("{}");
+                    return request;
+                });
+
+                Assert.Equal("{}", Private.Call(GoogleCloudPrintManager.Instance, "ServerExecPost", "token", address + "submit", "job"));
+                Assert.Equal("POST /submit post=job", received.Result);
+            }
         }
     }
 }

@@ -363,8 +363,7 @@ namespace ALVORIA.CrmDataProvider.Printing
 
 
         /// <summary>
-        /// Prefixes the body with "post=" but passes it as the url argument of the two-argument
-        /// overload, which then posts with no body.
+        /// Prefixes the body with "post=" and posts it as form content to url.
         /// </summary>
         /// <summary>
         /// Posts a print job (its parts in inTicket) for the user to the cloud print path given.
@@ -382,11 +381,11 @@ namespace ALVORIA.CrmDataProvider.Printing
             return ServerExec(TokenManager.Instance.GetAccessToken(inUserName), "https://www.google.com/cloudprint" + inPath, inTicket, inSeparator);
         }
 
-        internal string ServerExecPost(string token, string post)
+        internal string ServerExecPost(string token, string url, string post)
         {
 
             var postContent = "post=" + post;
-            return ServerExec(token, postContent);
+            return ServerExec(token, url, ref postContent);
         }
          
 
