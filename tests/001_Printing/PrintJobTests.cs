@@ -1,9 +1,11 @@
 namespace Suite.Tests.Printing
 {
     using System;
+    using System.Collections.Generic;
     using System.IO;
     using System.Net;
     using System.Net.Sockets;
+    using System.Security.Principal;
     using System.Threading.Tasks;
     using ALVORIA.CrmDataProvider.Printing;
     using Xunit;
@@ -78,6 +80,23 @@ namespace Suite.Tests.Printing
 
                 Assert.Equal("{}", Private.Call(GoogleCloudPrintManager.Instance, "ServerExecPost", "token", address + "submit", "job"));
                 Assert.Equal("POST /submit post=job", received.Result);
+            }
+        }
+
+        [Fact]
+        public void ImpersonateAndRevertUser_WithoutCredentials_KeepsTheEarlierImpersonation()
+        {
+            var manager = new PDFPrintManager();
+            var impersonations = Private.Field<Stack<WindowsImpersonationContext>>(manager, "impersonatedusers");
+            impersonations.Push(WindowsIdentity.GetCurrent().Impersonate());
+            try
+            {
+                Assert.False(manager.ImpersonateAndRevertUser(null, null));
+                Assert.Single(impersonations);
+            }
+            finally
+            {
+                manager.RevertUser();
             }
         }
     }

@@ -356,7 +356,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                     if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(m.BeginLogin);
                     // The impersonation is left on the stack. When revert is set, the finally
                     // block pops it again before the result reaches the caller.
-                    return ImpersonateUser(inUser, inPwd);
+                    return returnValue = ImpersonateUser(inUser, inPwd);
                 }
                 else
                 {
@@ -383,7 +383,7 @@ namespace ALVORIA.CrmDataProvider.Printing
             finally
             {
                 //we create debugging message for revert here and because we call impersonate we must revert
-                if (revert) RevertUser();
+                if (revert && returnValue) RevertUser();
                 if (Debugger.DebuggingIsActive && debugger != null)
                 {
                     debugger.StopMemberDebugging();
@@ -424,9 +424,9 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                 try
                 {
-                    // The result is ignored. If impersonation is skipped or fails, printers are
-                    // read under the current account.
-                    ImpersonateUserLoginAware(UserName, Password);
+                    // If impersonation is skipped or fails, printers are read under the current
+                    // account and nothing is reverted at the end.
+                    bool impersonated = ImpersonateUserLoginAware(UserName, Password);
 
 				    //get default prior switching printer
 				    restoreToPrinter = (string.IsNullOrEmpty(this.DefaultPrinter) ? string.Empty : this.DefaultPrinter);
@@ -494,9 +494,8 @@ namespace ALVORIA.CrmDataProvider.Printing
                         SetDefaultPrinter(restoreToPrinter);
                     }
 
-                    // This pops the impersonation pushed at the start, or an earlier one if none
-                    // was pushed.
-                    RevertUser();
+                    // This pops the impersonation pushed at the start, if one was pushed.
+                    if (impersonated) RevertUser();
 
                     if (Debugger.DebuggingIsActive && debugger != null)
                     {
