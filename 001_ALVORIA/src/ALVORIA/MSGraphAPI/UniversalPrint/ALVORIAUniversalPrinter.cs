@@ -156,24 +156,22 @@ namespace ALVORIA.MSGraphAPI.UniversalPrint
                 {
                     paperSizes = new List<PaperSize>
                     {
-                          new PaperSize("A4", 1169, 1654)
+                          new PaperSize("A4", 827,  1169)
                         {
-                            // The A4 and A3 entries carry each other's RawKind and the A4 entry
-                            // has A3 dimensions; Letter and Legal share one size.
                             PaperName = "A4",
-                            RawKind   = (int) PaperKind.A3
+                            RawKind   = (int) PaperKind.A4
                         },
-                        new PaperSize("A3", 827,  1169)
+                        new PaperSize("A3", 1169, 1654)
                         {
                             PaperName = "A3",
-                            RawKind   = (int) PaperKind.A4
+                            RawKind   = (int) PaperKind.A3
                         },
                         new PaperSize("A5", 583,  827)
                         {
                             PaperName = "A5",
                             RawKind   = (int) PaperKind.A5
                         },
-                        new PaperSize("Letter", 850,  1400)
+                        new PaperSize("Letter", 850,  1100)
                         {
                             PaperName = "Letter",
                             RawKind   = (int) PaperKind.Letter
