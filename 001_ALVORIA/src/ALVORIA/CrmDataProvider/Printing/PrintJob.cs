@@ -176,7 +176,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     // must follow it, so the spooler runs under the configured
                                     // account. An exception thrown by Print skips RevertUser,
                                     // because the revert is not inside a finally block.
-                                    PDFPrintManager.Instance.ImpersonateAndRevertUser(PrintingConfiguration.UserName, PrintingConfiguration.PassWord);
+                                    bool impersonated = PDFPrintManager.Instance.ImpersonateUserLoginAware(PrintingConfiguration.UserName, PrintingConfiguration.PassWord);
                                     LatestPrintInformation = "Sending pdf file to printing: " + inFilePath;
                                     if (Debugger.DebuggingIsActive)
                                     {
@@ -225,7 +225,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     {
                                         if (debugger != null) debugger.Information(LatestPrintInformation);
                                     }
-                                    PDFPrintManager.Instance.RevertUser();
+                                    if (impersonated) PDFPrintManager.Instance.RevertUser();
 
 
                                     if (Debugger.DebuggingIsActive)
