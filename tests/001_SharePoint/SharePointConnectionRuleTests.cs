@@ -1,6 +1,12 @@
 namespace Suite.Tests.SharePoint
 {
     using System;
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Runtime.Serialization;
+    using System.Text;
+    using System.Threading;
+    using System.Threading.Tasks;
     using NORVIRA;
     using Xunit;
 
@@ -44,6 +50,41 @@ namespace Suite.Tests.SharePoint
             string deep = folder + new string('d', 240) + "/";
             Assert.False(SharePointConnection.SharepointLocationLengthValid(deep + "letter.pdf", out modified, 10, 128, Guid.Empty));
             Assert.Equal(deep + "letter.pdf", modified);
+        }
+
+        [Fact]
+        public void SiteFromFullUrl_MovesUpALevel_WhenContextInfoReportsNoWebUrl()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string site = "http://127.0.0.1:" + port + "/sites/dev";
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                new Thread(() =>
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context;
+                        try { context = listener.GetContext(); }
+                        catch { return; }
+                        string info = context.Request.RawUrl == "/sites/dev/_api/contextinfo" ? "{\"WebFullUrl\":\"" + site + "\"}" : "{}";
+                        byte[] body = Encoding.UTF8.GetBytes("{\"d\":{\"GetContextWebInformation\":" + info + "}}");
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                }) { IsBackground = true }.Start();
+
+                // The constructor needs the client object model, which is not here; this call uses
+                // nothing that the constructor sets up.
+                var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+                Task<string> found = Task.Run(() => connection.GetSiteFromFullUrl(site + "/Docs/Case/a.txt", new NetworkCredential("alice", "secret"), null, Guid.Empty));
+                Assert.True(found.Wait(TimeSpan.FromSeconds(20)), "the contextinfo call kept asking the same level");
+                Assert.Equal(site, found.Result);
+            }
         }
 
         [Fact]

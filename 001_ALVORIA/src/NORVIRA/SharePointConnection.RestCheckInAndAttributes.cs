@@ -437,6 +437,7 @@ namespace NORVIRA
             result = (RootObject)midContent;
 
             recall = result.d.GetContextWebInformation.WebFullUrl == null;
+            if (recall) url = path;
           }
           catch
           {
