@@ -488,17 +488,17 @@ namespace ALVORIA.CrmDataProvider
             {
                 if (ls_locationvalue.Length == 0)
                 {
-                    // The braces of the record guid become "[" and ")". For example, "{1a2b...}"
-                    // becomes "[1a2b...)". Lookups of the record folder depend on exactly this
+                    // The braces of the record guid become "[" and "]". For example, "{1a2b...}"
+                    // becomes "[1a2b...]". Lookups of the record folder depend on exactly this
                     // form.
-                    ls_resultversion = ls_resultversion + "/" + ag_id.ToString("B").Replace("{", "[").Replace('}', ')') + "/";
+                    ls_resultversion = ls_resultversion + "/" + ag_id.ToString("B").Replace("{", "[").Replace('}', ']') + "/";
                 }
                 else
                 {
                     // This is a record folder with a location prefix. For example, location "Acme"
-                    // gives "Acme - [guid)/". The trailing slash means a later subfolder can be
+                    // gives "Acme - [guid]/". The trailing slash means a later subfolder can be
                     // appended directly.
-                    ls_resultversion = ls_resultversion + "/" + ls_locationvalue + " - " + ag_id.ToString("B").Replace("{", "[").Replace('}', ')') + "/";
+                    ls_resultversion = ls_resultversion + "/" + ls_locationvalue + " - " + ag_id.ToString("B").Replace("{", "[").Replace('}', ']') + "/";
                 }
             }
 
