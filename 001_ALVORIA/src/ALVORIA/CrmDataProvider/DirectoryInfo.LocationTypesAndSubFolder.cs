@@ -135,10 +135,9 @@ namespace ALVORIA.CrmDataProvider
 
                 validTo = string.Format("{0}", genToken.ValidTo) + "Z";
 
-                // This rebuilds the tail of a RequestSecurityTokenResponse (lifetime, AppliesTo,
-                // raw token XML) to post as wresult; the closing tag is hard-coded to
-                // t:RequestSecurityToken with no matching opening tag in this string.
-                string SOAPBody = string.Format(@"<t:Lifetime><wsu:Created xmlns:wsu=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd"">{0}</wsu:Created><wsu:Expires xmlns:wsu=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd"">{1}</wsu:Expires></t:Lifetime><wsp:AppliesTo xmlns:wsp=""http://schemas.xmlsoap.org/ws/2004/09/policy""><wsa:EndpointReference xmlns:wsa=""http://www.w3.org/2005/08/addressing""><wsa:Address>{2}</wsa:Address></wsa:EndpointReference></wsp:AppliesTo>{3}</t:RequestSecurityToken>", validFrom, validTo, inEndPoint, genToken.TokenXml.OuterXml);
+                // This rebuilds a RequestSecurityTokenResponse (lifetime, AppliesTo, the raw
+                // token XML as the requested token) to post as wresult.
+                string SOAPBody = string.Format(@"<t:RequestSecurityTokenResponse xmlns:t=""http://schemas.xmlsoap.org/ws/2005/02/trust""><t:Lifetime><wsu:Created xmlns:wsu=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd"">{0}</wsu:Created><wsu:Expires xmlns:wsu=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd"">{1}</wsu:Expires></t:Lifetime><wsp:AppliesTo xmlns:wsp=""http://schemas.xmlsoap.org/ws/2004/09/policy""><wsa:EndpointReference xmlns:wsa=""http://www.w3.org/2005/08/addressing""><wsa:Address>{2}</wsa:Address></wsa:EndpointReference></wsp:AppliesTo><t:RequestedSecurityToken>{3}</t:RequestedSecurityToken></t:RequestSecurityTokenResponse>", validFrom, validTo, inEndPoint, genToken.TokenXml.OuterXml);
 
                 if (Debugger.DebuggingIsActive)
                 {
