@@ -128,12 +128,12 @@ namespace ALVORIA.CrmDataProvider
                 }
                 genToken = (GenericXmlSecurityToken)requestChannel.Issue(rst);
 
-                // ValidFrom and ValidTo are formatted with the current culture and then suffixed
-                // with "Z", so the Created and Expires values in the posted lifetime depend on the
-                // thread culture.
-                validFrom = string.Format("{0}", genToken.ValidFrom) + "Z";
+                // ValidFrom and ValidTo are written in the sortable form and then suffixed with
+                // "Z", as the Created and Expires values of the posted lifetime are read as UTC
+                // date-times whatever the thread culture.
+                validFrom = string.Format("{0:s}", genToken.ValidFrom) + "Z";
 
-                validTo = string.Format("{0}", genToken.ValidTo) + "Z";
+                validTo = string.Format("{0:s}", genToken.ValidTo) + "Z";
 
                 // This rebuilds a RequestSecurityTokenResponse (lifetime, AppliesTo, the raw
                 // token XML as the requested token) to post as wresult.
