@@ -5,6 +5,7 @@ namespace Suite.Tests.Metadata
     using System.IO.Compression;
     using System.Xml;
     using ALVORIA.CrmDataProvider.Crm5.Solutions;
+    using ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses;
     using CrmDataProvider.CRMWebService;
     using Xunit;
 
@@ -72,6 +73,20 @@ namespace Suite.Tests.Metadata
             Assert.False(MsCrmExportedSolution.ImportJobFailed(job("Warning")));
             Assert.True(MsCrmExportedSolution.ImportJobFailed(job("failure")));
             Assert.True(MsCrmExportedSolution.ImportJobFailed(null));
+        }
+
+        [Fact]
+        public void CommandDefinition_CreatedAndRemoved_LeavesNoDefinition()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaRibbon", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
+                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
+            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+
+            var definition = ribbon.CommandDefinitions.CreateCommandDefinition("alvoria.account.command", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
+            Private.Call(definition, "Delete");
+
+            Assert.Empty(ribbon.CommandDefinitions.CommandDefinitionItems);
         }
     }
 }

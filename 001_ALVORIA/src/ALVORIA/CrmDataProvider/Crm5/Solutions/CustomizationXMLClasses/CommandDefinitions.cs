@@ -142,10 +142,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         /// <returns><see langword="true"/> if the command definition was successfully removed from the collection.</returns>
         internal bool RemoveCommandDefinition(CommandDefinition command)
         {
-            // Removes the node first, then the wrapper; if the cache is null at this point the
-            // second line throws, so the list must have been read since the last create.
+            // Removes the node first, then the wrapper; a cache dropped by a create is rebuilt
+            // from the XML here, which no longer holds the removed node.
             GetCommandDefinitionsNode().RemoveChild(command.GetXMLNode());
-            this.m_CommandDefinitions.Remove(command);
+            this.CommandDefinitionItems.Remove(command);
             return true;
         }
     }
