@@ -9,15 +9,16 @@ namespace Suite.Tests.Metadata
     /// <summary>A plug-in assembly registered with a step and an image, then unregistered.</summary>
     public class PluginRegistrationTests
     {
-        private static readonly Guid UpdateFilter = Guid.NewGuid();
+        private static readonly Guid UpdateFilter = Guid.NewGuid(), CreateFilter = Guid.NewGuid();
 
-        /// <summary>The Update message with its filter for the scheduler entity.</summary>
+        /// <summary>The Update and Create messages with their filters for the scheduler entity.</summary>
         private static ManagedConnection Organization()
         {
-            string message = Guid.NewGuid().ToString();
+            string message = Guid.NewGuid().ToString(), create = Guid.NewGuid().ToString();
             return MetaCrm.Connect("{\"records\":{\"systemuser\":[{\"domainname\":\"CONTOSO\\\\admin\"}]," +
-                "\"sdkmessage\":[{\"sdkmessageid\":{\"$guid\":\"" + message + "\"},\"name\":\"Update\",\"isprivate\":false}]," +
-                "\"sdkmessagefilter\":[{\"sdkmessagefilterid\":{\"$guid\":\"" + UpdateFilter + "\"},\"sdkmessageid\":{\"$ref\":\"sdkmessage\",\"id\":\"" + message + "\"},\"iscustomprocessingstepallowed\":true,\"primaryobjecttypecode\":\"alvoria_scheduler\"}]}}");
+                "\"sdkmessage\":[{\"sdkmessageid\":{\"$guid\":\"" + message + "\"},\"name\":\"Update\",\"isprivate\":false},{\"sdkmessageid\":{\"$guid\":\"" + create + "\"},\"name\":\"Create\",\"isprivate\":false}]," +
+                "\"sdkmessagefilter\":[{\"sdkmessagefilterid\":{\"$guid\":\"" + UpdateFilter + "\"},\"sdkmessageid\":{\"$ref\":\"sdkmessage\",\"id\":\"" + message + "\"},\"iscustomprocessingstepallowed\":true,\"primaryobjecttypecode\":\"alvoria_scheduler\"}," +
+                "{\"sdkmessagefilterid\":{\"$guid\":\"" + CreateFilter + "\"},\"sdkmessageid\":{\"$ref\":\"sdkmessage\",\"id\":\"" + create + "\"},\"iscustomprocessingstepallowed\":true,\"primaryobjecttypecode\":\"alvoria_scheduler\"}]}}");
         }
 
         private static PluginRegistration.PluginInfoContainer SchedulerPlugin()
@@ -60,6 +61,20 @@ namespace Suite.Tests.Metadata
 
             var type = Assert.Single(PluginRegistration.RetrievePluginAssemblyByAssemblyName("ALVORIA.LormeLix", conn).PluginTypes);
             Assert.Equal(2, type.PluginSteps.Count);
+        }
+
+        [Fact]
+        public void StepForCreateAndUpdate_IsRegisteredOnceForEachMessage()
+        {
+            var conn = Organization();
+            var plugin = SchedulerPlugin();
+            plugin.Steps[0].Message = PluginRegistration.eRegisterForMessageName.Create | PluginRegistration.eRegisterForMessageName.Update;
+            plugin.Steps[0].ImageType = PluginRegistration.eRegisterImageType.NoImage;
+
+            PluginRegistration.RegisterPlugin(plugin, conn);
+
+            var type = Assert.Single(PluginRegistration.RetrievePluginAssemblyByAssemblyName("ALVORIA.LormeLix", conn).PluginTypes);
+            Assert.Equal(new[] { CreateFilter, UpdateFilter }.OrderBy(g => g), type.PluginSteps.Select(s => s.SdkMessageProcessingStep.SdkMessageFilterId.Id).OrderBy(g => g));
         }
     }
 }

@@ -380,15 +380,16 @@ namespace ALVORIA.CrmDataProvider.Plugins
         /// Creates the message processing step
         /// </summary>
         /// <param name="step">The step to create</param>
+        /// <param name="message">The one message of the step's messages to register it for</param>
         /// <param name="pluginTypeId">The plugin type guid to assign to</param>
         /// <param name="inConnection">The callers connection</param>
         /// <returns>The <see cref="Guid"/> of the new step</returns>
-        private static Guid CreatePluginStep(PluginStepInfoContainer step, Guid pluginTypeId, ManagedConnection inConnection)
+        private static Guid CreatePluginStep(PluginStepInfoContainer step, eRegisterForMessageName message, Guid pluginTypeId, ManagedConnection inConnection)
         {
             SdkMessageProcessingStep sdkStep = new SdkMessageProcessingStep();
             if (string.IsNullOrEmpty(step.Description))
             {
-                sdkStep.Description = "Plugin step for " + step.EntityName + " on message " + step.Message;
+                sdkStep.Description = "Plugin step for " + step.EntityName + " on message " + message;
             }
             else
             {
@@ -407,7 +408,7 @@ namespace ALVORIA.CrmDataProvider.Plugins
             sdkStep.SdkMessageId.LogicalName = SdkMessage.EntityLogicalName;
             // An unknown message name yields Guid.Empty from the lookup, which is then sent to the
             // server as the message reference.
-            sdkStep.SdkMessageId.Id = RetrieveSdkMessageId(step.Message.ToString(), inConnection);
+            sdkStep.SdkMessageId.Id = RetrieveSdkMessageId(message.ToString(), inConnection);
             sdkStep.SdkMessageFilterId = new EntityReference();
             sdkStep.SdkMessageFilterId.LogicalName = SdkMessageFilter.EntityLogicalName;
             // The filter ties the step to one entity for the message; no single match gives
@@ -546,10 +547,14 @@ namespace ALVORIA.CrmDataProvider.Plugins
         public static void RegisterStepsWithPlugin(PluginInfoContainer inPlugin, ManagedConnection inConnection)
         {
             // Steps are always created new; calling this twice for the same plugin registers every
-            // step twice.
+            // step twice. A step info whose message combines flags gives one step per message.
             foreach (PluginStepInfoContainer step in inPlugin.Steps)
+            foreach (eRegisterForMessageName message in Enum.GetValues(typeof(eRegisterForMessageName)))
             {
-                Guid sdkStepGuid = CreatePluginStep(step, inPlugin.RegisteredTypeGuid, inConnection);
+                if ((step.Message & message) != message)
+                    continue;
+
+                Guid sdkStepGuid = CreatePluginStep(step, message, inPlugin.RegisteredTypeGuid, inConnection);
 
                 //Register Images if any
                 if (string.IsNullOrEmpty(step.ImageName) || step.ImageType == PluginRegistration.eRegisterImageType.NoImage)
