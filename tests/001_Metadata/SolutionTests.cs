@@ -88,5 +88,20 @@ namespace Suite.Tests.Metadata
 
             Assert.Empty(ribbon.CommandDefinitions.CommandDefinitionItems);
         }
+
+        [Fact]
+        public void EntityMap_WrittenAgainForTheSameEntity_IsKeptOnce()
+        {
+            var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaMaps", "1.0.0.0"), conn);
+            var solution = (XmlDocument)Private.Call(exported.Solution, "GetXmlDocument");
+            solution.DocumentElement.InnerXml += "<IconVectorNames /><EntityMaps />";
+
+            Assert.Equal("account", exported.Customization.Entities["account"].Name);
+            Private.Call(exported.Customization.Entities, "AppendEntityMap", "account");
+
+            Assert.Equal(1, solution.SelectNodes("//EntityMapGroup").Count);
+            Assert.Equal(2, solution.SelectNodes("//IconVectorNames/RootComponent").Count);
+        }
     }
 }

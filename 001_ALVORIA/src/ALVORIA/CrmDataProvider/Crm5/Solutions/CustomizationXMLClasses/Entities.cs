@@ -294,7 +294,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             if (iconNode != null)
             {
                 #region Icon
-                rootComponentNode = XmlHelper.FindNodeByNameAndAttribute("RootComponent", entityMetadata.SchemaName, "type", iconNode.ChildNodes, true);
+                rootComponentNode = XmlHelper.FindNodeByNameAndAttribute("type", entityMetadata.SchemaName, "RootComponent", iconNode.ChildNodes, true);
                 if (rootComponentNode == null)
                 {
                     rootComponentNode = solution.Document.CreateElement("RootComponent");
@@ -311,7 +311,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 }
                 #endregion
                 #region Entity
-                rootComponentNode = XmlHelper.FindNodeByNameAndAttribute("RootComponent", "DisplayName", "type", iconNode.ChildNodes, true);
+                rootComponentNode = XmlHelper.FindNodeByNameAndAttribute("type", "DisplayName", "RootComponent", iconNode.ChildNodes, true);
                 if (rootComponentNode == null)
                 {
                     rootComponentNode = solution.Document.CreateElement("RootComponent");
@@ -366,10 +366,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 }
                 catch { /*Nothing to do*/ }
 
-                // The presence of an EntityMap whose logicalName is the schema name plus
+                // The presence of an AttributeMap whose logicalName is the schema name plus
                 // "DisplayName" decides whether the whole group is added. This keeps repeated
                 // calls from adding the group twice.
-                if (XmlHelper.FindNodeByNameAndAttribute("EntityMap", entityMetadata.SchemaName + "DisplayName", "logicalName", entityMapsNode.ChildNodes, true) == null)
+                if (XmlHelper.FindNodeByNameAndAttribute("logicalName", entityMetadata.SchemaName + "DisplayName", "AttributeMap", entityMapsNode.ChildNodes, true) == null)
                 {
                     var mapGroupNode = solution.Document.CreateElement("EntityMapGroup");
                     var EntityMapNode = solution.Document.CreateElement("EntityMap");
