@@ -103,5 +103,20 @@ namespace Suite.Tests.Metadata
             Assert.Equal(1, solution.SelectNodes("//EntityMapGroup").Count);
             Assert.Equal(2, solution.SelectNodes("//IconVectorNames/RootComponent").Count);
         }
+
+        [Fact]
+        public void SectionSetToAutoFit_ReportsIt_AndKeepsOneAutoFitRow()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaForm", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
+                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><rows><row><cell /></row></rows></section></columns></tab></tabs></rules></form></Navigation></Entity>";
+            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+
+            section.AutoFit = true;
+            section.AutoFit = true;
+
+            Assert.True(section.AutoFit);
+            Assert.Equal(2, exported.Customization.BaseDocument.SelectNodes("//section[@name='main']/rows/row").Count);
+        }
     }
 }

@@ -211,7 +211,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 					if (layout != null)
 					{
 						// Any lookup failure counts as auto-fit off.
-						return XmlHelper.FindNodeByNameAndAttribute("row", "auto", "true", layout.ChildNodes, true) != null;
+						return XmlHelper.FindNodeByNameAndAttribute("auto", "true", "row", layout.ChildNodes, true) != null;
 					}
 					return false;
 				}
@@ -224,14 +224,15 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 			{
 				if (layout != null)
 				{
-					XmlNode xmlNode = XmlHelper.FindNodeByNameAndAttribute("row", "auto", "true", layout.ChildNodes, true);
+					XmlNode xmlNode = XmlHelper.FindNodeByNameAndAttribute("auto", "true", "row", layout.ChildNodes, true);
 					if (value)
 					{
 						if (xmlNode == null)
 						{
-							// Appends a plain row element; the check in the getter looks for
-							// auto="true".
+							// Appends an empty row marked auto="true", the mark the getter looks
+							// for.
 							xmlNode = tabSection.OwnerDocument.CreateElement("row");
+							makeAttribute(xmlNode, "auto", "true");
 							layout.AppendChild(xmlNode);
 						}
 					}
