@@ -597,8 +597,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                     if (Debugger.DebuggingIsActive)
                         debugger.Information("About to create Tooling connection using custom string");
                     toolingConnectionString = _initParams.ToolingConnectionString;
+                    // As above, the logged copy masks the password (and a client secret) with asterisks.
                     if (Debugger.DebuggingIsActive)
-                        debugger.Information("About to create Tooling connection using string " + toolingConnectionString);
+                        debugger.Information("About to create Tooling connection using string " + System.Text.RegularExpressions.Regex.Replace(toolingConnectionString, @"(?i)\b(Password|ClientSecret)\s*=\s*('[^']*'|""[^""]*""|[^;]*)", "$1=********"));
                 }
 
                 if (Debugger.DebuggingIsActive)
