@@ -563,10 +563,10 @@ namespace ALVORIA.CrmDataProvider.WebService
                         default:
                             break;
                         case eCrmConnectionType.crmStandard:
-                            connectionString = _secondDefaultText;
+                            connectionString = "AuthType=AD";
                             break;
                         case eCrmConnectionType.crmHosted:
-                            connectionString = _firstDefaultText;
+                            connectionString = "AuthType=IFD";
                             break;
                         case eCrmConnectionType.crmLive:
                             connectionString = "AuthType=Office365";
