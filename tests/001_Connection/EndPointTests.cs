@@ -47,6 +47,37 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void OrganizationDiscovery_WhileTheCrmClientIsOffline_IsAskedOverTheChosenScheme()
+        {
+            // The Outlook CRM client, offline for this organization, as the client's registry values tell it.
+            using (var offline = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\MSCRMClient"))
+            {
+                offline.SetValue("Create_favorites_ActiveX1", "Create_favorites_ActiveX1?2147749916");
+                offline.SetValue("organization", "sales");
+            }
+            InitParameters.OnRetrieveOfflineProduct = () => ALVORIA.CrmDataProvider.Titan.Settings.eProductType.client;
+            InitParameters.OnRetrieveOfflineOrgName = () => "sales";
+            var parameters = new InitParameters { CrmDiscoveryName = "crm.contoso.test", OrganisationName = "sales", CrmConnectionType = Definitions.eCrmConnectionType.crmStandard };
+            string folder = Path.Combine(Path.GetTempPath(), "disco-log-" + Guid.NewGuid().ToString("N"));
+            string before = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation;
+            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = true;
+            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = folder;
+            try { new ALVORIA.CrmDataProvider.WebService.CrmService2011().CrmOrganisations(parameters); }
+            catch (Exception) { }
+            finally
+            {
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = false;
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = before;
+                InitParameters.OnRetrieveOfflineProduct = null;
+                InitParameters.OnRetrieveOfflineOrgName = null;
+                Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Microsoft\MSCRMClient", false);
+            }
+
+            string log = string.Concat(Directory.GetFiles(folder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+            Assert.Contains("Discovery URI: http://localhost:2525/XRMServices/2011/Discovery.svc", log);
+        }
+
+        [Fact]
         public void SaveAsNewProfile_BeforeAnyConnectionWasMade_WritesTheWholeProfile()
         {
             var parameters = new InitParameters { OrganisationName = "sales", ToolingConnectionEnabled = true, ToolingConnectionString = "DataFile=/tmp/x.json" };

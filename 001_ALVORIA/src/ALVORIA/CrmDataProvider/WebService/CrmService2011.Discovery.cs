@@ -602,9 +602,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         serverUri = "http://";
                     }
 
-                    // When the name matches the Like pattern, the scheme prefix chosen above is
-                    // dropped and the name is used as given.
-                    if (_initParams.CrmDiscoveryName.Like("*"))
+                    // When the name already starts with a scheme (http or https), the prefix chosen
+                    // above is dropped and the name is used as given.
+                    if (_initParams.CrmDiscoveryName.Like("http*://*"))
                     {
                         serverUri = string.Format("{0}/XRMServices/2011/Discovery.svc", _initParams.CrmDiscoveryName);
                     }
