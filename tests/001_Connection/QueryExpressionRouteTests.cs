@@ -29,6 +29,18 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void A_fetch_of_the_body_of_a_note_is_sent_with_the_note_id_in_place_of_the_body()
+        {
+            var note = new AnnotationPostProcessingInfo();
+            string fetch = "<fetch><entity name='" + note.LogicalName + "'><attribute name='subject'/><attribute name='" + note.BodyField + "'/></entity></fetch>";
+
+            var sent = FetchFiles.PreProcFetch(ref fetch);
+
+            Assert.Equal("<fetch><entity name=\"" + note.LogicalName + "\"><attribute name=\"subject\" /><attribute name=\"" + note.LogicalName + "id\" /></entity></fetch>", sent.Item1);
+            Assert.Equal(note.LogicalName + "id", Assert.Single(sent.Item2).AliasedIdFieldName);
+        }
+
+        [Fact]
         public void A_server_that_cannot_convert_the_fetch_gives_no_result()
         {
             Assert.Null(new QueryExpressionRoute().RouteHandler("<fetch/>", request => null));

@@ -145,11 +145,10 @@ namespace ALVORIA.CrmDataProvider.WebService
         public static Tuple< string, List< AliasMap > > PreProcFetch( ref string inFetchXML )
         {
             var idAliases = new List< AliasMap >();
-            // The ":id" / ":entityid" text check is a cheap pre-filter that skips XML parsing when
-            // the query cannot contain the ids post-processing relies on; a query without either
-            // substring is returned unchanged with an empty alias list.
-            if( inFetchXML.IndexOf( ":id", StringComparison.OrdinalIgnoreCase ) < 0 &&
-                inFetchXML.IndexOf( ":entityid", StringComparison.OrdinalIgnoreCase ) < 0 )
+            // The text check is a cheap pre-filter that skips XML parsing when the query names
+            // none of the note or attachment entities handled below; such a query is returned
+            // unchanged with an empty alias list.
+            if( !s_filePostProcessingInfos.Select( pppi => pppi.LogicalName ).Any( inFetchXML.Contains ) )
             {
                 return new Tuple< string, List< AliasMap > >( inFetchXML, idAliases );
             }
