@@ -78,6 +78,26 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void OrganizationDiscovery_OfAnOffice365Profile_IsAskedOverHttpsAtTheDiscoveryServer()
+        {
+            var parameters = new InitParameters { CrmDiscoveryName = "disco.crm.contoso.test", OrganisationName = "sales", IsMSO365 = true, CrmConnectionType = Definitions.eCrmConnectionType.crmLive };
+            string folder = Path.Combine(Path.GetTempPath(), "disco-log-" + Guid.NewGuid().ToString("N"));
+            string before = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation;
+            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = true;
+            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = folder;
+            try { new ALVORIA.CrmDataProvider.WebService.CrmService2011().CrmOrganisations(parameters); }
+            catch (Exception) { }
+            finally
+            {
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = false;
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = before;
+            }
+
+            string log = string.Concat(Directory.GetFiles(folder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+            Assert.Contains("Discovery URI: https://disco.crm.contoso.test/XRMServices/2011/Discovery.svc", log);
+        }
+
+        [Fact]
         public void SaveAsNewProfile_BeforeAnyConnectionWasMade_WritesTheWholeProfile()
         {
             var parameters = new InitParameters { OrganisationName = "sales", ToolingConnectionEnabled = true, ToolingConnectionString = "DataFile=/tmp/x.json" };

@@ -588,8 +588,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (_initParams.IsMSO365)
                 {
                     serverUri = "https://";
+                    // Any scheme the name carries is replaced by https, with no slash left over.
                     serverUri += string.Format("{0}/XRMServices/2011/Discovery.svc",
-                        _initParams.CrmDiscoveryName.Substring(_initParams.CrmDiscoveryName.IndexOf(@"//") + 1));
+                        _initParams.CrmDiscoveryName.Substring(_initParams.CrmDiscoveryName.IndexOf(@"//") + 1).TrimStart('/'));
                 }
                 else
                 {
