@@ -2,6 +2,7 @@ namespace Suite.Tests.Metadata
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using ALVORIA.CrmDataProvider;
     using ALVORIA.CrmDataProvider.MetaData;
     using CrmDataProvider.CRMWebService;
@@ -49,6 +50,25 @@ namespace Suite.Tests.Metadata
             Assert.Contains(Roles.GetRolesOfUser(UserId, conn), r => r.Name == "Settings reader");
             Assert.True(PrivilegeManagement.UserCanReadSettings(UserId, out missing, conn, false));
             Assert.Empty(missing);
+        }
+
+        [Fact]
+        public void FullLoad_InTheBackground_KeepsALoadedEntityReadableMeanwhile()
+        {
+            var names = Enumerable.Range(0, 120).Select(i => "new_entity" + i).ToList();
+            var conn = MetaCrm.Connect("{\"metadata\":{" + string.Join(",", names.Select(n => "\"" + n + "\":{}")) + "},\"records\":{}}");
+            var metadata = new MetaDataCollectionRU12(conn);
+            Assert.NotNull(metadata["new_entity119"]);
+
+            metadata.LoadMetaDataAsync(false, null);
+            int missed = 0;
+            var until = DateTime.Now.AddMinutes(1);
+            while (metadata.EntityLoadStatus != MetaDataCollectionBase.eLoadStatus.eFullLoaded && DateTime.Now < until)
+                if (metadata["new_entity119"] == null)
+                    missed++;
+
+            Assert.Equal(MetaDataCollectionBase.eLoadStatus.eFullLoaded, metadata.EntityLoadStatus);
+            Assert.Equal(0, missed);
         }
 
         [Fact]

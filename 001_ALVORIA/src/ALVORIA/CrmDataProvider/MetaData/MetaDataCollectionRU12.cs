@@ -539,7 +539,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 					foreach (EntityMetadata resultEntity in response.EntityMetadata)
 					{
-						this.CrmCacheAttributeFileAdd(resultEntity, outTimeStamp);
+						lock (oLockObject) this.CrmCacheAttributeFileAdd(resultEntity, outTimeStamp);
 					}
 					if (Debugger.DebuggingIsActive && vbinDebugger != null)
 					{
@@ -568,7 +568,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				if (Debugger.DebuggingIsActive && vbinDebugger != null)
 					vbinDebugger.Error("MetaDataCollection", exe);
 
-				this.LoadAllEntities(EntityFilters.Entity);
+				lock (oLockObject) this.LoadAllEntities(EntityFilters.Entity);
 			}
 			finally
 			{
@@ -902,6 +902,9 @@ namespace ALVORIA.CrmDataProvider.MetaData
 				vbinDebugger = Debugger.UserDebugger.StartMemberDebugging();
 			}
 
+			// The lookups are rebuilt and merged under the lock the indexers take, so a
+			// background load and a reading thread never use them at the same time.
+			Monitor.Enter(oLockObject);
 			try
 			{
 				if (Debugger.DebuggingIsActive && vbinDebugger != null)
@@ -1142,6 +1145,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 			}
 			finally
 			{
+				Monitor.Exit(oLockObject);
 				if (Debugger.DebuggingIsActive && vbinDebugger != null)
 					vbinDebugger.StopMemberDebugging();
 			}
@@ -1327,10 +1331,10 @@ namespace ALVORIA.CrmDataProvider.MetaData
 						}
 					}
 				}
-				// The base lookup runs outside the lock, after any load attempt. When loading
+				// The base lookup takes the lock again, after any load attempt. When loading
 				// failed, the result depends entirely on what the base class does with an unknown
 				// key.
-				return (base[inEntityTypeCode]);
+				lock (oLockObject) return (base[inEntityTypeCode]);
 			}
 		}
 
@@ -1405,7 +1409,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 						}
 					}
 				}
-				return (base[inEntitySchemaName]);
+				lock (oLockObject) return (base[inEntitySchemaName]);
 			}
 		}
 
@@ -3558,7 +3562,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 
 			if (result != null)
 			{
-				CrmCacheAttributeFileAdd(result, (string)null);
+				lock (oLockObject) CrmCacheAttributeFileAdd(result, (string)null);
 			}
 		}
 
@@ -3582,7 +3586,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 					}
 				}
 
-				return base.ActivityEntities;
+				lock (oLockObject) return base.ActivityEntities;
 			}
 		}
 
@@ -3601,7 +3605,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 						CrmCacheAttributeFileAdd();
 					}
 				}
-				return base.CustomizeableEntities;
+				lock (oLockObject) return base.CustomizeableEntities;
 			}
 		}
 
@@ -3641,7 +3645,7 @@ namespace ALVORIA.CrmDataProvider.MetaData
 					}
 				}
 
-				return base.Entities;
+				lock (oLockObject) return base.Entities;
 			}
 		}
 
