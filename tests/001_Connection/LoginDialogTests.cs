@@ -198,6 +198,23 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void TwoStepSignIn_SwitchedOff_SendsNoEarlierUrl()
+        {
+            using (var control = new ALVORIA.CrmDataProvider.UserControls.ConnectionControlCRM5())
+            {
+                var handler = new InitParamsExtendedHandler(control);
+                // a profile saved with two-step sign-in
+                handler.InitializeAdditionalInitData(new InitParameters { UAGADFSUrl = "adfs.contoso.com" });
+                Assert.True(handler.cbTwoStepADFS);
+
+                handler.cbTwoStepADFS = false;
+                InitParameters asked = Field<ALVORIA.CrmDataProvider.UserControls.ConnectionControlCRM5.InitParametersAditionalInfoRequest>(control, "OnInitParametersAditionalInfoRequest")(new InitParameters { UAGADFSUrl = "adfs.contoso.com" });
+
+                Assert.True(string.IsNullOrEmpty(asked.UAGADFSUrl));
+            }
+        }
+
+        [Fact]
         public void SelectOrganization_OkTakesTheChosenOrganization()
         {
             var orgs = new List<OrganizationDetail> { new OrganizationDetail { UniqueName = "sales", FriendlyName = "Sales" }, new OrganizationDetail { UniqueName = "service", FriendlyName = "Service" } };

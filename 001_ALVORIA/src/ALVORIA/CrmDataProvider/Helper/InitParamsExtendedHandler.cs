@@ -60,14 +60,14 @@ namespace ALVORIA.CrmDataProvider.Helper
         }
 
         /// <summary>
-        /// Writes UAGADFSUrl again without checking cbTwoStepADFS, so the text box value reaches
-        /// the parameters even when two-step sign-in is off. If PopulateInitParameters swallowed an
-        /// error and returned null, this line throws.
+        /// Writes UAGADFSUrl again: the text box value when two-step sign-in is on, else empty, so
+        /// a URL held from before does not switch it back on at the next load. If
+        /// PopulateInitParameters swallowed an error and returned null, this line throws.
         /// </summary>
         private InitParameters InitParamsHandler_OnInitParametersAditionalInfoRequest(InitParameters inInitParams)
         {
             inInitParams = PopulateInitParameters(inInitParams);
-            inInitParams.UAGADFSUrl = tbUAGADFS;
+            inInitParams.UAGADFSUrl = cbTwoStepADFS ? tbUAGADFS : string.Empty;
             return inInitParams;
         }
         [PerfectCoding.MethodName("PopulateInitParameters")]
