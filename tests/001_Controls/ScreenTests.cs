@@ -105,6 +105,34 @@ namespace Suite.Tests.Controls
         }
     
         [Fact]
+        public void Icon_Reset_SelectsTheDefaultImageAgain()
+        {
+            string png;
+            using (var image = new System.Drawing.Bitmap(4, 4))
+            using (var stream = new System.IO.MemoryStream())
+            {
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                png = Convert.ToBase64String(stream.ToArray());
+            }
+            using (var org = new Suite.Tests.Connection.CrmOrg())
+            {
+                foreach (string name in new[] { "alvoria_/logo.png", "alvoria_/other.png" })
+                    org.Add("webresource", Newtonsoft.Json.Linq.JObject.FromObject(new Dictionary<string, object>
+                    {
+                        ["webresourceid"] = Guid.NewGuid().ToString(), ["name"] = name, ["displayname"] = name,
+                        ["webresourcetype"] = new Dictionary<string, object> { ["$option"] = 5 }, ["ismanaged"] = true, ["content"] = png,
+                    }));
+                org.Connect();
+
+                var icon = new ucIcon { DefaultSelection = "alvoria_/logo.png" };
+                icon.SetSelected("alvoria_/other.png");
+                Private.Click(icon, "btnReset_Click");
+
+                Assert.Equal("alvoria_/logo.png", icon.ResourceName);
+            }
+        }
+
+        [Fact]
         public void RibbonResources_LabelsSavedToTheSettingsRecord_LoadAgainPerLanguage()
         {
             using (var org = new Suite.Tests.Connection.CrmOrg())

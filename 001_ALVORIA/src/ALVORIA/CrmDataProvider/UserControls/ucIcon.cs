@@ -185,8 +185,9 @@ namespace ALVORIA.CrmDataProvider.UserControls
 
             // Resetting names the enum value again instead of a web resource.
             this.ResourceName = ImageSize.ToString();
-            // DefaultSelection returns a display name string, not a list entry.
-            cbValue.SelectedItem = this.DefaultSelection;
+            // The default entry is selected again, which shows and names its web resource when
+            // the selection changes; with none, the selection is cleared.
+            cbValue.SelectedItem = _DefaultSelection;
         }
 
         /// <summary>
