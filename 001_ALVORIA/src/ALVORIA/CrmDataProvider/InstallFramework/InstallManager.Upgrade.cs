@@ -251,10 +251,10 @@ namespace ALVORIA.CrmDataProvider.InstallFramework
                 // with no preset organization name. In every other case checkIfCrmServerInstalled
                 // stays false and the page and site block below is skipped.
                 bool checkIfCrmServerInstalled = false;
-                // On this path connMgr is dereferenced. If the product is a server type that does
-                // not require a CRM connection, a null connMgr would throw here.
+                // A server type that does not require a CRM connection may have no connMgr; without
+                // one the connection is not known to be local, so the block is skipped as well.
                 if (infos.InstallProductType == eProductType.server 
-                    && connMgr.InitParameters.CrmConnectionType == eCrmConnectionType.crmStandard
+                    && connMgr?.InitParameters.CrmConnectionType == eCrmConnectionType.crmStandard
                     && string.IsNullOrEmpty(infos.PresetInstallationOrganizationName))
                 {
                     if (infos.RequiresCRM || infos.UseWebSiteIfCRMPresent)
