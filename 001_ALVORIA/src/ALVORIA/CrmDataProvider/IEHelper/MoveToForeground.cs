@@ -40,12 +40,12 @@ namespace ALVORIA.CrmDataProvider.IEHelper
                     if (!SetForegroundWindow(hWnd.ToInt32()))
                         SwitchToThisWindow(hWnd, false);
 
-                    // If any iexplore process exists, the result comes from its first main window,
-                    // not from hWnd.
+                    // The first iexplore process's main window is taken only when it is hWnd, so
+                    // the result is always that of the requested window.
                     Process[] pArr = Process.GetProcessesByName("iexplore");
                     if (pArr != null)
                     {
-                        if (pArr.Length > 0)
+                        if (pArr.Length > 0 && pArr[0].MainWindowHandle == hWnd)
                         {
                             IntPtr pFoundWindow = pArr[0].MainWindowHandle;
                             return SetForegroundWindow(pFoundWindow.ToInt32());
