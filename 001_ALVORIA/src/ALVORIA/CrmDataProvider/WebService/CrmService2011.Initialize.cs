@@ -441,9 +441,8 @@ namespace ALVORIA.CrmDataProvider.WebService
 
         IServiceManagement<IOrganizationService> serviceManagement;
 
-        // The port value is placed directly after "localhost" with nothing in between, and the URL
-        // always uses http.
-        Uri uriRemote = new Uri(string.Format(CultureInfo.CurrentCulture, @"http://localhost{0}/XRMSERVICES/2011/ORGANIZATION.SVC", _initParams.CrmOfflinePort));
+        // The port value follows "localhost:", and the URL always uses http.
+        Uri uriRemote = new Uri(string.Format(CultureInfo.CurrentCulture, @"http://localhost:{0}/XRMSERVICES/2011/ORGANIZATION.SVC", _initParams.CrmOfflinePort));
 
         serviceManagement = ServiceConfigurationFactory.CreateManagement<IOrganizationService>(uriRemote);
         // The offline client connects with the default credentials of the current process or
