@@ -90,6 +90,23 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void Button_WithAnAction_IsDeleted()
+        {
+            var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaButton", "1.0.0.0"), conn);
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
+                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
+            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+            var group = (CustomActionGroup)Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
+
+            var button = group.Controls.CreateButton("alvoria.account.button");
+            button.SetAction("alvoria_script.js", "run");
+            button.Delete();
+
+            Assert.Null(exported.Customization.BaseDocument.SelectSingleNode("//button"));
+        }
+
+        [Fact]
         public void EntityMap_WrittenAgainForTheSameEntity_IsKeptOnce()
         {
             var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));

@@ -148,12 +148,12 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         internal bool RemoveControl(Control deadControl)
         {
             this.GetControlsNode().RemoveChild(deadControl.GetControlNode());
-            // Expects the cache to be built; if MarkAsDirty ran without a read since, this line
-            // throws after the node is already gone.
-            this.m_ControlsList.Remove(deadControl);
+            // A cache dropped by MarkAsDirty is rebuilt here from the XML, which no longer holds
+            // the removed node.
+            this.ControlsList.Remove(deadControl);
 
             // remove the entire group if this is the last child
-            if (this.m_ControlsList.Count == 0)
+            if (this.ControlsList.Count == 0)
                 return this.GetParentCAG().RemoveControlsGroup(this);
 
             return true;
@@ -164,7 +164,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             // Same as RemoveControl but keeps the group even when it becomes empty, for callers
             // that refill it.
             this.GetControlsNode().RemoveChild(deadControl.GetControlNode());
-            this.m_ControlsList.Remove(deadControl);
+            this.ControlsList.Remove(deadControl);
             return true;
         }
     }
