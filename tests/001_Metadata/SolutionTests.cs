@@ -5,6 +5,7 @@ namespace Suite.Tests.Metadata
     using System.IO.Compression;
     using System.Xml;
     using ALVORIA.CrmDataProvider.Crm5.Solutions;
+    using ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses;
     using CrmDataProvider.CRMWebService;
     using Xunit;
 
@@ -72,6 +73,67 @@ namespace Suite.Tests.Metadata
             Assert.False(MsCrmExportedSolution.ImportJobFailed(job("Warning")));
             Assert.True(MsCrmExportedSolution.ImportJobFailed(job("failure")));
             Assert.True(MsCrmExportedSolution.ImportJobFailed(null));
+        }
+
+        [Fact]
+        public void CommandDefinition_CreatedAndRemoved_LeavesNoDefinition()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaRibbon", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
+                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
+            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+
+            var definition = ribbon.CommandDefinitions.CreateCommandDefinition("alvoria.account.command", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
+            Private.Call(definition, "Delete");
+
+            Assert.Empty(ribbon.CommandDefinitions.CommandDefinitionItems);
+        }
+
+        [Fact]
+        public void Button_WithAnAction_IsDeleted()
+        {
+            var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaButton", "1.0.0.0"), conn);
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
+                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
+            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+            var group = (CustomActionGroup)Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
+
+            var button = group.Controls.CreateButton("alvoria.account.button");
+            button.SetAction("alvoria_script.js", "run");
+            button.Delete();
+
+            Assert.Null(exported.Customization.BaseDocument.SelectSingleNode("//button"));
+        }
+
+        [Fact]
+        public void EntityMap_WrittenAgainForTheSameEntity_IsKeptOnce()
+        {
+            var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaMaps", "1.0.0.0"), conn);
+            var solution = (XmlDocument)Private.Call(exported.Solution, "GetXmlDocument");
+            solution.DocumentElement.InnerXml += "<IconVectorNames /><EntityMaps />";
+
+            Assert.Equal("account", exported.Customization.Entities["account"].Name);
+            Private.Call(exported.Customization.Entities, "AppendEntityMap", "account");
+
+            Assert.Equal(1, solution.SelectNodes("//EntityMapGroup").Count);
+            Assert.Equal(2, solution.SelectNodes("//IconVectorNames/RootComponent").Count);
+        }
+
+        [Fact]
+        public void SectionSetToAutoFit_ReportsIt_AndKeepsOneAutoFitRow()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaForm", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
+                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><rows><row><cell /></row></rows></section></columns></tab></tabs></rules></form></Navigation></Entity>";
+            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+
+            section.AutoFit = true;
+            section.AutoFit = true;
+
+            Assert.True(section.AutoFit);
+            Assert.Equal(2, exported.Customization.BaseDocument.SelectNodes("//section[@name='main']/rows/row").Count);
         }
     }
 }

@@ -588,8 +588,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                 if (_initParams.IsMSO365)
                 {
                     serverUri = "https://";
+                    // Any scheme the name carries is replaced by https, with no slash left over.
                     serverUri += string.Format("{0}/XRMServices/2011/Discovery.svc",
-                        _initParams.CrmDiscoveryName.Substring(_initParams.CrmDiscoveryName.IndexOf(@"//") + 1));
+                        _initParams.CrmDiscoveryName.Substring(_initParams.CrmDiscoveryName.IndexOf(@"//") + 1).TrimStart('/'));
                 }
                 else
                 {
@@ -602,9 +603,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                         serverUri = "http://";
                     }
 
-                    // When the name matches the Like pattern, the scheme prefix chosen above is
-                    // dropped and the name is used as given.
-                    if (_initParams.CrmDiscoveryName.Like("*"))
+                    // When the name already starts with a scheme (http or https), the prefix chosen
+                    // above is dropped and the name is used as given.
+                    if (_initParams.CrmDiscoveryName.Like("http*://*"))
                     {
                         serverUri = string.Format("{0}/XRMServices/2011/Discovery.svc", _initParams.CrmDiscoveryName);
                     }
