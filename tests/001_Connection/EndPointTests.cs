@@ -57,30 +57,28 @@ namespace Suite.Tests.Connection
             }
             InitParameters.OnRetrieveOfflineProduct = () => ALVORIA.CrmDataProvider.Titan.Settings.eProductType.client;
             InitParameters.OnRetrieveOfflineOrgName = () => "sales";
-            var parameters = new InitParameters { CrmDiscoveryName = "crm.contoso.test", OrganisationName = "sales", CrmConnectionType = Definitions.eCrmConnectionType.crmStandard };
-            string folder = Path.Combine(Path.GetTempPath(), "disco-log-" + Guid.NewGuid().ToString("N"));
-            string before = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation;
-            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = true;
-            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = folder;
-            try { new ALVORIA.CrmDataProvider.WebService.CrmService2011().CrmOrganisations(parameters); }
-            catch (Exception) { }
+            string log;
+            try { log = DiscoveryLog(new InitParameters { CrmDiscoveryName = "crm.contoso.test", OrganisationName = "sales", CrmConnectionType = Definitions.eCrmConnectionType.crmStandard }); }
             finally
             {
-                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = false;
-                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = before;
                 InitParameters.OnRetrieveOfflineProduct = null;
                 InitParameters.OnRetrieveOfflineOrgName = null;
                 Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Microsoft\MSCRMClient", false);
             }
 
-            string log = string.Concat(Directory.GetFiles(folder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
             Assert.Contains("Discovery URI: http://localhost:2525/XRMServices/2011/Discovery.svc", log);
         }
 
         [Fact]
         public void OrganizationDiscovery_OfAnOffice365Profile_IsAskedOverHttpsAtTheDiscoveryServer()
         {
-            var parameters = new InitParameters { CrmDiscoveryName = "disco.crm.contoso.test", OrganisationName = "sales", IsMSO365 = true, CrmConnectionType = Definitions.eCrmConnectionType.crmLive };
+            string log = DiscoveryLog(new InitParameters { CrmDiscoveryName = "disco.crm.contoso.test", OrganisationName = "sales", IsMSO365 = true, CrmConnectionType = Definitions.eCrmConnectionType.crmLive });
+            Assert.Contains("Discovery URI: https://disco.crm.contoso.test/XRMServices/2011/Discovery.svc", log);
+        }
+
+        /// <summary>Asks for the organizations with debugging on and returns what the debug log then holds.</summary>
+        private static string DiscoveryLog(InitParameters parameters)
+        {
             string folder = Path.Combine(Path.GetTempPath(), "disco-log-" + Guid.NewGuid().ToString("N"));
             string before = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation;
             ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = true;
@@ -93,8 +91,7 @@ namespace Suite.Tests.Connection
                 ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = before;
             }
 
-            string log = string.Concat(Directory.GetFiles(folder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
-            Assert.Contains("Discovery URI: https://disco.crm.contoso.test/XRMServices/2011/Discovery.svc", log);
+            return string.Concat(Directory.GetFiles(folder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
         }
 
         [Fact]

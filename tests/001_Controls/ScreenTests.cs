@@ -75,16 +75,20 @@ namespace Suite.Tests.Controls
             }
         }
     
-        [Fact]
-        public void Icon_ListsTheOrganizationsManagedImages_AndShowsThePickedOne()
+        private static string Png()
         {
-            string png;
             using (var image = new System.Drawing.Bitmap(4, 4))
             using (var stream = new System.IO.MemoryStream())
             {
                 image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                png = Convert.ToBase64String(stream.ToArray());
+                return Convert.ToBase64String(stream.ToArray());
             }
+        }
+
+        [Fact]
+        public void Icon_ListsTheOrganizationsManagedImages_AndShowsThePickedOne()
+        {
+            string png = Png();
             using (var org = new Suite.Tests.Connection.CrmOrg())
             {
                 foreach (var resource in new[] { new { Name = "alvoria_/logo.png", Managed = true }, new { Name = "alvoria_/draft.png", Managed = false } })
@@ -107,13 +111,7 @@ namespace Suite.Tests.Controls
         [Fact]
         public void Icon_Reset_SelectsTheDefaultImageAgain()
         {
-            string png;
-            using (var image = new System.Drawing.Bitmap(4, 4))
-            using (var stream = new System.IO.MemoryStream())
-            {
-                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                png = Convert.ToBase64String(stream.ToArray());
-            }
+            string png = Png();
             using (var org = new Suite.Tests.Connection.CrmOrg())
             {
                 foreach (string name in new[] { "alvoria_/logo.png", "alvoria_/other.png" })
