@@ -88,6 +88,73 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void CheckIn_SendsTheRequestDigestAlone()
+        {
+            var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+            connection.SharePointUser = "alice";
+            connection.SharePointPassword = "secret";
+            Assert.True(CheckIn(connection, "alice"));
+        }
+
+        /// <summary>
+        /// Checks a file in through the REST shell, with the connection's credentials, against a site
+        /// that signs in only inUser (password "secret") and takes a write only with the digest it issued.
+        /// </summary>
+        private static bool CheckIn(SharePointConnection inConnection, string inUser)
+        {
+            string site, digest = "0x" + Guid.NewGuid().ToString("N");
+            using (Serve(c =>
+            {
+                var user = (HttpListenerBasicIdentity)c.User.Identity;
+                string url = Uri.UnescapeDataString(c.Request.RawUrl);
+                if (user.Name != inUser || user.Password != "secret")
+                    return null;
+                if (url == "/sites/dev/_api/contextinfo")
+                    return "<d:GetContextWebInformation xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\"><d:FormDigestValue>" + digest + "</d:FormDigestValue></d:GetContextWebInformation>";
+                if (c.Request.Headers["X-RequestDigest"] != digest)
+                    return null;
+                if (url == "/sites/dev/_api/web/GetFolderByServerRelativeUrl('/sites/dev/Docs/a.txt')")
+                    return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + "/sites/dev/_api/web/GetFileByServerRelativeUrl('/sites/dev/Docs/a.txt')\"}}}";
+                return url.StartsWith("/sites/dev/_api/web/GetFileByServerRelativeUrl('/sites/dev/Docs/a.txt')/CheckIn(") && c.Request.Headers["X-HTTP-Method"] == "MERGE" ? string.Empty : null;
+            }, out site, AuthenticationSchemes.Basic))
+            {
+                return inConnection.CheckinFileToSharepointRESTShell(site + "/dev", site + "/dev/Docs/a.txt", "Contract", inConnection.SharepointCredentials);
+            }
+        }
+
+        /// <summary>
+        /// Answers each request on a free loopback port with inAnswer's text, or with 403 where it
+        /// gives null, until disposed; outSite is the port's "/sites" address.
+        /// </summary>
+        private static HttpListener Serve(Func<HttpListenerContext, string> inAnswer, out string outSite, AuthenticationSchemes inSchemes = AuthenticationSchemes.Anonymous)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new HttpListener { AuthenticationSchemes = inSchemes };
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context;
+                    try { context = listener.GetContext(); }
+                    catch { return; }
+                    string answer = inAnswer(context);
+                    if (answer == null)
+                        context.Response.StatusCode = 403;
+                    byte[] body = Encoding.UTF8.GetBytes(answer ?? "{}");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            outSite = "http://127.0.0.1:" + port + "/sites";
+            return listener;
+        }
+
+        [Fact]
         public void Names_ThatFitTheMaximumAreKept_WhenATailIsPreserved()
         {
             string name = "https://sp.example/sites/dev/Docs/" + new string('h', 30) + new string('t', 10) + ".docx";

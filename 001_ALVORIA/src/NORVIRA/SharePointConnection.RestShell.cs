@@ -91,7 +91,7 @@ namespace NORVIRA
                 {
                     return null;
                 }
-                request.Headers.Add("X-RequestDigest", requestDigest);
+                request.Headers["X-RequestDigest"] = requestDigest;
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
                     debugger.Information("SharePointConnection.ExecuteRESTUrlShell: Digest=" + requestDigest);
