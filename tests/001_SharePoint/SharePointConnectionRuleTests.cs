@@ -96,6 +96,16 @@ namespace Suite.Tests.SharePoint
             Assert.True(CheckIn(connection, "alice"));
         }
 
+        [Fact]
+        public void CheckIn_WithTheAlternateLoginForm_SignsInAsUserAtDomain()
+        {
+            var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+            connection.SharePointUser = "CORP\\alice";
+            connection.SharePointPassword = "secret";
+            connection.useFQDNLogin = true;
+            Assert.True(CheckIn(connection, "alice@CORP"));
+        }
+
         /// <summary>
         /// Checks a file in through the REST shell, with the connection's credentials, against a site
         /// that signs in only inUser (password "secret") and takes a write only with the digest it issued.

@@ -348,7 +348,7 @@ namespace NORVIRA
                         if (SharePointUser.IndexOf(@"\") > 0)
                         {
                             string[] userDomain = SharePointUser.Split(new Char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
-                            myreturn = new NetworkCredential(userDomain[0] + "@" + userDomain[1], SharePointPassword, String.Empty);
+                            myreturn = new NetworkCredential(userDomain[1] + "@" + userDomain[0], SharePointPassword, String.Empty);
                         }
                         else
                         {
