@@ -106,6 +106,24 @@ namespace Suite.Tests.SharePoint
             Assert.True(CheckIn(connection, "alice@CORP"));
         }
 
+        [Fact]
+        public void SiteContext_ThatFailedToOpen_IsNotTakenFromAnotherSite()
+        {
+            string site = "http://127.0.0.1:1/sites/";
+            var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+            connection._persitantInitParameters = new PersitantInitParameters();
+            bool throwOnException = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException;
+            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = false;
+            try
+            {
+                Assert.Equal(site + "a", connection.InitSharepointObjects(true, false, site + "a", inPreloadLists: false).Url);
+                // Site b does not answer, so this fails and the error is suppressed.
+                connection.InitSharepointObjects(false, false, site + "b", inPreloadLists: false);
+                Assert.Equal(site + "b", connection.InitSharepointObjects(true, false, site + "b", inPreloadLists: false).Url);
+            }
+            finally { ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = throwOnException; }
+        }
+
         /// <summary>
         /// Checks a file in through the REST shell, with the connection's credentials, against a site
         /// that signs in only inUser (password "secret") and takes a write only with the digest it issued.

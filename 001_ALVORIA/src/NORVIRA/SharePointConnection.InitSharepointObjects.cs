@@ -28,7 +28,7 @@ namespace NORVIRA
         /// </summary>
         public ClientContext InitSharepointObjects(bool persist = true, bool throwOnError = false, string inSPIncludingSitesUrl = null, bool inCreateDocumentLocation = true, ClientContext persistantContext = null, bool inDisableContextApi = false, bool inPreloadLists = true, bool inEnableFormsAuthentication = false)
         {
-            ClientContext context;            
+            ClientContext context = null;            
 
             IDebugger debugger = null;
             if (Debugger.DebuggingIsActive)
@@ -319,9 +319,9 @@ namespace NORVIRA
                 if (Debugger.DebuggingIsActive && null != debugger) debugger.StopMemberDebugging();
             }
 
-            // Reached after persisting or after a suppressed error. Whatever clientContext holds
-            // now is cached under this URL.
-            if (null != clientContext)
+            // Reached after persisting or after a suppressed error. clientContext is cached under
+            // this URL only when it is the context made for it here.
+            if (null != clientContext && clientContext == context)
             {
                 currentContextUrl = inSPIncludingSitesUrl;
                 previousContext = clientContext;
