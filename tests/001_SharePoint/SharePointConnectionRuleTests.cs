@@ -124,6 +124,22 @@ namespace Suite.Tests.SharePoint
             finally { ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = throwOnException; }
         }
 
+        [Fact]
+        public void ServiceUri_SwitchesToAnotherSite_WithoutAdal()
+        {
+            string site;
+            using (Serve(c => c.Request.RawUrl.StartsWith("/sites/b/") ? "{\"d\":{\"GetContextWebInformation\":{\"WebFullUrl\":\"http://" + c.Request.Url.Authority + "/sites/b\"}}}" : null, out site))
+            {
+                var connection = new SharePointConnection(site + "/a", "alice", "secret", null, null, site + "/a", null, null, inURLExceptionList: "");
+                Assert.Equal(site + "/a", connection.clientContext.Url);
+                bool enforce = SharePointConnection.EnforceContextAwareness;
+                SharePointConnection.EnforceContextAwareness = true;
+                try { connection.UpdateServiceUri(site + "/b/Docs/a.txt"); }
+                finally { SharePointConnection.EnforceContextAwareness = enforce; }
+                Assert.Equal(site + "/b", connection.clientContext.Url);
+            }
+        }
+
         /// <summary>
         /// Checks a file in through the REST shell, with the connection's credentials, against a site
         /// that signs in only inUser (password "secret") and takes a write only with the digest it issued.

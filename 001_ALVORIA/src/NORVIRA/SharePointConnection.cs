@@ -89,10 +89,10 @@ namespace NORVIRA
                             if (dbgTrace != null) dbgTrace.Information("Context cache is used, opening a new context")
                                 ;
                             // A new context is opened through the AdalDesktopConnection property,
-                            // which returns null when ADAL is disabled. Any failure here ends in
-                            // the catch below, and clientContext may already have been replaced at
-                            // that point.
-                            clientContext = AdalDesktopConnection.ClientContext(newFollowRedirectUrl);
+                            // or with the connection's credentials when ADAL is disabled. Any
+                            // failure here ends in the catch below, and clientContext may already
+                            // have been replaced at that point.
+                            clientContext = AdalDesktopConnection?.ClientContext(newFollowRedirectUrl) ?? new ClientContext(newFollowRedirectUrl) { Credentials = SharepointCredentials };
                             clientContext.Load<Web>(clientContext.Web);
                             // The Web is loaded and the query run before caching, so only contexts
                             // that answered a request are stored.
