@@ -422,11 +422,12 @@ namespace ALVORIA.CrmDataProvider.Printing
                     debugger = Debugger.UserDebugger.StartMemberDebugging();
                 }
 
+                bool impersonated = false;
                 try
                 {
                     // If impersonation is skipped or fails, printers are read under the current
                     // account and nothing is reverted at the end.
-                    bool impersonated = ImpersonateUserLoginAware(UserName, Password);
+                    impersonated = ImpersonateUserLoginAware(UserName, Password);
 
 				    //get default prior switching printer
 				    restoreToPrinter = (string.IsNullOrEmpty(this.DefaultPrinter) ? string.Empty : this.DefaultPrinter);
@@ -494,9 +495,6 @@ namespace ALVORIA.CrmDataProvider.Printing
                         SetDefaultPrinter(restoreToPrinter);
                     }
 
-                    // This pops the impersonation pushed at the start, if one was pushed.
-                    if (impersonated) RevertUser();
-
                     if (Debugger.DebuggingIsActive && debugger != null)
                     {
                         //amount of loaded printers
@@ -527,6 +525,9 @@ namespace ALVORIA.CrmDataProvider.Printing
                 }
                 finally
                 {
+                    // This pops the impersonation pushed at the start, if one was pushed, also
+                    // when reading the printers throws.
+                    if (impersonated) RevertUser();
                     if (Debugger.DebuggingIsActive && debugger != null)
                     {
                         debugger.StopMemberDebugging();

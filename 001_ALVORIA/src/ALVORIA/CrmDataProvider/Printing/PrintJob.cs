@@ -174,8 +174,8 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     }
                                     // Impersonation must be in place before Print, and RevertUser
                                     // must follow it, so the spooler runs under the configured
-                                    // account. An exception thrown by Print skips RevertUser,
-                                    // because the revert is not inside a finally block.
+                                    // account. The revert is in a finally block, so it also runs
+                                    // when Print throws.
                                     bool impersonated = PDFPrintManager.Instance.ImpersonateUserLoginAware(PrintingConfiguration.UserName, PrintingConfiguration.PassWord);
                                     LatestPrintInformation = "Sending pdf file to printing: " + inFilePath;
                                     if (Debugger.DebuggingIsActive)
@@ -208,24 +208,30 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     // reports success before printing has finished. RevertUser
                                     // also runs right away, while the task may still be printing
                                     // under whatever token it inherited.
-                                    if (inRunAsync == true)
+                                    try
                                     {
-                                        // The status returned by the task and any exception it
-                                        // throws are discarded.
-                                        Task<PdfPrint.Status>.Factory.StartNew(() =>
-                                            Printing.Print(inFilePath));
-                                    }
-                                    else
-                                    {
-                                        Jobstate = Printing.Print(inFilePath);
+                                        if (inRunAsync == true)
+                                        {
+                                            // The status returned by the task and any exception it
+                                            // throws are discarded.
+                                            Task<PdfPrint.Status>.Factory.StartNew(() =>
+                                                Printing.Print(inFilePath));
+                                        }
+                                        else
+                                        {
+                                            Jobstate = Printing.Print(inFilePath);
 
+                                        }
                                     }
-                                    LatestPrintInformation = "Returning self to previous security token.";
-                                    if (Debugger.DebuggingIsActive)
+                                    finally
                                     {
-                                        if (debugger != null) debugger.Information(LatestPrintInformation);
+                                        LatestPrintInformation = "Returning self to previous security token.";
+                                        if (Debugger.DebuggingIsActive)
+                                        {
+                                            if (debugger != null) debugger.Information(LatestPrintInformation);
+                                        }
+                                        if (impersonated) PDFPrintManager.Instance.RevertUser();
                                     }
-                                    if (impersonated) PDFPrintManager.Instance.RevertUser();
 
 
                                     if (Debugger.DebuggingIsActive)
