@@ -336,17 +336,17 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     }
 
 
-                                    // System.Drawing Duplex.Horizontal is mapped to LONG_EDGE and
-                                    // Duplex.Vertical to SHORT_EDGE. Simplex and Default both
-                                    // become NONE.
+                                    // System.Drawing Duplex.Horizontal (short-edge binding) is
+                                    // mapped to SHORT_EDGE and Duplex.Vertical (long-edge binding)
+                                    // to LONG_EDGE. Simplex and Default both become NONE.
                                     var lDuplex = PrintIxPrinter.ePrintIxDuplex.NONE;
                                     if (load.DuplexType == System.Drawing.Printing.Duplex.Horizontal)
                                     {
-                                        lDuplex = PrintIxPrinter.ePrintIxDuplex.LONG_EDGE;
+                                        lDuplex = PrintIxPrinter.ePrintIxDuplex.SHORT_EDGE;
                                     }
                                     else if (load.DuplexType == System.Drawing.Printing.Duplex.Vertical)
                                     {
-                                        lDuplex = PrintIxPrinter.ePrintIxDuplex.SHORT_EDGE;
+                                        lDuplex = PrintIxPrinter.ePrintIxDuplex.LONG_EDGE;
                                     }
                                     // A null PaperSize is sent as the media size "na". Orientation
                                     // is sent as the literal strings "landscape" or "portrait".
