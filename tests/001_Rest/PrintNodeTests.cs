@@ -75,5 +75,16 @@ namespace Suite.Tests.Rest
                 PrintNodeService._httpClient = saved;
             }
         }
+
+        [Fact]
+        public void PrintIxPrinterList_ReadsThePrinterCapabilitySection()
+        {
+            var list = (PrintIx.JSON.JSONPrintIxPrinterCollection)("{\"printers\":[{\"id\":\"p1\",\"name\":\"Office\",\"capabilities\":{\"printer\":{" +
+                "\"media_size\":{\"option\":[{\"name\":\"ISO_A4\",\"widthMicrons\":210000,\"heightMicrons\":297000}]},\"copies\":{\"max\":99}}}}]}");
+
+            var printer = Assert.IsType<PrintIx.JSON.Printer2>(list.Printers[0].Capabilities.Printer);
+            Assert.Equal("ISO_A4", printer.MediaSize.Option[0].Name);
+            Assert.Equal(99, printer.Copies.Max);
+        }
     }
 }

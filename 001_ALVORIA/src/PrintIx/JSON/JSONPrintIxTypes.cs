@@ -6,7 +6,7 @@ namespace PrintIx.JSON
     public class Capabilities
     {
         [DataMember(Name = "printer")]
-        public JSONPrintIxPrinter Printer { get; set; }
+        public Printer2 Printer { get; set; }
 
     }
 
