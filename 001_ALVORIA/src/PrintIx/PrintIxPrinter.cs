@@ -241,7 +241,7 @@ namespace PrintIx
                             new PaperSize("Foolscap", 1169, 1654){ PaperName = "Foolscap", RawKind = (int)System.Drawing.Printing.PaperKind.A3 },
                             new PaperSize("Dl", 827, 1169){ PaperName = "Dl", RawKind = (int)System.Drawing.Printing.PaperKind.A4 },
                             new PaperSize("Ledger", 583, 827){ PaperName = "Ledger", RawKind = (int)System.Drawing.Printing.PaperKind.A5 },
-                            new PaperSize("Letter", 850, 1400){ PaperName = "Letter", RawKind = (int)System.Drawing.Printing.PaperKind.Letter },
+                            new PaperSize("Letter", 850, 1100){ PaperName = "Letter", RawKind = (int)System.Drawing.Printing.PaperKind.Letter },
                             new PaperSize("11X17", 1100, 1700){ PaperName = "11X17", RawKind = (int)System.Drawing.Printing.PaperKind.Tabloid },
                             new PaperSize("Legal", 850, 1400){ PaperName = "Legal", RawKind = (int)System.Drawing.Printing.PaperKind.Legal },
                             new PaperSize("Letter Small", 550, 850){ PaperName = "Letter Small", RawKind = (int)System.Drawing.Printing.PaperKind.Statement },
