@@ -88,7 +88,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             catch (Exception)
             {
-
+                throw;
             }
             _proxyStandard = GetOrganizationProxy(_initParams, _orgServiceManagement, _securityTokenResponse);
             if (EnableProxyTypes)
