@@ -137,11 +137,9 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     if (orgDetail.Endpoints.ContainsKey(EndpointType.WebApplication))
                     {
-                        // TrimEnd takes a set of characters, not a suffix, so it strips any
-                        // trailing run of the characters in "/XRMServices/2011/Organization.svc"
-                        // before the path is added back once. A host or path that ends in one of
-                        // those letters loses them too.
-                        string newUrl = orgDetail.Endpoints[EndpointType.WebApplication].TrimEnd("/XRMServices/2011/Organization.svc".ToCharArray()) + "/XRMServices/2011/Organization.svc";
+                        // Only the trailing slash of the web application URL is dropped before
+                        // the service path is added, so its host and path stay whole.
+                        string newUrl = orgDetail.Endpoints[EndpointType.WebApplication].TrimEnd('/') + "/XRMServices/2011/Organization.svc";
                         serverName = newUrl;
                     }
                 }
