@@ -56,12 +56,13 @@ namespace Suite.Tests.Metadata
         {
             public Product Product;
             public string Organization;
+            public eProductType Type = eProductType.server;
 
             public override DefaultInstallContainer StartInstallation()
             {
                 var container = new DefaultInstallContainer
                 {
-                    InstallProduct = eProduct.Titan, InstallProductType = eProductType.server,
+                    InstallProduct = eProduct.Titan, InstallProductType = Type,
                     PresetInstallationOrganizationName = Organization, InstallLocation = Product.Folder, RunsAsAdministrativeUser = true,
                 };
                 container.SecurityRolesToApplyToAllUsers.Clear();
@@ -148,6 +149,28 @@ namespace Suite.Tests.Metadata
 
             // a reinstall meets the task of the first install: the scheduler refuses a second task of that name
             Assert.Throws<ArgumentException>(() => InstallManager.CreateScheduledTask(task, Path.GetTempPath()));
+        }
+
+        [Fact]
+        public void SolutionOnlyProduct_IsInstalledIntoThePresetOrganization()
+        {
+            var conn = MetaCrm.Connect(MetaCrm.Administered("systemuser", "role", "rolerelatedentity", "licenseentity", "configurationentity"));
+            var product = new Product { Folder = Path.GetDirectoryName(SolutionTests.SolutionZip("AlvoriaTitan", "1.0.0.0")) };
+            var key = Registry.CurrentUser.CreateSubKey(DPRegistryController.ApplicationRegistryRootByProduct(eProduct.Titan, eProductType.solution));
+            key.SetValue("InstallationPath", product.Folder);
+            key.SetValue(RegKeys.profileKeyName, conn.RegistryRoot);
+
+            string debugFile = Debugger.UserDebugger.DebugFileName;
+            try
+            {
+                Assert.Equal(0, InstallManager.Instance.Install(new Installer { Product = product, Organization = conn.InitParameters.OrganisationName, Type = eProductType.solution }));
+                Assert.Equal("1.0.0.0", MsCrmLiveSolution.RetrieveLatestSolutions("AlvoriaTitan", conn).Version);
+            }
+            finally
+            {
+                Debugger.DebuggingIsActive = false;
+                Debugger.UserDebugger.DebugFileName = debugFile;
+            }
         }
 
         [Fact]

@@ -315,9 +315,9 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
                         // settings.
                         SetApplicationRegistry(appRootPath, installContainer.InstallLocation, connectionConfig.ActiveProfile);
 
-                        // Drops the first connection. For solution-only installs no new connection
-                        // is made, so connection stays null and this path returns installFailed
-                        // below.
+                        // Drops the first connection. A new one is made for the picked profile and
+                        // organisation; solution-only installs get it without the configuration
+                        // checks.
                         connection = null;
 
                         if (installContainer.InstallProductType != eProductType.solution)
@@ -330,6 +330,11 @@ Please install .NET Framework 4.6 or higher and retry setup.", "Information Exch
 
                             connection = ManagedConnection.GetManagedConnectionForConfig(installContainer.InstallProduct, installContainer.InstallProductType,
                                 true, installContainer.RequiresPlugins, connectionConfig.OrganisationName, false, false, false);
+                        }
+                        else
+                        {
+                            connection = ManagedConnection.GetManagedConnection(installContainer.InstallProduct, installContainer.InstallProductType,
+                                connectionConfig.ActiveProfile, connectionConfig.OrganisationName);
                         }
 
                         if (connection == null)
