@@ -214,6 +214,23 @@ namespace Suite.Tests.Connection
             }
         }
 
+        [Theory]
+        [InlineData(null)]
+        [InlineData("")]
+        public void ProfileWithoutAProxy_KeepsNoProxyOfAnEarlierProfile_AndItsTwoStepSignIn(string inProxyUrl)
+        {
+            using (var control = new ALVORIA.CrmDataProvider.UserControls.ConnectionControlCRM5())
+            {
+                var handler = new InitParamsExtendedHandler(control);
+                handler.InitializeAdditionalInitData(new InitParameters { UseWebProxy = true, ProxyURL = "http://proxy.contoso.com:8080" });
+
+                handler.InitializeAdditionalInitData(new InitParameters { ProxyURL = inProxyUrl, UAGADFSUrl = "adfs.contoso.com" });
+
+                Assert.True(handler.cbTwoStepADFS);
+                Assert.Equal("", handler.ProxyProtocol + handler.ProxyName);
+            }
+        }
+
         [Fact]
         public void SelectOrganization_OkTakesTheChosenOrganization()
         {

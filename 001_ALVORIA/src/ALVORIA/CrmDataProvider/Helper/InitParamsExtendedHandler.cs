@@ -182,17 +182,22 @@ namespace ALVORIA.CrmDataProvider.Helper
                         cbUseDefault = inInitParams.ProxyIntegratedSecurity;
                         ProxyWPAC = inInitParams.ProxyWPAC;
                         DisableDefaultProxy = inInitParams.DisableDefaultProxy;
-                        // A null ProxyURL throws here and ends the copy through the empty catch,
-                        // so the protocol, name and two-step values below keep their old settings.
-                        if (inInitParams.ProxyURL.ToLower().StartsWith("https://"))
+                        // A missing ProxyURL counts as empty. One without a scheme is the name as
+                        // it stands, so no name or protocol of an earlier connection is kept.
+                        if ((inInitParams.ProxyURL ?? string.Empty).ToLower().StartsWith("https://"))
                         {
                             ProxyName = inInitParams.ProxyURL.Substring(8);
                             ProxyProtocol = "https://";
                         }
-                        else if (inInitParams.ProxyURL.ToLower().StartsWith("http://"))
+                        else if ((inInitParams.ProxyURL ?? string.Empty).ToLower().StartsWith("http://"))
                         {
                             ProxyName = inInitParams.ProxyURL.Substring(7);
                             ProxyProtocol = "http://";
+                        }
+                        else
+                        {
+                            ProxyName = inInitParams.ProxyURL ?? string.Empty;
+                            ProxyProtocol = string.Empty;
                         }
                         // Two-step sign-in counts as on whenever a non-blank URL is present; when
                         // off, tbUAGADFS keeps its earlier text.
