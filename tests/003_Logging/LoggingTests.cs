@@ -78,6 +78,28 @@ namespace Suite.Tests.Logging
         }
 
         [Fact]
+        public void StaticDebugger_RaisesTheStaticEventOncePerLine()
+        {
+            Debugger.DebuggingIsActive = true;
+            Debugger.DebugFolderLocation = NewFolder();
+            int raised = 0;
+            Debugger.WriteLogLine count = (ref string msg) => { if (msg.Contains("static line")) raised++; };
+            Debugger.OnStaticWriteLogLine += count;
+            try
+            {
+                Debugger.StaticDebugger.Information("static line one");
+                Debugger.StaticDebugger.Information("static line two");
+            }
+            finally
+            {
+                Debugger.OnStaticWriteLogLine -= count;
+                Debugger.DebuggingIsActive = false;
+            }
+
+            Assert.Equal(2, raised);
+        }
+
+        [Fact]
         public void PurgeDebugFolder_DeletesOnlyLogsPastTheirAge()
         {
             string folder = NewFolder();

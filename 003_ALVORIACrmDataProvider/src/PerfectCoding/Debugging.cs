@@ -415,11 +415,11 @@ namespace ALVORIA.CrmDataProvider.PerfectCoding
                     {
                         staticDebug = new TaggedDebugger(staticUser, 0, false);
                         staticDebug.MethodName = "StaticDebugging";
+                        staticDebug.OnWriteLogLine += staticDebug_OnWriteLogLine;
+                        staticDebug.OnWriteLogLineExtension += staticDebug_OnWriteLogLineExtension;
+                        staticDebug.OnWriteLogObject += staticDebug_OnWriteLogObject;
+                        staticDebug.OnWriteLogObjectExtension += staticDebug_OnWriteLogObjectExtension;
                     }
-                    staticDebug.OnWriteLogLine += staticDebug_OnWriteLogLine;
-                    staticDebug.OnWriteLogLineExtension += staticDebug_OnWriteLogLineExtension;
-                    staticDebug.OnWriteLogObject += staticDebug_OnWriteLogObject;
-                    staticDebug.OnWriteLogObjectExtension += staticDebug_OnWriteLogObjectExtension;
                     return staticDebug;
                 }
             }
