@@ -41,6 +41,17 @@ namespace Suite.Tests.Controls
         }
 
         [Fact]
+        public void XmlView_MalformedXmlText_KeepsTheLoadedDocument()
+        {
+            using (var view = new XmlView())
+            {
+                view.XmlText = "<filter><condition attribute='statecode' /></filter>";
+                view.XmlText = "<filter><condition attribute='statecode'></filter>";
+                Assert.Equal("<filter><condition attribute=\"statecode\" /></filter>", view.XmlText);
+            }
+        }
+
+        [Fact]
         public void EnableMsGraph_ClosedWithoutConsent_GivesNoConsent()
         {
             var timer = new Timer { Interval = 300 };

@@ -112,17 +112,19 @@ namespace ALVORIA.CrmDataProvider.UserControls
             }
             set
             {
-                // Invalid XML is swallowed. _xml has by then been replaced with a new empty
-                // document, and Render is skipped, so the displayed text and the Xml property stop
-                // matching.
+                // Invalid XML is swallowed. The text is parsed into a new document, which replaces
+                // _xml only once it has loaded, so Xml and XmlText keep the previous document and
+                // the control is not re-rendered.
                 try
                 {
                     // Null or empty text clears the document, and Render then empties the control.
                     if (!string.IsNullOrEmpty(value))
                     {
-                        _xml = new XmlDocument();
+                        XmlDocument xml = new XmlDocument();
 
-                        _xml.LoadXml(value);
+                        xml.LoadXml(value);
+
+                        _xml = xml;
                     }
                     else
                         _xml = null;
