@@ -52,6 +52,16 @@ namespace Suite.Tests.Controls
         }
 
         [Fact]
+        public void XmlView_ShowsTheXmlDeclarationAsAProcessingInstruction()
+        {
+            using (var view = new XmlView())
+            {
+                view.XmlText = "<?xml version='1.0'?><filter />";
+                Assert.Equal(new[] { "<? version=\"1.0\" ?>", "<filter/>" }, view.Text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+            }
+        }
+
+        [Fact]
         public void EnableMsGraph_ClosedWithoutConsent_GivesNoConsent()
         {
             var timer = new Timer { Interval = 300 };

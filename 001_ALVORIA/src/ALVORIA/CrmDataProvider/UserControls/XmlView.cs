@@ -247,10 +247,9 @@ namespace ALVORIA.CrmDataProvider.UserControls
                             break;
 
                         case XmlNodeType.XmlDeclaration:
-                            // The one-argument RenderText wraps the value in a CDATA marker, so an
-                            // XML declaration is shown as <![CDATA[...]]>, and no line break
-                            // follows it.
-                            RenderText(node);
+                            // RenderDeclaration shows the value between <? and ?>, followed by a
+                            // line break.
+                            RenderDeclaration(node, 0);
                             break;
 
                         case XmlNodeType.Comment:
