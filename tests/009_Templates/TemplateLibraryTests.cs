@@ -72,6 +72,24 @@ namespace Suite.Tests.Templates
         }
 
         [Fact]
+        public void Export_CanceledByTheUser_RemovesTheExportedFolder()
+        {
+            using (var org = new TemplateOrg())
+            {
+                org.AddTemplate("Offer.docx", "account", "1", TemplateOrg.Docx("account", "offer"));
+                org.AddTemplate("Letter.docx", "account", "1", TemplateOrg.Docx("account", "letter"));
+                string folder = Path.Combine(org.Root, "export");
+                var exporter = new TemplateImportExport.Export.Exporter(folder, Connect.ProvidedParameters(org.ConnectionXml()));
+                // The user cancels while the first template is exported.
+                exporter.ExportProgressEvent += (s, e) => exporter.wasCanceled = true;
+
+                exporter.Export(true, Path.Combine(org.Root, "templates.zip"));
+
+                Assert.False(Directory.Exists(folder));
+            }
+        }
+
+        [Fact]
         public void TemplateImportManager_ImportsAFolder_MappingEntityCodeFoldersToTheObjectTypeCode_AndCreatesNewOnTheClash()
         {
             using (var org = new TemplateOrg())

@@ -262,17 +262,20 @@ namespace TemplateImportExport.Export
                                 debugger.Information("Attempting to delete the generated directory");
                             }
 
-                            Directory.Delete(zipPath);
+                            Directory.Delete(this._ExportDirectory, true);
 
                             if (Debugger.DebuggingIsActive)
                             {
-                                debugger.Information(zipPath + " deleted successfully");
+                                debugger.Information(this._ExportDirectory + " deleted successfully");
                             }
 
                         }
                         catch (Exception ex)
                         {
-                            debugger.Error(ex);
+                            if (debuggingIsActiveAndValid)
+                            {
+                                debugger.Error(ex);
+                            }
                         }
                         return;
                     }
