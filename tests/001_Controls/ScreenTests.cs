@@ -58,6 +58,8 @@ namespace Suite.Tests.Controls
             {
                 view.XmlText = "<?xml version='1.0'?><filter />";
                 Assert.Equal(new[] { "<? version=\"1.0\" ?>", "<filter/>" }, view.Text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+                view.XmlText = "<filter><![CDATA[a<b]]></filter>";
+                Assert.Contains("<![CDATA[a<b]]>", view.Text);
             }
         }
 

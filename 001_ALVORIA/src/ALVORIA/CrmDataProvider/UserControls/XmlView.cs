@@ -436,9 +436,8 @@ namespace ALVORIA.CrmDataProvider.UserControls
                         break;
 
                     case XmlNodeType.CDATA:
-                        // RenderDeclaration prints the section between <? and ?> in Courier New,
-                        // with the indent repeated before the closing marker.
-                        RenderDeclaration(node, indentLevel + 1);
+                        // The one-argument RenderText prints the section between <![CDATA[ and ]]>.
+                        RenderText(node);
                         break;
 
                     case XmlNodeType.ProcessingInstruction:
