@@ -49,6 +49,16 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void NewSolution_SavedOnce_IsExported()
+        {
+            var live = MsCrmLiveSolution.RetrieveLatestOrCreateSolution("AlvoriaNew", MetaCrm.Connect(User), false);
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sln-" + Guid.NewGuid().ToString("N"))).FullName;
+
+            Assert.True(live.Save());
+            Assert.NotNull(live.Export(folder));
+        }
+
+        [Fact]
         public void Import_RefusedAfterAnEarlierImport_ReturnsNoSolution()
         {
             var conn = MetaCrm.Connect(User);

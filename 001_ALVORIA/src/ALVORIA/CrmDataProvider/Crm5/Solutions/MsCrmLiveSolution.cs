@@ -611,9 +611,9 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 else
                 {
                     if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("Solution: Update solution"); }
-                    // Managed solutions are never updated, yet Save still reports success;
-                    // IsManaged.Value throws if it is not set, which then returns false.
-                    if (solution.IsManaged.Value == false)
+                    // Managed solutions are never updated, yet Save still reports success; a
+                    // solution created here has no IsManaged value and counts as unmanaged.
+                    if (solution.IsManaged != true)
                     {
                         crmConnection.CrmCommunicator.Update(solution);
                     }
