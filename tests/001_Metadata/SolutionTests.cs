@@ -132,6 +132,22 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void DeletedEntity_LeavesNoRootComponentOrEntityMap()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaDelete", "1.0.0.0"), MetaCrm.Connect(User));
+            var solution = (XmlDocument)Private.Call(exported.Solution, "GetXmlDocument");
+            solution.SelectSingleNode("//RootComponents").InnerXml = "<RootComponent type=\"accountDisplayName\" />";
+            solution.DocumentElement.InnerXml += "<EntityMaps><EntityMap logicalName=\"account\" /></EntityMaps>";
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode></Entity>";
+
+            exported.Customization.Entities.DeleteEntity(exported.Customization.Entities["account"]);
+
+            Assert.NotNull(solution.SelectSingleNode("//RootComponents"));
+            Assert.Null(solution.SelectSingleNode("//RootComponent"));
+            Assert.Null(solution.SelectSingleNode("//EntityMap"));
+        }
+
+        [Fact]
         public void SectionSetToAutoFit_ReportsIt_AndKeepsOneAutoFitRow()
         {
             var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaForm", "1.0.0.0"), MetaCrm.Connect(User));

@@ -62,13 +62,13 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
             if (rootComponentsNode != null)
             {
                 // The RootComponent is matched by its type attribute equal to the entity name plus
-                // "DisplayName". Its parent node is removed, not the element itself.
+                // "DisplayName". A wrapped one is removed with its wrapper, a direct child alone.
                 XmlNode rootComponent = XmlHelper.FindNodeByNameAndAttribute(
-                    "RootComponent", target.Name + "DisplayName",
-                    "type", rootComponentsNode.ChildNodes, false);
+                    "type", target.Name + "DisplayName",
+                    "RootComponent", rootComponentsNode.ChildNodes, false);
                 if (rootComponent != null)
                 {
-                    rootComponentsNode.RemoveChild(rootComponent.ParentNode);
+                    rootComponentsNode.RemoveChild(rootComponent.ParentNode == rootComponentsNode ? rootComponent : rootComponent.ParentNode);
                 }
             }
             XmlNode entityMapsNode = XmlHelper.FindNode("EntityMaps", solutionXmlDocument.ChildNodes);
@@ -77,8 +77,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                 // In contrast to the RootComponent lookup, the EntityMap is matched on the bare
                 // entity name.
                 XmlNode rootComponent = XmlHelper.FindNodeByNameAndAttribute(
-                    "EntityMap", target.Name,
-                    "logicalName", entityMapsNode.ChildNodes, false);
+                    "logicalName", target.Name,
+                    "EntityMap", entityMapsNode.ChildNodes, false);
                 if (rootComponent != null)
                 {
                     entityMapsNode.RemoveChild(rootComponent);
