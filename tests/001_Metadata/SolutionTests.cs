@@ -161,5 +161,31 @@ namespace Suite.Tests.Metadata
             Assert.True(section.AutoFit);
             Assert.Equal(2, exported.Customization.BaseDocument.SelectNodes("//section[@name='main']/rows/row").Count);
         }
+
+        [Fact]
+        public void SectionWithoutRows_SetToASize_GetsThatManyRows()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaRows", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
+                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><labels /></section></columns></tab></tabs></rules></form></Navigation></Entity>";
+            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+
+            section.Size = 3;
+
+            Assert.Equal(3, exported.Customization.BaseDocument.SelectNodes("//section[@name='main']/rows/row").Count);
+        }
+
+        [Fact]
+        public void SectionWithoutRows_TakesAWebResourceCell()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaCell", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
+                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><labels /></section></columns></tab></tabs></rules></form></Navigation></Entity>";
+            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+
+            section.CreateWebRessourceCell("WebResource_alvoria", "alvoria_page.htm");
+
+            Assert.NotNull(exported.Customization.BaseDocument.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='WebResource_alvoria']"));
+        }
     }
 }

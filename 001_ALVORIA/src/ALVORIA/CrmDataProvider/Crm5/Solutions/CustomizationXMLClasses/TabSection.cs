@@ -32,7 +32,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 			tabSection = inTabSectionXMLNode;
 			tabSections = inTabSections;
 			// Sections without a "rows" child leave layout null; lookups then return null or
-			// false, but CreateWebRessourceCell and the Size setter still use layout directly.
+			// false, and CreateWebRessourceCell and the Size setter add the element first.
 			layout = XmlHelper.FindNode("rows", tabSection.ChildNodes);
 		}
 
@@ -75,6 +75,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 				XmlNode existingRow = existingCell.rowXmlNode().ParentNode;
 				layout.RemoveChild(existingRow);
 			}
+			if (layout == null)
+				layout = tabSection.AppendChild(tabSection.OwnerDocument.CreateElement("rows"));
 			XmlNode row = tabSection.OwnerDocument.CreateElement("row");
 			layout.AppendChild(row);
 			XmlNode cell = tabSection.OwnerDocument.CreateElement("cell");
@@ -180,6 +182,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 							rowsToAdd--;
 						}
 					}
+					if (layout == null)
+						layout = tabSection.AppendChild(tabSection.OwnerDocument.CreateElement("rows"));
 					// Removing everything also drops attributes on the rows element, not only its
 					// rows.
 					layout.RemoveAll();
