@@ -117,6 +117,21 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void Group_AskedForAgain_IsFoundAndKeptOnce()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaGroup", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
+                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
+            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+
+            Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
+            Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
+
+            Assert.NotNull(ribbon.CustomActions.FindGroup("alvoria.account.group"));
+            Assert.Equal(1, exported.Customization.BaseDocument.SelectNodes("//CustomAction").Count);
+        }
+
+        [Fact]
         public void EntityMap_WrittenAgainForTheSameEntity_IsKeptOnce()
         {
             var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));

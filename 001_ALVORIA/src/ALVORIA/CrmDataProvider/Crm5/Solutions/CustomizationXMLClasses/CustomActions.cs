@@ -64,8 +64,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                                 CustomAction act = null;
 
 
-                                // A child with both a scale element and CommandDefinition ends up
-                                // as a group, since the later check overwrites act.
+                                // A child with both a scale element and a Group ends up as a
+                                // group, since the later check overwrites act.
                                 if (XmlHelper.FindNode("MaxSize", node.ChildNodes) != null)
                                 {
                                     act = new CustomActionScale(this, node);
@@ -75,7 +75,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
                                     act = new CustomActionScale(this, node);
 
 
-                                if (XmlHelper.FindNode("CommandDefinition", node.ChildNodes) != null)
+                                if (XmlHelper.FindNode("Group", node.ChildNodes) != null)
                                 {
                                     // Throws when the node has no Location attribute; the catch
                                     // then keeps the partly filled list.
