@@ -49,6 +49,16 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void NewSolution_SavedOnce_IsExported()
+        {
+            var live = MsCrmLiveSolution.RetrieveLatestOrCreateSolution("AlvoriaNew", MetaCrm.Connect(User), false);
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sln-" + Guid.NewGuid().ToString("N"))).FullName;
+
+            Assert.True(live.Save());
+            Assert.NotNull(live.Export(folder));
+        }
+
+        [Fact]
         public void Import_RefusedAfterAnEarlierImport_ReturnsNoSolution()
         {
             var conn = MetaCrm.Connect(User);
@@ -107,6 +117,21 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void Group_AskedForAgain_IsFoundAndKeptOnce()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaGroup", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
+                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
+            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+
+            Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
+            Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
+
+            Assert.NotNull(ribbon.CustomActions.FindGroup("alvoria.account.group"));
+            Assert.Equal(1, exported.Customization.BaseDocument.SelectNodes("//CustomAction").Count);
+        }
+
+        [Fact]
         public void EntityMap_WrittenAgainForTheSameEntity_IsKeptOnce()
         {
             var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));
@@ -122,6 +147,22 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void DeletedEntity_LeavesNoRootComponentOrEntityMap()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaDelete", "1.0.0.0"), MetaCrm.Connect(User));
+            var solution = (XmlDocument)Private.Call(exported.Solution, "GetXmlDocument");
+            solution.SelectSingleNode("//RootComponents").InnerXml = "<RootComponent type=\"accountDisplayName\" />";
+            solution.DocumentElement.InnerXml += "<EntityMaps><EntityMap logicalName=\"account\" /></EntityMaps>";
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode></Entity>";
+
+            exported.Customization.Entities.DeleteEntity(exported.Customization.Entities["account"]);
+
+            Assert.NotNull(solution.SelectSingleNode("//RootComponents"));
+            Assert.Null(solution.SelectSingleNode("//RootComponent"));
+            Assert.Null(solution.SelectSingleNode("//EntityMap"));
+        }
+
+        [Fact]
         public void SectionSetToAutoFit_ReportsIt_AndKeepsOneAutoFitRow()
         {
             var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaForm", "1.0.0.0"), MetaCrm.Connect(User));
@@ -134,6 +175,32 @@ namespace Suite.Tests.Metadata
 
             Assert.True(section.AutoFit);
             Assert.Equal(2, exported.Customization.BaseDocument.SelectNodes("//section[@name='main']/rows/row").Count);
+        }
+
+        [Fact]
+        public void SectionWithoutRows_SetToASize_GetsThatManyRows()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaRows", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
+                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><labels /></section></columns></tab></tabs></rules></form></Navigation></Entity>";
+            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+
+            section.Size = 3;
+
+            Assert.Equal(3, exported.Customization.BaseDocument.SelectNodes("//section[@name='main']/rows/row").Count);
+        }
+
+        [Fact]
+        public void SectionWithoutRows_TakesAWebResourceCell()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaCell", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
+                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><labels /></section></columns></tab></tabs></rules></form></Navigation></Entity>";
+            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+
+            section.CreateWebRessourceCell("WebResource_alvoria", "alvoria_page.htm");
+
+            Assert.NotNull(exported.Customization.BaseDocument.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='WebResource_alvoria']"));
         }
     }
 }
