@@ -174,8 +174,8 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     }
                                     // Impersonation must be in place before Print, and RevertUser
                                     // must follow it, so the spooler runs under the configured
-                                    // account. An exception thrown by Print skips RevertUser,
-                                    // because the revert is not inside a finally block.
+                                    // account. The revert is in a finally block, so it also runs
+                                    // when Print throws.
                                     bool impersonated = PDFPrintManager.Instance.ImpersonateUserLoginAware(PrintingConfiguration.UserName, PrintingConfiguration.PassWord);
                                     LatestPrintInformation = "Sending pdf file to printing: " + inFilePath;
                                     if (Debugger.DebuggingIsActive)
@@ -208,24 +208,30 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     // reports success before printing has finished. RevertUser
                                     // also runs right away, while the task may still be printing
                                     // under whatever token it inherited.
-                                    if (inRunAsync == true)
+                                    try
                                     {
-                                        // The status returned by the task and any exception it
-                                        // throws are discarded.
-                                        Task<PdfPrint.Status>.Factory.StartNew(() =>
-                                            Printing.Print(inFilePath));
-                                    }
-                                    else
-                                    {
-                                        Jobstate = Printing.Print(inFilePath);
+                                        if (inRunAsync == true)
+                                        {
+                                            // The status returned by the task and any exception it
+                                            // throws are discarded.
+                                            Task<PdfPrint.Status>.Factory.StartNew(() =>
+                                                Printing.Print(inFilePath));
+                                        }
+                                        else
+                                        {
+                                            Jobstate = Printing.Print(inFilePath);
 
+                                        }
                                     }
-                                    LatestPrintInformation = "Returning self to previous security token.";
-                                    if (Debugger.DebuggingIsActive)
+                                    finally
                                     {
-                                        if (debugger != null) debugger.Information(LatestPrintInformation);
+                                        LatestPrintInformation = "Returning self to previous security token.";
+                                        if (Debugger.DebuggingIsActive)
+                                        {
+                                            if (debugger != null) debugger.Information(LatestPrintInformation);
+                                        }
+                                        if (impersonated) PDFPrintManager.Instance.RevertUser();
                                     }
-                                    if (impersonated) PDFPrintManager.Instance.RevertUser();
 
 
                                     if (Debugger.DebuggingIsActive)
@@ -330,17 +336,17 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     }
 
 
-                                    // System.Drawing Duplex.Horizontal is mapped to LONG_EDGE and
-                                    // Duplex.Vertical to SHORT_EDGE. Simplex and Default both
-                                    // become NONE.
+                                    // System.Drawing Duplex.Horizontal (short-edge binding) is
+                                    // mapped to SHORT_EDGE and Duplex.Vertical (long-edge binding)
+                                    // to LONG_EDGE. Simplex and Default both become NONE.
                                     var lDuplex = PrintIxPrinter.ePrintIxDuplex.NONE;
                                     if (load.DuplexType == System.Drawing.Printing.Duplex.Horizontal)
                                     {
-                                        lDuplex = PrintIxPrinter.ePrintIxDuplex.LONG_EDGE;
+                                        lDuplex = PrintIxPrinter.ePrintIxDuplex.SHORT_EDGE;
                                     }
                                     else if (load.DuplexType == System.Drawing.Printing.Duplex.Vertical)
                                     {
-                                        lDuplex = PrintIxPrinter.ePrintIxDuplex.SHORT_EDGE;
+                                        lDuplex = PrintIxPrinter.ePrintIxDuplex.LONG_EDGE;
                                     }
                                     // A null PaperSize is sent as the media size "na". Orientation
                                     // is sent as the literal strings "landscape" or "portrait".

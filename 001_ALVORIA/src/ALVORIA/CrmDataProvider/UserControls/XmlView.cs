@@ -112,17 +112,19 @@ namespace ALVORIA.CrmDataProvider.UserControls
             }
             set
             {
-                // Invalid XML is swallowed. _xml has by then been replaced with a new empty
-                // document, and Render is skipped, so the displayed text and the Xml property stop
-                // matching.
+                // Invalid XML is swallowed. The text is parsed into a new document, which replaces
+                // _xml only once it has loaded, so Xml and XmlText keep the previous document and
+                // the control is not re-rendered.
                 try
                 {
                     // Null or empty text clears the document, and Render then empties the control.
                     if (!string.IsNullOrEmpty(value))
                     {
-                        _xml = new XmlDocument();
+                        XmlDocument xml = new XmlDocument();
 
-                        _xml.LoadXml(value);
+                        xml.LoadXml(value);
+
+                        _xml = xml;
                     }
                     else
                         _xml = null;
@@ -245,10 +247,9 @@ namespace ALVORIA.CrmDataProvider.UserControls
                             break;
 
                         case XmlNodeType.XmlDeclaration:
-                            // The one-argument RenderText wraps the value in a CDATA marker, so an
-                            // XML declaration is shown as <![CDATA[...]]>, and no line break
-                            // follows it.
-                            RenderText(node);
+                            // RenderDeclaration shows the value between <? and ?>, followed by a
+                            // line break.
+                            RenderDeclaration(node, 0);
                             break;
 
                         case XmlNodeType.Comment:
@@ -435,9 +436,8 @@ namespace ALVORIA.CrmDataProvider.UserControls
                         break;
 
                     case XmlNodeType.CDATA:
-                        // RenderDeclaration prints the section between <? and ?> in Courier New,
-                        // with the indent repeated before the closing marker.
-                        RenderDeclaration(node, indentLevel + 1);
+                        // The one-argument RenderText prints the section between <![CDATA[ and ]]>.
+                        RenderText(node);
                         break;
 
                     case XmlNodeType.ProcessingInstruction:
