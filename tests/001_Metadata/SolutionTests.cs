@@ -4,6 +4,7 @@ namespace Suite.Tests.Metadata
     using System.IO;
     using System.IO.Compression;
     using System.Xml;
+    using ALVORIA.CrmDataProvider;
     using ALVORIA.CrmDataProvider.Crm5.Solutions;
     using ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses;
     using CrmDataProvider.CRMWebService;
@@ -88,10 +89,8 @@ namespace Suite.Tests.Metadata
         [Fact]
         public void CommandDefinition_CreatedAndRemoved_LeavesNoDefinition()
         {
-            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaRibbon", "1.0.0.0"), MetaCrm.Connect(User));
-            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
-                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
-            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+            XmlDocument document;
+            var ribbon = AccountRibbon("AlvoriaRibbon", MetaCrm.Connect(User), out document);
 
             var definition = ribbon.CommandDefinitions.CreateCommandDefinition("alvoria.account.command", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
             Private.Call(definition, "Delete");
@@ -103,32 +102,28 @@ namespace Suite.Tests.Metadata
         public void Button_WithAnAction_IsDeleted()
         {
             var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));
-            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaButton", "1.0.0.0"), conn);
-            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
-                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
-            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+            XmlDocument document;
+            var ribbon = AccountRibbon("AlvoriaButton", conn, out document);
             var group = (CustomActionGroup)Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
 
             var button = group.Controls.CreateButton("alvoria.account.button");
             button.SetAction("alvoria_script.js", "run");
             button.Delete();
 
-            Assert.Null(exported.Customization.BaseDocument.SelectSingleNode("//button"));
+            Assert.Null(document.SelectSingleNode("//button"));
         }
 
         [Fact]
         public void Group_AskedForAgain_IsFoundAndKeptOnce()
         {
-            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaGroup", "1.0.0.0"), MetaCrm.Connect(User));
-            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
-                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
-            var ribbon = Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+            XmlDocument document;
+            var ribbon = AccountRibbon("AlvoriaGroup", MetaCrm.Connect(User), out document);
 
             Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
             Private.Call(ribbon.CustomActions, "FindOrCreateGroup", "alvoria.account.group", RuleDefinitions.eEnableRoles.NoRestrictions, RuleDefinitions.eDisplayRoles.NoRestrictions);
 
             Assert.NotNull(ribbon.CustomActions.FindGroup("alvoria.account.group"));
-            Assert.Equal(1, exported.Customization.BaseDocument.SelectNodes("//CustomAction").Count);
+            Assert.Equal(1, document.SelectNodes("//CustomAction").Count);
         }
 
         [Fact]
@@ -165,42 +160,56 @@ namespace Suite.Tests.Metadata
         [Fact]
         public void SectionSetToAutoFit_ReportsIt_AndKeepsOneAutoFitRow()
         {
-            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaForm", "1.0.0.0"), MetaCrm.Connect(User));
-            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
-                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><rows><row><cell /></row></rows></section></columns></tab></tabs></rules></form></Navigation></Entity>";
-            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+            XmlDocument document;
+            var section = FormSection("AlvoriaForm", "<rows><row><cell /></row></rows>", out document);
 
             section.AutoFit = true;
             section.AutoFit = true;
 
             Assert.True(section.AutoFit);
-            Assert.Equal(2, exported.Customization.BaseDocument.SelectNodes("//section[@name='main']/rows/row").Count);
+            Assert.Equal(2, document.SelectNodes("//section[@name='main']/rows/row").Count);
         }
 
         [Fact]
         public void SectionWithoutRows_SetToASize_GetsThatManyRows()
         {
-            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaRows", "1.0.0.0"), MetaCrm.Connect(User));
-            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
-                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><labels /></section></columns></tab></tabs></rules></form></Navigation></Entity>";
-            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+            XmlDocument document;
+            var section = FormSection("AlvoriaRows", "<labels />", out document);
 
             section.Size = 3;
 
-            Assert.Equal(3, exported.Customization.BaseDocument.SelectNodes("//section[@name='main']/rows/row").Count);
+            Assert.Equal(3, document.SelectNodes("//section[@name='main']/rows/row").Count);
         }
 
         [Fact]
         public void SectionWithoutRows_TakesAWebResourceCell()
         {
-            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaCell", "1.0.0.0"), MetaCrm.Connect(User));
-            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
-                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\"><labels /></section></columns></tab></tabs></rules></form></Navigation></Entity>";
-            var section = exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
+            XmlDocument document;
+            var section = FormSection("AlvoriaCell", "<labels />", out document);
 
             section.CreateWebRessourceCell("WebResource_alvoria", "alvoria_page.htm");
 
-            Assert.NotNull(exported.Customization.BaseDocument.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='WebResource_alvoria']"));
+            Assert.NotNull(document.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='WebResource_alvoria']"));
+        }
+
+        /// <summary>The ribbon of the account entity of a loaded solution, with empty action, command, rule and label lists.</summary>
+        private static RibbonDiffXml AccountRibbon(string inName, ManagedConnection inConnection, out XmlDocument outDocument)
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip(inName, "1.0.0.0"), inConnection);
+            outDocument = exported.Customization.BaseDocument;
+            outDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode>"
+                + "<RibbonDiffXml><CustomActions /><CommandDefinitions /><RuleDefinitions /><LocLabels /></RibbonDiffXml></Entity>";
+            return Private.Field<RibbonDiffXml>(exported.Customization.Entities["account"], "_ribbon");
+        }
+
+        /// <summary>The section "main" of the account form of a loaded solution, holding inSectionXml.</summary>
+        private static TabSection FormSection(string inName, string inSectionXml, out XmlDocument outDocument)
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip(inName, "1.0.0.0"), MetaCrm.Connect(User));
+            outDocument = exported.Customization.BaseDocument;
+            outDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>" + Guid.NewGuid().ToString("B") + "</objectid>"
+                + "<rules><tabs><tab name=\"general\"><columns><section name=\"main\">" + inSectionXml + "</section></columns></tab></tabs></rules></form></Navigation></Entity>";
+            return exported.Customization.Entities["account"].EntityForms[0].Tabs.FindTab("general").Sections.FindTabSection("main");
         }
     }
 }

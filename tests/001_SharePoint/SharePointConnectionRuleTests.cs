@@ -55,28 +55,10 @@ namespace Suite.Tests.SharePoint
         [Fact]
         public void SiteFromFullUrl_MovesUpALevel_WhenContextInfoReportsNoWebUrl()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string site = "http://127.0.0.1:" + port + "/sites/dev";
-            using (var listener = new HttpListener())
+            string sites;
+            using (Serve(c => "{\"d\":{\"GetContextWebInformation\":" + (c.Request.RawUrl == "/sites/dev/_api/contextinfo" ? "{\"WebFullUrl\":\"http://" + c.Request.Url.Authority + "/sites/dev\"}" : "{}") + "}}", out sites))
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                new Thread(() =>
-                {
-                    while (true)
-                    {
-                        HttpListenerContext context;
-                        try { context = listener.GetContext(); }
-                        catch { return; }
-                        string info = context.Request.RawUrl == "/sites/dev/_api/contextinfo" ? "{\"WebFullUrl\":\"" + site + "\"}" : "{}";
-                        byte[] body = Encoding.UTF8.GetBytes("{\"d\":{\"GetContextWebInformation\":" + info + "}}");
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                }) { IsBackground = true }.Start();
+                string site = sites + "/dev";
 
                 // The constructor needs the client object model, which is not here; this call uses
                 // nothing that the constructor sets up.
