@@ -184,19 +184,20 @@ namespace ALVORIA.CrmDataProvider.Helper
                         DisableDefaultProxy = inInitParams.DisableDefaultProxy;
                         // A missing ProxyURL counts as empty. One without a scheme is the name as
                         // it stands, so no name or protocol of an earlier connection is kept.
-                        if ((inInitParams.ProxyURL ?? string.Empty).ToLower().StartsWith("https://"))
+                        string proxyUrl = inInitParams.ProxyURL ?? string.Empty;
+                        if (proxyUrl.ToLower().StartsWith("https://"))
                         {
                             ProxyName = inInitParams.ProxyURL.Substring(8);
                             ProxyProtocol = "https://";
                         }
-                        else if ((inInitParams.ProxyURL ?? string.Empty).ToLower().StartsWith("http://"))
+                        else if (proxyUrl.ToLower().StartsWith("http://"))
                         {
                             ProxyName = inInitParams.ProxyURL.Substring(7);
                             ProxyProtocol = "http://";
                         }
                         else
                         {
-                            ProxyName = inInitParams.ProxyURL ?? string.Empty;
+                            ProxyName = proxyUrl;
                             ProxyProtocol = string.Empty;
                         }
                         // Two-step sign-in counts as on whenever a non-blank URL is present; when
