@@ -51,21 +51,10 @@ namespace Suite.Tests.Connection
         [Fact]
         public void ProfileWithAPasswordInItsConnectionString_ConnectsWithDebuggingOn_AndTheLogMasksThePassword()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "conn-log-" + Guid.NewGuid().ToString("N"));
-            string before = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation;
             using (var org = new CrmOrg())
             {
                 org.SaveProfile("DataFile=" + org.DataFile + ";Username=CONTOSO\\ann;Password=Pa55word");
-                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = true;
-                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = folder;
-                try { org.Connect(); }
-                finally
-                {
-                    ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = false;
-                    ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = before;
-                }
-
-                string log = string.Concat(Directory.GetFiles(folder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+                string log = EndPointTests.DebugLog(() => org.Connect());
                 Assert.Contains("Password=********", log);
                 Assert.DoesNotContain("Pa55word", log);
             }

@@ -79,12 +79,21 @@ namespace Suite.Tests.Connection
         /// <summary>Asks for the organizations with debugging on and returns what the debug log then holds.</summary>
         private static string DiscoveryLog(InitParameters parameters)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "disco-log-" + Guid.NewGuid().ToString("N"));
+            return DebugLog(() =>
+            {
+                try { new ALVORIA.CrmDataProvider.WebService.CrmService2011().CrmOrganisations(parameters); }
+                catch (Exception) { }
+            });
+        }
+
+        /// <summary>Runs inRun with debugging on and returns what the debug log then holds.</summary>
+        internal static string DebugLog(Action inRun)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "debug-log-" + Guid.NewGuid().ToString("N"));
             string before = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation;
             ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = true;
             ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebugFolderLocation = folder;
-            try { new ALVORIA.CrmDataProvider.WebService.CrmService2011().CrmOrganisations(parameters); }
-            catch (Exception) { }
+            try { inRun(); }
             finally
             {
                 ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive = false;
