@@ -192,6 +192,18 @@ namespace Suite.Tests.Metadata
             Assert.NotNull(document.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='WebResource_alvoria']"));
         }
 
+        [Fact]
+        public void WebResourceCell_CreatedAgain_KeepsTheOtherCellsOfItsRow()
+        {
+            XmlDocument document;
+            var section = FormSection("AlvoriaCellAgain", "<rows><row><cell><control id=\"name\" /></cell><cell><control id=\"WebResource_alvoria\" /></cell></row></rows>", out document);
+
+            section.CreateWebRessourceCell("WebResource_alvoria", "alvoria_page.htm");
+
+            Assert.NotNull(document.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='name']"));
+            Assert.Equal(1, document.SelectNodes("//control[@id='WebResource_alvoria']").Count);
+        }
+
         /// <summary>The ribbon of the account entity of a loaded solution, with empty action, command, rule and label lists.</summary>
         private static RibbonDiffXml AccountRibbon(string inName, ManagedConnection inConnection, out XmlDocument outDocument)
         {

@@ -70,10 +70,10 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 			RowCell existingCell = GetCellByControlID(inControlId);
 			if (existingCell != null)
 			{
-				// The whole row holding the old cell is removed, not just the cell, so the control
-				// ends up once, in a new row at the end.
+				// Only the old cell is removed, so the control ends up once, in a new row at the
+				// end; other cells of its row stay, and a row left empty goes at the Size reset.
 				XmlNode existingRow = existingCell.rowXmlNode().ParentNode;
-				layout.RemoveChild(existingRow);
+				existingRow.RemoveChild(existingCell.rowXmlNode());
 			}
 			if (layout == null)
 				layout = tabSection.AppendChild(tabSection.OwnerDocument.CreateElement("rows"));
