@@ -158,6 +158,17 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void DeletedEntity_AskedForAgain_IsAddedBack()
+        {
+            var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));
+            var entities = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaReadd", "1.0.0.0"), conn).Customization.Entities;
+
+            entities.DeleteEntity(entities["account"]);
+
+            Assert.Equal("account", entities["account"].Name);
+        }
+
+        [Fact]
         public void SectionSetToAutoFit_ReportsIt_AndKeepsOneAutoFitRow()
         {
             XmlDocument document;

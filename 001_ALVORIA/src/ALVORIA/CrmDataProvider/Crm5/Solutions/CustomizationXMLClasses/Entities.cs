@@ -47,15 +47,16 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
         }
 
         /// <summary>
-        /// Removes the entity from the customization XML and from both lookup dictionaries, then
-        /// removes its entries in the solution XML. The entity remains in existingEntities, so a
-        /// later loadEntities will not reload a node with the same object type code.
+        /// Removes the entity from the customization XML, from both lookup dictionaries and from
+        /// existingEntities, then removes its entries in the solution XML, so a later loadEntities
+        /// loads a new node with the same object type code.
         /// </summary>
         public void DeleteEntity(Entity target)
         {
             this.__XmlNode.RemoveChild(target._xmlNode);
             this.entities.Remove(target.Name);
             this.entitiesByObjectTypeCode.Remove(target.ObjectTypeCode);
+            this.existingEntities.Remove(target.ObjectTypeCode);
             //delete in solution xml
             XmlDocument solutionXmlDocument = this.CustomizationXML.GetParent().Solution.Document;
             XmlNode rootComponentsNode = XmlHelper.FindNode("RootComponents", solutionXmlDocument.ChildNodes);
