@@ -60,6 +60,16 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void SolutionWithAGeneratedName_IsSavedWithThatNameAsItsFriendlyName()
+        {
+            var conn = MetaCrm.Connect(User);
+            var live = MsCrmPublisher.BelmeTixPublisher(conn).CreateSolution("1.0.0.0", false);
+
+            Assert.True(live.Save());
+            Assert.Equal(live.UniqueName, MsCrmLiveSolution.RetrieveLatestSolutions(live.UniqueName, conn).FriendlyName);
+        }
+
+        [Fact]
         public void Import_RefusedAfterAnEarlierImport_ReturnsNoSolution()
         {
             var conn = MetaCrm.Connect(User);

@@ -86,9 +86,8 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions
                 solution.Version = inVersion;
                 if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("MsCrmLiveSolution: Solution " + solution.UniqueName + " is new"); }
                 solution.PublisherId = new EntityReference(Publisher.EntityLogicalName, publisher.PublisherId.Value);
-                // FriendlyName takes the given unique name as is, so it stays null or empty when
-                // the name was generated above.
-                solution.FriendlyName = inUniqueName;
+                // FriendlyName takes the unique name, the given or the generated one.
+                solution.FriendlyName = solution.UniqueName;
                 solution.Description = "Generated solution from publisher " + publisher.FriendlyName + " " + DateTime.Now.ToString();
             }
             else if (loSolutions.Count == 1)
