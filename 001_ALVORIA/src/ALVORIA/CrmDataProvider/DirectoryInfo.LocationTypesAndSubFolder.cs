@@ -288,9 +288,9 @@ namespace ALVORIA.CrmDataProvider
 
                 doclocation.LogicalName = Sharepointdocumentlocation.EntityLogicalName;// "sharepointdocumentlocation";
                 doclocation.Attributes.Add("name", name);
-                // locationtypecode is always set to the name of the SharePointSite member,
+                // locationtypecode is an option set and always takes the SharePointSite option,
                 // whatever locationtype says.
-                doclocation.Attributes.Add("locationtypecode", nameof(Sharepointdocumentlocation.Locationtypecode.SharePointSite));
+                doclocation.Attributes.Add("locationtypecode", new Microsoft.Xrm.Sdk.OptionSetValue((int)Sharepointdocumentlocation.Locationtypecode.SharePointSite));
 
                 // Guid.Empty means no regarding record is set; otherwise regardingobject picks
                 // Incident when true and another document location when false.
