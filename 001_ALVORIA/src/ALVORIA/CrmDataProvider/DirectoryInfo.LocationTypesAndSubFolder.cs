@@ -674,7 +674,10 @@ namespace ALVORIA.CrmDataProvider
                             {
                                 int lasti = inSubFolderName.LastIndexOf("&");
                                 inSubFolderName = inSubFolderName.Remove(lasti, 1);
-                                CreateSharepointSubFolder(serverURL, serverRelativeURl, inSubFolderName, credentials, out outActualSubFolderName, ffl, inDisableContextApi, inPreloadLists);
+                                if (!CreateSharepointSubFolder(serverURL, serverRelativeURl, inSubFolderName, credentials, out outActualSubFolderName, ffl, inDisableContextApi, inPreloadLists))
+                                {
+                                    return false;
+                                }
                                 // The name the recursive call reports becomes the final output
                                 // once the loop ends.
                                 inSubFolderName = outActualSubFolderName;
