@@ -115,9 +115,8 @@ namespace ALVORIA.CrmDataProvider
                 fet.Url = url;
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    // The proxy is built from the service URL itself, so requests go through that
-                    // address as proxy.
-                    fet.Proxy = new WebProxy(fet.Url);
+                    // The proxy is built from the proxy settings (address or proxy script).
+                    fet.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("CreateDirectory_SPS: - User=" + System.Security.Principal.WindowsIdentity.GetCurrent().Name); }
@@ -197,7 +196,7 @@ namespace ALVORIA.CrmDataProvider
 
                         if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                         {
-                            objLists.Proxy = new WebProxy(objLists.Url);
+                            objLists.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                         }
 
                         // The returned list data is not used. Only whether the call throws
@@ -367,7 +366,7 @@ namespace ALVORIA.CrmDataProvider
                 fet.Url = url;
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fet.Proxy = new WebProxy(fet.Url);
+                    fet.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 internalResult = String.Empty;
@@ -436,7 +435,7 @@ namespace ALVORIA.CrmDataProvider
             upserv.Url = url;
             if (ManagedConnection.Instance.InitParameters.UseWebProxy)
             {
-                upserv.Proxy = new WebProxy(upserv.Url);
+                upserv.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
             }
 
             return upserv.FileExists(inServerPath, path);
@@ -547,7 +546,7 @@ namespace ALVORIA.CrmDataProvider
 
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fev.Proxy = new WebProxy(fev.Url);
+                    fev.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 // SiteData is the service that runs the query. The Lists client above is only set
@@ -579,7 +578,7 @@ namespace ALVORIA.CrmDataProvider
 
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fes.Proxy = new WebProxy(fes.Url);
+                    fes.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 if (Debugger.DebuggingIsActive) { ManagedConnection.Instance.DebugMsg("FileNameExistsSPS: - Webservice-URL=" + url); }

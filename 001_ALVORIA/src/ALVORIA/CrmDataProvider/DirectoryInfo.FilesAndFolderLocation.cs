@@ -96,8 +96,8 @@ namespace ALVORIA.CrmDataProvider
                 fes.Url = ls_url;
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    // The proxy is built from the service URL itself.
-                    fes.Proxy = new WebProxy(fes.Url);
+                    // The proxy is built from the proxy settings (address or proxy script).
+                    fes.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("GetFiles_SPS url: " + ls_url, false);
@@ -212,7 +212,7 @@ namespace ALVORIA.CrmDataProvider
                 sps_docManService.Url = ls_url;
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    sps_docManService.Proxy = new WebProxy(sps_docManService.Url);
+                    sps_docManService.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
                 // Each read calls the SharePoint service, so the value is not cached. The server
                 // root URL, without a site, is passed to GetLCID.

@@ -110,7 +110,7 @@ namespace ALVORIA.CrmDataProvider
                 fes.Url = ls_site;
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fes.Proxy = new WebProxy(fes.Url);
+                    fes.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
                 if (Debugger.DebuggingIsActive)
                     ManagedConnection.Instance.DebugMsg("sitedata: " + ls_site);
@@ -135,7 +135,7 @@ namespace ALVORIA.CrmDataProvider
                 _DocMng.Url = ls_site;
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    _DocMng.Proxy = new WebProxy(_DocMng.Url);
+                    _DocMng.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 testSubFolder = String.Empty;
@@ -381,7 +381,7 @@ namespace ALVORIA.CrmDataProvider
                 fev.Url = ls_filename;
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fev.Proxy = new WebProxy(fev.Url);
+                    fev.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 // initialize Site Data object for file operations
@@ -407,7 +407,7 @@ namespace ALVORIA.CrmDataProvider
                 fes.Url = ls_site;
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fes.Proxy = new WebProxy(fes.Url);
+                    fes.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 if (Debugger.DebuggingIsActive)

@@ -60,8 +60,8 @@ namespace ALVORIA.CrmDataProvider
 
       if (ManagedConnection.Instance.InitParameters.UseWebProxy)
       {
-        // The proxy is set to the service URL itself.
-        uploadDocService.Proxy = new WebProxy(uploadDocService.Url);
+        // The proxy is built from the proxy settings (address or proxy script).
+        uploadDocService.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
       }
 
       try

@@ -96,7 +96,7 @@ namespace ALVORIA.CrmDataProvider
 
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    service.Proxy = new WebProxy(service.Url);
+                    service.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 if (Debugger.DebuggingIsActive)
@@ -361,7 +361,7 @@ namespace ALVORIA.CrmDataProvider
 
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fes.Proxy = new WebProxy(fes.Url);
+                    fes.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 if (Debugger.DebuggingIsActive)
@@ -449,7 +449,7 @@ namespace ALVORIA.CrmDataProvider
 
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fes.Proxy = new WebProxy(fes.Url);
+                    fes.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 if (Debugger.DebuggingIsActive)
@@ -572,7 +572,7 @@ namespace ALVORIA.CrmDataProvider
 
                 if (ManagedConnection.Instance.InitParameters.UseWebProxy)
                 {
-                    fes.Proxy = new WebProxy(fes.Url);
+                    fes.Proxy = new ALVORIAWebProxy(ManagedConnection.Instance.InitParameters);
                 }
 
                 if (Debugger.DebuggingIsActive)
