@@ -640,7 +640,7 @@ namespace ALVORIA.CrmDataProvider
 
                                 CreateSharepointSubFolder(tmpWebSite, strCustomTableId, strCustomTable, SharePointCredentials, out resultCreate, SharePointSettings, inDisableContextApi, inPreloadLists);
 
-                                tmpRecordId = CreateFolderRecord(strCustomTableId, guidCustomTable, false, tmpRecordId, Definitions.eob + strCustomTable, strCustomTable);
+                                tmpRecordId = CreateFolderRecord(strCustomTableId, guidCustomTable, mode != Definitions.dfc, mode == Definitions.dfc ? tmpRecordId : tmpWebId, Definitions.eob + strCustomTable, strCustomTable);
                             }
                             else
                             {
