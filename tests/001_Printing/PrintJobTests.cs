@@ -99,5 +99,11 @@ namespace Suite.Tests.Printing
                 manager.RevertUser();
             }
         }
+
+        [Fact]
+        public void CheckCredentialsEqualLoggedOnUser_RecognisesTheLoggedOnUserGivenAsDomainBackslashUser()
+        {
+            Assert.True(PDFPrintManager.CheckCredentialsEqualLoggedOnUser(Environment.UserDomainName + "\\" + Environment.UserName));
+        }
     }
 }

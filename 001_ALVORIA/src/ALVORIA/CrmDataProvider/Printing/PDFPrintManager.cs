@@ -299,18 +299,18 @@ namespace ALVORIA.CrmDataProvider.Printing
                 if (!string.IsNullOrWhiteSpace(inUserName))
                 {
                     // Here the split mirrors ImpersonateUser: the part before the backslash counts
-                    // as user and the part after as domain, and "@" puts the domain first. With no
+                    // as domain and the part after as user, and "@" puts the user first. With no
                     // separator, the current Windows domain is assumed, so only the user names are
                     // compared.
                     if (inUserName.Contains(LogCharacters.Backslash))
                     {
                         string[] ar = inUserName.Split(LogCharacters.Backslash.ToCharArray());
-                        userName = ar[0]; domainName = ar[1];
+                        userName = ar[1]; domainName = ar[0];
                     }
                     else if (inUserName.Contains(LogCharacters.AtSign))
                     {
                         string[] ar = inUserName.Split(LogCharacters.AtSign.ToCharArray());
-                        userName = ar[1]; domainName = ar[0];
+                        userName = ar[0]; domainName = ar[1];
                     }
                     else { userName = inUserName; domainName = Environment.UserDomainName; }
 
