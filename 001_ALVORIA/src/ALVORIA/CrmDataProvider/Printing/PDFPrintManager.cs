@@ -136,16 +136,16 @@ namespace ALVORIA.CrmDataProvider.Printing
             string endReturnDebug = string.Empty;
             try
             {
-                // Backslash form: the part before the separator goes into user and the part after
-                // into domain. An "@" anywhere overrides this below, with the part before "@"
-                // taken as domain and the part after as user. A name without either separator gets
+                // Backslash form: the part before the separator goes into domain and the part after
+                // into user. An "@" anywhere overrides this below, with the part before "@"
+                // taken as user and the part after as domain. A name without either separator gets
                 // an empty domain.
-                user = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[0] : inUser);
-                domain = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[1] : string.Empty);
+                user = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[1] : inUser);
+                domain = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[0] : string.Empty);
                 if (inUser.Contains(LogCharacters.AtSign))
                 {
                     string[] ar = inUser.Split(LogCharacters.AtSign.ToCharArray());
-                    user = ar[1]; domain = ar[0];
+                    user = ar[0]; domain = ar[1];
                 }
 
                 if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(m.RequestedUser + user + LogCharacters.Backslash + domain);
