@@ -18,7 +18,7 @@ namespace Suite.Tests.Printing
             "<ConfigurationName><![CDATA[Invoices]]></ConfigurationName><Description><![CDATA[Invoices]]></Description>" +
             "<TicketCapabilities /></PrinterCapabilities>";
 
-        private static string PrintFile(string extension, out string spool, out bool printed)
+        private static string PrintFile(string extension, out string spool, out bool printed, string configuration = LocalOffice, bool runAsync = false)
         {
             string folder = Path.Combine(Path.GetTempPath(), "suite-print-" + Guid.NewGuid().ToString("N"));
             spool = Path.Combine(folder, "spool");
@@ -28,7 +28,7 @@ namespace Suite.Tests.Printing
             Environment.SetEnvironmentVariable("PDFPRINTINGNET_SPOOL", spool);
             try
             {
-                printed = new PrinterConfiguration(LocalOffice).CreatePrintJob().Print(file);
+                printed = new PrinterConfiguration(configuration).CreatePrintJob().Print(file, runAsync);
             }
             finally
             {
@@ -57,6 +57,16 @@ namespace Suite.Tests.Printing
 
             Assert.False(printed);
             Assert.False(Directory.Exists(spool));
+        }
+
+        [Fact]
+        public void Print_RunAsync_ReportsAPrintThePrinterRefuses()
+        {
+            string spool;
+            bool printed;
+            PrintFile(".pdf", out spool, out printed, LocalOffice.Replace("[Office]", "[Off/ice]"), true);
+
+            Assert.False(printed);
         }
 
         [Fact]

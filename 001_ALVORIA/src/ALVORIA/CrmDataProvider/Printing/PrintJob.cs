@@ -203,19 +203,15 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     //
                                     PdfPrint.Status Jobstate =
                                         PdfPrint.Status.Success;
-                                    // In async mode the task is started and its result is never
-                                    // observed. Jobstate keeps its Success default, so the method
-                                    // reports success before printing has finished. RevertUser
-                                    // also runs right away, while the task may still be printing
-                                    // under whatever token it inherited.
+                                    // In async mode the print runs as a task and the method waits
+                                    // for it, so its status and any exception it throws are handled
+                                    // as in the sync case, and RevertUser runs only after printing.
                                     try
                                     {
                                         if (inRunAsync == true)
                                         {
-                                            // The status returned by the task and any exception it
-                                            // throws are discarded.
-                                            Task<PdfPrint.Status>.Factory.StartNew(() =>
-                                                Printing.Print(inFilePath));
+                                            Jobstate = Task<PdfPrint.Status>.Factory.StartNew(() =>
+                                                Printing.Print(inFilePath)).GetAwaiter().GetResult();
                                         }
                                         else
                                         {
