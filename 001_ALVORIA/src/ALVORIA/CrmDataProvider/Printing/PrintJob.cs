@@ -363,10 +363,10 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                                     if (inRunAsync == true)
                                     {
-                                        // As in the local path, the async result is ignored and
-                                        // lJobLaunched stays Success.
-                                        Task<JSONActiveJob>.Factory.StartNew(() =>
-                                        lPrintixPrinter.Print(lJobFileStream, "PrintITMobile", lPrintJobDetails));
+                                        // As in the local path, the method waits for the task and
+                                        // checks its job as in the sync case below.
+                                        lJobLaunched = Task<JSONActiveJob>.Factory.StartNew(() =>
+                                        lPrintixPrinter.Print(lJobFileStream, "PrintITMobile", lPrintJobDetails)).GetAwaiter().GetResult().Success ? PdfPrint.Status.Success : PdfPrint.Status.Failure;
                                     }
                                     else
                                     {
@@ -489,8 +489,8 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                                     if (inRunAsync == true)
                                     {
-                                        Task<MSGraphAPI.UniversalPrint.JSONPrintJobStatus>.Factory.StartNew(() =>
-                                        lPrinter.Print(lJobFileStream, "PrintITMobile", lPrintJobDetails));
+                                        lJobLaunched = Task<MSGraphAPI.UniversalPrint.JSONPrintJobStatus>.Factory.StartNew(() =>
+                                        lPrinter.Print(lJobFileStream, "PrintITMobile", lPrintJobDetails)).GetAwaiter().GetResult().JobState == ALVORIA.MSGraphAPI.UniversalPrint.JSONPrintJobStatus.eJobState.processing ? PdfPrint.Status.Success : PdfPrint.Status.Failure;
                                     }
                                     else
                                     {
@@ -597,10 +597,10 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                                     if (inRunAsync == true)
                                     {
-                                        // As in the other paths, the async bool result is ignored
-                                        // and the call reports success.
-                                        Task<bool>.Factory.StartNew(() =>
-                                        lPrinter.Print(lJobFileStream, null, "PrintITMobile"));
+                                        // As in the other paths, the method waits for the task, and
+                                        // a false result is mapped to Aborted as in the sync case.
+                                        lJobLaunched = Task<bool>.Factory.StartNew(() =>
+                                        lPrinter.Print(lJobFileStream, null, "PrintITMobile")).GetAwaiter().GetResult() ? PdfPrint.Status.Success : PdfPrint.Status.Aborted;
                                     }
                                     else
                                     {
