@@ -987,9 +987,9 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                     ticket.Add("content", cpdFile);
                     ticket.Add("title", PrintingConfiguration.Description);
-                    // The -1 passed to ToTicket is independent of the Copies property; a value set
-                    // through Copies is not used here.
-                    ticket.Add("ticket", PrintingConfiguration.ToTicket(-1, inTitle));
+                    // The Copies property is passed as the job's copy count; it is -1 unless the
+                    // caller set one.
+                    ticket.Add("ticket", PrintingConfiguration.ToTicket(Copies, inTitle));
                     // "-tag:^all" is passed through unchanged as the tag parameter.
                     ticket.Add("tag", "-tag:^all");
                     if (Debugger.DebuggingIsActive)
