@@ -136,16 +136,16 @@ namespace ALVORIA.CrmDataProvider.Printing
             string endReturnDebug = string.Empty;
             try
             {
-                // Backslash form: the part before the separator goes into user and the part after
-                // into domain. An "@" anywhere overrides this below, with the part before "@"
-                // taken as domain and the part after as user. A name without either separator gets
+                // Backslash form: the part before the separator goes into domain and the part after
+                // into user. An "@" anywhere overrides this below, with the part before "@"
+                // taken as user and the part after as domain. A name without either separator gets
                 // an empty domain.
-                user = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[0] : inUser);
-                domain = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[1] : string.Empty);
+                user = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[1] : inUser);
+                domain = (inUser.Contains(LogCharacters.Backslash) ? inUser.Split(LogCharacters.Backslash.ToCharArray())[0] : string.Empty);
                 if (inUser.Contains(LogCharacters.AtSign))
                 {
                     string[] ar = inUser.Split(LogCharacters.AtSign.ToCharArray());
-                    user = ar[1]; domain = ar[0];
+                    user = ar[0]; domain = ar[1];
                 }
 
                 if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(m.RequestedUser + user + LogCharacters.Backslash + domain);
@@ -299,18 +299,18 @@ namespace ALVORIA.CrmDataProvider.Printing
                 if (!string.IsNullOrWhiteSpace(inUserName))
                 {
                     // Here the split mirrors ImpersonateUser: the part before the backslash counts
-                    // as user and the part after as domain, and "@" puts the domain first. With no
+                    // as domain and the part after as user, and "@" puts the user first. With no
                     // separator, the current Windows domain is assumed, so only the user names are
                     // compared.
                     if (inUserName.Contains(LogCharacters.Backslash))
                     {
                         string[] ar = inUserName.Split(LogCharacters.Backslash.ToCharArray());
-                        userName = ar[0]; domainName = ar[1];
+                        userName = ar[1]; domainName = ar[0];
                     }
                     else if (inUserName.Contains(LogCharacters.AtSign))
                     {
                         string[] ar = inUserName.Split(LogCharacters.AtSign.ToCharArray());
-                        userName = ar[1]; domainName = ar[0];
+                        userName = ar[0]; domainName = ar[1];
                     }
                     else { userName = inUserName; domainName = Environment.UserDomainName; }
 

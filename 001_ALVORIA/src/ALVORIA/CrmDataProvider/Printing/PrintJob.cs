@@ -203,19 +203,15 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     //
                                     PdfPrint.Status Jobstate =
                                         PdfPrint.Status.Success;
-                                    // In async mode the task is started and its result is never
-                                    // observed. Jobstate keeps its Success default, so the method
-                                    // reports success before printing has finished. RevertUser
-                                    // also runs right away, while the task may still be printing
-                                    // under whatever token it inherited.
+                                    // In async mode the print runs as a task and the method waits
+                                    // for it, so its status and any exception it throws are handled
+                                    // as in the sync case, and RevertUser runs only after printing.
                                     try
                                     {
                                         if (inRunAsync == true)
                                         {
-                                            // The status returned by the task and any exception it
-                                            // throws are discarded.
-                                            Task<PdfPrint.Status>.Factory.StartNew(() =>
-                                                Printing.Print(inFilePath));
+                                            Jobstate = Task<PdfPrint.Status>.Factory.StartNew(() =>
+                                                Printing.Print(inFilePath)).GetAwaiter().GetResult();
                                         }
                                         else
                                         {
@@ -367,10 +363,10 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                                     if (inRunAsync == true)
                                     {
-                                        // As in the local path, the async result is ignored and
-                                        // lJobLaunched stays Success.
-                                        Task<JSONActiveJob>.Factory.StartNew(() =>
-                                        lPrintixPrinter.Print(lJobFileStream, "PrintITMobile", lPrintJobDetails));
+                                        // As in the local path, the method waits for the task and
+                                        // checks its job as in the sync case below.
+                                        lJobLaunched = Task<JSONActiveJob>.Factory.StartNew(() =>
+                                        lPrintixPrinter.Print(lJobFileStream, "PrintITMobile", lPrintJobDetails)).GetAwaiter().GetResult().Success ? PdfPrint.Status.Success : PdfPrint.Status.Failure;
                                     }
                                     else
                                     {
@@ -493,8 +489,8 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                                     if (inRunAsync == true)
                                     {
-                                        Task<MSGraphAPI.UniversalPrint.JSONPrintJobStatus>.Factory.StartNew(() =>
-                                        lPrinter.Print(lJobFileStream, "PrintITMobile", lPrintJobDetails));
+                                        lJobLaunched = Task<MSGraphAPI.UniversalPrint.JSONPrintJobStatus>.Factory.StartNew(() =>
+                                        lPrinter.Print(lJobFileStream, "PrintITMobile", lPrintJobDetails)).GetAwaiter().GetResult().JobState == ALVORIA.MSGraphAPI.UniversalPrint.JSONPrintJobStatus.eJobState.processing ? PdfPrint.Status.Success : PdfPrint.Status.Failure;
                                     }
                                     else
                                     {
@@ -601,10 +597,10 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                                     if (inRunAsync == true)
                                     {
-                                        // As in the other paths, the async bool result is ignored
-                                        // and the call reports success.
-                                        Task<bool>.Factory.StartNew(() =>
-                                        lPrinter.Print(lJobFileStream, null, "PrintITMobile"));
+                                        // As in the other paths, the method waits for the task, and
+                                        // a false result is mapped to Aborted as in the sync case.
+                                        lJobLaunched = Task<bool>.Factory.StartNew(() =>
+                                        lPrinter.Print(lJobFileStream, null, "PrintITMobile")).GetAwaiter().GetResult() ? PdfPrint.Status.Success : PdfPrint.Status.Aborted;
                                     }
                                     else
                                     {
@@ -991,9 +987,9 @@ namespace ALVORIA.CrmDataProvider.Printing
 
                     ticket.Add("content", cpdFile);
                     ticket.Add("title", PrintingConfiguration.Description);
-                    // The -1 passed to ToTicket is independent of the Copies property; a value set
-                    // through Copies is not used here.
-                    ticket.Add("ticket", PrintingConfiguration.ToTicket(-1, inTitle));
+                    // The Copies property is passed as the job's copy count; it is -1 unless the
+                    // caller set one.
+                    ticket.Add("ticket", PrintingConfiguration.ToTicket(Copies, inTitle));
                     // "-tag:^all" is passed through unchanged as the tag parameter.
                     ticket.Add("tag", "-tag:^all");
                     if (Debugger.DebuggingIsActive)
