@@ -70,6 +70,18 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void Download_OfAVersion_GivesNothing_WhenTheVersionLookupFails()
+        {
+            string sites;
+            using (Serve(c => c.Request.RawUrl == "/sites/dev/Docs/a.txt" ? "current" : null, out sites))
+            {
+                var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+                connection._persitantInitParameters = new PersitantInitParameters();
+                Assert.Null(connection.DownloadFromFullUrl(null, sites + "/dev/Docs/a.txt", false, "1.0"));
+            }
+        }
+
+        [Fact]
         public void CheckIn_SendsTheRequestDigestAlone()
         {
             var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));

@@ -424,6 +424,9 @@ namespace NORVIRA
                         }
                         catch
                         {
+                            // A failed lookup ends in the outer catch, so the download gives null rather than
+                            // the current file in place of the requested version.
+                            throw;
                         }
                     }
                     #endregion
