@@ -124,13 +124,39 @@ namespace Suite.Tests.SharePoint
             string site;
             using (Serve(c => c.Request.RawUrl.StartsWith("/sites/b/") ? "{\"d\":{\"GetContextWebInformation\":{\"WebFullUrl\":\"http://" + c.Request.Url.Authority + "/sites/b\"}}}" : null, out site))
             {
-                var connection = new SharePointConnection(site + "/a", "alice", "secret", null, null, site + "/a", null, null, inURLExceptionList: "");
-                Assert.Equal(site + "/a", connection.clientContext.Url);
-                bool enforce = SharePointConnection.EnforceContextAwareness;
-                SharePointConnection.EnforceContextAwareness = true;
-                try { connection.UpdateServiceUri(site + "/b/Docs/a.txt"); }
-                finally { SharePointConnection.EnforceContextAwareness = enforce; }
-                Assert.Equal(site + "/b", connection.clientContext.Url);
+                // The stand-in refuses the query that loads site b, so that error is suppressed here.
+                OnSiteA(site, false, connection =>
+                {
+                    Assert.Equal(site + "/a", connection.clientContext.Url);
+                    connection.UpdateServiceUri(site + "/b/Docs/a.txt");
+                    Assert.Equal(site + "/b", connection.clientContext.Url);
+                });
+            }
+        }
+
+        [Fact]
+        public void ServiceUri_OfASiteThatDoesNotAnswer_FailsTheSwitch()
+        {
+            string site;
+            using (Serve(c => null, out site))
+                OnSiteA(site, true, connection => Assert.Contains("/b/Docs/_api/contextinfo", Assert.Throws<Exception>(() => connection.UpdateServiceUri(site + "/b/Docs/a.txt")).Message));
+        }
+
+        /// <summary>
+        /// Runs inAction on a connection made to inSite's site "a", with context awareness enforced
+        /// and Debugger.ThrowOnException set to inThrowOnException.
+        /// </summary>
+        private static void OnSiteA(string inSite, bool inThrowOnException, Action<SharePointConnection> inAction)
+        {
+            var connection = new SharePointConnection(inSite + "/a", "alice", "secret", null, null, inSite + "/a", null, null, inURLExceptionList: "");
+            bool enforce = SharePointConnection.EnforceContextAwareness, throwOnException = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException;
+            SharePointConnection.EnforceContextAwareness = true;
+            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = inThrowOnException;
+            try { inAction(connection); }
+            finally
+            {
+                SharePointConnection.EnforceContextAwareness = enforce;
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = throwOnException;
             }
         }
 

@@ -124,6 +124,7 @@ namespace NORVIRA
                     for (var x = ex.InnerException; x != null; x = x.InnerException) dbgTrace.InnerError(x);
                     dbgTrace.LastException = ex;
                 }
+                if (Debugger.ThrowOnException) throw;
             }
             finally
             {
