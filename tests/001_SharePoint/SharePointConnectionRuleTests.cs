@@ -142,6 +142,18 @@ namespace Suite.Tests.SharePoint
                 OnSiteA(site, true, connection => Assert.Contains("/b/Docs/_api/contextinfo", Assert.Throws<Exception>(() => connection.UpdateServiceUri(site + "/b/Docs/a.txt")).Message));
         }
 
+        [Fact]
+        public void ServerUrl_ContextAware_OfASiteThatDoesNotAnswer_FailsTheLookup()
+        {
+            string site;
+            using (Serve(c => null, out site))
+                OnSiteA(site, true, connection =>
+                {
+                    connection.ReEvaluateContext = true;
+                    Assert.Contains("/b/Docs/_api/contextinfo", Assert.Throws<Exception>(() => connection.SharepointServerURLContextAware(site + "/b/Docs/a.txt")).Message);
+                });
+        }
+
         /// <summary>
         /// Runs inAction on a connection made to inSite's site "a", with context awareness enforced
         /// and Debugger.ThrowOnException set to inThrowOnException.

@@ -332,7 +332,10 @@ namespace NORVIRA
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                if (Debugger.ThrowOnException) throw;
+            }
             return SharepointServerURL;
 
         }
