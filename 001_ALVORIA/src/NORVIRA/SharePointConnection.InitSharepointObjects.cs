@@ -503,16 +503,17 @@ namespace NORVIRA
                     inFileContent.Seek(0, SeekOrigin.Begin);
                 }
 
-                inCompleteUrl = inCompleteUrl.Replace("//", "/");
+                // Doubled slashes are collapsed, except the one after the scheme of an absolute URL.
+                inCompleteUrl = System.Text.RegularExpressions.Regex.Replace(inCompleteUrl, "(?<!:)//", "/");
                 ALVORIAUrlPathEncode(inCompleteUrl.Replace("//", "/"), true, true);
 
                 uploaderUrl = inCompleteUrl;
-                // Strips the site URL prefix, then cuts at the last "/" to get the folder.
-                // Example: "/sites/a/Docs/f.pdf" gives the folder "/sites/a/Docs". A URL with no
-                // "/" makes Substring throw.
+                // Strips the site URL prefix from the file URL too, then cuts at the last "/" to
+                // get the folder. Example: "/sites/a/Docs/f.pdf" gives the folder "/sites/a/Docs".
+                // A URL with no "/" makes Substring throw.
                 if (uploaderUrl.Like(clientContext.Url + "*"))
                 {
-                    uploaderUrl = uploaderUrl.Substring(clientContext.Url.Length);
+                    uploaderUrl = inCompleteUrl = uploaderUrl.Substring(clientContext.Url.Length);
                 }
 
                 uploaderUrl = uploaderUrl.Substring(0, uploaderUrl.LastIndexOf('/'));
