@@ -72,6 +72,17 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void LineItemEntities_NameTheQuoteTemplatesAndDocumentLocationsAsWhatTheyAre()
+        {
+            var conn = MetaCrm.Connect("{\"metadata\":{\"quotetemplate\":{},\"sharepointdocumentlocation\":{}},\"records\":{}}");
+
+            var names = MetaDataManager.Instance.GetMetaData(conn).EntitiesForLineItemCount.ToDictionary(e => e.LogicalName, e => e.DisplayName.UserLocalizedLabel.Label);
+
+            Assert.Equal("Quote Templates", names["quotetemplate"]);
+            Assert.Equal("Document Locations", names["sharepointdocumentlocation"]);
+        }
+
+        [Fact]
         public void PrivilegeCheck_RequiringGlobalDepth_ListsThePrivilegesHeldOnlyLocally()
         {
             var conn = Organization();

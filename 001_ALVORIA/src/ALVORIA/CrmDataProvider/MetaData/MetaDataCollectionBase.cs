@@ -980,13 +980,13 @@ namespace ALVORIA.CrmDataProvider.MetaData
 						}
 						if (_entityMetadata.LogicalName == "quotetemplate")
 						{
-							_entityMetadata.DisplayCollectionName.UserLocalizedLabel.Label = "Contract Templates";
-							_entityMetadata.DisplayName.UserLocalizedLabel.Label = "Contract Templates";
+							_entityMetadata.DisplayCollectionName.UserLocalizedLabel.Label = "Quote Templates";
+							_entityMetadata.DisplayName.UserLocalizedLabel.Label = "Quote Templates";
 						}
 						if (_entityMetadata.LogicalName == "sharepointdocumentlocation")
 						{
-							_entityMetadata.DisplayCollectionName.UserLocalizedLabel.Label = "Contract Templates";
-							_entityMetadata.DisplayName.UserLocalizedLabel.Label = "Contract Templates";
+							_entityMetadata.DisplayCollectionName.UserLocalizedLabel.Label = "Document Locations";
+							_entityMetadata.DisplayName.UserLocalizedLabel.Label = "Document Locations";
 						}
 						_allMetaData.Add(_entityMetadata);
 					}
