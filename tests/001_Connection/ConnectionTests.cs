@@ -161,6 +161,18 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void SimpleSettings_AMissingKeyCachedWithoutADefault_ReadsFromTheCacheAsTheCallersDefault()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+
+                Assert.Null(SimpleSettings.RetrieveSingleSettingsKeyFromCacheorLoad_New(eProduct.DocumentsCorePack, "missing", mc));
+                Assert.Equal("none", SimpleSettings.RetrieveSingleSettingsKeyFromCacheorLoad(eProduct.DocumentsCorePack, "missing", mc, "none"));
+            }
+        }
+
+        [Fact]
         public void SettingsEntity_CreatedForAProductWithoutOne_KeepsItsValuesInCrm()
         {
             using (var org = new CrmOrg())

@@ -1119,9 +1119,9 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
         public string GetCachedValue(string inKey, string inDefault = null, bool updateInCache = false)
         {
             // A hit needs both the key and a value attribute. Otherwise the value is read from the
-            // CRM.
+            // CRM. A cached null value (a missing key kept with a null default) gives inDefault.
             if (settingsCache.ContainsKey(inKey.ToLower()) && settingsCache[inKey.ToLower()].Attributes.ContainsKey("alvoria_value"))
-                return settingsCache[inKey.ToLower()].Attributes["alvoria_value"].ToString();
+                return settingsCache[inKey.ToLower()].Attributes["alvoria_value"]?.ToString() ?? inDefault;
 
             return GetValue(inKey, inDefault, updateInCache);
         }
