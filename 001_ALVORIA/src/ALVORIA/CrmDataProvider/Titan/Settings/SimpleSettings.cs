@@ -23,7 +23,7 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
 
         /// <summary>
         /// This lock guards the lookups and inserts on the static organisation/product cache in
-        /// GetOrLoadCached.
+        /// GetOrLoadCached, and the reads and writes of the cached value dictionaries.
         /// </summary>
         private static object cachedLock = new object();
         // stellt das letzte gelesene Settings Objekt pro Crm und Produkt bereit
@@ -1026,13 +1026,16 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                     result = settings.GetCachedValue(inSettingsName, inDefault, true);
                     // The check and the insert use inSettingsName unchanged, while the cache is
                     // otherwise keyed in lower case.
-                    if (!settings.settingsCache.ContainsKey(inSettingsName))
+                    lock (cachedLock)
                     {
-                        // The placeholder stores inDefault as the value, so a key that is missing
-                        // in the CRM is not queried again.
-                        Entity placeholder = new Entity(string.Empty);
-                        placeholder.Attributes.Add("alvoria_value", inDefault);
-                        settings.settingsCache.Add(inSettingsName, placeholder);
+                        if (!settings.settingsCache.ContainsKey(inSettingsName))
+                        {
+                            // The placeholder stores inDefault as the value, so a key that is missing
+                            // in the CRM is not queried again.
+                            Entity placeholder = new Entity(string.Empty);
+                            placeholder.Attributes.Add("alvoria_value", inDefault);
+                            settings.settingsCache.Add(inSettingsName, placeholder);
+                        }
                     }
                 }
             }
@@ -1120,8 +1123,11 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
         {
             // A hit needs both the key and a value attribute. Otherwise the value is read from the
             // CRM. A cached null value (a missing key kept with a null default) gives inDefault.
-            if (settingsCache.ContainsKey(inKey.ToLower()) && settingsCache[inKey.ToLower()].Attributes.ContainsKey("alvoria_value"))
-                return settingsCache[inKey.ToLower()].Attributes["alvoria_value"]?.ToString() ?? inDefault;
+            lock (cachedLock)
+            {
+                if (settingsCache.ContainsKey(inKey.ToLower()) && settingsCache[inKey.ToLower()].Attributes.ContainsKey("alvoria_value"))
+                    return settingsCache[inKey.ToLower()].Attributes["alvoria_value"]?.ToString() ?? inDefault;
+            }
 
             return GetValue(inKey, inDefault, updateInCache);
         }
@@ -1159,19 +1165,22 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                     // The shared cached instance may be a different object from this one, so both
                     // are updated. When they are the same object, the second update finds the key
                     // present and only overwrites the value.
-                    if (updateInCache && cache.ContainsKey(organisation) && cache[organisation].ContainsKey(Product))
+                    lock (cachedLock)
                     {
-                        SimpleSettings cachedSettings = cache[organisation][Product];
-                        if (cachedSettings.settingsCache.ContainsKey(inKey.ToLower()))
-                            cachedSettings.settingsCache[inKey.ToLower()].Attributes["alvoria_value"] = found.Attributes["alvoria_value"];
-                        else
-                            cachedSettings.settingsCache.Add(inKey.ToLower(), found);
-                    }
+                        if (updateInCache && cache.ContainsKey(organisation) && cache[organisation].ContainsKey(Product))
+                        {
+                            SimpleSettings cachedSettings = cache[organisation][Product];
+                            if (cachedSettings.settingsCache.ContainsKey(inKey.ToLower()))
+                                cachedSettings.settingsCache[inKey.ToLower()].Attributes["alvoria_value"] = found.Attributes["alvoria_value"];
+                            else
+                                cachedSettings.settingsCache.Add(inKey.ToLower(), found);
+                        }
 
-                    if (settingsCache.ContainsKey(inKey.ToLower()))
-                        settingsCache[inKey.ToLower()].Attributes["alvoria_value"] = found.Attributes["alvoria_value"];
-                    else
-                        settingsCache.Add(inKey.ToLower(), found);
+                        if (settingsCache.ContainsKey(inKey.ToLower()))
+                            settingsCache[inKey.ToLower()].Attributes["alvoria_value"] = found.Attributes["alvoria_value"];
+                        else
+                            settingsCache.Add(inKey.ToLower(), found);
+                    }
 
                     return found.Attributes["alvoria_value"].ToString();
                 }
@@ -1213,8 +1222,11 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
 
             Entity setting = null;
             // A cached entity is updated directly, without reading it again.
-            if (settingsCache.ContainsKey(inKey.ToLower()))
-                setting = settingsCache[inKey.ToLower()];
+            lock (cachedLock)
+            {
+                if (settingsCache.ContainsKey(inKey.ToLower()))
+                    setting = settingsCache[inKey.ToLower()];
+            }
 
             if (setting == null)
             {
@@ -1282,8 +1294,11 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
 
             Entity setting = null;
             string organisation = ParsedConnection.InitParameters.OrganisationName.ToLower();
-            if (settingsCache.ContainsKey(inKey.ToLower()))
-                setting = settingsCache[inKey.ToLower()];
+            lock (cachedLock)
+            {
+                if (settingsCache.ContainsKey(inKey.ToLower()))
+                    setting = settingsCache[inKey.ToLower()];
+            }
 
             if (setting == null)
             {
@@ -1302,13 +1317,16 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                 // The entity name is passed in lower case.
                 ParsedConnection.CrmCommunicator.Delete(setting.LogicalName.ToLower(), setting.Id);
 
-                if (settingsCache.ContainsKey(inKey.ToLower()))
-                    settingsCache.Remove(inKey.ToLower());
+                lock (cachedLock)
+                {
+                    if (settingsCache.ContainsKey(inKey.ToLower()))
+                        settingsCache.Remove(inKey.ToLower());
 
-                // The shared cached set is cleaned too, so a later cached read does not return the
-                // deleted value.
-                if (cache.ContainsKey(organisation) && cache[organisation].ContainsKey(Product) && cache[organisation][Product].settingsCache.ContainsKey(inKey.ToLower()))
-                    cache[organisation][Product].settingsCache.Remove(inKey.ToLower());
+                    // The shared cached set is cleaned too, so a later cached read does not return the
+                    // deleted value.
+                    if (cache.ContainsKey(organisation) && cache[organisation].ContainsKey(Product) && cache[organisation][Product].settingsCache.ContainsKey(inKey.ToLower()))
+                        cache[organisation][Product].settingsCache.Remove(inKey.ToLower());
+                }
 
                 return true;
             }
