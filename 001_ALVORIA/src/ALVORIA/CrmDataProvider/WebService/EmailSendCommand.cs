@@ -510,9 +510,10 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                             // Die Empfänger und der Absender werden geleert:
                             oNewEmail.Attributes["from"] = null;
-                            // A forward keeps cc and bcc from the source but starts with an empty
-                            // sender and an empty "to".
+                            // A forward starts with an empty sender, "to", cc and bcc.
                             oNewEmail.Attributes["to"] = null;
+                            oNewEmail.Attributes["bcc"] = null;
+                            oNewEmail.Attributes["cc"] = null;
 
                         }
 
