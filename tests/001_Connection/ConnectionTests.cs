@@ -144,6 +144,20 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void EmailReply_ToAnEmailWithoutBody_IsDraftedWithTheQuotedHeaderAlone()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                Guid id = mc.CrmCommunicator.Create(new Entity("email") { ["subject"] = "Hi" });
+
+                var draft = new EmailSendCommand(id, EmailSendCommand.eCommand.eReply, mc).ExecuteCommand();
+
+                Assert.EndsWith("<b>Subject:</b> Hi<br><br><br>", draft.GetAttributeValue<string>("description"));
+            }
+        }
+
+        [Fact]
         public void SimpleSettings_ReadsTheProductKey_AndUpsertWritesANewOne()
         {
             using (var org = new CrmOrg())

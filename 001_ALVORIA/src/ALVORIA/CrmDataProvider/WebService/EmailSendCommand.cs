@@ -617,9 +617,9 @@ namespace ALVORIA.CrmDataProvider.WebService
                             dbg.Information("Füge Anschreiben ein.");
                     }
 
-                    // The header goes before the original body. If description is null, the
-                    // concatenation yields just the header.
-                    oNewEmail.Attributes["description"] = strAnschreiben + oNewEmail.Attributes["description"];
+                    // The header goes before the original body. If description is null or
+                    // missing (an email without body), the concatenation yields just the header.
+                    oNewEmail.Attributes["description"] = strAnschreiben + oNewEmail.GetAttributeValue<string>("description");
                     // This value stays in use if Create fails, so the attachment copies below
                     // would point to it.
                     Guid srcEmailGuid = Guid.NewGuid(); ;
