@@ -187,6 +187,20 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void SimpleSettings_AKeyReadThroughTheCacheWhileMissing_IsThenWrittenThroughTheCachedSet()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                SimpleSettings.RetrieveSingleSettingsKeyFromCacheorLoad_New(eProduct.DocumentsCorePack, "printer", mc, "none");
+
+                Assert.False(SimpleSettings.RetrieveOrCreateFromCache(eProduct.DocumentsCorePack, mc).SetValue("printer", "Office", true));
+
+                Assert.Contains(org.Records("alvoria_settingskeyvalue"), r => (string)r["alvoria_key"] == "printer" && (string)r["alvoria_value"] == "Office");
+            }
+        }
+
+        [Fact]
         public void SettingsEntity_CreatedForAProductWithoutOne_KeepsItsValuesInCrm()
         {
             using (var org = new CrmOrg())

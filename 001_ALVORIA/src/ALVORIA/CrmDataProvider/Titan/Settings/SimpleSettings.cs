@@ -1221,10 +1221,11 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
             }
 
             Entity setting = null;
-            // A cached entity is updated directly, without reading it again.
+            // A cached entity is updated directly, without reading it again. A placeholder kept
+            // for a key missing in the CRM has no id, so the CRM is asked instead.
             lock (cachedLock)
             {
-                if (settingsCache.ContainsKey(inKey.ToLower()))
+                if (settingsCache.ContainsKey(inKey.ToLower()) && settingsCache[inKey.ToLower()].Id != Guid.Empty)
                     setting = settingsCache[inKey.ToLower()];
             }
 
@@ -1296,7 +1297,7 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
             string organisation = ParsedConnection.InitParameters.OrganisationName.ToLower();
             lock (cachedLock)
             {
-                if (settingsCache.ContainsKey(inKey.ToLower()))
+                if (settingsCache.ContainsKey(inKey.ToLower()) && settingsCache[inKey.ToLower()].Id != Guid.Empty)
                     setting = settingsCache[inKey.ToLower()];
             }
 
