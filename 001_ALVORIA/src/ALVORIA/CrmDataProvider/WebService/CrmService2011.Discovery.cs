@@ -669,15 +669,11 @@ namespace ALVORIA.CrmDataProvider.WebService
 
                     string errorCode = string.Empty;
 
-                    // A fault that is not wrapped (no inner exception) returns null at once
-                    // without error logging.
+                    // A fault that is not wrapped (no inner exception) keeps an empty error code,
+                    // so it is logged and handled below like any fault that is not recovered.
                     if ((FaultException)alvoRiaException.InnerException != null)
                     {
                         errorCode = ((FaultException)alvoRiaException.InnerException).Code.SubCode.Name;
-                    }
-                    else
-                    {
-                        return null;
                     }
 
                     if (Debugger.DebuggingIsActive && debug != null) debug.Information("Error Code :" + errorCode);
