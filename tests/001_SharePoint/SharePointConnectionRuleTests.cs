@@ -123,12 +123,22 @@ namespace Suite.Tests.SharePoint
         }
 
         /// <summary>
-        /// Checks a file in through the REST shell, with the connection's credentials, against a site
-        /// that signs in only inUser (password "secret") and takes a write only with the digest it issued.
+        /// Checks a file in through the REST shell, with the connection's credentials.
         /// </summary>
         private static bool CheckIn(SharePointConnection inConnection, string inUser)
         {
-            string site, digest = "0x" + Guid.NewGuid().ToString("N");
+            return OnShellSite(inUser, (c, call) => call.StartsWith("/Files('a.txt')/CheckIn(") && c.Request.Headers["X-HTTP-Method"] == "MERGE" ? string.Empty : null,
+                site => inConnection.CheckinFileToSharepointRESTShell(site + "/dev", site + "/dev/Docs/a.txt", "Contract", inConnection.SharepointCredentials));
+        }
+
+        /// <summary>
+        /// Runs inCall with the "/sites" address of a site that signs in only inUser (password
+        /// "secret"), takes a call only with the digest it issued and has the folder /sites/dev/Docs;
+        /// inAnswer answers the calls on that folder (the URL after it), or 403 where it gives null.
+        /// </summary>
+        private static T OnShellSite<T>(string inUser, Func<HttpListenerContext, string, string> inAnswer, Func<string, T> inCall)
+        {
+            string site, digest = "0x" + Guid.NewGuid().ToString("N"), folder = "/sites/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')";
             using (Serve(c =>
             {
                 var user = (HttpListenerBasicIdentity)c.User.Identity;
@@ -137,14 +147,14 @@ namespace Suite.Tests.SharePoint
                     return null;
                 if (url == "/sites/dev/_api/contextinfo")
                     return "<d:GetContextWebInformation xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\"><d:FormDigestValue>" + digest + "</d:FormDigestValue></d:GetContextWebInformation>";
-                if (c.Request.Headers["X-RequestDigest"] != digest)
+                if (c.Request.Headers["X-RequestDigest"] != digest || !url.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
                     return null;
-                if (url == "/sites/dev/_api/web/GetFolderByServerRelativeUrl('/sites/dev/Docs/a.txt')")
-                    return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + "/sites/dev/_api/web/GetFileByServerRelativeUrl('/sites/dev/Docs/a.txt')\"}}}";
-                return url.StartsWith("/sites/dev/_api/web/GetFileByServerRelativeUrl('/sites/dev/Docs/a.txt')/CheckIn(") && c.Request.Headers["X-HTTP-Method"] == "MERGE" ? string.Empty : null;
+                if (url.Length == folder.Length)
+                    return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + folder + "\"}}}";
+                return inAnswer(c, url.Substring(folder.Length));
             }, out site, AuthenticationSchemes.Basic))
             {
-                return inConnection.CheckinFileToSharepointRESTShell(site + "/dev", site + "/dev/Docs/a.txt", "Contract", inConnection.SharepointCredentials);
+                return inCall(site);
             }
         }
 

@@ -405,7 +405,7 @@ namespace NORVIRA
         }
 
         /// <summary>
-        /// Resolves a server-relative path to the REST URI of the folder or file resource. It
+        /// Resolves a server-relative folder path to the REST URI of the folder resource. It
         /// returns null on any failure.
         /// </summary>
         private string GetFolderUrlShell(string inSPServer, string serverRelativeUrl, ICredentials inCredentials)
@@ -627,12 +627,12 @@ namespace NORVIRA
                     Exception exResult = null;
 
                     string relativeUrl;
-                    // The full file path is passed here, so the URI returned points at the file
-                    // resource. On any lookup failure the value is null or empty and no check-in
-                    // is attempted.
-                    relativeUrl = GetFolderUrlShell(inSPServer, inRelativeFolderAndFileName, inCredentials);
+                    // The file's folder is looked up and the file addressed in it by name. On any
+                    // lookup failure the value is null or empty and no check-in is attempted.
+                    relativeUrl = GetFolderUrlShell(inSPServer, urlFileName, inCredentials);
                     if (!string.IsNullOrEmpty(relativeUrl))
                     {
+                        relativeUrl += "/Files('" + fileName.Replace("'", "''") + "')";
 
 
                         string registerUrl = null;
