@@ -89,6 +89,14 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void FileExists_FindsTheFileInItsFolder()
+        {
+            var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+            Assert.True(OnShellSite("alice", (c, call) => call == "/Files?$filter=Name eq 'a.txt'" ? "{\"d\":{\"results\":[{}]}}" : null,
+                site => connection.FileExistsRESTShell(site + "/dev", "Docs", "/sites/dev/Docs", "a.txt", new NetworkCredential("alice", "secret"))));
+        }
+
+        [Fact]
         public void SiteContext_ThatFailedToOpen_IsNotTakenFromAnotherSite()
         {
             string site = "http://127.0.0.1:1/sites/";

@@ -302,13 +302,12 @@ namespace NORVIRA
             string result;
             try
             {
-                string inRelativeFolderUrl = null;
                 // GetFolderUrlShell returns null on any failure, and TrimEnd on null throws
                 // NullReferenceException, which the catch below throws on.
-                spPath = this.GetFolderUrlShell(inSPServer, inLibraryName, inFullFolderName, inCredentials, out inRelativeFolderUrl).TrimEnd(new char[]
+                spPath = this.GetFolderUrlShell(inSPServer, inFullFolderName, inCredentials).TrimEnd(new char[]
                 {
                     '/',
-                }) + "/ Files/? $filter = Name eq '{0}'";
+                }) + "/Files?$filter=Name eq '{0}'";
                 // Example: inFileName "Offer.docx" gives a filter ending in "Name eq
                 // 'Offer.docx'". The name is inserted as written, without escaping.
                 spPath = string.Format(spPath, inFileName);
