@@ -97,6 +97,19 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void CheckedOut_IsNotReportedForAFileOfCheckOutTypeNone()
+        {
+            string site;
+            using (Serve(c => "{\"d\":{\"CheckOutType\":" + (Uri.UnescapeDataString(c.Request.RawUrl).EndsWith("/Files('open.txt')/checkouttype") ? 0 : 2) + "}}", out site))
+            {
+                var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+                var folder = (RootObject)("{\"d\":{\"__metadata\":{\"uri\":\"" + site + "/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')\"}}}");
+                Assert.False((bool)Private.Call(connection, "CheckFileIsCheckedOutSharepointREST", site + "/dev", folder, "a.txt", null, null));
+                Assert.True((bool)Private.Call(connection, "CheckFileIsCheckedOutSharepointREST", site + "/dev", folder, "open.txt", null, null));
+            }
+        }
+
+        [Fact]
         public void SiteContext_ThatFailedToOpen_IsNotTakenFromAnotherSite()
         {
             string site = "http://127.0.0.1:1/sites/";

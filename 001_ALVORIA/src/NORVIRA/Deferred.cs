@@ -51,5 +51,7 @@ namespace NORVIRA
         public List<Result> results { get; set; }
 
         public GetContextWebInformation GetContextWebInformation { get; set; }
+
+        public int CheckOutType { get; set; }
     }
 }

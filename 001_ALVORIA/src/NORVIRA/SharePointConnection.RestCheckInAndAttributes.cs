@@ -94,11 +94,13 @@ namespace NORVIRA
                     debugger.Information(response);
                   }
 
+                // The reply carries the file's check-out type; 2 is None, the type of a file that
+                // is not checked out, and any other type counts as checked out.
+                bool checkedOut = response != "null" && ((RootObject)response).d.CheckOutType != 2;
                 if (Debugger.DebuggingIsActive && debugger != null)
-                  debugger.Information("Function Result inCheckedOutSharepointFile:" + (response != "null").ToString());
+                  debugger.Information("Function Result inCheckedOutSharepointFile:" + checkedOut.ToString());
 
-                // Any body other than the literal text "null" counts as checked out.
-                return response != "null" ? true : false;
+                return checkedOut;
                 }
               catch (WebException webEx)
                 {
