@@ -203,6 +203,7 @@ namespace Suite.Tests.SharePoint
                     if (answer == null)
                         context.Response.StatusCode = 403;
                     byte[] body = Encoding.UTF8.GetBytes(answer ?? "{}");
+                    context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }

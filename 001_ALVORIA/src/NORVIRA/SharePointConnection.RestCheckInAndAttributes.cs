@@ -430,8 +430,10 @@ namespace NORVIRA
               debugger.Information("[CrmDataProvider - GetSiteFromFullUrl] --> Response:");
 
 
-            var midStreamRequest = new StreamReader(midResponse.GetResponseStream());
-            var midContent = midStreamRequest.ReadToEnd();
+            string midContent;
+            using (midResponse)
+            using (var midStreamRequest = new StreamReader(midResponse.GetResponseStream()))
+              midContent = midStreamRequest.ReadToEnd();
 
             if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(midContent);
             // The conversion to RootObject happens in the type's own explicit cast operator. If
@@ -441,10 +443,11 @@ namespace NORVIRA
             recall = result.d.GetContextWebInformation.WebFullUrl == null;
             if (recall) url = path;
           }
-          catch
+          catch (Exception ex)
           {
             // Any failure, including an authentication error response, moves one level up and
-            // tries again.
+            // tries again; an error response is closed first.
+            (ex as WebException)?.Response?.Dispose();
             url = path;
           }
         }

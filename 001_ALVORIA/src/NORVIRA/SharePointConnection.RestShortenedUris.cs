@@ -80,7 +80,9 @@ namespace NORVIRA
                 request.ContentLength = 0;
 
                 //Get
-                var document = XDocument.Load(((HttpWebResponse)request.GetResponse()).GetResponseStream());
+                XDocument document;
+                using (var response = (HttpWebResponse)request.GetResponse())
+                    document = XDocument.Load(response.GetResponseStream());
 
                 if (PerfectCoding.Debugger.DebuggingIsActive && debug != null)
                     debug.Information("Response Received from REST POST: " + document.ToString());

@@ -855,7 +855,9 @@ namespace NORVIRA
                 contextinfoRequest.Headers.Add("X-FORMS_BASED_AUTH_ACCEPTED", "f");
                 contextinfoRequest.ContentLength = 0;
 
-                var responseDocument = XDocument.Load(((HttpWebResponse)contextinfoRequest.GetResponse()).GetResponseStream());
+                XDocument responseDocument;
+                using (var contextinfoResponse = (HttpWebResponse)contextinfoRequest.GetResponse())
+                    responseDocument = XDocument.Load(contextinfoResponse.GetResponseStream());
 
                 if (Debugger.DebuggingIsActive && debugger != null)
                 {
