@@ -101,6 +101,27 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void FileExists_FindsTheFileInItsFolder()
+        {
+            var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+            Assert.True(OnShellSite("alice", (c, call) => call == "/Files?$filter=Name eq 'a.txt'" ? "{\"d\":{\"results\":[{}]}}" : null,
+                site => connection.FileExistsRESTShell(site + "/dev", "Docs", "/sites/dev/Docs", "a.txt", new NetworkCredential("alice", "secret"))));
+        }
+
+        [Fact]
+        public void CheckedOut_IsNotReportedForAFileOfCheckOutTypeNone()
+        {
+            string site;
+            using (Serve(c => "{\"d\":{\"CheckOutType\":" + (Uri.UnescapeDataString(c.Request.RawUrl).EndsWith("/Files('open.txt')/checkouttype") ? 0 : 2) + "}}", out site))
+            {
+                var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+                var folder = (RootObject)("{\"d\":{\"__metadata\":{\"uri\":\"" + site + "/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')\"}}}");
+                Assert.False((bool)Private.Call(connection, "CheckFileIsCheckedOutSharepointREST", site + "/dev", folder, "a.txt", null, null));
+                Assert.True((bool)Private.Call(connection, "CheckFileIsCheckedOutSharepointREST", site + "/dev", folder, "open.txt", null, null));
+            }
+        }
+
+        [Fact]
         public void SiteContext_ThatFailedToOpen_IsNotTakenFromAnotherSite()
         {
             string site = "http://127.0.0.1:1/sites/";
@@ -173,12 +194,22 @@ namespace Suite.Tests.SharePoint
         }
 
         /// <summary>
-        /// Checks a file in through the REST shell, with the connection's credentials, against a site
-        /// that signs in only inUser (password "secret") and takes a write only with the digest it issued.
+        /// Checks a file in through the REST shell, with the connection's credentials.
         /// </summary>
         private static bool CheckIn(SharePointConnection inConnection, string inUser)
         {
-            string site, digest = "0x" + Guid.NewGuid().ToString("N");
+            return OnShellSite(inUser, (c, call) => call.StartsWith("/Files('a.txt')/CheckIn(") && c.Request.Headers["X-HTTP-Method"] == "MERGE" ? string.Empty : null,
+                site => inConnection.CheckinFileToSharepointRESTShell(site + "/dev", site + "/dev/Docs/a.txt", "Contract", inConnection.SharepointCredentials));
+        }
+
+        /// <summary>
+        /// Runs inCall with the "/sites" address of a site that signs in only inUser (password
+        /// "secret"), takes a call only with the digest it issued and has the folder /sites/dev/Docs;
+        /// inAnswer answers the calls on that folder (the URL after it), or 403 where it gives null.
+        /// </summary>
+        private static T OnShellSite<T>(string inUser, Func<HttpListenerContext, string, string> inAnswer, Func<string, T> inCall)
+        {
+            string site, digest = "0x" + Guid.NewGuid().ToString("N"), folder = "/sites/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')";
             using (Serve(c =>
             {
                 var user = (HttpListenerBasicIdentity)c.User.Identity;
@@ -187,14 +218,14 @@ namespace Suite.Tests.SharePoint
                     return null;
                 if (url == "/sites/dev/_api/contextinfo")
                     return "<d:GetContextWebInformation xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\"><d:FormDigestValue>" + digest + "</d:FormDigestValue></d:GetContextWebInformation>";
-                if (c.Request.Headers["X-RequestDigest"] != digest)
+                if (c.Request.Headers["X-RequestDigest"] != digest || !url.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
                     return null;
-                if (url == "/sites/dev/_api/web/GetFolderByServerRelativeUrl('/sites/dev/Docs/a.txt')")
-                    return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + "/sites/dev/_api/web/GetFileByServerRelativeUrl('/sites/dev/Docs/a.txt')\"}}}";
-                return url.StartsWith("/sites/dev/_api/web/GetFileByServerRelativeUrl('/sites/dev/Docs/a.txt')/CheckIn(") && c.Request.Headers["X-HTTP-Method"] == "MERGE" ? string.Empty : null;
+                if (url.Length == folder.Length)
+                    return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + folder + "\"}}}";
+                return inAnswer(c, url.Substring(folder.Length));
             }, out site, AuthenticationSchemes.Basic))
             {
-                return inConnection.CheckinFileToSharepointRESTShell(site + "/dev", site + "/dev/Docs/a.txt", "Contract", inConnection.SharepointCredentials);
+                return inCall(site);
             }
         }
 
@@ -222,6 +253,7 @@ namespace Suite.Tests.SharePoint
                     if (answer == null)
                         context.Response.StatusCode = 403;
                     byte[] body = Encoding.UTF8.GetBytes(answer ?? "{}");
+                    context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
