@@ -202,26 +202,17 @@ namespace Suite.Tests.Metadata
             Assert.Equal(3, document.SelectNodes("//section[@name='main']/rows/row").Count);
         }
 
-        [Fact]
-        public void SectionWithoutRows_TakesAWebResourceCell()
+        [Theory]
+        [InlineData("AlvoriaCell", "<labels />", "WebResource_alvoria")]
+        [InlineData("AlvoriaCellAgain", "<rows><row><cell><control id=\"name\" /></cell><cell><control id=\"WebResource_alvoria\" /></cell></row></rows>", "name")]
+        public void WebResourceCell_IsAddedOnce_ToASectionWithoutRows_OrBesideTheOtherCellsOfItsRow(string inName, string inSectionXml, string inKeptControlId)
         {
             XmlDocument document;
-            var section = FormSection("AlvoriaCell", "<labels />", out document);
+            var section = FormSection(inName, inSectionXml, out document);
 
             section.CreateWebRessourceCell("WebResource_alvoria", "alvoria_page.htm");
 
-            Assert.NotNull(document.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='WebResource_alvoria']"));
-        }
-
-        [Fact]
-        public void WebResourceCell_CreatedAgain_KeepsTheOtherCellsOfItsRow()
-        {
-            XmlDocument document;
-            var section = FormSection("AlvoriaCellAgain", "<rows><row><cell><control id=\"name\" /></cell><cell><control id=\"WebResource_alvoria\" /></cell></row></rows>", out document);
-
-            section.CreateWebRessourceCell("WebResource_alvoria", "alvoria_page.htm");
-
-            Assert.NotNull(document.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='name']"));
+            Assert.NotNull(document.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='" + inKeptControlId + "']"));
             Assert.Equal(1, document.SelectNodes("//control[@id='WebResource_alvoria']").Count);
         }
 
