@@ -144,6 +144,20 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void EmailReply_ToAnEmailWithoutBody_IsDraftedWithTheQuotedHeaderAlone()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                Guid id = mc.CrmCommunicator.Create(new Entity("email") { ["subject"] = "Hi" });
+
+                var draft = new EmailSendCommand(id, EmailSendCommand.eCommand.eReply, mc).ExecuteCommand();
+
+                Assert.EndsWith("<b>Subject:</b> Hi<br><br><br>", draft.GetAttributeValue<string>("description"));
+            }
+        }
+
+        [Fact]
         public void SimpleSettings_ReadsTheProductKey_AndUpsertWritesANewOne()
         {
             using (var org = new CrmOrg())
@@ -157,6 +171,32 @@ namespace Suite.Tests.Connection
 
                 Assert.Equal("Office", SimpleSettings.RetrieveSingleSettingsKey(eProduct.DocumentsCorePack, "Printer", mc));
                 Assert.Contains(org.Records("alvoria_settingskeyvalue"), r => (string)r["alvoria_key"] == "Printer" && (string)r["alvoria_value"] == "Office");
+            }
+        }
+
+        [Fact]
+        public void SimpleSettings_AMissingKeyCachedWithoutADefault_ReadsFromTheCacheAsTheCallersDefault()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+
+                Assert.Null(SimpleSettings.RetrieveSingleSettingsKeyFromCacheorLoad_New(eProduct.DocumentsCorePack, "missing", mc));
+                Assert.Equal("none", SimpleSettings.RetrieveSingleSettingsKeyFromCacheorLoad(eProduct.DocumentsCorePack, "missing", mc, "none"));
+            }
+        }
+
+        [Fact]
+        public void SimpleSettings_AKeyReadThroughTheCacheWhileMissing_IsThenWrittenThroughTheCachedSet()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                SimpleSettings.RetrieveSingleSettingsKeyFromCacheorLoad_New(eProduct.DocumentsCorePack, "printer", mc, "none");
+
+                Assert.False(SimpleSettings.RetrieveOrCreateFromCache(eProduct.DocumentsCorePack, mc).SetValue("printer", "Office", true));
+
+                Assert.Contains(org.Records("alvoria_settingskeyvalue"), r => (string)r["alvoria_key"] == "printer" && (string)r["alvoria_value"] == "Office");
             }
         }
 

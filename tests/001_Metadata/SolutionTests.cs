@@ -60,6 +60,16 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void SolutionWithAGeneratedName_IsSavedWithThatNameAsItsFriendlyName()
+        {
+            var conn = MetaCrm.Connect(User);
+            var live = MsCrmPublisher.BelmeTixPublisher(conn).CreateSolution("1.0.0.0", false);
+
+            Assert.True(live.Save());
+            Assert.Equal(live.UniqueName, MsCrmLiveSolution.RetrieveLatestSolutions(live.UniqueName, conn).FriendlyName);
+        }
+
+        [Fact]
         public void Import_RefusedAfterAnEarlierImport_ReturnsNoSolution()
         {
             var conn = MetaCrm.Connect(User);
@@ -158,6 +168,17 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void DeletedEntity_AskedForAgain_IsAddedBack()
+        {
+            var conn = MetaCrm.Connect("{\"metadata\":{\"account\":{\"objecttypecode\":1,\"schemaname\":\"Account\"}}," + User.Substring(1));
+            var entities = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaReadd", "1.0.0.0"), conn).Customization.Entities;
+
+            entities.DeleteEntity(entities["account"]);
+
+            Assert.Equal("account", entities["account"].Name);
+        }
+
+        [Fact]
         public void SectionSetToAutoFit_ReportsIt_AndKeepsOneAutoFitRow()
         {
             XmlDocument document;
@@ -181,15 +202,18 @@ namespace Suite.Tests.Metadata
             Assert.Equal(3, document.SelectNodes("//section[@name='main']/rows/row").Count);
         }
 
-        [Fact]
-        public void SectionWithoutRows_TakesAWebResourceCell()
+        [Theory]
+        [InlineData("AlvoriaCell", "<labels />", "WebResource_alvoria")]
+        [InlineData("AlvoriaCellAgain", "<rows><row><cell><control id=\"name\" /></cell><cell><control id=\"WebResource_alvoria\" /></cell></row></rows>", "name")]
+        public void WebResourceCell_IsAddedOnce_ToASectionWithoutRows_OrBesideTheOtherCellsOfItsRow(string inName, string inSectionXml, string inKeptControlId)
         {
             XmlDocument document;
-            var section = FormSection("AlvoriaCell", "<labels />", out document);
+            var section = FormSection(inName, inSectionXml, out document);
 
             section.CreateWebRessourceCell("WebResource_alvoria", "alvoria_page.htm");
 
-            Assert.NotNull(document.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='WebResource_alvoria']"));
+            Assert.NotNull(document.SelectSingleNode("//section[@name='main']/rows/row/cell/control[@id='" + inKeptControlId + "']"));
+            Assert.Equal(1, document.SelectNodes("//control[@id='WebResource_alvoria']").Count);
         }
 
         /// <summary>The ribbon of the account entity of a loaded solution, with empty action, command, rule and label lists.</summary>

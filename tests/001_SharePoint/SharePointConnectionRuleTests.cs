@@ -70,6 +70,18 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void Download_OfAVersion_GivesNothing_WhenTheVersionLookupFails()
+        {
+            string sites;
+            using (Serve(c => c.Request.RawUrl == "/sites/dev/Docs/a.txt" ? "current" : null, out sites))
+            {
+                var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+                connection._persitantInitParameters = new PersitantInitParameters();
+                Assert.Null(connection.DownloadFromFullUrl(null, sites + "/dev/Docs/a.txt", false, "1.0"));
+            }
+        }
+
+        [Fact]
         public void CheckIn_SendsTheRequestDigestAlone()
         {
             var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
@@ -86,6 +98,27 @@ namespace Suite.Tests.SharePoint
             connection.SharePointPassword = "secret";
             connection.useFQDNLogin = true;
             Assert.True(CheckIn(connection, "alice@CORP"));
+        }
+
+        [Fact]
+        public void FileExists_FindsTheFileInItsFolder()
+        {
+            var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+            Assert.True(OnShellSite("alice", (c, call) => call == "/Files?$filter=Name eq 'a.txt'" ? "{\"d\":{\"results\":[{}]}}" : null,
+                site => connection.FileExistsRESTShell(site + "/dev", "Docs", "/sites/dev/Docs", "a.txt", new NetworkCredential("alice", "secret"))));
+        }
+
+        [Fact]
+        public void CheckedOut_IsNotReportedForAFileOfCheckOutTypeNone()
+        {
+            string site;
+            using (Serve(c => "{\"d\":{\"CheckOutType\":" + (Uri.UnescapeDataString(c.Request.RawUrl).EndsWith("/Files('open.txt')/checkouttype") ? 0 : 2) + "}}", out site))
+            {
+                var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+                var folder = (RootObject)("{\"d\":{\"__metadata\":{\"uri\":\"" + site + "/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')\"}}}");
+                Assert.False((bool)Private.Call(connection, "CheckFileIsCheckedOutSharepointREST", site + "/dev", folder, "a.txt", null, null));
+                Assert.True((bool)Private.Call(connection, "CheckFileIsCheckedOutSharepointREST", site + "/dev", folder, "open.txt", null, null));
+            }
         }
 
         [Fact]
@@ -112,23 +145,71 @@ namespace Suite.Tests.SharePoint
             string site;
             using (Serve(c => c.Request.RawUrl.StartsWith("/sites/b/") ? "{\"d\":{\"GetContextWebInformation\":{\"WebFullUrl\":\"http://" + c.Request.Url.Authority + "/sites/b\"}}}" : null, out site))
             {
-                var connection = new SharePointConnection(site + "/a", "alice", "secret", null, null, site + "/a", null, null, inURLExceptionList: "");
-                Assert.Equal(site + "/a", connection.clientContext.Url);
-                bool enforce = SharePointConnection.EnforceContextAwareness;
-                SharePointConnection.EnforceContextAwareness = true;
-                try { connection.UpdateServiceUri(site + "/b/Docs/a.txt"); }
-                finally { SharePointConnection.EnforceContextAwareness = enforce; }
-                Assert.Equal(site + "/b", connection.clientContext.Url);
+                // The stand-in refuses the query that loads site b, so that error is suppressed here.
+                OnSiteA(site, false, connection =>
+                {
+                    Assert.Equal(site + "/a", connection.clientContext.Url);
+                    connection.UpdateServiceUri(site + "/b/Docs/a.txt");
+                    Assert.Equal(site + "/b", connection.clientContext.Url);
+                });
+            }
+        }
+
+        [Fact]
+        public void ServiceUri_OfASiteThatDoesNotAnswer_FailsTheSwitch()
+        {
+            string site;
+            using (Serve(c => null, out site))
+                OnSiteA(site, true, connection => Assert.Contains("/b/Docs/_api/contextinfo", Assert.Throws<Exception>(() => connection.UpdateServiceUri(site + "/b/Docs/a.txt")).Message));
+        }
+
+        [Fact]
+        public void ServerUrl_ContextAware_OfASiteThatDoesNotAnswer_FailsTheLookup()
+        {
+            string site;
+            using (Serve(c => null, out site))
+                OnSiteA(site, true, connection =>
+                {
+                    connection.ReEvaluateContext = true;
+                    Assert.Contains("/b/Docs/_api/contextinfo", Assert.Throws<Exception>(() => connection.SharepointServerURLContextAware(site + "/b/Docs/a.txt")).Message);
+                });
+        }
+
+        /// <summary>
+        /// Runs inAction on a connection made to inSite's site "a", with context awareness enforced
+        /// and Debugger.ThrowOnException set to inThrowOnException.
+        /// </summary>
+        private static void OnSiteA(string inSite, bool inThrowOnException, Action<SharePointConnection> inAction)
+        {
+            var connection = new SharePointConnection(inSite + "/a", "alice", "secret", null, null, inSite + "/a", null, null, inURLExceptionList: "");
+            bool enforce = SharePointConnection.EnforceContextAwareness, throwOnException = ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException;
+            SharePointConnection.EnforceContextAwareness = true;
+            ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = inThrowOnException;
+            try { inAction(connection); }
+            finally
+            {
+                SharePointConnection.EnforceContextAwareness = enforce;
+                ALVORIA.CrmDataProvider.PerfectCoding.Debugger.ThrowOnException = throwOnException;
             }
         }
 
         /// <summary>
-        /// Checks a file in through the REST shell, with the connection's credentials, against a site
-        /// that signs in only inUser (password "secret") and takes a write only with the digest it issued.
+        /// Checks a file in through the REST shell, with the connection's credentials.
         /// </summary>
         private static bool CheckIn(SharePointConnection inConnection, string inUser)
         {
-            string site, digest = "0x" + Guid.NewGuid().ToString("N");
+            return OnShellSite(inUser, (c, call) => call.StartsWith("/Files('a.txt')/CheckIn(") && c.Request.Headers["X-HTTP-Method"] == "MERGE" ? string.Empty : null,
+                site => inConnection.CheckinFileToSharepointRESTShell(site + "/dev", site + "/dev/Docs/a.txt", "Contract", inConnection.SharepointCredentials));
+        }
+
+        /// <summary>
+        /// Runs inCall with the "/sites" address of a site that signs in only inUser (password
+        /// "secret"), takes a call only with the digest it issued and has the folder /sites/dev/Docs;
+        /// inAnswer answers the calls on that folder (the URL after it), or 403 where it gives null.
+        /// </summary>
+        private static T OnShellSite<T>(string inUser, Func<HttpListenerContext, string, string> inAnswer, Func<string, T> inCall)
+        {
+            string site, digest = "0x" + Guid.NewGuid().ToString("N"), folder = "/sites/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')";
             using (Serve(c =>
             {
                 var user = (HttpListenerBasicIdentity)c.User.Identity;
@@ -137,14 +218,14 @@ namespace Suite.Tests.SharePoint
                     return null;
                 if (url == "/sites/dev/_api/contextinfo")
                     return "<d:GetContextWebInformation xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\"><d:FormDigestValue>" + digest + "</d:FormDigestValue></d:GetContextWebInformation>";
-                if (c.Request.Headers["X-RequestDigest"] != digest)
+                if (c.Request.Headers["X-RequestDigest"] != digest || !url.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
                     return null;
-                if (url == "/sites/dev/_api/web/GetFolderByServerRelativeUrl('/sites/dev/Docs/a.txt')")
-                    return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + "/sites/dev/_api/web/GetFileByServerRelativeUrl('/sites/dev/Docs/a.txt')\"}}}";
-                return url.StartsWith("/sites/dev/_api/web/GetFileByServerRelativeUrl('/sites/dev/Docs/a.txt')/CheckIn(") && c.Request.Headers["X-HTTP-Method"] == "MERGE" ? string.Empty : null;
+                if (url.Length == folder.Length)
+                    return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + folder + "\"}}}";
+                return inAnswer(c, url.Substring(folder.Length));
             }, out site, AuthenticationSchemes.Basic))
             {
-                return inConnection.CheckinFileToSharepointRESTShell(site + "/dev", site + "/dev/Docs/a.txt", "Contract", inConnection.SharepointCredentials);
+                return inCall(site);
             }
         }
 
@@ -172,6 +253,7 @@ namespace Suite.Tests.SharePoint
                     if (answer == null)
                         context.Response.StatusCode = 403;
                     byte[] body = Encoding.UTF8.GetBytes(answer ?? "{}");
+                    context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }

@@ -94,11 +94,13 @@ namespace NORVIRA
                     debugger.Information(response);
                   }
 
+                // The reply carries the file's check-out type; 2 is None, the type of a file that
+                // is not checked out, and any other type counts as checked out.
+                bool checkedOut = response != "null" && ((RootObject)response).d.CheckOutType != 2;
                 if (Debugger.DebuggingIsActive && debugger != null)
-                  debugger.Information("Function Result inCheckedOutSharepointFile:" + (response != "null").ToString());
+                  debugger.Information("Function Result inCheckedOutSharepointFile:" + checkedOut.ToString());
 
-                // Any body other than the literal text "null" counts as checked out.
-                return response != "null" ? true : false;
+                return checkedOut;
                 }
               catch (WebException webEx)
                 {
@@ -428,8 +430,10 @@ namespace NORVIRA
               debugger.Information("[CrmDataProvider - GetSiteFromFullUrl] --> Response:");
 
 
-            var midStreamRequest = new StreamReader(midResponse.GetResponseStream());
-            var midContent = midStreamRequest.ReadToEnd();
+            string midContent;
+            using (midResponse)
+            using (var midStreamRequest = new StreamReader(midResponse.GetResponseStream()))
+              midContent = midStreamRequest.ReadToEnd();
 
             if (Debugger.DebuggingIsActive && debugger != null) debugger.Information(midContent);
             // The conversion to RootObject happens in the type's own explicit cast operator. If
@@ -439,10 +443,11 @@ namespace NORVIRA
             recall = result.d.GetContextWebInformation.WebFullUrl == null;
             if (recall) url = path;
           }
-          catch
+          catch (Exception ex)
           {
             // Any failure, including an authentication error response, moves one level up and
-            // tries again.
+            // tries again; an error response is closed first.
+            (ex as WebException)?.Response?.Dispose();
             url = path;
           }
         }

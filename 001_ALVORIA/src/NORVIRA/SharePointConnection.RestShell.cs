@@ -302,13 +302,12 @@ namespace NORVIRA
             string result;
             try
             {
-                string inRelativeFolderUrl = null;
                 // GetFolderUrlShell returns null on any failure, and TrimEnd on null throws
                 // NullReferenceException, which the catch below throws on.
-                spPath = this.GetFolderUrlShell(inSPServer, inLibraryName, inFullFolderName, inCredentials, out inRelativeFolderUrl).TrimEnd(new char[]
+                spPath = this.GetFolderUrlShell(inSPServer, inFullFolderName, inCredentials).TrimEnd(new char[]
                 {
                     '/',
-                }) + "/ Files/? $filter = Name eq '{0}'";
+                }) + "/Files?$filter=Name eq '{0}'";
                 // Example: inFileName "Offer.docx" gives a filter ending in "Name eq
                 // 'Offer.docx'". The name is inserted as written, without escaping.
                 spPath = string.Format(spPath, inFileName);
@@ -405,7 +404,7 @@ namespace NORVIRA
         }
 
         /// <summary>
-        /// Resolves a server-relative path to the REST URI of the folder or file resource. It
+        /// Resolves a server-relative folder path to the REST URI of the folder resource. It
         /// returns null on any failure.
         /// </summary>
         private string GetFolderUrlShell(string inSPServer, string serverRelativeUrl, ICredentials inCredentials)
@@ -627,12 +626,12 @@ namespace NORVIRA
                     Exception exResult = null;
 
                     string relativeUrl;
-                    // The full file path is passed here, so the URI returned points at the file
-                    // resource. On any lookup failure the value is null or empty and no check-in
-                    // is attempted.
-                    relativeUrl = GetFolderUrlShell(inSPServer, inRelativeFolderAndFileName, inCredentials);
+                    // The file's folder is looked up and the file addressed in it by name. On any
+                    // lookup failure the value is null or empty and no check-in is attempted.
+                    relativeUrl = GetFolderUrlShell(inSPServer, urlFileName, inCredentials);
                     if (!string.IsNullOrEmpty(relativeUrl))
                     {
+                        relativeUrl += "/Files('" + fileName.Replace("'", "''") + "')";
 
 
                         string registerUrl = null;

@@ -124,6 +124,7 @@ namespace NORVIRA
                     for (var x = ex.InnerException; x != null; x = x.InnerException) dbgTrace.InnerError(x);
                     dbgTrace.LastException = ex;
                 }
+                if (Debugger.ThrowOnException) throw;
             }
             finally
             {
@@ -331,7 +332,10 @@ namespace NORVIRA
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                if (Debugger.ThrowOnException) throw;
+            }
             return SharepointServerURL;
 
         }
