@@ -70,6 +70,14 @@ namespace Suite.Tests.Printing
         }
 
         [Fact]
+        public void CloudPrintMimeType_HtmlFile_IsTextHtml()
+        {
+            var job = new PrinterConfiguration(LocalOffice).CreatePrintJob();
+
+            Assert.Equal("text/html", Private.Call(job, "GetMimeTypeStringByFileExtension", "html"));
+        }
+
+        [Fact]
         public void ServerExecPost_PostsTheFormBodyToTheGivenAddress()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);

@@ -805,9 +805,7 @@ namespace ALVORIA.CrmDataProvider.Printing
                                     lReturnMimeType = "application/pdf";
                                     break;
                                 case ValidPrintingMimeType.html:
-                                    // The html extension is sent with this widgets MIME string,
-                                    // not text/html.
-                                    lReturnMimeType = "application/widgets+xml";
+                                    lReturnMimeType = "text/html";
                                     break;
                                 case ValidPrintingMimeType.jpg:
                                     lReturnMimeType = "image/jpeg";
