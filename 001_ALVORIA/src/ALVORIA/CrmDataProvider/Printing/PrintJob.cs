@@ -1013,11 +1013,10 @@ namespace ALVORIA.CrmDataProvider.Printing
                     LatestPrintInformation = resultData;
 
                     // Success is detected by text matching on the raw response: the job counts as
-                    // failed only if the response contains "\"success\": false" exactly. A
-                    // response with different spacing, such as "success":false, or an empty
-                    // response, counts as success. A null response throws here and is turned into
-                    // false by the catch block.
-                    vRetVal = !LatestPrintInformation.Contains("\"success\": false");
+                    // failed if the response contains "\"success\": false" exactly, or if it is
+                    // empty or null, as after a failed request. A response with different spacing,
+                    // such as "success":false, counts as success.
+                    vRetVal = !string.IsNullOrEmpty(LatestPrintInformation) && !LatestPrintInformation.Contains("\"success\": false");
 
                     if (vRetVal == false)
                     {
