@@ -218,6 +218,19 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void TransactionCurrency_OfAUserWithoutOne_IsTheOrganizationsBaseCurrency()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                Guid euro = mc.CrmCommunicator.Create(new Entity("transactioncurrency") { ["currencyname"] = "Euro", ["isocurrencycode"] = "EUR" });
+                mc.CrmCommunicator.Update(new Entity("organization", Guid.Parse((string)org.Records("organization")[0]["organizationid"])) { ["basecurrencyid"] = new EntityReference("transactioncurrency", euro) });
+
+                Assert.Equal(euro, ((CrmService2011)mc.CrmCommunicator).ReadTransactionCurrency().Id);
+            }
+        }
+
+        [Fact]
         public void Translation_UsesTheCrmUsersLanguage_AndFallsBackToTheDefaultText()
         {
             using (var org = new CrmOrg(uiLanguageId: 1031))

@@ -638,8 +638,10 @@ namespace ALVORIA.CrmDataProvider.WebService
         {
             UserSettings userSetting = this.UserSettings;
 
-            // This throws if UserSettings is null or has no TransactionCurrencyId, because neither
-            // is checked here.
+            // Without user settings or a currency in them, the organization's base currency is read,
+            // as SetTransactionCurrency does.
+            if (userSetting == null || userSetting.TransactionCurrencyId == null)
+                return this.ReadTransactionCurrency(this.LinkedOrganization.BaseCurrencyId.Id);
             return this.ReadTransactionCurrency(userSetting.TransactionCurrencyId.Id);
         }
 
@@ -679,7 +681,7 @@ namespace ALVORIA.CrmDataProvider.WebService
             }
             else
             {
-                this.SetTransactionCurrency(this.linkedOrganization.BaseCurrencyId.Id);
+                this.SetTransactionCurrency(this.LinkedOrganization.BaseCurrencyId.Id);
             }
         }
 
