@@ -175,6 +175,18 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void SimpleSettings_AnUpsertThatCannotBeWritten_ReportsFalse()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                Directory.Delete(org.Root, true);
+
+                Assert.False(SimpleSettings.Upsert(eProduct.DocumentsCorePack, "Printer", mc, "Office"));
+            }
+        }
+
+        [Fact]
         public void SimpleSettings_AMissingKeyCachedWithoutADefault_ReadsFromTheCacheAsTheCallersDefault()
         {
             using (var org = new CrmOrg())

@@ -1738,7 +1738,7 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                     if (Debugger.DebuggingIsActive && _localCachedDebugger != null) _localCachedDebugger.Information("Retrieve Setting ");//<<<<
 
                     // If no container exists, this returns Guid.Empty. The Create below then fails
-                    // and is recorded in the catch block.
+                    // and is recorded in the catch block, and false is returned.
                     var SettingsId = SimpleSettings.RetrieveSingleSetting(inProduct, inCrmConnection);
 
                     var setting = new Entity("alvoria_settingskeyvalue");
@@ -1751,6 +1751,7 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                     if (Debugger.DebuggingIsActive && _localCachedDebugger != null) _localCachedDebugger.Information("Create Setting");//<<<<
                     inCrmConnection.CrmCommunicator.Create(setting);
                     if (Debugger.DebuggingIsActive && _localCachedDebugger != null) _localCachedDebugger.Information("Settings created");//<<<<
+                    return true;
                 }
 
 
@@ -1778,9 +1779,9 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
             {
                 if (Debugger.DebuggingIsActive && _localCachedDebugger != null) _localCachedDebugger.StopMemberDebugging();
             }
-            // The result is true after a create and also after a caught failure. Only an update
-            // returns from inside the try block.
-            return true;
+            // Only an update or a create returns true, from inside the try block; a caught
+            // failure returns false.
+            return false;
         }
 
         public static Guid RetrieveSingleSetting(eProduct inProduct, ManagedConnection inCrmConnection)
