@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -171,6 +172,23 @@ namespace Suite.Tests.Connection
 
                 Assert.Equal("Office", SimpleSettings.RetrieveSingleSettingsKey(eProduct.DocumentsCorePack, "Printer", mc));
                 Assert.Contains(org.Records("alvoria_settingskeyvalue"), r => (string)r["alvoria_key"] == "Printer" && (string)r["alvoria_value"] == "Office");
+            }
+        }
+
+        [Fact]
+        public void SimpleSettings_KeysReadTogether_MatchInAnyCase_AndAKeyStoredTwiceKeepsItsFirstValue()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                var container = new EntityReference("alvoria_settings", Guid.Parse((string)org.Records("alvoria_settings")[0]["alvoria_settingsid"]));
+                mc.CrmCommunicator.Create(new Entity("alvoria_settingskeyvalue") { ["alvoria_key"] = "TEMPLATEFOLDER", ["alvoria_value"] = "Other", ["alvoria_settingsid"] = container });
+                mc.CrmCommunicator.Create(new Entity("alvoria_settingskeyvalue") { ["alvoria_key"] = "Printer", ["alvoria_value"] = "Office", ["alvoria_settingsid"] = container });
+
+                var values = SimpleSettings.RetrieveSettingsKeys(eProduct.DocumentsCorePack, new Dictionary<string, Type> { ["templatefolder"] = typeof(string), ["Printer"] = typeof(string) }, mc);
+
+                Assert.Equal("Templates", values["templatefolder"]);
+                Assert.Equal("Office", values["Printer"]);
             }
         }
 

@@ -798,15 +798,13 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                         object value = setting["settingsvalue.alvoria_value"]; if (value is AliasedValue) value = ((AliasedValue)value).Value;
                         object key = setting["settingsvalue.alvoria_key"]; if (key is AliasedValue) key = ((AliasedValue)key).Value;
 
-                        // Matching is exact and case-sensitive. If no requested name equals the
-                        // returned key, First throws, and the outer catch returns the values
-                        // gathered so far.
-                        var keyValue = (from a in inSettingsNames where a.Key == key.ToString() select a).First();
+                        // Matching ignores case, as the CRM's does. A key that comes back twice
+                        // keeps its first value, as the single-key read does.
+                        var keyValue = (from a in inSettingsNames where string.Equals(a.Key, key.ToString(), StringComparison.OrdinalIgnoreCase) select a).First();
+                        if (results.ContainsKey(keyValue.Key)) continue;
 
                         if (keyValue.Value == typeof(string))
                         {
-                            // If a key comes back twice, Add throws and the outer catch ends the
-                            // loop with the partial result.
                             results.Add(keyValue.Key, value.ToString());
                         }
                         else
