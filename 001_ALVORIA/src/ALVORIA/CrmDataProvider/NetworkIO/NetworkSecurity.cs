@@ -345,9 +345,9 @@ namespace ALVORIA.CrmDataProvider.NetworkIO
                 if (Debugger.DebuggingIsActive == true)
                 { ManagedConnection.Instance.DebugMsg("NetworkSecurity : ImpersonateUserUsingActiveProfile : Get settings..."); }
 
-                // A missing value gives an empty string, and Convert.ToBoolean throws on it. Only
-                // "true" or "false" text works here.
-                bool useSpecial = System.Convert.ToBoolean(registryKeyReadOnly.GetValue("UseSpecial", string.Empty).ToString());
+                // A missing value counts as false, as in ImpersonateUser. Only "true" or "false"
+                // text works here.
+                bool useSpecial = System.Convert.ToBoolean(registryKeyReadOnly.GetValue("UseSpecial", "False").ToString());
                 if (Debugger.DebuggingIsActive == true)
                 { ManagedConnection.Instance.DebugMsg("NetworkSecurity : ImpersonateUserUsingActiveProfile : Read profile..."); }
 
