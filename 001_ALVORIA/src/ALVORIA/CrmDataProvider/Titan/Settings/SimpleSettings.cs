@@ -798,15 +798,13 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                         object value = setting["settingsvalue.alvoria_value"]; if (value is AliasedValue) value = ((AliasedValue)value).Value;
                         object key = setting["settingsvalue.alvoria_key"]; if (key is AliasedValue) key = ((AliasedValue)key).Value;
 
-                        // Matching is exact and case-sensitive. If no requested name equals the
-                        // returned key, First throws, and the outer catch returns the values
-                        // gathered so far.
-                        var keyValue = (from a in inSettingsNames where a.Key == key.ToString() select a).First();
+                        // Matching ignores case, as the CRM's does. A key that comes back twice
+                        // keeps its first value, as the single-key read does.
+                        var keyValue = (from a in inSettingsNames where string.Equals(a.Key, key.ToString(), StringComparison.OrdinalIgnoreCase) select a).First();
+                        if (results.ContainsKey(keyValue.Key)) continue;
 
                         if (keyValue.Value == typeof(string))
                         {
-                            // If a key comes back twice, Add throws and the outer catch ends the
-                            // loop with the partial result.
                             results.Add(keyValue.Key, value.ToString());
                         }
                         else
@@ -1738,7 +1736,7 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                     if (Debugger.DebuggingIsActive && _localCachedDebugger != null) _localCachedDebugger.Information("Retrieve Setting ");//<<<<
 
                     // If no container exists, this returns Guid.Empty. The Create below then fails
-                    // and is recorded in the catch block.
+                    // and is recorded in the catch block, and false is returned.
                     var SettingsId = SimpleSettings.RetrieveSingleSetting(inProduct, inCrmConnection);
 
                     var setting = new Entity("alvoria_settingskeyvalue");
@@ -1751,6 +1749,7 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
                     if (Debugger.DebuggingIsActive && _localCachedDebugger != null) _localCachedDebugger.Information("Create Setting");//<<<<
                     inCrmConnection.CrmCommunicator.Create(setting);
                     if (Debugger.DebuggingIsActive && _localCachedDebugger != null) _localCachedDebugger.Information("Settings created");//<<<<
+                    return true;
                 }
 
 
@@ -1778,9 +1777,9 @@ namespace ALVORIA.CrmDataProvider.Titan.Settings
             {
                 if (Debugger.DebuggingIsActive && _localCachedDebugger != null) _localCachedDebugger.StopMemberDebugging();
             }
-            // The result is true after a create and also after a caught failure. Only an update
-            // returns from inside the try block.
-            return true;
+            // Only an update or a create returns true, from inside the try block; a caught
+            // failure returns false.
+            return false;
         }
 
         public static Guid RetrieveSingleSetting(eProduct inProduct, ManagedConnection inCrmConnection)
