@@ -179,6 +179,18 @@ namespace Suite.Tests.Metadata
         }
 
         [Fact]
+        public void FormEventHandlers_NameTheirEntity()
+        {
+            var exported = MsCrmExportedSolution.LoadExportedSolutionFromZip(SolutionZip("AlvoriaHandlers", "1.0.0.0"), MetaCrm.Connect(User));
+            exported.Customization.BaseDocument.SelectSingleNode("//Entities").InnerXml = "<Entity><Name>Account</Name><ObjectTypeCode>1</ObjectTypeCode><Navigation entities=\"name\"><form><objectid>"
+                + Guid.NewGuid().ToString("B") + "</objectid><rules /></form></Navigation></Entity>";
+
+            var handlers = exported.Customization.Entities["account"].EntityForms[0].Events.CreateEvent("onload", true).Handlers;
+
+            Assert.Equal("account", handlers.ParentEntityName);
+        }
+
+        [Fact]
         public void SectionSetToAutoFit_ReportsIt_AndKeepsOneAutoFitRow()
         {
             XmlDocument document;

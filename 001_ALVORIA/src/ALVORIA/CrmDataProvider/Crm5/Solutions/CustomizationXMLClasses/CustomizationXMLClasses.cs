@@ -259,6 +259,7 @@ namespace ALVORIA.CrmDataProvider.Crm5.Solutions.CustomizationXMLClasses
 
             handlerNode = inNode;
             eventNode = inEvent;
+            entityContext = inEvent.Parent.ParentEntityName;
         }
 
         /// <summary>
