@@ -24,7 +24,7 @@ internal sealed class XmlDeclarationNode2 : XObjectNode, IDisplayItem, ITreeNode
 		this.declaration = value;
 	}
 
-	public override XmlNodeType __n9ffab0c4b588d87821c87e51()
+	public override XmlNodeType GetNodeType()
 	{
 		return XmlNodeType.XmlDeclaration;
 	}
