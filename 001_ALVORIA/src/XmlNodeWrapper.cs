@@ -10,7 +10,7 @@ internal sealed partial class XmlNodeWrapper : XContainerWrapper, INodeCursor, I
     /// </summary>
     private XElement Element()
     {
-        return (XElement)((XObjectNode)this).GetWrappedNode();
+        return (XElement)((XObjectNode)this).GetWrappedObject();
     }
 
     /// <summary>
@@ -19,7 +19,7 @@ internal sealed partial class XmlNodeWrapper : XContainerWrapper, INodeCursor, I
     public void Apply(ITreeNode node)
     {
         XObjectNode wrapper = (XObjectNode)node;
-        Element().Add(wrapper.GetWrappedNode());
+        Element().Add(wrapper.GetWrappedObject());
     }
 
     /// <summary>
