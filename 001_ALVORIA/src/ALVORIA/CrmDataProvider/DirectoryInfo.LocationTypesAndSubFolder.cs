@@ -177,6 +177,7 @@ namespace ALVORIA.CrmDataProvider
                         if (_classtracer != null)
                             _classtracer.Information("GetCookieforADFSAuth - Post complete, Cookie Count=" + webResponse.Cookies.Count.ToString());
                     }
+                    webResponse.Close();
                 }
                 catch (Exception)
                 {
