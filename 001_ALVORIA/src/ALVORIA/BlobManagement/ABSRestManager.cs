@@ -355,11 +355,10 @@ namespace ALVORIA.BlobManagement
         }
         public bool PutBlob(string container, string blob, string content, out string outBlobAddress, string inContentType = null, SortedList<string, string> metadataList = null, SortedList<string, string> headers = null)
         {
-            // Content longer than 67108864 characters (64*1024*1024) is treated as Base64 and
-            // decoded into bytes before being uploaded in blocks. Text that is not valid Base64
-            // makes Convert throw at this point.
+            // Content longer than 67108864 characters (64*1024*1024) is encoded as UTF-8, as a
+            // shorter one is, and uploaded in blocks instead of one PUT.
             if (content.Length > 67108864) // string out of .Net limit (64,000,000) with some dirty encoding.
-                return PutBlobBlocked(container, blob, new MemoryStream(Convert.FromBase64String(content)), out outBlobAddress, inContentType, metadataList, headers);
+                return PutBlobBlocked(container, blob, new MemoryStream(Encoding.UTF8.GetBytes(content)), out outBlobAddress, inContentType, metadataList, headers);
             LastExceptionText = string.Empty;
             string blobAddress = "";
             bool r = Retry(new RetryDelegate<bool>(() =>
