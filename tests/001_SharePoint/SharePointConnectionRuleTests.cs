@@ -109,6 +109,28 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void Folder_CreatedOnTheSite_IsThenFoundInItsLibrary()
+        {
+            var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+            var credentials = new NetworkCredential("alice", "secret");
+            string created = null, query = "/_api/web/Lists/GetByTitle('Docs')/RootFolder/Folders?$select=ServerRelativeUrl&$filter=Name eq ";
+            Assert.Equal(new[] { false, true, true }, OnShellSite("alice", (c, call) =>
+            {
+                if (call == "/_api/Web/Folders" && new System.IO.StreamReader(c.Request.InputStream).ReadToEnd().Contains("'ServerRelativeUrl': '/sites/dev/Docs/Case/'"))
+                {
+                    created = "Case";
+                    return "{\"d\":{\"ServerRelativeUrl\":\"/sites/dev/Docs/Case\"}}";
+                }
+                return call.StartsWith(query) ? "{\"d\":{\"results\":[" + (call == query + "'" + created + "'" ? "{}" : "") + "]}}" : null;
+            }, site => new[]
+            {
+                connection.FolderExistsRESTShell(site + "/dev", "Docs", "Case", credentials),
+                connection.CreateFolderRESTShell(site + "/dev", "Docs", "/sites/dev/Docs/Case", credentials),
+                connection.FolderExistsRESTShell(site + "/dev", "Docs", "Case", credentials),
+            }));
+        }
+
+        [Fact]
         public void CheckedOut_IsNotReportedForAFileOfCheckOutTypeNone()
         {
             string site;
@@ -205,11 +227,12 @@ namespace Suite.Tests.SharePoint
         /// <summary>
         /// Runs inCall with the "/sites" address of a site that signs in only inUser (password
         /// "secret"), takes a call only with the digest it issued and has the folder /sites/dev/Docs;
-        /// inAnswer answers the calls on that folder (the URL after it), or 403 where it gives null.
+        /// inAnswer answers the calls on that folder (the URL after it) and the site's other API
+        /// calls (the URL after /sites/dev), or 403 where it gives null.
         /// </summary>
         private static T OnShellSite<T>(string inUser, Func<HttpListenerContext, string, string> inAnswer, Func<string, T> inCall)
         {
-            string site, digest = "0x" + Guid.NewGuid().ToString("N"), folder = "/sites/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')";
+            string site, digest = "0x" + Guid.NewGuid().ToString("N"), web = "/sites/dev", folder = web + "/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')";
             using (Serve(c =>
             {
                 var user = (HttpListenerBasicIdentity)c.User.Identity;
@@ -218,11 +241,11 @@ namespace Suite.Tests.SharePoint
                     return null;
                 if (url == "/sites/dev/_api/contextinfo")
                     return "<d:GetContextWebInformation xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\"><d:FormDigestValue>" + digest + "</d:FormDigestValue></d:GetContextWebInformation>";
-                if (c.Request.Headers["X-RequestDigest"] != digest || !url.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+                if (c.Request.Headers["X-RequestDigest"] != digest || !url.StartsWith(web + "/_api/", StringComparison.OrdinalIgnoreCase))
                     return null;
-                if (url.Length == folder.Length)
+                if (url.Equals(folder, StringComparison.OrdinalIgnoreCase))
                     return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + folder + "\"}}}";
-                return inAnswer(c, url.Substring(folder.Length));
+                return inAnswer(c, url.Substring(url.StartsWith(folder, StringComparison.OrdinalIgnoreCase) ? folder.Length : web.Length));
             }, out site, AuthenticationSchemes.Basic))
             {
                 return inCall(site);

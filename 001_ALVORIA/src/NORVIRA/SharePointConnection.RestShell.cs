@@ -220,8 +220,8 @@ namespace NORVIRA
         }
 
         /// <summary>
-        /// Only the library name, {1}, is used in the URL. inSPServer and inFolderName are passed
-        /// to Format but have no placeholder, and the path is relative to the host.
+        /// Asks the library's root folder on inSPServer for its subfolders named inFolderName. The
+        /// folder exists when the result list is not empty.
         /// </summary>
         public bool FolderExistsRESTShell(string inSPServer, string inLibraryName, string inFolderName, ICredentials inCredentials)
         {
@@ -240,8 +240,8 @@ namespace NORVIRA
             }
             try
             {              
-                string restUrl = "/DRAVARIOSharePoint/_api/web/Lists/GetByTitle('{1}')/RootFolder/?$select=ServerRelativeUrl";
-                restUrl = string.Format(restUrl, inSPServer, inLibraryName, inFolderName);
+                string restUrl = "{0}/_api/web/Lists/GetByTitle('{1}')/RootFolder/Folders?$select=ServerRelativeUrl&$filter=Name eq '{2}'";
+                restUrl = string.Format(restUrl, inSPServer.TrimEnd('/'), inLibraryName, inFolderName);
 
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
@@ -487,14 +487,13 @@ namespace NORVIRA
             {
                 #region Create Folder
 
-                string restUrl = "/DRAVARIOSharePoint/_api/Web/Folders";
+                string restUrl = "{0}/_api/Web/Folders";
                 // A trailing "/" is always added. Example: "lib/a" is posted as ServerRelativeUrl
                 // "lib/a/". The name is inserted as written, without escaping.
                 string inRESTData = "{ '__metadata': { 'type': 'SP.Folder' }, 'ServerRelativeUrl': '" + inFullFolderName + "/' }";
                 MemoryStream inData = new MemoryStream(Encoding.UTF8.GetBytes(inRESTData));
-                // The URL has no placeholders, so Format leaves it unchanged and the server and
-                // library arguments have no effect.
-                restUrl = string.Format(restUrl, inSPServer, inLibraryName);
+                // The site address fills {0}; the library argument has no placeholder and no effect.
+                restUrl = string.Format(restUrl, inSPServer.TrimEnd('/'), inLibraryName);
 
                 if (ALVORIA.CrmDataProvider.PerfectCoding.Debugger.DebuggingIsActive && debugger!=null)
                 {
