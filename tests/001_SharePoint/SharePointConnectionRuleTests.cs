@@ -144,6 +144,37 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void Attributes_AreMergedAsJson_WithTextEscapedAndNumbersInvariant()
+        {
+            string site, payload = null, remark = "He said \"yes\"\r\nC:\\Docs\\a.txt";
+            using (Serve(c =>
+            {
+                string url = Uri.UnescapeDataString(c.Request.RawUrl), item = "/sites/dev/_api/Web/Lists/Items(1)";
+                if (url.EndsWith("?$select=ListItemAllFields"))
+                    return "{\"d\":{\"__metadata\":{\"type\":\"SP.Data.DocsItem\",\"uri\":\"http://" + c.Request.Url.Authority + item + "\"}}}";
+                if (url == item + "/_api/contextInfo")
+                    return "<d:GetContextWebInformation xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\"><d:FormDigestValue>0x1</d:FormDigestValue></d:GetContextWebInformation>";
+                if (url != item || c.Request.Headers["X-RequestDigest"] != "0x1")
+                    return null;
+                payload = new System.IO.StreamReader(c.Request.InputStream).ReadToEnd();
+                return string.Empty;
+            }, out site))
+            {
+                var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+                var folder = (RootObject)("{\"d\":{\"__metadata\":{\"uri\":\"" + site + "/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')\"}}}");
+                Private.Call(folder, "SetFields", (FieldsObject)"{\"d\":{\"results\":[{\"StaticName\":\"Remark\",\"FieldTypeKind\":3},{\"StaticName\":\"Price\",\"FieldTypeKind\":10}]}}");
+                var attributes = new System.Collections.Generic.Dictionary<string, object> { { "Remark", remark }, { "Price", "1,5" } };
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { Assert.NotNull(Private.Call(connection, "SaveAttribute", site + "/dev", folder, "a.txt", attributes, null, Guid.Empty, false, null)); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
+            }
+            var merged = System.Xml.Linq.XElement.Load(System.Runtime.Serialization.Json.JsonReaderWriterFactory.CreateJsonReader(Encoding.UTF8.GetBytes(payload), System.Xml.XmlDictionaryReaderQuotas.Max));
+            Assert.Equal(remark, (string)merged.Element("Remark"));
+            Assert.Equal("1.5", (string)merged.Element("Price"));
+        }
+
+        [Fact]
         public void SiteContext_ThatFailedToOpen_IsNotTakenFromAnotherSite()
         {
             string site = "http://127.0.0.1:1/sites/";

@@ -722,9 +722,11 @@ namespace NORVIRA
                         }
                       else
                         {
-                          // Numbers are written with the current culture's formatting, since they
-                          // are appended without a format provider.
-                          field += fieldValue;
+                          // Numbers are written in the invariant culture, since JSON needs a
+                          // decimal point whatever the server's culture. Quoted values are escaped
+                          // as JSON string content, so quotes, backslashes and line breaks stay text.
+                          string text = Convert.ToString(fieldValue, System.Globalization.CultureInfo.InvariantCulture);
+                          field += wrapWithQuotes ? System.Web.HttpUtility.JavaScriptStringEncode(text) : text;
                         }
 
                       if (wrapWithQuotes) field += @""",";
