@@ -109,6 +109,28 @@ namespace Suite.Tests.SharePoint
         }
 
         [Fact]
+        public void Folder_CreatedOnTheSite_IsThenFoundInItsLibrary()
+        {
+            var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+            var credentials = new NetworkCredential("alice", "secret");
+            string created = null, query = "/_api/web/Lists/GetByTitle('Docs')/RootFolder/Folders?$select=ServerRelativeUrl&$filter=Name eq ";
+            Assert.Equal(new[] { false, true, true }, OnShellSite("alice", (c, call) =>
+            {
+                if (call == "/_api/Web/Folders" && new System.IO.StreamReader(c.Request.InputStream).ReadToEnd().Contains("'ServerRelativeUrl': '/sites/dev/Docs/Case/'"))
+                {
+                    created = "Case";
+                    return "{\"d\":{\"ServerRelativeUrl\":\"/sites/dev/Docs/Case\"}}";
+                }
+                return call.StartsWith(query) ? "{\"d\":{\"results\":[" + (call == query + "'" + created + "'" ? "{}" : "") + "]}}" : null;
+            }, site => new[]
+            {
+                connection.FolderExistsRESTShell(site + "/dev", "Docs", "Case", credentials),
+                connection.CreateFolderRESTShell(site + "/dev", "Docs", "/sites/dev/Docs/Case", credentials),
+                connection.FolderExistsRESTShell(site + "/dev", "Docs", "Case", credentials),
+            }));
+        }
+
+        [Fact]
         public void CheckedOut_IsNotReportedForAFileOfCheckOutTypeNone()
         {
             string site;
@@ -119,6 +141,37 @@ namespace Suite.Tests.SharePoint
                 Assert.False((bool)Private.Call(connection, "CheckFileIsCheckedOutSharepointREST", site + "/dev", folder, "a.txt", null, null));
                 Assert.True((bool)Private.Call(connection, "CheckFileIsCheckedOutSharepointREST", site + "/dev", folder, "open.txt", null, null));
             }
+        }
+
+        [Fact]
+        public void Attributes_AreMergedAsJson_WithTextEscapedAndNumbersInvariant()
+        {
+            string site, payload = null, remark = "He said \"yes\"\r\nC:\\Docs\\a.txt";
+            using (Serve(c =>
+            {
+                string url = Uri.UnescapeDataString(c.Request.RawUrl), item = "/sites/dev/_api/Web/Lists/Items(1)";
+                if (url.EndsWith("?$select=ListItemAllFields"))
+                    return "{\"d\":{\"__metadata\":{\"type\":\"SP.Data.DocsItem\",\"uri\":\"http://" + c.Request.Url.Authority + item + "\"}}}";
+                if (url == item + "/_api/contextInfo")
+                    return "<d:GetContextWebInformation xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\"><d:FormDigestValue>0x1</d:FormDigestValue></d:GetContextWebInformation>";
+                if (url != item || c.Request.Headers["X-RequestDigest"] != "0x1")
+                    return null;
+                payload = new System.IO.StreamReader(c.Request.InputStream).ReadToEnd();
+                return string.Empty;
+            }, out site))
+            {
+                var connection = (SharePointConnection)FormatterServices.GetUninitializedObject(typeof(SharePointConnection));
+                var folder = (RootObject)("{\"d\":{\"__metadata\":{\"uri\":\"" + site + "/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')\"}}}");
+                Private.Call(folder, "SetFields", (FieldsObject)"{\"d\":{\"results\":[{\"StaticName\":\"Remark\",\"FieldTypeKind\":3},{\"StaticName\":\"Price\",\"FieldTypeKind\":10}]}}");
+                var attributes = new System.Collections.Generic.Dictionary<string, object> { { "Remark", remark }, { "Price", "1,5" } };
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { Assert.NotNull(Private.Call(connection, "SaveAttribute", site + "/dev", folder, "a.txt", attributes, null, Guid.Empty, false, null)); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
+            }
+            var merged = System.Xml.Linq.XElement.Load(System.Runtime.Serialization.Json.JsonReaderWriterFactory.CreateJsonReader(Encoding.UTF8.GetBytes(payload), System.Xml.XmlDictionaryReaderQuotas.Max));
+            Assert.Equal(remark, (string)merged.Element("Remark"));
+            Assert.Equal("1.5", (string)merged.Element("Price"));
         }
 
         [Fact]
@@ -205,11 +258,12 @@ namespace Suite.Tests.SharePoint
         /// <summary>
         /// Runs inCall with the "/sites" address of a site that signs in only inUser (password
         /// "secret"), takes a call only with the digest it issued and has the folder /sites/dev/Docs;
-        /// inAnswer answers the calls on that folder (the URL after it), or 403 where it gives null.
+        /// inAnswer answers the calls on that folder (the URL after it) and the site's other API
+        /// calls (the URL after /sites/dev), or 403 where it gives null.
         /// </summary>
         private static T OnShellSite<T>(string inUser, Func<HttpListenerContext, string, string> inAnswer, Func<string, T> inCall)
         {
-            string site, digest = "0x" + Guid.NewGuid().ToString("N"), folder = "/sites/dev/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')";
+            string site, digest = "0x" + Guid.NewGuid().ToString("N"), web = "/sites/dev", folder = web + "/_api/Web/GetFolderByServerRelativeUrl('/sites/dev/Docs')";
             using (Serve(c =>
             {
                 var user = (HttpListenerBasicIdentity)c.User.Identity;
@@ -218,11 +272,11 @@ namespace Suite.Tests.SharePoint
                     return null;
                 if (url == "/sites/dev/_api/contextinfo")
                     return "<d:GetContextWebInformation xmlns:d=\"http://schemas.microsoft.com/ado/2007/08/dataservices\"><d:FormDigestValue>" + digest + "</d:FormDigestValue></d:GetContextWebInformation>";
-                if (c.Request.Headers["X-RequestDigest"] != digest || !url.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+                if (c.Request.Headers["X-RequestDigest"] != digest || !url.StartsWith(web + "/_api/", StringComparison.OrdinalIgnoreCase))
                     return null;
-                if (url.Length == folder.Length)
+                if (url.Equals(folder, StringComparison.OrdinalIgnoreCase))
                     return "{\"d\":{\"__metadata\":{\"uri\":\"http://" + c.Request.Url.Authority + folder + "\"}}}";
-                return inAnswer(c, url.Substring(folder.Length));
+                return inAnswer(c, url.Substring(url.StartsWith(folder, StringComparison.OrdinalIgnoreCase) ? folder.Length : web.Length));
             }, out site, AuthenticationSchemes.Basic))
             {
                 return inCall(site);
