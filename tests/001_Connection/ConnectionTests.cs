@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -175,6 +176,35 @@ namespace Suite.Tests.Connection
         }
 
         [Fact]
+        public void SimpleSettings_KeysReadTogether_MatchInAnyCase_AndAKeyStoredTwiceKeepsItsFirstValue()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                var container = new EntityReference("alvoria_settings", Guid.Parse((string)org.Records("alvoria_settings")[0]["alvoria_settingsid"]));
+                mc.CrmCommunicator.Create(new Entity("alvoria_settingskeyvalue") { ["alvoria_key"] = "TEMPLATEFOLDER", ["alvoria_value"] = "Other", ["alvoria_settingsid"] = container });
+                mc.CrmCommunicator.Create(new Entity("alvoria_settingskeyvalue") { ["alvoria_key"] = "Printer", ["alvoria_value"] = "Office", ["alvoria_settingsid"] = container });
+
+                var values = SimpleSettings.RetrieveSettingsKeys(eProduct.DocumentsCorePack, new Dictionary<string, Type> { ["templatefolder"] = typeof(string), ["Printer"] = typeof(string) }, mc);
+
+                Assert.Equal("Templates", values["templatefolder"]);
+                Assert.Equal("Office", values["Printer"]);
+            }
+        }
+
+        [Fact]
+        public void SimpleSettings_AnUpsertThatCannotBeWritten_ReportsFalse()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                Directory.Delete(org.Root, true);
+
+                Assert.False(SimpleSettings.Upsert(eProduct.DocumentsCorePack, "Printer", mc, "Office"));
+            }
+        }
+
+        [Fact]
         public void SimpleSettings_AMissingKeyCachedWithoutADefault_ReadsFromTheCacheAsTheCallersDefault()
         {
             using (var org = new CrmOrg())
@@ -214,6 +244,19 @@ namespace Suite.Tests.Connection
                 Assert.Equal(created.SettingsEntityKey, read.SettingsEntityKey);
                 Assert.Equal("fr", read.GetValue("Language"));
                 Assert.Equal(2, org.Records("alvoria_settings").Length);
+            }
+        }
+
+        [Fact]
+        public void TransactionCurrency_OfAUserWithoutOne_IsTheOrganizationsBaseCurrency()
+        {
+            using (var org = new CrmOrg())
+            {
+                ManagedConnection mc = org.Connect();
+                Guid euro = mc.CrmCommunicator.Create(new Entity("transactioncurrency") { ["currencyname"] = "Euro", ["isocurrencycode"] = "EUR" });
+                mc.CrmCommunicator.Update(new Entity("organization", Guid.Parse((string)org.Records("organization")[0]["organizationid"])) { ["basecurrencyid"] = new EntityReference("transactioncurrency", euro) });
+
+                Assert.Equal(euro, ((CrmService2011)mc.CrmCommunicator).ReadTransactionCurrency().Id);
             }
         }
 
